@@ -1,0 +1,77 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace ZalroRo.GraphDataConverter.FrequencySpectrum
+{
+	// ZalroRo.GraphDataConverter.FrequencySpectrum.FrequencySpectrumDataConverter
+
+	public partial class FrequencySpectrumDataConverter : IDisposable
+	{
+		#region Fields (4) 
+
+		private FftWindowTypes fftWindowType_;
+		private ValueType convertParameter_;
+		private double[] linearGraphData_;
+		private double[] logGraphData_;
+
+		#endregion Fields
+
+		#region Methods (3) 
+
+		/// <summary>
+		/// The private constructor forces creation through here, so Initialize always receives the
+		/// window type, length and ratedValue.
+		/// </summary>
+		public static FrequencySpectrumDataConverter CreateInstance(FftWindowTypes fftWindowType, Int32 graphDataLength, Double ratedValue)
+		{
+			FrequencySpectrumDataConverter _Object = new FrequencySpectrumDataConverter();
+			_Object.Initialize(fftWindowType, graphDataLength, ratedValue);
+			return _Object;
+		} 
+		private void finalize_managed()
+		{
+			finalize_native();
+			convertParameter_ = null;
+			linearGraphData_ = null;
+			logGraphData_ = null;
+
+		}
+		[HandleProcessCorruptedStateExceptions()]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			// The finalizer path frees only native memory. Managed fields are dropped only when
+			// called from Dispose().
+			if (A_0)
+			{
+				finalize_managed();
+			}
+			else
+			{
+				finalize_native();
+			}
+		}
+
+		#endregion Methods
+
+		#region Destructors (1) 
+
+		public void Dispose()
+		{
+			Dispose(true);
+			// Cleanup is already done, so skip finalization.
+			GC.SuppressFinalize(this);
+		}
+
+		#endregion Destructors
+
+		#region Constructors (1) 
+
+		private FrequencySpectrumDataConverter()
+		{
+		}
+
+		#endregion Constructors
+	}
+}

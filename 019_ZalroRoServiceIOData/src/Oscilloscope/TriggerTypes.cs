@@ -1,0 +1,20 @@
+using System;
+
+namespace ZalroRo.Service.IOData.Oscilloscope
+{
+    /// <summary>
+    /// トリガータイプ
+    /// </summary>
+    public enum TriggerTypes
+    {
+        /// <summary>
+        /// シングル
+        /// </summary>
+        Single,
+
+        /// <summary>
+        /// ノーマル
+        /// </summary>
+        Normal
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZalroRo.DeviceValue
+{
+    /// <summary>
+    /// ビット値受信イベントのデリゲートです。
+    /// </summary>
+    public delegate void BitValueRecievedEventHandler(object sender, BitValueRecievedEventArgs e);
+}

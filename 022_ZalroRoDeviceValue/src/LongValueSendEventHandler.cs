@@ -1,0 +1,7 @@
+namespace ZalroRo.DeviceValue
+{
+    /// <summary>
+    /// ロング値送信イベントのデリゲートです。
+    /// </summary>
+    public delegate void LongValueSendEventHandler(object sender, LongValueSendEventArgs e);
+}

@@ -1,0 +1,7 @@
+namespace ZalroRo.DeviceValue
+{
+    /// <summary>
+    /// 受信イベントのデリゲートです。
+    /// </summary>
+    public delegate void WordValueRecievedEventHandler(object sender, WordValueRecievedEventArgs e);
+}

@@ -1,0 +1,9 @@
+namespace ZalroRo.Common.Mvvm.Interactivity.InteractionRequest
+{
+    /// <summary>
+    /// Windowを閉じるNotification
+    /// </summary>
+    public class CloseWindowNotification : InteractionRequestNotification
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using ZalroRo.Common.Mvvm.Utility;
+using ZalroRo.Common.Mvvm.View;
+
+
+namespace ZalroRo.Application.Windows.View{
+    /// <summary>
+    /// FileOpenWizardWindow.xaml の相互作用ロジック
+    /// </summary>
+    public partial class FileOpenWizardWindow : WindowBase {
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public FileOpenWizardWindow() {
+            // InitializeComponent loads the XAML and assigns named fields such as okButton; call
+            // it before touching them.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Windows;
+using ZalroRo.Common.Mvvm.View;
+
+
+namespace ZalroRo.Application.Windows.View{
+    /// <summary>
+    /// FunctionModeSwitchingWindow.xaml の相互作用ロジック
+    /// </summary>
+    public partial class FunctionModeSwitchingWindow : WindowBase {
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public FunctionModeSwitchingWindow() {
+            // InitializeComponent builds the XAML tree; switchCodeTextBox and modeSwitchButton
+            // stay null until it runs.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using ZalroRo.Application.Data.StaticData.EepromMemoryMap;
+using ZalroRo.Application.DeviceOperation.Model;
+using ZalroRo.Application.DeviceOperation.Command.FunctionModeSwitching;
+using ZalroRo.Common.Windows;
+using ZalroRo.Common.Utility;
+
+namespace ZalroRo.Application.Windows.ViewModel
+{
+    /// <summary>
+    /// EncoderKinds Enum
+    /// </summary>
+    public enum EncoderKinds
+    {
+        /// <summary>
+        /// パルス
+        /// </summary>
+        Pulse = 0,
+
+        /// <summary>
+        /// シリアルINC
+        /// </summary>
+        SerialINC = 1,
+
+        /// <summary>
+        /// シリアルABS
+        /// </summary>
+        SerialABS = 2
+    }
+}

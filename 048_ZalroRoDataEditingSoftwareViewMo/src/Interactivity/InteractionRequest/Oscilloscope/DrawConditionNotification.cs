@@ -1,0 +1,15 @@
+using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
+
+namespace ZalroRo.DataEditingSoftware.ViewModels.Interactivity.InteractionRequest.Oscilloscope
+{
+    /// <summary>
+    /// 描画条件通知
+    /// </summary>
+    public class DrawConditionNotification : InteractionRequestNotification
+    {
+        /// <summary>
+        /// 時間軸スケール
+        /// </summary>
+        public double TimeScale { get; set; }
+    }
+}

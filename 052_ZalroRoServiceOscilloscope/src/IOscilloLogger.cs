@@ -1,0 +1,23 @@
+namespace ZalroRo.Service.Oscilloscope
+{
+    /// <summary>
+    /// オシロスコープ
+    /// </summary>
+    public interface IOscilloLogger
+    {
+        /// <summary>
+        /// ロギーングエラー通知イベント
+        /// </summary>
+        event LoggingErrorEventHandler LoggingError;
+
+        /// <summary>
+        /// ロギングスレッドを開始する。
+        /// </summary>
+        void Start(IOscilloscope osc, LoggingOscilloData loggingOscData);
+
+        /// <summary>
+        /// 停止信号を送信し、ロギングスレッドの停止を待機する。
+        /// </summary>
+        void WaitForStop();
+    }
+}

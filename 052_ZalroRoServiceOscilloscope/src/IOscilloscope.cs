@@ -1,0 +1,91 @@
+using ZalroRo.DeviceControlTask;
+using ZalroRo.DeviceValue;
+using System.Collections.Generic;
+
+namespace ZalroRo.Service.Oscilloscope
+{
+    /// <summary>
+    /// データ受信イベントハンドラ
+    /// </summary>
+    public delegate void DataRecievedEventHandler(object sender, DataRecievedEventArgs e);
+
+    /// <summary>
+    /// オシロスコープタスク
+    /// </summary>
+    public interface IOscilloscope : ITask
+    {
+        /// <summary>
+        /// 取得・設定 計測対象
+        /// </summary>
+        MemoryRange UnitMemory { get; set; }
+        /// <summary>
+        /// Status memory ranges are read alongside the measurement, and their values appear in
+        /// StoppedData when the task stops.
+        /// </summary>
+        MemoryRange DeviceSupportMemory { get; set; }
+        MemoryRange AlarmSupportMemory { get; set; }
+        MemoryRange EncoderSupportMemory { get; set; }
+        MemoryRange MotorSupportMemory { get; set; }
+        List<MemoryRange> DeviceStatusMemoryList { get; set; }
+        List<MemoryRange> AlarmStatusMemoryList { get; set; }
+        List<MemoryRange> EncoderStatusMemoryList { get; set; }
+        List<MemoryRange> MotorStatusMemoryList { get; set; }
+
+        /// <summary>
+        /// データ受信イベント
+        /// </summary>
+        event DataRecievedEventHandler DataRecieved;
+
+        /// <summary>
+        /// 取得 計測データリスト
+        /// </summary>
+        List<MeasurementData> MeasuredDataList { get; }
+
+        /// <summary>
+        /// データ受信イベント
+        /// </summary>
+        event DataRecievedEventHandler DataRecieved2;
+
+        /// <summary>
+        /// 取得 計測データリスト
+        /// </summary>
+        List<MeasurementIOData> MeasuredIODataList { get; }
+
+        /// <summary>
+        /// オシロ停止時データ
+        /// </summary>
+        OscilloStoppedData StoppedData { get; }
+
+        /// <summary>
+        /// オシロエラーイベント
+        /// </summary>
+        event OscilloErrorEventHandler OscilloError;
+
+        /// <summary>
+        /// 最大値を得る。
+        /// </summary>
+        MeasurementData GetMaxMeasurementData(int fromTimeIndex, int toTimeIndex);
+
+        /// <summary>
+        /// 最小値を得る。
+        /// </summary>
+        MeasurementData GetMinMeasurementData(int fromTimeIndex, int toTimeIndex);
+
+        /// <summary>
+        /// 最大値×2 – 最小値を得る。
+        /// </summary>
+        MeasurementData GetDiffMeasurementData(int fromTimeIndex, int toTimeIndex);
+
+        /// <summary>
+        /// オシロファイル（本家フォーマット）出力
+        /// </summary>
+        /// <param name="filePath">保存先</param>
+        void WriteOscilloDataFile(string filePath);
+
+        /// <summary>
+        /// csvファイル出力
+        /// </summary>
+        /// <param name="filePath">保存先</param>
+        void WriteCsvFile(string filePath);
+    }
+}

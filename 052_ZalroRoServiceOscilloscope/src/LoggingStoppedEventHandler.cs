@@ -1,0 +1,7 @@
+namespace ZalroRo.Service.Oscilloscope
+{
+    /// <summary>
+    /// ロギング停止イベントのハンドラデリゲート
+    /// </summary>
+    public delegate void LoggingStoppedEventHandler(object sender, LoggingStoppedEventArgs e);
+}

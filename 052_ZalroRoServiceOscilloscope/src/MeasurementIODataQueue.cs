@@ -1,0 +1,48 @@
+namespace ZalroRo.Service.Oscilloscope
+{
+    /// <summary>
+    /// MeasurementData型のデータを扱うRecycleQueue
+    /// </summary>
+    public class MeasurementIODataQueue : RecycleQueue<MeasurementIOData>
+    {
+        /// <summary>
+        ///　メンバ変数 計測対象の時間が無限か
+        /// </summary>
+        bool isInfinityMeasuring_;
+
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        /// <param name="storableMaxSize">キューの長さ</param>
+        /// <param name="isInfinityMeasuring">計測対象の時間が無限か</param>
+        public MeasurementIODataQueue(int storableMaxSize, bool isInfinityMeasuring)
+            : base(storableMaxSize)
+        {
+            isInfinityMeasuring_ = isInfinityMeasuring;
+        }
+
+        /// <summary>
+        /// リングバッファが満杯かどうかを確認する。_isInfinityMeasuringがtrueの場合は、新規データとして受け付ける。
+        /// 逆に_isInfinityMeasuringがfalseであれば、満杯かどうかを規定の処理に則って結果を返す
+        /// </summary>
+        public override bool IsFull
+        {
+            get
+            {
+                // In infinite mode the queue never reports full, so old entries are recycled.
+                return !isInfinityMeasuring_ && base.IsFull;
+            }
+        }
+
+        /// <summary>
+        /// MeasurementDataの作成処理
+        /// </summary>
+        /// <param name="data">データ</param>
+        /// <param name="param">作成するデータ</param>
+        public override void InitializeData(MeasurementIOData data, MeasurementIOData param)
+        {
+            // Copies the values into the recycled slot, so param can be reused by the caller.
+            data.CopyChannelDataListFrom(param);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using ZalroRo.DeviceCommunication;
+
+namespace ZalroRo.Service.Oscilloscope
+{
+    /// <summary>
+    /// MeasurementDataIO型のデータを扱うRecycleQueue
+    /// </summary>
+    public class MeasurementIODataQueueOsc : RecycleQueue<MeasurementIOData, OscilloIOData>
+    {
+        /// <summary>
+        ///　メンバ変数 計測対象の時間が無限か
+        /// </summary>
+        bool isInfinityMeasuring_;
+
+        /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        /// <param name="storableMaxSize">キューの長さ</param>
+        /// <param name="isInfinityMeasuring">計測対象の時間が無限か</param>
+        public MeasurementIODataQueueOsc(int storableMaxSize, bool isInfinityMeasuring)
+            : base(storableMaxSize)
+        {
+            isInfinityMeasuring_ = isInfinityMeasuring;
+        }
+
+        /// <summary>
+        /// リングバッファが満杯かどうかを確認する。_isInfinityMeasuringがtrueの場合は、新規データとして受け付ける。
+        /// 逆に_isInfinityMeasuringがfalseであれば、満杯かどうかを規定の処理に則って結果を返す
+        /// </summary>
+        public override bool IsFull
+        {
+            get
+            {
+                return !isInfinityMeasuring_ && base.IsFull;
+            }
+        }
+
+        /// <summary>
+        /// MeasurementDataの作成処理
+        /// </summary>
+        /// <param name="data">データ</param>
+        /// <param name="param">作成するデータ</param>
+        public override void InitializeData(MeasurementIOData data, OscilloIOData param)
+        {
+            data.CopyChannelDataListFrom(param);
+        }
+    }
+}
