@@ -19,11 +19,8 @@ namespace ZalroRo.Common.Log
                 {
                     return false;
                 }
-                // SourceLevels are cumulative flags compared numerically: Verbose (0x1F) is at
-                // least Warning (0x07), so a Verbose switch enables every lower check.
-                // SourceLevels.All (-1) is negative, so it compares below every level and all
-                // these properties return false.
-                return (traceSource_.Switch.Level >= SourceLevels.Verbose);
+                // ShouldTrace tests the level's flag, so SourceLevels.All enables every check.
+                return traceSource_.Switch.ShouldTrace(TraceEventType.Verbose);
             }
         }
 
@@ -38,7 +35,7 @@ namespace ZalroRo.Common.Log
                 {
                     return false;
                 }
-                return (traceSource_.Switch.Level >= SourceLevels.Information);
+                return traceSource_.Switch.ShouldTrace(TraceEventType.Information);
             }
         }
         /// <summary>
@@ -52,7 +49,7 @@ namespace ZalroRo.Common.Log
                 {
                     return false;
                 }
-                return (traceSource_.Switch.Level >= SourceLevels.Warning);
+                return traceSource_.Switch.ShouldTrace(TraceEventType.Warning);
             }
         }
         /// <summary>
@@ -66,7 +63,7 @@ namespace ZalroRo.Common.Log
                 {
                     return false;
                 }
-                return (traceSource_.Switch.Level >= SourceLevels.Error);
+                return traceSource_.Switch.ShouldTrace(TraceEventType.Error);
             }
         }
         /// <summary>
@@ -82,7 +79,7 @@ namespace ZalroRo.Common.Log
                 }
                 // With the switch at Off (0), this is false; any enabled level includes Critical
                 // (0x01).
-                return (traceSource_.Switch.Level >= SourceLevels.Critical);
+                return traceSource_.Switch.ShouldTrace(TraceEventType.Critical);
             }
         }
 
@@ -245,7 +242,7 @@ namespace ZalroRo.Common.Log
         /// </summary>
         /// <param name="e">例外情報</param>
         /// <returns>例外情報文字列</returns>
-        private static string GetExceptionLog(Exception e)
+        internal static string GetExceptionLog(Exception e)
         {
             // Only the first-level inner exception is written; deeper InnerException chains are
             // dropped. A null e throws NullReferenceException here.

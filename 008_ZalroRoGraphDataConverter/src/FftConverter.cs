@@ -12,16 +12,16 @@ namespace ZalroRo.GraphDataConverter
 		{
 			switch (fftWindowType)
 			{
-				case FftWindowTypes.Square:
+				case FftWindowTypes.FftWindowSquare:
 					return Module1.FftFreConvSquFft(data, dataLength);
 
-				case FftWindowTypes.Hamming:
+				case FftWindowTypes.FftWindowHamming:
 					return Module1.FftFreConvHamFft(data, dataLength);
 
-				case FftWindowTypes.Hanning:
+				case FftWindowTypes.FftWindowHanning:
 					return Module1.FftFreConvHanFft(data, dataLength);
 
-				case FftWindowTypes.Blackman:
+				case FftWindowTypes.FftWindowBlackman:
 					return Module1.FftFreConvBlaFft(data, dataLength);
 			}
 			// A window type outside these four cases runs no transform and returns 1.

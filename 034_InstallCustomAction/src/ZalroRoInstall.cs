@@ -44,15 +44,15 @@ namespace InstallCustomAction
                 
                 // The temp path falls back to LocalApplicationData only when the temp folder is
                 // missing. The manufacturer subfolder is then added and holds the staged copy.
-                targetdir = Path.GetTempPath();
-                if (!Directory.Exists(targetdir))
+                string tempdir = Path.GetTempPath();
+                if (!Directory.Exists(tempdir))
                 {
-                    targetdir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                    tempdir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 }
                 // If "manufacturer" or "dir" is not passed in the custom action data, Path.Combine
                 // throws. The catch then shows the message and aborts the commit.
                 string manufacturer = Context.Parameters["manufacturer"];
-                targetdir = Path.Combine(targetdir, manufacturer);
+                targetdir = Path.Combine(tempdir, manufacturer);
                 zipPath = Path.Combine(targetdir, ResourcesFile);
                 // "dir" is the extraction target, and it also appears in Uninstall. "cd" in
                 // CopyResourcesProc locates Resources.inst.

@@ -138,7 +138,7 @@ namespace ZalroRo.Resource.Language
             {
                 this.LoadWordsFile(this.currentLanguage_);
             }
-            catch (ZalroRoException ex)
+            catch (ZalroRo.SystemCommon.ZalroRoException ex)
             {
                 Logger.ErrorException(LOG_EVENT_ID, ex);
 
