@@ -39,10 +39,10 @@ namespace ZalroRo.Common.Usb
         /// </summary>
         public ErrorTypes ErrorCode
         {
-            get { return usbCli.error_code; }
+            get { return (ErrorTypes)usbCli.error_code; }
             // The setter writes straight to the UsbCli state, so it can change the value that
             // later reads of ErrorCode return.
-            set { usbCli.error_code = value; }
+            set { usbCli.error_code = (Cli.ErrorTypes)value; }
         }
 
         /// <summary>
@@ -383,6 +383,7 @@ namespace ZalroRo.Common.Usb
             /// 正常終了。
             /// </summary>
             NormalEnd,
+            ErrorNone = NormalEnd,
 
             /// <summary>
             /// パイプ番号が有効ではありません。
@@ -452,7 +453,17 @@ namespace ZalroRo.Common.Usb
             /// <summary>
             /// デバイスのパイプ情報の取得に失敗しました。
             /// </summary>
-            ErrorOpenQueryPipe
+            ErrorOpenQueryPipe,
+
+            /// <summary>
+            /// 応答データが無いか、長さが合いません。
+            /// </summary>
+            ErrorAccess,
+
+            /// <summary>
+            /// USBデバイスがありません。
+            /// </summary>
+            ErrorOther
         }
 
         #endregion

@@ -37,7 +37,7 @@ namespace ZalroRo.Usb {
 		public bool IsDifferentDevice {
 			// True only while closed with the reason set to a different model. An open connection
 			// always gives false.
-			get { return !IsOpen && (usb_.IsOpenReason == Application.Usb.Usb.USBCloseReason.DifferntModel); }
+			get { return !IsOpen && (usb_.IsOpenReason == Application.Usb.Usb.USBCloseReason.DeviceDifferent); }
 		}
 
 		/// <summary>
@@ -365,12 +365,12 @@ namespace ZalroRo.Usb {
 		}
 
 		/// <summary>
-		/// The reason is read after the failure. Only DifferntModel gives the different-series key;
+		/// The reason is read after the failure. Only DeviceDifferent gives the different-series key;
 		/// every other reason gives the general access error key.
 		/// </summary>
 		private static string GetUsbErrorMessageKey(Application.Usb.Usb.USBCloseReason reason) {
 			var messageKey = MSG_KEY_USB_ACCESS_ERROR;
-			if ( reason == Application.Usb.Usb.USBCloseReason.DifferntModel )
+			if ( reason == Application.Usb.Usb.USBCloseReason.DeviceDifferent )
 				messageKey = MSG_KEY_DEVICE_DIFFERENCE_ERROR;
 			return messageKey;
 		}

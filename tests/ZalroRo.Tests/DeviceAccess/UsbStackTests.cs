@@ -1,0 +1,50 @@
+using ZalroRo.Common.Usb;
+using Xunit;
+using CoreUsb = ZalroRo.Application.Usb.Usb;
+
+namespace ZalroRo.Tests.DeviceAccess
+{
+    // Through 059 Usb / 039 Usb -> 046 UsbDevice -> 047 UsbCli -> the USB host stand-in. The 039
+    // Usb object is one per process, so these tests stay in one class and run in order.
+    public class UsbStackTests
+    {
+        [Fact]
+        public void DataWrittenByDeviceCodeIsReadBack()
+        {
+            var usb = new ZalroRo.Usb.Usb();
+            usb.Open();
+            Assert.True(usb.IsOpen);
+            usb.WriteWordData("D100", (short)-2);
+            usb.WriteLongData("R14000", 0x12345678);
+            Assert.Equal((short)-2, usb.ReadWordData("D100"));
+            Assert.Equal(0x12345678, usb.ReadLongData("R14000"));
+
+            Assert.True(CoreUsb.SplitDeviceCode("X1A", out var type, out var no));
+            var bits = new[] { true, false, true, true, false, false, false, false, true };
+            var read = new bool[bits.Length];
+            CoreUsb.GetUsbObjet().WriteBitData(type, no, bits.Length, bits);
+            CoreUsb.GetUsbObjet().ReadBitData(type, no, bits.Length, read);
+            Assert.Equal(bits, read);
+            usb.Suspend();
+        }
+
+        [Fact]
+        public void InvalidDeviceCodeIsRefused()
+        {
+            Assert.False(CoreUsb.SplitDeviceCode("K100", out _, out _));
+            Assert.False(CoreUsb.SplitDeviceCode("D1O0", out _, out _));
+            Assert.False(CoreUsb.SplitDeviceCode("XG", out _, out _));
+            Assert.False(CoreUsb.ConvertDeviceCode("IX", 999, out _, out _));
+        }
+
+        [Fact]
+        public void AccessWithNoDeviceOpenReportsError()
+        {
+            var usb = CoreUsb.GetUsbObjet();
+            usb.CloseDevice();
+            var ex = Assert.Throws<ZalroRo.Application.Usb.UsbException>(() => usb.ReadWordData(CoreUsb.DeviceTypes.DeviceD, 100));
+            Assert.Equal(UsbDevice.ErrorTypes.ErrorInvalidPipeId, ex.DeviceErrorType);
+            Assert.Equal(1902, ex.ErrorMessageCode);
+        }
+    }
+}
