@@ -44,11 +44,11 @@ namespace ZalroRo.Common.Graph.Lib
 
             graphPainter.GraphAttribute = attribute;
 
-            // Thinning is used for every target except DrawingDevice, which gets every visible
+            // Thinning is used for every target except WPF (used for printing), which gets every visible
             // point.
             bool thinOut = false;
 
-            if ((graphPainter.TargetType == GraphPainter.DrawingTargetType.DrawingDevice))
+            if ((graphPainter.TargetType == GraphPainter.TargetTypes.TypeWpf))
             {
                 thinOut = false;
             }

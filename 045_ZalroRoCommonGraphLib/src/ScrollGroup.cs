@@ -113,7 +113,7 @@ namespace ZalroRo.Common.Graph.Lib
 
                 if (this.InfanticideSymbol)
                 {
-                    if (this.graphPainter.TargetType == GraphPainter.TargetTypes.TargetWPF)
+                    if (this.graphPainter.TargetType == GraphPainter.TargetTypes.TypeWpf)
                     {
                         if (graphSorceList[i] is Symbol)
                         {

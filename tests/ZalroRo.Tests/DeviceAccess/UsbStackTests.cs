@@ -5,7 +5,8 @@ using CoreUsb = ZalroRo.Application.Usb.Usb;
 namespace ZalroRo.Tests.DeviceAccess
 {
     // Through 059 Usb / 039 Usb -> 046 UsbDevice -> 047 UsbCli -> the USB host stand-in. The 039
-    // Usb object is one per process, so these tests stay in one class and run in order.
+    // Usb object is one per process, so the tests that open it share one collection.
+    [Collection("Device")]
     public class UsbStackTests
     {
         [Fact]

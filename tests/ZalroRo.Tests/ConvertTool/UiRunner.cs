@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace ZalroRo.Tests.ConvertTool
+{
+    /// <summary>
+    /// Runs a test body on its own STA thread with a WinForms synchronization context, from the
+    /// tool's output folder (it reads its data relative to the working directory), and answers
+    /// every modal dialog that opens meanwhile with its default button, keeping the message texts.
+    /// </summary>
+    internal static class UiRunner
+    {
+        public static List<string> Run(Action<List<string>> body)
+        {
+            var messages = new List<string>();
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                string oldDirectory = Directory.GetCurrentDirectory();
+                try
+                {
+                    Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+                    Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                    SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                    using (var timer = new System.Windows.Forms.Timer { Interval = 300 })
+                    {
+                        timer.Tick += (s, e) => AnswerDialogs(messages);
+                        timer.Start();
+                        body(messages);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+                finally
+                {
+                    Directory.SetCurrentDirectory(oldDirectory);
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (error != null)
+            {
+                throw new Exception("UI test failed", error);
+            }
+            return messages;
+        }
+
+        /// <summary>Pumps messages until the condition holds (or 20 s pass).</summary>
+        public static void Pump(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        public static void Call(object target, string name, params object[] args)
+        {
+            target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+        }
+
+        private static void AnswerDialogs(List<string> messages)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+            {
+                if (!form.Modal || form.AcceptButton == null)
+                {
+                    continue;
+                }
+                // The message box draws its text itself, so it is read from its string fields.
+                string text = string.Join(" ", form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(form) as string));
+                messages.Add(form.Text + ": " + text);
+                form.AcceptButton.PerformClick();
+            }
+        }
+    }
+}

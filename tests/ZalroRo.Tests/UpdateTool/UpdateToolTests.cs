@@ -1,0 +1,141 @@
+using CommonUpdateTool;
+using CommonUpdateTool.Command;
+using CommonUpdateTool.Const;
+using CommonUpdateTool.Utility;
+using ICSharpCode.SharpZipLib.Zip;
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Threading.Tasks;
+using Xunit;
+using ZalroRo.Common.Command.Command;
+
+namespace ZalroRo.Tests.UpdateTool
+{
+    /// <summary>
+    /// The update tool's commands against the stand-in client (Resources/1_0/CCT_D), which answers
+    /// from a temporary server folder named by NDISC_SERVER_FOLDER.
+    /// </summary>
+    public class UpdateToolTests : IDisposable
+    {
+        private readonly string temp = Path.Combine(Path.GetTempPath(), "updatetool-" + Guid.NewGuid().ToString("N"));
+        private readonly string server;
+
+        public UpdateToolTests()
+        {
+            server = Path.Combine(temp, "server");
+            Directory.CreateDirectory(server);
+            Environment.SetEnvironmentVariable("NDISC_SERVER_FOLDER", server);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(temp, true);
+        }
+
+        private MainForm StartTool(string appCurrentFilePath = "")
+        {
+            var form = new MainForm(new[] { "{\"api\":\"get_update_list\",\"app_type\":\"DES\",\"app_version\":\"1.0.0\",\"app_current_file_path\":\"" + appCurrentFilePath + "\"}" });
+            // Download, Command and Log folders go under the temporary folder
+            ConstCommon.AppName = temp;
+            ConstCommon.SoftwareVersion = "1.0.0";
+            return form;
+        }
+
+        private string AddUpdate(string appType, string dataType, string version, string fileName)
+        {
+            string folder = Path.Combine(server, appType, dataType, version);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, fileName), version);
+            return Path.Combine(folder, fileName);
+        }
+
+        private async Task<CommandExecConnect> CheckUpdateTool()
+        {
+            // as MainForm.CheckUpdateToolBeginProc(true)
+            var cmd = new CommandExecConnect { f_main = StartTool() };
+            CommandExecConnect.updateToolAvailable = "";
+            CommandExecConnect.updateToolLatest = "";
+            CommandExecBase.CmdType = UtilityConst.CmdTypeCheckUpdateTool;
+            CommandExecBase.CmdStep = 1;
+            await cmd.CheckUpdateToolCmdProc();
+            return cmd;
+        }
+
+        [Fact]
+        public async Task UpdateCheckFindsNewerVersion()
+        {
+            AddUpdate("UpdateTool", "Software", "1.0.0", "a.zip");
+            AddUpdate("UpdateTool", "Software", "1.2.0", "b.zip");
+            await CheckUpdateTool();
+            Assert.Equal("true", CommandExecConnect.updateToolAvailable);
+            Assert.Equal("1.2.0", CommandExecConnect.updateToolLatest);
+        }
+
+        [Fact]
+        public async Task UpdateCheckFindsNoneWhenNothingIsNewer()
+        {
+            AddUpdate("UpdateTool", "Software", "1.0.0", "a.zip");
+            await CheckUpdateTool();
+            Assert.Equal("false", CommandExecConnect.updateToolAvailable);
+        }
+
+        [Fact]
+        public async Task FailingClientIsLoggedWithItsReply()
+        {
+            // no update tool on the server: the client answers fail and exits with 1
+            CommandExecConnect cmd = await CheckUpdateTool();
+            Assert.False(cmd.GetCmdResult());
+            Assert.Equal("", CommandExecConnect.updateToolAvailable);
+            SaveLog.SaveLogInfo();
+            string log = File.ReadAllText(SaveLog.ReadLogInfo().Item1.Single());
+            Assert.Contains("ERROR_DB_NO_UPDATE_INFO", log);
+            Assert.Contains("\"1\"", log);
+        }
+
+        [Fact]
+        public async Task LatestSetupIsDownloadedUnpackedAndRun()
+        {
+            // DES_Setup_1.1.0.zip holds DES_Setup_1.1.0/setup.exe, a program that exits with 0
+            string zipSource = Path.Combine(temp, "zip");
+            Directory.CreateDirectory(Path.Combine(zipSource, "DES_Setup_1.1.0"));
+            AssemblyBuilder setup = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("setup"), AssemblyBuilderAccess.Save, Path.Combine(zipSource, "DES_Setup_1.1.0"));
+            TypeBuilder type = setup.DefineDynamicModule("setup", "setup.exe").DefineType("Setup");
+            MethodBuilder main = type.DefineMethod("Main", MethodAttributes.Static | MethodAttributes.Public, typeof(int), new[] { typeof(string[]) });
+            main.GetILGenerator().Emit(OpCodes.Ldc_I4_0);
+            main.GetILGenerator().Emit(OpCodes.Ret);
+            type.CreateType();
+            setup.SetEntryPoint(main);
+            setup.Save("setup.exe");
+            string zip = AddUpdate("DES", "Setup", "1.1.0", "DES_Setup_1.1.0.zip");
+            new FastZip().CreateZip(zip, zipSource, true, null);
+
+            // the installed application: a file with a file version
+            string app = typeof(FastZip).Assembly.Location;
+            MainForm form = StartTool(app);
+            string unpacked = Path.Combine(UtilityResources.GetTmpDownloadFolderPath(), "DES_Setup_1.1.0");
+            Directory.CreateDirectory(unpacked);
+            File.WriteAllText(Path.Combine(unpacked, "stale.txt"), "");
+
+            // as MainForm.UpdateExecCmdProc for the latest setup
+            CommandExecBase.DataType = UtilityUpdate.UpdateList.setup_latest.ToString();
+            CommandExecBase.DataList.Clear();
+            CommandExecBase.DataList.Add("DES;Setup;1.1.0");
+            CommandExecBase.CmdType = UtilityConst.CmdTypeGetData;
+            CommandExecBase.CmdStep = 1;
+            var connect = new CommandExecConnect { f_main = form };
+            await connect.GetLatestSetupCmdProc();
+            Assert.True(connect.GetCmdResult());
+            CommandExecBase.CmdType = (int)ConstCmdInfo.ApiType.run_setup;
+            CommandExecBase.CmdStep = 1;
+            await new CommandExecUpdate { f_main = form }.RunSetupCmdProc();
+
+            Assert.False(File.Exists(Path.Combine(unpacked, "stale.txt")));
+            Assert.True(File.Exists(Path.Combine(unpacked, "setup.exe")));
+            // the version is read again from the application once the setup exited with 0
+            Assert.Equal(UtilityGeneral.GetFileVersion(app), MainForm.ArgData["app_version"]);
+        }
+    }
+}

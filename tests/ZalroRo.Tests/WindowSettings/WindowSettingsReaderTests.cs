@@ -1,0 +1,92 @@
+using System.IO;
+using Xunit;
+using ZalroRo.DataEditingSoftware.WindowSettings;
+using ZalroRo.DataEditingSoftware.WindowSettings.OscTest;
+using ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay;
+using ZalroRo.SystemCommon;
+
+namespace ZalroRo.Tests.WindowSettings
+{
+    public class WindowSettingsReaderTests
+    {
+        private static string WriteFile(string xml)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "ws_" + Path.GetRandomFileName() + ".xml");
+            File.WriteAllText(path, xml);
+            return path;
+        }
+
+        [Fact]
+        public void MalformedOrMissingFileGivesTheSettingFileError()
+        {
+            string path = WriteFile("<status_display><group no=\"1\"></status_display>");
+            try
+            {
+                var ex = Assert.Throws<ZalroRoException>(() => WindowSettingsReader.LoadSettingsFile<StatusDisplay>(path));
+                Assert.Equal("commonControlSettingFileError", ex.MessageKey);
+                Assert.Throws<ZalroRoException>(() => StatusDisplayReader.LoadSettingsFile(path + ".none"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void StatusDisplaySubGroupsInheritWhatTheyLeaveOut()
+        {
+            string path = WriteFile(
+                "<status_display><group no=\"1\" quiet_interval=\"200\" rush_interval=\"20\">" +
+                "<items><item label=\"speed\" caption=\"Speed\" device_address=\"0x10\" /></items>" +
+                "<groups init_no=\"2\"><group no=\"2\" rush_interval=\"50\"><items /></group></groups>" +
+                "</group></status_display>");
+            try
+            {
+                StatusDisplay settings = StatusDisplayReader.LoadSettingsFile(path);
+
+                Group sub = settings.GroupList[0].SubGroups.GroupList[0];
+                Assert.Equal(200, sub.QuietInterval);
+                Assert.Equal(50, sub.RushInterval);
+                Assert.Equal("0x10", Assert.Single(sub.ItemList).DeviceAddress);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void OscilloscopeChannelsTakeTheSharedScalesColoursAndTargetUnits()
+        {
+            string path = WriteFile(
+                "<oscilloscope>" +
+                "<line_colors><line_color no=\"1\" color_r=\"255\" caption=\"Red\" /></line_colors>" +
+                "<measuring_targets><measuring_target no=\"5\" caption=\"Speed\"><units /></measuring_target>" +
+                "<units><unit no=\"1\" caption=\"rpm\" /></units><device_addresses /></measuring_targets>" +
+                "<channels><channel no=\"1\"><graph><scales><scale no=\"2\" caption=\"own\" /></scales><offsets /><line_colors /></graph>" +
+                "<measuring_targets><measuring_target no=\"5\" /></measuring_targets></channel>" +
+                "<scales init_no=\"2\"><scale no=\"2\" value=\"10\" caption=\"10\" /></scales><offsets><offset no=\"1\" /></offsets></channels>" +
+                "<cursors><cursor type=\"1\"><line_colors /></cursor></cursors>" +
+                "<trigger><threshold><line_colors /></threshold></trigger>" +
+                "</oscilloscope>");
+            try
+            {
+                Oscilloscope osc = OscilloscopeReader.LoadSettingsFile(path);
+
+                var graph = osc.ChannelList.ValueList[0].Graph;
+                Assert.Equal(2, graph.ScaleList.InitNo);
+                Assert.Equal(10, graph.ScaleList.ValueList[0].Value);
+                Assert.Equal("own", graph.ScaleList.ValueList[0].Caption);
+                Assert.Equal(255, graph.LineColorList.ValueList[0].ColorR);
+                Assert.Equal("Red", osc.CursorList[0].LineColorList.ValueList[0].Caption);
+                MeasuringTarget target = osc.ChannelList.ValueList[0].MeasuringTargetList.ValueList[0];
+                Assert.Equal("Speed", target.Caption);
+                Assert.Equal("rpm", target.UnitList.ValueList[0].Caption);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
