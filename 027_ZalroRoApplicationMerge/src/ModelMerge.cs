@@ -8,6 +8,7 @@ using System.Xml.XPath;
 using ZalroRo.Common.Utility;
 using ZalroRo.Resource.Language;
 using ZalroRo.SystemCommon;
+using ZalroRoException = ZalroRo.SystemCommon.ZalroRoException;
 
 
 namespace ZalroRo.Application.Merge

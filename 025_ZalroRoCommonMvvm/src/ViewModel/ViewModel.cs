@@ -512,7 +512,7 @@ namespace ZalroRo.Common.Mvvm.ViewModel
             return result;
         }
 
-        protected MessageBoxResult ShowMessage(string message, string title, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultButton)
+        protected MessageBoxResult ShowMessage(string message, string title, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult? defaultButton)
         {
             // Same as the overload above, but also passes which button is focused first.
             MessageBoxResult result = MessageBoxResult.OK;
@@ -560,7 +560,7 @@ namespace ZalroRo.Common.Mvvm.ViewModel
             return result;
         }
 
-        protected MessageBoxResult ShowTaskModalMessage(string message, string title, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultButton)
+        protected MessageBoxResult ShowTaskModalMessage(string message, string title, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult? defaultButton)
         {
             // Same as the overload above, but with a default button.
             MessageBoxResult result = MessageBoxResult.OK;

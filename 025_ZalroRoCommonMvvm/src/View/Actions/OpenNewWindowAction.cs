@@ -238,7 +238,7 @@ namespace ZalroRo.Common.Mvvm.View.Actions
                 // WPF adds a Window to Application.Current.Windows when it is created on the
                 // application's thread. If the new window is not there, the call returns without
                 // setting Confirmed.
-                foreach (Window appWindow in Application.Current.Windows)
+                foreach (Window appWindow in System.Windows.Application.Current.Windows)
                 {
                     if (window == appWindow)
                     {
@@ -258,7 +258,7 @@ namespace ZalroRo.Common.Mvvm.View.Actions
             var isMulti = openNewWindowNotification.IsMultiWindow ?? IsMultiWindow ?? true;
             if (isMulti == false)
             {
-                foreach (Window appWindow in Application.Current.Windows)
+                foreach (Window appWindow in System.Windows.Application.Current.Windows)
                 {
                     // Matches by exact runtime type. The existing window is brought forward, and
                     // the new or target window is closed without being shown.
