@@ -345,5 +345,10 @@ namespace ZalroRo.Common.Utility
         /// Error
         /// </summary>
         Error,
+        Critical,
+        ILLEGAL_ARGUMENT,
+        USER_EXCEPTION,
+        Message,
+        SystemException,
     }
 }

@@ -117,12 +117,12 @@ namespace ZalroRo.Application.DeviceControls
             try
             {
                 // Sizes other than WORD and DWORD are not read, so the result stays 0.
-                if (deviseSize == DeviceArea.DeviceSizes.WORD)
+                if (deviseSize == DeviceArea.DeviceSizes.Word)
                 {
                     // ワード
                     result = this.Usb.ReadWordData(deviceType, deviceNo, Usb.AccessModeCheck.None);
                 }
-                else if (deviseSize == DeviceArea.DeviceSizes.DWORD)
+                else if (deviseSize == DeviceArea.DeviceSizes.Long)
                 {
                     // ダブルワード
                     result = this.Usb.ReadLongData(deviceType, deviceNo, Usb.AccessModeCheck.None);

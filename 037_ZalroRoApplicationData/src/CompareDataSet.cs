@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media;
 
-using GlobalVariableSet = ZalroRo.DeviceValue.GlobalVariableSet;
+using GlobalVariableSet = ZalroRo.Application.Data.GlobalVariableSet;
 
 namespace ZalroRo.Application.Data
 {

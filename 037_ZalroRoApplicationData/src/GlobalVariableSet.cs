@@ -83,6 +83,12 @@ namespace ZalroRo.Application.Data
             Option,                        // 63 "オプション";
             RotorInertiaF,                 // 64 "回転子慣性モーメント(FMT/OL )"
             RotorInertiaL,                 // 65 "回転子慣性モーメント(LOAD)"
+            IsHulft8 = DeviceAccessPermitMode,
+            DriverCls = SwicthType,
+            MotorCls = MotorClassification,
+            SjNo = SJ_No,
+            MotorNo = MotorNumber,
+            DataNetworkType = NetworkType,
         }
 
         /// <summary>
@@ -584,6 +590,11 @@ namespace ZalroRo.Application.Data
                 strRet = values_[key] as string;
             }
             return strRet;
+        }
+
+        public T GetStructValue<T>(GlobalKeys key) where T : struct
+        {
+            return values_[key] is T ? (T)values_[key] : default(T);
         }
 
         public bool Contains(GlobalKeys key)

@@ -762,7 +762,7 @@ namespace ZalroRo.Application.Data
             {
                 List<string> candidateCheckList = null;
                 // Exact, case-sensitive match against each "|"-separated caption.
-                candidate.ToStringValueList(out candidateCheckList, '|');
+                StringManipulations.ToStringValueList(candidate, out candidateCheckList, '|');
                 return candidateCheckList.Exists(c => c == value);
             }
 

@@ -2,6 +2,7 @@ using ZalroRo.Application.Data.Files;
 using ZalroRo.Application.Usb;
 using ZalroRo.Common.Log;
 using UsbDevice = ZalroRo.Application.Usb.Usb;
+using MainToolBarFile = ZalroRo.Application.Data.Files.MainToolBarFile;
 
 namespace ZalroRo.Application.DeviceOperation
 {

@@ -396,7 +396,13 @@ namespace ZalroRo.Application.Usb
 
             Device_RT = 152,
 
-            DeviceZ = 153
+            DeviceZ = 153,
+
+            W = 8,
+
+            M = 9,
+
+            INVALID_DEVICE_NAME = -1
         }
 
         /// <summary>
@@ -573,6 +579,8 @@ namespace ZalroRo.Application.Usb
         {
             AccessFollow = 0,
             AccessForce = 1,
+            None = 2,
+            Exceptration = 3,
         }
 
         /// <summary>

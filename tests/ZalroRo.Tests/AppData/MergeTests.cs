@@ -4,6 +4,7 @@ using ZalroRo.Application.Merge;
 
 namespace ZalroRo.Tests.AppData
 {
+    [Collection("CurrentDirectory")]
     public class MergeTests
     {
         [Fact]

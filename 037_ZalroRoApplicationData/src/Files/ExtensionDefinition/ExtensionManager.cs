@@ -70,7 +70,13 @@ namespace ZalroRo.Application.Data.Files.ExtensionDefinition
       /// <summary>
       /// 未定義
       /// </summary>
-      Unknown
+      Unknown,
+
+      /// <summary>
+      /// 標準データ（機種固定用）ファイル
+      /// </summary>
+      Std,
+      Driver = Std,
     }
 
     private const int LOG_EVENT_ID = 102020304;
@@ -124,6 +130,9 @@ namespace ZalroRo.Application.Data.Files.ExtensionDefinition
           break;
         case FileTypes.Visibility:
           fileNameWithoutExtension = "visibility";
+          break;
+        case FileTypes.Std:
+          fileNameWithoutExtension = "std";
           break;
         case FileTypes.Unknown:
         // Any value outside the enum is treated as Unknown.
