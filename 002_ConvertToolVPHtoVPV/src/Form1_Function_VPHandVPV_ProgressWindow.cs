@@ -69,7 +69,7 @@ namespace ConvertTool_VPHtoVPV
                                          + FunctionCall.GetLanguage("parameterSettingAllContents") + "\r\n"
                                          + FunctionCall.GetLanguage("Convert_ResultViewHelpText5") + "\r\n\r\n";
             //アイコン画像を設定
-            Bitmap bitMap = GetIcon(false).ToBitmap();
+            Bitmap bitMap = GetIcon(false)?.ToBitmap();
             // GetIcon(false) requests the large stock help icon for the image area.
             this.ImageLabel.Image = (Image)bitMap;
         }
@@ -250,7 +250,7 @@ namespace ConvertTool_VPHtoVPV
             CancelButton.Text = FunctionCall.GetLanguage("Convert_ProgramClose5");    //キャンセルボタン
             CancelText.Text = FunctionCall.GetLanguage("Convert_ProgramClose2");    //テキスト
             //アイコン画像を設定
-            Bitmap bitMap = GetIcon(false).ToBitmap();
+            Bitmap bitMap = GetIcon(false)?.ToBitmap();
             this.ImageLabel.Image = (Image)bitMap;
         }
 

@@ -8,7 +8,7 @@ namespace ZalroRo.Service.UnitSystem.Implementation
     /// <summary>
     /// 工程単位情報提供サービスモジュール
     /// </summary>
-    public class ProvideUnitService : ServiceBase
+    public class ProvideUnitService : ServiceBase, IProvideUnitService
     {
         /// <summary>
         /// コンストラクタ
@@ -35,7 +35,7 @@ namespace ZalroRo.Service.UnitSystem.Implementation
         public MemoryRange CreateUnitMemory()
         {
             // Describes D0946 as a four-byte integer area so it can be read in batches.
-            return new MemoryRange(new DeviceAddress("D0946"), DeviceValueTypes.INTEGER_4);
+            return new MemoryRange(new DeviceAddress("D0946"), DeviceValueTypes.Long);
         }
     }
 }

@@ -262,7 +262,7 @@ namespace ZalroRo.DeviceControls
             {
                 // n and the length of wordData are passed through unchecked; the words are given
                 // as int even though this is the 16-bit write.
-                this.deviceCommunication_.WriteWordData(deviceType, deviceNo, n, wordData);
+                this.deviceCommunication_.WriteWordData((ZalroRo.Application.Usb.Usb.DeviceTypes)deviceType, deviceNo, n, wordData);
             }
             catch (DeviceCommunicationException exception)
             {
@@ -284,7 +284,7 @@ namespace ZalroRo.DeviceControls
             try
             {
                 // n and the length of longData are passed through unchecked.
-                this.deviceCommunication_.WriteLongData(deviceType, deviceNo, n, longData);
+                this.deviceCommunication_.WriteLongData((ZalroRo.Application.Usb.Usb.DeviceTypes)deviceType, deviceNo, n, longData);
             }
             catch (DeviceCommunicationException exception)
             {

@@ -4,6 +4,8 @@ using ZalroRo.SystemCommon;
 
 namespace ZalroRo.Service.DeviceAccess
 {
+    using DeviceConnection = ZalroRo.DeviceControls.DeviceConnection;
+
     /// <summary>
     /// 同期デバイスアクセスタスク
     /// </summary>

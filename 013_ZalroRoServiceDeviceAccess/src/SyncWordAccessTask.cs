@@ -2,6 +2,8 @@ using ZalroRo.DeviceControls;
 
 namespace ZalroRo.Service.DeviceAccess
 {
+    using DeviceConnection = ZalroRo.DeviceControls.DeviceConnection;
+
     /// <summary>
     /// 同期ワードアクセスタスク
     /// </summary>

@@ -11,6 +11,8 @@ using ZalroRo.Service.Frequency;
 
 namespace ZalroRo.Service.Frequency.Implementation
 {
+    using DeviceConnection = ZalroRo.DeviceControls.DeviceConnection;
+
     public class MeasureFrequencyService : ServiceBase, IMeasureFrequencyService
     {
         public MeasureFrequencyService() : base() 
@@ -97,9 +99,9 @@ namespace ZalroRo.Service.Frequency.Implementation
                 {
                     int max = default(int);
                     // Each of the three parameters is set from the same raw value read from the
-                    // filter's address; max receives the limit used for the error report when
-                    // setting fails.
-                    if (filterParameter.TrySetValue(recievedValue, ref max))
+                    // filter's address; max receives the converted value used for the error report
+                    // when setting fails.
+                    if (filterParameter.TrySetValue(recievedValue, out max))
                     {
                         continue;
                     }
@@ -168,20 +170,20 @@ namespace ZalroRo.Service.Frequency.Implementation
             // task has stopped.
             exception_ = e;
             // 受信要求ステータスに移行しない
-            return IntervalTask.NotSetStatus;
+            return TASK_END;
         }
 
         /// <param name="sender"><see cref="ZalroRo.DeviceControlTask.TaskBase"/> 本クラスまたは派生クラスのインスタンス。</param>
         /// <param name="e">受信データを格納する <see cref="LongValueRecievedEventArgs"/>。</param>
         private void OnLongValueRecieved(object sender, LongValueRecievedEventArgs e)
         {
-            OutputLog(IntervalTask.OutputLogLevel, 1030601,
+            OutputLog(LogLevels.All, 1030601,
                 "Task Execute/Recieve Status/Long RecievedCount={0}", e.RecievedCount);
 
             var currentAddress = e.InitialAddress;
             for (int Position = 0; Position < e.RecievedCount; Position++)
             {
-                OutputLog(IntervalTask.OutputLogLevel, 1030601,
+                OutputLog(LogLevels.All, 1030601,
                     "Recieve/DeiceAddress={0},Value={1}", currentAddress.Address, e.Values[Position]);
 
                 // The filter is matched by address; a later value for the same address overwrites

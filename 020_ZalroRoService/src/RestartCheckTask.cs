@@ -103,11 +103,11 @@ namespace ZalroRo.Service
             int readData = condition_.PreviousRestartValue;
             switch (type)
             {
-                case DeviceValue.DeviceValueTypes.WORD:
+                case DeviceValue.DeviceValueTypes.Word:
                     // A word is widened to int, so a negative short compares as a negative int.
                     readData = (int)connection.ReadWordData(address);
                     break;
-                case DeviceValue.DeviceValueTypes.LONG:
+                case DeviceValue.DeviceValueTypes.Long:
                     readData = connection.ReadLongData(address);
                     break;
             }

@@ -104,12 +104,12 @@ namespace ZalroRo.Service
             // Types other than WORD and LONG write nothing.
             switch (dataType)
             {
-                case DeviceValueTypes.WORD:
+                case DeviceValueTypes.Word:
                     // WORD values are cast to short, so ints outside -32768..32767 are cut to
                     // their low 16 bits.
                     connection.WriteWordData(deviceAddress, (short)data);
                     break;
-                case DeviceValueTypes.LONG:
+                case DeviceValueTypes.Long:
                     connection.WriteLongData(deviceAddress, data);
                     break;
             }

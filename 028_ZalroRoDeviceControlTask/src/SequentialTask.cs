@@ -164,13 +164,13 @@ namespace ZalroRo.DeviceControlTask
         {
             switch (dataType)
             {
-                case DeviceValueTypes.ByteValue:
+                case DeviceValueTypes.Bit:
                     return 32;
 
-                case DeviceValueTypes.WordValue:
+                case DeviceValueTypes.Word:
                     return 28;
 
-                case DeviceValueTypes.LongValue:
+                case DeviceValueTypes.Long:
                     return 14;
 
                 default:
@@ -182,10 +182,10 @@ namespace ZalroRo.DeviceControlTask
         {
             switch (dataType)
             {
-                case DeviceValueTypes.WordValue:
+                case DeviceValueTypes.Word:
                     return wordRecievedEventArgs_;
 
-                case DeviceValueTypes.LongValue:
+                case DeviceValueTypes.Long:
                     return longRecievedEventArgs_;
 
                 default:

@@ -23,6 +23,7 @@ namespace ZalroRo.DeviceControlTask
         Error,
         Warning,
         Information,
+        Debug,
         All = 99
     }
 
@@ -251,7 +252,7 @@ namespace ZalroRo.DeviceControlTask
             catch (Exception e)
             {
                 Logger.WarningException(999, e);
-                throw new ZalroRoException(e, string.Empty);
+                throw new SystemCommon.ZalroRoException(e, string.Empty);
             }
         }
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 
 using ZalroRo.Application.Data;
-using Microsoft.Practices.Prism.Events;
 using ZalroRo.Application.Xml;
 
 namespace ZalroRo.Application.Controls

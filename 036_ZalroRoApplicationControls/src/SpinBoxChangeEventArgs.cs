@@ -56,4 +56,17 @@ namespace ZalroRo.Application.Controls
         public ChangeCases ChangeCase { get { return changeCase_; } }
     }
 
+    /// <summary>
+    /// ユーザの操作情報
+    /// </summary>
+    public enum ChangeCases
+    {
+        None
+    }
+
+    /// <summary>
+    /// SpinBoxの値が確定する前に呼び出されるイベントハンドラ
+    /// </summary>
+    public delegate void SpinBoxChangeEventHandler(object sender, SpinBoxChangeEventArgs e);
+
 }

@@ -83,6 +83,21 @@ namespace ZalroRo.Application.Data
             Option,                        // 63 "オプション";
             RotorInertiaF,                 // 64 "回転子慣性モーメント(FMT/OL )"
             RotorInertiaL,                 // 65 "回転子慣性モーメント(LOAD)"
+            PartNumber,
+            MaskName,
+            DsMask,
+            DeviceName,
+            DeviceVersion,
+            ProgramFileName,
+            CurrentFwVersion,
+            CurrentECUSoftwareNumber,
+            CurrentSrExamPrint,
+            NEXT_DEVICE_NAME,
+            NEXT_PROGRAM_NAME,
+            SERIALNUMBER_FOR_PRINT,
+            PicSerialLower,
+            PicSerialUpper,
+            MasterFilePath,
             IsHulft8 = DeviceAccessPermitMode,
             DriverCls = SwicthType,
             MotorCls = MotorClassification,

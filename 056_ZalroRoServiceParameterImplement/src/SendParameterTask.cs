@@ -7,6 +7,8 @@ using System.Collections.Generic;
 
 namespace ZalroRo.Service.Parameter.Implementation
 {
+    using DeviceConnection = ZalroRo.DeviceControls.DeviceConnection;
+
     /// <summary>
     /// ユニットパラメータ送信タスク
     /// </summary>
@@ -101,7 +103,7 @@ namespace ZalroRo.Service.Parameter.Implementation
         /// <summary>Word値送信イベント</summary>
         private void OnWordValueSend(WordValueSendEventArgs e)
         {
-            OutputLog(LogLevels.INFO, 1030601, "Task Execute/Send Status/Word SendCount={0}", e.SendCount); //IDs:1030601
+            OutputLog(LogLevels.Information, 1030601, "Task Execute/Send Status/Word SendCount={0}", e.SendCount); //IDs:1030601
 
             DeviceAddress address = e.InitialAddress;
 
@@ -111,7 +113,7 @@ namespace ZalroRo.Service.Parameter.Implementation
                 // batch covers that address again.
                 if (ADDRESS_UNIT.Equals(address))
                 {
-                    OutputLog(LogLevels.INFO, 1030601, "Unit/DeiceAddress={0},Value={1}", address.Address, e.Values[i]);  //IDs:1030601
+                    OutputLog(LogLevels.Information, 1030601, "Unit/DeiceAddress={0},Value={1}", address.Address, e.Values[i]);  //IDs:1030601
                     wordSendEventArgs_.Unit = e.Values[i];
                 }
                 address.ToNext(DeviceValueTypes.Word);
@@ -129,7 +131,7 @@ namespace ZalroRo.Service.Parameter.Implementation
         /// <summary>Long値送信イベント</summary>
         private void OnLongValueSend(LongValueSendEventArgs e)
         {
-            OutputLog(LogLevels.INFO, 1030601, "Task Execute/Send Status/Long SendCount={0}", e.SendCount); //IDs:1030601
+            OutputLog(LogLevels.Information, 1030601, "Task Execute/Send Status/Long SendCount={0}", e.SendCount); //IDs:1030601
 
             DeviceAddress address = e.InitialAddress;
 
@@ -137,7 +139,7 @@ namespace ZalroRo.Service.Parameter.Implementation
             {
                 if (ADDRESS_UNIT.Equals(address))
                 {
-                    OutputLog(LogLevels.INFO, 1030601, "Unit/DeiceAddress={0},Value={1}", address.Address, e.Values[i]);  //IDs:1030601
+                    OutputLog(LogLevels.Information, 1030601, "Unit/DeiceAddress={0},Value={1}", address.Address, e.Values[i]);  //IDs:1030601
                     longSendEventArgs_.Unit = e.Values[i];
                 }
                 address.ToNext(DeviceValueTypes.Long);

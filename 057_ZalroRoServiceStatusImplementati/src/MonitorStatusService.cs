@@ -135,7 +135,7 @@ namespace ZalroRo.Service.Status.Implementation
             for (int i = 0; i < 3; i++)
             {
                 data = RecieveData(confirmTarget);
-                ZalroRo.Common.Utility.Logger.Debug(529, "MonitorStatusService/IsSupported\tconfirmTarget\t{0}\t{1}\tdigit\t{2}\tdata\t{3}", confirmTarget.InitialAddress.Address, confirmTarget.DataType, digit, data);
+                ZalroRo.Common.Log.Logger.Debug(529, "MonitorStatusService/IsSupported\tconfirmTarget\t{0}\t{1}\tdigit\t{2}\tdata\t{3}", confirmTarget.InitialAddress.Address, confirmTarget.DataType, digit, data);
                 System.Threading.Thread.Sleep(1);
             }
             return IsSupported(data, digit);

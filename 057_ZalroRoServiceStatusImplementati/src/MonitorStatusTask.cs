@@ -122,7 +122,7 @@ namespace ZalroRo.Service.Status.Implementation
 		{
 			// One event argument instance is reused for every value, so handlers must copy Address
 			// or Status if they keep them.
-			OutputLog(LogLevels.Detail, 1030601, "Task Execute/Recieve Status/Word RecievedCount={0}", e.RecievedCount);
+			OutputLog(LogLevels.All, 1030601, "Task Execute/Recieve Status/Word RecievedCount={0}", e.RecievedCount);
 
 			// 最初のアドレス
 			DcsAddress address = e.InitialAddress;
@@ -130,7 +130,7 @@ namespace ZalroRo.Service.Status.Implementation
 			// データ受信数分ループ
 			for (int i = 0; i < e.RecievedCount; i++)
 			{
-				OutputLog(LogLevels.Detail, 1030601, "Recieve/DeiceAddress={0},Value={1}", address.Address, e.Values[i]);
+				OutputLog(LogLevels.All, 1030601, "Recieve/DeiceAddress={0},Value={1}", address.Address, e.Values[i]);
 
                 // The address object is advanced after the event fires, so a handler holding this
                 // reference later sees a different address.
@@ -150,7 +150,7 @@ namespace ZalroRo.Service.Status.Implementation
 		/// <param name="e"></param>
 		private void OnLongValueRecieved(object sender, LongValueRecievedEventArgs e)
 		{
-			OutputLog(LogLevels.Detail, 1030601, "Task Execute/Recieve Status/Long RecievedCount={0}", e.RecievedCount);
+			OutputLog(LogLevels.All, 1030601, "Task Execute/Recieve Status/Long RecievedCount={0}", e.RecievedCount);
 
 			// 最初のアドレス
 			DcsAddress address = e.InitialAddress;
@@ -165,13 +165,13 @@ namespace ZalroRo.Service.Status.Implementation
 				// ユニットNO.か？
 				if (ADDRESS_UNIT.Equals(address))
 				{
-					OutputLog(LogLevels.Detail, 1030601, "Unit/DeiceAddress={0},Value={1}", address.Address, value);
+					OutputLog(LogLevels.All, 1030601, "Unit/DeiceAddress={0},Value={1}", address.Address, value);
                     wordRecievedEventArgs_.Unit = value;
 					longRecievedEventArgs_.Unit = value;
 				}
 				else
 				{
-					OutputLog(LogLevels.Detail, 1030601, "Recieve/DeiceAddress={0},Value={1}", address.Address, value);
+					OutputLog(LogLevels.All, 1030601, "Recieve/DeiceAddress={0},Value={1}", address.Address, value);
                     longRecievedEventArgs_.Address = address;
                     longRecievedEventArgs_.Status = value;
 

@@ -6,6 +6,8 @@ using DcsAddress = ZalroRo.DeviceValue.DeviceAddress;
 
 namespace ZalroRo.Service.Status.Implementation
 {
+    using DeviceConnection = ZalroRo.DeviceControls.DeviceConnection;
+
     /// <summary>
     /// 在荘パラメーター読み込みタスク
     /// </summary>
@@ -122,7 +124,7 @@ namespace ZalroRo.Service.Status.Implementation
         /// <param name="e"></param>
         private void OnWordValueRecieved(object sender, WordValueRecievedEventArgs e)
         {
-            OutputLog(LogLevels.Detail, 1030601, "Task Execute/Recieve Status/Word RecievedCount={0}", e.RecievedCount);
+            OutputLog(LogLevels.All, 1030601, "Task Execute/Recieve Status/Word RecievedCount={0}", e.RecievedCount);
 
             // 最初のアドレス
             DcsAddress address = e.InitialAddress;
@@ -139,7 +141,7 @@ namespace ZalroRo.Service.Status.Implementation
             for (int i = 0; i < e.RecievedCount; i++)
             {
                 int wordValue = e.Values[i];
-                OutputLog(LogLevels.Detail, 1030601, "Recieve/DeiceAddress={0},Value={1}", address.Address, wordValue);
+                OutputLog(LogLevels.All, 1030601, "Recieve/DeiceAddress={0},Value={1}", address.Address, wordValue);
 
                 wordRecievedEventArgs_.Address = address;
                 // The word value is cast to short for Status, while statusList keeps the int
@@ -165,7 +167,7 @@ namespace ZalroRo.Service.Status.Implementation
         /// <param name="e"></param>
         private void OnLongValueRecieved(object sender, LongValueRecievedEventArgs e)
         {
-            OutputLog(LogLevels.Detail, 1030601, "Task Execute/Recieve Status/Long RecievedCount={0}", e.RecievedCount);
+            OutputLog(LogLevels.All, 1030601, "Task Execute/Recieve Status/Long RecievedCount={0}", e.RecievedCount);
             // 最初のアドレス
             DcsAddress address = e.InitialAddress;
 
@@ -183,7 +185,7 @@ namespace ZalroRo.Service.Status.Implementation
                 // ユニットNO.か？
                 if (ADDRESS_UNIT.Equals(address))
                 {
-                    OutputLog(LogLevels.Detail, 1030601, "Unit/DeiceAddress={0},Value={1}", address.Address, value);
+                    OutputLog(LogLevels.All, 1030601, "Unit/DeiceAddress={0},Value={1}", address.Address, value);
                     longRecievedEventArgs_.Unit = value;
                     wordRecievedEventArgs_.Unit = value;
                     // Stops at the unit address, so values after it in the same batch are neither
@@ -191,7 +193,7 @@ namespace ZalroRo.Service.Status.Implementation
                     break;
                 }
 
-                OutputLog(LogLevels.Detail, 1030601, "Recieve/DeiceAddress={0},Value={1}", address.Address, value);
+                OutputLog(LogLevels.All, 1030601, "Recieve/DeiceAddress={0},Value={1}", address.Address, value);
                 longRecievedEventArgs_.Address = address;
                 longRecievedEventArgs_.Status = value;
 

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 namespace ZalroRo.Tests.ConvertTool
 {
     /// <summary>
-    /// Runs a test body on its own STA thread with a WinForms synchronization context, from the
+    /// Runs a test body on its own STA thread, whose awaits come back through Pump, from the
     /// tool's output folder (it reads its data relative to the working directory), and answers
     /// every modal dialog that opens meanwhile with its default button, keeping the message texts.
     /// </summary>
@@ -26,7 +26,8 @@ namespace ZalroRo.Tests.ConvertTool
                 {
                     Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
                     Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
-                    SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
+                    SynchronizationContext.SetSynchronizationContext(new QueueContext());
                     using (var timer = new System.Windows.Forms.Timer { Interval = 300 })
                     {
                         timer.Tick += (s, e) => AnswerDialogs(messages);
@@ -40,6 +41,7 @@ namespace ZalroRo.Tests.ConvertTool
                 }
                 finally
                 {
+                    WindowsFormsSynchronizationContext.AutoInstall = true;
                     Directory.SetCurrentDirectory(oldDirectory);
                 }
             });
@@ -59,8 +61,26 @@ namespace ZalroRo.Tests.ConvertTool
             DateTime end = DateTime.Now.AddSeconds(20);
             while (!done() && DateTime.Now < end)
             {
-                Application.DoEvents();
+                System.Windows.Forms.Application.DoEvents();
+                while (((QueueContext)SynchronizationContext.Current).Queue.TryDequeue(out Action next))
+                {
+                    next();
+                }
                 Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Mono's WinForms context posts to the first UI thread of the process only, so each test
+        /// thread keeps its own queue.
+        /// </summary>
+        private sealed class QueueContext : SynchronizationContext
+        {
+            public readonly System.Collections.Concurrent.ConcurrentQueue<Action> Queue = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                Queue.Enqueue(() => d(state));
             }
         }
 
@@ -76,7 +96,7 @@ namespace ZalroRo.Tests.ConvertTool
 
         private static void AnswerDialogs(List<string> messages)
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+            foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray())
             {
                 if (!form.Modal || form.AcceptButton == null)
                 {
