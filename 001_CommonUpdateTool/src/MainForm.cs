@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using ZalroRo.Common.Command.Command;
 using static CommonUpdateTool.Utility.UtilityUpdate;
 
 namespace CommonUpdateTool

@@ -39,6 +39,8 @@ namespace ZalroRo.Application.Xml
       instance_ = languageXmlSettings;
     }
 
+    public static string SOFTWARE_NAME => getValue("softwareName");
+
     public static string getValue(string name)
     {
       if (instance_ == null)

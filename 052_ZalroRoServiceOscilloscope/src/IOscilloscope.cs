@@ -60,32 +60,5 @@ namespace ZalroRo.Service.Oscilloscope
         /// オシロエラーイベント
         /// </summary>
         event OscilloErrorEventHandler OscilloError;
-
-        /// <summary>
-        /// 最大値を得る。
-        /// </summary>
-        MeasurementData GetMaxMeasurementData(int fromTimeIndex, int toTimeIndex);
-
-        /// <summary>
-        /// 最小値を得る。
-        /// </summary>
-        MeasurementData GetMinMeasurementData(int fromTimeIndex, int toTimeIndex);
-
-        /// <summary>
-        /// 最大値×2 – 最小値を得る。
-        /// </summary>
-        MeasurementData GetDiffMeasurementData(int fromTimeIndex, int toTimeIndex);
-
-        /// <summary>
-        /// オシロファイル（本家フォーマット）出力
-        /// </summary>
-        /// <param name="filePath">保存先</param>
-        void WriteOscilloDataFile(string filePath);
-
-        /// <summary>
-        /// csvファイル出力
-        /// </summary>
-        /// <param name="filePath">保存先</param>
-        void WriteCsvFile(string filePath);
     }
 }

@@ -4,9 +4,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Serialization;
-using ZalroRo.Service.Utils;
 using ZalroRo.Service.IOData.Oscilloscope;
-using ZalroRo.Service.IOData.Rsmctrl;
 
 namespace ZalroRo.Service.Oscilloscope.Implementation
 {

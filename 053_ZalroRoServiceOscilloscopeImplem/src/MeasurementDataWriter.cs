@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Utility;
 using ZalroRo.Service.IOData.Oscilloscope;
-using ZalroRo.Service.Utils;
 using ZalroRo.Service;
 
 namespace ZalroRo.Service.Oscilloscope.Implementation

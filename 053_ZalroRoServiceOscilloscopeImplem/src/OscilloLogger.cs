@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.Service.IOData.Oscilloscope;
 using ZalroRo.Service;
-using ZalroRo.Service.Utils;
-using ZalroRo.Service.IOData.Rsmctrl;
 
 namespace ZalroRo.Service.Oscilloscope.Implementation
 {
@@ -91,7 +89,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
 		/// </summary>
 		void OnDataRecieved( object sender, DataRecievedEventArgs e )
 		{
-			loggingDataQueue_.Enqueue( e.RecievedData );
+			lock (lockObject_) loggingDataQueue_.Enqueue( e.RecievedData );
 			// The queue is filled before the event is set, so the logging loop never wakes up to
 			// find a sample still missing.
 			recievedRequest_.Set();
@@ -99,7 +97,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
 
         void OnDataRecieved2( object sender, DataRecievedEventArgs e )
         {
-            loggingIODataQueue_.Enqueue( e.RecievedData2 );
+            lock (lockObject_) loggingIODataQueue_.Enqueue( e.RecievedData2 );
             recievedRequest_.Set();
         }
 
@@ -193,6 +191,8 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
                             // writes nothing.
                             while (0 < loggingDataQueue_.DataCount && 0 < loggingIODataQueue_.DataCount)
                             {
+                                // Dequeue recycles the slot, so the producer waits until the sample is written.
+                                lock (lockObject_)
                                 if ( oscData_.IOChannels == null )
                                 {
                                     recorder.WriteData( loggingDataQueue_.Dequeue().ChannelDataList );
@@ -211,6 +211,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
                         // stop request, before the footer is added.
                         while (0 < loggingDataQueue_.DataCount && 0 < loggingIODataQueue_.DataCount)
                         {
+                            lock (lockObject_)
                             if (oscData_.IOChannels == null)
                             {
                                 recorder.WriteData( loggingDataQueue_.Dequeue().ChannelDataList );

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.Service;
 using ZalroRo.Service.Oscilloscope.Implementation;
-using ZalroRo.Service.Utils;
 using ZalroRo.Service.IOData.Oscilloscope;
 
 using ZalroRo.Service.DeviceAccess;
@@ -165,7 +164,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
             int data = 0;
             string initialAddress = range.InitialAddress.Address;
             // データタイプが2ワード
-            if (range.DataType == DeviceValueTypes.Address2)
+            if (range.DataType == DeviceValueTypes.Word)
             {
                 data = DeviceAccesser.RecieveWordData( scheduler_, initialAddress );
             }

@@ -11,6 +11,8 @@ using ZalroRo.DeviceValue;
 
 namespace ZalroRo.Service.Oscilloscope.Implementation
 {
+    using DeviceConnection = ZalroRo.DeviceControls.DeviceConnection;
+
     /// <summary>
     /// オシロスコープ制御を行うクラスです。
     /// </summary>

@@ -1,5 +1,6 @@
 using ZalroRo.DeviceControlTask;
 using ZalroRo.DeviceValue;
+using ZalroRo.Service.Oscilloscope;
 using System.Collections.Generic;
 
 namespace ZalroRo.Service.OscTest

@@ -4,7 +4,6 @@ using System.Text;
 using ZalroRo.Service;
 using ZalroRo.Service.OscTest;
 using ZalroRo.Service.IOData;
-using ZalroRo.Service.IOData.OscTest;
 using ZalroRo.DeviceValue;
 using ZalroRo.Service.DeviceAccess;
 
@@ -84,7 +83,7 @@ namespace ZalroRo.Service.OscTest.Implementation
             var isSupportFlagOn = 0;
             var adress = range.InitialAddress.Address;
             // WORD items are read as words; every other data type is read as a long.
-            if (range.DataType == DeviceValueTypes.WORD)
+            if (range.DataType == DeviceValueTypes.Word)
             {
                 isSupportFlagOn = DeviceAccesser.RecieveWordData(scheduler_, adress);
             }

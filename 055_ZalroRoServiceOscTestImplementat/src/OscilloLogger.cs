@@ -106,7 +106,7 @@ namespace ZalroRo.Service.OscTest.Implementation
         {
             // Data is queued before the signal is set, so the logging loop never wakes to an empty
             // queue for this item.
-            loggingDataQueue_.Enqueue(e.RecievedData);
+            lock (lockObject_) loggingDataQueue_.Enqueue(e.RecievedData);
             recievedRequest_.Set();
         }
 
@@ -181,6 +181,8 @@ namespace ZalroRo.Service.OscTest.Implementation
                      do
                      {
                          while (0 < loggingDataQueue_.DataCount)
+                         // Dequeue recycles the slot, so the producer waits until the sample is written.
+                         lock (lockObject_)
                          {
                              var data = loggingDataQueue_.Dequeue();
                              // ファイル保存処理
@@ -192,6 +194,7 @@ namespace ZalroRo.Service.OscTest.Implementation
                      } while (WaitHandle.WaitAny(waitHandles) != 0);
                      // 計測終了要求を受けたら、残りのデータを書き込んで終わる
                      while (0 < loggingDataQueue_.DataCount)
+                     lock (lockObject_)
                      {
                          var data = loggingDataQueue_.Dequeue();
                          // ファイル保存処理

@@ -8,6 +8,8 @@ using System.IO;
 
 namespace ZalroRo.Service.OscTest.Implementation
 {
+    using DeviceConnection = ZalroRo.DeviceControls.DeviceConnection;
+
     /// <summary>
     /// オシロースコープ用動作タスク
     /// オシロスコープの通信制御動作を行います。
@@ -150,7 +152,7 @@ namespace ZalroRo.Service.OscTest.Implementation
         /// <param name="isForceStop">強制停止かどうか</param>
         protected override void OnTaskStopped(DeviceConnection connection, bool isForceStop)
         {
-            ZalroRo.Common.Utility.Logger.Debug(OscilloscopeTask.LOG_EVENT_ID, "Task Stop/Stop Measuring");
+            ZalroRo.Common.Log.Logger.Debug(OscilloscopeTask.LOG_EVENT_ID, "Task Stop/Stop Measuring");
             // Measuring is stopped before the status memory is read, so the values reflect the
             // device state right after the stop.
             connection.StopMeasuringOscillo();
@@ -393,7 +395,7 @@ namespace ZalroRo.Service.OscTest.Implementation
         }
 
         /// <summary>
-        /// Only Word and LongWord are read. Any other data type returns 0, which cannot be told
+        /// Only Word and Long are read. Any other data type returns 0, which cannot be told
         /// apart from a flag that was really 0.
         /// </summary>
         private static int RecieveData(DeviceConnection connection, MemoryRange memory)
@@ -405,7 +407,7 @@ namespace ZalroRo.Service.OscTest.Implementation
                 case DeviceValueTypes.Word:
                     statusFlag = connection.ReadWordData(firstAddress);
                     break;
-                case DeviceValueTypes.LongWord:
+                case DeviceValueTypes.Long:
                     statusFlag = connection.ReadLongData(firstAddress);
                     break;
             }

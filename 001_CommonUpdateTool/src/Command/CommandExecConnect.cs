@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using CommonUpdateTool.Const;
 using CommonUpdateTool.Utility;
+using ZalroRo.Common.Command.Command;
 using static CommonUpdateTool.Utility.UtilityGeneral;
 
 namespace CommonUpdateTool.Command
@@ -24,6 +25,8 @@ namespace CommonUpdateTool.Command
         /// </summary>
         public static string  updateToolAvailable;
         public static string  updateToolLatest;
+
+        public MainForm f_main;
 
         public CommandExecConnect() { /*nop*/}
 

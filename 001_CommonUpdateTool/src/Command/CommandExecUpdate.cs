@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using ZalroRo.Common.Command.Command;
 
 namespace CommonUpdateTool.Command
 {
@@ -19,6 +20,8 @@ namespace CommonUpdateTool.Command
         /// データ配布のアップデート可能に使用
         /// </summary>
         public static bool UpdateEnabled = false;
+
+        public MainForm f_main;
         //===========================================================
         // メソッド
         //===========================================================
@@ -80,6 +83,8 @@ namespace CommonUpdateTool.Command
         {
             cmdData.Name = SetupFilePath;
             cmdData.WorkingDir = Path.GetDirectoryName(SetupFilePath);
+            // the setup runs elevated through the shell, so its output is not captured
+            cmdData.Redirect = false;
         }
 
         protected override void SetCmdDataArguments(Dictionary<string, string> dicCmd)

@@ -9,6 +9,9 @@ namespace CommonUpdateTool.Const
         public const string DirNameDownload = "Download";
         public const string DirNameCommand = "Command";
 
+        public const string KeyKeyID = "KeyID";
+        public const string KeyFirstUploadDateTime = "FirstUploadDateTime";
+
         /// <summary>
         /// Both casings are listed because GetSetupFileNameInDirectory matches names
         /// case-sensitively.

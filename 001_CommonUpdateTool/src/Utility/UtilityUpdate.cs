@@ -31,6 +31,16 @@ namespace CommonUpdateTool.Utility
         }
 
         /// <summary>
+        /// The list each grid shows, as the dataType argument of SetUpdateListData
+        /// </summary>
+        public static class UpdateListindex
+        {
+            public const int UpdateListIndex_All = (int)UpdateList.setup_latest;
+            public const int UpdateListIndex_Resources = (int)UpdateList.resources;
+            public const int UpdateListIndex_Old = (int)UpdateList.setup_old;
+        }
+
+        /// <summary>
         /// Localized header texts double as column names, so lookups by these names only work while
         /// the resource strings stay unchanged between filling and reading the grid.
         /// </summary>

@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Command.Const;
 using ZalroRo.Common.Command.Utility;
-using ZalroRo.Common.Windows.Utility;
 
 namespace ZalroRo.Common.Command.Command
 {
@@ -60,6 +59,14 @@ namespace ZalroRo.Common.Command.Command
         /// </summary>
         public static bool AutoUpdate;
 
+        /// <summary>
+        /// Keys of the entries a command works through, the index of the current one, and the
+        /// entries that failed
+        /// </summary>
+        public static List<string> DataList = new List<string>();
+        public static int DataCount;
+        public static string FailList = "";
+
         #endregion
 
 
@@ -96,6 +103,9 @@ namespace ZalroRo.Common.Command.Command
 
             //Is Redirect output And error
             public bool Redirect;
+
+            //working directory
+            public string WorkingDir;
         }
 
         #endregion
@@ -136,6 +146,13 @@ namespace ZalroRo.Common.Command.Command
         ///  set upload Cmd Data name
         /// </summary>
         protected abstract void SetCmdDataName();
+
+        /// <summary>
+        ///  set Cmd Data arguments, a subclass may replace the JSON argument
+        /// </summary>
+        protected virtual void SetCmdDataArguments(Dictionary<string, string> dicCmd)
+        {
+        }
 
         /// <summary>
         /// CmdExec is finished to do,must async
@@ -179,6 +196,7 @@ namespace ZalroRo.Common.Command.Command
             // unpaired surrogates become replacement characters.
             var Arguments = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(arg));
             cmdData.Arguments = Arguments;
+            SetCmdDataArguments(dicCmd);
 
             // A missing helper file is only logged; no message is shown and CmdExecFinished is not
             // called, so IsCmdFinished keeps the false set above.
@@ -215,6 +233,8 @@ namespace ZalroRo.Common.Command.Command
             // -1 marks "no exit code yet"; the same value is used for timeout and exception.
             cmdData.ExitCode = -1;
             cmdData.Result = false;
+            cmdData.Redirect = true;
+            cmdData.WorkingDir = "";
             
             IsCmdFinished = false;
             CmdResult.Clear();
@@ -267,6 +287,7 @@ namespace ZalroRo.Common.Command.Command
                         //Setting ProcessInfo
                         cmdProcess.StartInfo.FileName = cmdData.Name;
                         cmdProcess.StartInfo.Arguments = cmdData.Arguments;
+                        cmdProcess.StartInfo.WorkingDirectory = cmdData.WorkingDir;
                         cmdProcess.StartInfo.CreateNoWindow = true;
                         
                         // is not redirect,cmd window isn't hidden

@@ -24,7 +24,8 @@ namespace ZalroRo.Tests.ConvertTool
                 string oldDirectory = Directory.GetCurrentDirectory();
                 try
                 {
-                    Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+                    // The tool's own output folder: other programs' data files share this test output folder.
+                    Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "ZalroRo.Tests"), "002_ConvertToolVPHtoVPV"));
                     Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
                     WindowsFormsSynchronizationContext.AutoInstall = false;
                     SynchronizationContext.SetSynchronizationContext(new QueueContext());

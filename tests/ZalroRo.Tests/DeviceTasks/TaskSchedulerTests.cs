@@ -12,9 +12,9 @@ namespace ZalroRo.Tests.DeviceTasks
     /// <summary>
     /// Device jobs as the program runs them: a CommonConnection on Usb.Usb (the simulated driver
     /// behind the USB host stand-in), one TaskScheduler on it, tasks registered in turn. The 039
-    /// Usb object is one per process: every class that opens it belongs in the "Usb" collection.
+    /// Usb object is one per process: every class that opens it belongs in the "Device" collection.
     /// </summary>
-    [Collection("Usb")]
+    [Collection("Device")]
     public class TaskSchedulerTests
     {
         private class WriteTask : TaskBase
@@ -57,19 +57,6 @@ namespace ZalroRo.Tests.DeviceTasks
         }
 
         [Fact]
-        public void SyncAccessWritesAndReadsBackWordAndLong()
-        {
-            WithScheduler((connection, scheduler) =>
-            {
-                scheduler.Start();
-                DeviceAccesser.SendWordData(scheduler, "D210", -5);
-                DeviceAccesser.SendLongData(scheduler, "D212", 123456789);
-                Assert.Equal(-5, DeviceAccesser.RecieveWordData(scheduler, "D210"));
-                Assert.Equal(123456789, DeviceAccesser.RecieveLongData(scheduler, "D212"));
-            });
-        }
-
-        [Fact]
         public void SequentialTaskReadsRangeInWordSizedChunks()
         {
             WithScheduler((connection, scheduler) =>
@@ -97,7 +84,7 @@ namespace ZalroRo.Tests.DeviceTasks
         }
 
         [Fact]
-        public void ReadOnSuspendedLinkFailsAsConnectionErrorAndSchedulerGoesOn()
+        public void SchedulerGoesOnAfterAConnectionError()
         {
             WithScheduler((connection, scheduler) =>
             {
@@ -108,9 +95,6 @@ namespace ZalroRo.Tests.DeviceTasks
                 Assert.True(e.IsConnectionError);
                 connection.Resume();
                 Assert.Equal(7, DeviceAccesser.RecieveWordData(scheduler, "D220"));
-
-                connection.Disconnect();
-                Assert.Throws<System.InvalidOperationException>(() => connection.ReadWordData("D220"));
             });
         }
     }

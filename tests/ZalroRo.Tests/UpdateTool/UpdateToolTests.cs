@@ -4,10 +4,12 @@ using CommonUpdateTool.Const;
 using CommonUpdateTool.Utility;
 using ICSharpCode.SharpZipLib.Zip;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using Xunit;
 using ZalroRo.Common.Command.Command;
@@ -37,7 +39,13 @@ namespace ZalroRo.Tests.UpdateTool
 
         private MainForm StartTool(string appCurrentFilePath = "")
         {
-            var form = new MainForm(new[] { "{\"api\":\"get_update_list\",\"app_type\":\"DES\",\"app_version\":\"1.0.0\",\"app_current_file_path\":\"" + appCurrentFilePath + "\"}" });
+            // The constructor names the window after the entry assembly, which the test runner's
+            // domain lacks; the commands use the form only as f_main and MainForm.Instance.
+            var form = (MainForm)FormatterServices.GetUninitializedObject(typeof(MainForm));
+            GC.SuppressFinalize(form);
+            typeof(MainForm).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, form);
+            MainForm.ArgData = new Dictionary<string, string> { ["api"] = "get_update_list", ["app_type"] = "DES", ["app_version"] = "1.0.0", ["app_current_file_path"] = appCurrentFilePath };
+            UtilityResources.ReadManageFile();
             // Download, Command and Log folders go under the temporary folder
             ConstCommon.AppName = temp;
             ConstCommon.SoftwareVersion = "1.0.0";

@@ -71,7 +71,7 @@ namespace ZalroRo.Tests.WindowSettings
                 "</oscilloscope>");
             try
             {
-                Oscilloscope osc = OscilloscopeReader.LoadSettingsFile(path);
+                var osc = OscilloscopeReader.LoadSettingsFile(path);
 
                 var graph = osc.ChannelList.ValueList[0].Graph;
                 Assert.Equal(2, graph.ScaleList.InitNo);

@@ -1,0 +1,37 @@
+using ZalroRo.Service.IOData.OscTest;
+using ZalroRo.Service.Oscilloscope;
+using System.Collections.Generic;
+
+namespace ZalroRo.Service.OscTest
+{
+    /// <summary>
+    /// 出力オシロデータ（オシロテスト）
+    /// </summary>
+    public class OutputOscilloData
+    {
+        /// <summary>
+        /// 取得・設定 プロパティ
+        /// </summary>
+        public OscTestData OscData { get; set; }
+
+        /// <summary>
+        /// 取得・設定 計測データリスト
+        /// </summary>
+        public List<MeasurementData> MeasurementDataList { get; set; }
+
+        /// <summary>
+        /// 取得・設定 計測IOデータリスト
+        /// </summary>
+        public List<MeasurementIOData> MeasurementIODataList { get; set; }
+
+        /// <summary>
+        /// 取得・設定 ファイルパス
+        /// </summary>
+        public string FilePath { get; set; }
+
+        /// <summary>
+        /// 取得・設定 トリガタイミング
+        /// </summary>
+        public double StartTime { get; set; }
+    }
+}

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+using ZalroRo.DeviceValue;
+using ZalroRo.Service.Oscilloscope;
+using ZalroRo.Service.OscTest;
+using ZalroRo.Service.OscTest.Implementation;
+using IOData = ZalroRo.Service.IOData.OscTest;
+
+namespace ZalroRo.Tests.Oscilloscope
+{
+    public class OscTestServiceTests
+    {
+        [Fact]
+        public void MeasuredRunIsLoggedAndReadBack()
+        {
+            var device = new OscilloDevice(2);
+            device.Memory["D100"] = 5;
+            string dir = OscilloscopeServiceTests.NewDir();
+            OscilloscopeServiceTests.WithScheduler(device, scheduler =>
+            {
+                var service = new OscTestService();
+                service.Initialize(scheduler, null);
+                service.Condition.DataResolution = 250;
+                service.Condition.MaxStorageTime = 100;
+                IOscilloscope task = service.CreateTask(0, 0);
+                task.UnitMemory = new MemoryRange(new DeviceAddress("D100"), DeviceValueTypes.Word);
+                task.DeviceStatusMemoryList = new List<MemoryRange>();
+                task.AlarmStatusMemoryList = new List<MemoryRange>();
+                task.EncoderStatusMemoryList = new List<MemoryRange>();
+                task.MotorStatusMemoryList = new List<MemoryRange>();
+
+                var logger = service.CreateLogger();
+                logger.Start(task, new ZalroRo.Service.OscTest.LoggingOscilloData
+                {
+                    OscData = new IOData.OscTestData
+                    {
+                        Condition = new IOData.MeasurementCondition { DataResolution = 250 },
+                        Channels = new List<IOData.Channel> { new IOData.Channel { No = 1, IsValid = true } },
+                        MeasurementResult = new IOData.MeasurementResult { DataResolution = 250 },
+                    },
+                    FilePath = Path.Combine(dir, "test.osc"),
+                    StorageTimePerFile = 1000,
+                    LoggingDataQueueSize = 100,
+                    StatusProvider = new StatusTable(),
+                });
+                OscilloscopeServiceTests.Measure(scheduler, task, device);
+                logger.WaitForStop();
+
+                Assert.Equal(2, device.Select);
+                Assert.Equal(device.IOSamples, task.MeasuredIODataList.Select(d => d.ChannelDataList));
+                var read = service.ReadOscilloDataFile(Path.Combine(dir, "test_0001.osc"));
+                Assert.Equal(device.Samples, read.MeasurementDataList.Select(d => d.ChannelDataList));
+                Assert.Equal(250, read.OscData.Condition.DataResolution);
+                Assert.Equal("5", read.OscData.DeviceStatusList.Single().Data);
+            });
+        }
+    }
+}
