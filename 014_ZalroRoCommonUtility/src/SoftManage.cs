@@ -20,6 +20,16 @@ namespace ZalroRo.Common.Utility
 
         private static List<RuleStruct> ruleList;
 
+        /// <summary>
+        /// 工場モード（起動時に設定）
+        /// </summary>
+        public static bool FactoryMode { get; private set; }
+
+        public static void SetFactoryMode(bool isFactoryMode)
+        {
+            FactoryMode = isFactoryMode;
+        }
+
         static SoftManage()
         {
             ruleList = new List<RuleStruct>();

@@ -222,6 +222,17 @@ namespace ZalroRo.Common.Utility
         }
 
         /// <summary>
+        /// True when value lies between minValue and maxValue (both included) and is a whole
+        /// multiple of precision, e.g. 0.125 with precision 0.001 is in, 0.1255 is not.
+        /// </summary>
+        public static bool IsInRange(double value, double minValue, double maxValue, double precision)
+        {
+            double steps = value / precision;
+            return minValue <= value && value <= maxValue
+                && Math.Abs(steps - Math.Round(steps)) <= 1e-9 * Math.Max(1.0, Math.Abs(steps));
+        }
+
+        /// <summary>
         /// Compare now units
         /// </summary>
         /// <param name="deviceSettingUnit">Device setting value unit</param>
@@ -330,6 +341,14 @@ namespace ZalroRo.Common.Utility
             // -1.239 gives -1.23.
             return Math.Truncate(val * multiplier) / multiplier;
         }
+
+        /// <summary>
+        /// Returns the first number in a caption such as "12: name" ("12"), or "" when it holds none.
+        /// </summary>
+        public static string GetNumberFromString(string text)
+        {
+            return System.Text.RegularExpressions.Regex.Match(text ?? string.Empty, @"[-+]?\d+(\.\d+)?").Value;
+        }
     }
 
     /// <summary>
@@ -350,5 +369,9 @@ namespace ZalroRo.Common.Utility
         USER_EXCEPTION,
         Message,
         SystemException,
+        DirectSetting,
+        Unspecified,
+        // Other names screens use: an error shown as a message; one that closes the window.
+        MESSAGE_ERROR = Error, Internal = Critical, ShowAndClose = Critical,
     }
 }

@@ -55,6 +55,13 @@ namespace ZalroRo.Common.Windows
             this.progressBar.Value = 0;
             this.progressMessage.Visibility = prgMsgVis;
         }
+        /// <summary>
+        /// Busy display for work of unknown length: the bar runs without a value when isIndeterminate is true.
+        /// </summary>
+        public ProgressReportWindow(Window owner, Visibility prgMsgVis, bool isIndeterminate) : this(owner, prgMsgVis)
+        {
+            this.progressBar.IsIndeterminate = isIndeterminate;
+        }
         public ProgressReportWindow(double min, double max, Window owner, Visibility prgMsgVis = Visibility.Collapsed)
         {
             this.InitializeComponent();

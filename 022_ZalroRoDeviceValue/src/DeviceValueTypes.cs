@@ -11,5 +11,8 @@ namespace ZalroRo.DeviceValue
         Word,
         /// <summary>ロング（倍長）型</summary>
         Long,
+        // Names 041 Device/DeviceStatus and SelectMenuWindow use for the long (two-word) type
+        DWord = Long, LongWordSigned = Long,
+        WORD = Word, INT = Long, U32 = Long,
     }
 }

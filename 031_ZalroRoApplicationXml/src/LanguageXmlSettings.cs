@@ -135,6 +135,31 @@ namespace ZalroRo.Application.Xml
       return "";
     }
 
+    /// <summary>
+    /// Code page name of the files older versions wrote for a language ("zh-CN" gives gb2312,
+    /// "zh-TW" big5, "ko-KR" ks_c_5601-1987); any other or no language gives shift_jis.
+    /// </summary>
+    public static string GetOldEncoding(string language)
+    {
+      if (language == null)
+        return "shift_jis";
+      if (language.StartsWith("zh-TW") || language.StartsWith("zh-HK"))
+        return "big5";
+      if (language.StartsWith("zh"))
+        return "gb2312";
+      if (language.StartsWith("ko"))
+        return "ks_c_5601-1987";
+      return "shift_jis";
+    }
+
+    /// <summary>
+    /// The format text with {0} replaced by the translated attribute value.
+    /// </summary>
+    public static string getFormatedValue(string format, XmlAttribute attribute)
+    {
+      return string.Format(format, LanguageXmlSettings.getTranslatedValue(attribute));
+    }
+
     public static string GetOrdinalNumber(int number)
     {
       string name = "ordinalNumber_" + number.ToString();

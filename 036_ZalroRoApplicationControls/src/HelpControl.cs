@@ -27,6 +27,17 @@ namespace ZalroRo.Application.Controls
             return Process.GetProcessesByName(HELP_PROCESS_NAME).Length > 0;
         }
 
+        /// <summary>
+        /// 開いているヘルプファイルを閉じる
+        /// </summary>
+        public void Unload()
+        {
+            foreach (Process process in Process.GetProcessesByName(HELP_PROCESS_NAME))
+            {
+                process.CloseMainWindow();
+            }
+        }
+
         protected override void OnClick()
         {
             base.OnClick();

@@ -157,6 +157,7 @@ namespace ZalroRo.Application.Data
             /// 極太
             /// </summary>
             LineThick,
+            Thin = LineThin, THIN = LineThin,
         }
 
         /// <summary>
@@ -172,6 +173,7 @@ namespace ZalroRo.Application.Data
             /// 振幅
             /// </summary>
             GraphAmplitude
+            , AmpPhase = GraphAmplitudePhase, AmpAndPhase = GraphAmplitudePhase, Bode = GraphAmplitudePhase, Amplitude = GraphAmplitude
         }
 
 

@@ -32,6 +32,7 @@ namespace ZalroRo.Application.Data
             /// 対数
             /// </summary>
             GraphLog
+            , Linear = GraphLinear, Logarithm = GraphLog
         }
 
         /// <summary>
@@ -53,6 +54,7 @@ namespace ZalroRo.Application.Data
             /// 極太
             /// </summary>
             LineThick,
+            Thin_Line = LineThin, Bold_Line = LineBold, Thick_Yarn_Line = LineThick,
         }
 
         /// <summary>
@@ -77,6 +79,7 @@ namespace ZalroRo.Application.Data
             /// 偏差
             /// </summary>
             TargetDeviation
+            , Torque = TargetTorq, Speed = TargetVelocity, Velocity = TargetVelocity, INH = TargetINH, Deviation = TargetDeviation
         }
 
         #region フィールド

@@ -98,12 +98,100 @@ namespace ZalroRo.Application.Data
             PicSerialLower,
             PicSerialUpper,
             MasterFilePath,
+            // Keys the 048 screens set or read that no key above stands for.
+            IsDeviceAccessable,
+            ControllerFunctionCaption,
+            ControllerSuffix,
+            GlobalMotorSpecialFlag,
+            MotorName,
+            OriginalMotorNo,
+            MTOutputSystemCaption,
+            RestartFlag,
+            CommonPrecision,
+            CommonUnit,
+            Language,
+            STAGE,
+            // Keys the parameter, program and indirect data screens and FileControl (041) set and read that no key above stands for.
+            CONNECT_DEVICE_IND_FLG, INFO_ENABLE_ON_OFF, INFO_ENABLE_ON_OFF_NUM, INFO_INIT_ON_OFF, motorOtherName, controlledMotorNo, sensorCorrCaption, deviceMode_Index, masterSetting_Index, masterSpeed, masterCurr, masterGain, masterSegCha, masterSpeedL, masterP835, masterP840, P001, P001_5_MREF_UNIT, REF_TARGET_PREC, REF_UNIT_SELECT, UNIT_FROM_TO_PTSELECT, UNIT_FROM_TO_PTSELECT_PRECISION, PulseModelPrecision, NormalModelPrecision, ServoStatusKeyBase, WPButt, WNButt, WPosiLimButt, WNegaLimButt, ParameterFormatting, PrecisionUnit,
+            // Keys the free-curve screen (041) reads: which data the compare request uses (1 = device), and the range-limit check flag used when no encoder entry says whether APCR data is sent.
+            SelectedAbsDataEditFrom, 企画域限界チェック,
+            // Keys the motor/encoder pattern selection (041 SelectMotorEncoderModel) sets and the main tool bar reads: selected motor no, encoder kind (STANDARD/IPU) and caption, and whether a non-pulse encoder is selected.
+            MotorKind, EncoderKind, EncoderType, AxisFineTune,
+            // Keys the App (060) sets at its start that no key above stands for: the revision of the data file in use and the origin defaults (unit, value, step) of the linear and the rotary axis.
+            CurrentDataFileRevision, BaseUnitComboSelectedKey_, MmAxisDefaultValue_, MmAxisDefaultStep_, BaseUnitComboRankSelectedKey_, RankAxisDefaultValue_, RankAxisDefaultStep_,
             IsHulft8 = DeviceAccessPermitMode,
             DriverCls = SwicthType,
             MotorCls = MotorClassification,
             SjNo = SJ_No,
             MotorNo = MotorNumber,
             DataNetworkType = NetworkType,
+            // Other names the 048 screens use for the same keys.
+            ControllerType = DeviceSeries, DriverSeriesKey = DeviceSeries, SERIES = DeviceSeries, Model = DeviceSeries, ProductName = DeviceSeries, FunctionSparatorString = DeviceSeries, ResourceCategory = DeviceSeries,
+            ControllerTypeCaption = DeviceSeriesEng, SERIES_EN = DeviceSeriesEng, ControllerSubType = DeviceSubSeries, DriverSubSeriesKey = DeviceSubSeries, ControllerSubTypeCaption = DeviceSubSeriesEng, SUB_SERIES_EN = DeviceSubSeriesEng,
+            ControllerFunction = SwicthType, DriverClassificationKey = SwicthType, FUNCTION = SwicthType, CLASSIFICATION_EN = SwicthType,
+            ControllerVersion = DeviceVersion, Version = DeviceVersion, SERIES_VERSION = DeviceVersion, InputPowerValue = DeviceInputV, InputPowerCaption = DeviceInputV, DISPLAY_VOLTAGE = DeviceInputV,
+            ControllerCapacity = DeviceOutputCapasity, Capacity = DeviceOutputCapasity, DISPLAY_CAPACITY = DeviceOutputCapasity, MainPowerSupplyType = MainPowerType, MainPowerTypeKey = MainPowerType, POWER_TYPE_EN = MainPowerType,
+            ControllerID = DevKey, DEV_KEY = DevKey, KEY_DATA = DevKey, DriverType = DeviceDriverType, DriverModel = DeviceDriverType, MTAuxModel = Suffix,
+            UomdataVersion = StandardDataVersion, WindowSettingVersion = SpecialDataVersion, ParameterMetaDataVersion = ParameterVersion, StatusViewMetaDataVersion = StatusviewVersion, SelfCheckMetaDataVersion = SelfcheckVersion,
+            SJNo = SJ_No, SJ_NO = SJ_No, RatingTorque = MotorRatingTorque, RatingSpeed = MotorRatingSpeed, RatingOutput = MotorRatingPower, PeakTorque = MotorPeakPower, SensorType = MotorSensorType, SensorOffset = MotorSensorOffset,
+            MotorClassType = MotorClassification, MotorClassificationKey = MotorClassification, MotorClass = MotorClassification, MotorClassTypeCaption = MotorClassificationEng, MOTOR_CLASSIFICATION_EN = MotorClassificationEng,
+            MotorSeriesCaption = MotorSeries, MotorID = MotorType, MTOutputSystem = MotorEncoder, MOTOR_NO = MotorNumber,
+            SPECIAL_MOTOR = GlobalMotorSpecialFlag, RotationType = GlobalMotorSpecialFlag, IS_VariableNo = GlobalMotorSpecialFlag, PrecisionKey = CommonPrecision, SystemCommonUnit = CommonPrecision, UnitKey = CommonUnit, DisplayUnit = CommonUnit,
+            // Other names the 041 parameter/program/indirect/compare screens and FileControl use for the keys above.
+            unitSeriesEng = DeviceSeriesEng, SwitchModel = DeviceSeriesEng, ModelType = DeviceSeriesEng, ModelTypeTest = DeviceSeriesEng, UnitSetting = DeviceSeriesEng, CurrentDeviceSeries = DeviceSeriesEng, TypeOfSeries = DeviceSeriesEng, TypeOfMotorClass = DeviceSeriesEng, DRIVER_SERIES_KEY = DeviceSeriesEng, SERIES_ENG_FOR_EXTERNAL_CALL = DeviceSeriesEng, DevHrdwreVersion = DeviceSeriesEng, InnerFileKey = DeviceSeriesEng, TargetYear = DeviceSeriesEng,
+            SwitchType = SwicthType, unitFunctionEng = SwicthType, DevLinkType = SwicthType, DevFunction = SwicthType, FUNCTION_ENG_FOR_EXTERNAL_CALL = SwicthType, DRIVER_FUNCTION_KEY = SwicthType, DriverFunctionKey = SwicthType, TypeOfMotor = SwicthType, FirmWare = SwicthType, SELECT_DEVICE_INFO = SwicthType,
+            unitSeries = DeviceSeries, DeviceType = DeviceSeries, ProductFileName = DeviceSeries, SeriesName = DeviceSeries, UnitSeriesN = DeviceSeries,
+            unitSubSeries = DeviceSubSeries, UnitSubSeriesN = DeviceSubSeries,
+            unitSubSeriesEng = DeviceSubSeriesEng, DevGroup = DeviceSubSeriesEng,
+            unitFunction = DeviceFunction, UnitUnitN = DeviceFunction,
+            unitVersion = DeviceVersion, DevVersion = DeviceVersion, UCVersion = DeviceVersion,
+            devKey = DevKey, DevKeyPhrase = DevKey,
+            unitSJNo = SJ_No, DevSjNo = SJ_No,
+            unitInputV = DeviceInputV, DevInputVoltage = DeviceInputV, UnitInputV = DeviceInputV,
+            unitOutputCapacity = DeviceOutputCapasity, DevOutputVoltage = DeviceOutputCapasity, UnitCapacity = DeviceOutputCapasity,
+            UnitControl = DeviceControler,
+            unitInputPowerType = MainPowerType, DevMainPowerType = MainPowerType,
+            unitClassification = DeviceDriverType,
+            ratingTorqueOrThrust = MotorRatingTorque,
+            ratingSpeed = MotorRatingSpeed,
+            ratingOutput = MotorRatingPower,
+            peakPower = MotorPeakPower,
+            rotationInertia = RotorInertiaF,
+            sensorType = MotorSensorType,
+            encoderOffset = MotorSensorOffset,
+            motorClassification = MotorClassification, SelectedParameterNo = MotorClassification, SELECT_COMPOSE_TOOL = MotorClassification, FIRMWARE_TYPE = MotorClassification, UnitIndex = MotorClassification, MotorSettingClass = MotorClassification,
+            motorClassificationEng = MotorClassificationEng, DevClassification = MotorClassificationEng,
+            motorSeries = MotorSeries, MotorSettingSeries = MotorSeries,
+            motorType = MotorType, MotorSettingType = MotorType,
+            DevMotortype = MotorTypeKey,
+            motorNo = MotorNumber, SELECT_MOTOR_NO = MotorNumber,
+            motorEncoder = MotorEncoder, MotorSettingEncoder = MotorEncoder,
+            deviceMode = SettingUnit, settingUnitCandidate = SettingUnit,
+            deviceSigrip = CommandUnit, commandUnit = CommandUnit,
+            masterSetting = MasterSettingUnit, masterSettingUnit = MasterSettingUnit,
+            masterCommand = MasterCommandUnit, masterCommandUnit = MasterCommandUnit,
+            AbbreviationSuffix = Suffix, IskDataFileExt = Suffix, FileSuffix = Suffix,
+            paramCopyPaste = ParametersClipBoard,
+            ProgramSettingSelectedData = ProgramsClipBoard,
+            IndirectCopiedValue = IndirectsClipBoard,
+            RunningStatus = SendingDataWindow, deviceName = SendingDataWindow,
+            MasterSoftwareVersion = AssemblyVersion, SoftwareVersion = AssemblyVersion,
+            NetworkFunction = NetworkType,
+            settingUnitCandidateValue = deviceMode_Index,
+            masterSettingUnitCandidateValue = masterSetting_Index,
+            // Parameter numbers the free-curve screen (041) reads the unit keys under: P301/P302 slave setting/command unit, P800-P840 master units (set by the parameter screen).
+            P301 = SettingUnit, P302 = CommandUnit, P800 = MasterSettingUnit, P801 = MasterCommandUnit, P802 = masterSpeed, P803 = masterCurr, P804 = masterGain, P805 = masterSegCha, P830 = masterSpeedL, P835 = masterP835, P840 = masterP840,
+            // Names the 049 screens (window base, main toolbar, position monitor) use for the keys above: C* and Rating* are the selected device's series/sub series (English), function, version, capacity, voltage and power type; ENCODER_SERIES is the motor classification ("DISC"); the PreSetting r-axis inertias are the rotor inertias.
+            CSeries = DeviceSeriesEng, CSubSeries = DeviceSubSeriesEng, CFunction = SwicthType, CSeriesVersion = DeviceVersion, RatingCapacity = DeviceOutputCapasity, RatingVoltage = DeviceInputV, RatingPowerType = MainPowerType, MotorDetails = MotorClassification, SJno = SJ_No,
+            PRODUCT_TYPE = SwicthType, SUFFIX_NAME = Suffix, ENCODER_SERIES = MotorClassification, NETWORK_FUNCTION = NetworkType, MotorModel = MotorType, PreSettingRInertiaF = RotorInertiaF, PreSettingRInertiaL = RotorInertiaL,
+            // Names the ObdeLor wizard and its charts (048) use: rotor inertia, motor class (compared with "DISC"), the extension parts (series, class, suffix),
+            // the window-setting data version, the command unit index; FBAutoSetting_CopySource and mode_forward (file-name parts) are new.
+            rInertiaF = RotorInertiaF, rInertiaL = RotorInertiaL, SeriesKey = MotorClassificationEng, MachineType = MotorClassificationEng, SelectedMotorClass = DeviceSeries, DEVICE_SERIES = DeviceSeries, DriverVersion = DeviceVersion, IsSpecialMotor = GlobalMotorSpecialFlag, OscOptionKey = Option, PRODUCT_CODE = PartNumber, SERIAL_NO = SERIALNUMBER_FOR_PRINT, MotorSize = Suffix, FileVersion = SpecialDataVersion, CTRL_UNIT = CommandUnit,
+            FBAutoSetting_CopySource = 1000, mode_forward = 1001,
+            // Names the frequency response, real-time gain and auto tuning level screens (041) use for the connected series ("VC2"/"VPS"/"VPH").
+            // Names core041 files use: series key (TypeSeries = function letters as FUNCTION), unit/precision captions the main tool bar publishes (read as CommonUnit/CommonPrecision), the absolute-data check option, the encoder caption.
+            TypeSeries = SwicthType, MODEL_TYPE = DeviceSeriesEng, EncoderSeries = DeviceSeriesEng, DEVELOPMENT_SERIES = DeviceSeriesEng, SerialNo = DeviceSeriesEng, SetUnit = CommonUnit, SetPrecision = CommonPrecision, SetUnitCaption = deviceMode_Index, AbsDataIsValid = AbsDataCheckIsValid, ENCODER_SPECIFICATION = EncoderType,
+            series = DeviceSeries, Series = DeviceSeries, deviceSeriesType = DeviceSeries,
         }
 
         /// <summary>
@@ -259,6 +347,7 @@ namespace ZalroRo.Application.Data
                 P886 = 886,
                 P895 = 895,
                 P896 = 896,
+                NOP = -1,
                 #endregion
             }
 
@@ -467,7 +556,10 @@ namespace ZalroRo.Application.Data
             ObdeLorTopWindow = 37,
             AutoAdjustmentWindow = 38,
             AutoFrequencyResponseMeasurementWindow = 39,
+            // Screens the main tool bar (041 MainToolBarModel.ReleaseSafetyFlag) releases on disconnect; own values so Enum.GetValues lists each once.
+            AbsRangeSetting = 200, AbsPositionSetting = 201, GlobalMeasurement = 202, UnitSelect = 203, OriginDecision = 204, PositionDataMaintenance = 205, SoftPositionLimit = 206, VelocityDataMaintenance = 207, VirtualModeSetting = 208, MechanicalPositionSetting = 209, DevicesFunction = 210, AbsDataSetting = 211,
             Unknown = 40,
+            ServoMonitor = 41,  // the ObdeLor wizard window marks its parameter read
         }
 
         /// <summary>

@@ -21,5 +21,8 @@ namespace ZalroRo.Application.Data
         /// 一括インポート済み
         /// </summary>
         Imported,
+        Import = Importing, ModelImport = ModelImporting, ModelImportWithImport = Imported,
+        // Names the 049 select-device window uses: /IMPORT and /MODEL_IMPORT starts (exit codes 20010/20011), and a finished regular import.
+        RegularImport = Importing, ModelDataImport = ModelImporting, RegularImportInitial = Imported,
     }
 }

@@ -62,6 +62,7 @@ namespace ZalroRo.Application.Data
             public enum ValueStatuses
             {
                 Valid,
+                OK = Valid,
                 OutOfRange,
                 Invalid
             }

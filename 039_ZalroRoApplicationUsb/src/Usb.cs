@@ -128,6 +128,7 @@ namespace ZalroRo.Application.Usb
             /// DCVPHディスク形
             /// </summary>
             MotorDiscVPH = 8,
+            UnKnow = MotorUnKnown, TYPEUNKNOWN = MotorUnKnown, NOT_MOTORLESS = MotorUnKnown,
             /// <summary>
             /// 不明
             /// </summary>
@@ -174,9 +175,12 @@ namespace ZalroRo.Application.Usb
             /// リセットの実行で更新可能
             /// </summary>
             Reset = 1,
+            Reflect = Restart,
             /// <summary>
             /// 異経路変更していても特に、リセット・再起動が必要ではない状態
             /// </summary>
+            // Name WindowBase uses for the status that needs a restart
+            NG = Restart,
             None = 2
         }
 
@@ -401,7 +405,26 @@ namespace ZalroRo.Application.Usb
             W = 8,
 
             M = 9,
+            Norm = DeviceN,
+            // Other names the screens use for the same devices.
+            D = DeviceD, WORD_DEVICE = DeviceD, CommonDev = DeviceD, U16 = DeviceD, SFR = DeviceD, Speed = DeviceD, Status = DeviceD,
+            eeprom = DeviceD, Controller = DeviceD, Data = DeviceD, VALUE_RAM = DeviceD, DataMemory = DeviceD,
+            R = DeviceR, LONG_DEVICE = DeviceR, MotorDev = DeviceR, U32 = DeviceR, Position = DeviceR, RAM = DeviceR, ram = DeviceR,
+            Parameter = DeviceR, Amplifier = DeviceR, Driver = DeviceR, IPD = DeviceR,
+            X = DeviceX, IO = DeviceX, input = DeviceX, RAMDEBUG = DeviceX, UserRegister = DeviceX,
 
+            // Names the ObdeLor wizard uses: parameters and RAM words from 1000 up (P000 = 5000, 1208, 7518) on R, the low words (46, 224, 486, 979) on D.
+            N_SEV = DeviceR, Dratelio = DeviceR, d = DeviceR, D_TYPE = DeviceR, Ram = DeviceR, Remote = DeviceR, PGMR = DeviceR,
+            P_Type = DeviceR, Sweep = DeviceR, PWM_Ram = DeviceR, System = DeviceR, SYSTEM = DeviceR, rom = DeviceR,
+            Common = DeviceD, COMMON = DeviceD, Analog = DeviceD, L_TYPE = DeviceD, L_Type = DeviceD, ObdeLor = DeviceD, m = M,
+            // Names the 041 parameter/program screens use: UDB (parameter words such as P000 = R5000) and ToMotor (R7518) on R; ROM (442/486/978), StatusArea and TableArea words on D.
+            UDB = DeviceR, ToMotor = DeviceR, ROM = DeviceD, StatusArea = DeviceD, TableArea = DeviceD, N = DeviceN, Error = INVALID_DEVICE_NAME,
+            // Names the frequency response, real-time gain and auto tuning level screens (041) use: the FFT status/analysis words (D900-902, D4110) on D; EEPROM gain parameters (428-668), R7518 and the level devices on R.
+            ＶＰ = DeviceD, PRM_R = DeviceD, Eeprom = DeviceR, POSITION = DeviceR, RcpMemory = DeviceR,
+            // Names the 041 free-curve and positioning-test screens use: MW words (900-902, 984) on D, as Usb.cs itself reads D900/901; Rw (command/status 966/968) and Ry (pattern blocks) read and written on SRW ("rw"), Rx (parameter block, read only) on SR ("r").
+            MW = DeviceD, Rw = DeviceSRW, Rx = DeviceSR, Ry = DeviceSRW,
+            // Names core041 files use: FB01/DEVICE_INT (R3012, R7518) and MainControl/DEVICE_EXT/WOR (D978, D0x1D5E, D901/902/2624) as the ROM/MW names above; Dummy/Word/CD/ZR/ERROR are placeholders overwritten by SplitDeviceCode
+            FB01 = DeviceR, DEVICE_INT = DeviceR, DEVICE_EXT = DeviceD, MainControl = DeviceD, WOR = DeviceD, Dummy = INVALID_DEVICE_NAME, Word = INVALID_DEVICE_NAME, CD = INVALID_DEVICE_NAME, ZR = INVALID_DEVICE_NAME, ERROR = INVALID_DEVICE_NAME,
             INVALID_DEVICE_NAME = -1
         }
 
@@ -416,6 +439,8 @@ namespace ZalroRo.Application.Usb
             SeriesVC2 = 20,
             SeriesVPS = 10,
             SeriesVPH = 30,
+            VC2 = SeriesVC2, VPS = SeriesVPS, VPH = SeriesVPH,
+            VCZ = SeriesVPS, VC2600LED = SeriesVC2,
         }
 
         /// <summary>
@@ -581,6 +606,16 @@ namespace ZalroRo.Application.Usb
             AccessForce = 1,
             None = 2,
             Exceptration = 3,
+            AccessModeCheckOff = AccessForce,
+            // Names the ObdeLor wizard uses: the normal reads follow the access mode; the direct/any/development reads do not.
+            Normal = AccessFollow, NORMAL = AccessFollow, Nomal = AccessFollow, ACCESS = AccessFollow, READ = AccessFollow, g = AccessFollow,
+            AccessDevelopment = AccessForce, direct = AccessForce, ACCESS_ANY = AccessForce,
+            WithProtect = AccessFollow, CheckChange = AccessFollow, Check = AccessFollow, Disable = AccessForce, IsTouch = AccessForce, Monitor = AccessForce, UsbOnly = AccessForce, Raw = AccessForce,
+            Off = AccessForce, CHECK_OFF = AccessForce, FlagOff = AccessForce, DoAccessModeCheck = AccessFollow, OnlySaveBind = AccessFollow,
+            MESUREMENT = AccessFollow, ERROR = AccessFollow, CHECK = AccessFollow, DontAccess = AccessForce,
+            // Names core041 files use: ReadAccess/CheckMode2 checked reads, NO_MODE_CHECK/NOCHECK/READ_WRITE_ON unchecked reads
+            ReadAccess = AccessFollow, CheckMode2 = AccessFollow, NO_MODE_CHECK = AccessForce, NOCHECK = AccessForce, READ_WRITE_ON = AccessForce,
+            CheckOff = AccessForce, Disnable = AccessForce, NON_CHECK = AccessForce, No = AccessForce, none = None, Standard = AccessFollow,
         }
 
         /// <summary>
@@ -598,10 +633,25 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             Communication = 1,
 
+            Advanced = Maintenance,
+            Tunning = Maintenance, Remote = Communication,
+            NoUsed = -1, Communicating = Communication,
+
             /// <summary>
             /// メンテナンスDES
             /// </summary>
+            // Names core041 files use for the port modes 0/1/2 (restriction flag, CN5 off / on-fixed / on-resolve, mode switching)
+            Normal = Maintenance, ExceptCommunication = Maintenance, NetworkModeDefault = Maintenance, MaintenanceMode = Maintenance, Busy = Communication, NetworkModePosFixed = Communication, CommunicationMode = Communication, CommunicateMode = Communication, NetworkModePosResolv = MaintenanceDES, NormalMode = MaintenanceDES,
             MaintenanceDES = 2
+        }
+
+        /// <summary>
+        /// シミュレーションモード（N7560：0=通常、1=シミュレーション）
+        /// </summary>
+        public enum SimModes : int
+        {
+            Normal = 0,
+            Sim = 1
         }
 
         public enum ExtensionBordTypes : int
@@ -630,6 +680,10 @@ namespace ZalroRo.Application.Usb
             /// <summary>
             /// S3H標準
             /// </summary>
+            Motion = ExtensionBordM3, MechatrolinkIII_1Axis = ExtensionBordM3,
+            NotConnected = ExtensionBordNoUnit, No = ExtensionBordNoUnit, NONE = ExtensionBordNoUnit,
+            // Names core041 files use: no board, and the next-generation (M3) board that selects the M3 parameter files
+            None = ExtensionBordNoUnit, ExtensionBordTypeNone = ExtensionBordNoUnit, ExtensionBordTypeNext = ExtensionBordM3,
             ExtensionBordS3H = 11
         }
 
@@ -642,12 +696,19 @@ namespace ZalroRo.Application.Usb
             /// 普通
             /// </summary>
             Normal = 0,
+            NotExecude = Normal,
+            invalid = Normal,
 
             /// <summary>
             /// 自己診断
             /// </summary>
             SelfDiagnosis = 1
         }
+
+        /// <summary>
+        /// スイープで見るパラメータのデバイス番号（R、5000 + 2 × パラメータ番号）
+        /// </summary>
+        public enum DeviceNoSWEEP : int { P120 = 5240, P208 = 5416 }
 
         public enum DeviceSizes : int
         {
@@ -668,9 +729,15 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             UsbAccessNG = 1,
 
+            // Names the 041 screens use: the access-error reasons and the different-device reasons.
+            CannotConnect = UsbAccessNG, Other = UsbAccessNG, PARAMETER_ACCESS_ERROR = UsbAccessNG, AbnormalFlameID = UsbAccessNG,
+            LannozaOPT8Or3 = DeviceDifferent, AppTypeError = DeviceDifferent, REVISION_DIFF_ERROR = DeviceDifferent, DevTypeMismatch = DeviceDifferent,
+            ILLEGALCOMMUNICATIONMODEL = UsbAccessNG, NotFindProduct = UsbAccessNG, DIFFSERIESMODEL = DeviceDifferent, DifferentSeries = DeviceDifferent,
             /// <summary>
             /// 接続しているデバイスがことなる
             /// </summary>
+            // Names core041 files use
+            DifferentDevice = DeviceDifferent, IsOpenReasonDifferentDevice = DeviceDifferent, ERROR_12 = DeviceDifferent, IsOpenReasonCorrect = NoReason, IsOpenReasonDriverNG = UsbAccessNG, WRONG_HANDLE = UsbAccessNG,
             DeviceDifferent = 2
         }
         #endregion
@@ -5945,6 +6012,11 @@ namespace ZalroRo.Application.Usb
             return SplitDeviceCode(address, out functionModeDeviceType_, out functionModeDeviceNo_);
         }
 
+        public SimModes GetSimMode()
+        {
+            return (SimModes)ReadLongData(DeviceTypes.DeviceN, 7560, AccessModeCheck.AccessForce);
+        }
+
         public NetworkModes GetFunctionMode()
         {
             //  0x00 = Maintenance mode, 
@@ -6136,6 +6208,26 @@ namespace ZalroRo.Application.Usb
         public void SetRestartFlag()
         {
             WriteWordData(Usb.DeviceTypes.DeviceD, 972, 1);
+        }
+
+        /// <summary>
+        /// ObdeLor画面で書いた設定のうち、再起動で反映するもの（番号ごとのビット）
+        /// </summary>
+        private int obdeLorRestartFlags_;
+
+        public void SetObdeLorRestartFlag(int no)
+        {
+            obdeLorRestartFlags_ |= 1 << no;
+        }
+
+        public bool GetObdeLorRestartFlag(int no)
+        {
+            return (obdeLorRestartFlags_ & (1 << no)) != 0;
+        }
+
+        public void ClearObdeLorRestartFlag()
+        {
+            obdeLorRestartFlags_ = 0;
         }
 
         /// <summary>

@@ -6,33 +6,16 @@ using System.Windows.Media;
 using ZalroRo.Application.Controls;
 using ZalroRo.Application.Usb;
 using ZalroRo.Common.Graph;
-using ZalroRo.Common.Graph.Data;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.Common.Utility;
-using ZalroRo.Common.Windows.Common;
 using ZalroRo.DeviceControlTask;
-using ZalroRo.DeviceControlTask.ATuneCtrl;
-using ZalroRo.DeviceControlTask.ParameterCtrl;
-using ZalroRo.DeviceControlTask.PointRecordCtrl;
-using ZalroRo.DeviceControlTask.SpeedControlTask;
-using ZalroRo.Resource.Application.Strings;
-using ZalroRo.Resource.Application.Strings.Contents;
-using ZalroRo.Resource.Application.Strings.Contents.Keys;
-using ZalroRo.Resource.Application.Strings.Controls.Keys;
 using ZalroRo.Service;
-using ZalroRo.Service.DataConvert;
-using ZalroRo.Service.DeviceDllCtrl;
-using ZalroRo.Service.DeviceOperationConvertTable;
 using ZalroRo.Service.Frequency;
-using ZalroRo.Service.IOData.DataSheets;
-using ZalroRo.Service.MessageData;
-using ZalroRo.Service.PopupMessage;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.UnitSystem;
 
 using ZalroRo.DeviceValue;
 
-using ZalroRo.DeviceControls.DeviceControl;
 
 namespace ZalroRo.Application.Windows
 {

@@ -15,15 +15,12 @@ using System.Printing;
 using ZalroRo.Application.Windows.ViewModel.Frequency;
 using ZalroRo.Application.Xml;
 using ZalroRo.Application.Data;
-using ZalroRo.Application.ResourceText;
 using ZalroRo.Common.Graph;
-using ZalroRo.Common.Graph.Display;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Windows;
 using ZalroRo.Common.Config;
 using ZalroRo.Application.Usb;
-using ZalroRo.Application.ResourceText.Native;
 
 using static ZalroRo.Application.Windows.ResourceUtility;
 using FunctionFlags = ZalroRo.Application.Windows.ResourceUtility.Function;
@@ -111,17 +108,17 @@ namespace ZalroRo.Application.Windows
                     // other value leaves the thickness as it was, and the panel is still redrawn.
                     switch (ds.LineType)
                     {
-                        case FrequencyResponseMeasurementDataSet.LineTypes.Normal:
+                        case FrequencyResponseMeasurementDataSet.LineTypes.LineThin:
                             amplitudePanel[0][0].Attribute.Thickness = 1;
                             phasePanel[0][0].Attribute.Thickness = 1;
                             break;
                             
-                        case FrequencyResponseMeasurementDataSet.LineTypes.Thick:
+                        case FrequencyResponseMeasurementDataSet.LineTypes.LineBold:
                             amplitudePanel[0][0].Attribute.Thickness = 2;
                             phasePanel[0][0].Attribute.Thickness = 2;
                             break;
                             
-                        case FrequencyResponseMeasurementDataSet.LineTypes.VeryThick:
+                        case FrequencyResponseMeasurementDataSet.LineTypes.LineThick:
                             amplitudePanel[0][0].Attribute.Thickness = 3;
                             phasePanel[0][0].Attribute.Thickness = 3;
                             break;
@@ -392,7 +389,7 @@ namespace ZalroRo.Application.Windows
                                      out ampYScale);
                 string sLabel;
                 if (dictionaryUnitFromGraphType(
-                            FrequencyResponseMeasurementDataSet.GraphTypes.Gain,
+                            FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitudePhase,
                             out sLabel))
                 {
                     ampYScale.Label = sLabel;
@@ -405,7 +402,7 @@ namespace ZalroRo.Application.Windows
                                      out phXScale,
                                      out phYScale);
                 if (dictionaryUnitFromGraphType(
-                            FrequencyResponseMeasurementDataSet.GraphTypes.Phase,
+                            FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitude,
                             out sLabel))
                 {
                     phYScale.Label = sLabel;
@@ -480,7 +477,7 @@ namespace ZalroRo.Application.Windows
                 // usb通信により解析周波数を取得する
                 try
                 {
-                    Usb.Usb.SeriesTypes AA51SeriesTypes = usb.SeriesType(Usb.Usb.AccessModeCheck.NoCheck);
+                    Usb.Usb.SeriesTypes AA51SeriesTypes = usb.SeriesType(Usb.Usb.AccessModeCheck.AccessForce);
                     // VPH時はATMIDを取得して解析周波数設定
                     if (series == "VPH" && AA51SeriesTypes == Usb.Usb.SeriesTypes.VPH)
                     {
@@ -495,16 +492,16 @@ namespace ZalroRo.Application.Windows
                             // モータタイプを取得する
                             motorType = usb.MotorType(Usb.Usb.SeriesTypes.VC2);
                             // 解析周波数リード
-                            analysisFreq = usb.ReadWordData(Usb.Usb.DeviceTypes.SystemRAM, 0x100E, Usb.Usb.AccessModeCheck.NoCheck);
+                            analysisFreq = usb.ReadWordData(Usb.Usb.DeviceTypes.DeviceD, 0x100E, Usb.Usb.AccessModeCheck.AccessForce);
 
                             // 解析周波数が未設定の場合のエラーチェック (SSCNET3/Mechatrolink3)
-                            if (analysisFreq == 0 && extensionBoard == Usb.Usb.ExtensionBordTypes.SSCNET3)
+                            if (analysisFreq == 0 && extensionBoard == Usb.Usb.ExtensionBordTypes.ExtensionBordS3)
                             {
                                 MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                                 showInfoFlag = false;
                                 Close();
                             }
-                            else if (analysisFreq == 0 && extensionBoard == Usb.Usb.ExtensionBordTypes.Mechatrolink3)
+                            else if (analysisFreq == 0 && extensionBoard == Usb.Usb.ExtensionBordTypes.ExtensionBordM3)
                             {
                                 MessageBox.Show(MESSAGE_MECHATROLINK3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                                 showInfoFlag = false;
@@ -539,7 +536,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else
                         {
-                            motorType = usb.MotorType(Usb.Usb.SeriesTypes.VP);
+                            motorType = usb.MotorType(Usb.Usb.SeriesTypes.SeriesVPS);
                             analysisFreq = VPH_EEPROM_TO_RAM_OFFSET;
                         }
                     }
@@ -615,11 +612,11 @@ namespace ZalroRo.Application.Windows
 
                     if (niEATAData != null)
                     {
-                        // A failure moves a started sequence to step13; step0 means no sequence
+                        // A failure moves a started sequence to Interrupt; Stopping means no sequence
                         // has started.
-                        if (niEATAData.NiEATstep != ObdeLorData.step.step0)
+                        if (niEATAData.NiEATstep != ObdeLorData.step.Stopping)
                         {
-                            niEATAData.NiEATstep = ObdeLorData.step.step13;
+                            niEATAData.NiEATstep = ObdeLorData.step.Interrupt;
                         }
 
                         // On failure the gain data is rolled back: the initial data for a full
@@ -677,9 +674,9 @@ namespace ZalroRo.Application.Windows
         {
             GlobalVariableSet globalVariableSet = GlobalVariableSet.Instance;
             // 取込み先のﾓｰﾄﾞ
-            String mode = globalVariableSet.GetStringValue(GlobalVariableSet.GlobalKeys.Mode);
+            String mode = globalVariableSet.GetStringValue(GlobalVariableSet.GlobalKeys.ImportMode);
             // 自由ﾃﾞｰﾀ
-            String eddType = globalVariableSet.GetStringValue(GlobalVariableSet.GlobalKeys.EddType);
+            String eddType = globalVariableSet.GetStringValue(GlobalVariableSet.GlobalKeys.Suffix);
             // A non-empty free-data type becomes an "_" suffix on the extension. Empty or null
             // adds nothing.
             if (String.IsNullOrEmpty(eddType) == false)

@@ -10,9 +10,6 @@ using System.Xml;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Usb;
-using ZalroRo.Application.Windows.Controls;
-using ZalroRo.Application.Windows.Menber;
-using ZalroRo.Application.Windows.Merge.Measure;
 using ZalroRo.Application.Windows.ViewModel;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Mvvm;
@@ -22,7 +19,6 @@ using ZalroRo.Common.Xml;
 using ZalroRo.Common.Xml;
 using ZalroRo.DataEditingSoftware.IOData;
 using ZalroRo.DataEditingSoftware.WindowSettings.Frequency.Response;
-using ZalroRo.DataEditingSoftware.WindowSettings.Measure;
 using ZalroRo.DeviceValue;
 using ZalroRo.GraphDataConverter;
 using ZalroRo.GraphDataConverter;
@@ -31,10 +27,6 @@ using ZalroRo.Service.Frequency;
 using ZalroRo.Service.IOData;
 using ZalroRo.Service.Parameter;
 using ZalroRo.Service.UnitSystem;
-using Zalroro.Service.Parameter;
-using ZalroRo.DataEditingSoftware.WindowSettings.Measure.AutoTune;
-using ZalroRo.DataEditingSoftware.WindowSettings.Measure.AutoTune.DetectionCondition;
-using ZalroRo.DataEditingSoftware.WindowSettings.Measure.AutoTune.Restore;
 
 
 namespace ZalroRo.Application.Windows
@@ -798,8 +790,8 @@ namespace ZalroRo.Application.Windows
                     int[] ConfigurationParameter = new int[] { 2000, 200, 1800, REFLECTION_WAIT_TIME };
                     int[] ConfigurationParameterRw = new int[] { 1300, 40, 0, 0, 0, 0 };
 
-                    this.usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.SysCon, 4162, ConfigurationParameter.Length, ConfigurationParameter);
-                    this.usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.SysCon, 4222, ConfigurationParameterRw.Length, ConfigurationParameterRw);
+                    this.usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 4162, ConfigurationParameter.Length, ConfigurationParameter);
+                    this.usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 4222, ConfigurationParameterRw.Length, ConfigurationParameterRw);
                 }
             }
         }

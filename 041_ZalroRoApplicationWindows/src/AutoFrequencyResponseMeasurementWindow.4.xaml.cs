@@ -22,7 +22,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using ZalroRo.DeviceControlTask;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity;
-using ZalroRo.Common.AppLog;
 using System.Windows.Interop;
 using System.Windows.Media.Media3D;
 using ZalroRo.Common.Windows;
@@ -94,17 +93,17 @@ namespace ZalroRo.Application.Windows
             // 線属性の設定
             graphPanel[0][0].Attribute.Color = Colors.Red;
             graphPanel[0][0].Attribute.Thickness = 1d;
-            graphPanel[0][0].Attribute.LineType = GraphAttribute.LineTypes.LineType_1;
+            graphPanel[0][0].Attribute.LineType = GraphAttribute.LineTypes.Solid;
 
             // 値表示の設定(Y軸は値表示を負数コードにて表示させるため)
-            yScale.DirectionType = Scale2.DirectionTypes.Negative;
+            yScale.DirectionType = Scale2.DirectionTypes.DirectionLEFT;
 
             // 表示のリフレッシュ
             graphPanel.LayoutScale();
 
             // カーソルを追加
             // Spot1カーソルの作成
-            Symbol symbol = new Symbol(Symbol.SymbolTypes.Size1) { Attribute = { Color = Colors.Lime } };
+            Symbol symbol = new Symbol(Symbol.SymbolTypes.SymbolCircle) { Attribute = { Color = Colors.Lime } };
             // Cursors are added in the order Spot1, Spot2, Peak, Dip, so their positions in the
             // panel's cursor list follow that order.
             GraphCursor graphCursor = new GraphCursor(symbol, graphPanel[0]);
@@ -115,7 +114,7 @@ namespace ZalroRo.Application.Windows
             graphPanel.AddCursor(graphCursor);
 
             // Peakカーソルの作成
-            Symbol symbol2 = new Symbol(Symbol.SymbolTypes.Size3) { Attribute = { Color = Colors.Orange } };
+            Symbol symbol2 = new Symbol(Symbol.SymbolTypes.SymbolSquare) { Attribute = { Color = Colors.Orange } };
             graphCursor = new GraphCursor(symbol2, graphPanel[0]);
             graphPanel.AddCursor(graphCursor);
             // Dipカーソルの作成
@@ -210,7 +209,7 @@ namespace ZalroRo.Application.Windows
                 // A non-OK status code is reported as invalid spectrum data, and an OK status code
                 // inside the exception is reported as a USB access error. Either way the run
                 // button is reset.
-                if (ex.StatusCode != StatusCode.SCID_OK)
+                if (ex.StatusCode != 0)
                 {
                     System.Windows.MessageBox.Show(
                         ILLEGAL_SPECTRUMDT, 

@@ -8,19 +8,7 @@ using ZalroRo.Common.Windows;
 using ZalroRo.GraphDataConverter;
 using ZalroRo.Resource;
 using ZalroRo.Service;
-using ZalroRo.Service.AmpGain;
-using ZalroRo.Service.AmpGain.Model;
-using ZalroRo.Service.DeviceValue;
-using ZalroRo.Service.IOData.Internal;
-using ZalroRo.Service.MotorDrivingTask;
-using ZalroRo.Service.MotorDrivingTask.Model;
-using ZalroRo.Service.Parameter.Internal;
-using ZalroRo.Service.Status.Internal;
-using ZalroRo.Service.UnitSystem.Internal.UiModel;
 using ZalroRo.SystemCommon;
-using ZalroRo.Application.Windows.AutoRTGA.ViewModels;
-using ZalroRo.Application.Windows.Charts;
-using ZalroRo.Application.Windows.Controls.UserControls;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -69,7 +57,7 @@ namespace ZalroRo.Application.Windows
             sdlg.RestoreDirectory = true;
 
             /* ファイル保存ダイアログを表示 */
-            if (!showFileDialog(sdlg).Equals(DialogResult.OK))
+            if (!showFileDialog(sdlg).Equals(System.Windows.Forms.DialogResult.OK))
             {
                 /* 「保存」ボタンが押されなかったら何もせず帰る */
                 return;
@@ -191,7 +179,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 // 安全ステータスフラグを更新する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, false);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, false);
 
                 // The closing notice depends on the series. VPH shows no message and only calls
                 // the self-diagnosis stop on the device.
@@ -228,7 +216,7 @@ namespace ZalroRo.Application.Windows
 
                 // Restoring the safety status here, after myClose has also set it, keeps the
                 // status released even on paths that return early inside myClose.
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
             }
             catch
             {
@@ -309,7 +297,7 @@ namespace ZalroRo.Application.Windows
                 this.StopMortor();
 
                 // 測定機能の安全ステータスを解除する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                 // The debug log is flushed last so that it includes the shutdown steps above.
                 usb.FlushDebugLog();
             }
@@ -385,11 +373,11 @@ namespace ZalroRo.Application.Windows
         {
             // ZOOM graphs are copied by the amplitude panel itself. OPEN graphs capture the whole
             // panel grid through a timer.
-            if (ds.GraphType.Equals(Data.FrequencyResponseMeasurementDataSet.GraphTypes.ZOOM))
+            if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitude))
             {
                 amplitudePanel.HardCopy();
             }
-            else if (ds.GraphType.Equals(Data.FrequencyResponseMeasurementDataSet.GraphTypes.OPEN))
+            else if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitudePhase))
             {
                 // captureBusy blocks a second capture until the timer tick has finished and
                 // cleared it.
@@ -441,7 +429,7 @@ namespace ZalroRo.Application.Windows
             peakRangeVisOff();
 
             // 安全ステータスフラグを更新する。
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, false);
             // The sender is expected to be a SwitchingButtonUserControl, because btn is used
             // without a null check on every failure path.
             SwitchingButtonUserControl btn = sender as SwitchingButtonUserControl;
@@ -450,7 +438,7 @@ namespace ZalroRo.Application.Windows
             if (!this.AllInputCheck())
             {
                 // 安全ステータスフラグを更新する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                 // 派生クラス用処理　インプットダイアログでのエラーの場合
                 btn.IsRunning = false;
                 return;
@@ -477,7 +465,7 @@ namespace ZalroRo.Application.Windows
 
                 btn.IsRunning = false;
                 // 安全ステータスフラグを更新する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                 return;
             }
 
@@ -490,7 +478,7 @@ namespace ZalroRo.Application.Windows
                     System.Windows.MessageBox.Show(DEVICE_UNSUPPORTED, COMMON_DIALOGTITLE, MessageBoxButton.OK,  System.Windows.MessageBoxImage.Stop);
                     btn.IsRunning = false;
                     // 安全ステータスフラグを更新する。
-                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                     return;
                 }
             }
@@ -521,7 +509,7 @@ namespace ZalroRo.Application.Windows
                             Usb.Usb.ExtensionBordTypes extensionBoards = extensionBoard;
                             if (series == "VC2")
                             {
-                                freq = usb.ReadWordData(Usb.Usb.DeviceTypes.IO, 4110, Usb.Usb.AccessModeCheck.CHECK);
+                                freq = usb.ReadWordData(Usb.Usb.DeviceTypes.DeviceD, 4110, Usb.Usb.AccessModeCheck.CHECK);
                                 extensionBoards = usb.ExtensionBordType();
                             }
 
@@ -530,12 +518,12 @@ namespace ZalroRo.Application.Windows
                             // instead.
                             if (freq == 0)
                             {
-                                if (extensionBoards == Usb.Usb.ExtensionBordTypes.SSCNETIII)
+                                if (extensionBoards == Usb.Usb.ExtensionBordTypes.ExtensionBordS3)
                                 {
                                     System.Windows.MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                                     btn.IsRunning = false;
                                     // 安全ステータスフラグを更新する。
-                                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                                     return;
                                 }
                             }
@@ -554,7 +542,7 @@ namespace ZalroRo.Application.Windows
                                        , MessageBoxButton.OK, MessageBoxImage.Error);
                                     btn.IsRunning = false;
                                     // 安全ステータスフラグを更新する。
-                                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                                     return;
                                 }
                             }
@@ -599,7 +587,7 @@ namespace ZalroRo.Application.Windows
 
                             btn.IsRunning = false;
                             // 安全ステータスフラグを更新する。
-                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                             return;
                         }
                     }
@@ -609,7 +597,7 @@ namespace ZalroRo.Application.Windows
                         if (!this.CheckFunctionRestrictionVPH(usb, WINDOW_TITLE))
                         {
                             // 安全ステータスフラグを更新する。
-                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                             // A VPH function restriction closes the whole window, not just the
                             // start.
                             this.Close();
@@ -620,7 +608,7 @@ namespace ZalroRo.Application.Windows
                         {
                             btn.IsRunning = false;
                             // 安全ステータスフラグを更新する。
-                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                             return;
                         }
                     }
@@ -631,7 +619,7 @@ namespace ZalroRo.Application.Windows
                         System.Windows.MessageBox.Show(COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                         btn.IsRunning = false;
                         // 安全ステータスフラグを更新する。
-                        GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                        GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                         return;
                     }
                 }
@@ -639,7 +627,7 @@ namespace ZalroRo.Application.Windows
                 {
                     btn.IsRunning = false;
                     // 安全ステータスフラグを更新する。
-                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                     return;
                 }
             }
@@ -649,7 +637,7 @@ namespace ZalroRo.Application.Windows
                 // button and safety status are reset.
                 System.Windows.MessageBox.Show(USB_ACCESS_ERR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 // 安全ステータスフラグを更新する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                 btn.IsRunning = false;
                 return;
             }                     
@@ -673,7 +661,7 @@ namespace ZalroRo.Application.Windows
                         System.Windows.MessageBox.Show(USB_ACCESS_ERR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                     // 安全ステータスフラグを更新する。
-                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                     btn.IsRunning = false;
                     return;
@@ -754,7 +742,7 @@ namespace ZalroRo.Application.Windows
                             btn.IsRunning = false;
                             isRun = btn.IsRunning;
                             // 安全ステータスフラグを更新する。
-                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                         }
                     }
                 }
@@ -764,7 +752,7 @@ namespace ZalroRo.Application.Windows
                     btn.IsRunning = false;
                     isRun = btn.IsRunning;
                     // 安全ステータスフラグを更新する。
-                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                     writeLog("キャンセル", true);
                     return;//キャンセルの場合は戻る
@@ -790,10 +778,10 @@ namespace ZalroRo.Application.Windows
                 this.SuppressControlInRunning(true);
 
                 // 安全ステータスフラグを更新する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                 // スコープ要求フラグクリア(BUG#16479対応)
-                usb.WriteWordData(Usb.Usb.DeviceTypes.IO, 901, (int)0);
+                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, (int)0);
             }
         }
 
@@ -808,13 +796,13 @@ namespace ZalroRo.Application.Windows
             this.peakRangeVisOff();
 
             // 安全ステータスフラグを更新する。
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, false);
 
             //派生クラス用処理
             if (!this.AllInputCheck())
             {
                 // 安全ステータスフラグを更新する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                 //派生クラス用処理　インプットダイアログでのエラーの場合
                 return;
@@ -838,7 +826,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 // 安全ステータスフラグを更新する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                 return;
             }
@@ -858,7 +846,7 @@ namespace ZalroRo.Application.Windows
                         if (!this.CheckFunctionRestrictionVPH(usb, WINDOW_TITLE))
                         {
                             // 安全ステータスフラグを更新する。
-                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                             this.Close();
                             return;
@@ -867,7 +855,7 @@ namespace ZalroRo.Application.Windows
                         if (!CheckAnalysisFrequency())
                         {
                             // 安全ステータスフラグを更新する。
-                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                             return;
                         }
@@ -877,7 +865,7 @@ namespace ZalroRo.Application.Windows
                         System.Windows.MessageBox.Show(COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 
                         // 安全ステータスフラグを更新する。
-                        GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                        GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                         return;
                     }
@@ -885,7 +873,7 @@ namespace ZalroRo.Application.Windows
                 else
                 {
                     // 安全ステータスフラグを更新する。
-                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                     return;
                 }
@@ -893,7 +881,7 @@ namespace ZalroRo.Application.Windows
             catch
             {
                 // 安全ステータスフラグを更新する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                 return;
             }
@@ -916,7 +904,7 @@ namespace ZalroRo.Application.Windows
                     }
 
                     // 安全ステータスフラグを更新する。
-                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                     return;
                 }
@@ -955,7 +943,7 @@ namespace ZalroRo.Application.Windows
                                 usb.WriteWordData(MEASUREMENT_CONDITION.measurementGainNo_DeviceType, MEASUREMENT_CONDITION.measurementGainNo_DeviceNo, gainNo);
                                 // Unlike the button path, the manual VPH start also writes 1 to IO
                                 // word 956 before the start command.
-                                usb.WriteWordData(Usb.Usb.DeviceTypes.IO, 956, 1);
+                                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 956, 1);
                                 writeLog("FftResponceStart()\tFftResponceStart", true);
                                 usb.FftResponceStart(Usb.Usb.SeriesTypes.VPH);
                             }
@@ -978,7 +966,7 @@ namespace ZalroRo.Application.Windows
                     {
                         isRun = false;
                         // 安全ステータスフラグを更新する。
-                        GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                        GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
                     }
                 }
             }
@@ -1002,10 +990,10 @@ namespace ZalroRo.Application.Windows
                 this.SuppressControlInRunning(true);
 
                 // 安全ステータスフラグを更新する。
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                 // スコープ要求フラグクリア(BUG#16479対応)
-                usb.WriteWordData(Usb.Usb.DeviceTypes.IO, 901, (int)0);
+                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, (int)0);
             }
         }
 
@@ -1030,7 +1018,7 @@ namespace ZalroRo.Application.Windows
             ds.FreqBase = ampGraphData.DeltaX;
 
             // 安全ステータスフラグを更新する。
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponse, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
             // ウィンドウ終了時に値解放がないことが分かったので、その対応を行う。
             DisposeGraphDataConverter();
@@ -1062,7 +1050,7 @@ namespace ZalroRo.Application.Windows
 
             // The timer only restarts while the mode is neither Completion nor Failure, which ends
             // the adjustment loop.
-            if ((CurrentMode == AdjustmentMode.Completion) ||
+            if ((CurrentMode == AdjustmentMode.Done) ||
                 (CurrentMode == AdjustmentMode.Failure))
             {
                 aTimer.Stop();

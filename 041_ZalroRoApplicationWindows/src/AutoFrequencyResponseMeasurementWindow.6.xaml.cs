@@ -2,27 +2,17 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Zalroro.Service.Status;
 using ZalroRo.Application.Data;
-using ZalroRo.Application.Modules;
-using ZalroRo.Application.RealTimeServo;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Xml;
-using ZalroRo.Application.Xml.Entity.Windows;
-using ZalroRo.Common.Controls.Windows.Controls;
 using ZalroRo.Common.Graph;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Windows;
-using ZalroRo.Common.Xml.ViewModel;
-using ZalroRo.DataEditingSoftware.IOData.Const;
-using ZalroRo.Resource.String;
 using ZalroRo.Service;
 using ZalroRo.Service.Frequency;
 using ZalroRo.Service.Parameter;
 using ZalroRo.Service.UnitSystem;
-using ZalroRo.SystemCommon.Data;
-using ZalroRo.SystemCommon.SubSystem.UpperCommunication;
 using System.Printing;
 using Dp2 = System.Windows.Point;
 using System.Collections.Generic;
@@ -44,6 +34,11 @@ namespace ZalroRo.Application.Windows
         #region private変数
 
         /// <summary>
+        /// FFT応答の自己診断ステータスのデバイス番号（D902、手動の周波数応答測定と同じ）
+        /// </summary>
+        private enum MOTORMAIN_ADDRS { FFT_PROC_STAT = 902 }
+
+        /// <summary>
         /// 受信データ取得
         /// </summary>
         /// <returns>
@@ -63,7 +58,7 @@ namespace ZalroRo.Application.Windows
             while (count != MAX_COUNT)
             {
                 // 自己診断ステータス
-                selfDiagStatus = usb.ReadWordData(Usb.Usb.DeviceTypes.Imp, (int)MOTORMAIN_ADDRS.FFT_PROC_STAT, Usb.Usb.AccessModeCheck.Normal);
+                selfDiagStatus = usb.ReadWordData(Usb.Usb.DeviceTypes.DeviceD, (int)MOTORMAIN_ADDRS.FFT_PROC_STAT, Usb.Usb.AccessModeCheck.Normal);
                 // A self-diagnosis status of 3 or more stops the measurement; this method returns
                 // it as is, and the caller treats any result of 3 or more as a failure.
                 if (selfDiagStatus >= 3)
@@ -128,7 +123,7 @@ namespace ZalroRo.Application.Windows
                     // When all numberOfdata points are in, the self-diagnosis status is read again
                     // and returned as the result, so the caller sees the device's end state rather
                     // than the FFT bits.
-                    ret = usb.ReadWordData(Usb.Usb.DeviceTypes.Imp, (int)MOTORMAIN_ADDRS.FFT_PROC_STAT, Usb.Usb.AccessModeCheck.Normal);
+                    ret = usb.ReadWordData(Usb.Usb.DeviceTypes.DeviceD, (int)MOTORMAIN_ADDRS.FFT_PROC_STAT, Usb.Usb.AccessModeCheck.Normal);
                     return ret;
                 }
             }
@@ -275,7 +270,7 @@ namespace ZalroRo.Application.Windows
                 // FFT応答開始
                 try
                 {
-                    usb.FftResponceStart(Usb.Usb.SeriesTypes.M30);
+                    usb.FftResponceStart(Usb.Usb.SeriesTypes.VPH);
                 }
                 catch (UsbException)
                 {
@@ -341,7 +336,7 @@ namespace ZalroRo.Application.Windows
                 // Both the analysis frequency and the motor type must match for this to return
                 // true.
                 if (analysisFreq == usb.ReciveAnalysisFrequency() &&
-                    motorType == usb.MotorType(Usb.Usb.SeriesTypes.M30))
+                    motorType == usb.MotorType(Usb.Usb.SeriesTypes.VPH))
                 {
                     bRet = true;
                 }
@@ -424,7 +419,7 @@ namespace ZalroRo.Application.Windows
         private void drawGraph()
         {
             drawAmpGraph();
-            if (ds.GraphType == FrequencyResponseMeasurementDataSet.GraphTypes.Ampl_Ph)
+            if (ds.GraphType == FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitudePhase)
             {
                 drawPhGraph();
             }
@@ -496,7 +491,7 @@ namespace ZalroRo.Application.Windows
         private void RedrawGraphPanel()
         {
             amplitudePanel.Draw();
-            if (ds.GraphType == FrequencyResponseMeasurementDataSet.GraphTypes.Ampl_Ph)
+            if (ds.GraphType == FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitudePhase)
             {
                 phasePanel.Draw();
             }
@@ -1266,19 +1261,19 @@ namespace ZalroRo.Application.Windows
             // at least 1; 0.025 × 100 gives 3.
             if (tempVal <= 0.01)
             {
-                result = (int)(tempVal * gmFil[0]).ToRoundUp(0);
+                result = (int)UnitUtility.ToRoundUp(tempVal * gmFil[0], 0);
             }
             else if (tempVal <= 0.1)
             {
-                result = (int)(tempVal * gmFil[1]).ToRoundUp(0);
+                result = (int)UnitUtility.ToRoundUp(tempVal * gmFil[1], 0);
             }
             else if (tempVal <= 1)
             {
-                result = (int)(tempVal * gmFil[2]).ToRoundUp(0);
+                result = (int)UnitUtility.ToRoundUp(tempVal * gmFil[2], 0);
             }
             else
             {
-                result = (int)(tempVal * gmFil[3]).ToRoundUp(0);
+                result = (int)UnitUtility.ToRoundUp(tempVal * gmFil[3], 0);
             }
 
             if (result < 1)

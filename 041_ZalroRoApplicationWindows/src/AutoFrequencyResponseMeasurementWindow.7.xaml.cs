@@ -426,7 +426,7 @@ namespace ZalroRo.Application.Windows
                 index = 0;
                 data.SelectedIndex = 0;
             }
-            ds.SetLineType(lineTypeDictionary[index]);
+            ds.SetLineType((FrequencyResponseMeasurementDataSet.LineTypes)lineTypeDictionary[index]);
         }
 
         /// <summary>
@@ -443,17 +443,17 @@ namespace ZalroRo.Application.Windows
                 index = 0;
                 data.SelectedIndex = 0;
             }
-            ds.SetGraphType(graphTypeDictionary[index]);
+            ds.SetGraphType((FrequencyResponseMeasurementDataSet.GraphTypes)graphTypeDictionary[index]);
             syncCursorDisplay();
             // The phase panel is hidden only for the amplitude-only type. Other graph types leave
             // the panel visibility unchanged.
-            if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.AmpOnly))
+            if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitude))
             {
                 phaseDockPanel.Visibility = Visibility.Collapsed;
                 phaseSelectionComboBox.IsEnabled = false;
                 resetAmpGraphScale();
             }
-            else if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.AmpAndPh))
+            else if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitudePhase))
             {
                 phaseDockPanel.Visibility = Visibility.Visible;
                 phaseSelectionComboBox.IsEnabled = true;
@@ -523,7 +523,7 @@ namespace ZalroRo.Application.Windows
             }
             catch (ZalroRo.Application.Usb.UsbException ex)
             {
-                ZalroRo.Common.Utility.Logger.ErrorException(LOG_EVENT_ID, ex);
+                Logger.ErrorException(LOG_EVENT_ID, ex);
             }
         }
 
@@ -983,7 +983,7 @@ namespace ZalroRo.Application.Windows
             }
             catch (Exception ex)
             {
-                Common.Utility.Logger.ErrorException(LOG_EVENT_ID, ex);
+                Logger.ErrorException(LOG_EVENT_ID, ex);
                 throw;
             }
 
@@ -1079,7 +1079,7 @@ namespace ZalroRo.Application.Windows
                 } // using
             }
             catch (Exception e) {
-                Common.Utility.Logger.ErrorException(LOG_EVENT_ID, e);
+                Logger.ErrorException(LOG_EVENT_ID, e);
                 string strError = Application.Xml.LanguageXmlSettings.getValue("commonCanNotWriteFileErrorMessage");
                 ShowErrorMessage(strError);
             } // try-catch

@@ -387,7 +387,7 @@ namespace ZalroRo.Application.Windows
                 int adrNum;
                 Usb.SplitDeviceCode(specialInertiaValue, out device, out adrNum);
 
-                double inertia = usb.ReadLongData(device, adrNum, Usb.AccessModeCheck.Read) * 1e-05;
+                double inertia = usb.ReadLongData(device, adrNum, Usb.AccessModeCheck.AccessFollow) * 1e-05;
                 return inertia.ToString("F5");
             }
             catch (Exception)
@@ -477,9 +477,9 @@ namespace ZalroRo.Application.Windows
 
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.InitialDirectory = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            openFileDialog.DefaultExt = AutoFrequencyResponseMeasurementWindow.FILE_EXTENTION;
+            openFileDialog.DefaultExt = this.FILE_EXTENTION;
 
-            openFileDialog.Filter = AutoFrequencyResponseMeasurementWindow.FILE_FILTER + "|" + ALL_FILE_FILTER;
+            openFileDialog.Filter = this.FILE_FILTER + "|" + ALL_FILE_FILTER;
             openFileDialog.RestoreDirectory = true;
 
             if (this.showFileDialog(openFileDialog).Equals(System.Windows.Forms.DialogResult.OK))
@@ -631,16 +631,16 @@ namespace ZalroRo.Application.Windows
                     lineType = FrequencyResponseMeasurementDataSet.LineTypes.Thin;
                     retVal = true;
                 }
-                else if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.Bold.ToString()
+                else if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.LineBold.ToString()
                     || srcString == "Bold line")
                 {
-                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.Bold;
+                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.LineBold;
                     retVal = true;
                 }
-                else if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.ThickYarn.ToString()
+                else if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.LineThick.ToString()
                     || srcString == "Thick yarn line")
                 {
-                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.ThickYarn;
+                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.LineThick;
                     retVal = true;
                 }
 
@@ -1244,7 +1244,7 @@ namespace ZalroRo.Application.Windows
         private void ReadSettingFile()
         {
             Global global = Global.Instance;
-            object func = global.GetValue(GlVarsKeys.Function);
+            object func = global.GetValue(GlVarsKeys.DeviceFunction);
             object model = global.GetValue(GlVarsKeys.ModelType);
 
             XmlDocument xmlDoc = XmlDocuments.GetXmlDocument(this.rtgFileName);

@@ -503,7 +503,7 @@ namespace ZalroRo.Application.Windows
                 translatedValue = LanguageXmlSettings.getTranslatedValue(parameterNode.Attributes[XML_ATTRIBUTE_CANDIDATE]);
                 // Split assumes the candidate attribute yields a non-null string, and an empty
                 // value gives a single empty candidate.
-                ICollection<string> canList = new List<string>(translatedValue.Split('|'));
+                List<string> canList = new List<string>(translatedValue.Split('|'));
                 item.Candidate = canList;
                 translatedValue = LanguageXmlSettings.getTranslatedValue(parameterNode.Attributes[XML_ATTRIBUTE_CANDIDATE_VALUE]);
                 item.CandidateValue = translatedValue;
@@ -608,7 +608,7 @@ namespace ZalroRo.Application.Windows
 
                 new AutoTuningLevelSettingFile().Load(rtgFileName, out atlList_);
             }
-            catch (ZalroRoException ex)
+            catch (ZalroRo.Common.Utility.ZalroRoException ex)
             {
                 MessageBox.Show(LanguageXmlSettings.getValue(ex.MessageKey), MESSAGE_TITLE,
                                 MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -791,7 +791,7 @@ namespace ZalroRo.Application.Windows
             {
                 if (!model_.ExecuteFBFilter(dataSet_.FBFiliterSettingItem, fbFilterSetting))
                 {
-                    MessageBox.Show(LanguageXmlSettings.getValue(ZalroRo.Application.Data.Const.LanguageKeys.realTimeServoFBFilterTimeoutErrorMessage), MESSAGE_TITLE,
+                    MessageBox.Show(LanguageXmlSettings.getValue("realTimeServoFBFilterTimeoutErrorMessage"), MESSAGE_TITLE,
                                 MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
 
@@ -1064,7 +1064,7 @@ namespace ZalroRo.Application.Windows
         {
             try
             {
-                int value = usb.ReadLongData(atlvItem.deviceTypeLevel, atlvItem.deviceNoLevel, Usb.Usb.AccessModeCheck.FORCESTOP);
+                int value = usb.ReadLongData(atlvItem.deviceTypeLevel, atlvItem.deviceNoLevel, Usb.Usb.AccessModeCheck.AccessForce);
                 
                 int gainIndex = ds.GainNo;
                 dataSet_.ItemData[gainIndex].ATLvList[0].DeviceValue = value;
@@ -1094,7 +1094,7 @@ namespace ZalroRo.Application.Windows
             try
             {
                 // ゲインの倍率が一倍であれば、
-                if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.one)
+                if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.Single)
                 {
                     //(-1)書き込み
                     usb.WriteLongData(atlList_[gainIndex].deviceTypeSetting, atlList_[gainIndex].deviceNoSetting, atlList_[gainIndex].downValue);
@@ -1133,7 +1133,7 @@ namespace ZalroRo.Application.Windows
             try
             {
                 // ゲインの倍率が一倍であれば、
-                if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.one)
+                if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.Single)
                 {
                     //(+1)書き込み
                     usb.WriteLongData(atlList_[gainIndex].deviceTypeSetting, atlList_[gainIndex].deviceNoSetting, atlList_[gainIndex].upValue);
@@ -1277,11 +1277,11 @@ namespace ZalroRo.Application.Windows
             {
                 // Alarms take priority over warnings. If both counts are 0 the string stays empty
                 // and the method still returns true.
-                almWngStatus = LanguageXmlSettings.getValue(ZalroRo.Application.Data.Const.LanguageKeys.WizardStatus09) + string.Format(ALARM_TOOLTIP, almCode, almMonitor);
+                almWngStatus = LanguageXmlSettings.getValue("WizardStatus09") + string.Format(ALARM_TOOLTIP, almCode, almMonitor);
             }
             else if (wngCount != 0)
             {
-                almWngStatus = LanguageXmlSettings.getValue(ZalroRo.Application.Data.Const.LanguageKeys.WizardStatus22) + string.Format(WARNING_TOOLTIP, wngCode, wngMonitor);
+                almWngStatus = LanguageXmlSettings.getValue("WizardStatus22") + string.Format(WARNING_TOOLTIP, wngCode, wngMonitor);
             }
 
             return true;

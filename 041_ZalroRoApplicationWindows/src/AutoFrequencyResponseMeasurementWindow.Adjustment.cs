@@ -47,7 +47,7 @@ namespace ZalroRo.Application.Windows
 
             ObdeLorData dt = ObdeLorData.Instance;
             // NiEATの調整が中止された。
-            if (dt != null && dt.NiEATstep == ObdeLorData.step.ObdeLorAbortReq)
+            if (dt != null && dt.NiEATstep == ObdeLorData.step.Interrupt)
             {
                 FftResponceStop();
                 // If errMsgFlag is already set, the earlier and more specific error message is
@@ -141,9 +141,9 @@ namespace ZalroRo.Application.Windows
                         break;
                     }
                     // フランジ付き
-                    string inertiaFlange = global.GetValue(GlobalVariableSet.GlobalKeys.ScaleModelInertiaFlangeKgm2) as string;
+                    string inertiaFlange = global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaF) as string;
                     // フランジ無し
-                    string inertiaNoFlange = global.GetValue(GlobalVariableSet.GlobalKeys.ScaleModelInertiaNoFlangeKgm2) as string;
+                    string inertiaNoFlange = global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaL) as string;
 
                     string rotorInertia = GetInertiaValue(inertiaFlange, inertiaNoFlange);
 
@@ -353,7 +353,7 @@ namespace ZalroRo.Application.Windows
 
                                 // 応答の有無にかかわらず
                                 // カスタマイズから呼び出された場合
-                                if (dt.NiEATstep == ObdeLorData.step.FilterAndTrq)
+                                if (dt.onlyFilter)
                                 {
                                     break;
                                 }
@@ -368,7 +368,7 @@ namespace ZalroRo.Application.Windows
                             // time, so AdjustmentFilter writes to the first free slot.
                             nonNotchNum = GetFreeNotchFilterCount(out this.nextNotchNo);
                             int maxNonNotchNum = 2;
-                            if (dt.NiEATstep == ObdeLorData.step.FilterAndTrq)
+                            if (dt.onlyFilter)
                             {
                                 // In the filter-only step, the comparison is against the free
                                 // count taken at startup. Once a single notch has been added, the
@@ -436,7 +436,7 @@ namespace ZalroRo.Application.Windows
 
                                 this.CurrentMode = AdjustmentMode.AdjustmentFilter;
                                 // ノッチフィルタのみの設定でなければ、ここで終了する
-                                if (dt.NiEATstep != ObdeLorData.step.FilterAndTrq)
+                                if (!dt.onlyFilter)
                                 {
                                     // When not in the filter-only step, the run goes to Done here
                                     // without applying the notch. AdjustmentFilter is only reached
@@ -657,25 +657,25 @@ namespace ZalroRo.Application.Windows
                     if (dt != null) 
                     {
                         dt.StatusTextBlock = LanguageXmlSettings.getValue("WizardStatus03");//調整完了
-                        if (dt.NiEATstep == ObdeLorData.step.FreqRes) 
+                        if (dt.NiEATstep == ObdeLorData.step.Receptance) 
                         {
-                            // Both the FreqRes step and the filter-only step move on to
-                            // FreqMainpas. The filter-only step also clears onlyFilter and closes
+                            // Both the Receptance step and the filter-only step move on to
+                            // FrequencyResponseFinish. The filter-only step also clears onlyFilter and closes
                             // this window.
-                            dt.NiEATstep = ObdeLorData.step.FreqMainpas; 
+                            dt.NiEATstep = ObdeLorData.step.FrequencyResponseFinish; 
                         }
                         // ノッチフィルタのみの設定ならば終了する
-                        if (dt.NiEATstep == ObdeLorData.step.FilterAndTrq)
+                        if (dt.onlyFilter)
                         {
-                            dt.NiEATstep = ObdeLorData.step.FreqMainpas;
+                            dt.NiEATstep = ObdeLorData.step.FrequencyResponseFinish;
                             dt.onlyFilter = false;
                             this.Close();
                         }
                         //外乱抑制ＯＮＯＦＦ-計測結果調整後の共振抑制OK
  
-                        if (dt.NiEATstep == ObdeLorData.step.AllEstimate)
+                        if (dt.NiEATstep == ObdeLorData.step.OpenLoopRec)
                         {
-                            dt.NiEATstep = ObdeLorData.step.DisturbInhibitCheckResponse;
+                            dt.NiEATstep = ObdeLorData.step.FrequencyResponseFinish;
                         }
 
                     }
@@ -697,10 +697,10 @@ namespace ZalroRo.Application.Windows
                     {
                         // Outside the main ObdeLor run, a failure here requests an abort of the
                         // whole sequence.
-                        if (dt.NiEATstep != ObdeLorData.step.ObdeLorRunningMain)
+                        if (dt.NiEATstep != ObdeLorData.step.ObdeLor)
                         {
                             //オートチューニングが失敗
-                            dt.NiEATstep = ObdeLorData.step.ObdeLorAbortReq;
+                            dt.NiEATstep = ObdeLorData.step.Interrupt;
                         }
                     }
                     break;
@@ -801,7 +801,7 @@ namespace ZalroRo.Application.Windows
             int filterData = filterFreq * 10 + (int)trqCmdOrder;
             try
             {
-                usb.WriteLongData(Usb.Usb.DeviceTypes.ＶＰＨ, trqCmdFilterUsbNo, filterData);
+                usb.WriteLongData(Usb.Usb.DeviceTypes.DeviceR, trqCmdFilterUsbNo, filterData);
             }
             catch (UsbException)
             {
@@ -1022,7 +1022,7 @@ namespace ZalroRo.Application.Windows
         /// <returns>成功した場合はtrue</returns>
         bool WriteRAMtoROM(string devAddress)
         {
-            Usb.Usb.DeviceTypes deviceType = Usb.Usb.DeviceTypes.ＶＰＨ;
+            Usb.Usb.DeviceTypes deviceType = Usb.Usb.DeviceTypes.DeviceR;
             int usbNo = 0;
             int paramData = 0;
 

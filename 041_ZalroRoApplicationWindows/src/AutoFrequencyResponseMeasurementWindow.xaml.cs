@@ -500,7 +500,7 @@ namespace ZalroRo.Application.Windows
             {
                 // Only one measuring window may exist. If another is found, that window is
                 // restored and activated, and this one closes without showing its info dialog.
-                WindowBase win = WindowBase.GetWindowByType(typeof(AutoFrequencyResponseMeasurementWindow), this);
+                WindowBase win = GetWindowByType(typeof(AutoFrequencyResponseMeasurementWindow), this);
 
                 if (win != null)
                 {
@@ -531,7 +531,7 @@ namespace ZalroRo.Application.Windows
                     else
                     {
                         //取り込み状態チェック
-                        if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurement))
+                        if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
                         {
                             MessageBox.Show(this.BULKDATA_SENDRECEIVE, this.COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
                             // Close() inside the constructor is followed by return, so
@@ -600,7 +600,7 @@ namespace ZalroRo.Application.Windows
             // Resolved after SETTING_FILE is final, because getSettingsFile may depend on it.
             this.rtgFileName = this.getSettingsFile();
 
-            dataFileSuffix = global.GetValue(GlobalVariableSet.GlobalKeys.FILEEXTENSION) as string;
+            dataFileSuffix = global.GetValue(GlobalVariableSet.GlobalKeys.Suffix) as string;
             // A non-empty extension gets a leading underscore, so "X" becomes "_X". An empty one
             // adds nothing to file names.
             if (dataFileSuffix.Length > 0)

@@ -230,7 +230,7 @@ namespace ZalroRo.Application.Windows
             this.statusProvider_ = statusProvider;
             this.usb = null;
 
-            WindowBase ownerWindow = WindowBase.GetWindowByType(typeof(AutoRealTimeGainAdjustmentWindow), this);
+            WindowBase ownerWindow = GetWindowByType(typeof(AutoRealTimeGainAdjustmentWindow), this);
 
             // Only one instance of this window may exist. An existing one is restored and focused,
             // and this new instance closes itself before InitializeComponent runs.
@@ -257,7 +257,7 @@ namespace ZalroRo.Application.Windows
                 else
                 {
                     //インテリジェント追従 終了までは、実行ブロック
-                    if (GetSafetyStatus(WindowType.AutoRealTimeGainAdjustment) == false)
+                    if (GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv) == false)
                     {
                         System.Windows.MessageBox.Show(BULKDATA_SENDRECEIVE, MESSAGE_TITLE,
                             System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -440,7 +440,7 @@ namespace ZalroRo.Application.Windows
             {
                 string message = MESSAGE_CONNECT_ERROR;
 
-                if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DiffSeries)
+                if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DeviceDifferent)
                 {
                     message = COMMON_DIFF_SERIES_ERROR;
                 }
@@ -1800,7 +1800,7 @@ namespace ZalroRo.Application.Windows
         private int GetRate()
         {
             // This defaults to single-step when the data set does not exist yet.
-            int rate = (int)RealTimeGainAdjustmentDataSet.GainRates.single;
+            int rate = (int)RealTimeGainAdjustmentDataSet.GainRates.Single;
 
             if (this.dataSet_ != null)
             {
@@ -2490,7 +2490,7 @@ namespace ZalroRo.Application.Windows
             // This is set first, so spin box handlers triggered during the close skip FB filter
             // recalculation.
             this.isClosing_ = true;
-            SetSafetyStatus(WindowType.RealTimeServoAdjustment, false);
+            SetSafetyStatus(GlobalVariableSet.WindowType.AutoRealTimeGainAdjustmentWindow, false);
 
             if (false == this.ForcedQuit())
             {
@@ -2553,7 +2553,7 @@ namespace ZalroRo.Application.Windows
                 e.Cancel = false;
             }
 
-            SetSafetyStatus(WindowType.RealTimeServoAdjustment, true);
+            SetSafetyStatus(GlobalVariableSet.WindowType.AutoRealTimeGainAdjustmentWindow, true);
             // If the close was cancelled, the window is treated as open again.
             this.isClosing_ = !e.Cancel;
         }
@@ -2839,7 +2839,7 @@ namespace ZalroRo.Application.Windows
 		{
             var global = GlobalVariableSet.Instance;
             var seriesType = global.GetValue(GlobalKeys.DeviceSeries);
-            var deviceClassification = global.GetValue(GlobalKeys.DeviceClassification);
+            var deviceClassification = global.GetValue(GlobalKeys.MotorClassification);
 
             XmlDocument doc = XmlDocuments.GetXmlDocument(this.FileName);
 
@@ -2952,7 +2952,7 @@ namespace ZalroRo.Application.Windows
 
             GlobalVariableSet globalVals = GlobalVariableSet.Instance;
             var seriesType = globalVals.GetValue(GlobalKeys.DeviceSeries) as string;
-            var deviceClassification = globalVals.GetValue(GlobalKeys.DeviceClassification) as string;
+            var deviceClassification = globalVals.GetValue(GlobalKeys.MotorClassification) as string;
 
             item = this.GetParameterItem(item, seriesType, deviceClassification, item.ParameterNo, item.StartPos);
             return item;
@@ -3121,7 +3121,7 @@ namespace ZalroRo.Application.Windows
                 new Data.Files.AutoTuningLevelSettingFile().Load(this.FileName, out this.atlList_);
             }
             // 設定ファイル読込みエラーの場合
-            catch (ZalroRoException e)
+            catch (ZalroRo.Common.Utility.ZalroRoException e)
             {
                 System.Windows.MessageBox.Show(LanguageXmlSettings.getValue(e.MessageKey), MESSAGE_TITLE,
                     System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
@@ -3685,7 +3685,7 @@ namespace ZalroRo.Application.Windows
                 levelData[gainIndex] = value;
             }
 
-			if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.single) 
+			if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.Single) 
 			{
 				usb.WriteLongData(this.atlList_[gainIndex].deviceTypeSetting, this.atlList_[gainIndex].deviceNoSetting, this.atlList_[gainIndex].downValue);
 			}
@@ -3710,7 +3710,7 @@ namespace ZalroRo.Application.Windows
                 levelData[gainIndex] = value;
             }
 
-			if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.single) 
+			if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.Single) 
 			{
 				usb.WriteLongData(this.atlList_[gainIndex].deviceTypeSetting, this.atlList_[gainIndex].deviceNoSetting, this.atlList_[gainIndex].upValue);
 			}

@@ -142,7 +142,7 @@ namespace ZalroRo.Application.Windows {
             #endregion
 
             #region 他ファイル安全書き込み確認
-            if(!(GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendReceive))) {
+            if(!(GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))) {
                 MessageBox.Show(BULKDATA_SENDRECEIVE, SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
                 this.Close();
                 return;
@@ -166,7 +166,7 @@ namespace ZalroRo.Application.Windows {
 
             // Turns a version string such as "Ver 1.23" into 123 by lowercasing, then removing
             // "ver " and the dots. A string in any other shape makes int.Parse throw.
-            int swVer = int.Parse((global.GetValue(GlobalVariableSet.GlobalKeys.softwareVersionNumber) as string).ToLower().Replace("ver ", "").Replace(".", ""));
+            int swVer = int.Parse((global.GetValue(GlobalVariableSet.GlobalKeys.DeviceVersion) as string).ToLower().Replace("ver ", "").Replace(".", ""));
             // ソフトウェアのバージョンチェック
             if(series == VC2_STR) {
                 // For VC2 the file's version is replaced by the one read from the device, but only
@@ -178,7 +178,7 @@ namespace ZalroRo.Application.Windows {
                         if(usb.SeriesType(Usb.AccessModeCheck.DontAccess) == Usb.SeriesTypes.VC2600LED) {
                             // DontAccess is passed here, while the later checks in the up and down
                             // handlers read the same register without it.
-                            swVer = usb.ReadLongData(Usb.DeviceTypes.System, 9032, Usb.AccessModeCheck.DontAccess);
+                            swVer = usb.ReadLongData(Usb.DeviceTypes.DeviceD, 9032, Usb.AccessModeCheck.DontAccess);
                             initUsbStatus = true;
                         } else {
                             initUsbStatus = false;
@@ -434,7 +434,7 @@ namespace ZalroRo.Application.Windows {
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e) {
             try {
                 // Any exception in this method is swallowed by the empty catch at the end.
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoTuningLevel, false);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoTuningLevelSettingWindow, false);
                 if(this.refreshTimer != null) {
                     this.refreshTimer.Stop();
                 }
@@ -505,7 +505,7 @@ namespace ZalroRo.Application.Windows {
                 // base.OnClosing is called with e, so a cancel set in code that runs before it
                 // still applies.
                 base.OnClosing(e);
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoTuningLevel, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoTuningLevelSettingWindow, true);
             } catch {
             }
         }
@@ -870,7 +870,7 @@ namespace ZalroRo.Application.Windows {
                     // ＵＳＢ接続している状態で VC2600LED以降の場合はバージョンチェック
                     try {
                         if(usb.SeriesType(Usb.AccessModeCheck.DontAccess) == Usb.SeriesTypes.VC2600LED) {
-                            swVer = usb.ReadLongData(Usb.DeviceTypes.System, 9032);
+                            swVer = usb.ReadLongData(Usb.DeviceTypes.DeviceD, 9032);
                         }
                     } catch(Exception) {
                     }
@@ -943,7 +943,7 @@ namespace ZalroRo.Application.Windows {
                     // ＵＳＢ接続している状態で VC2600LED以降の場合はバージョンチェック
                     try {
                         if(usb.SeriesType(Usb.AccessModeCheck.DontAccess) == Usb.SeriesTypes.VC2600LED) {
-                            swVer = usb.ReadLongData(Usb.DeviceTypes.System, 9032);
+                            swVer = usb.ReadLongData(Usb.DeviceTypes.DeviceD, 9032);
                         }
                     } catch(Exception) {
                     }

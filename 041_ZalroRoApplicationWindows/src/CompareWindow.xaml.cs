@@ -3565,7 +3565,7 @@ namespace ZalroRo.Application.Windows
                 //重複分を除く
                 if (deviceAddress.Address != beforeDevAddress)
                 {
-                    MemoryRange memoryRange = new MemoryRange(deviceAddress, DeviceValueTypes.SignedInt);
+                    MemoryRange memoryRange = new MemoryRange(deviceAddress, DeviceValueTypes.Long);
                     rangeList.Add(memoryRange);
                     beforeDevAddress = deviceAddress.Address;
                     ++totalReceivedParameterNum;
@@ -4032,13 +4032,13 @@ namespace ZalroRo.Application.Windows
         {
             // Safety status false marks a device comparison in progress, and
             // ReleaseCommunicationState sets it back.
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.DeviceComparison, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.CompareWindow, false);
             CommunicationToDeviceOn();
         }
 
         private void ReleaseCommunicationState()
         {
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.DeviceComparison, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.CompareWindow, true);
             CommunicationToDeviceOff();
         }
 

@@ -160,18 +160,6 @@ namespace ZalroRo.Application.Windows
         #endregion
 
         #region "ResourceActionの関数定义"
-         /// <summary>
-        /// 実行可能な言語条件
-        ///		(このクラスに用意された言語ファイルを使用して'全てのView'を実行する)
-        /// </summary>
-        protected override System.Uri LanguageFile
-        {
-            get
-            {
-                return ResourceUtility.LanguageFile;
-            }
-        }
-
         /// <summary>
         /// Gets Visibilities File Uri.
         /// </summary>
@@ -1078,6 +1066,36 @@ namespace ZalroRo.Application.Windows
             }
 
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// 編集開始の処理中か（編集開始で起きるスクロールで編集を中断させないため）
+        /// </summary>
+        private bool IsBeginningEdit { get; set; }
+
+        /// <summary>
+        /// 編集開始の処理中にする。編集開始で起きる処理が済んだ後（Background優先度）に解除する。
+        /// </summary>
+        private void DataGridBeginningEdit()
+        {
+            this.IsBeginningEdit = true;
+            this.Dispatcher.BeginInvoke((Action)(() => this.IsBeginningEdit = false), System.Windows.Threading.DispatcherPriority.Background);
+        }
+
+        /// <summary>
+        /// 垂直か水平に表示位置が移動したか
+        /// </summary>
+        private bool IsScrolledVerticalOrHorizontal(ScrollChangedEventArgs e)
+        {
+            return e.VerticalChange != 0 || e.HorizontalChange != 0;
+        }
+
+        /// <summary>
+        /// スクロールしたのがDataGrid自体か（セル内のコントロールではないか）
+        /// </summary>
+        private bool IsTypeOfDataGrid(ScrollChangedEventArgs e)
+        {
+            return e.Source is DataGrid;
         }
 
         /// <summary>

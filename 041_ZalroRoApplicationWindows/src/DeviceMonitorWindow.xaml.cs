@@ -14,7 +14,7 @@ using ZalroRo.Common.Config;
 using ZalroRo.DeviceValue;
 using ZalroRo.Application.Xml;
 using ZalroRo.Service.Frequency;
-using ResourceUtility = ZalroRo.Resource.ResourceUtility;
+using ResourceUtility = ZalroRo.Application.Windows.ResourceUtility;
 using static ZalroRo.Application.Data.GlobalVariableSet;
 using static ZalroRo.Application.Usb.Usb;
 using static ZalroRo.Application.Xml.LanguageXmlSettings;
@@ -139,7 +139,7 @@ namespace ZalroRo.Application.Windows
                 Close();
                 return;
             }
-            else if (!GlobalVariableSet.GetSafetyStatus(WindowType.BulkDataSendReceive))
+            else if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
             {
                 System.Windows.MessageBox.Show(BULKDATA_SENDRECEIVE, DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
                 Close();
@@ -1028,7 +1028,7 @@ namespace ZalroRo.Application.Windows
             int error_level = CORRECT;
 
             // XMLドキュメントの読み込み
-            XmlDocuments xmlDocuments = XmlDocuments.GetXmlDocument(SETTING_FILE);
+            System.Xml.XmlDocument xmlDocuments = XmlDocuments.GetXmlDocument(SETTING_FILE);
             var deviceNodes = xmlDocuments.GetElementsByTagName("devices");
 
             foreach (System.Xml.XmlNode deviceNode in deviceNodes)

@@ -1576,24 +1576,24 @@ namespace ZalroRo.Application.Windows
             // If no marker radio is set, MarkerPosition is left unchanged.
             if (MiddleMarkerPositionIsCheck)
             {
-                DataSet.MarkerPosition = MarkerPositions.MIDDLE;
+                DataSet.MarkerPosition = MarkerPositions.Middle;
             }
             else if (StartMarkerPositionIsCheck)
             {
-                DataSet.MarkerPosition = MarkerPositions.START;
+                DataSet.MarkerPosition = MarkerPositions.Start;
             }
             else if (EndMarkerPositionIsCheck)
             {
-                DataSet.MarkerPosition = MarkerPositions.END;
+                DataSet.MarkerPosition = MarkerPositions.End;
             }
 
             if (EncoderINCIsCheck)
             {
-                DataSet.EncoderType = EncoderTypes.INCREMENTAL;
+                DataSet.EncoderType = EncoderTypes.INC;
             }
             else if (EncoderABSIsCheck)
             {
-                DataSet.EncoderType = EncoderTypes.ABSOLUTE;
+                DataSet.EncoderType = EncoderTypes.ABS;
             }
 
             double dblResult = 0;

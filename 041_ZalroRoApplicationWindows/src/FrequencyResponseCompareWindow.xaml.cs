@@ -265,6 +265,8 @@ namespace ZalroRo.Application.Windows
 		private const string XML_ATTRBT_SPEED_FEEDBACK = "speed_feedback_value";
 		/// <summary>Xmlノードパス：表示条件</summary>
 		private const string NODE_PATH_DISP_CONDITION = "frequencyresponsedata/disp_condition";
+		/// <summary>比較データ（zip）のパスワード。周波数スペクトル比較画面と同じ値</summary>
+		private const string MergeDataName = "YOUR_ARCHIVE_PASSWORD";
 		/// <summary>Xmlノードパス：スペクトル</summary>
 		private const string NODE_PATH_SPECTRUM = "frequencyresponsedata/spectrum";
 		#endregion
@@ -1204,7 +1206,7 @@ namespace ZalroRo.Application.Windows
 		/// <summary>Window完成時処理</summary>
 		void WindowBase_Loaded(object sender, RoutedEventArgs e)
 		{
-			WindowPosition(this);
+			WindowUtility.WindowPosition(this);
 
 			string[] titles = { basetitle, Path.GetFileName(openXmlFile) };
 
@@ -1407,12 +1409,12 @@ namespace ZalroRo.Application.Windows
 			graphPanel[0][0].Attribute.Thickness = 1;
 			graphPanel[0][0].Attribute.LineType = (GraphAttribute.LineTypes)(-1);
 
-			yScale.DirectionType = Scale.DirectionTypes.Left_Right;
+			yScale.DirectionType = Scale.DirectionTypes.DirectionLEFT;
 			graphPanel.LayoutScale();
 
 			//ﾍﾟｰｼﾞ描画
 			//シンボルを作る
-			Symbol s1 = new Symbol(Symbol.SymbolTypes.BOXCROSS);//ﾎﾞｯｸｽｸﾛｽ
+			Symbol s1 = new Symbol(Symbol.SymbolTypes.SymbolSquare);//ﾎﾞｯｸｽｸﾛｽ
 			s1.Attribute.Color = Colors.Lime;
 			GraphCursor dc = new GraphCursor(s1, graphPanel[0]);
 			graphPanel.AddCursor(dc);
@@ -1420,7 +1422,7 @@ namespace ZalroRo.Application.Windows
 			dc = new GraphCursor(s1, graphPanel[0]);
 			graphPanel.AddCursor(dc);
 			//シンボルを作る
-			Symbol s2 = new Symbol(Symbol.SymbolTypes.CIRCLE);//円
+			Symbol s2 = new Symbol(Symbol.SymbolTypes.SymbolCircle);//円
 			s2.Attribute.Color = Colors.Orange;
 			dc = new GraphCursor(s2, graphPanel[0]);
 			graphPanel.AddCursor(dc);
@@ -2469,14 +2471,14 @@ namespace ZalroRo.Application.Windows
 					lineType = FrequencyResponseMeasurementDataSet.LineTypes.THIN;
 					ret = true;
 				}
-				else if ( srcString == FrequencyResponseMeasurementDataSet.LineTypes.BOLD.ToString() || srcString == "Bold line")
+				else if ( srcString == FrequencyResponseMeasurementDataSet.LineTypes.LineBold.ToString() || srcString == "Bold line")
 				{
-					lineType = FrequencyResponseMeasurementDataSet.LineTypes.BOLD;
+					lineType = FrequencyResponseMeasurementDataSet.LineTypes.LineBold;
 					ret = true;
 				}
-				else if ( srcString == FrequencyResponseMeasurementDataSet.LineTypes.EXTRABOLD.ToString() || srcString == "Thick yarn line")
+				else if ( srcString == FrequencyResponseMeasurementDataSet.LineTypes.LineThick.ToString() || srcString == "Thick yarn line")
 				{
-					lineType = FrequencyResponseMeasurementDataSet.LineTypes.EXTRABOLD;
+					lineType = FrequencyResponseMeasurementDataSet.LineTypes.LineThick;
 					ret = true;
 				}
 			}

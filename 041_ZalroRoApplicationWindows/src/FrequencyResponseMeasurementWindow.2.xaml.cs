@@ -214,7 +214,7 @@ namespace ZalroRo.Application.Windows
                 this.setGraphArea(this.amplitudePanel, out ampGraphData, out ampXScale, out ampYScale);
                 // 振幅比グラフのｙ軸の単位
                 string dictionaryGainUnit;
-                if (this.dictionaryUnitFromGraphType(GraphTypes.AmplitudeRatio, out dictionaryGainUnit))
+                if (this.dictionaryUnitFromGraphType(GraphTypes.GraphAmplitudePhase, out dictionaryGainUnit))
                 {
                     this.ampYScale.Label = dictionaryGainUnit;
                 }
@@ -225,7 +225,7 @@ namespace ZalroRo.Application.Windows
                 this.setGraphArea(this.phasePanel, out phGraphData, out phXScale, out phYScale);
                 // 位相差グラフのｙ軸の単位
                 string dictionaryPhaseUnit;
-                if (this.dictionaryUnitFromGraphType(GraphTypes.Phase, out dictionaryPhaseUnit))
+                if (this.dictionaryUnitFromGraphType(GraphTypes.GraphAmplitude, out dictionaryPhaseUnit))
                 {
                     this.phYScale.Label = dictionaryPhaseUnit;
                 }
@@ -295,7 +295,7 @@ namespace ZalroRo.Application.Windows
                     // AccessModeCheck.ON is passed to every device read here. A connection that is
                     // not the "VPH" series is closed, and its values are reset to the unknown
                     // defaults.
-                    Usb.SeriesTypes nowSerise = usb.SeriesType(Usb.AccessModeCheck.ON);
+                    Usb.SeriesTypes nowSerise = usb.SeriesType(Usb.AccessModeCheck.AccessFollow);
                     if (this.series == "VPH" && nowSerise == Usb.SeriesTypes.VPH)
                     {
                         this.extensionBoard = Usb.ExtensionBordTypes.NONE;
@@ -304,14 +304,14 @@ namespace ZalroRo.Application.Windows
                         {
                             this.extensionBoard = this.usb.ExtensionBordType();
                             this.motorType = this.usb.MotorType(Usb.SeriesTypes.VC2);
-                            this.analysisFreq = this.usb.ReadWordData(Usb.DeviceTypes.MAX, 0x100E, Usb.AccessModeCheck.ON);
+                            this.analysisFreq = this.usb.ReadWordData(Usb.DeviceTypes.DeviceD, 0x100E, Usb.AccessModeCheck.AccessFollow);
 
                             // A zero analysis frequency from address 0x100E, paired with one of
                             // these extension boards, rejects the connection and closes the
                             // window. With any other board type the window stays open.
                             if (this.analysisFreq == 0)
                             {
-                                if (this.extensionBoard == Usb.ExtensionBordTypes.EXT_BOARD2_TYPEA)
+                                if (this.extensionBoard == Usb.ExtensionBordTypes.ExtensionBordS3)
                                 {
                                     MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE,
                                         MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -319,7 +319,7 @@ namespace ZalroRo.Application.Windows
                                     this.showInfoFlag = false;
                                     this.Close();
                                 }
-                                else if (this.extensionBoard == Usb.ExtensionBordTypes.EXT_BOARD2_TYPEC)
+                                else if (this.extensionBoard == Usb.ExtensionBordTypes.ExtensionBordM3)
                                 {
                                     MessageBox.Show(MESSAGE_MECHATROLINK3_CONNECT_ERROR, COMMON_DIALOGTITLE,
                                         MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -360,7 +360,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else
                         {
-                            this.motorType = this.usb.MotorType(Usb.SeriesTypes.VA2);
+                            this.motorType = this.usb.MotorType(Usb.SeriesTypes.SeriesVPS);
                             this.analysisFreq = 5000;
                         }
                     }
@@ -421,9 +421,9 @@ namespace ZalroRo.Application.Windows
         {
             var instance = ZalroRo.Application.Data.GlobalVariableSet.Instance;
 
-            var command = instance.GetStringValue(GlobalVariableSet.GlobalKeys.StartCommand);
+            var command = instance.GetStringValue(GlobalVariableSet.GlobalKeys.ImportMode);
             var variationCommand =
-                instance.GetStringValue(GlobalVariableSet.GlobalKeys.LaunchedFromComPlotCommandWithVariation);
+                instance.GetStringValue(GlobalVariableSet.GlobalKeys.Suffix);
 
             // A variation suffix such as "X" becomes "_X" and is appended to the extension. An
             // empty variation leaves the extension unchanged.

@@ -12,24 +12,20 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.Merge;
 using ZalroRo.Common.Xml;
 using ZalroRo.Application.Xml;
-using ZalroRo.Common.Graph.Data;
 using ZalroRo.Common.Utility;
 using System.Windows.Threading;
 using ZalroRo.Application.Controls;
 using ZalroRo.Common.Graph;
 using System.Windows.Controls.Primitives;
-using ZalroRo.Common.Utility.Encoding;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.GraphDataConverter;
 using ZalroRo.Application.Windows.ViewModel;
 using ZalroRo.Application.Windows.ViewModel.Frequency;
 using ZalroRo.DataEditingSoftware.WindowSettings.Frequency;
-using ZalroRo.Application.Windows.Common.Event;
 using ZalroRo.DataEditingSoftware.WindowSettings.Frequency.Response;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Data;
 using ZalroRo.Service;
-using ZalroRo.Service.IOData.Device;
 
 namespace ZalroRo.Application.Windows
 {
@@ -800,8 +796,8 @@ namespace ZalroRo.Application.Windows
                     int[] indata = { 2000, 200, 1800, 50 };
                     int[] outdata = { 1300, 40, 0, 0, 0, 0 };
 
-                    usb.WriteLongData(Usb.Usb.DeviceTypes.AppMeasure, 4162, indata.Length, indata);
-                    usb.WriteLongData(Usb.Usb.DeviceTypes.AppMeasure, 4222, outdata.Length, outdata);
+                    usb.WriteLongData(Usb.Usb.DeviceTypes.DeviceD, 4162, indata.Length, indata);
+                    usb.WriteLongData(Usb.Usb.DeviceTypes.DeviceD, 4222, outdata.Length, outdata);
                 }
             }
         }
@@ -839,7 +835,7 @@ namespace ZalroRo.Application.Windows
             // The thickness index is cast directly to the line type enum, so the order of items in
             // the file must match the order of that enum.
             ds.LineType = (FrequencyResponseMeasurementDataSet.LineTypes)DISPLAY_SETTING.thickness_InitContentNo;
-            ds.GraphType = FrequencyResponseMeasurementDataSet.GraphTypes.FR;
+            ds.GraphType = FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitudePhase;
 
             // Graph Setting ALC10313対応
             ds.FftWindowType = (FftWindowTypes)GRAPH_SETTING.frameSwitch_ContentValue;
@@ -1022,20 +1018,20 @@ namespace ZalroRo.Application.Windows
             for (int i = 0; i < Frequencies.Count; i++)
             {
                 int baseTime = Frequencies[i];
-                this.baseTimesDictionary.Add(i, baseTime);
+                baseTimesDictionary.Add(i, baseTime);
                 // 最大測定周波数から生成
                 int maxFrequency = Usb.Usb.CalculateMeasurementFrequency(analisysFrequency, baseTime);
-                this.maxFrequencyDictionary.Add(i, maxFrequency);
+                maxFrequencyDictionary.Add(i, maxFrequency);
                 this.measurementFreqSelectionComboBox.Items.Add(maxFrequency);
             }
             // selectedIndex must still be valid after the list is rebuilt. The list always has
             // five entries, so any earlier index from 0 to 4 stays in range.
-            ds.MaxFrequency = this.maxFrequencyDictionary[selectedIndex];
+            ds.MaxFrequency = maxFrequencyDictionary[selectedIndex];
             ds.SetMaxFrequency(ds.MaxFrequency);
             this.isEditing = false;
             // baseTimes is taken from the same index as the maximum frequency, so the two stay
             // consistent.
-            this.baseTimes = this.baseTimesDictionary[selectedIndex];
+            this.baseTimes = baseTimesDictionary[selectedIndex];
         }
     }
 }

@@ -7,14 +7,10 @@ namespace ZalroRo.Application.Windows
     using System.Windows.Threading;
     using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
     using ZalroRo.Application.Usb;
-    using ZalroRo.Application.Utility;
-    using ZalroRo.Application.Windows.Lib;
-    using ZalroRo.Application.Windows.Xml;
     using ZalroRo.Common.Config;
     using ZalroRo.Common.Graph;
     using ZalroRo.Common.Graph.Lib;
     using ZalroRo.Common.Mvvm;
-    using ZalroRo.Common.Restorable;
     using ZalroRo.Common.Xml;
     using ZalroRo.DataEditingSoftware.IOData;
     using ZalroRo.DataEditingSoftware.WindowSettings;
@@ -25,7 +21,6 @@ namespace ZalroRo.Application.Windows
     using ZalroRo.Service.IOData;
     using ZalroRo.Service.Parameter;
     using ZalroRo.Service.Status;
-    using ZalroRo.Service.IOData.Values;
     using System.Windows.Controls;
 
     /// <summary>
@@ -33,6 +28,11 @@ namespace ZalroRo.Application.Windows
     /// </summary>
     public partial class FrequencyResponseMeasurementWindow : WindowBase
     {
+        /// <summary>
+        /// 周波数軸の表示幅（Hz、自動測定・比較画面と同じ10000）
+        /// </summary>
+        private const double FREQUENCY_MAXIMUM_SPAN = 10000;
+
         /// <summary>
         /// 測定グラフエリアの設定処理
         /// </summary>
@@ -85,13 +85,13 @@ namespace ZalroRo.Application.Windows
             graphPanel[0][0].Attribute.Thickness = 1;
             graphPanel[0][0].Attribute.LineType = GraphAttribute.LineTypes.Solid;
             // Yscaleの方向を「↑」に変更し、グラフ画面を反転する。
-            yScale.DirectionType = Scale.DirectionTypes.LeftToRight;
+            yScale.DirectionType = Scale.DirectionTypes.DirectionLEFT;
             //各スケールの最大最小をもとに、各スケールの表示幅を決定します。 一度は実行が必要
             graphPanel.LayoutScale();
 
             // Two circle cursors and then two triangle cursors are added in this order, so cursor
             // indexes follow that order.
-            var symbol = new Symbol(Symbol.SymbolTypes.CircleFill);
+            var symbol = new Symbol(Symbol.SymbolTypes.SymbolCircle);
             symbol.Attribute.Color = Colors.Lime;
             var cursor = new GraphCursor(symbol, graphPanel[0]);
             graphPanel.AddCursor(cursor);
@@ -99,7 +99,7 @@ namespace ZalroRo.Application.Windows
             symbol.Attribute.Color = Colors.Cyan;
             cursor = new GraphCursor(symbol, graphPanel[0]);
             graphPanel.AddCursor(cursor);
-            var async = new Symbol(Symbol.SymbolTypes.TriangleFill);
+            var async = new Symbol(Symbol.SymbolTypes.SymbolDiamond);
             async.Attribute.Color = Colors.Orange;
             cursor = new GraphCursor(async, graphPanel[0]);
             graphPanel.AddCursor(cursor);

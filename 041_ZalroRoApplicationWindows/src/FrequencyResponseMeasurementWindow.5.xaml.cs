@@ -13,11 +13,9 @@ using ZalroRo.Common.Graph;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.Common.Controls;
 using ZalroRo.Common.Xml;
-using Zalroro.Service.Parameter.Cache;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Utility;
 using ZalroRo.DataEditingSoftware.IOData.Frequency.Response;
-using ZalroRo.Resource.Resources;
 
 namespace ZalroRo.Application.Windows
 {
@@ -622,13 +620,13 @@ namespace ZalroRo.Application.Windows
             // Cursors are re-synced before the panels are shown or hidden, so the newly visible
             // phase panel gets valid cursor positions.
             this.syncCursorDisplay();
-            if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.Single))
+            if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitude))
             {
                 phaseDockPanel.Visibility = Visibility.Collapsed;
                 phaseSelectionComboBox.IsEnabled = false;
                 resetAmpGraphScale();
             }
-            else if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.Dual))
+            else if (ds.GraphType.Equals(FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitudePhase))
             {
                 phaseDockPanel.Visibility = Visibility.Visible;
                 phaseSelectionComboBox.IsEnabled = true;

@@ -10,7 +10,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Usb;
-using ZalroRo.Application.Windows.Utility;
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Xml;
@@ -21,10 +20,7 @@ using ZalroRo.DataEditingSoftware.IOData.Frequency.Response;
 using ZalroRo.DataEditingSoftware.WindowSettings;
 using ZalroRo.DeviceValue;
 using ZalroRo.Service.Frequency;
-using DataEditingSoftware = ZalroRo.Application.Data.DataEditingSoftware;
-using Logger = ZalroRo.Common.Utility.Logger;
 using ZalroRo.Common.Config;
-using ZalroRo.DataEditingSoftware.WindowSettings.FrequencyResponseMeasurement;
 using ZalroRo.Application.Controls;
 using ZalroRo.Resource;
 using System.Windows.Forms;
@@ -312,7 +308,7 @@ namespace ZalroRo.Application.Windows
             dialog.Filter = FILE_FILTER + "|" + ALL_FILE_FILTER;
             dialog.RestoreDirectory = true;
             // OpenDialogの表示
-            if (showFileDialog(dialog).Equals(DialogResult.OK))
+            if (showFileDialog(dialog).Equals(System.Windows.Forms.DialogResult.OK))
             {
                 // 読み込むファイルを検証する
                 if (CheckInputFile(dialog.FileName))
@@ -349,6 +345,14 @@ namespace ZalroRo.Application.Windows
             }
             // An empty or null path never shows the viewer, so the unused viewer is closed here.
             if (!fRMesViewer.IsVisible) fRMesViewer.Close();
+        }
+
+        /// <summary>
+        /// 表示中のデータとファイルのデータを比較画面で開く（ビューアへのドロップ）
+        /// </summary>
+        protected void OpenCompareWindow(string file)
+        {
+            new FrequencyResponseCompareWindow(ds, notchFilterVm_, amplGraphDataBuffer_, phaseGraphDataBuffer_, file, Title).Show();
         }
 
         ///<summary>
@@ -445,19 +449,19 @@ namespace ZalroRo.Application.Windows
             {
                 // Enum names and fixed English captions are the fallback when no translated
                 // caption matches. An unmatched string leaves the type at 0 and returns false.
-                if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.ThinLine.ToString() || srcString == "Thin line")
+                if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.LineThin.ToString() || srcString == "Thin line")
                 {
-                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.ThinLine;
+                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.LineThin;
                     flag = true;
                 }
-                else if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.BoldLine.ToString() || srcString == "Bold line")
+                else if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.LineBold.ToString() || srcString == "Bold line")
                 {
-                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.BoldLine;
+                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.LineBold;
                     flag = true;
                 }
-                else if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.ThickYarnLine.ToString() || srcString == "Thick yarn line")
+                else if (srcString == FrequencyResponseMeasurementDataSet.LineTypes.LineThick.ToString() || srcString == "Thick yarn line")
                 {
-                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.ThickYarnLine;
+                    lineType = FrequencyResponseMeasurementDataSet.LineTypes.LineThick;
                     flag = true;
                 }
             }

@@ -16,7 +16,6 @@ using System.Windows.Threading;
 using ZalroRo.Application.Controls;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Usb;
-using ZalroRo.Application.WindowSettings;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Graph;
@@ -167,7 +166,7 @@ namespace ZalroRo.Application.Windows
 				// Safety status is cleared for the whole close sequence and set back only after
 				// myClose succeeds; every early return below leaves it cleared, so the catch must
 				// not be relied on to restore it.
-				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, false);
+				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, false);
 
 				if (showInfoFlag)
 				{
@@ -207,7 +206,7 @@ namespace ZalroRo.Application.Windows
 					e.Cancel = true;
 					return;
 				}
-				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 			}
 			catch
 			{
@@ -284,7 +283,7 @@ namespace ZalroRo.Application.Windows
 				{
 					return false;
 				}
-				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 				usb.FlushDebugLog();
 			}
 
@@ -425,23 +424,23 @@ namespace ZalroRo.Application.Windows
 			peakRangeVisOff();
 			// Safety status is cleared while checks run; every exit path below must set it back to
 			// true, except a started measurement, which keeps it cleared until stop.
-			GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, false);
+			GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, false);
 			SwitchingButtonUserControl button = sender as SwitchingButtonUserControl;
 			if (!AllInputCheck())
 			{
-				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 				button.IsRunning = false;
 				return;
 			}
 			if (!usb.IsOpen)
 			{
-				if (usb.IsOpenReason == Usb.USBCloseReason.NEW_FW_ERROR)
+				if (usb.IsOpenReason == Usb.USBCloseReason.UsbAccessNG)
 				{
 					// 0x2000 is the Win32 task-modal flag, so the box blocks the application with
 					// no owner window.
 					MessageBoxW(System.IntPtr.Zero, USB_ACCESS_ERR, COMMON_DIALOGTITLE, 0x2000 + (int)MessageBoxButton.OK + (int)MessageBoxImage.Error);
 				}
-				else if (usb.IsOpenReason == Usb.USBCloseReason.SERIAL_DIFF)
+				else if (usb.IsOpenReason == Usb.USBCloseReason.DeviceDifferent)
 				{
 					MessageBoxW(System.IntPtr.Zero, COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, 0x2000 + (int)MessageBoxButton.OK + (int)MessageBoxImage.Error);
 				}
@@ -451,7 +450,7 @@ namespace ZalroRo.Application.Windows
 				}
 
 				button.IsRunning = false;
-				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 				return;
 			}
 
@@ -461,7 +460,7 @@ namespace ZalroRo.Application.Windows
 				//サーボ本体のソフトバージョンが10未満の場合
 				MessageBox.Show(DEVICE_UNSUPPORTED, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 				button.IsRunning = false;
-				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 				return;
 			}
 
@@ -470,9 +469,9 @@ namespace ZalroRo.Application.Windows
 				Usb.SeriesTypes findDevice = usb.SeriesType(Usb.AccessModeCheck.ERROR);
 
 				//デバイス情報が取得できていない場合のチェック
-				if (@global.Contains(GlobalVariableSet.GlobalKeys.SeriesFlag))
+				if (@global.Contains(GlobalVariableSet.GlobalKeys.DeviceSeries))
 				{
-					string currentSeries = @global.GetValue(GlobalVariableSet.GlobalKeys.SeriesFlag) as string;
+					string currentSeries = @global.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
 
 					if ((currentSeries == "VC2" && findDevice == Usb.SeriesTypes.VC2) || (currentSeries == "VPS" && findDevice == Usb.SeriesTypes.VPS))
 					{
@@ -496,11 +495,11 @@ namespace ZalroRo.Application.Windows
 							if (PeakFreq == 0)
 							{
 								//機能拡張端子：メッセージ表示
-								if (extensionBoardType == Usb.ExtensionBordTypes.SSCNET3)
+								if (extensionBoardType == Usb.ExtensionBordTypes.ExtensionBordS3)
 								{
 									MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									button.IsRunning = false;
-									GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+									GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 									return;
 								}
 							}
@@ -512,7 +511,7 @@ namespace ZalroRo.Application.Windows
 									var msg = string.Format(MESSAGE_COMMON_EXTENTION_BOARD_CONNECT_ERROR, LanguageXmlSettings.getTranslatedValue(errorMessage));
 									MessageBox.Show(msg, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									button.IsRunning = false;
-									GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+									GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 									return;
 								}
 							}
@@ -555,7 +554,7 @@ namespace ZalroRo.Application.Windows
 							}
 
 							button.IsRunning = false;
-							GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+							GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 							return;
 						}
 					}
@@ -565,7 +564,7 @@ namespace ZalroRo.Application.Windows
 						// of only aborting the start.
 						if (!CheckFunctionRestrictionVPH(usb, WINDOW_TITLE))
 						{
-							GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+							GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 							Close();
 							return;
 						}
@@ -575,7 +574,7 @@ namespace ZalroRo.Application.Windows
 						if (!CheckAnalysisFrequency())
 						{
 							button.IsRunning = false;
-							GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+							GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 							return;
 						}
 					}
@@ -583,21 +582,21 @@ namespace ZalroRo.Application.Windows
 					{
 						MessageBox.Show(COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 						button.IsRunning = false;
-						GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+						GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 						return;
 					}
 				}
 				else
 				{
 					button.IsRunning = false;
-					GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+					GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 					return;
 				}
 			}
 			catch
 			{
 				MessageBox.Show(USB_ACCESS_ERR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
-				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 				button.IsRunning = false;
 				return;
 			}
@@ -607,11 +606,11 @@ namespace ZalroRo.Application.Windows
 				//測定開始処理
 				if (!(usb.IsOpen))
 				{
-					if (usb.IsOpenReason == Usb.USBCloseReason.NEW_FW_ERROR)
+					if (usb.IsOpenReason == Usb.USBCloseReason.UsbAccessNG)
 					{
 						MessageBox.Show(USB_ACCESS_ERR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 					}
-					else if (usb.IsOpenReason == Usb.USBCloseReason.SERIAL_DIFF)
+					else if (usb.IsOpenReason == Usb.USBCloseReason.DeviceDifferent)
 					{
 						MessageBox.Show(COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 					}
@@ -619,7 +618,7 @@ namespace ZalroRo.Application.Windows
 					{
 						MessageBox.Show(USB_ACCESS_ERR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 					}
-					GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+					GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 					button.IsRunning = false;
 					return;
 				}
@@ -689,7 +688,7 @@ namespace ZalroRo.Application.Windows
 						{
 							button.IsRunning = false;
 							isRun = button.IsRunning;
-							GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+							GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 						}
 					}
 				}
@@ -697,7 +696,7 @@ namespace ZalroRo.Application.Windows
 				{
 					button.IsRunning = false;
 					isRun = button.IsRunning;
-					GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+					GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 				}
 			}
 
@@ -712,7 +711,7 @@ namespace ZalroRo.Application.Windows
 				StopMortor();
 				usb.DebugLogging("FftResponceStop_END");
 				SuppressControlInRunning(true);
-				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+				GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 			}
 		}
 
@@ -736,7 +735,7 @@ namespace ZalroRo.Application.Windows
 
 			ds.FreqBase = ampGraphData.DeltaX;
 			SetCursorHighestLowerBoundFrequencyArea();
-			GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyMeasurement, true);
+			GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.FrequencyResponseMeasurementWindow, true);
 
 			// The converter is disposed, so a new measurement has to create it again before the
 			// tick uses it.
@@ -778,7 +777,7 @@ namespace ZalroRo.Application.Windows
 				// restart error is logged and shown but still lets the window close.
 				if (1 == usb.ReadWordData(Usb.DeviceTypes.PRM_R, 900, Usb.AccessModeCheck.ERROR))
 				{
-					if (!CheckDeviceRestart(ZalroRo.Application.Usb.Usb.ParameterStatus.ActPrmChanged))
+					if (!CheckDeviceRestart(ZalroRo.Application.Usb.Usb.ParameterStatus.Restart))
 					{
 						return false;
 					}

@@ -5,7 +5,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Zalroro.Service.Parameter;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Xml;
 using ZalroRo.Application.Usb;
@@ -469,7 +468,7 @@ namespace ZalroRo.Application.Windows
             this.@global = GlobalVariableSet.Instance;
             // Series is the model type of the currently opened model, read from the global set. It
             // selects the dialog title, the VPS version check and the setting file name below.
-            this.series = this.GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.CURRENT_OPENED_MODEL_TYPE) as string;
+            this.series = this.GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
 
             //ビューアとして起動された場合でなければ以下の処理を行う
             if (!(this is FrequencyResponseMeasurementViewer))
@@ -511,7 +510,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 //バルクオープンしている場合はウィンドウを閉じる
-                bool isSafety = GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.PHASENUMBERCHECK_EXECUTIONWINDOW);
+                bool isSafety = GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv);
                 // A false safety status closes the window with the bulk data send/receive message.
                 // Unlike the branches above, showInfoFlag is left true here.
                 if (isSafety == false)
@@ -585,7 +584,7 @@ namespace ZalroRo.Application.Windows
 
             // Example: device ID "A1" gives the suffix "_A1", and an empty ID gives no suffix. A
             // null value from the global set would throw on Length.
-            dataFileSuffix = (GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.CURRENT_MOUNTED_DEVICEID)) as string;
+            dataFileSuffix = (GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.Suffix)) as string;
             if (dataFileSuffix.Length > 0)
             {
                 dataFileSuffix = "_" + dataFileSuffix;
@@ -757,15 +756,15 @@ namespace ZalroRo.Application.Windows
                     // 3. Any other value leaves the current thickness unchanged.
                     switch (this.ds.LineType)
                     {
-                        case ZalroRo.Application.Data.FrequencyResponseMeasurementDataSet.LineTypes.Narrow:
+                        case ZalroRo.Application.Data.FrequencyResponseMeasurementDataSet.LineTypes.LineThin:
                             this.amplitudePanel[0][0].Attribute.Thickness = 1;
                             this.phasePanel[0][0].Attribute.Thickness = 1;
                             break;
-                        case ZalroRo.Application.Data.FrequencyResponseMeasurementDataSet.LineTypes.Middle:
+                        case ZalroRo.Application.Data.FrequencyResponseMeasurementDataSet.LineTypes.LineBold:
                             this.amplitudePanel[0][0].Attribute.Thickness = 2;
                             this.phasePanel[0][0].Attribute.Thickness = 2;
                             break;
-                        case ZalroRo.Application.Data.FrequencyResponseMeasurementDataSet.LineTypes.Wide:
+                        case ZalroRo.Application.Data.FrequencyResponseMeasurementDataSet.LineTypes.LineThick:
                             this.amplitudePanel[0][0].Attribute.Thickness = 3;
                             this.phasePanel[0][0].Attribute.Thickness = 3;
                             break;

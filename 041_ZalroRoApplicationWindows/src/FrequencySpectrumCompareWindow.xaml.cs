@@ -1030,7 +1030,7 @@ namespace ZalroRo.Application.Windows {
         /// ファイルデータの展開を行うメソッド
         /// </summary>
         private void WindowBase_Loaded(object sender, RoutedEventArgs e) {
-            WindowPosition(this);
+            WindowUtility.WindowPosition(this);
 
             string[] strFname = new string[2];
             strFname[0] = basetitle;    //base
@@ -1133,7 +1133,7 @@ namespace ZalroRo.Application.Windows {
             graphPanel[0][1].Attribute.Thickness = 1;
             graphPanel[0][1].Attribute.LineType = GraphAttribute.LineTypes.Solid;
 
-            yScale.DirectionType = Scale.DirectionTypes.StartFromBottum;
+            yScale.DirectionType = Scale.DirectionTypes.DirectionLEFT;
 
             graphPanel.LayoutScale();
 
@@ -1147,7 +1147,7 @@ namespace ZalroRo.Application.Windows {
 
             // Cursors 2 and 3 are the peak window markers. peakRangeVisOff and the click handler
             // address them by these indices.
-            var symbol2 = new Symbol(Symbol.SymbolTypes.Point);
+            var symbol2 = new Symbol(Symbol.SymbolTypes.SymbolPlus);
             symbol2.Attribute.Color = Colors.Orange; // peak range symbol color is Orange[橙色]
             var cursorB = new GraphCursor(symbol2, graphPanel[0]);
             graphPanel.AddCursor(cursorB);
@@ -1443,7 +1443,7 @@ namespace ZalroRo.Application.Windows {
             }
             else {
                 screenSwitchComboBox.SelectedIndex = 0;
-                this.ds.SetLineType(FrequencySpectrumDataSet.LineTypes.Normal);
+                this.ds.SetLineType(FrequencySpectrumDataSet.LineTypes.LineThin);
             }
             // Changing the graph type changes the Y values, so the scale is rebuilt and the peak
             // markers are hidden.

@@ -1,4 +1,3 @@
-using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -380,7 +379,7 @@ namespace ZalroRo.Application.Windows
 					return;
 				}
 
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendReceive))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
                 {
                     MessageBox.Show(BULKDATA_SENDRECEIVE, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                     Close();
@@ -407,7 +406,7 @@ namespace ZalroRo.Application.Windows
 
 			InitializeBackgoundWorker();
 
-	        dataFileSuffix = global.GetValue(GlobalVariableSet.GlobalKeys.SeriesSuffix) as string;
+	        dataFileSuffix = global.GetValue(GlobalVariableSet.GlobalKeys.Suffix) as string;
 	        if (0 < dataFileSuffix.Length)
 	        {
 	            dataFileSuffix = "_" + dataFileSuffix;
@@ -1180,7 +1179,7 @@ namespace ZalroRo.Application.Windows
 				}
 				catch (ZalroRo.SystemCommon.ZalroRoException ex)
 				{
-					ZalroRo.Common.Utility.Logger.ErrorException(LOG_EVENT_ID, ex);
+					Logger.ErrorException(LOG_EVENT_ID, ex);
 					rslt = -9;
 				}
 
@@ -1425,15 +1424,15 @@ namespace ZalroRo.Application.Windows
 							motorType = usb.MotorType(ZalroRo.Application.Usb.Usb.SeriesTypes.VC2);
 							// Reads analysisFreq from RAM word 0x100E. A value of 0 with an SSCNET
 							// or MECHATROLINK board closes the window with a connection error.
-							analysisFreq = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAM, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT);
+							analysisFreq = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT);
 							if (analysisFreq == 0)
 							{
-								if (extensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.SSCNET_V)
+								if (extensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.ExtensionBordS3)
 								{
                                     MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									Close();
 								}
-								else if (extensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.MECHATROLINK_III)
+								else if (extensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.ExtensionBordM3)
 								{
                                     MessageBox.Show(MESSAGE_MECHATROLINK3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									Close();
@@ -1594,8 +1593,8 @@ namespace ZalroRo.Application.Windows
 				int[] setWkDt1 = { 2000, 200, 1800, 50 };	// 全てのパラメータのデフォルト値から取得した値	
 				int[] setWkDt2 = { 1300,  40,    0,    0, 0, 0 };	// 慣性同定モードに関するデフォルト値から取得								
 
-				usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAMTMP, 0x1042, setWkDt1.Length, setWkDt1);
-				usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAMTMP, 0x107E, setWkDt2.Length, setWkDt2);
+				usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x1042, setWkDt1.Length, setWkDt1);
+				usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x107E, setWkDt2.Length, setWkDt2);
 			}
 		}
 
@@ -1690,7 +1689,7 @@ namespace ZalroRo.Application.Windows
 			}
 			catch (ZalroRo.Application.Usb.UsbException ex)
 			{
-				ZalroRo.Common.Utility.Logger.ErrorException(LOG_EVENT_ID, ex);
+				Logger.ErrorException(LOG_EVENT_ID, ex);
 			}
 
 			CreateMeasurementFrequencyComboBox(analysisFreq);
@@ -1773,21 +1772,21 @@ namespace ZalroRo.Application.Windows
 			graphPanel[0].Add(graph);
 			graphPanel[0][0].Attribute.Color = Colors.Red;
 			graphPanel[0][0].Attribute.Thickness = 1.0;
-			graphPanel[0][0].Attribute.LineType = ZalroRo.Common.Graph.Lib.GraphAttribute.LineTypes.UnUsed;
+			graphPanel[0][0].Attribute.LineType = ZalroRo.Common.Graph.Lib.GraphAttribute.LineTypes.Solid;
 			
 			// ピークホールド
 			DataGraph graph1 = new DataGraph(grahpDataP);
 			graphPanel[0].Add(graph1);
 			graphPanel[0][1].Attribute.Color = Colors.Brown;
 			graphPanel[0][1].Attribute.Thickness = 1.0;
-			graphPanel[0][1].Attribute.LineType = ZalroRo.Common.Graph.Lib.GraphAttribute.LineTypes.UnUsed;
+			graphPanel[0][1].Attribute.LineType = ZalroRo.Common.Graph.Lib.GraphAttribute.LineTypes.Solid;
 			
-			yScale.DirectionType = ZalroRo.Common.Graph.Lib.Scale.DirectionTypes.BottomToTop;
+			yScale.DirectionType = ZalroRo.Common.Graph.Lib.Scale.DirectionTypes.DirectionLEFT;
 
 			// スケール再帰計算
 			graphPanel.LayoutScale();
 
-			Symbol attr1 = new Symbol(Symbol.SymbolTypes.SmallCircle);
+			Symbol attr1 = new Symbol(Symbol.SymbolTypes.SymbolCircle);
 			attr1.Attribute.Color = Colors.Lime;
 			ZalroRo.Common.Graph.Lib.GraphCursor cursor1 = new ZalroRo.Common.Graph.Lib.GraphCursor(attr1, graphPanel[0]);
 
@@ -1797,7 +1796,7 @@ namespace ZalroRo.Application.Windows
 			cursor1 = new ZalroRo.Common.Graph.Lib.GraphCursor(attr1, graphPanel[0]);
 			graphPanel.AddCursor(cursor1);  
 
-			Symbol attr2 = new Symbol(Symbol.SymbolTypes.LargeCircle);
+			Symbol attr2 = new Symbol(Symbol.SymbolTypes.SymbolSquare);
 			attr2.Attribute.Color = Colors.Orange;
 			ZalroRo.Common.Graph.Lib.GraphCursor cursor2 = new ZalroRo.Common.Graph.Lib.GraphCursor(attr2, graphPanel[0]);
 
@@ -2188,14 +2187,14 @@ namespace ZalroRo.Application.Windows
 
             // Measuring is refused while the oscilloscope or auto notch holds the device. Either
             // one clears the safety status.
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.Oscilloscope))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.OscilloscopeWindow))
             {
                 MessageBox.Show(RUNNING_OSCILLO, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 control.IsRunning = false;
                 return;
             }
 
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.AutoNotch))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.AutoNotchFilterWindow))
             {
                 MessageBox.Show(RUNNING_AUTONOTCH, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 control.IsRunning = false;
@@ -2210,11 +2209,11 @@ namespace ZalroRo.Application.Windows
 			
 			if (!usb.IsOpen) // VC2接続ができない場合はエラーメッセージを表示
 			{
-				if(usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.NO_APPLIC)
+				if(usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.UsbAccessNG)
 				{
 					MessageBoxW(IntPtr.Zero, USB_ACCESS_ERR, COMMON_DIALOGTITLE, MB_TASKMODAL | MB_ICONERROR);
 				}
-				else if (usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DIFF_SERIES)
+				else if (usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DeviceDifferent)
 				{
 					MessageBoxW(IntPtr.Zero, COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, MB_TASKMODAL | MB_ICONERROR);
 				}
@@ -2256,11 +2255,11 @@ namespace ZalroRo.Application.Windows
 								ZalroRo.Application.Usb.Usb.ExtensionBordTypes readExtensionBoard = extensionBoard;
 								if (currentDeviceSeries == "VC2")
 								{
-									readAnalysisFreq = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAM, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT);
+									readAnalysisFreq = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT);
 									readExtensionBoard = usb.ExtensionBordType();
 								}
 
-								if ((readAnalysisFreq == 0) && (readExtensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.SSCNET_V))
+								if ((readAnalysisFreq == 0) && (readExtensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.ExtensionBordS3))
 								{
                                     MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									control.IsRunning = false;
@@ -2449,7 +2448,7 @@ namespace ZalroRo.Application.Windows
 			}
 			catch (ZalroRo.Application.Usb.UsbException ex)
 			{
-				ZalroRo.Common.Utility.Logger.ErrorException(LOG_EVENT_ID, ex);
+				Logger.ErrorException(LOG_EVENT_ID, ex);
 			}
 		}
 
@@ -4281,6 +4280,12 @@ namespace ZalroRo.Application.Windows
 			}
 		}
 
+		/// <summary>表示中のデータとファイルのデータを比較画面で開く（ビューアへのドロップ）</summary>
+		protected void OpenCompareWindow(string file)
+		{
+			new FrequencySpectrumCompareWindow(ds, notchFilterVm_, linearGraphData_, logGraphData_, file, Title).Show();
+		}
+
 		public override bool CheckInputFile(string filePath)
 		{
 			return CheckInputFile(filePath, extCheckModelType, extCheckFunction, extCheckFileTypes, VPH_COMMON_DIALOGTITLE, "commonNonFrequencySpectrumFileError", false);
@@ -4333,7 +4338,7 @@ namespace ZalroRo.Application.Windows
 					{
 						rslt = false;
 					}
-					if (analysisFreq != usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAM, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT))
+					if (analysisFreq != usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT))
 					{
 						rslt = false;
 					}
@@ -4418,13 +4423,13 @@ namespace ZalroRo.Application.Windows
 
 		private void SetFrequencySpectrumMesurementState()
 		{
-			ZalroRo.Application.Data.GlobalVariableSet.SetSafetyStatus(ZalroRo.Application.Data.GlobalVariableSet.WindowType.Spectrum, false);
+			ZalroRo.Application.Data.GlobalVariableSet.SetSafetyStatus(ZalroRo.Application.Data.GlobalVariableSet.WindowType.FrequencySpectrumWindow, false);
 			this.CommunicationToDeviceOn();
 		}
 
 		private void ReleaseFrequencySpectrumMesurementState()
 		{
-			ZalroRo.Application.Data.GlobalVariableSet.SetSafetyStatus(ZalroRo.Application.Data.GlobalVariableSet.WindowType.Spectrum, true);
+			ZalroRo.Application.Data.GlobalVariableSet.SetSafetyStatus(ZalroRo.Application.Data.GlobalVariableSet.WindowType.FrequencySpectrumWindow, true);
 			this.CommunicationToDeviceOff();
 		}
 	}

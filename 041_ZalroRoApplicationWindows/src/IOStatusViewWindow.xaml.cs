@@ -156,7 +156,7 @@ namespace ZalroRo.Application.Windows
             }
 
             //同時送受信中か確認
-            if (GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.InputOutput) == false)
+            if (GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv) == false)
             {
                 // The window refuses to open while the InputOutput safety status is false, because
                 // it would poll the same link.
@@ -173,7 +173,7 @@ namespace ZalroRo.Application.Windows
             string directory = GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion());
 
             //car_typeを格納
-            string charactaristicCode = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.CarType) as string;
+            string charactaristicCode = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
 
             //静止情報ファイルのファイル名を取得する。
             FileName = Path.Combine(directory, ResourceUtility.GetFileName(
@@ -181,7 +181,7 @@ namespace ZalroRo.Application.Windows
                 charactaristicCode,
                 ResourceUtility.FUNCTION_AUTO,
                 ResourceUtility.FileType.GUI_IOSignalStateDisplay,
-                ResourceUtility.MOTORCLS_ALL));
+                ResourceUtility.MOTORCLS_ALL, ""));
 
             // Builds the XAML tree, which raises OnInitialized; FileName must already be set by
             // then.

@@ -80,7 +80,7 @@ namespace ZalroRo.Application.Windows
             }
             // When the safety status does not allow real-time I/O viewing, the window shows a
             // message and closes before the USB object and settings path are set up.
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.IO_REALTIME_VIEW))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
             {
                 MessageBox.Show(BULKDATA_SENDRECEIVE, CONST_ERROR_TITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
                 this.Close();
@@ -89,12 +89,12 @@ namespace ZalroRo.Application.Windows
 
             this.usb = Usb.GetUsbObjet();
             var settingsFolderPath = GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion());
-            var deviceType = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.DEVICE_TYPE) as string;
+            var deviceType = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
             // The settings file path depends on the data version and the device type stored in the
             // global settings.
             this.fileName = System.IO.Path.Combine(settingsFolderPath, ResourceUtility.GetFileName(
                 ResourceUtility.FileName.Setting, deviceType,
-                ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.GUI_IOSignalStateDisplay, ResourceUtility.MOTORCLS_ALL));
+                ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.GUI_IOSignalStateDisplay, ResourceUtility.MOTORCLS_ALL, ""));
 
             this.InitializeComponent();
         }

@@ -1836,11 +1836,11 @@ namespace ZalroRo.Application.Windows
                 {
                     retMsg = CANT_SEND_INDI;
                 }
-                if (!ApplicationSettings.GetSafetyStatus(ApplicationSettings.WindowType.FreeCurveSettingWindow))
+                if (!ApplicationSettings.GetSafetyStatus(ApplicationSettings.WindowType.SetFreeCurvePatternWindow))
                 {
                     retMsg = CANT_SEND_FREECURVE;
                 }
-                if (!ApplicationSettings.GetSafetyStatus(ApplicationSettings.WindowType.BulkDataSetting))
+                if (!ApplicationSettings.GetSafetyStatus(ApplicationSettings.WindowType.BulkDataSendRecv))
                 {
                     retMsg = CANT_SEND_BULK;
                 }
@@ -1859,11 +1859,11 @@ namespace ZalroRo.Application.Windows
                 {
                     retMsg = CANT_RECEIVE_INDI;
                 }
-                if (!ApplicationSettings.GetSafetyStatus(ApplicationSettings.WindowType.FreeCurveSettingWindow))
+                if (!ApplicationSettings.GetSafetyStatus(ApplicationSettings.WindowType.SetFreeCurvePatternWindow))
                 {
                     retMsg = CANT_RECEIVE_FREECURVE;
                 }
-                if (!ApplicationSettings.GetSafetyStatus(ApplicationSettings.WindowType.BulkDataSetting))
+                if (!ApplicationSettings.GetSafetyStatus(ApplicationSettings.WindowType.BulkDataSendRecv))
                 {
                     retMsg = CANT_RECEIVE_BULK;
                 }

@@ -2,19 +2,17 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Const;
 using ZalroRo.Application.Data.Files;
 using ZalroRo.Application.Data.Files.MainToolBarFile;
-using ZalroRo.Application.Data.Files.UserParameterFile;
-using ZalroRo.Application.DeviceControl;
 using ZalroRo.Application.DeviceControls;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Xml;
+using ZalroRo.Common.Config;
 using ZalroRo.Common.Utility;
-using ZalroRo.Common.Windows.Prism;
+using Function = ZalroRo.Application.Data.Files.MotorDeviceFile.Function;
 using ZalroRo.Common.Xml;
 using ZalroRo.Resource;
 using ZalroRo.Service;
 using ZalroRo.Service.DeviceConnection;
 using ZalroRo.Service.IOData;
-using ZalroRo.SystemCommon.Const;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -125,6 +123,7 @@ namespace ZalroRo.Application.Windows
             {
                 this.usbIsOpen_ = value;
                 RaisePropertyChanged(() => UsbIsOpen);
+                RaisePropertyChanged(() => UsbStatus);
             }
         }
 
@@ -623,12 +622,12 @@ namespace ZalroRo.Application.Windows
             // Unit
             string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
             string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
-            string function = gv.GetValue(GlobalVariableSet.GlobalKeys.DriverClassification) as string;
+            string function = gv.GetValue(GlobalVariableSet.GlobalKeys.SwicthType) as string;
             string parameterNo = mtData.CommonUnit.ParameterNo;
             int startPos = mtData.CommonUnit.StartPos;
 
             result = this.SetParameterCandidate(deviceSeriesKey, drvClsKey, function, parameterNo, startPos
-                , GlobalVariableSet.ParameterSetModes.Mode_Unit);
+                , GlobalVariableSet.ParameterSetModes.Unit);
             // If the unit fails, the precision is not read.
             if (result != Status.ReadingResult.Success)
             {
@@ -640,7 +639,7 @@ namespace ZalroRo.Application.Windows
             startPos = mtData.CommonPrecision.StartPos;
 
             result = this.SetParameterCandidate(deviceSeriesKey, drvClsKey, function, parameterNo, startPos
-                , GlobalVariableSet.ParameterSetModes.Mode_Precision);
+                , GlobalVariableSet.ParameterSetModes.Precision);
 
             return result;
         }
@@ -848,6 +847,7 @@ namespace ZalroRo.Application.Windows
 			this.restartNecessity_ = this.usb.CheckResetNecessity();
 			this.isNeedReset_ = this.usb.IsNeedReset();
 			this.ReflectParamStatus(this.restartNecessity_, isNeedReset_);
+			this.RaisePropertyChanged(() => RestartStatus);
             this.CommunicationStatus = CommunicationStatus.Open;
 
             int index = 0;
@@ -1072,13 +1072,13 @@ namespace ZalroRo.Application.Windows
             string tooltip = string.Empty;
             switch (restartNecessity)
             {
-                case RestartNecessities.Mode_Change:
+                case RestartNecessities.ForSwitchNormalMode:
                     tooltip = LanguageXmlSettings.getValue("modeChangeRestartToolTip");
                     break;
-                case RestartNecessities.Reflect_Parameter:
+                case RestartNecessities.ForReflectParameter:
                     tooltip = this.TOOLTIP_RESTART_FOR_REFLECT_PARAMETER;
                     break;
-                case RestartNecessities.Reflect_Apc_Data:
+                case RestartNecessities.ForReflectAPCData:
                     tooltip = LanguageXmlSettings.getValue("reflectAPCDataRestartToolTip");
                     break;
                 default:
@@ -1095,7 +1095,7 @@ namespace ZalroRo.Application.Windows
 
         private string ReferenceParamStatusTooltipForReset()
         {
-            Status.NetworkFunction networkFunction = (Status.NetworkFunction)GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.NetworkFunctionFlag);
+            Status.NetworkFunction networkFunction = (Status.NetworkFunction)GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.NetworkType);
             USB_COMMON.NetworkModes networkMode = this.usb.GetFunctionMode();
 
             // With the network function off, or a mode other than fixed position, a reset is
@@ -1151,20 +1151,20 @@ namespace ZalroRo.Application.Windows
             IDeviceConnectService deviceconSv = ServiceFactory.Instance.DeviceConnectService;
             Logger.Debug(LOG_EVENT_ID, "ConfirmRestartStatus start");
 
-            RestartStatus restartStatus = deviceconSv.ConfirmRestartStatus(Connection);
+            ZalroRo.Service.RestartStatus restartStatus = deviceconSv.ConfirmRestartStatus(Connection);
 
 
             Logger.Debug(LOG_EVENT_ID, "ConfirmRestartStatus end:{0}", restartStatus);
 
             // Success needs no action. The rest of the tick refreshes the state. Statuses other
             // than Success and Failed are ignored.
-            if (restartStatus == RestartStatus.Success)
+            if (restartStatus == ZalroRo.Service.RestartStatus.Success)
             {
                 // リスタート成功。
                 // 何もしない、通常の処理に抜けて更新すれば良い。
 				return;
 			}
-            else if (restartStatus == RestartStatus.Failed)
+            else if (restartStatus == ZalroRo.Service.RestartStatus.Failed)
             {
                 // リスタート失敗。
                 if (RestartDeviceFailed != null)
@@ -1182,7 +1182,7 @@ namespace ZalroRo.Application.Windows
         /// <returns></returns>
         public bool IsCommunicationMode()
         {
-            Status.NetworkFunction networkFunction = (Status.NetworkFunction)GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.NetworkFunctionFlag);
+            Status.NetworkFunction networkFunction = (Status.NetworkFunction)GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.NetworkType);
 			USB_COMMON.NetworkModes networkMode = this.usb.GetFunctionMode();
             // True only when the network function is On and the mode is fixed position. Callers
             // use this to disable buttons such as Monitor.
@@ -1318,12 +1318,12 @@ namespace ZalroRo.Application.Windows
         public void UpdateSelectedMotorAndEncoder()
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
-            string encoderSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorEncoderSeries) as string;
-            string encoderCls = gv.GetValue(GlobalVariableSet.GlobalKeys.GetMotorEncoderClassification) as string;
-            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DriverSeries) as string;
-            string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DriverClassification) as string;
+            string encoderSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorName) as string;
+            string encoderCls = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderType) as string;
+            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
+            string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.SwicthType) as string;
             string motorType = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorType) as string;
-            string subseries = gv.GetValue(GlobalVariableSet.GlobalKeys.DriverSubSeries) as string;
+            string subseries = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSubSeries) as string;
 
             // Special mode replaces the motor type shown, but the value stored in the globals
             // stays the same.
@@ -1346,10 +1346,10 @@ namespace ZalroRo.Application.Windows
         public string GetSettingDriverInfo()
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
-            string deviceSeries = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeries);
-            string drvsbcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSubClassification);
-            string drvcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSettingClassification);
-            string suffix = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSubSeries);
+            string deviceSeries = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng);
+            string drvsbcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSubSeries);
+            string drvcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.SwicthType);
+            string suffix = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSubSeries);
             return GetDriverInfo(deviceSeries, drvcls, drvsbcls, suffix);
         }
 
@@ -1506,7 +1506,7 @@ namespace ZalroRo.Application.Windows
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
 
-            string motorSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.GetMotorEncoderSeries) as string;
+            string motorSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderKind) as string;
             string driverSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
 
 
@@ -1541,20 +1541,20 @@ namespace ZalroRo.Application.Windows
             // line here too.
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AbsRangeSetting, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AbsPositionSetting, true);
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.DeviceStatusWindow, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.StatusViewWindow, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.GlobalMeasurement, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UnitSelect, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.OriginDecision, true);
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.ParameterSetting, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.PositionDataMaintenance, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SoftPositionLimit, true);
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterFile, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterWindow, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.VelocityDataMaintenance, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.VirtualModeSetting, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.MechanicalPositionSetting, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.DevicesFunction, true);
             GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AbsDataSetting, true);
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.OptionSetting, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.OptionSettingWindow, true);
 
             // The communication flag in WindowManager is released after the per-screen flags.
             WindowManager.Instance.ReleaseCommunicationFlag();
@@ -1681,15 +1681,313 @@ namespace ZalroRo.Application.Windows
             GlobalVariableSet gv = GlobalVariableSet.Instance;
 
             // 特殊機能フラグ状態取得キーが有る場合
-            if (gv.Contains(GlobalVariableSet.GlobalKeys.SpecicalFunctionUnSupported) == true)
+            if (gv.Contains(GlobalVariableSet.GlobalKeys.IsSpMode) == true)
             {
-                string mode = gv.GetValue(GlobalVariableSet.GlobalKeys.SpecicalFunctionUnSupported) as string;
+                string mode = gv.GetValue(GlobalVariableSet.GlobalKeys.IsSpMode) as string;
                 // Only the exact string "1" counts as special mode. A missing key or any other
                 // value gives false.
                 return "1" == mode;
             }
             return false;
         }
+
+        #region 絶対位置データ編集のメインツールバー
+        /// <summary>新規作成で選べるモータ分類（selectMotorItemsの並び）</summary>
+        private static readonly string[] SELECTABLE_MOTOR_CLASSIFICATIONS = { "DISC", "LINEAR" };
+        /// <summary>新規作成で選べるエンコーダ（selectEncoderItemsの並び）</summary>
+        private static readonly string[] SELECTABLE_ENCODERS = { "STANDARD", "IPU" };
+
+        private int selectedMotorIndex_;
+        public int SelectedMotorIndex
+        {
+            get { return selectedMotorIndex_; }
+            set
+            {
+                selectedMotorIndex_ = value;
+                RaisePropertyChanged(() => SelectedMotorIndex);
+            }
+        }
+
+        private object selectedMotorItem_;
+        public object SelectedMotorItem
+        {
+            get { return selectedMotorItem_; }
+            set
+            {
+                selectedMotorItem_ = value;
+                RaisePropertyChanged(() => SelectedMotorItem);
+            }
+        }
+
+        private int selectedEncoderIndex_;
+        public int SelectedEncoderIndex
+        {
+            get { return selectedEncoderIndex_; }
+            set
+            {
+                selectedEncoderIndex_ = value;
+                RaisePropertyChanged(() => SelectedEncoderIndex);
+            }
+        }
+
+        private object selectedEncoderItem_;
+        public object SelectedEncoderItem
+        {
+            get { return selectedEncoderItem_; }
+            set
+            {
+                selectedEncoderItem_ = value;
+                RaisePropertyChanged(() => SelectedEncoderItem);
+            }
+        }
+
+        private Visibility newFileTabItemVisibility_ = Visibility.Visible;
+        public Visibility NewFileTabItemVisibility
+        {
+            get { return newFileTabItemVisibility_; }
+            set
+            {
+                newFileTabItemVisibility_ = value;
+                RaisePropertyChanged(() => NewFileTabItemVisibility);
+            }
+        }
+
+        /// <summary>現在の言語の一覧インデックス（言語一覧はモータ選択＆エンコーダ確認と共通）</summary>
+        public int CurrentCulture
+        {
+            get { return SelectMotorEncoderModel.Instance.CurrentCulture; }
+        }
+
+        public int LanguageSelectedIndex
+        {
+            get { return SelectMotorEncoderModel.Instance.LanguageSelectedIndex; }
+            set
+            {
+                SelectMotorEncoderModel.Instance.LanguageSelectedIndex = value;
+                RaisePropertyChanged(() => LanguageSelectedIndex);
+            }
+        }
+
+        /// <summary>選択した言語でアプリケーションを再起動する</summary>
+        public void RebootApplication()
+        {
+            SelectMotorEncoderModel.Instance.RebootApplication();
+        }
+
+        /// <summary>メインツールバーの表示データ（未読込なら既定値）</summary>
+        private MainToolBarData MainToolBarDto
+        {
+            get
+            {
+                var data = ConfigDataManager.Instance.GetConfigData<MainToolBarData>();
+                if (data == null)
+                {
+                    data = new MainToolBarData();
+                    data.CreateInitialData();
+                    ConfigDataManager.Instance.SetConfigData<MainToolBarData>(data);
+                }
+                return data;
+            }
+        }
+
+        /// <summary>USB接続状態の表示文字列</summary>
+        public string UsbStatus
+        {
+            get { return GetCandidateCaption(MainToolBarDto.UsbStatus.Candidate, UsbIsOpen ? 1 : 0); }
+        }
+
+        /// <summary>機能モードの状態</summary>
+        public ZalroRo.Application.DeviceOperation.FunctionModeSwitching.FunctionStatuses FunctionStatus
+        {
+            get { return ViewModel.DeviceOperationFactory.Instance.GetInstance<ZalroRo.Application.DeviceOperation.FunctionModeSwitching>().GetFunctionStatus(MainToolBarDto); }
+        }
+
+        /// <summary>現在の機能モードの表示情報（取得できない場合はnull）</summary>
+        public Mode FunctionMode
+        {
+            get
+            {
+                try
+                {
+                    var fms = ViewModel.DeviceOperationFactory.Instance.GetInstance<ZalroRo.Application.DeviceOperation.FunctionModeSwitching>();
+                    return MainToolBarDto.FunctionMode.GetMode((int)fms.GetFunctionMode(MainToolBarDto.FunctionMode.ModeDevice));
+                }
+                catch (UsbException)
+                {
+                    return null;
+                }
+            }
+        }
+
+        /// <summary>機能モードを切り替えられるか（切替フラグが0）</summary>
+        public bool CanSwitchFunctionMode()
+        {
+            return ViewModel.DeviceOperationFactory.Instance.GetInstance<ZalroRo.Application.DeviceOperation.FunctionModeSwitching>().IsModeSwitchable(MainToolBarDto.FunctionMode.SwitchFlagDevice);
+        }
+
+        /// <summary>再起動の要否（RestartNecessitiesと同じ並び）</summary>
+        public RestartStatus RestartStatus
+        {
+            get { return (RestartStatus)(int)restartNecessity_; }
+        }
+
+        /// <summary>デバイスから再起動の要否を取得する</summary>
+        public RestartStatus CheckRestartStatus()
+        {
+            restartNecessity_ = usb.CheckResetNecessity();
+            return RestartStatus;
+        }
+
+        /// <summary>デバイスからリセットの要否を取得する</summary>
+        public bool CheckResetStatus()
+        {
+            isNeedReset_ = usb.IsNeedReset();
+            return isNeedReset_;
+        }
+
+        private Function.NetworkTypes unregisteredNetworkType_ = Function.NetworkTypes.Unavailable;
+        /// <summary>機種情報にない接続機器の通信パターン（ユーザ選択）</summary>
+        public Function.NetworkTypes UnregisteredNetworkType
+        {
+            get { return unregisteredNetworkType_; }
+            set
+            {
+                unregisteredNetworkType_ = value;
+                RaisePropertyChanged(() => NetworkType);
+            }
+        }
+
+        /// <summary>接続機器の通信パターン（機種情報に無い場合はユーザ選択）</summary>
+        public Function.NetworkTypes NetworkType
+        {
+            get
+            {
+                object value = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.NetworkType);
+                return value is Function.NetworkTypes ? (Function.NetworkTypes)value : unregisteredNetworkType_;
+            }
+        }
+
+        /// <summary>絶対位置補正オプション・データの状態を表示する</summary>
+        public void InitializeAbsOptData()
+        {
+            AbsOption = ReadStatusCaption(MainToolBarDto.AbsolutePositionCorrectionOptionStatus);
+            AbsData = ReadStatusCaption(MainToolBarDto.AbsolutePositionCorrectionDataStatus);
+        }
+
+        public void LoadAppconfig()
+        {
+            if (Settings.ContainsName("MainToolBarSelectedMotorIndex"))
+            {
+                SelectedMotorIndex = (int)Settings.GetValue("MainToolBarSelectedMotorIndex");
+            }
+            if (Settings.ContainsName("MainToolBarSelectedEncoderIndex"))
+            {
+                SelectedEncoderIndex = (int)Settings.GetValue("MainToolBarSelectedEncoderIndex");
+            }
+        }
+
+        public void SaveAppconfig()
+        {
+            if (Settings.ContainsName("MainToolBarSelectedMotorIndex"))
+            {
+                Settings.SetValue("MainToolBarSelectedMotorIndex", SelectedMotorIndex);
+            }
+            if (Settings.ContainsName("MainToolBarSelectedEncoderIndex"))
+            {
+                Settings.SetValue("MainToolBarSelectedEncoderIndex", SelectedEncoderIndex);
+            }
+            Settings.Save();
+        }
+
+        /// <summary>新規作成タブの選択からモータ分類とエンコーダを決める</summary>
+        public bool SetMotorAndEncoderSettingBySelection(ref string absoluteType, ref string encoderFunc)
+        {
+            if (SelectedMotorIndex < 0 || SelectedMotorIndex >= SELECTABLE_MOTOR_CLASSIFICATIONS.Length
+                || SelectedEncoderIndex < 0 || SelectedEncoderIndex >= SELECTABLE_ENCODERS.Length)
+            {
+                return false;
+            }
+            absoluteType = SELECTABLE_MOTOR_CLASSIFICATIONS[SelectedMotorIndex];
+            encoderFunc = SELECTABLE_ENCODERS[SelectedEncoderIndex];
+            return true;
+        }
+
+        /// <summary>ファイルの拡張子からモータ分類を決める</summary>
+        public bool SetMotorAndEncoderSettingByFile(string filePath, ref string absoluteType)
+        {
+            string fileType, function, classification;
+            string modelType = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
+            if (!ResourceUtility.GetFileKind(Path.GetExtension(filePath).ToLower(), ResourceUtility.TYPE_DAT, modelType, out fileType, out function, out classification))
+            {
+                return false;
+            }
+            return ToMotorClassification(function, ref absoluteType);
+        }
+
+        /// <summary>接続中のモータからモータ分類を決める</summary>
+        public bool SetMotorAndEncoderSettingByDevice(ref string absoluteType)
+        {
+            try
+            {
+                USB_COMMON.MotorTypes motorType = usb.MotorType(usb.SeriesType());
+                if (motorType == USB_COMMON.MotorTypes.MotorDiscVPS || motorType == USB_COMMON.MotorTypes.MotorDiscVPH)
+                {
+                    return ToMotorClassification(ResourceUtility.Function.ABS_TDISC.ToString(), ref absoluteType);
+                }
+                if (motorType == USB_COMMON.MotorTypes.MotorLinearVPS || motorType == USB_COMMON.MotorTypes.MotorLinearVPH)
+                {
+                    return ToMotorClassification(ResourceUtility.Function.ABS_TLINER.ToString(), ref absoluteType);
+                }
+                MessageBox.Show(LanguageXmlSettings.getValue("mainToolBarNewFileSelectError"), SoftwareName, MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
+            catch (UsbException)
+            {
+                MessageBox.Show(LanguageXmlSettings.getValue("commonUsbAccessError"), SoftwareName, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            return false;
+        }
+
+        private static bool ToMotorClassification(string function, ref string absoluteType)
+        {
+            if (function == ResourceUtility.Function.ABS_TDISC.ToString())
+            {
+                absoluteType = SELECTABLE_MOTOR_CLASSIFICATIONS[0];
+                return true;
+            }
+            if (function == ResourceUtility.Function.ABS_TLINER.ToString())
+            {
+                absoluteType = SELECTABLE_MOTOR_CLASSIFICATIONS[1];
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>デバイスの値に対応する候補文字列（USB未接続・読込失敗・範囲外は空）</summary>
+        private string ReadStatusCaption(DeviceStatusData status)
+        {
+            int value = -1;
+            USB_COMMON.DeviceTypes type;
+            int no;
+            if (UsbIsOpen && USB_COMMON.SplitDeviceCode(status.DeviceAddress, out type, out no))
+            {
+                try
+                {
+                    value = (status.DeviceSize == ConfigDataBase.DeviceSizes.Long) ? usb.ReadLongData(type, no) : usb.ReadWordData(type, no);
+                }
+                catch (UsbException)
+                {
+                }
+            }
+            return GetCandidateCaption(status.Candidate, value);
+        }
+
+        private static string GetCandidateCaption(string candidate, int index)
+        {
+            List<string> items;
+            StringManipulations.ToStringValueList(LanguageXmlSettings.getTranslatedValue(candidate), out items);
+            return (0 <= index && index < items.Count) ? items[index] : string.Empty;
+        }
+        #endregion
 
         #region Event Handlers
         private void ModelPropertyChanged(object sender, PropertyChangedEventArgs e)

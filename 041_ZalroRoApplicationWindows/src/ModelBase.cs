@@ -6,7 +6,7 @@ using Microsoft.Practices.Prism.ViewModel;
 
 using ZalroRo.Application.Usb;
 
-using ResourceUtil = ZalroRo.Resource.ResourceUtility;
+using ResourceUtil = ZalroRo.Application.Windows.ResourceUtility;
 
 namespace ZalroRo.Application.Windows
 {
@@ -227,7 +227,7 @@ namespace ZalroRo.Application.Windows
         /// VISファイルの存在をチェックする
         /// </summary>
         /// <returns>リターン値</returns>
-        protected bool CheckVisibilityAndLanguageFile()
+        public bool CheckVisibilityAndLanguageFile()
         {
             // VISファイルの存在をチェック
             if (!CheckVisibilityFileExistence())
@@ -340,6 +340,11 @@ namespace ZalroRo.Application.Windows
         /// ButtonType
         /// </summary>
         public ButtonTypes ButtonType { get; private set; }
+
+        /// <summary>
+        /// メッセージ変数パス（言語ファイルのキー）
+        /// </summary>
+        public string MessageKey { get { return Message; } }
 
         /// <summary>
         /// コンストラクタ

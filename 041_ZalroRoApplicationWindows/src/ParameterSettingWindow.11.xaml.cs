@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Xml;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Windows;
-using ZalroRo.Application.Windows.Controls;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Utility;
@@ -18,8 +17,6 @@ using ZalroRo.Common.Windows;
 using ZalroRo.Service;
 using ZalroRo.Application.Usb;
 using ZalroRo.Common.Xml;
-using DeviceInformationListInfo = ZalroRo.Application.Data.ParameterSettingDataSet.DeviceInformationListInfo;
-using MotorInformationListInfo = ZalroRo.Application.Data.ParameterSettingDataSet.MotorInformationListInfo;
 using ZalroRo.Common.Data;
 
 namespace ZalroRo.Application.Windows

@@ -283,12 +283,12 @@ namespace ZalroRo.Application.Windows
                                 if (current.DataGridItemList[targetIndex].Reflection == 1 && this.reflectionStatus != 0)
                                 {
                                     this.reflectionStatus = 1;
-                                    Common.Utility.Logger.Debug(LOG_EVENT_ID, "ReflectionStatus:{0}/パラメータ番号:{1}", new object[] { this.reflectionStatus, current.DataGridItemList[targetIndex].ParameterNo });
+                                    Logger.Debug(LOG_EVENT_ID, "ReflectionStatus:{0}/パラメータ番号:{1}", new object[] { this.reflectionStatus, current.DataGridItemList[targetIndex].ParameterNo });
                                 }
                                 else if (current.DataGridItemList[targetIndex].Reflection == 0)
                                 {
                                     this.reflectionStatus = 0;
-                                    Common.Utility.Logger.Debug(LOG_EVENT_ID, "ReflectionStatus:{0}/パラメータ番号:{1}", new object[] { this.reflectionStatus, current.DataGridItemList[targetIndex].ParameterNo });
+                                    Logger.Debug(LOG_EVENT_ID, "ReflectionStatus:{0}/パラメータ番号:{1}", new object[] { this.reflectionStatus, current.DataGridItemList[targetIndex].ParameterNo });
                                 }
 
                                 if (TargetDeviceNoList.Contains(deviceNo))

@@ -7,12 +7,10 @@ using System.Xml;
 
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Usb;
-using ZalroRo.Application.Windows.Dialog;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Windows;
 using ZalroRo.Common.Mvvm;
-using ZalroRo.Application.Controls.DataMapGrid;
 using ZalroRo.Common.Controls;
 using ZalroRo.Common.Xml;
 using ZalroRo.Resource;

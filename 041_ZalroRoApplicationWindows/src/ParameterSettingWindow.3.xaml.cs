@@ -30,13 +30,11 @@ namespace ZalroRo.Application.Windows
     using MessageBox = System.Windows.MessageBox;
     using UserControl = System.Windows.Controls.UserControl;
     using ZalroRo.SystemCommon;
-    using ZalroRo.Application.FormatManager;
     using System.Windows.Forms;
     using static ZalroRo.Application.Data.ParameterSettingDataSet;
     using ZalroRo.Common.Config;
     using DataGrid = System.Windows.Controls.DataGrid;
     using Row = ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem;
-    using AlarmResetWindow = View.AlarmResetWindow;
     using WebBrowser = System.Windows.Forms.WebBrowser;
     using KeyEventArgs = System.Windows.Input.KeyEventArgs;
     using System.Windows.Interop;
@@ -57,7 +55,7 @@ namespace ZalroRo.Application.Windows
             {
                 // While the safety status blocks this window type, closing is refused without any
                 // message.
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.PARAMETER))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow))
                 {
                     e.Cancel = true;
                     return;
@@ -83,13 +81,13 @@ namespace ZalroRo.Application.Windows
                 {
                     // The unedited status is cleared while the modal prompt is up and set back
                     // afterwards, whatever the user picks.
-                    GlobalVariableSet.SetUneditedStatus(GlobalVariableSet.WindowType.PARAMETER, false);
+                    GlobalVariableSet.SetUneditedStatus(GlobalVariableSet.WindowType.ParameterSettingWindow, false);
                     // 49: OK/キャンセル + 警告アイコン、2: キャンセル
                     if (ShowTaskModalMessage(PARAMETER_EDIT_FILE, DIALOG_TITLE, 49u) == 2)
                     {
                         e.Cancel = true;
                     }
-                    GlobalVariableSet.SetUneditedStatus(GlobalVariableSet.WindowType.PARAMETER, true);
+                    GlobalVariableSet.SetUneditedStatus(GlobalVariableSet.WindowType.ParameterSettingWindow, true);
                 }
             }
             catch
@@ -346,6 +344,17 @@ namespace ZalroRo.Application.Windows
         void unitElectronicGearSettingButton_Click(object sender, RoutedEventArgs e)
         {
             OpenUnitElectronicGearSetting();
+        }
+
+        /// <summary>
+        /// 位置決めパラメータ設定ボタン押下時のイベントハンドラ
+        /// </summary>
+        void positioningButton_Click(object sender, RoutedEventArgs e)
+        {
+            var positioningWindow = new View.Parameter.ParameterPositioningWindow(
+                new ViewModel.Parameter.ParameterPositioningViewModel(Data as ParameterSettingDataSet), fileName);
+            positioningWindow.Owner = this;
+            positioningWindow.ShowDialog();
         }
 
         /// <summary>

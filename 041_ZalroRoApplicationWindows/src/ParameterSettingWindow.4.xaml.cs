@@ -17,7 +17,7 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Files.ParameterSetting;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Utility;
-using ZalroRo.Application.Data.Const.Status;
+using static ZalroRo.Application.Data.Const.Status;
 using DeviceTypes = ZalroRo.Application.Usb.Usb.DeviceTypes;
 
 namespace ZalroRo.Application.Windows

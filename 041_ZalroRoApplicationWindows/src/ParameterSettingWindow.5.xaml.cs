@@ -1,30 +1,17 @@
 using Microsoft.Practices.Prism.Commands;
 using ZalroRo.Application.Data;
-using ZalroRo.Application.Data.BulkDataSet;
 using ZalroRo.Application.Data.Files;
 using ZalroRo.Application.Data.Files.ParameterSetting;
 using ZalroRo.Application.DeviceControls;
-using ZalroRo.Application.DeviceMonitor.Windows;
-using ZalroRo.Application.DeviceValueControl;
-using ZalroRo.Application.Installer;
-using ZalroRo.Application.Mvvm.Interfaces;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows.Device;
-using ZalroRo.Application.Windows.Models;
-using ZalroRo.Application.Windows.UndoRedoOperation;
 using ZalroRo.Application.Windows.ViewModel;
-using ZalroRo.Application.Windows.ViewModel.FirmVersion;
 using ZalroRo.Application.Xml;
-using ZalroRo.Application.z_MergeCommon2.Service;
 using ZalroRo.Common.Controls;
 using ZalroRo.Common.Data;
-using ZalroRo.Common.Resource;
 using ZalroRo.Common.Utility;
-using ZalroRo.Common.Utility.Windows;
 using ZalroRo.Common.Windows;
 using ZalroRo.DeviceValue;
-using ZalroRo.DeviceValue.Core;
-using ZalroRo.DeviceValue.Xml;
 using ZalroRo.Service.IOData;
 using System;
 using System.Collections.Generic;
@@ -240,32 +227,32 @@ namespace ZalroRo.Application.Windows
             string m_str = "";
             if (send_receive_val == 0)
             {
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.Parameter))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow))
                     m_str = CANT_SEND_PARAMETER;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.Program))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow))
                     m_str = CANT_SEND_PROGRAM;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.Indirect))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.IndirectDataSettingWindow))
                     m_str = CANT_SEND_INDIRECT;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.CurveData))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.SetFreeCurvePatternWindow))
                     m_str = CANT_SEND_FREECURVE;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkData))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
                     m_str = CANT_SEND_BULKDATA;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.AutoTuning))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.AutoTuningWindow))
                     m_str = CANT_SEND_AUTO_TUNING;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.AutoAdjustment))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.AutoAdjustmentWindow))
                     m_str = CANT_SEND_AUTO_ADJUSTMENT;
             }
             else if (send_receive_val == 1)
             {
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.Parameter))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow))
                     m_str = CANT_RECEIVE_PARAMETER;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.Program))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow))
                     m_str = CANT_RECEIVE_PROGRAM;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.Indirect))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.IndirectDataSettingWindow))
                     m_str = CANT_RECEIVE_INDIRECT;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.CurveData))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.SetFreeCurvePatternWindow))
                     m_str = CANT_RECEIVE_FREECURVE;
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkData))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
                     m_str = CANT_RECEIVE_BULKDATA;
             }
             return m_str;
@@ -298,7 +285,7 @@ namespace ZalroRo.Application.Windows
                 DeviceControlBase.Instance.SaveParameterName(dataName);
 
             }
-            catch (ZalroRoException ex)
+            catch (ZalroRo.Common.Utility.ZalroRoException ex)
             {
                 MessageBox.Show(String.Format(LanguageXmlSettings.getValue(ex.MessageKey), PARAMETER),VPH_COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
 
@@ -333,7 +320,7 @@ namespace ZalroRo.Application.Windows
                 Title = WINDOW_TITLE + fileName;
 
             }
-            catch (ZalroRoException ex)
+            catch (ZalroRo.Common.Utility.ZalroRoException ex)
             {
                 MessageBox.Show(String.Format(LanguageXmlSettings.getValue(ex.MessageKey), PARAMETER), VPH_COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
@@ -383,9 +370,9 @@ namespace ZalroRo.Application.Windows
 
             try
             {
-                devSt_ = new DeviceStatus(usb, @global);
+                devSt_ = new Device.DeviceStatus(usb, @global);
             }
-            catch (ZalroRoException ex)
+            catch (ZalroRo.Common.Utility.ZalroRoException ex)
             {
                 MessageBox.Show(ex.MessageKey, DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
                 // Only a DirectSetting error closes the window; other device status errors are
@@ -938,7 +925,7 @@ namespace ZalroRo.Application.Windows
             {
                 fileAccess.Load(this.filePath, importTo);
             }
-            catch (ZalroRoException ex)
+            catch (ZalroRo.Common.Utility.ZalroRoException ex)
             {
                 // Unspecified errors are shown here; all others go to the caller. "throw ex"
                 // resets the stack trace.

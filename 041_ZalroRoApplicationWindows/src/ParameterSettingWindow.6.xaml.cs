@@ -13,7 +13,6 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.Xml;
 
 using ZalroRo.Resource;
-using ZalroRo.Application.Windows.ServiceAgents.Parameter;
 using ZalroRo.Application.Merge;
 
 namespace ZalroRo.Application.Windows

@@ -524,7 +524,7 @@ namespace ZalroRo.Application.Windows {
             SignalLogicCommit(gridItem);
             set.IsDirty = true;
             // Global variables are updated only when the parameter window is in its safety state.
-            if (GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.WINDOW_TYPE_PARAMETER)) {
+            if (GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow)) {
                 setGlobalVariableSettings(gridItem, true);
             }
 
@@ -890,7 +890,7 @@ namespace ZalroRo.Application.Windows {
             SetCommunicationState();
 
             //データ書込み中
-            this.IsWriting = true;
+            IsWriting = true;
 
 
             // check plain status
@@ -906,7 +906,7 @@ namespace ZalroRo.Application.Windows {
             if (!CheckSendAndReceive(value)) {
                 //通信不可場合、通信状態を初期化する
                 ReleaseCommunicationState();
-                this.IsWriting = false;  //データ書込み停止
+                IsWriting = false;  //データ書込み停止
                 return;
             }
 
@@ -967,7 +967,7 @@ namespace ZalroRo.Application.Windows {
                 if (!sendResult) {
                     //通信不可場合、通信状態を初期化する
                     ReleaseCommunicationState();
-                    this.IsWriting = false;  //データ書込み停止
+                    IsWriting = false;  //データ書込み停止
                     return;
                 }
 
@@ -1022,7 +1022,7 @@ namespace ZalroRo.Application.Windows {
             } else {
                 //通信不可場合、通信状態を初期化する
                 ReleaseCommunicationState();
-                this.IsWriting = false;  //データ書込み停止
+                IsWriting = false;  //データ書込み停止
             }
         }
     }

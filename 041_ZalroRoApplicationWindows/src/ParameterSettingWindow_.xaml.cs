@@ -18,7 +18,6 @@ using ZalroRo.Application.Xml;
 using ZalroRo.Resource.Language;
 using ZalroRo.Common.Data;
 using System.Windows.Documents;
-using ZalroRo.Resource.Data;
 using System.Xaml;
 using System.Windows.Markup;
 using System.Windows.Resources;
@@ -221,7 +220,7 @@ namespace ZalroRo.Application.Windows {
 
             // The safety status is false while communicating and true again when communication
             // ends; these two calls must stay paired.
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.PARAMETER_SETTING, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow, false);
             this.CommunicationToDeviceOn();
         }
 
@@ -230,7 +229,7 @@ namespace ZalroRo.Application.Windows {
         /// </summary>
         private void ReleaseCommunicationState() {
 
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.PARAMETER_SETTING, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow, true);
             this.CommunicationToDeviceOff();
         }
 

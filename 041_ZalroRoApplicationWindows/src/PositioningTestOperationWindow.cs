@@ -393,7 +393,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // BulkDataSendReceive画面が開いているかどうか
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendReceive))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
             {
                 MessageBox.Show(BULKDATA_SENDRECEIVE
                     , MESSAGE_TITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -404,8 +404,8 @@ namespace ZalroRo.Application.Windows
             // グローバル変数参照
             global = GlobalVariableSet.Instance;
 
-            string modelType = global.GetValue(GlobalVariableSet.GlobalKeys.ServoDriveType) as string;
-            string fileTypeMotorClassification = global.GetValue(GlobalVariableSet.GlobalKeys.FileTypeMotorClassification) as string;
+            string modelType = global.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
+            string fileTypeMotorClassification = global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             // The parameter file name is built from the drive type and motor classification stored
             // in the global settings.
             PARAMETER_SETTING_FILE =
@@ -557,8 +557,8 @@ namespace ZalroRo.Application.Windows
                 }
                 else
                 {
-                    global.GetCommonUnitValue((string)global.GetValue(GlobalVariableSet.GlobalKeys.SETTING_UNIT), out settingUnit);
-                    global.GetCommonPrecisionValue((string)global.GetValue(GlobalVariableSet.GlobalKeys.COMMAND_UNIT), out commandUnit);
+                    global.GetCommonUnitValue((string)global.GetValue(GlobalVariableSet.GlobalKeys.SettingUnit), out settingUnit);
+                    global.GetCommonPrecisionValue((string)global.GetValue(GlobalVariableSet.GlobalKeys.CommandUnit), out commandUnit);
                 }
                 PositioningTestOperationDataSet dataSet = (PositioningTestOperationDataSet)this.Data;
                 double t = 0;
@@ -1043,7 +1043,7 @@ namespace ZalroRo.Application.Windows
                     }
                 case DeviceValueTypes.Word:
                     return usb.ReadWordData(deviceType, deviceNo, Usb.AccessModeCheck.NON_CHECK);
-                case DeviceValueTypes.Double:
+                case DeviceValueTypes.Long:
                     return usb.ReadLongData(deviceType, deviceNo, Usb.AccessModeCheck.NON_CHECK);
                 default:
                     return 0;
@@ -1056,7 +1056,7 @@ namespace ZalroRo.Application.Windows
             List<OperationStatus> statusList = group.StatusList;
             switch (group.SwitchType)
             {
-                case OperationStatusSwitchTypes.ExecuteCycleStop:
+                case OperationStatusSwitchTypes.CycleStopFlag:
                     // The caption is chosen by whether a cycle stop has already been sent during
                     // this run.
                     status = statusList.Find(
@@ -1064,7 +1064,7 @@ namespace ZalroRo.Application.Windows
                     return CreateOperationStatusCaption(status, executeCount);
                 case OperationStatusSwitchTypes.AbnormalStopType:
                     return CreateAbnormalStopCaption(statusList, executeCount, out status);
-                case OperationStatusSwitchTypes.Unknown:
+                case OperationStatusSwitchTypes.None:
                     status = group.StatusList[0];
                     return CreateOperationStatusCaption(status, executeCount);
                 default:
@@ -1109,17 +1109,17 @@ namespace ZalroRo.Application.Windows
             // abnormal stop is reported as a forced stop.
             if (RecieveAlarmData("AL", out alarmData))
             {
-                status = statusList.Find((OperationStatus s) => { return s.AbnormalStopType == AbnoramlStopTypes.Alarm; });
+                status = statusList.Find((OperationStatus s) => { return s.AbnormalStopType == AbnoramlStopTypes.AlamStop; });
                 return CreateOperationStatusCaption(status, executeCount, alarmData);
             }
             string warningData = string.Empty;
             if (RecieveAlarmData("FL", out warningData))
             {
-                status = statusList.Find((OperationStatus s) => { return s.AbnormalStopType == AbnoramlStopTypes.Warning; });
+                status = statusList.Find((OperationStatus s) => { return s.AbnormalStopType == AbnoramlStopTypes.WarningStop; });
                 return CreateOperationStatusCaption(status, executeCount, warningData);
             }
 
-            status = statusList.Find((OperationStatus s) => { return s.AbnormalStopType == AbnoramlStopTypes.ForceStop; });
+            status = statusList.Find((OperationStatus s) => { return s.AbnormalStopType == AbnoramlStopTypes.ForcedStop; });
             return CreateOperationStatusCaption(status, executeCount);
         }
 
@@ -1150,9 +1150,9 @@ namespace ZalroRo.Application.Windows
                     {
                         return Brushes.Transparent;
                     }
-                case OperationStatusGroupTypes.Unknown:
-                case OperationStatusGroupTypes.Stop:
-                case OperationStatusGroupTypes.Abnormal:
+                case OperationStatusGroupTypes.None:
+                case OperationStatusGroupTypes.NormalStop:
+                case OperationStatusGroupTypes.AbnormalStop:
                     // Stop, abnormal and unknown states keep a steady colour.
                     return new SolidColorBrush(System.Windows.Media.Color.FromRgb(statusColor.R, statusColor.G, statusColor.B));
                 default:
@@ -1167,28 +1167,28 @@ namespace ZalroRo.Application.Windows
                 case OperationStatusGroupTypes.Running:
                     currentStatus_ = TestOperationStatus.Running;
                     break;
-                case OperationStatusGroupTypes.Stop:
+                case OperationStatusGroupTypes.NormalStop:
                     currentStatus_ = TestOperationStatus.NormalStop;
                     break;
-                case OperationStatusGroupTypes.Abnormal:
+                case OperationStatusGroupTypes.AbnormalStop:
                     switch (abnormalStopType)
                     {
-                        case AbnoramlStopTypes.Alarm:
+                        case AbnoramlStopTypes.AlamStop:
                             currentStatus_ = TestOperationStatus.AlramStop;
                             break;
-                        case AbnoramlStopTypes.Warning:
+                        case AbnoramlStopTypes.WarningStop:
                             currentStatus_ = TestOperationStatus.WarningStop;
                             break;
-                        case AbnoramlStopTypes.ForceStop:
+                        case AbnoramlStopTypes.ForcedStop:
                             currentStatus_ = TestOperationStatus.ForcedStop;
                             break;
-                        case AbnoramlStopTypes.Unknown:
+                        case AbnoramlStopTypes.None:
                         default:
                             currentStatus_ = TestOperationStatus.Unknown;
                             break;
                     }
                     break;
-                case OperationStatusGroupTypes.Unknown:
+                case OperationStatusGroupTypes.None:
                 default:
                     currentStatus_ = TestOperationStatus.Unknown;
                     break;
@@ -1666,7 +1666,7 @@ namespace ZalroRo.Application.Windows
             {
                 // The window is marked unsafe while closing is decided. The flag is restored in
                 // finally only when the close goes ahead.
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.PositioningTestOperation, false);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.PositioningTestOperationWindow, false);
 
                 // While the window's own status is running, closing is refused without any
                 // message.
@@ -1724,7 +1724,7 @@ namespace ZalroRo.Application.Windows
                     return;
                 }
 
-                if (!CheckDeviceRestart(Usb.ParameterStatus.ParameterNormalMode))
+                if (!CheckDeviceRestart(Usb.ParameterStatus.Restart))
                 {
                     e.Cancel = true;
                     return;
@@ -1750,7 +1750,7 @@ namespace ZalroRo.Application.Windows
                 {
                     // Settings are saved only for a close that goes ahead.
                     WriteConfigFile();
-                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.PositioningTestOperation, true);
+                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.PositioningTestOperationWindow, true);
                 }
             }
         }
@@ -3239,7 +3239,7 @@ namespace ZalroRo.Application.Windows
 
             switch (deviceSize)
             {
-                case DeviceValueTypes.Double:
+                case DeviceValueTypes.Long:
                     return usb.ReadLongData(deviceType, deviceNo, Usb.AccessModeCheck.NON_CHECK);
                 case DeviceValueTypes.Word:
                     return usb.ReadWordData(deviceType, deviceNo, Usb.AccessModeCheck.NON_CHECK);
@@ -3269,7 +3269,7 @@ namespace ZalroRo.Application.Windows
 
             switch (deviceSize)
             {
-                case DeviceValueTypes.Double:
+                case DeviceValueTypes.Long:
                     usb.WriteLongData(deviceType, deviceNo, value);
                     break;
                 case DeviceValueTypes.Word:

@@ -161,6 +161,27 @@ namespace ZalroRo.Application.Windows
         }
 
         /// <summary>
+        /// コンストラクタ（自由曲線設定：全体印刷はポイントデータのページを付ける）
+        /// </summary>
+        public Printer(SetFreeCurvePatternDataSet freeCurveData, GraphPanel graph, String fileName, String saveDate, Boolean isAllArea, WindowBase parentWindow)
+        {
+            List<UserControl> layoutDisps = new List<UserControl>();
+
+            FreeCurvePatternPrintUserControl disp = new FreeCurvePatternPrintUserControl(freeCurveData, graph);
+            disp.FileName = fileName;
+            disp.SaveDate = saveDate;
+            layoutDisps.Add(disp);
+
+            if (isAllArea)
+            {
+                layoutDisps.Add(new PointDataPrintUserControl(freeCurveData));
+            }
+
+            this.printWindow = new PrinterWindow(layoutDisps);
+            this.printWindow.Owner = parentWindow;
+        }
+
+        /// <summary>
         /// コンストラクタ（データ比較画面）
         /// </summary>
         public Printer(CompareDataSet compareData, WindowBase parentWindow)

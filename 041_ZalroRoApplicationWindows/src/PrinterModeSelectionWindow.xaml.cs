@@ -14,10 +14,6 @@ using ZalroRo.Common.Windows;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows.Documents;
 
-using ResourceUtility = ZalroRo.Service.Resource.ResourceUtility;
-using FrameworkUtility = ZalroRo.Application.Windows.Utility;
-
-using ResKey = ZalroRo.Service.Resources.Utility.ResourceConsts;
 
 namespace ZalroRo.Application.Windows
 {

@@ -1929,31 +1929,31 @@ namespace ZalroRo.Application.Windows
             if (send_receive == 0)
             {
                 // パラメータ設定・フリーパラメータ設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSetting))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow))
                 {
                     retStr = this.PARAMETER_CANT_SEND;
                 }
 
                 // プログラム設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSetting))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow))
                 {
                     retStr = this.PROGRAM_CANT_SEND;
                 }
 
                 // 間接データ設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.IndirectSetting))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.IndirectDataSettingWindow))
                 {
                     retStr = this.INDIRECT_CANT_SEND;
                 }
 
                 // 補正曲線設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.Correction))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.DataTableWindow))
                 {
                     retStr = this.FREECURVE_CANT_SEND;
                 }
 
                 // 一括転送設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.DataTransfer))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
                 {
                     retStr = this.BULKDATA_CANT_SEND;
                 }
@@ -1962,31 +1962,31 @@ namespace ZalroRo.Application.Windows
             else if (send_receive == 1)
             {
                 // パラメータ設定・フリーパラメータ設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSetting))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow))
                 {
                     retStr = this.PARAMETER_CANT_RECEIVE;
                 }
 
                 // プログラム設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSetting))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow))
                 {
                     retStr = this.PROGRAM_CANT_RECEIVE;
                 }
 
                 // 間接データ設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.IndirectSetting))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.IndirectDataSettingWindow))
                 {
                     retStr = this.INDIRECT_CANT_RECEIVE;
                 }
 
                 // 補正曲線設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.Correction))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.DataTableWindow))
                 {
                     retStr = this.FREECURVE_CANT_RECEIVE;
                 }
 
                 // 一括転送設定
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.DataTransfer))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
                 {
                     retStr = this.BULKDATA_CANT_RECEIVE;
                 }
@@ -2016,7 +2016,7 @@ namespace ZalroRo.Application.Windows
                 string saveFileNameWitoutExt = System.IO.Path.GetFileNameWithoutExtension(saveFileName);
                 DeviceControlBase.Instance.SaveProgramName(saveFileNameWitoutExt);
             }
-            catch (ZalroRoException ndex)
+            catch (ZalroRo.Common.Utility.ZalroRoException ndex)
             {
                 string message = string.Format(LanguageXmlSettings.getValue(ndex.MessageKey), PROGRAM);
                 System.Windows.MessageBox.Show(message, VPH_COMMON_DIALOGTITLE, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
@@ -2047,7 +2047,7 @@ namespace ZalroRo.Application.Windows
                 this.fileName = loadFileName;
                 this.Title = WINDOW_TITLE + this.fileName;
             }
-            catch (ZalroRoException ndex)
+            catch (ZalroRo.Common.Utility.ZalroRoException ndex)
             {
                 string message = string.Format(LanguageXmlSettings.getValue(ndex.MessageKey), PROGRAM);
                 System.Windows.MessageBox.Show(message, VPH_COMMON_DIALOGTITLE, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
@@ -2124,7 +2124,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 // Close操作を認めるかの確認(他のアプリケーションでの操作との整合性維持のため)
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSetting))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow))
                 {
                     e.Cancel = true;
                     return;
@@ -2147,13 +2147,13 @@ namespace ZalroRo.Application.Windows
                 {
                     // The status is lowered during the save prompt and restored afterwards. A
                     // return of 2 means Cancel.
-                    GlobalVariableSet.SetUneditedStatus(GlobalVariableSet.WindowType.ProgramSetting, false);
+                    GlobalVariableSet.SetUneditedStatus(GlobalVariableSet.WindowType.ProgramSettingWindow, false);
                     int types = MessageBoxW(IntPtr.Zero, PROGRAM_EDIT_FILE, DIALOG_TITLE, 0x2031);
                     if (2 == types)
                     {
                         e.Cancel = true;
                     }
-                    GlobalVariableSet.SetUneditedStatus(GlobalVariableSet.WindowType.ProgramSetting, true);
+                    GlobalVariableSet.SetUneditedStatus(GlobalVariableSet.WindowType.ProgramSettingWindow, true);
                 }
                 else
                 {
@@ -3287,7 +3287,7 @@ namespace ZalroRo.Application.Windows
         {
             string captionStr = LanguageXmlSettings.getTranslatedValue(paramNode.Attributes["candidate"]);
             List<string> cadidateCap = null;
-            StringManipulations.ToStringValueList(captionStr, out cadidateCap, charDelimiter: '|');
+            StringManipulations.ToStringValueList(captionStr, out cadidateCap, spl: '|');
             return cadidateCap;
         }
 
@@ -3295,7 +3295,7 @@ namespace ZalroRo.Application.Windows
         {
             string deviceValueStr = LanguageXmlSettings.getTranslatedValue(paramNode.Attributes["candidate_value"]);
             List<int> candidate = null;
-            StringManipulations.ToIntValueList(deviceValueStr, out candidate, charDelimiter: '|');
+            StringManipulations.ToIntValueList(deviceValueStr, out candidate, spl: '|');
             return candidate;
         }
 
@@ -3303,7 +3303,7 @@ namespace ZalroRo.Application.Windows
         {
             string deviceValueStr = LanguageXmlSettings.getTranslatedValue(paramNode.Attributes["candidate_value"]);
             List<string> candidate = null;
-            StringManipulations.ToStringValueList(deviceValueStr, out candidate, charDelimiter: '|');
+            StringManipulations.ToStringValueList(deviceValueStr, out candidate, spl: '|');
             return candidate;
         }
 
@@ -5407,7 +5407,7 @@ namespace ZalroRo.Application.Windows
         {
             // Lowers the safety flag so other windows refuse conflicting transfers or closing
             // until the flag is restored.
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.ProgramSetting, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow, false);
             CommunicationToDeviceOn();
         }
 
@@ -5416,7 +5416,7 @@ namespace ZalroRo.Application.Windows
         ///</summary>
         private void ReleaseCommunicationState()
         {
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.ProgramSetting, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow, true);
             CommunicationToDeviceOff();
         }
 

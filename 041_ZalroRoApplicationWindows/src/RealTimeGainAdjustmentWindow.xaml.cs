@@ -183,7 +183,7 @@ namespace ZalroRo.Application.Windows
 
             // While the bulk data send/receive window holds the safety status, this window refuses
             // to open. Both write device memory.
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.bulkDataSendReceive))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
             {
                 MessageBox.Show(BULKDATA_SENDRECEIVE, MESSAGE_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 Close();
@@ -227,10 +227,10 @@ namespace ZalroRo.Application.Windows
             {
                 string type = "";
                 deviceType = "UnKnown";
-                if (global.Contains(GlobalVariableSet.GlobalKeys.deviceType) &&
-                    global.GetValueType(GlobalVariableSet.GlobalKeys.deviceType) == typeof(String))
+                if (global.Contains(GlobalVariableSet.GlobalKeys.DeviceDriverType) &&
+                    global.GetValueType(GlobalVariableSet.GlobalKeys.DeviceDriverType) == typeof(String))
                 {
-                    type = global.GetValue(GlobalVariableSet.GlobalKeys.deviceType) as string;
+                    type = global.GetValue(GlobalVariableSet.GlobalKeys.DeviceDriverType) as string;
                 }
                 deviceType = type;
                 return;
@@ -532,7 +532,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // 1倍速なら該当デバイスに書き込む
-            if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.x1_0)
+            if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.Single)
             {
                 usb.WriteLongData(
                     atlList_[gainIndex].deviceTypeSetting, atlList_[gainIndex].deviceNoSetting, 
@@ -564,7 +564,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // 1倍速なら該当デバイスに書き込む
-            if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.x1_0)
+            if (gainRate == RealTimeGainAdjustmentDataSet.GainRates.Single)
             {
                 usb.WriteLongData(
                     atlList_[gainIndex].deviceTypeSetting, atlList_[gainIndex].deviceNoSetting, 
@@ -2616,7 +2616,7 @@ namespace ZalroRo.Application.Windows
 
             // The safety status is released while the prompt and the device writes run, and re-set
             // afterwards.
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.realTimeServoAdjustment_APS, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.RealTimeGainAdjustmentWindow, false);
             if (false == ForcedQuit())
             {
                 e.Cancel = true;
@@ -2673,7 +2673,7 @@ namespace ZalroRo.Application.Windows
                 e.Cancel = false;
             }
 
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.realTimeServoAdjustment_APS, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.RealTimeGainAdjustmentWindow, true);
             // isClosing_ stays true only when the close goes ahead. A cancelled close returns the
             // window to normal editing.
             isClosing_ = !e.Cancel;
@@ -2816,7 +2816,7 @@ namespace ZalroRo.Application.Windows
         {
             GlobalVariableSet global = GlobalVariableSet.Instance;
             string seriesType = global.GetValue(GlobalVariableSet.GlobalKeys.deviceSeriesType) as string;
-            string motorCls = global.GetValue(GlobalVariableSet.GlobalKeys.motorCls) as string;
+            string motorCls = global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
 
             XmlDocument document = XmlDocuments.GetXmlDocument(FileName);
             XmlNodeList groupNodes = document.GetElementsByTagName(XML_TAG_GROUP);
@@ -2938,7 +2938,7 @@ namespace ZalroRo.Application.Windows
             RealTimeGainItem gainItem = model_.GetInitRealTimeGainItem (node);
             GlobalVariableSet global = GlobalVariableSet.Instance;
             string seriesType = global.GetValue(GlobalVariableSet.GlobalKeys.deviceSeriesType) as string;
-            string motorCls = global.GetValue(GlobalVariableSet.GlobalKeys.motorCls) as string;
+            string motorCls = global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             gainItem = GetParameterItem(gainItem, seriesType, motorCls,
                 gainItem.ParameterNo, gainItem.StartPos);
             return gainItem;

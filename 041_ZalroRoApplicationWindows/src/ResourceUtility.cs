@@ -8,9 +8,7 @@ using System.Xml;
 using System.IO;
 using ZalroRo.Common.Xml;
 using ZalroRo.Application.Usb;
-using ZalroRo.SystemCommon.Types;
 using ZalroRo.Common.Controls;
-using ZalroRo.Common.Mvvm.SystemCommon.Types;
 using ZalroRo.Common.Utility;
 using ZalroRo.Application.Xml;
 
@@ -283,6 +281,8 @@ namespace ZalroRo.Application.Windows
             VIS_ElectronicGear,                                   // 単位と電子ギア設定機能
             VIS_FunctionalModeSwitching,                          // 機能モード切換機能
             Unknown,
+            GUI_SimModeSwitching,                                 // シミュレーションモード切換
+            VIS_SimModeSwitching,                                 // シミュレーションモード切換
         }
 
         /// <summary>
@@ -317,6 +317,8 @@ namespace ZalroRo.Application.Windows
         public static readonly string FUNCTION_AUTO = "AUTO";
         public static readonly string FUNCTION_ALL = "ALL";
         public static readonly string MOTORCLS_ALL = "ALL";
+        public static readonly string MOTOR_CLASSIFICATION_ENG_DISC = "DISC";
+        public static readonly string MOTOR_CLASSIFICATION_ENG_LINEAR = "LINER";
         public static readonly string TYPE_STD = "STD";
         public static readonly string TYPE_DAT = "DAT";
         public static readonly string TYPE_GUI = "GUI";
@@ -417,7 +419,7 @@ namespace ZalroRo.Application.Windows
         /// <param name="fileType"></param>
         /// <param name="suffix"></param>
         /// <returns></returns>
-        public static string GetFileName(FileName fileName, string modelTypeStr, string function, FileType fileType, string classification, string suffix, bool exBoardFlg=true)
+        public static string GetFileName(FileName fileName, string modelTypeStr, string function, FileType fileType, string classification, string suffix = "", bool exBoardFlg=true)
         {
             string strFileName = string.Empty;
             switch (fileName)
@@ -505,6 +507,27 @@ namespace ZalroRo.Application.Windows
                 string typeStr = ed.Type;
                 // Substring test: any type containing "DAT" qualifies.
                 if ((typeStr.IndexOf(TYPE_DAT) >= 0) && (newExtension == ed.ExtensionDes))
+                {
+                    ret = ed.ExtensionOld;
+                    break;
+                }
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// GetExtensionOld for entries whose type contains the given type (TYPE_STD, TYPE_DAT ...).
+        /// </summary>
+        static public List<string> GetExtensionOld(string modelTypeStr, string type, string newExtension)
+        {
+            List<string> ret = new List<string>();
+            List<ExtensionTableData> extensionTableTgt = extensionTableCom;
+            if (modelTypeStr == ModelType.VC2.ToString()) extensionTableTgt = extensionTableVC2;
+            if (modelTypeStr == ModelType.VPS.ToString()) extensionTableTgt = extensionTableVPS;
+            if (modelTypeStr == ModelType.VPH.ToString()) extensionTableTgt = extensionTableVPH;
+            foreach (ExtensionTableData ed in extensionTableTgt)
+            {
+                if ((ed.Type.IndexOf(type) >= 0) && (newExtension == ed.ExtensionDes))
                 {
                     ret = ed.ExtensionOld;
                     break;

@@ -10,6 +10,7 @@ namespace ZalroRo.Application.Windows
         /// 再起動不要
         /// </summary>
         Unnecessary = 0,
+        No = Unnecessary,
 
         /// <summary>
         /// 再起動必要（通常モードへの切り替えのため）

@@ -140,7 +140,7 @@ namespace ZalroRo.Application.Windows
         private SelectMotorEncoderModel()
         {
             // 現在のカルチャからリストのインデックスを決定する
-            string culture = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.CurrentCulture) as string;
+            string culture = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.Language) as string;
             // Any culture other than these two leaves CurrentCulture at 0, the English index.
             if (culture == "en-US")
             {

@@ -219,9 +219,9 @@ namespace ZalroRo.Application.Windows
 
             // If no model code is stored as a string, VPH is used.
             string kisysyName = "VPH";
-            if (@global.Contains(GlobalVariableSet.GlobalKeys.ModelCode)
-                && @global.GetValueType(GlobalVariableSet.GlobalKeys.ModelCode) == typeof(string))
-                kisysyName = @global.GetValue(GlobalVariableSet.GlobalKeys.ModelCode) as string;
+            if (@global.Contains(GlobalVariableSet.GlobalKeys.DeviceSeries)
+                && @global.GetValueType(GlobalVariableSet.GlobalKeys.DeviceSeries) == typeof(string))
+                kisysyName = @global.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
             // Other model codes leave modelType at its default, and the settings file becomes
             // "*.*".
             if (kisysyName == "VC2")
@@ -234,7 +234,7 @@ namespace ZalroRo.Application.Windows
             usb = null;
 
             // すでに開いている場合
-            WindowBase winBase = WindowBase.GetWindowByType(typeof(SelfDiagWindow), this);
+            WindowBase winBase = GetWindowByType(typeof(SelfDiagWindow), this);
             // Only one self-diagnosis window may exist. The existing window is restored and
             // brought to the front, and this one closes.
             if (winBase != null)
@@ -259,7 +259,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // 接続先の特殊取込み処理を考慮してWindow起動可能か確認
-            if (!GlobalVariableSet.GetSafetyStatus((int)GlobalVariableSet.WindowType.ALL))
+            if (!GlobalVariableSet.IsAllWindowsSafety)
             {
                 // 起動エラーメッセージ表示
                 MessageBox.Show(BULKDATA_SENDRECEIVE, DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -289,7 +289,7 @@ namespace ZalroRo.Application.Windows
             }
             else if (kisysyName == "VPS")
             {
-            string motor = @global.GetValue(GlobalVariableSet.GlobalKeys.DrivingMotorClass) as String;
+            string motor = @global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as String;
                 // DS 標準変換ファイル名
             SETTING_FILE = Path.Combine(ver,
                 ResourceUtility.GetFileName(
@@ -303,7 +303,7 @@ namespace ZalroRo.Application.Windows
             }
             else if (kisysyName == "VPH")
             {
-                string motor = @global.GetValue(GlobalVariableSet.GlobalKeys.DrivingMotorClass) as String;
+                string motor = @global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as String;
 
                 SETTING_FILE = Path.Combine(ver,
                     ResourceUtility.GetFileName(
@@ -339,7 +339,7 @@ namespace ZalroRo.Application.Windows
                 this.timer.Tick += this.timerTick;
 
                 // 実時間有無確認
-                if (!GlobalVariableSet.GetSafetyStatus((int)GlobalVariableSet.WindowType.TIMEMEASUREMENT))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.OscilloscopeWindow))
                 { this.timer.Interval = this.timeSpan1000mm; }
                 else
                 { this.timer.Interval = this.timeSpan100mm; }
@@ -489,7 +489,7 @@ namespace ZalroRo.Application.Windows
 
             // The safety flag is set true only after initialisation and the function check have
             // succeeded.
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SELFDIAGNOSIS, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelfDiagWindow, true);
         }
         #endregion
 
@@ -596,7 +596,7 @@ namespace ZalroRo.Application.Windows
         void diagWarning_MouseLeftButtonDown(object sender, RoutedEventArgs e)
         {
             // 実行中の場合は押下できないように修正
-            if (GlobalVariableSet.GetSafetyStatus((int)GlobalVariableSet.WindowType.SELFDIAGNOSIS))
+            if (GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.SelfDiagWindow))
             {
                 // A Shift-click on the warning text toggles between normal and maker item tables.
                 // This works only on VPS and VPH, and only while no test is running.
@@ -662,7 +662,7 @@ namespace ZalroRo.Application.Windows
                     // The SELFDIAGNOSIS safety flag is false for as long as a test runs. This
                     // blocks the Shift-click maker toggle, and every exit path below sets it back
                     // to true.
-                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SELFDIAGNOSIS, false);
+                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelfDiagWindow, false);
 
                     diagStartStopButton.Content = SELF_DIAGNOSIS_END;
 
@@ -701,13 +701,13 @@ namespace ZalroRo.Application.Windows
                         this.diagStartStopButton.IsEnabled = true;
                         // 「実行結果」を表示します。
                         diagStatusTextBlock.Text = LanguageXmlSettings.getValue("selfDiag_status_0");
-                        GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SELFDIAGNOSIS, true);
+                        GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelfDiagWindow, true);
                         return;
                     }
                 }
                 else
                 {
-                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SELFDIAGNOSIS, true);
+                    GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelfDiagWindow, true);
                     return;
                 }
             }
@@ -774,7 +774,7 @@ namespace ZalroRo.Application.Windows
                 }
                 catch (UsbException)
                 { /* 何もしない */ }
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SELFDIAGNOSIS, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelfDiagWindow, true);
             }
         }
 
@@ -1159,7 +1159,7 @@ namespace ZalroRo.Application.Windows
         {
             usb.DebugLogging("自己診断タイマースタート");
             // 実時間有無確認　0：有　1：無
-            if (GlobalVariableSet.GetSafetyStatus((int)GlobalVariableSet.WindowType.TIMEMEASUREMENT) == false)
+            if (GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.OscilloscopeWindow) == false)
             { this.timer.Interval = this.timeSpan1000mm; }
             else
             { this.timer.Interval = this.timeSpan100mm; }
@@ -1412,7 +1412,7 @@ namespace ZalroRo.Application.Windows
             {
                 // The safety flag stays false during the close sequence, and the finally block
                 // always restores it.
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SELFDIAGNOSIS, false);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelfDiagWindow, false);
                 if (timer != null)
                 { this.timer.Stop(); } // 自己診断がINCHING_NOのまま入ると送られてくる
 
@@ -1452,7 +1452,7 @@ namespace ZalroRo.Application.Windows
 				}
 
 				// デバイス再起動確認
-				if (CheckDeviceRestart(Usb.Usb.ParameterStatus.selfDiagnosisMode) == false)
+				if (CheckDeviceRestart(Usb.Usb.ParameterStatus.Restart) == false)
 				{
 					// 再起動しない場合は再起動を行わず画面を閉じる
 					e.Cancel = true;
@@ -1467,7 +1467,7 @@ namespace ZalroRo.Application.Windows
             }
             catch (RestartException exception)
             {
-                ZalroRo.Common.Utility.Logger.ErrorException(LOG_EVENT_ID, exception);
+                Logger.ErrorException(LOG_EVENT_ID, exception);
                 ShowUsbErrorMessage(usb, true);
             }
             catch (UsbException)
@@ -1478,7 +1478,7 @@ namespace ZalroRo.Application.Windows
 
             finally
             {
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SELFDIAGNOSIS, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelfDiagWindow, true);
             }
         }
 
@@ -1523,7 +1523,7 @@ namespace ZalroRo.Application.Windows
             try
             {
                 // デバイス再起動確認
-                if (CheckDeviceRestart(Usb.Usb.ParameterStatus.selfDiagnosisMode) == false)
+                if (CheckDeviceRestart(Usb.Usb.ParameterStatus.Restart) == false)
                 {
                     // 再起動しない場合は再起動を行わず画面を閉じる
                     this.Activate();

@@ -884,14 +884,14 @@ namespace ZalroRo.Application.Windows
 		/// </summary>
 		private void ShowUsbAccessErrorMessage()
 		{
-			ShowTaskModalMessage(USB_ACCESS_ERR, WindowBase.DIALOG_TITLE, (uint)MessageBoxButton.OK | (uint)MessageBoxImage.Error);
+			ShowTaskModalMessage(USB_ACCESS_ERR, DIALOG_TITLE, (uint)MessageBoxButton.OK | (uint)MessageBoxImage.Error);
 		}
 		/// <summary>
 		/// USB通信先シリーズ不正エラーメッセージ表示
 		/// </summary>
 		private void ShowUsbDifferentSeriesErrorMessage()
 		{
-			ShowTaskModalMessage(COMMON_DIFF_SERIES_ERROR, WindowBase.DIALOG_TITLE, (uint)MessageBoxButton.OK | (uint)MessageBoxImage.Error);
+			ShowTaskModalMessage(COMMON_DIFF_SERIES_ERROR, DIALOG_TITLE, (uint)MessageBoxButton.OK | (uint)MessageBoxImage.Error);
 		}
 
 		/// <summary>
@@ -902,7 +902,7 @@ namespace ZalroRo.Application.Windows
 		{
 			// A connection closed because the device is of a different series gets its own
 			// message. Every other close reason is reported as a generic access error.
-			if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DIFFERENT_SERIES)
+			if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DeviceDifferent)
 			{
 				this.ShowUsbDifferentSeriesErrorMessage();
 			}
@@ -981,14 +981,6 @@ namespace ZalroRo.Application.Windows
 			// unsafe globally.
 			GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SetFreeCurvePatternWindow, true);
 			this.SelfStatus.IsDuringCommunication = false;
-		}
-
-		/// <summary>
-		/// ExeMode
-		/// </summary>
-		public enum ExeModes
-		{
-			Standard, ReadFile
 		}
 
 		#endregion その他メソッド

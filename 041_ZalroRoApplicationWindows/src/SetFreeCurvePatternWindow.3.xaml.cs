@@ -77,11 +77,11 @@ namespace ZalroRo.Application.Windows
 		/// <summary>
 		/// ウィンドウ毎のリソースファイル
 		/// </summary>
-		protected override Uri LanguageFile
+		protected Uri LanguageFile
 		{
 			get
 			{
-				return ResourceUtility.LanguageFile;
+				return new Uri(ResourceUtility.LANGUAGE_FILE, UriKind.Relative);
 			}
 		}
 
@@ -515,7 +515,7 @@ namespace ZalroRo.Application.Windows
 				ZalroRo.Application.Data.Files.ABSPosCompensationDataFile.GetFileType(renishawFilePath);
 
 			// Renishawファイル
-			if (fileType == ZalroRo.Application.Data.Files.AbsPosCompensationDataFileType.RenishawData)
+			if (fileType == ZalroRo.Application.Data.Files.AbsPosCompensationDataFileType.RenishawFile)
 			{
 				// Excelインストールチェック
 				if (!ExcelUtility.IsInstalledExcel())
@@ -547,7 +547,7 @@ namespace ZalroRo.Application.Windows
 				}
 			}
 			// タウ測定サンプル
-			else if (fileType == ZalroRo.Application.Data.Files.AbsPosCompensationDataFileType.TauDiscData)
+			else if (fileType == ZalroRo.Application.Data.Files.AbsPosCompensationDataFileType.TauDiscFile)
 			{
 				// Excelインストールチェック
 				if (!ExcelUtility.IsInstalledExcel())
@@ -638,7 +638,7 @@ namespace ZalroRo.Application.Windows
 			data.TargetsValues.Sort();
 
 			// マークの位置情報が終点からだったら
-			if (data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.Reversal_direction)
+			if (data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.End)
 			{
 				// 傾きのリストも反転
 				data.DeviationsValues.Reverse();
@@ -680,7 +680,7 @@ namespace ZalroRo.Application.Windows
 			List<int> correction2List = new List<int>();
 
 			// I0を基準位置にする場合
-			if (data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.Base)
+			if (data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.Middle)
 			{
 				isClosed = false;
 
@@ -767,7 +767,7 @@ namespace ZalroRo.Application.Windows
 			}
 
 			// I0を始点にする場合
-			else if (data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.Starting_position)
+			else if (data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.Start)
 			{
 				data.CorrectRange = CalcCorrectRange(
 										data.TargetsValues[0],
@@ -786,7 +786,7 @@ namespace ZalroRo.Application.Windows
 			}
 
 			// I0を終点にする場合
-			else if (data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.Reversal_direction)
+			else if (data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.End)
 			{
 				data.CorrectRange = CalcCorrectRange(
 										data.TargetsValues[0],
@@ -827,7 +827,7 @@ namespace ZalroRo.Application.Windows
 			data.PatternDataList.Clear();
 
 			// リストにAPC格納
-			if ((data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.Base) && !isClosed)
+			if ((data.MarkerPosition == SetFreeCurvePatternDataSet.MarkerPositions.Middle) && !isClosed)
 			{
 				CreateAbsPosComDataList(ds.PatternDataList, markerList, correction2List);
 			}

@@ -540,7 +540,7 @@ namespace ZalroRo.Application.Windows
             if (!System.IO.File.Exists(filePath))
             {
                 MessageBox.Show(LanguageXmlSettings.getValue("commonOpenFileError"),
-                    WindowBase.DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+                    DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
 

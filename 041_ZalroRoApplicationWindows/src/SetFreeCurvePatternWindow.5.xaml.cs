@@ -19,6 +19,7 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.Xml;
 using ZalroRo.Application.Windows.ViewModel;
 using ZalroRo.Application.Data.Files;
+using ApcDataCreateFile = ZalroRo.Application.Data.Files.ApcDataCreateFile;
 
 namespace ZalroRo.Application.Windows
 {
@@ -384,7 +385,7 @@ namespace ZalroRo.Application.Windows
                 desLog.LogWrite("ReadAbsoluteCorrectData DEF READ START");
 
                 // 旧エンコードによる読み取り
-                string encode = LanguageXmlSettings.GetOldEncoding(gvs.GetValue(GlobalVariableSet.GlobalKeys.Encode) as string);
+                string encode = LanguageXmlSettings.GetOldEncoding(gvs.GetValue(GlobalVariableSet.GlobalKeys.Language) as string);
                 using (var fs = new StreamReader(filePath, Encoding.GetEncoding(encode)))
                 {
                     int i = 0;

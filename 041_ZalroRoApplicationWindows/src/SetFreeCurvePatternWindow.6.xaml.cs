@@ -49,7 +49,7 @@ namespace ZalroRo.Application.Windows
 
                 // The first pass decodes with the encoding configured for CSV files, mapped
                 // through GetOldEncoding.
-                string enc = LanguageXmlSettings.GetOldEncoding(gvs.GetValue(GlobalVariableSet.GlobalKeys.CSV_ENCODING) as string);
+                string enc = LanguageXmlSettings.GetOldEncoding(gvs.GetValue(GlobalVariableSet.GlobalKeys.Language) as string);
                 using (StreamReader stdFile = new StreamReader(stdFilePath, System.Text.Encoding.GetEncoding(enc)))
                 {
                     string readLine;
@@ -468,7 +468,7 @@ namespace ZalroRo.Application.Windows
                 ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, currentDeviceSeries, ResourceUtility.FUNCTION_ALL, ResourceUtility.FileType.STD_AbsolutePositionCorrectDataCreate, ResourceUtility.MOTORCLS_ALL, "", true));
             if (!ReadAbsoluteCorrectDataGenerationInfo(absolutePositionPath))
             {
-                System.Windows.MessageBox.Show(SETTING_FILE_ERROR, WindowBase.DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+                System.Windows.MessageBox.Show(SETTING_FILE_ERROR, DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 this.ds.IsDirty = false;
                 this.Close();
                 return;
@@ -553,7 +553,7 @@ namespace ZalroRo.Application.Windows
             }
             catch (Exception se)
             {
-                System.Windows.MessageBox.Show(se.Message, WindowBase.DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+                System.Windows.MessageBox.Show(se.Message, DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 this.ds.IsDirty = false;
                 this.Close();
             }
@@ -662,8 +662,8 @@ namespace ZalroRo.Application.Windows
             {
                 AbsPosCompensationDataFileType fileType = ABSPosCompensationDataFile.GetFileType(this.filePath);
                 bool isOpenSuccess = false;
-                if (fileType == AbsPosCompensationDataFileType.RSLT ||
-                   fileType == AbsPosCompensationDataFileType.STD)
+                if (fileType == AbsPosCompensationDataFileType.AbsPosCompensationDataFile ||
+                   fileType == AbsPosCompensationDataFileType.CsvFile)
                 {
                     Mouse.OverrideCursor = Cursors.Wait;
                     // RSLT and STD files go through ReadAbsoluteCorrectData first, and the view
@@ -677,11 +677,11 @@ namespace ZalroRo.Application.Windows
                     Mouse.OverrideCursor = null;
 
                 }
-                else if (fileType == AbsPosCompensationDataFileType.RENISHAW)
+                else if (fileType == AbsPosCompensationDataFileType.RenishawFile)
                 {
                     isOpenSuccess = this.MakeProtPointFromRenishawFile();
                 }
-                else if (fileType == AbsPosCompensationDataFileType.TAU)
+                else if (fileType == AbsPosCompensationDataFileType.TauDiscFile)
                 {
                     isOpenSuccess = this.ReadTauDISCAbsCorrectData(this.filePath);
                 }

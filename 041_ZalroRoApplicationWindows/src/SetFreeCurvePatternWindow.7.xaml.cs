@@ -137,7 +137,7 @@ namespace ZalroRo.Application.Windows
             xScale.ScaleTextWidth = 28d;
             xScale.Label = LABEL_CORRECT_RANGE + " " + ds.MasterSettingUnit;
             xScale.TickStringNum = 10;
-            xScale.TickStringType = Scale.TickStringTypes.Value;
+            xScale.TickStringType = Scale.TickStringTypes.TickStringNormal;
             xScale.DecimalPointNum = CalcFractionLength(ds.MasterCommandUnit);
 
             // The X axis always runs from 0 to the master cycle travel. newFreeCurve and
@@ -153,7 +153,7 @@ namespace ZalroRo.Application.Windows
             yDummyScale.Label = "Y Test Label";
             yDummyScale.Start = 0;
             yDummyScale.Span = THICKNESS_MAX;
-            yDummyScale.DirectionType = Scale.DirectionTypes.Left;
+            yDummyScale.DirectionType = Scale.DirectionTypes.DirectionLEFT;
 
             // There is one Y scale for each display range. Each scale takes its range from vRanges
             // at the same index.
@@ -167,20 +167,20 @@ namespace ZalroRo.Application.Windows
                 yScales[i].SetRange(vRanges[i]);
                 yScales[i].DoCalTick = false;
                 yScales[i].TickStringNum = 10;
-                yScales[i].TickStringType = Scale.TickStringTypes.Value;
+                yScales[i].TickStringType = Scale.TickStringTypes.TickStringNormal;
                 yScales[i].DecimalPointNum = 0;
             }
             yScales[0].Label = LABEL_CORRECT_QUENT + " " + ds.PositionUnit;      // スレーブポジションの単位
-            yScales[0].DirectionType = Scale.DirectionTypes.Left;
+            yScales[0].DirectionType = Scale.DirectionTypes.DirectionLEFT;
 
             yScales[1].Label = SLAVE_VELOCITY + " " + ds.VelocityUnit;      // スレーブ速度の単位
-            yScales[1].DirectionType = Scale.DirectionTypes.Left;
+            yScales[1].DirectionType = Scale.DirectionTypes.DirectionLEFT;
 
             yScales[2].Label = LABEL_CORRECT_QUENT + " " + ds.AccelerationUnit;      // スレーブ加速度の単位
-            yScales[2].DirectionType = Scale.DirectionTypes.Right;
+            yScales[2].DirectionType = Scale.DirectionTypes.DirectionRIGHT;
 
             yScales[3].Label = SLAVE_JERK + " " + ds.JerkUnit;      // スレーブ加加速度の単位
-            yScales[3].DirectionType = Scale.DirectionTypes.Right;
+            yScales[3].DirectionType = Scale.DirectionTypes.DirectionRIGHT;
 
             yScales[2].DecimalPointNum = UnitUtility.GetPrecisionLength(ds.EncoderResolutionView);
 
@@ -200,7 +200,7 @@ namespace ZalroRo.Application.Windows
             scrollGroups[0].Add(pointsGraph);       // ポイントグラフ
             scrollGroups[0].Add(readGraph);         // 読込みデータグラフ
 
-            cursor = new Symbol(Symbol.SymbolTypes.DigitalBoltCenter, new Point(-1.8, -0.15));
+            cursor = new Symbol(Symbol.SymbolTypes.SymbolCross, new Point(-1.8, -0.15));
             cursor.Radius = 7;
             cursor.Attribute.Color = ds.Position_Color;
 
@@ -316,7 +316,7 @@ namespace ZalroRo.Application.Windows
                     pointsGraph.Add(p, false);
                 }
 
-                var plotPoint = new Symbol(Symbol.SymbolTypes.CircleFull, p);
+                var plotPoint = new Symbol(Symbol.SymbolTypes.SymbolCircle, p);
                 plotPoint.Radius = 3;
                 cursor.Attribute.Color = GRAPH_SETTING.pointsGraph_lineColor;
                 scrollGroups[0].Add(plotPoint);
@@ -578,7 +578,7 @@ namespace ZalroRo.Application.Windows
         {
             // When GetSafetyStatus reports false for this window type, the close button does
             // nothing. OnClosing applies the same check.
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.PatternInputFreeCurve))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.SetFreeCurvePatternWindow))
             {
                 return;
             }
@@ -592,7 +592,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.PatternInputFreeCurve))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.SetFreeCurvePatternWindow))
             {
                 e.Cancel = true;
                 return;
@@ -800,7 +800,7 @@ namespace ZalroRo.Application.Windows
                     AbsPosCompensationDataFileType type = ABSPosCompensationDataFile.GetFileType(filePath);
                     // Only free-curve files, in the old or new format, are overwritten in place.
                     // Other file types go through the Save As dialog.
-                    if (type == AbsPosCompensationDataFileType.FREE_DATA_OLD || type == AbsPosCompensationDataFileType.FREE_DATA_NEW)
+                    if (type == AbsPosCompensationDataFileType.AbsPosCompensationDataFile || type == AbsPosCompensationDataFileType.CsvFile)
                     {
                         saveFileDialog.FileName = filePath;
                         if (string.IsNullOrEmpty(saveFileDialog.FileName))

@@ -6,7 +6,6 @@ using ZalroRo.Common.Graph;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.Common.Windows;
 using Microsoft.Practices.Prism;
-using Microsoft.Practices.Prism.Events;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Xml;
@@ -24,7 +23,6 @@ using System.Windows.Controls;
 using System.Threading.Tasks;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
-using SetFreeCurvePatternCommandData = ZalroRo.Common.Usb.UsbParameters.SetFreeCurvePatternParameters.SetFreeCurvePatternCommandData;
 
 namespace ZalroRo.Application.Windows
 {
@@ -44,7 +42,7 @@ namespace ZalroRo.Application.Windows
             // A blocking window stops the read before the USB state is looked at.
             if (!string.IsNullOrEmpty(message))
             {
-                MessageBox.Show(message, WindowBase.DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(message, DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 return isReadable;
             }
             if (usb.IsOpen)
@@ -78,12 +76,12 @@ namespace ZalroRo.Application.Windows
             if (0 == send_receive)
             {
                 /********************パラメータ設定(送信時)********************/
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.DataLoginPasswordWindow))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow))
                 {
                     checkMsg = PARAMETER_CANTSEND;
                 }
                 /********************プログラム(送信時)********************/
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramEditWindow))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow))
                 {
                     checkMsg = PROGRAM_CANTSEND;
                 }
@@ -98,7 +96,7 @@ namespace ZalroRo.Application.Windows
                     checkMsg = FREECURVE_CANTSEND;
                 }
                 /********************フォームデータ(送信時)********************/
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataWindow))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
                 {
                     checkMsg = BULKDATA_CANTSEND;
                 }
@@ -106,12 +104,12 @@ namespace ZalroRo.Application.Windows
             else if (1 == send_receive)
             {
                 /********************パラメータ設定(受信時)********************/
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.DataLoginPasswordWindow))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow))
                 {
                     checkMsg = PARAMETER_CANTRECEIVE;
                 }
                 /********************プログラム(受信時)********************/
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramEditWindow))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow))
                 {
                     checkMsg = PROGRAM_CANTRECEIVE;
                 }
@@ -126,7 +124,7 @@ namespace ZalroRo.Application.Windows
                     checkMsg = FREECURVE_CANTRECEIVE;
                 }
                 /********************フォームデータ(受信時)********************/
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataWindow))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
                 {
                     checkMsg = BULKDATA_CANTRECEIVE;
                 }
@@ -456,8 +454,8 @@ namespace ZalroRo.Application.Windows
             // マーカの標準ストローク
             ds.MarkerStandardStroke = ABS_INFO0.standardStroke_initialValue;
             ds.MarkerStandardStrokeUnit = LanguageXmlSettings.getTranslatedValue(ABS_DATA_CAHRCTOR[2].unit);
-            ds.MarkerStandardStrokeMin = (double)(ABS_INFO0.standardStroke_min_value);
-            ds.MarkerStandardStrokeMax = (double)(ABS_INFO0.standardStroke_max_value);
+            ds.MarkerStandardStrokeMin = (int)(ABS_INFO0.standardStroke_min_value);
+            ds.MarkerStandardStrokeMax = (int)(ABS_INFO0.standardStroke_max_value);
             ds.MarkerStandardStrokeText = LanguageXmlSettings.getTranslatedValue(ABS_DATA_CAHRCTOR[2].Explanation);
             // ロータリの補正値
             ds.CorrectRange = ABS_INFO0.correctionRange_initialValue * ABS_INFO0.correctionRange_precision;
@@ -478,7 +476,7 @@ namespace ZalroRo.Application.Windows
 
             if (err)
             {
-                MessageBox.Show(SETTING_FILE_ERROR, WindowBase.DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(SETTING_FILE_ERROR, DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
 
@@ -778,11 +776,11 @@ namespace ZalroRo.Application.Windows
 
             // This word is written after the mode switch and before the communication state is
             // set; the order of these steps is kept.
-            usb.WriteWordData(Usb.DeviceTypes.Slaves, 972, 2);
+            usb.WriteWordData(Usb.Usb.DeviceTypes.D, 972, 2);
 
             SetCommunicationState();
 
-            var progress = new ProgressReportWindow(this, Visibility.Collapsed, true);
+            var progress = new ProgressReportWindow(this, Visibility.Collapsed);
             progress.Show();
             //-----------コンポーネント数調整---------20220316、20220324仕様変更対応
             interpolationForWrite();
@@ -842,7 +840,7 @@ namespace ZalroRo.Application.Windows
                     }
                     catch (ZalroRoException ne)
                     {
-                        message = ne.MessageKey;
+                        message = ne.Message;
                         absFlg = false;
                         upFlg = false;
                     }

@@ -20,7 +20,6 @@ using ZalroRo.Common.Log;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Windows;
 using ZalroRo.Common.Mvvm;
-using ZalroRo.Application.Windows.Converters;
 using Microsoft.Win32;
 using ZalroRo.Common.Graph.Lib;
 
@@ -78,7 +77,7 @@ namespace ZalroRo.Application.Windows
                 // controller.
                 if (!writeBlock(w * unitLength, pno, unitLength))
                 {
-                    if (usb.DeviceErrorCode == ZalroRo.Common.Usb.UsbDevice.ErrorTypes.UsbAccess)
+                    if (usb.DeviceErrorCode == ZalroRo.Common.Usb.UsbDevice.ErrorTypes.ErrorAccess)
                     {
                         MessageBoxW(IntPtr.Zero, USB_ACCESS_ERR, DIALOG_TITLE, 0x2010);
                     }
@@ -99,7 +98,7 @@ namespace ZalroRo.Application.Windows
             {
                 if (!writeBlock(swmax * unitLength, pno, ruling))
                 {
-                    if (usb.DeviceErrorCode == ZalroRo.Common.Usb.UsbDevice.ErrorTypes.UsbAccess)
+                    if (usb.DeviceErrorCode == ZalroRo.Common.Usb.UsbDevice.ErrorTypes.ErrorAccess)
                     {
                         MessageBoxW(IntPtr.Zero, USB_ACCESS_ERR, DIALOG_TITLE, 0x2010);
                     }
@@ -254,7 +253,7 @@ namespace ZalroRo.Application.Windows
                     
                     writeResolution[0] = ds.MarkerStandardStroke;
                     // 設定分解能の書き込み
-                    if (!usb.AbsolutePositiondDataResolveWrite(Usb.Usb.MotorTypes.Linear, "rw032000", writeResolution))
+                    if (!usb.AbsolutePositiondDataResolveWrite(Usb.Usb.SeriesTypes.VPH, "rw032000", writeResolution))
                     {
                         throw new ZalroRoException("AbsoluteDataEditWindowErrorResolutionWriteToDevice", ExceptionTypes.MESSAGE_ERROR);
                     }
@@ -267,7 +266,7 @@ namespace ZalroRo.Application.Windows
                     }
 
                     // 絶対位置補正データの書き込み
-                    if (!usb.AbsolutePositionCorrectionDataWrite(Usb.Usb.MotorTypes.Linear, "rw000000", writeAbsData))
+                    if (!usb.AbsolutePositionCorrectionDataWrite(Usb.Usb.SeriesTypes.VPH, "rw000000", writeAbsData))
                     {
                         throw new ZalroRoException("AbsoluteDataEditWindowErrorAbsDataWriteToDevice", ExceptionTypes.MESSAGE_ERROR);
                     }
@@ -281,7 +280,7 @@ namespace ZalroRo.Application.Windows
                     int[] writeResolution = new int[1];
                     writeResolution[0] = ds.MarkerStandardStroke;
                     // 設定分解能の書き込み
-                    if (!usb.AbsolutePositiondDataResolveWrite(Usb.Usb.MotorTypes.DiscLeft, "R008800", writeResolution))
+                    if (!usb.AbsolutePositiondDataResolveWrite(Usb.Usb.SeriesTypes.VPH, "R008800", writeResolution))
                     {
                         throw new ZalroRoException("AbsoluteDataEditWindowErrorResolutionWriteToDevice", ExceptionTypes.MESSAGE_ERROR);
                     }
@@ -292,7 +291,7 @@ namespace ZalroRo.Application.Windows
                     {
                         writeAbsData[i] = ds.DeviceDataArray[i].Pos;
                     }
-                    if (!usb.AbsolutePositionCorrectionDataWrite(Usb.Usb.MotorTypes.DiscLeft, "R007800", writeAbsData))
+                    if (!usb.AbsolutePositionCorrectionDataWrite(Usb.Usb.SeriesTypes.VPH, "R007800", writeAbsData))
                     {
                         throw new ZalroRoException("AbsoluteDataEditWindowErrorAbsDataWriteToDevice", ExceptionTypes.MESSAGE_ERROR);
                     }
@@ -476,7 +475,7 @@ namespace ZalroRo.Application.Windows
             int ret = 1;
             if (showMessage)
             {
-                ret = MessageBoxW(IntPtr.Zero, LanguageXmlSettings.getValue("AbsoluteDataEditWindowReadDeviceMessage"), WindowBase.DIALOG_TITLE, 0x2021);
+                ret = MessageBoxW(IntPtr.Zero, LanguageXmlSettings.getValue("AbsoluteDataEditWindowReadDeviceMessage"), DIALOG_TITLE, 0x2021);
             }
 
             // A return value of 2 is the Cancel button of the OK/Cancel box (0x21).
@@ -493,8 +492,7 @@ namespace ZalroRo.Application.Windows
             SetCommunicationState();
             var progressReport = new ProgressReportWindow(
                 win,
-                Visibility.Collapsed,
-                true);
+                Visibility.Collapsed);
 
             progressReport.Show();
 
@@ -539,7 +537,7 @@ namespace ZalroRo.Application.Windows
                 }
                 catch (ZalroRoException e)
                 {
-                    message = e.MessageKey;
+                    message = e.Message;
                     absDataRecvResult = false;
                     correctionRecvResult = false;
                 }
@@ -579,7 +577,7 @@ namespace ZalroRo.Application.Windows
                 // The message key shown is whichever one was set on the failing path.
                 if (isAbsDataOutOfRange || !absDataRecvResult || !correctionRecvResult)
                 {
-                    MessageBoxW(IntPtr.Zero, LanguageXmlSettings.getValue(message), WindowBase.DIALOG_TITLE, 0x2010);
+                    MessageBoxW(IntPtr.Zero, LanguageXmlSettings.getValue(message), DIALOG_TITLE, 0x2010);
                 }
 
                 ReleaseCommunicationState();
@@ -623,7 +621,7 @@ namespace ZalroRo.Application.Windows
                 }
                 if (!readBlock(w * unitLength, pno, unitLength))
                 {
-                    if (usb.DeviceErrorCode == ZalroRo.Common.Usb.UsbDevice.ErrorTypes.UsbAccess)
+                    if (usb.DeviceErrorCode == ZalroRo.Common.Usb.UsbDevice.ErrorTypes.ErrorAccess)
                     {
                         MessageBoxW(IntPtr.Zero, USB_ACCESS_ERR, DIALOG_TITLE, 0x2010);
                     }
@@ -641,7 +639,7 @@ namespace ZalroRo.Application.Windows
             {
                 if (!readBlock(swmax * unitLength, pno, ruling))
                 {
-                    if (usb.DeviceErrorCode == ZalroRo.Common.Usb.UsbDevice.ErrorTypes.UsbAccess)
+                    if (usb.DeviceErrorCode == ZalroRo.Common.Usb.UsbDevice.ErrorTypes.ErrorAccess)
                     {
                         MessageBoxW(IntPtr.Zero, USB_ACCESS_ERR, DIALOG_TITLE, 0x2010);
                     }
@@ -738,7 +736,7 @@ namespace ZalroRo.Application.Windows
 
             int[] readResolution = new int[1];
             // 設定分解能の読み込み
-            if (!usb.AbsolutePositiondDataResolveRead(Usb.Usb.MotorTypes.Linear, "r032000", readResolution))
+            if (!usb.AbsolutePositiondDataResolveRead(Usb.Usb.SeriesTypes.VPH, "r032000", readResolution))
             {
                 throw new ZalroRoException("AbsoluteDataEditWindowErrorAbsDataReadToDevice", ExceptionTypes.MESSAGE_ERROR);
             }
@@ -757,7 +755,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // 絶対位置補正データの読み込み
-            if (!usb.AbsolutePositionCorrectionDataRead(Usb.Usb.MotorTypes.Linear, ds.CycleResolution, "r000000", absData))
+            if (!usb.AbsolutePositionCorrectionDataRead(Usb.Usb.SeriesTypes.VPH, ds.CycleResolution, "r000000", absData))
             {
                 throw new ZalroRoException("AbsoluteDataEditWindowErrorAbsDataReadToDevice", ExceptionTypes.MESSAGE_ERROR);
             }
@@ -774,7 +772,7 @@ namespace ZalroRo.Application.Windows
 
             int[] readResolution = new int[1];
             // 設定分解能の読み込み
-            if (!usb.AbsolutePositiondDataResolveRead(Usb.Usb.MotorTypes.DiscLeft, "R008800", readResolution))
+            if (!usb.AbsolutePositiondDataResolveRead(Usb.Usb.SeriesTypes.VPH, "R008800", readResolution))
             {
                 throw new ZalroRoException("AbsoluteDataEditWindowErrorAbsDataReadToDevice", ExceptionTypes.MESSAGE_ERROR);
             }
@@ -793,7 +791,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // ディスク絶対位置補正データの読み込み
-            if (!usb.AbsolutePositionCorrectionDataRead(Usb.Usb.MotorTypes.DiscLeft, ds.CycleResolution, "R007800", absData))
+            if (!usb.AbsolutePositionCorrectionDataRead(Usb.Usb.SeriesTypes.VPH, ds.CycleResolution, "R007800", absData))
             {
                 throw new ZalroRoException("AbsoluteDataEditWindowErrorAbsDataReadToDevice", ExceptionTypes.MESSAGE_ERROR);
             }

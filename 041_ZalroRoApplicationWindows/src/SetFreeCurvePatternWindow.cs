@@ -2,16 +2,12 @@ using System.Windows;
 using System.Windows.Controls;
 using ZalroRo.Application.Controls;
 using ZalroRo.Application.Data;
-using ZalroRo.Application.ExtControl;
-using ZalroRo.Application.ExtControl.Graphic;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Xml;
 using System.Windows.Media;
 using ZalroRo.Application.Windows.Properties;
 using ZalroRo.Common.Usb;
-using ZalroRo.Application.Windows.Common;
-using ZalroRo.Application.Common;
 using ZalroRo.Common.Utility;
 
 namespace ZalroRo.Application.Windows

@@ -2,10 +2,7 @@ using Microsoft.Win32;
 using ZalroRo.Application.Controls;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Files;
-using ZalroRo.Application.DeviceOperation.Event;
-using ZalroRo.Application.DeviceOperation.Operation;
 using ZalroRo.Application.Usb;
-using ZalroRo.Application.Validation;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -154,6 +151,9 @@ namespace ZalroRo.Application.Windows
         /// ログ出力用宣言
         /// </summary>
         private DataEditSoftLog desLog = DataEditSoftLog.Instance;
+
+        /// <summary>ダイアログタイトル</summary>
+        private static readonly string DIALOG_TITLE = LanguageXmlSettings.getValue("softwereNameInfomation");
 
         /// <summary>
         /// Colour names are read from the language resources when the object is created, so they
@@ -603,10 +603,10 @@ namespace ZalroRo.Application.Windows
             // Defaults to "VPH" and is replaced only when the global key exists and holds a
             // string, so a missing key or a value of another type keeps the default. The later "as
             // string" cast cannot yield null here because the type was checked first.
-            if (gvs.Contains(GlobalVariableSet.GlobalKeys.CURRENT_FUNCCLASSID) &&
-                gvs.GetValueType(GlobalVariableSet.GlobalKeys.CURRENT_FUNCCLASSID) == typeof(string))
+            if (gvs.Contains(GlobalVariableSet.GlobalKeys.DeviceSeries) &&
+                gvs.GetValueType(GlobalVariableSet.GlobalKeys.DeviceSeries) == typeof(string))
             {
-                currentDeviceSeries = gvs.GetValue(GlobalVariableSet.GlobalKeys.CURRENT_FUNCCLASSID) as string;
+                currentDeviceSeries = gvs.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
             }
 
             // エンコーダ
@@ -685,7 +685,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // XMLファイルのFileSuffix取得
-            dataFileSuffix = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.FILE_SUFFIX) as string;
+            dataFileSuffix = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.Suffix) as string;
             // A null or empty suffix is left as it is, so it may stay null and not become "". A
             // non-empty suffix gets a leading underscore; for example, "v2" becomes "_v2", ready
             // to be appended to a file name.
@@ -708,5 +708,57 @@ namespace ZalroRo.Application.Windows
             InitializeComponent();
 
         }
+
+        #region ウィンドウ管理・メッセージ
+        /// <summary>ウィンドウ管理に登録した状態(通信中フラグ)</summary>
+        private WindowStatus SelfStatus { get; set; }
+
+        /// <summary>ウィンドウ管理のシリアル番号</summary>
+        private int managedSerial_;
+
+        /// <summary>ウィンドウ管理に登録する</summary>
+        private void AddManagedWindow()
+        {
+            SelfStatus = new WindowStatus(this);
+            WindowManager.Instance.AddManagedWindow(WindowManager.Types.FreeCurvePattern, SelfStatus, out managedSerial_);
+        }
+
+        /// <summary>ウィンドウ管理から外す</summary>
+        private void RemoveManagedWindow()
+        {
+            if (SelfStatus != null)
+            {
+                WindowManager.Instance.RemoveManagedWindow(WindowManager.Types.FreeCurvePattern, managedSerial_);
+                SelfStatus = null;
+            }
+        }
+
+        /// <summary>メッセージキーの文言をタスクモーダルで表示し、押されたボタンを返す</summary>
+        private MessageBoxResult ShowTaskModalMessage(string messageKey, MessageBoxButton button = MessageBoxButton.OK,
+            MessageBoxImage icon = MessageBoxImage.Error, MessageBoxResult defaultResult = MessageBoxResult.OK)
+        {
+            uint defaultButton = (defaultResult == MessageBoxResult.Cancel || defaultResult == MessageBoxResult.No) ? (uint)MB_DEFBUTTON2 : 0;
+            return (MessageBoxResult)ShowTaskModalMessage(this, messageKey, (uint)button | (uint)icon | defaultButton);
+        }
+
+        /// <summary>設定ファイルの controls/item (name, tooltip) をツールチップに設定する</summary>
+        private void SetTooltips(XmlNodeList items)
+        {
+            foreach (XmlNode item in items)
+            {
+                string toolTip;
+                if (LanguageXmlSettings.GetTargetAttributeValue(item, "tooltip", out toolTip))
+                {
+                    SetTooltips(LanguageXmlSettings.getTranslatedValue(item.Attributes["name"]), toolTip);
+                }
+            }
+        }
+
+        /// <summary>表示値を精度で割ったデバイスの整数値 (例: 1.23, 0.01 → 123)</summary>
+        private static int GetRawValue(double value, double precision)
+        {
+            return (int)Math.Round(value / precision);
+        }
+        #endregion
     }
 }

@@ -2,13 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using ZalroRo.Common.Xml;
-using ZalroRo.Application.ExtControl;
-using ZalroRo.Application.ExtControl.Buttons;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Command;
 using ZalroRo.Application.Windows.View;
-using ZalroRo.Application.Utility;
 using System.Windows.Threading;
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Utility;
@@ -121,11 +118,11 @@ namespace ZalroRo.Application.Windows
         /// <summary>
         /// 言語設定ファイルからのウインドウ内の値設定のパスを取得する
         /// </summary>
-        protected override Uri LanguageFile
+        protected Uri LanguageFile
         {
             get
             {
-                return ResourceUtility.LanguageFile;
+                return new Uri(ResourceUtility.LANGUAGE_FILE, UriKind.Relative);
             }
         }
 
@@ -188,6 +185,8 @@ namespace ZalroRo.Application.Windows
             // application always has a current main window; otherwise closing the splash, while it
             // is still the main window, could end the application under the default shutdown mode.
             var window = new MainToolBarWindow();
+            MainToolBarModel.CreateInstance();
+            window.DataContext = new ViewModel.MainToolBarViewModel();
 
             // メインカレントを設定
             System.Windows.Application.Current.MainWindow = window;

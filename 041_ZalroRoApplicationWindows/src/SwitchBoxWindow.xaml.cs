@@ -305,7 +305,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // 波形収集、一括データ送受信開いているかどうかのチェック
-            if(!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendReceiveWindow)) {
+            if(!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv)) {
                 System.Windows.MessageBox.Show(this.BULKDATA_SENDRECEIVE, ZalroRo.Application.Xml.LanguageXmlSettings.SOFTWARE_NAME,
                     MessageBoxButton.OK, MessageBoxImage.Error);
                 this.Close();
@@ -604,7 +604,7 @@ namespace ZalroRo.Application.Windows
 
             // 拡張ボードの存在チェック
             bool isFault = false;
-            if(!this.CheckFunctionRestrictionDriver(this.usb, TITLE, out isFault)) {
+            if(!this.CheckFunctionRestrictionVPH(this.usb, TITLE, out isFault)) {
                 this.Close();
                 return;
             }
@@ -1622,7 +1622,7 @@ namespace ZalroRo.Application.Windows
 
                     // The function restriction is checked again on reconnection. Clearing usb
                     // before Close makes OnClosing skip the pending-change prompt.
-                    if(!this.CheckFunctionRestrictionDriver(this.usb, TITLE)) {
+                    if(!this.CheckFunctionRestrictionVPH(this.usb, TITLE)) {
                         this.usb = null;
                         Close();
                         return;
@@ -3088,7 +3088,7 @@ namespace ZalroRo.Application.Windows
                 GlobalVariableSet globals = GlobalVariableSet.Instance;
 
                 string deviceSeries = globals.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
-                string motorCls = globals.GetValue(GlobalVariableSet.GlobalKeys.MotorCategory) as string;
+                string motorCls = globals.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
                 foreach(XmlNode groupbox_Node in nodeList) {
                     if(groupbox_Node.NodeType == XmlNodeType.Element) {
                         //グループボックスごとに

@@ -204,7 +204,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // データ送受信画面が開いているかどうか
-            if(!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendAndReceive))
+            if(!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
             {
                 MessageBox.Show(this.BULKDATA_SENDRECEIVE, CONSTANT_ERROR_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 this.Close();
@@ -474,7 +474,7 @@ namespace ZalroRo.Application.Windows
                 this.Close();
                 return;
             }
-            catch (ZalroRoException ex)
+            catch (ZalroRo.Common.Utility.ZalroRoException ex)
             {
                 MessageBox.Show(LanguageXmlSettings.getTranslatedValue(ex.MessageKey), CONSTANT_ERROR_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 // A ZalroRoException closes the window only when its type is ShowAndClose.
@@ -892,7 +892,7 @@ namespace ZalroRo.Application.Windows
                 this.RefreshTimer.Stop();
             }
             base.OnClosing(e);
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SpeedModeCurrentWaveform, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SwitchBoxWindow, true);
 
         }
 
@@ -918,7 +918,7 @@ namespace ZalroRo.Application.Windows
                 // The SpeedModeCurrentWaveform safety flag is held false while the drive is being
                 // read. Every path out of the try block sets it back to true, so other windows see
                 // it false only during a poll.
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SpeedModeCurrentWaveform, false);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SwitchBoxWindow, false);
                 // A closed port and a failed connection check both throw UsbException. Both are
                 // handled in the same catch block, which clears the display and sets up a fresh
                 // start.
@@ -971,7 +971,7 @@ namespace ZalroRo.Application.Windows
                 this.devSt_.GetDeviceOperationStatus(COMMAND_NO_ID, out a, out b, out c);
                 ds.CmdNo = b;
 
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SpeedModeCurrentWaveform, true);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SwitchBoxWindow, true);
             }
             catch (UsbException)
             {
@@ -991,7 +991,7 @@ namespace ZalroRo.Application.Windows
                 // and combo sync.
                 is_ReUsbStart = true;
             }
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SpeedModeCurrentWaveform, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SwitchBoxWindow, true);
             // This is the only place the timer restarts, and it runs on both the success and
             // failure paths.
             RefreshTimer.Start();
@@ -1359,9 +1359,9 @@ namespace ZalroRo.Application.Windows
         private bool IsConnectionOK()
         {
             GlobalVariableSet gVarSet = GlobalVariableSet.Instance;
-            if (gVarSet.Contains(GlobalVariableSet.GlobalKeys.SWITCHBOX_TYPE) && gVarSet.GetValueType(GlobalVariableSet.GlobalKeys.SWITCHBOX_TYPE) == typeof(String))
+            if (gVarSet.Contains(GlobalVariableSet.GlobalKeys.SwicthType) && gVarSet.GetValueType(GlobalVariableSet.GlobalKeys.SwicthType) == typeof(String))
             {
-                this.switchType = gVarSet.GetValue(GlobalVariableSet.GlobalKeys.SWITCHBOX_TYPE) as String;
+                this.switchType = gVarSet.GetValue(GlobalVariableSet.GlobalKeys.SwicthType) as String;
             }
 
             return this.usb.IsOpen;
@@ -2052,7 +2052,7 @@ namespace ZalroRo.Application.Windows
             returnVal = null;
             initValue = 0;
             GlobalVariableSet g = GlobalVariableSet.Instance;
-            String settingType = g.GetValue(GlobalVariableSet.GlobalKeys.SCR_CONNECT_MODE) as string;
+            String settingType = g.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             string filepath = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting,
                 "VC2",
                 ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_Parameter, settingType, "", false);

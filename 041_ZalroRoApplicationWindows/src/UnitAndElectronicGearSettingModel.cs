@@ -24,6 +24,17 @@ namespace ZalroRo.Application.Windows
         #region 定数
 
         /// <summary>
+        /// 設定ファイル読み込み結果（0：正常）
+        /// </summary>
+        private enum FILE_RET
+        {
+            SETTING_FILE_VALID = 0,
+            SETTING_FILE_NO,
+            SETTING_FILE_INVALID,
+            SETTING_FILE_CANNOT_OPEN,
+        }
+
+        /// <summary>
         /// XMLファイルの「ファイルタイプ」キー定義
         /// </summary>
         private const string XML_SETTING_UNIT_NODE = "setting_unit";

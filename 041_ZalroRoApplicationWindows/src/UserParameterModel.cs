@@ -696,7 +696,7 @@ namespace ZalroRo.Application.Windows
                 }
                 else
                 {
-                    var oldSettingEncoding = LanguageXmlSettings.GetOldEncoding(global.GetValue(Data.GlobalVariableSet.GlobalKeys.APPLICATION_NAME) as string);
+                    var oldSettingEncoding = LanguageXmlSettings.GetOldEncoding(global.GetValue(Data.GlobalVariableSet.GlobalKeys.Language) as string);
                     sw = new StreamWriter(fileName, isAppend, Encoding.GetEncoding(oldSettingEncoding));
                 }
 
@@ -983,7 +983,7 @@ namespace ZalroRo.Application.Windows
 
             // Safety status is cleared for the whole write. The finally block always restores it
             // and hides the popup, even on an early return or an exception.
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterEditWindow, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterWindow, false);
 
             message = "userParameterWriteDeviceComplete";
 
@@ -1055,7 +1055,7 @@ namespace ZalroRo.Application.Windows
                     double doubleVersion2 = double.Parse(VersionText);
                     data[7] = (int)(doubleVersion2 * 100);
 
-                    if (usb.AbsolutePositionUserParameterWrite(ZalroRo.Application.Usb.Usb.MotorTypes.ABS_SensorLV, UserParameterWriteDeviceNo, data) == false)
+                    if (usb.AbsolutePositionUserParameterWrite(usb.SeriesType(), UserParameterWriteDeviceNo, data) == false)
                     {
                         message = "userParameterWriteDeviceError";
                         return false;
@@ -1082,7 +1082,7 @@ namespace ZalroRo.Application.Windows
             }
             finally
             {
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterEditWindow);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterWindow, true);
 
                 IsWriteDevicePopupMessage = false;
             }
@@ -1216,7 +1216,7 @@ namespace ZalroRo.Application.Windows
             // writes carry the disc name.
             Logger.Debug(LOG_EVENT_ID, "UserParameterWriteDeviceForDisc/condition.SendsAPCRData:{0}", condition.SendsAPCRData);
 
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterEditWindow, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterWindow, false);
 
             message = "userParameterWriteDeviceComplete";
 
@@ -1259,7 +1259,7 @@ namespace ZalroRo.Application.Windows
                     double doubleVersion2 = Double.Parse(VersionText);
                     data[7] = (int)(doubleVersion2 * 100);
 
-                    if (usb.AbsolutePositionUserParameterWrite(ZalroRo.Application.Usb.Usb.MotorTypes.ABS_SensorBAD, UserParameterWriteDeviceNo, data) == false)
+                    if (usb.AbsolutePositionUserParameterWrite(usb.SeriesType(), UserParameterWriteDeviceNo, data) == false)
                     {
                         message = "userParameterWriteDeviceError";
                         return false;
@@ -1342,7 +1342,7 @@ namespace ZalroRo.Application.Windows
             }
             finally
             {
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterEditWindow);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterWindow, true);
 
                 IsWriteDevicePopupMessage = false;
             }
@@ -1457,7 +1457,7 @@ namespace ZalroRo.Application.Windows
             scaleResolution = 0;
             startPointOffset = 0;
 
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterEditWindow, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterWindow, false);
 
             message = "";
 
@@ -1481,7 +1481,7 @@ namespace ZalroRo.Application.Windows
 
                     if (funcType == ResourceUtility.Function.ABS_TLINER)
                     {
-                        if (usb.AbsolutePositionUserParameterRead(ZalroRo.Application.Usb.Usb.MotorTypes.ABS_SensorBAD, UserParameterReadDeviceNo, data) == true)
+                        if (usb.AbsolutePositionUserParameterRead(usb.SeriesType(), UserParameterReadDeviceNo, data) == true)
                         {
                             correctionRange = data[0];
                             scaleResolution = data[1];
@@ -1495,7 +1495,7 @@ namespace ZalroRo.Application.Windows
                     }
                     else if (funcType == ResourceUtility.Function.ABS_TDISC)
                     {
-                        if (usb.AbsolutePositionUserParameterRead(ZalroRo.Application.Usb.Usb.MotorTypes.ABS_SensorLV, UserParameterReadDeviceNo, data) == false)
+                        if (usb.AbsolutePositionUserParameterRead(usb.SeriesType(), UserParameterReadDeviceNo, data) == false)
                         {
                             message = "userParameterReadDeviceError";
                             return false;
@@ -1552,7 +1552,7 @@ namespace ZalroRo.Application.Windows
             }
             finally
             {
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterEditWindow);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.UserParameterWindow, true);
             }
 
             return true;
@@ -1563,7 +1563,7 @@ namespace ZalroRo.Application.Windows
 
         public bool IsSafety()
         {
-            return GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.UserParameterEditWindow);
+            return GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.UserParameterWindow);
         }
 
         /// <summary>

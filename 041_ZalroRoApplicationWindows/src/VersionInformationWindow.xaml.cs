@@ -8,7 +8,7 @@ using ZalroRo.Common.Data;
 using ZalroRo.Common.Utility;
 using ZalroRo.Application.Xml;
 using ZalroRo.Application.Merge;
-using ResourceUtility = ZalroRo.Application.Resource.Utility.ResourceUtility;
+using ResourceUtility = ZalroRo.Application.Windows.ResourceUtility;
 
 namespace ZalroRo.Application.Windows
 {

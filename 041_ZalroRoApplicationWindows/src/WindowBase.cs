@@ -1007,35 +1007,35 @@ namespace ZalroRo.Application.Windows {
         public string GetMotorSettingInfo() {
             // 機種情報モーターの設定
             var globalData = GlobalVariableSet.Instance;
-            var series_en = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceEnglishSeries) as string;
-            var sub_series_en = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceEnglishSubSeries) as string;
+            var series_en = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
+            var sub_series_en = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceSubSeriesEng) as string;
             var function = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeSeries) as string;
-            var series_version = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeVersion) as string;
-            var capacity = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeCapacity) as string;
-            var voltage = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeVoltage) as string;
-            var powerType = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeCondition) as string;
-            var motor_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeDestination) as string;
+            var series_version = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceVersion) as string;
+            var capacity = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceOutputCapasity) as string;
+            var voltage = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceInputV) as string;
+            var powerType = globalData.GetValue(GlobalVariableSet.GlobalKeys.MainPowerType) as string;
+            var motor_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.MotorNumber) as string;
             // When the special flag is the string "1", motor_no is replaced by "19999" in the
             // output, whatever destination is stored.
-            if ("1" == globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeSpecial) as string) {
+            if ("1" == globalData.GetValue(GlobalVariableSet.GlobalKeys.GlobalMotorSpecialFlag) as string) {
                 motor_no = "19999";
             }
             var classification = globalData.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
-            var sj_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeProduct) as string;
-            var motor_type = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceMotorType) as string;
+            var sj_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.SJ_No) as string;
+            var motor_type = globalData.GetValue(GlobalVariableSet.GlobalKeys.MotorType) as string;
 
             // NEWDATAMODELから機種情報モーター情報の取得
             //ParameterDataSet → GlobalVariableSetクラスに置換
-            var encoder_val = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderVal);
-            var encoder_resolution = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderResolution);
-            var encoder_input_direction = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderInputDirection);
-            var scale_resolution = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleResolution);
-            var scale_pitch = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScalePitch);
-            var scale_pitch_per_pulse = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScalePitchPerPulse);
-            var scale_set_radius = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleSetRadius);
-            var motor_max_speed = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MotorMaxSpeed);
-            var pole_sensor = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.PoleSensor);
-            var pole_sensor_offset = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.PoleSensorOffset);
+            var encoder_val = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P001);
+            var encoder_resolution = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P061);
+            var encoder_input_direction = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P066);
+            var scale_resolution = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P062);
+            var scale_pitch = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P063);
+            var scale_pitch_per_pulse = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P064);
+            var scale_set_radius = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P065);
+            var motor_max_speed = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P013);
+            var pole_sensor = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P002);
+            var pole_sensor_offset = globalData.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P069);
 
             //値が取れない場合は文字ナシを戻す
             if (!string.IsNullOrEmpty(series_en))

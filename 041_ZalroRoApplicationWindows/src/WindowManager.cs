@@ -121,6 +121,28 @@ namespace ZalroRo.Application.Windows
             SelectMenu,
 
             /// <summary>
+            /// シミュレーションモード切替
+            /// </summary>
+            SimModeSwitching,
+
+            /// <summary>
+            /// フリーカーブパターン設定
+            /// </summary>
+            FreeCurvePattern,
+
+            /// <summary>
+            /// 駆動系の設定・通信画面（管理データ、システム/ユーザパラメータ、位置決めテーブル、ポイントデータ設定・ティーチング、一括データ通信、位置モニタ）
+            /// </summary>
+            MANAGEMENT_DATA_SETTING,
+            SYSTEM_PARAMETER_SETTING,
+            USER_PARAMETER_SETTING,
+            POSITIONING_TABLE_SETTING,
+            POINT_DATA_SETTING,
+            POINT_DATA_TEACHING,
+            BULK_DATA_COMMUNICATION,
+            POSITION_MONITOR,
+
+            /// <summary>
             /// なし
             /// </summary>
             None
@@ -207,6 +229,56 @@ namespace ZalroRo.Application.Windows
             }
 
             return false;
+        }
+
+        /// <summary>
+        ///  指定ウィンドウタイプのウィンドウが管理されているか判定する
+        /// </summary>
+        public bool HasManagedWindow(Types type)
+        {
+            return HasManagedWindows(type);
+        }
+
+        /// <summary>
+        /// 指定ウィンドウタイプで最後に管理対象にしたウィンドウを取得する（無い場合はnull）
+        /// </summary>
+        public WindowStatus GetManagedWindow(Types type)
+        {
+            int serial;
+            return GetLatestSerialNumber(type, out serial) ? GetManagedWindow(type, serial) : null;
+        }
+
+        /// <summary>
+        /// 指定クラス（ウィンドウまたはViewModel）の管理対象があるか判定する
+        /// </summary>
+        public bool HasManagedWindows<T>()
+        {
+            return GetManagedWindowTitle<T>(false) != null;
+        }
+
+        /// <summary>
+        /// 指定クラス（ウィンドウまたはViewModel）の通信中の管理対象があるか判定する
+        /// </summary>
+        public bool HasDuringCommunicationWindow<T>()
+        {
+            return GetManagedWindowTitle<T>(true) != null;
+        }
+
+        /// <summary>
+        /// 指定クラス（ウィンドウまたはViewModel）の管理対象のウィンドウ名を取得する（無い場合はnull）
+        /// </summary>
+        /// <param name="duringCommunication">true:通信中のものに限る</param>
+        public string GetManagedWindowTitle<T>(bool duringCommunication)
+        {
+            foreach (var pair in managedDic_)
+            {
+                var status = pair.Value;
+                if ((status.ManagedWindow is T || status.ManagedViewModel is T) && (!duringCommunication || status.IsDuringCommunication))
+                {
+                    return status.ManagedWindow != null ? status.ManagedWindow.Title : GetWindowTitle(pair.Key.WinType);
+                }
+            }
+            return null;
         }
 
         /// <summary>

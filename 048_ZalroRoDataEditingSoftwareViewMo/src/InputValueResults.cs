@@ -20,6 +20,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         /// <summary>
         /// Parameter値が小さいの場合
         /// </summary>
-        MinOver
+        MinOver,
+        OK = Success,
+        Valid = Success
     }
 }

@@ -19,6 +19,7 @@ using ZalroRo.Service.Status;
 using static ZalroRo.Application.Data.GlobalVariableSet;
 using static ZalroRo.Application.Windows.ResourceUtility;
 using DeviceStatus = ZalroRo.Service.IOData.DeviceStatus;
+using Unit = ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay.Unit;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels
 {
@@ -34,7 +35,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         private ConnectingDevice connectingDevice_;
 
         /// <summary>ステータス画面表示設定</summary>
-        private StatusDisplay settings_;
+        private WindowSettings.StatusDisplay.StatusDisplay settings_;
 
         /// <summary>アラームウォーニングファイルのノードリスト</summary>
         private XmlNodeList almWngnodeList_;
@@ -42,7 +43,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         /// <summary>
         /// ステータス画面表示設定
         /// </summary>
-        public StatusDisplay Setting
+        public WindowSettings.StatusDisplay.StatusDisplay Setting
         {
             get { return settings_; }
         }
@@ -382,7 +383,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
 
         /// <summary>単位ごとに翻訳ファイルを集めて、単位を変換する辞書を作ります</summary>
         /// <param name="setting">翻訳ファイル</param>
-        private void CreateUnitDictionary(StatusDisplay setting)
+        private void CreateUnitDictionary(WindowSettings.StatusDisplay.StatusDisplay setting)
         {
             // The dictionary is replaced rather than cleared, so a repeated Initialize drops
             // captions from an earlier settings file.
@@ -428,7 +429,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
                 FileName.Default,
                 MODEL_TYPE_ALL,
                 FUNCTION_ALL,
-                FileType.English,
+                FileType.STD_AlarmWarningList,
                 MOTORCLS_ALL,
                 string.Empty, true);
             return Path.Combine(GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.getDataVersion()), fileName);
@@ -444,7 +445,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
             string mct = gv.GetStringValue(GlobalKeys.Model);
             string motorClass = gv.GetStringValue(GlobalKeys.MotorClass);
 
-            FileType ft = FileType.WindowSetting_Status;
+            FileType ft = FileType.GUI_StateDisplay;
             // Unlike the alarm file, the settings file depends on the current model and motor
             // class.
             string fileName = GetFileName(FileName.Default, mct, FUNCTION_AUTO, ft, motorClass, string.Empty, true);
@@ -484,18 +485,18 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
             // 3つの表示方法
             switch (item.Format)
             {
-                case FormatTypes.Value:
+                case FormatTypes.Normal:
                     // Example: status 1234 with precision 0.1 is shown as 123.4.
                     return DeviceValue.DisplayValueToText(status * precision, precision);
                 case FormatTypes.Data:
                     return ConvertToData(item.DataList, status);
-                case FormatTypes.UnsignedValue:
+                case FormatTypes.Unsigned:
                     // The cast reads the 32-bit value as unsigned, so -1 is shown as 4294967295
                     // before scaling.
                     return DeviceValue.DisplayValueToText((uint)status * precision, precision);
                 case FormatTypes.ASCII:
                     return MakeASCII(status, item.ASCIIFormat);
-                case FormatTypes.Resolver:
+                case FormatTypes.Signed:
                     return DeviceValue.DisplayValueToText(status * precision, precision);
                 default:
                     return string.Empty;
@@ -814,15 +815,15 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         {
             switch (convertType)
             {
-                case ConvertTypes.DecimalExtraction:
+                case ConvertTypes.OneDigit:
                     // C# remainder keeps the sign, so -1234 yields -4, not 6.
                     return deviceValue % 10;
-                case ConvertTypes.HighBitExtraction:
+                case ConvertTypes.Lower8bit:
                     // NOTE:BitConverterを通してエンディアンを合わせる(結果は使わない)
                     BitConverter.GetBytes(deviceValue);
                     // This keeps bits 0-7. Example: 0x1234 gives 0x34.
                     return (deviceValue & 0xFF);
-                case ConvertTypes.LowBitExtraction:
+                case ConvertTypes.Upper8bit:
                     // This keeps bits 8-15. Example: 0x1234 gives 0x12.
                     return (deviceValue & 0xFF00) >> 8;
                 default:

@@ -48,7 +48,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
             {
                 double precision = 0;
                 // When the precision code is not found, zero is returned.
-                if (!GlobalVariableSet.Instance.GetCommonPrecision(unit_.PrecisionValue, ref precision))
+                if (!GlobalVariableSet.Instance.GetCommonPrecision(unit_.PrecisionValue, out precision))
                 {
                     precision = 0;
                 }

@@ -5,7 +5,6 @@ using System.Windows.Interactivity;
 
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
-using ZalroRo.Common.Windows.View;
 
 using ZalroRo.Application.Windows;
 using ZalroRo.Common.Mvvm.ViewModel;

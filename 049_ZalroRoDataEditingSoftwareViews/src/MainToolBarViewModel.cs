@@ -12,7 +12,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Bulk;
-using ZalroRo.Application.Data.Const.Status;
+using static ZalroRo.Application.Data.Const.Status;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows;
 using ZalroRo.Application.Windows.FileControl;
@@ -50,10 +50,10 @@ namespace ZalroRo.DataEditingSoftware.Views
         /// 開いていると終了できないウィンドウ種別
         /// </summary>
         static readonly DrivingWindowManager.Types[] NOT_CLOSABLE_WINDOW = new DrivingWindowManager.Types[] { 
-            DrivingWindowManager.Types.PARAMETER_SETTING, 
-            DrivingWindowManager.Types.PROGRAM_SETTING,
+            DrivingWindowManager.Types.ParameterSetting, 
+            DrivingWindowManager.Types.ProgramSetting,
             DrivingWindowManager.Types.MANAGEMENT_DATA_SETTING,
-            DrivingWindowManager.Types.INDIRECT_DATA_SETTING,
+            DrivingWindowManager.Types.IndirectDataSetting,
             DrivingWindowManager.Types.POSITIONING_TABLE_SETTING,
             DrivingWindowManager.Types.POINT_DATA_TEACHING
         };
@@ -300,14 +300,14 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             List<ResourceUtility.FileType> fileTypes = new List<ResourceUtility.FileType>
             {
-                ResourceUtility.FileType.PARAMETER,
-                ResourceUtility.FileType.PROGRAM,
-                ResourceUtility.FileType.INDIRECT,
-                ResourceUtility.FileType.OSCILLOSCOPE,
-                ResourceUtility.FileType.OSCILLOSCOPE_LOG,
-                ResourceUtility.FileType.FREQUENCY_SPECTRUM,
-                ResourceUtility.FileType.FREQUENCY_RESPONSE,
-                ResourceUtility.FileType.USER_PARAMETER
+                ResourceUtility.FileType.DAT_Parameter,
+                ResourceUtility.FileType.DAT_Program,
+                ResourceUtility.FileType.DAT_IndirectData,
+                ResourceUtility.FileType.DAT_Oscilloscope,
+                ResourceUtility.FileType.DAT_OscilloscopeLog,
+                ResourceUtility.FileType.DAT_FrequencySpectrum,
+                ResourceUtility.FileType.DAT_FrequencyResponse,
+                ResourceUtility.FileType.DAT_UserParameterData
             };
 
             // 拡張子が登録されていなければエラー
@@ -331,11 +331,11 @@ namespace ZalroRo.DataEditingSoftware.Views
             }
 
             // 機能によらず開けるファイル
-            if (tableData.Type == ResourceUtility.FileType.FREQUENCY_RESPONSE.ToString() ||
-                tableData.Type == ResourceUtility.FileType.FREQUENCY_SPECTRUM.ToString() ||
-                tableData.Type == ResourceUtility.FileType.OSCILLOSCOPE.ToString() ||
-                tableData.Type == ResourceUtility.FileType.OSCILLOSCOPE_LOG.ToString() ||
-                tableData.Type == ResourceUtility.FileType.USER_PARAMETER.ToString())
+            if (tableData.Type == ResourceUtility.FileType.DAT_FrequencyResponse.ToString() ||
+                tableData.Type == ResourceUtility.FileType.DAT_FrequencySpectrum.ToString() ||
+                tableData.Type == ResourceUtility.FileType.DAT_Oscilloscope.ToString() ||
+                tableData.Type == ResourceUtility.FileType.DAT_OscilloscopeLog.ToString() ||
+                tableData.Type == ResourceUtility.FileType.DAT_UserParameterData.ToString())
             {
                 // Viewer files open whatever the product function is, so "ALL" replaces the
                 // connected function before the combined check.
@@ -347,16 +347,16 @@ namespace ZalroRo.DataEditingSoftware.Views
             // other than the four handled here returns without a message.
             if (!ResourceUtility.CheckExtension(extension, ResourceUtility.TYPE_DAT, series, func, fileTypes, out reason))
             {
-                if (reason == ResourceUtility.ExtCheckReason.SERIES_MISMATCH ||
-                    reason == ResourceUtility.ExtCheckReason.FUNCTION_MISMATCH ||
-                    reason == ResourceUtility.ExtCheckReason.MOTOR_CLASS_MISMATCH)
+                if (reason == ResourceUtility.ExtCheckReason.ERR_ModelType ||
+                    reason == ResourceUtility.ExtCheckReason.ERR_Function ||
+                    reason == ResourceUtility.ExtCheckReason.ERR_ModelType)
                 {
                     MessageBox.Show(LanguageXmlSettings.getValue("commonInputFileMotorSettingErrorMessage") + fileName,
                         VPH_COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
 
-                if (reason == ResourceUtility.ExtCheckReason.FILE_TYPE_MISMATCH)
+                if (reason == ResourceUtility.ExtCheckReason.ERR_FileType)
                 {
                     MessageBox.Show(string.Format(LanguageXmlSettings.getValue("commonInputFileTypeErrorMessage"), fileName),
                         VPH_COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -366,8 +366,8 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // パラメータファイル
             fileTypes.Clear();
-            fileTypes.Add(ResourceUtility.FileType.PARAMETER);
-            fileTypes.Add(ResourceUtility.FileType.USER_PARAMETER);
+            fileTypes.Add(ResourceUtility.FileType.DAT_Parameter);
+            fileTypes.Add(ResourceUtility.FileType.DAT_UserParameterData);
             // Each type check below is independent. Only the indirect branch returns, and the
             // others fall through to the remaining checks.
             if (ResourceUtility.CheckExtension(extension, ResourceUtility.TYPE_DAT, series, func, fileTypes, out reason))
@@ -381,7 +381,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // プログラムファイル
             fileTypes.Clear();
-            fileTypes.Add(ResourceUtility.FileType.PROGRAM);
+            fileTypes.Add(ResourceUtility.FileType.DAT_Program);
             if (ResourceUtility.CheckExtension(extension, ResourceUtility.TYPE_DAT, series, func, fileTypes, out reason))
             {
                 ProgramSettingWindow programWin = new ProgramSettingWindow();
@@ -390,7 +390,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // 間接データファイル
             fileTypes.Clear();
-            fileTypes.Add(ResourceUtility.FileType.INDIRECT);
+            fileTypes.Add(ResourceUtility.FileType.DAT_IndirectData);
             if (ResourceUtility.CheckExtension(extension, ResourceUtility.TYPE_DAT, series, func, fileTypes, out reason))
             {
                 IndirectDataSettingWindow indirectWin = new IndirectDataSettingWindow();
@@ -400,8 +400,8 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // オシロスコープファイル
             fileTypes.Clear();
-            fileTypes.Add(ResourceUtility.FileType.OSCILLOSCOPE);
-            fileTypes.Add(ResourceUtility.FileType.OSCILLOSCOPE_LOG);
+            fileTypes.Add(ResourceUtility.FileType.DAT_Oscilloscope);
+            fileTypes.Add(ResourceUtility.FileType.DAT_OscilloscopeLog);
             if (ResourceUtility.CheckExtension(extension, ResourceUtility.TYPE_DAT, series, func, fileTypes, out reason))
             {
                 OnDropOscFile(dropFile);
@@ -409,7 +409,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // 周波数スペクトラムファイル
             fileTypes.Clear();
-            fileTypes.Add(ResourceUtility.FileType.FREQUENCY_SPECTRUM);
+            fileTypes.Add(ResourceUtility.FileType.DAT_FrequencySpectrum);
             if (ResourceUtility.CheckExtension(extension, ResourceUtility.TYPE_DAT, series, func, fileTypes, out reason))
             {
                 FrequencySpectrumViewer frqSpcViewerWin = new FrequencySpectrumViewer();
@@ -418,7 +418,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // 周波数応答測定ファイル
             fileTypes.Clear();
-            fileTypes.Add(ResourceUtility.FileType.FREQUENCY_RESPONSE);
+            fileTypes.Add(ResourceUtility.FileType.DAT_FrequencyResponse);
             if (ResourceUtility.CheckExtension(extension, ResourceUtility.TYPE_DAT, series, func, fileTypes, out reason))
             {
                 FrequencyResponseMeasurementViewer frqRspMsrVewerWin = new FrequencyResponseMeasurementViewer(Connection);
@@ -960,7 +960,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                 Connection = this.Connection,
                 DataContext = new SelectMenuViewModel()
                 {
-                    StartMode = SelectMenuViewModel.START_MODE.PARAMETER
+                    StartMode = SelectMenuViewModel.START_MODE.PARAMETER_EDIT_MODE
                 }
             };
 
@@ -992,7 +992,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                 Connection = this.Connection,
                 DataContext = new SelectMenuViewModel()
                 {
-                    StartMode = SelectMenuViewModel.START_MODE.PROGRAM
+                    StartMode = SelectMenuViewModel.START_MODE.PROGRAM_EDIT_MODE
                 }
             };
 
@@ -1025,7 +1025,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                 Connection = this.Connection,
                 DataContext = new SelectMenuViewModel()
                 {
-                    StartMode = SelectMenuViewModel.START_MODE.INDIRECT
+                    StartMode = SelectMenuViewModel.START_MODE.INDIRECT_EDIT_MODE
                 }
             };
 
@@ -1595,7 +1595,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                 return false;
             }
 
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.SAFETY_STATUS_BULK_COMMUNICATION))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
             {
                 string message = LanguageXmlSettings.getValue("commonCantUseForOpenedBulkDataSendReceive");
                 ShowErrorMessageText(message);
@@ -1625,7 +1625,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             var defaltExt = OscilloscopeViewModel.CreateOscExtention();
 
             var filterOsc = OscilloscopeViewModel.CreateOscFileFilter(defaltExt);
-            var filterLog = OscilloscopeSettingViewModel.CreateLogFileFilter();
+            var filterLog = ViewModels.Oscilloscope.OscilloscopeSettingViewModel.CreateLogFileFilter();
 
             var filter = string.Format(
                 "{0}|{1}|{2}",
@@ -1838,7 +1838,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             }
 
             //一括データ送受信が開いていたらNG
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.SAFETY_STATUS_BULK_COMMUNICATION))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
             {
                 string message = LanguageXmlSettings.getValue("commonCantUseForOpenedBulkDataSendReceive");
                 ShowErrorMessageText(message);
@@ -2326,7 +2326,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             bool isCreated = false;
             // isCreated is not consulted. Connection is set and Initialize called whether or not
             // the instance already existed.
-            var wizardVm = WizardViewModel.CreateInstance(out isCreated);
+            var wizardVm = ViewModels.ObdeLor.WizardViewModel.CreateInstance(out isCreated);
 
             wizardVm.Connection = Connection;
 
@@ -2338,7 +2338,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             {
                 // On initialization failure the wizard singleton is destroyed, and no window is
                 // raised.
-                WizardViewModel.DestroyInstance();
+                ViewModels.ObdeLor.WizardViewModel.DestroyInstance();
 
                 ShowErrorMessage(ex.MessageKey, ex.MessageArgs);
 
@@ -2355,6 +2355,12 @@ namespace ZalroRo.DataEditingSoftware.Views
                {
 
                });
+
+            // 使い方画面（非表示に設定されていなければ表示）
+            if (!(Settings.ContainsName("HowToUseHide") && (bool)Settings.GetValue("HowToUseHide")))
+            {
+                new HowtoUse.HowtoUse().Show();
+            }
         }
 
         #endregion WizardWindowCommand
@@ -2499,7 +2505,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // The bulk safety flag is cleared and the toolbar disabled before the file dialog.
             // Every return below must set both back.
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SAFETY_STATUS_BULK_COMMUNICATION, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv, false);
             WindowIsEnable = false;
 
             GlobalVariableSet global = GlobalVariableSet.Instance;
@@ -2511,7 +2517,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             string filepath;
             if (!this.ShowOpenFileDialog(equals, func, out filepath))
             {
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SAFETY_STATUS_BULK_COMMUNICATION, true);     //排他フラグをフリー状態
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv, true);     //排他フラグをフリー状態
                 WindowIsEnable = true;
                 return;
             }
@@ -2541,12 +2547,22 @@ namespace ZalroRo.DataEditingSoftware.Views
                    MessageBoxButton.OK,
                    MessageBoxImage.Error);
                 // A read failure restores the flag and re-enables the toolbar before returning.
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SAFETY_STATUS_BULK_COMMUNICATION, true);      //排他フラグをフリー状態
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv, true);      //排他フラグをフリー状態
                 WindowIsEnable = true;
                 return;
             }
 
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SAFETY_STATUS_BULK_COMMUNICATION, true);        //排他フラグをフリー状態
+            // 読み込んだ一括データをサーボドライバへ書き込む
+            writeDeviceValueRequest_.Raise(
+                new CommunicateBulkDataNotification(bd) { Connection = Connection }, n =>
+                {
+                    if (!n.Confirmed)
+                    {
+                        ShowMessage(n.ErrorMessage, VPH_COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+                    }
+                });
+
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv, true);        //排他フラグをフリー状態
             WindowIsEnable = true;
         }
 
@@ -2591,7 +2607,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                             out filePath))
             {
                 // 排他フラグをストップ状態
-                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SAFETY_STATUS_BULK_COMMUNICATION, false);
+                GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv, false);
                 WindowIsEnable = false;
             }
             else
@@ -2606,6 +2622,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // 一括データをサーボドライバから受信してファイルに書き込む
             CommunicateBulkDataNotification readDeviceValueNote = new CommunicateBulkDataNotification();
+            readDeviceValueNote.Connection = Connection;
             // The file is written inside the callback. The flag is restored after Raise returns,
             // whatever the callback did.
             readDeviceValueRequest_.Raise(
@@ -2615,7 +2632,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                 });
 
             // 排他フラグをフリー状態
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SAFETY_STATUS_BULK_COMMUNICATION, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv, true);
             WindowIsEnable = true;
         }
 
@@ -2745,7 +2762,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             // The command toggles: when not connected it resumes the device, otherwise it suspends
             // it. Each direction first asks for Yes.
             if (mainToolbarModel.CommunicationStatus == CommunicationStatus.
-                NONCONNECTED)
+                ForceClose)
             {
                 if (ShowMessage(
                         MessageBoxButton.YesNo,
@@ -2783,14 +2800,14 @@ namespace ZalroRo.DataEditingSoftware.Views
             {
                 // 再接続する
                 connection.ResumeDevice(Connection);
-                model.CommunicationStatus = CommunicationStatus.CONNECTED;
+                model.CommunicationStatus = CommunicationStatus.Open;
 
             }
             catch (ServiceException ex)
             {
                 Logger.ErrorException(LOG_EVENT_ID, ex);
                 // A failed resume is shown as OCCUPIED, not left as NONCONNECTED.
-                model.CommunicationStatus = CommunicationStatus.OCCUPIED;
+                model.CommunicationStatus = CommunicationStatus.Close;
             }
         }
 
@@ -2803,7 +2820,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             {
                 connection.SusppendDevice(Connection);
                 MainToolBarModel.Instance.CommunicationStatus =
-                    CommunicationStatus.NONCONNECTED;
+                    CommunicationStatus.ForceClose;
             }
             catch (ServiceException ex)
             {
@@ -2938,13 +2955,13 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             switch (mainToolBar.RestartNecessity)
             {
-                case RestartNecessities.NORMAL:
+                case RestartNecessities.ForSwitchNormalMode:
                     message = "mainToolBarSwitchToNormalModeMessage";
                     break;
-                case RestartNecessities.RESTART:
+                case RestartNecessities.ForReflectParameter:
                     message = "mainToolBarCheckRestartMessage";
                     break;
-                case RestartNecessities.REFLECT:
+                case RestartNecessities.ForReflectAPCData:
                     message = "mainToolBarCheckRestartForReflectAPCDataMessage";
                     break;
                 // A RestartNecessity outside the three known values returns false without a
@@ -3632,28 +3649,28 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.
-                    WindowType.SAFETY_STATUS_Parameter))
+                    WindowType.ParameterSettingWindow))
             {
                 message = PARAMETER_SENDRECEIVE_CAN_NOT_SEND;
             }
             else if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.
-                    WindowType.SAFETY_STATUS_Program))
+                    WindowType.ProgramSettingWindow))
             {
                 message = PROGRAM_SENDRECEIVE_CAN_NOT_SEND;
             }
             else if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.
-                    WindowType.SAFETY_STATUS_INDIRECT))
+                    WindowType.IndirectDataSettingWindow))
             {
                 message = INDIRECT_SENDRECEIVE_CAN_NOT_SEND;
             }
             else if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.
-                    WindowType.SAFETY_STATUS_FREECURVE))
+                    WindowType.SetFreeCurvePatternWindow))
             {
                 message = FREECURVE_SENDRECEIVE_CAN_NOT_SEND;
             }
@@ -3668,28 +3685,28 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_Parameter))
+                    ParameterSettingWindow))
             {
                 message = PARAMETER_SENDRECEIVE_CAN_NOT_RECEIVE;
             }
             else if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_Program))
+                    ProgramSettingWindow))
             {
                 message = PROGRAM_SENDRECEIVE_CAN_NOT_RECEIVE;
             }
             else if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_INDIRECT))
+                    IndirectDataSettingWindow))
             {
                 message = INDIRECT_SENDRECEIVE_CAN_NOT_RECEIVE;
             }
             else if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_FREECURVE))
+                    SetFreeCurvePatternWindow))
             {
                 message = FREECURVE_SENDRECEIVE_CAN_NOT_RECEIVE;
             }
@@ -3706,7 +3723,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_Parameter))
+                    ParameterSettingWindow))
             {
                 message = PARAMETER_SENDRECEIVE_NON_RETURN;
             }
@@ -3714,7 +3731,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_Program))
+                    ProgramSettingWindow))
             {
                 message = PROGRAM_SENDRECEIVE_NON_RETURN;
             }
@@ -3722,7 +3739,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_INDIRECT))
+                    IndirectDataSettingWindow))
             {
                 message = INDIRECT_SENDRECEIVE_NON_RETURN;
             }
@@ -3730,7 +3747,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_Oscilloscope))
+                    OscilloscopeWindow))
             {
                 message = OSCILLO_SENDRECEIVE_NON_RETURN;
             }
@@ -3738,7 +3755,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_OscilloscopeWindow))
+                    OscTestWindow))
             {
                 message = OSCILLO_SENDRECEIVE_NON_RETURN;
             }
@@ -3746,7 +3763,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_FreqSpectrumViewer))
+                    FrequencySpectrumWindow))
             {
                 message = FREQSPEC_SENDRECEIVE_NON_RETURN;
             }
@@ -3754,7 +3771,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (!GlobalVariableSet.
                 GetSafetyStatus(
                     GlobalVariableSet.WindowType.
-                    SAFETY_STATUS_BULK_COMMUNICATION))
+                    BulkDataSendRecv))
             {
                 message = BULKDATA_SENDRECEIVE_NON_RETURN;
             }
@@ -3782,8 +3799,8 @@ namespace ZalroRo.DataEditingSoftware.Views
         {
             bool isCheckOk = true;
             var notification = new ShowMessageCustumNotification();
-            notification.MessageBoxType = ShowMessageCustumNotification.MessageBoxCustumType.Warning;
-            notification.ModalType = ShowMessageCustumNotification.MessageBoxModalType.OkMessageTaskModal;
+            notification.MessageBoxType = ShowMessageCustumNotification.MessageBoxCustumType.TYPE_WIN32;
+            notification.ModalType = ShowMessageCustumNotification.MessageBoxModalType.TASKMODAL;
 
             // USBが開いていなかったら
             if (!isUsbOpen)
@@ -3894,7 +3911,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             string ser = ZalroRo.Application.Windows.ResourceUtility.GetExtension(
                         dev,
                         func,
-                        ZalroRo.Application.Windows.ResourceUtility.FileType.EBD,
+                        ZalroRo.Application.Windows.ResourceUtility.FileType.DAT_EntirelyBackupData,
                             ZalroRo.Application.Windows.ResourceUtility.MOTORCLS_ALL,
                         "",
                         true
@@ -3941,7 +3958,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             string ser = ZalroRo.Application.Windows.ResourceUtility.GetExtension(
                                 dev,
                                 func,
-                                ZalroRo.Application.Windows.ResourceUtility.FileType.EBD,
+                                ZalroRo.Application.Windows.ResourceUtility.FileType.DAT_EntirelyBackupData,
                                     ZalroRo.Application.Windows.ResourceUtility.MOTORCLS_ALL,
                                 "",
                                 true
@@ -4355,25 +4372,25 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // The first open editing window in this order decides the message. Only the absence of
             // all of them passes.
-            if (manager.HasManagedWindows(DrivingWindowManager.Types.PARAMETER_SETTING))
+            if (manager.HasManagedWindows(DrivingWindowManager.Types.ParameterSetting))
             {
-                message = GetWindowExclusionMessage(DrivingWindowManager.Types.PARAMETER_SETTING);
+                message = GetWindowExclusionMessage(DrivingWindowManager.Types.ParameterSetting);
             }
-            else if (manager.HasManagedWindows(DrivingWindowManager.Types.PROGRAM_SETTING))
+            else if (manager.HasManagedWindows(DrivingWindowManager.Types.ProgramSetting))
             {
-                message = GetWindowExclusionMessage(DrivingWindowManager.Types.PROGRAM_SETTING);
+                message = GetWindowExclusionMessage(DrivingWindowManager.Types.ProgramSetting);
             }
-            else if (manager.HasManagedWindows(DrivingWindowManager.Types.FREE_CURVE_SETTING))
+            else if (manager.HasManagedWindows(DrivingWindowManager.Types.FreeCurvePattern))
             {
-                message = GetWindowExclusionMessage(DrivingWindowManager.Types.FREE_CURVE_SETTING);
+                message = GetWindowExclusionMessage(DrivingWindowManager.Types.FreeCurvePattern);
             }
             else if (manager.HasManagedWindows(DrivingWindowManager.Types.MANAGEMENT_DATA_SETTING))
             {
                 message = GetWindowExclusionMessage(DrivingWindowManager.Types.MANAGEMENT_DATA_SETTING);
             }
-            else if (manager.HasManagedWindows(DrivingWindowManager.Types.INDIRECT_DATA_SETTING))
+            else if (manager.HasManagedWindows(DrivingWindowManager.Types.IndirectDataSetting))
             {
-                message = GetWindowExclusionMessage(DrivingWindowManager.Types.INDIRECT_DATA_SETTING);
+                message = GetWindowExclusionMessage(DrivingWindowManager.Types.IndirectDataSetting);
             }
             else if (manager.HasManagedWindows(DrivingWindowManager.Types.SYSTEM_PARAMETER_SETTING))
             {
@@ -4417,28 +4434,28 @@ namespace ZalroRo.DataEditingSoftware.Views
             DrivingWindowManager manager = DrivingWindowManager.Instance;
 
             // Send and receive share one message, which is looked up through the send type.
-            if (manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.PARAMETER_SEND) ||
-                manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.PARAMETER_RECEIVE))
+            if (manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.ParameterSetting) ||
+                manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.ParameterSetting))
             {
-                message = GetCommunicationExclusionMessage(DrivingWindowManager.Types.PARAMETER_SEND);
+                message = GetCommunicationExclusionMessage(DrivingWindowManager.Types.ParameterSetting);
             }
-            else if (manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.PROGRAM_SEND) ||
-                manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.PROGRAM_RECEIVE))
+            else if (manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.ProgramSetting) ||
+                manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.ProgramSetting))
             {
-                message = GetCommunicationExclusionMessage(DrivingWindowManager.Types.PROGRAM_SEND);
+                message = GetCommunicationExclusionMessage(DrivingWindowManager.Types.ProgramSetting);
             }
-            else if (manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.INDIRECT_DATA_SEND) ||
-                manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.INDIRECT_DATA_RECEIVE))
+            else if (manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.IndirectDataSetting) ||
+                manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.IndirectDataSetting))
             {
-                message = GetCommunicationExclusionMessage(DrivingWindowManager.Types.INDIRECT_DATA_SEND);
+                message = GetCommunicationExclusionMessage(DrivingWindowManager.Types.IndirectDataSetting);
             }
             else if (manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.BULK_DATA_COMMUNICATION))
             {
                 message = GetCommunicationExclusionMessage(DrivingWindowManager.Types.BULK_DATA_COMMUNICATION);
             }
-            else if (manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.FREE_CURVE_COMMUNICATION))
+            else if (manager.HasDuringCommunicationWindow(DrivingWindowManager.Types.FreeCurvePattern))
             {
-                message = GetCommunicationExclusionMessage(DrivingWindowManager.Types.FREE_CURVE_COMMUNICATION);
+                message = GetCommunicationExclusionMessage(DrivingWindowManager.Types.FreeCurvePattern);
             }
             else
             {

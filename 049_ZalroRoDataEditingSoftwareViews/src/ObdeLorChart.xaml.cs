@@ -1,6 +1,7 @@
 namespace ZalroRo.DataEditingSoftware.Views
 {
     using ZalroRo.DataEditingSoftware.ViewModels;
+    using ZalroRo.DataEditingSoftware.ViewModels.ObdeLor;
     using System;
     using System.Runtime.InteropServices;
     using System.Windows;
@@ -565,7 +566,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             {
                 for (; index < count; index++)
                 {
-                    int ival = vm.PosDataList[index].atlv;
+                    int ival = vm.PosDataList[index].Atlv;
                     ser1.Points.AddXY(index, ival);
                     if (voltax < ival)
                     {
@@ -577,7 +578,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                         voltin = ival;
                     }
 
-                    double val = double.Parse(vm.PosDataList[index].time);
+                    double val = double.Parse(vm.PosDataList[index].Time);
                     ser2.Points.AddXY(index, val);
                     if (ax1 < val)
                     {
@@ -589,14 +590,14 @@ namespace ZalroRo.DataEditingSoftware.Views
                         ix1 = val;
                     }
 
-                    ival = int.Parse(vm.PosDataList[index].chat);
+                    ival = int.Parse(vm.PosDataList[index].Chat);
                     ser3.Points.AddXY(index, ival);
                     if (ax2 < ival)
                     {
                         ax2 = ival;
                     }
 
-                    val = Math.Abs(double.Parse(vm.PosDataList[index].ptrq));
+                    val = Math.Abs(double.Parse(vm.PosDataList[index].Ptrq));
                     ser4.Points.AddXY(index, val);
                     if (ax3 < val)
                     {
@@ -606,7 +607,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                     {
                         ix3 = val;
                     }
-                    val = Math.Abs(double.Parse(vm.PosDataList[index].ntrq));
+                    val = Math.Abs(double.Parse(vm.PosDataList[index].Ntrq));
                     ser5.Points.AddXY(index, val);
                     if (ax3 < val)
                     {
@@ -649,15 +650,15 @@ namespace ZalroRo.DataEditingSoftware.Views
                 // 先頭3件は軸範囲の計算に含めません
                 for (; index < 3; index++)
                 {
-                    int ival = vm.PosDataList[index].atlv;
+                    int ival = vm.PosDataList[index].Atlv;
                     ser1.Points.AddXY(index, ival);
-                    double val = double.Parse(vm.PosDataList[index].time);
+                    double val = double.Parse(vm.PosDataList[index].Time);
                     ser2.Points.AddXY(index, val);
-                    ival = int.Parse(vm.PosDataList[index].chat);
+                    ival = int.Parse(vm.PosDataList[index].Chat);
                     ser3.Points.AddXY(index, ival);
-                    val = Math.Abs(double.Parse(vm.PosDataList[index].ptrq));
+                    val = Math.Abs(double.Parse(vm.PosDataList[index].Ptrq));
                     ser4.Points.AddXY(index, val);
-                    val = Math.Abs(double.Parse(vm.PosDataList[index].ntrq));
+                    val = Math.Abs(double.Parse(vm.PosDataList[index].Ntrq));
                     ser5.Points.AddXY(index, val);
                     val = Math.Abs(vm.PosDataList[index].Sint);
                     ser6.Points.AddXY(index, val);
@@ -667,7 +668,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
                 for (; index < count; index++)
                 {
-                    int ival = vm.PosDataList[index].atlv;
+                    int ival = vm.PosDataList[index].Atlv;
                     ser1.Points.AddXY(index, ival);
                     if (voltax < ival)
                     {
@@ -679,7 +680,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                         voltin = ival;
                     }
 
-                    double val = double.Parse(vm.PosDataList[index].time);
+                    double val = double.Parse(vm.PosDataList[index].Time);
                     ser2.Points.AddXY(index, val);
                     if (ax1 < val)
                     {
@@ -691,14 +692,14 @@ namespace ZalroRo.DataEditingSoftware.Views
                         ix1 = val;
                     }
 
-                    ival = int.Parse(vm.PosDataList[index].chat);
+                    ival = int.Parse(vm.PosDataList[index].Chat);
                     ser3.Points.AddXY(index, ival);
                     if (ax2 < ival)
                     {
                         ax2 = ival;
                     }
 
-                    val = Math.Abs(double.Parse(vm.PosDataList[index].ptrq));
+                    val = Math.Abs(double.Parse(vm.PosDataList[index].Ptrq));
                     ser4.Points.AddXY(index, val);
                     if (ax3 < val)
                     {
@@ -708,7 +709,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                     {
                         ix3 = val;
                     }
-                    val = Math.Abs(double.Parse(vm.PosDataList[index].ntrq));
+                    val = Math.Abs(double.Parse(vm.PosDataList[index].Ntrq));
                     ser5.Points.AddXY(index, val);
                     if (ax3 < val)
                     {

@@ -10,7 +10,6 @@ using ZalroRo.Application.Xml;
 using ZalroRo.Application.Usb;
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Graph;
-using ZalroRo.Common.Windows.Message;
 using ZalroRo.Common.Xml;
 using ZalroRo.DataEditingSoftware.ViewModels.SwitchLanguage;
 using ZalroRo.DataEditingSoftware.Views.SelectDevice;
@@ -139,7 +138,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         protected override ResourceUtility.Function getFunction()
         {
             // モータとアクチュエータに対応させて変更
-            return ResourceUtility.Function.Common;
+            return ResourceUtility.Function.ALL;
         }
 
         /// <summary>
@@ -148,7 +147,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         /// <returns>GUIファイルタイプ</returns>
         protected override ResourceUtility.FileType getFileTypeGUI()
         {
-            return ResourceUtility.FileType.NONE;
+            return ResourceUtility.FileType.Unknown;
         }
 
         /// <summary>
@@ -157,7 +156,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         /// <returns>DATファイルタイプ</returns>
         protected override ResourceUtility.FileType getFileTypeDAT()
         {
-            return ResourceUtility.FileType.NONE;
+            return ResourceUtility.FileType.Unknown;
         }
         /// <summary>
         /// VISファイルタイプを取得する
@@ -166,7 +165,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         protected override ResourceUtility.FileType getFileTypeVIS()
         {
             // This is the only file type here that is not NONE.
-            return ResourceUtility.FileType.DAT;
+            return ResourceUtility.FileType.VIS_Splash;
         }
         /// <summary>
         /// STDファイルタイプを取得する
@@ -174,7 +173,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         /// <returns>STDファイルタイプ</returns>
         protected override ResourceUtility.FileType getFileTypeSTD()
         {
-            return ResourceUtility.FileType.NONE;
+            return ResourceUtility.FileType.Unknown;
         }
 
         /// <summary>
@@ -197,7 +196,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             // Both comparisons are then false and both import flags stay false. MotorGui sets both
             // flags, while MotorModelData sets only RestartImport.
             var vm = new SelectDeviceMotorViewModel()
-            { IsModelDataImportMode = mode == ImportModes.MotorGui, RestartImport = mode == ImportModes.MotorGui || mode == ImportModes.MotorModelData, SwitchLangVm = switchLangVm };
+            { IsModelDataImportMode = mode == ImportModes.ModelImport, RestartImport = mode == ImportModes.ModelImport || mode == ImportModes.Import, SwitchLangVm = switchLangVm };
             var screen = new SelectDeviceMotorWindow() { DataContext = vm };
             
             try

@@ -110,7 +110,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             // Visibility settings are read only when the VIS file type is not NONE. A missing file
             // shows a message, closes the window and returns before any visibility is applied.
-            if (cm_.getFileTypeVIS() != ResourceUtility.FileType.NONE)
+            if (cm_.getFileTypeVIS() != ResourceUtility.FileType.Unknown)
             {
                 string filePath = GetVisibilityFilePath();
                 if (!File.Exists(filePath))
@@ -134,10 +134,10 @@ namespace ZalroRo.DataEditingSoftware.Views
             // uses the default lookup.
             string filePath;
             // ファイル種別が"EXE_V2"（汎用エディタ）の場合
-            if (cm_.getFileTypeVIS() == ResourceUtility.FileType.EXE_V2)
+            if (cm_.getFileTypeVIS() == ResourceUtility.FileType.Unknown)
             {
                 // それに対応するVisibilityファイルを渡す
-                filePath = cm_.getVisibilityFile("DUMMY", cm_.getFunction(), ResourceUtility.FileType.EXE_V2).ToString();
+                filePath = cm_.getVisibilityFile("DUMMY", cm_.getFunction(), ResourceUtility.FileType.Unknown).ToString();
             }
             else
             {
@@ -245,7 +245,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             string caption = USB_ACCESS_ERR;
             // Only DifferentSeries gets its own text. Every other close reason shows the generic
             // USB access error.
-            if (reason == Usb.USBCloseReason.DifferentSeries)
+            if (reason == Usb.USBCloseReason.DeviceDifferent)
             {
                 // Modelが異なる場合
                 caption = LanguageXmlSettings.getValue("commonDifferentSeriesError");
@@ -296,25 +296,25 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             #region モータ制御画面上でのみ選択可能な項目値
             // エンコーダ数値
-            string encoderVal = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderNumber);
+            string encoderVal = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P001);
             // エンコーダ分解能値
-            string encoderResolution = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderResolution);
+            string encoderResolution = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P061);
             // エンコーダ入力方向
-            string encoderInputDirection = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderInputDirection);
+            string encoderInputDirection = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P066);
             // スケール分解能
-            string scaleResolution = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleResolution);
+            string scaleResolution = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P062);
             // スケールピッチ
-            string scalePitch = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScalePitch);
+            string scalePitch = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P063);
             // スケールピッチ/パルス
-            string scalePitchPerPulse = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScalePitchPerPulse);
+            string scalePitchPerPulse = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P064);
             // 磁極センサ設置半径
-            string scaleSetRadius = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleSetRadius);
+            string scaleSetRadius = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P065);
             // モータ最高回転速度
-            string motorMaxSpeed = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MotorRatingSpeed);
+            string motorMaxSpeed = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P013);
             // 磁極センサタイプ
-            string poleSensor = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MotorPoleSensor);
+            string poleSensor = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P002);
             // 磁極センサ相対角度
-            string poleSensorOffset = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MotorPoleSensorOffset);
+            string poleSensorOffset = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P069);
             #endregion
 
             // シリーズ選択値

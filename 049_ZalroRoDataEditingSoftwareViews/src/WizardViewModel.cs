@@ -12,6 +12,7 @@ using ZalroRo.DataEditingSoftware.ViewModels;
 using ZalroRo.DataEditingSoftware.ViewModels.Interactivity.InteractionRequest;
 using ZalroRo.DataEditingSoftware.WindowSettings;
 using ZalroRo.DataEditingSoftware.WindowSettings.OscTest;
+using DataCopydataset = ZalroRo.DataEditingSoftware.WindowSettings.Wizard.DataCopydataset;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.DeviceValue;
 using ZalroRo.Service;
@@ -25,7 +26,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-namespace ZalroRo.DataEditingSoftware.Views
+namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 {
     /// <summary>
     /// WizardWindow.xaml の ViewModel です。
@@ -66,7 +67,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         private const string MOTOR_NO = "P000"; /**モータNo*/
         private const string MOTOR_ENCODER = "P001"; /**モータエンコーダ・毎回転パルス数*/
         /**機械仕様変数　初期値　ここまで*/
-        private const string NO_DATA = "---";
+        private readonly string NO_DATA = "---";
         private const string BLANK = "";
         /// <summary>
         /// VISIBLE_CONTENT and EDITABLE_CONTENT share the value "0". Which meaning applies depends
@@ -127,8 +128,8 @@ namespace ZalroRo.DataEditingSoftware.Views
         private const string XML_FEEDBACK_TAG = "feedback_filter_setting_info";
         private const string XML_PARAMETER_TAG = "parameter";
         ///** デバイスコードの定数定義 */
-        private const Usb.DeviceTypes RDevicetype = Usb.DeviceTypes.ERD2S;
-        private const Usb.DeviceTypes DDevicetype = Usb.DeviceTypes.ED200;
+        private const Usb.DeviceTypes RDevicetype = Usb.DeviceTypes.DeviceR;
+        private const Usb.DeviceTypes DDevicetype = Usb.DeviceTypes.DeviceD;
         /// <summary>
         /// 960 is 0x03C0, as the trailing note says. It is a separate address from the P-parameter
         /// block above.
@@ -155,31 +156,31 @@ namespace ZalroRo.DataEditingSoftware.Views
         private const int P007Devicenum = 5014;
         private const int P010Devicenum = 5020;
         private const int P011Devicenum = 5022;
-        private const int P012Devicenum = 5024;
-        private const int P013Devicenum = 5026;
-        private const int P014Devicenum = 5028;
-        private const int P015Devicenum = 5030;
+        private readonly int P012Devicenum = 5024;
+        private readonly int P013Devicenum = 5026;
+        private readonly int P014Devicenum = 5028;
+        private readonly int P015Devicenum = 5030;
         private const int P016Devicenum = 5032;
         private const int P017Devicenum = 5034;
         private const int P018Devicenum = 5036;
         private const int P019Devicenum = 5038;
         private const int P020Devicenum = 5040;
         private const int P029Devicenum = 5058;
-        private const int P060Devicenum = 5120;
-        private const int P061Devicenum = 5122;
+        private readonly int P060Devicenum = 5120;
+        private readonly int P061Devicenum = 5122;
         private const int P062Devicenum = 5124;
-        private const int P067Devicenum = 5134;
+        private readonly int P067Devicenum = 5134;
         private const int P068Devicenum = 5136;
-        private const int P080Devicenum = 5160;
-        private const int P082Devicenum = 5164;
-        private const int P140Devicenum = 5280;
-        private const int P141Devicenum = 5282;
-        private const int P142Devicenum = 5284;
-        private const int P160Devicenum = 5320;
-        private const int P161Devicenum = 5322;
-        private const int P162Devicenum = 5324;
-        private const int P163Devicenum = 5326;
-        private const int P164Devicenum = 5328;
+        private readonly int P080Devicenum = 5160;
+        private readonly int P082Devicenum = 5164;
+        private readonly int P140Devicenum = 5280;
+        private readonly int P141Devicenum = 5282;
+        private readonly int P142Devicenum = 5284;
+        private readonly int P160Devicenum = 5320;
+        private readonly int P161Devicenum = 5322;
+        private readonly int P162Devicenum = 5324;
+        private readonly int P163Devicenum = 5326;
+        private readonly int P164Devicenum = 5328;
         private const int P165Devicenum = 5330;
         private const int P166Devicenum = 5332;
         private const int P179Devicenum = 5358;
@@ -192,7 +193,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         private const int P225Devicenum = 5450;
         private const int P226Devicenum = 5452;
         private const int P229Devicenum = 5458;
-        private const int P231Devicenum = 5462;
+        private readonly int P231Devicenum = 5462;
         private const int P232Devicenum = 5464;
         private const int P233Devicenum = 5466;
         private const int P236Devicenum = 5472;
@@ -354,12 +355,8 @@ namespace ZalroRo.DataEditingSoftware.Views
         /// Records whether parameters have been written during this wizard session.
         /// </summary>
         bool WroteParameters = false;
-     
-        /** メンバ変数 */
-        // mUSB デバイスオブジェクト
-        private Usb usb = null;
         // 速度周波数応答データ
-        private Oscilloscope oscData_ = null;
+        private WindowSettings.OscTest.Oscilloscope oscData_ = null;
 
         /// <summary>
         /// Set when an update of the tab index did not complete.
@@ -392,6 +389,9 @@ namespace ZalroRo.DataEditingSoftware.Views
         private Visibility UnitSelectdegDetail_;
         private Settingselectnum UnitMoveUnitIndex_;
         private Settingdecimalnum UnitDecimalpointIndex_;
+        // 単位系の選択肢番号（移動単位・小数点位置のコンボボックスの並び順）
+        private enum Settingselectnum { zero, one, two, three, four, five, six, seven, eight }
+        private enum Settingdecimalnum { zero, one, two, three, four, five, six, seven, eight }
         /// <summary>
         /// The input arrays run in parallel: the initial value, signal name, signal number and
         /// negative-logic flag at one index all describe the same input.
@@ -457,7 +457,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         public bool ParameterWriteflag;
         private bool ResultColor_;
         private bool ParameterWriteColor_;
-        private ObservableCollection<Paradiffdata> ParadiffListViewDataContext_;
+        private ObservableCollection<ObdeLorParaDiffViewModel.Paradiffdata> ParadiffListViewDataContext_;
         private bool SpecialParaWrote;
         private bool SpecialParaYes_;
         private bool SpecialParaNo_;
@@ -645,52 +645,16 @@ namespace ZalroRo.DataEditingSoftware.Views
         byte colorff = (byte)(255 * 95 / 100);//色調設定用
 
         #region データバインディング
-        string windowTitle_;
-        public string WindowTitle
-        {
-            get { return windowTitle_; }
-            set
-            {
-                // A change notification is raised on every set, even when the new value equals the
-                // old one.
-                windowTitle_ = value; RaisePropertyChanged(() => WindowTitle);
-            }
-        }
-
-        /// <summary>
-        /// 自動調整が稼働中かどうか取得します。
-        /// </summary>
-        public bool IsRunning
-        {
-            // True while the automatic adjustment is running. This property only reads runflag; it
-            // never changes it.
-            get { return runflag; }
-        }
         /** 機能：速度周波数応答データを取得する
            * 注意：【パラメータ】なし
            * 戻値：速度周波数応答データ
            */
-        public Oscilloscope OscData
+        public WindowSettings.OscTest.Oscilloscope OscData
         {
             // Null until oscilloscope data has been assigned. Callers must check for null before
             // use.
             get { return oscData_; }
         }
         #endregion
-        /// <summary>
-        /// The drive object is released after the countdown call and the field is set to null. A
-        /// second call does nothing, and any later code that reads usb must allow for null.
-        /// </summary>
-        public void SelfDiagnosisCountDown()
-        {
-            if (usb != null)
-            {
-                // This call must come before the field is cleared, because the countdown needs a
-                // live object.
-                usb.SelfDiagnosisCountDown();
-                usb = null;
-            }
-
-        }
     }
 }

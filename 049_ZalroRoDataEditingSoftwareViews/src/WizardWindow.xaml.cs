@@ -2,7 +2,6 @@ using ZalroRo.Application.Controls;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Bulk;
 using ZalroRo.Application.DeviceControls;
-using ZalroRo.Application.DeviceValue;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows;
 using ZalroRo.Application.Windows.FileControl;
@@ -11,6 +10,7 @@ using ZalroRo.Application.Windows.ViewModel;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Utility;
 using ZalroRo.DataEditingSoftware.ViewModels;
+using ZalroRo.DataEditingSoftware.ViewModels.ObdeLor;
 using ZalroRo.DataEditingSoftware.WindowSettings;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.Service.Status;
@@ -83,9 +83,9 @@ namespace ZalroRo.DataEditingSoftware.Views
 
         public WizardWindow()
         {
-            cm_.SetFunction(ZalroRo.Application.Windows.ResourceUtility.Function.DataEditing);
-            cm_.SetFileTypeGUI(ZalroRo.Application.Windows.ResourceUtility.FileType.Wizard);
-            cm_.SetFileTypeVIS(ZalroRo.Application.Windows.ResourceUtility.FileType.BulkServoParameter);
+            cm_.SetFunction(ZalroRo.Application.Windows.ResourceUtility.Function.AutoFunction);
+            cm_.SetFileTypeGUI(ZalroRo.Application.Windows.ResourceUtility.FileType.GUI_ObdeLorTop);
+            cm_.SetFileTypeVIS(ZalroRo.Application.Windows.ResourceUtility.FileType.VIS_ObdeLorTop);
             InitializeComponent();
             InitializeDeviceStatusTimer();
             iniChart();
@@ -208,7 +208,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             }
 
             // Maintenance free mode bypasses all USB handling here.
-            if (wizardvm.WizardTabIndex == (int)ApplicationDefine.WIZARD_TAB_NUMBER.MAINTENANCEMODE_FREE_MODE)//maintenance mode
+            if (wizardvm.WizardTabIndex == (int)WizardViewModel.tabselect.Networkchange)//maintenance mode
             {
                 wizardvm.MaintenanceChangeSeq();
                 return;
@@ -298,7 +298,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                                 nd.NiEATstep == ObdeLorData.step.NONE ||//start
                                 nd.NiEATstep == ObdeLorData.step.PARAMETER_RECEIVED ||
                                 nd.NiEATstep == ObdeLorData.step.SAVE_PARAMETER) &&
-                                    wizardvm.WizardTabIndex != (int)ApplicationDefine.WIZARD_TAB_NUMBER.MAINTENANCE_MODE)
+                                    wizardvm.WizardTabIndex != (int)WizardViewModel.tabselect.Networkchange)
                         {
                             wizardvm.ParaReceiveWait();
                         }
@@ -320,8 +320,8 @@ namespace ZalroRo.DataEditingSoftware.Views
 
                 }
 
-                wizardvm.updateStatus_Datas(0);
-                wizardvm.updateListViewDatas();
+                wizardvm.UpdateStatus_Datas(0);
+                wizardvm.UpdateListViewDatas();
             }
             else if (isPrevUsbOpen_)
             {
@@ -1548,7 +1548,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                     GetPositionUnit(paramDs, out settingUnit, out commandUnit);
                     double.TryParse(commandUnit, out this.commandUnit);
                     //変数取得
-                    string GetLALm = Usb.DeviceMark(Usb.DeviceTypes.b) + 7518.ToString();
+                    string GetLALm = Usb.DeviceMark(Usb.DeviceTypes.DeviceR) + 7518.ToString();
                     // This value must have arrived during the read, or the indexer throws before
                     // the file is written.
                     int iGetLALm = recievedDataList[GetLALm];
@@ -1814,7 +1814,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         /// <param name="deviceValue"></param>
         private static void SetDeviceValueToItem(ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem item, string value, int deviceValue, Dictionary<ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem, string> errorItemDic)
         {
-            if (item.GetValueStatus(value) == ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem.ValueStatuses.Success)
+            if (item.GetValueStatus(value) == ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem.ValueStatuses.Valid)
             {
                 item.Value = value;
             }

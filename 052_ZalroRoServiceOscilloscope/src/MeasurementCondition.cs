@@ -106,6 +106,11 @@ namespace ZalroRo.Service.Oscilloscope
         }
 
         /// <summary>
+        /// IOチャンネルのデバイス（先頭がCH4のアドレス、次が0xA0、残りは0）
+        /// </summary>
+        public List<int> IOchdevice { get; } = new List<int>();
+
+        /// <summary>
         /// メンバ変数 計測条件のリスト
         /// </summary>
         private List<ChannelMeasurmentCondition> chConditions_ = new List<ChannelMeasurmentCondition>();

@@ -22,7 +22,6 @@ namespace ZalroRo.Application.SolviNex
     using System.Xml;
 
     using vph = ZalroRo.Service.Vph;
-    using vpv = ZalroRo.Service.Vpv;
     using ZalroRo.Application.VphControls;
     using ZalroRo.DataEditingSoftware.Views;
     using ZalroRo.Application.Data.Files.ExtensionDefinition;

@@ -59,10 +59,10 @@ namespace ZalroRo.Application.SolviNex
                 function = ResourceUtility.FUNCTION_AUTO;
             }
 
-            string fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.CMN,
+            string fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting,
                 series,
                 function,
-                ResourceUtility.FileType.STD_DeviceInformationUploadDeviceInformationDeviceInformation,
+                ResourceUtility.FileType.STD_Parameter,
                 classfication,
                 "");
 
@@ -303,7 +303,7 @@ namespace ZalroRo.Application.SolviNex
         string GetDeviceInformationPath(ResourceUtility.FileType fileType, string modelType)
         {
             return Path.Combine(GlobalVariableSet.getCommonDataRelativePath(),
-                ResourceUtility.GetFileName(ResourceUtility.FileName.CMN,
+                ResourceUtility.GetFileName(ResourceUtility.FileName.Setting,
                 modelType,
                 ResourceUtility.FUNCTION_ALL,
                 fileType,
@@ -319,7 +319,7 @@ namespace ZalroRo.Application.SolviNex
         /// </summary>
         string IResourceManager.DeviceXmlPath
         {
-            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.CMN_DeviceInformationDeviceInformation, ResourceUtility.MODEL_TYPE_ALL); }
+            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.STD_DeviceInformation, ResourceUtility.MODEL_TYPE_ALL); }
         }
 
         /// <summary>
@@ -328,7 +328,7 @@ namespace ZalroRo.Application.SolviNex
         /// </summary>
         string IResourceManager.MotorXmlPath
         {
-            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.CMN_DeviceInformationMotorInformation, ResourceUtility.MODEL_TYPE_ALL); }
+            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.STD_MotorInformation, ResourceUtility.MODEL_TYPE_ALL); }
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace ZalroRo.Application.SolviNex
         /// </summary>
         string IResourceManager.Encoder1XmlPath
         {
-            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.CMN_DeviceInformationEncoder1Information, ResourceUtility.MODEL_TYPE_ALL); }
+            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.STD_Encoder1Information, ResourceUtility.MODEL_TYPE_ALL); }
         }
 
         /// <summary>
@@ -346,7 +346,7 @@ namespace ZalroRo.Application.SolviNex
         /// </summary>
         string IResourceManager.Encoder2XmlPath
         {
-            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.CMN_DeviceInformationEncoder2Information, ResourceUtility.MODEL_TYPE_ALL); }
+            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.STD_Encoder2Information, ResourceUtility.MODEL_TYPE_ALL); }
         }
 
         /// <summary>
@@ -355,7 +355,7 @@ namespace ZalroRo.Application.SolviNex
         /// </summary>
         string IResourceManager.MagneticPoleSensorXmlPath
         {
-            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.CMN_DeviceInformationMagneticPoleSensorInformation, ResourceUtility.MODEL_TYPE_ALL); }
+            get { return this.GetDeviceInformationPath(ResourceUtility.FileType.STD_PoleSensorInformation, ResourceUtility.MODEL_TYPE_ALL); }
         }
 
         /// <summary>
@@ -367,10 +367,10 @@ namespace ZalroRo.Application.SolviNex
             {
                 string relativeRegulationFilePath = GlobalVariableSet.getCommonDataRelativePath();
                 string regulationFileName = ResourceUtility.GetFileName(
-                    ResourceUtility.FileName.CMNW,
+                    ResourceUtility.FileName.Visibility,
                     ResourceUtility.MODEL_TYPE_ALL,
                     ResourceUtility.FUNCTION_ALL,
-                    ResourceUtility.FileType.CMNW_StepResultOutputModelAxisInfo,
+                    ResourceUtility.FileType.VIS_SelectDeviceMotor,
                     ResourceUtility.MOTORCLS_ALL,
                     string.Empty,
                     true);

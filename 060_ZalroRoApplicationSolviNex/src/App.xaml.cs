@@ -18,6 +18,7 @@ using System.Windows.Data;
 using System.Windows.Threading;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Files.ExtensionDefinition;
+using SplashWindow = ZalroRo.DataEditingSoftware.Views.SplashWindow;
 
 namespace ZalroRo.Application.SolviNex
 {
@@ -54,7 +55,7 @@ namespace ZalroRo.Application.SolviNex
         private void initApplication()
         {
             Version ver = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
-            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.CurrentSoftwareVersion, ver.ToString());
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.AssemblyVersion, ver.ToString());
 
             initConfig();
             initData();
@@ -95,7 +96,7 @@ namespace ZalroRo.Application.SolviNex
         /// </summary>
         private void initData()
         {
-            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.CurrentMeasuringConditionFileRevision, "none");
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.SendingDataWindow, "none");
         }
 
         /// <summary>
@@ -103,7 +104,7 @@ namespace ZalroRo.Application.SolviNex
         /// </summary>
         private void InitService()
         {
-            GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.CurrentDataVersion) as string);
+            GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion) as string);
             // Initialize Device Service
             try
             {
@@ -150,7 +151,7 @@ namespace ZalroRo.Application.SolviNex
 
             #region スキップ条件
             bool bSkip = false;
-            ImportModes importMode = ImportModes.None;
+            ImportModes importMode = ImportModes.Normal;
             // Arguments are matched exactly and case-sensitively, and unknown ones are ignored. If
             // both /IMPORT and /MODEL_IMPORT are given, the later one wins.
             foreach (string arg in e.Args)
@@ -159,11 +160,11 @@ namespace ZalroRo.Application.SolviNex
                 {
                     // VPU データ編集ソフトのみ起動用引数
                     case "/IMPORT":
-                        importMode = ImportModes.VPUSoftwareOnly;
+                        importMode = ImportModes.Import;
                         break;
                     // AS データ編集ソフトのみ起動用引数
                     case "/MODEL_IMPORT":
-                        importMode = ImportModes.ASSoftwareOnly;
+                        importMode = ImportModes.ModelImport;
                         break;
                     // 言語切替後起動用引数
                     case "/SWITCH_LANG":
@@ -220,11 +221,11 @@ namespace ZalroRo.Application.SolviNex
             new ManageXml();
 
             // 新規データ情報
-            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.CurrentSeriesName, LanguageXmlSettings.getValue("settings.xxmci_series_VPH"));
-            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.CurrentSoftwareSettingName, "VPH");
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.DeviceSeries, LanguageXmlSettings.getValue("settings.xxmci_series_VPH"));
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng, "VPH");
             // Must follow new ManageXml(), which merges the STD files whose latest version is read
             // here.
-            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.CurrentDataVersion, ManageXml.getLatestVersion());
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion, ManageXml.getLatestVersion());
             GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.CurrentDataFileRevision, string.Empty); // 初期化
             // Unit defaults for both axis selectors: "mm" with default value "0" and step "0.01",
             // all stored as text.
@@ -241,23 +242,23 @@ namespace ZalroRo.Application.SolviNex
                 string valid = (string)Settings.GetValue("AbsDataCheckValid");
                 if (string.IsNullOrEmpty(valid))
                 {
-                    GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.DefaultRecoveryUseFlag, 1);
+                    GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.AbsDataCheckIsValid, 1);
                 }
                 else
                 {
                     if (valid.ToLower() == "true")
                     {
-                        GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.DefaultRecoveryUseFlag, 1);
+                        GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.AbsDataCheckIsValid, 1);
                     }
                     else
                     {
-                        GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.DefaultRecoveryUseFlag, 0);
+                        GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.AbsDataCheckIsValid, 0);
                     }
                 }
             }
             else
             {
-                GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.DefaultRecoveryUseFlag, 1);
+                GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.AbsDataCheckIsValid, 1);
             }
             // 拡張子
             InitializeExtensionManager();
@@ -484,21 +485,21 @@ namespace ZalroRo.Application.SolviNex
                 // the comparisons below match, and the exit code is left as it is.
                 ImportModes? importModes = globalSetting.GetValue(GlobalVariableSet.GlobalKeys.ImportMode) as ImportModes?;
 
-                if (importModes == ImportModes.VPHProject)
+                if (importModes == ImportModes.Imported)
                 {// VPH 起動時
-                    // Set for VPHProject whether or not the caller is another application. The
-                    // codes below apply only when called from another application, and they
-                    // replace this one.
+                    // Set for a finished import whether or not a restart is pending. The codes
+                    // below apply only when a restart is pending (the language was switched during
+                    // an import), and they replace this one.
                     e.ApplicationExitCode = 20000; // VPH エラーコード
                 }
-                bool? isCallingFromOtherApplication = globalSetting.GetValue(GlobalVariableSet.GlobalKeys.IsCallingFromOtherApplication) as bool?;
+                bool? isCallingFromOtherApplication = globalSetting.GetValue(GlobalVariableSet.GlobalKeys.RestartFlag) as bool?;
                 if (isCallingFromOtherApplication == true)
                 {
-                    if (importModes == ImportModes.VPUSoftwareOnly) // VPU 起動時
+                    if (importModes == ImportModes.Import) // VPU 起動時
                     {
                         e.ApplicationExitCode = 20010; // VPU エラーコード
                     }
-                    else if (importModes == ImportModes.ASSoftwareOnly) // AS 起動時
+                    else if (importModes == ImportModes.ModelImport) // AS 起動時
                     {
                         e.ApplicationExitCode = 20011; // AS エラーコード
                     }

@@ -45,6 +45,17 @@ namespace ZalroRo.DataEditingSoftware.IOData.Frequency.Response
             this.WriteGraphData(data.GraphPoints);
         }
         
+        /// <summary>
+        /// 調整ログを1行1レコードで書き込む（タブ区切りの時刻とテキストを列に分ける）
+        /// </summary>
+        public void Write(string log)
+        {
+            foreach (string line in (log ?? string.Empty).Split(new[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                base.WriteRecord(line.Split('\t'));
+            }
+        }
+
         private void WriteMeasurementCondition(OutputFrequencyResponseData data)
         {
             MeasurementCondition condition = data.MeasurementCondition;

@@ -25,6 +25,12 @@ namespace ZalroRo.Service.IOData.OscTest
         [XmlAttribute("maxspeed1")]
         public int MaxSpeed { get; set; }
 
+        [XmlAttribute("maxspeed_rpm")]
+        public double MaxSpeedRPM { get; set; }
+
+        [XmlAttribute("egear")]
+        public float Egear { get; set; }
+
         /// <summary>
         /// A value of -1 means no rated torque has been assigned.
         /// </summary>

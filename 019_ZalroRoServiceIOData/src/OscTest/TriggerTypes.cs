@@ -16,5 +16,6 @@ namespace ZalroRo.Service.IOData.OscTest
         /// ノーマル
         /// </summary>
         Normal
+        , Continuous = Normal
     }
 }

@@ -16,5 +16,6 @@ namespace ZalroRo.Service.IOData.Oscilloscope
         /// ノーマル
         /// </summary>
         Normal
+        , Continuous = Normal
     }
 }

@@ -13,8 +13,11 @@ namespace ZalroRo.Application.Data.Const
         public enum FBFilterSetting
         {
             Manual = 0,
+            ManualTuning = Manual,
             Auto = 1,
             AutoPrimaryFixed = 2,
+            // Names core041 files use: the device clears the setting to 0 (Manual) when the estimate is done; 1 while it runs
+            Invalid = Manual, FBFilterSettingOFF = Manual, COMPLETE = Manual, Complete = Manual, EstimateActive = Auto, PERFORM = Auto, Setting = Auto,
             AutoSecondaryFixed = 3
         }
 
@@ -37,11 +40,19 @@ namespace ZalroRo.Application.Data.Const
             TypeError,
             OutOfRange,
             Exception,
+            // Name MainToolBarModel uses for a failed read
+            ERROR = Exception,
+            Success = Correct, FaildByParsingData = TypeError,
         }
 
         public enum NetworkFunction
         {
             Unsupported = 0,
+            Yes = Supported,
+            // Names MainToolBarModel uses
+            None = Unsupported, On = Supported,
+            // Name the 049 main toolbar uses (network mode hidden when the driver has no network function)
+            INVALID = Unsupported,
             Supported = 1
         }
 

@@ -107,9 +107,9 @@ namespace ZalroRo.Application.Windows.Device
             // システム共通
             string modelType = global_.GetValue(GlobalVariableSet.GlobalKeys.MODEL_TYPE) as string;
 
-            string subModelType = global_.GetValue(GlobalVariableSet.GlobalKeys.SUB_MODEL_TYPE) as string;
+            string subModelType = global_.GetValue(GlobalVariableSet.GlobalKeys.DeviceSubSeriesEng) as string;
 
-            string languageType = global_.GetValue(GlobalVariableSet.GlobalKeys.LANGUAGE_TYPE) as string;
+            string languageType = global_.GetValue(GlobalVariableSet.GlobalKeys.Language) as string;
 
             // ステータス表示
             string filepath;

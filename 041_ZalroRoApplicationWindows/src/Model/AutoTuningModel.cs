@@ -4,7 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Media.Imaging;
 using ZalroRo.Application.Data;
-using ZalroRo.Application.Data.Const.Status;
+using static ZalroRo.Application.Data.Const.Status;
 using ZalroRo.Application.Data.Files.AutoTuningFile;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows.Device;
@@ -77,7 +77,7 @@ namespace ZalroRo.Application.Windows.Model
         private string visibilityFilePath_;
 
         /// <summary>詳細設定ウィンドウのデータ</summary>
-        private AutoTuningWindowData atData_;
+        protected AutoTuningWindowData atData_;
 
         /// <summary>移動量比rawデータ</summary>
         private int movementRatioValue_;
@@ -639,7 +639,7 @@ namespace ZalroRo.Application.Windows.Model
             SetFunction(ResourceUtility.Function.ALL);
 
             // 機種分類
-            string desiredClassification = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.TargetClassification) as string;
+            string desiredClassification = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             SetClassification(desiredClassification);
 
             bool retval = true;

@@ -1,9 +1,5 @@
-using ZalroRo.Application.Data.StaticData.EepromMemoryMap;
-using ZalroRo.Application.DeviceOperation.Model;
-using ZalroRo.Application.DeviceOperation.Command.FunctionModeSwitching;
 using ZalroRo.Common.Windows;
 using ZalroRo.Common.Utility;
-using ZalroRo.Application.ResourceControl.ResourceUtility;
 
 namespace ZalroRo.Application.Windows.Model
 {
@@ -56,14 +52,14 @@ namespace ZalroRo.Application.Windows.Model
         /// <returns></returns>
         protected override ResourceUtility.FileType getFileTypeGUI()
         {
-            return ResourceUtility.FileType.GUI_FunctionModeSwitching;
+            return ResourceUtility.FileType.GUI_FunctionalModeSwitching;
         }
 
         /// <summary>ファイル種別を取得します。</summary>
         /// <returns></returns>
         protected override ResourceUtility.FileType getFileTypeVIS()
         {
-            return ResourceUtility.FileType.VIS_FunctionModeSwitching;
+            return ResourceUtility.FileType.VIS_FunctionalModeSwitching;
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Xml;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Const;
-using ZalroRo.Application.Data.Const.Status;
+using static ZalroRo.Application.Data.Const.Status;
 using ZalroRo.Application.Data.Files;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Xml;
@@ -191,7 +191,7 @@ namespace ZalroRo.Application.Windows.Model
             string candidate = GetAttribute(node, XML_ATTRIBUTE_CANDIDATE);
             List<string> candidateValue = new List<string>();
             // The candidate list is '|' separated in the XML attribute.
-            candidate.ToStringValueList(out candidateValue, '|');
+            StringManipulations.ToStringValueList(candidate, out candidateValue, '|');
             item.Candidate = candidateValue;
 
             string candValue = GetAttribute(node, XML_ATTRIBUTE_CANDIDATE_VALUE);

@@ -1,10 +1,8 @@
 using System;
 using ZalroRo.Application.Usb;
-using ZalroRo.Application.Windows.ViewModel.SimModeSwitching;
 using ZalroRo.Application.Xml;
 using System.IO;
 using System.Windows;
-using ZalroRo.Application.Windows.Resource;
 namespace ZalroRo.Application.Windows.Model
 {
     /// <summary>

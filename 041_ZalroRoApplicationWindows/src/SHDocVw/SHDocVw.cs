@@ -14,6 +14,8 @@ namespace SHDocVw
         OLECMDID_PAGESETUP = 8,
         OLECMDID_PRINT = 6,
         OLECMDID_PREVIEW = 7,
+        OLECMDID_OPTICAL_ZOOM = 63,
+        OLECMDID_OPTICAL_GETZOOMRANGE = 64,
     }
 
     [ComVisible(false)]
@@ -24,10 +26,16 @@ namespace SHDocVw
         OLECMDEXECOPT_DONTPROMPTUSER,
     }
 
+    [ComImport, Guid("0002DF05-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface IWebBrowserApp
+    {
+    }
+
     /// <summary>
     /// The GUID and DispIds must match the COM browser interface for late-bound calls to work.
     /// </summary>
     [ComImport, Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E"), DefaultMember("Name"), TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IWebBrowser2 : IWebBrowserApp
     {
         [DispId(0)]

@@ -16,7 +16,7 @@ namespace ZalroRo.Application.Windows.View
     /// <summary>
     /// AlarmWarningListWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class AlarmWarningListWindow : WindowBase
+    public partial class AlarmWarningListWindow : ZalroRo.Common.Mvvm.View.WindowBase
     {
         private const string START_PATH = @"Resources\CommonData";
         private const string END_PATH = @"AlarmWarningList.html";
@@ -52,7 +52,7 @@ namespace ZalroRo.Application.Windows.View
             // The device comes from global state at the time of the call; url_ keeps the value
             // read at window initialization.
             string device = GlobalVariableSet.Instance.GetValue(
-                                     GlobalVariableSet.GlobalKeys.CURRENT_DEVICE) as string;
+                                     GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             string currentLanguage = LanguageResource.Instance.CurrentLanguage.ResourceName;
             return System.IO.Path.Combine(asemblyPath,
                                        START_PATH,

@@ -8,7 +8,7 @@ namespace ZalroRo.Application.Windows.View
     /// <summary>
     /// AutoAdjustmentWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class AutoAdjustmentWindow : WindowBase
+    public partial class AutoAdjustmentWindow : ZalroRo.Common.Mvvm.View.WindowBase
     {
         /// <summary>
         /// コンストラクタ

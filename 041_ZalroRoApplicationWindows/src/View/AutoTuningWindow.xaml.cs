@@ -7,7 +7,7 @@ namespace ZalroRo.Application.Windows.View
     /// <summary>
     /// AutoTuningWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class AutoTuningWindow : WindowBase
+    public partial class AutoTuningWindow : ZalroRo.Common.Mvvm.View.WindowBase
     {
         /// <summary>
         /// コンストラクタ

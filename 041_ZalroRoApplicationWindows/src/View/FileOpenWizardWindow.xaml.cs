@@ -1,5 +1,4 @@
 using System.Windows;
-using ZalroRo.Common.Mvvm.Utility;
 using ZalroRo.Common.Mvvm.View;
 
 
@@ -7,7 +6,7 @@ namespace ZalroRo.Application.Windows.View{
     /// <summary>
     /// FileOpenWizardWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class FileOpenWizardWindow : WindowBase {
+    public partial class FileOpenWizardWindow : ZalroRo.Common.Mvvm.View.WindowBase {
         /// <summary>
         /// コンストラクタ
         /// </summary>

@@ -6,7 +6,7 @@ namespace ZalroRo.Application.Windows.View{
     /// <summary>
     /// FunctionModeSwitchingWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class FunctionModeSwitchingWindow : WindowBase {
+    public partial class FunctionModeSwitchingWindow : ZalroRo.Common.Mvvm.View.WindowBase {
         /// <summary>
         /// コンストラクタ
         /// </summary>

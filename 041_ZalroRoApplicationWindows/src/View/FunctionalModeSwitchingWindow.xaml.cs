@@ -6,7 +6,7 @@ namespace ZalroRo.Application.Windows.View
     /// モード切替ウィンドウ
     /// デバッグモードへ切り替えるコードを入力するウィンドウ
     /// </summary>
-    public partial class FunctionalModeSwitchingWindow : WindowBase
+    public partial class FunctionalModeSwitchingWindow : ZalroRo.Common.Mvvm.View.WindowBase
     {
         #region コンストラクタ
         /// <summary>

@@ -9,9 +9,15 @@ namespace ZalroRo.Application.Windows.View
     /// </summary>
     public partial class MainToolBarWindow : WindowBase
     {
+        /// <summary>
+        /// 表示中のメインツールバー
+        /// </summary>
+        public static MainToolBarWindow MainToolBarWindow_;
+
         public MainToolBarWindow()
         {
             InitializeComponent();
+            MainToolBarWindow_ = this;
             // UnQuoteControlHeader runs on the content tree right after InitializeComponent, so
             // the named controls it walks already exist.
             UnQuoteControlHeader(this.Content as FrameworkElement);

@@ -6,7 +6,7 @@ namespace ZalroRo.Application.Windows.View{
     /// <summary>
     /// OptionSettingWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class OptionSettingWindow : WindowBase {
+    public partial class OptionSettingWindow : ZalroRo.Common.Mvvm.View.WindowBase {
         /// <summary>
         /// コンストラクタ
         /// </summary>

@@ -10,7 +10,6 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows.ViewModel;
 using ZalroRo.Common.Config;
-using ZalroRo.Common.Mvvm.Collections;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Windows;
 using ZalroRo.Resource;
@@ -113,7 +112,7 @@ namespace ZalroRo.Application.Windows.View
 
             #region 協調動作
             // 協調の場合はモデルに委譲
-            if(viewModel.StartMode != SelectMenuWindowStartMode.Normal)
+            if(viewModel.StartMode != SelectMenuViewModel.START_MODE.PARAMETER_EDIT_MODE)
             {
                 viewModel.ReadFromDeviceValueExecute();
                 return;
@@ -770,7 +769,7 @@ namespace ZalroRo.Application.Windows.View
             string resolutValue = "";
             
             string caption = string.Empty;
-            if (item.GetCandidateCaption(value,out caption, null, -1) == StringManipulations.CandidateResults.normal)
+            if (item.GetCandidateCaption(value,out caption, null, -1) == StringManipulations.CandidateResults.Success)
             {
                 resolutValue = caption;
             }
@@ -802,13 +801,13 @@ namespace ZalroRo.Application.Windows.View
         private void SetCommunicationState()
         {
             //デバイスとの通信開始フラグの評価
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelectMenu, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelectMenuWindow, false);
             CommunicationToDeviceOn();
         }
         private void ReleaseCommunicationState()
         {
             //デバイスとの通信開始フラグの評価
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelectMenu, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.SelectMenuWindow, true);
             CommunicationToDeviceOff();
         }
         /// <summary>
@@ -846,23 +845,23 @@ namespace ZalroRo.Application.Windows.View
             //受信
             if (send_receive_val == 1)
             {
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSetting))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ParameterSettingWindow))
                 {
                     returnStr = CANT_RECEIVE_PARAMETER;
                 }
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramEditorM))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.ProgramSettingWindow))
                 {
                     returnStr = CANT_RECEIVE_PROGRAM;
                 }
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.IndirectPositioning))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.IndirectDataSettingWindow))
                 {
                     returnStr = CANT_RECEIVE_INDIRECT;
                 }
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.FreeCurve))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.SetFreeCurvePatternWindow))
                 {
                     returnStr = CANT_RECEIVE_FREECURVE;
                 }
-                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataEditor))
+                if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.BulkDataSendRecv))
                 {
                     returnStr = CANT_RECEIVE_BULKDATA;
                 }

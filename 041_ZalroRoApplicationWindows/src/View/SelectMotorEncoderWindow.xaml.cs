@@ -5,7 +5,7 @@ namespace ZalroRo.Application.Windows.View{
     /// <summary>
     /// SelectMotorEncoderWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class SelectMotorEncoderWindow : WindowBase {
+    public partial class SelectMotorEncoderWindow : ZalroRo.Common.Mvvm.View.WindowBase {
         /// <summary>
         /// コンストラクタ
         /// </summary>

@@ -5,7 +5,6 @@ namespace ZalroRo.Application.Windows.ViewModel
 
     using ZalroRo.Application.Data;
     using ZalroRo.Application.Data.Const;
-    using ZalroRo.Application.Windows.Mixins;
     using ZalroRo.Application.Windows.Model;
     using ZalroRo.Application.Xml;
 
@@ -877,7 +876,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             AutoAdjustmentModel.Instance.PropertyChanged += new PropertyChangedEventHandler(ModelPropertyChanged);
             timer_ = new DispatcherTimer();
             timer_.Tick += new EventHandler(AutoTuningMonitoringTimerHandler);
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.App_Fft))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.FrequencySpectrumWindow))
             {
                 timer_.Interval = timeSpan1000ms_;
             }
@@ -887,7 +886,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             }
             autoAdjustTimer_ = new DispatcherTimer();
             autoAdjustTimer_.Tick += new EventHandler(AutoAdjustmentTimerHandler);
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.App_Fft))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.FrequencySpectrumWindow))
             {
                 autoAdjustTimer_.Interval = timeSpan1000ms_;
             }
@@ -926,7 +925,7 @@ namespace ZalroRo.Application.Windows.ViewModel
         protected override void OnInitialize(object parameter)
         {
             //共通変数に値の更新
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.App_AutoAdjustment, false);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoAdjustmentWindow, false);
             
             Model.InitDeviceStatus();
             base.OnInitialize(parameter);
@@ -1068,7 +1067,7 @@ namespace ZalroRo.Application.Windows.ViewModel
                 autoFreqResMeasureWin.Close();
             }
 
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.App_AutoAdjustment, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoAdjustmentWindow, true);
             RemoveManagedWindow();
             base.OnUninitialize(parameter);
         }
@@ -1086,7 +1085,7 @@ namespace ZalroRo.Application.Windows.ViewModel
 
         private void CloseAction(bool isInitialized = false)
         {
-            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.App_AutoAdjustment, true);
+            GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoAdjustmentWindow, true);
 
             base.OnClose(null);
         }
@@ -1099,7 +1098,7 @@ namespace ZalroRo.Application.Windows.ViewModel
         private void AutoTuningMonitoringTimerHandler(object sender, EventArgs e)
         {
             //共通変数によりタイマーの周期を変更する
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.App_Fft))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.FrequencySpectrumWindow))
             {
                 timer_.Interval = timeSpan1000ms_;
             }
@@ -1222,8 +1221,8 @@ namespace ZalroRo.Application.Windows.ViewModel
                     }
 
                     //ロータイナーシャ値を取得する
-                    string rInertiaF = (global.GetValue(GlobalVariableSet.GlobalKeys.Result_RInertiaF) as string);        //ロータイナーシャ上位
-                    string rInertiaL = (global.GetValue(GlobalVariableSet.GlobalKeys.Result_RInertiaL) as string);        //ロータイナーシャ下位
+                    string rInertiaF = (global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaF) as string);        //ロータイナーシャ上位
+                    string rInertiaL = (global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaL) as string);        //ロータイナーシャ下位
 
                     rInertiaValue = Model.GetInertiaValue(rInertiaF, rInertiaL);
 
@@ -1708,7 +1707,7 @@ namespace ZalroRo.Application.Windows.ViewModel
 
         private void AutoAdjustmentTimerHandler(object sender, EventArgs e)
         {
-            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.App_Fft))
+            if (!GlobalVariableSet.GetSafetyStatus(GlobalVariableSet.WindowType.FrequencySpectrumWindow))
             {
                 autoAdjustTimer_.Interval = timeSpan1000ms_;
             }

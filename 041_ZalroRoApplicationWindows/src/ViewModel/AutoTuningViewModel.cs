@@ -7,8 +7,6 @@ using System.Windows.Threading;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using ZalroRo.Application.Windows.Model;
-using ZalroRo.Common.Ext;
-using ZalroRo.Common.Mvvm.Windows;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Config;
 using ZalroRo.Service;
@@ -665,7 +663,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             {
                 // FB filter order and frequency are editable only while the filter setting is
                 // DISABLE and no run is in progress.
-                return ( Model.FBFilterSetting == Const.Status.FBFilterSetting.DISABLE && DuringOperationlIsEnabled );
+                return ( Model.FBFilterSetting == Data.Const.Status.FBFilterSetting.FBFilterSettingOFF && DuringOperationlIsEnabled );
             }
         }
 
@@ -716,7 +714,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             timer_ = new DispatcherTimer();
             timer_.Tick += AutoTuningMonitoringTimerHandler;
             // 安全状態により実行するタイマ間隔を切り替える
-            if ( !GlobalVariableSet.GetSafetyStatus( GlobalVariableSet.WindowType.SAFTY ) )
+            if ( !GlobalVariableSet.GetSafetyStatus( GlobalVariableSet.WindowType.FrequencySpectrumWindow ) )
             {
                 timer_.Interval = timeSpan1000mm_;
             }
@@ -738,7 +736,7 @@ namespace ZalroRo.Application.Windows.ViewModel
         protected override void OnInitialize( object parameter )
         {
             // 現在表示画面インデックス更新
-            GlobalVariableSet.SetSafetyStatus( GlobalVariableSet.WindowType.DIRECTION, false );
+            GlobalVariableSet.SetSafetyStatus( GlobalVariableSet.WindowType.AutoTuningWindow, false );
 
             // 自己診断カウントアップ
             AutoTuningModel.Instance.SelfDiagNosisCountUp();
@@ -911,7 +909,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             AutoTuningModel.Instance.SelfDiagnosisCountDown();
 
             // 現在表示画面インデックス更新
-            GlobalVariableSet.SetSafetyStatus( GlobalVariableSet.WindowType.DIRECTION, true );
+            GlobalVariableSet.SetSafetyStatus( GlobalVariableSet.WindowType.AutoTuningWindow, true );
 
             RemoveManagedWindow();
 
@@ -943,7 +941,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             }
 
             // 現在表示画面インデックス更新
-            GlobalVariableSet.SetSafetyStatus( GlobalVariableSet.WindowType.DIRECTION, true );
+            GlobalVariableSet.SetSafetyStatus( GlobalVariableSet.WindowType.AutoTuningWindow, true );
 
             OnClose( null );
         }
@@ -965,7 +963,7 @@ namespace ZalroRo.Application.Windows.ViewModel
         private void AutoTuningMonitoringTimerHandler( object sender, System.EventArgs e )
         {
             // 安全STOP状態により処理を変更
-            if ( !GlobalVariableSet.GetSafetyStatus( GlobalVariableSet.WindowType.SAFTY ) )
+            if ( !GlobalVariableSet.GetSafetyStatus( GlobalVariableSet.WindowType.FrequencySpectrumWindow ) )
             {
                 timer_.Interval = timeSpan1000mm_;
             }
@@ -1498,7 +1496,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             ShowMessage(FB_FILTER_RECIEVED_ERROR, VPH_COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Hand );
 
             // FBフィルタの設定を無効に戻す
-            Model.FBFilterSetting = Const.Status.FBFilterSetting.DISABLE;
+            Model.FBFilterSetting = Data.Const.Status.FBFilterSetting.FBFilterSettingOFF;
         }
 
         #endregion

@@ -1,6 +1,3 @@
-using ZalroRo.Application.Data.StaticData.EepromMemoryMap;
-using ZalroRo.Application.DeviceOperation.Model;
-using ZalroRo.Application.DeviceOperation.Command.FunctionModeSwitching;
 using ZalroRo.Common.Windows;
 using ZalroRo.Common.Utility;
 
@@ -11,6 +8,11 @@ namespace ZalroRo.Application.Windows.ViewModel
     /// </summary>
     public enum EncoderKinds
     {
+        /// <summary>
+        /// なし
+        /// </summary>
+        None = -1,
+
         /// <summary>
         /// パルス
         /// </summary>

@@ -825,7 +825,7 @@ namespace ZalroRo.Application.Windows.ViewModel
                     Logger.Debug(LOG_EVENT_ID, "FileOpenWizardViewModel/OnInitialize/{0}", new object[] { "Visibilityファイル反映完了" });
 
                     //エンコードタイプの設定
-                    GlobalVariableSetDataSet gData = GlobalVariableSet.Instance;
+                    GlobalVariableSet gData = GlobalVariableSet.Instance;
 
                     // MotorEncoder must be set before initialization runs. Only the exact strings
                     // STANDARD and IPU enable an encoder option; any other value, including null,

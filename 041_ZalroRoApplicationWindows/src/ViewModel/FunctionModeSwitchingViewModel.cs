@@ -189,7 +189,7 @@ namespace ZalroRo.Application.Windows.ViewModel {
 
             // The window is registered only after every early-return check has passed.
             // OnUninitialize removes it again.
-            this.AddMangedWindow();
+            this.AddManagedWindow();
         }
 
         protected override void OnUninitialize(object parameter) {

@@ -15,9 +15,8 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Action = System.Action;
 using Application = System.Windows.Application;
 
-using ResourceUtility = ZalroRo.Application.Data.Utilities.FileOperation.ResourceUtility;
+using ResourceUtility = ZalroRo.Application.Windows.ResourceUtility;
 
-using ZalroRo.Application.Controls.Global;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Files;
 using ZalroRo.Application.Data.Files.MainToolBarFile;
@@ -894,7 +893,7 @@ namespace ZalroRo.Application.Windows.ViewModel
 			var extList = new List<ResourceUtility.FileType>();
 			extList.Clear();
 			extList.Add(ResourceUtility.FileType.DAT_AbsolutePositionCorrectData);
-			string productCode = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.MODEL_NAME) as string;
+			string productCode = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
 
 			ResourceUtility.ExtCheckReason extReason;
 			// The extension is lowercased before the check, so "X.DAT" and "x.dat" are treated

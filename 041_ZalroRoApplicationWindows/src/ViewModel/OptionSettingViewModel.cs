@@ -1,9 +1,7 @@
 using ZalroRo.Application.Data.Files;
-using ZalroRo.Application.Data.Languages;
 using ZalroRo.Common.Log;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
 using ZalroRo.Common.Mvvm.ViewModel;
-using ZalroRo.Common.Utility.Debug;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using System.ComponentModel;

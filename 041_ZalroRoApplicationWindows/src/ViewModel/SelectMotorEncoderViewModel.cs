@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
+using MotorDeviceFile = ZalroRo.Application.Data.Files.MotorDeviceFile;
 
 namespace ZalroRo.Application.Windows.ViewModel
 {
@@ -586,7 +587,7 @@ namespace ZalroRo.Application.Windows.ViewModel
                 messageInfo.Message = ZalroRo.Application.Xml.LanguageXmlSettings.getTranslatedValue("_@_commonWindowCloseMessage");
                 messageInfo.ButtonStyle = MessageBoxButton.OKCancel;
                 messageInfo.IconStyle = MessageBoxImage.Question;
-                messageInfo.ModalType = ShowMessageCustumNotification.MessageBoxModalType.ApplicationModal;
+                messageInfo.ModalType = ShowMessageCustumNotification.MessageBoxModalType.APPLMODAL;
                 this.showMessageRequest_.Raise(
                     messageInfo,
                     n =>

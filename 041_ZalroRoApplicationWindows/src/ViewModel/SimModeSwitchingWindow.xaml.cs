@@ -11,7 +11,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
 using ZalroRo.Application.Usb;
 using ZalroRo.Service;
-using ZalroRo.Application.Models;
 using ZalroRo.Application.Windows.Model;
 using ZalroRo.Common.Utility;
 using ZalroRo.Application.Xml;

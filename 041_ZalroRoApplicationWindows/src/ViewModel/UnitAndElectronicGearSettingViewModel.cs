@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using ZalroRo.Common.Mvvm.ViewModel;
-using ZalroRo.Common.Mvvm.Command;
-using ZalroRo.Application.Windows.Data.Parameter;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Commands;
@@ -723,7 +721,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             {
                 // The model loads its data from the project path held in the global variable set.
                 // Failures surface as ZalroRoException and close the dialog.
-                gearSettingModel_.Initialize(globalVariableSet.GetValue(GlobalVariableSet.GlobalKeys.ProjectPath) as string);
+                gearSettingModel_.Initialize(globalVariableSet.GetValue(GlobalVariableSet.GlobalKeys.MotorClassificationEng) as string);
 
                 #region 設定モードから単位取得
                 //設定モードから単位取得

@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
-using ZalroRo.Application.Data.BackupData.ViewModelData;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
@@ -548,8 +547,8 @@ namespace ZalroRo.Application.Windows.ViewModel
                 showNoti.Message = LanguageXmlSettings.getValue(msg);
                 showNoti.ButtonStyle = System.Windows.MessageBoxButton.OK;
                 showNoti.IconStyle = MessageBoxImage.Error;
-                showNoti.MessageBoxType = ShowMessageCustumNotification.MessageBoxCustumType.General;
-                showNoti.ModalType = ShowMessageCustumNotification.MessageBoxModalType.UserParameter;
+                showNoti.MessageBoxType = ShowMessageCustumNotification.MessageBoxCustumType.TYPE_DOTNET;
+                showNoti.ModalType = ShowMessageCustumNotification.MessageBoxModalType.APPLMODAL;
 
                 showMessageRequest_.Raise(showNoti, n => { });
             }

@@ -1,7 +1,5 @@
 using System.Windows;
 
-using ZalroRo.Application.Report;
-using ZalroRo.Application.Utility;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Mvvm.ViewModel;
 using ZalroRo.Service;
@@ -43,6 +41,13 @@ namespace ZalroRo.Application.Windows.ViewModel
         /// "共通"のメッセージに使用するタイトル名データです。
         /// </summary>
         protected readonly string VPH_COMMON_DIALOGTITLE = LanguageXmlSettings.getValue("softwereNameInfomation");
+
+        /// <summary>
+        /// 共通メッセージのタイトル・ソフト名・USBアクセスエラーのメッセージデータです。
+        /// </summary>
+        protected readonly string COMMON_MESSAGE_TITLE = LanguageXmlSettings.getValue("commonDialogTitle");
+        protected readonly string SOFTWARE_NAME = LanguageXmlSettings.SOFTWARE_NAME;
+        protected readonly string USB_ACCESS_ERROR_MESSAGE = LanguageXmlSettings.getValue("commonUsbAccessError");
 
         #endregion
         #region "メニューバー"
@@ -331,6 +336,14 @@ namespace ZalroRo.Application.Windows.ViewModel
         }
 
         /// <summary>
+        /// 共通タイトルでタスクモーダルのメッセージを表示します。
+        /// </summary>
+        protected MessageBoxResult ShowTaskModalMessage(string message, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult? defaultButton = null)
+        {
+            return ShowTaskModalMessage(message, COMMON_MESSAGE_TITLE, button, icon, defaultButton);
+        }
+
+        /// <summary>
         /// オーバーライドした画面にメッセージボックスを表示させます
         /// </summary>
         /// <param name="button">メッセージボックスに表示するボタンを指定</param>
@@ -346,6 +359,22 @@ namespace ZalroRo.Application.Windows.ViewModel
         }
 
         #region "暫定対応(自画面の表示排他チェックにて使用)"
+
+        /// <summary>
+        /// 指定クラスの管理対象のウィンドウ名を取得する
+        /// </summary>
+        protected string GetWindowNameWord<T>()
+        {
+            return WinMng.GetManagedWindowTitle<T>(false);
+        }
+
+        /// <summary>
+        /// 指定クラスの通信中の管理対象のウィンドウ名を取得する
+        /// </summary>
+        protected string GetDuringCommunicationWord<T>()
+        {
+            return WinMng.GetManagedWindowTitle<T>(true);
+        }
 
         /// <summary>
         /// 表示中の管理ウィンドウを追加します。

@@ -404,8 +404,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.HowtoUse
             CommandExecConnect cmdConnect = new CommandExecConnect();
             // CmdType and CmdStep are static, so they are set just before the connect command
             // runs.
-            CommandExecBase.CmdType = (int)CommandTypes.agreeToShare;
-            CommandExecBase.CmdStep = (int)UpdateToolCommandStep.Connect;
+            CommandExecBase.CmdType = (int)ZalroRo.Common.Command.Const.ConstCmdInfo.ApiType.set_collect_agree_info;
+            CommandExecBase.CmdStep = (int)ZalroRo.Common.Command.Const.ConstCmdInfo.CmdStep.step1;
 
             // artery data transmission agreement information project file data write. #4098additional
             await cmdConnect.SetDataCollectAgreeInfoCmdProc(DataCollectCheck);

@@ -7,15 +7,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
     using ZalroRo.Application.Xml;
     using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
     using ZalroRo.DataEditingSoftware.WindowSettings;
-    using ZalroRo.DataEditingSoftware.WindowSettings.Xml;
     using ZalroRo.DeviceValue;
     using ZalroRo.Resource;
-    using ZalroRo.Resource.Xml;
     using ZalroRo.Service.IOData;
     using ZalroRo.Service.Status;
     using System;
     using System.Windows;
-    using ZalroRo.SystemCommon.Windows.Controls;
     using System.Collections.Generic;
     using System.Linq;
     using System.IO;

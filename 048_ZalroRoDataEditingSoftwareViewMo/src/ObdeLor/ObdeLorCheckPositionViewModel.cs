@@ -32,6 +32,10 @@ using ZalroRo.Service;
 using ZalroRo.Service.IOData;
 using ZalroRo.Service.IOData.OscTest;
 using ZalroRo.Service.OscTest;
+using ZalroRo.Service.Oscilloscope;
+using Device = ZalroRo.Service.IOData.Device;
+using DeviceStatus = ZalroRo.Service.IOData.DeviceStatus;
+using OutputOscilloData = ZalroRo.Service.OscTest.OutputOscilloData;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.UnitSystem;
 using Channel = ZalroRo.Service.IOData.OscTest.Channel;
@@ -201,7 +205,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         // measurement data used for auto save.
         private MeasurementConditionViewItem condition_ = new MeasurementConditionViewItem();
         // Measurementing data
-        private IOscTestscope measuringTask_;                                         // 測定タスクオブジェクト
+        private IOscilloscope measuringTask_;                                         // 測定タスクオブジェクト
         private List<MeasurementData> measuredDataList_;                              // 測定データリスト
         private List<MeasurementIOData> measuredIODataList_;                          // 測定IOデータリスト
         private int outputDataSize_;                                                  // 保存データのサイズ
@@ -1157,12 +1161,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 motorSize = "_" + motorSize;
             }
             // A non-empty motor size is prefixed with "_" before it is passed on.
-            return ResourceUtility.GetExtension(driverSeriesKey, ResourceUtility.FUNCTION_ALL, ResourceUtility.FileType.CHP, ResourceUtility.MOTORCLS_ALL, motorSize);
+            return ResourceUtility.GetExtension(driverSeriesKey, ResourceUtility.FUNCTION_ALL, ResourceUtility.FileType.DAT_OscilloscopeLog, ResourceUtility.MOTORCLS_ALL, motorSize);
         }
         private string CreateCsvExtention()
         {
             var driverSeriesKey = GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
-            return ResourceUtility.GetExtension(driverSeriesKey, ResourceUtility.FUNCTION_ALL, ResourceUtility.FileType.CSV, ResourceUtility.MOTORCLS_ALL);
+            return ResourceUtility.GetExtension(driverSeriesKey, ResourceUtility.FUNCTION_ALL, ResourceUtility.FileType.DAT_OscilloscopeCsv, ResourceUtility.MOTORCLS_ALL, string.Empty);
         }
         private string CreateFileFilter(string chpExt, string csvExt)
         {
@@ -1501,11 +1505,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 DrawingOrders = CreateOutputDrawingOrder(),
                 Device = CreateOutputDevice(),
                 CursorInfosSpecified = true,
-                StatusInfoList = statusInfoList_,
                 DeviceStatusList = deviceStatusList_,
-                AlarmStatusList = alarmStatusList_,
-                WarningStatusList = warningStatusList_,
-                NotificationStatusList = notificationStatusList_,
+                AlarmWarningStatusList = alarmStatusList_,
                 EncoderStatusList = encoderStatusList_,
                 MotorStatusList = motorStatusList_,
             };
@@ -1604,16 +1605,16 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 MotorType = global.GetStringValue(GlobalVariableSet.GlobalKeys.MotorType),
             };
             var parameters = global.ParameterValuesInstance;
-            device.EncoderNo = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderNo);
-            device.EncoderResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderResolution);
-            device.EncoderInputDirection = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderInputDirection);
-            device.ScaleResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleResolution);
-            device.ScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScalePitch);
-            device.PulsePerScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.PulsePerScalePitch);
-            device.ScaleSetRadius = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleSetRadius);
-            device.MaxSpeed = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MaxSpeed);
-            device.MagneticPoleSensor = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MagneticPoleSensor);
-            device.MagneticPoleSensorOffset = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MagneticPoleSensorOffset);
+            device.EncoderNo = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P001);
+            device.EncoderResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P061);
+            device.EncoderInputDirection = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P066);
+            device.ScaleResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P062);
+            device.ScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P063);
+            device.PulsePerScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P064);
+            device.ScaleSetRadius = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P065);
+            device.MaxSpeed = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P013);
+            device.MagneticPoleSensor = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P002);
+            device.MagneticPoleSensorOffset = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P069);
             return device;
         }
         private string GetMotorNo()
@@ -3111,7 +3112,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             var fileName = Path.GetFileName(filePath);
             var ext = Path.GetExtension(filePath);
             var driver = GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
-            var myFiles = new List<ResourceUtility.FileType>() { ResourceUtility.FileType.CHP };
+            var myFiles = new List<ResourceUtility.FileType>() { ResourceUtility.FileType.DAT_OscilloscopeLog };
             if (ResourceUtility.GetExtensionTableData(ext) == null)
             {
                 msg = LanguageXmlSettings.getValue("commonFileSelectErrorMessage");
@@ -3127,7 +3128,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             if (!ResourceUtility.CheckExtension(ext, ResourceUtility.TYPE_DAT, driver,
                     ResourceUtility.FUNCTION_ALL, myFiles, out reason))
             {
-                if (reason == ResourceUtility.ExtCheckReason.FileTypeError)
+                if (reason == ResourceUtility.ExtCheckReason.ERR_FileType)
                 {
                     msg = LanguageXmlSettings.getValue("commonInputFileTypeErrorMessage");
                     msg = string.Format(msg, fileName);
@@ -3282,7 +3283,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             var global = GlobalVariableSet.Instance;
             var driverSeriesKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
             var motorClassificationKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey);
-            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.WindowSetting, driverSeriesKey, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.OscTest_Oscilloscope, motorClassificationKey, string.Empty, true);
+            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, driverSeriesKey, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.GUI_OscPosTest, motorClassificationKey, string.Empty, true);
             return Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
         }
 
@@ -3344,7 +3345,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <summary>
         /// 測定タスクを作成する
         /// </summary>
-        private IOscTestscope InitializeMeasuringTask()
+        private IOscilloscope InitializeMeasuringTask()
         {
             var task = Service.ServiceFactory.Instance.GetService<IOscTestService>(Connection).CreateTask(0, 0);
             task.ConnectionError += new ConnectionErrorEventHandler(OnConnectionError);
@@ -3357,18 +3358,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             task.UnitMemory = unitService.CreateUnitMemory();
             if (statusProvider_ != null)
             {
-                task.StatusInfoMemoryList = statusProvider_.CreateStatusMemoryList();
                 task.DeviceStatusMemoryList = statusProvider_.CreateDeviceMemoryList();
                 task.AlarmStatusMemoryList = statusProvider_.CreateAlarmMemoryList();
-                task.WarningStatusMemoryList = statusProvider_.CreateWarningMemoryList();
-                task.NotificationStatusMemoryList = statusProvider_.CreateNotificationMemoryList();
                 task.EncoderStatusMemoryList = statusProvider_.CreateEncoderMemoryList();
                 task.MotorStatusMemoryList = statusProvider_.CreateMotorMemoryList();
-                task.StatusSupportMemory = statusProvider_.CreateStatusSupportMemory();
                 task.DeviceSupportMemory = statusProvider_.CreateDeviceSupportMemory();
                 task.AlarmSupportMemory = statusProvider_.CreateAlarmSupportMemory();
-                task.WarningSupportMemory = statusProvider_.CreateWarningSupportMemory();
-                task.NotificationSupportMemory = statusProvider_.CreateNotificationSupportMemory();
                 task.EncoderSupportMemory = statusProvider_.CreateEncoderSupportMemory();
                 task.MotorSupportMemory = statusProvider_.CreateMotorSupportMemory();
             }
@@ -3503,13 +3498,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             {
                 if (statusProvider_ != null)
                 {
-                    statusInfoList_ = statusProvider_.ReceiveStatusInfo(true);
-                    deviceStatusList_ = statusProvider_.ReceiveDeviceStatus(true);
-                    alarmStatusList_ = statusProvider_.ReceiveAlarmStatus();
-                    warningStatusList_ = statusProvider_.ReceiveWarningStatus();
-                    notificationStatusList_ = statusProvider_.ReceiveNotificationStatus();
-                    encoderStatusList_ = statusProvider_.ReceiveEncoderStatus(true);
-                    motorStatusList_ = statusProvider_.ReceiveMotorStatus(true);
+                    deviceStatusList_ = statusProvider_.RecieveDeviceStatus();
+                    alarmStatusList_ = statusProvider_.RecieveAlarmWarningStatus();
+                    encoderStatusList_ = statusProvider_.RecieveEncoderStatus();
+                    motorStatusList_ = statusProvider_.RecieveMotorStatus();
                 }
             }
             catch
@@ -4030,11 +4022,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             var unit = (int)e.UnitValue;
 
             // 各ステータス情報を生成する
-            statusInfoList_ = statusProvider_.CreateStatusInfo(unit, e.StatusSupportFlag, e.StatusInfoList);
             deviceStatusList_ = statusProvider_.CreateDeviceStatus(unit, e.DeviceSupportFlag, e.DeviceStatusList);
-            alarmStatusList_ = statusProvider_.CreateAlarmStatus(e.AlarmSupportFlag, e.AlarmStatusList);
-            warningStatusList_ = statusProvider_.CreateWarningStatus(e.WarningSupportFlag, e.WarningStatusList);
-            notificationStatusList_ = statusProvider_.CreateNotificationStatus(e.NotificationSupportFlag, e.NotificationStatusList);
+            alarmStatusList_ = statusProvider_.CreateAlarmWarningStatus(e.AlarmSupportFlag, e.AlarmWarningStatusList);
             encoderStatusList_ = statusProvider_.CreateEncoderStatus(unit, e.EncoderSupportFlag, e.EncoderStatusList);
             motorStatusList_ = statusProvider_.CreateMotorStatus(unit, e.MotorSupportFlag, e.MotorStatusList);
         }

@@ -10,7 +10,6 @@ using System.Windows.Forms.DataVisualization.Charting;
 using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Regions;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows;
@@ -18,10 +17,8 @@ using ZalroRo.Application.Xml;
 using ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.DeviceValue;
-using ZalroRo.DeviceValue.Data;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.Service;
-using ZalroRo.Service.Data;
 using ZalroRo.Service.IOData;
 using ZalroRo.Service.Oscilloscope;
 using ZalroRo.Service.OscTest;
@@ -87,9 +84,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         #endregion
 
         #region 定数
-        private const Usb.DeviceTypes RDevicetype = Usb.DeviceTypes.RDevice;
-        private const Usb.DeviceTypes DDevicetype = Usb.DeviceTypes.DDevice;
-        private const Usb.DeviceTypes XDevicetype = Usb.DeviceTypes.XDevice;
+        private const Usb.DeviceTypes RDevicetype = Usb.DeviceTypes.DeviceR;
+        private const Usb.DeviceTypes DDevicetype = Usb.DeviceTypes.DeviceD;
+        private const Usb.DeviceTypes XDevicetype = Usb.DeviceTypes.DeviceX;
         private const string ZERO_STR = "0";
         private const string NO_DATA = "---";
         private const string BLANK = "";
@@ -1140,7 +1137,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         protected override void OnInitialize(object parameter)
         {
             string path = MakeSettingFilePath();
-            this.OscData = OscilloscopeReader.LoadSettingsFile(path);
+            this.OscData = OscilloscopeReader.LoadSettingsFile<WindowSettings.Oscilloscope.Oscilloscope>(path);
             OscConditionIni();
         }
 
@@ -1918,7 +1915,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             string productCode = global.GetStringValue(GlobalVariableSet.GlobalKeys.PRODUCT_CODE);
             string serialNo = global.GetStringValue(GlobalVariableSet.GlobalKeys.SERIAL_NO);
 
-            string oscName = ResourceUtility.GetFileName(ResourceUtility.FileName.Oscilloscope, productCode, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.WINDOW_SETTING_FILE, serialNo);
+            string oscName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, productCode, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.GUI_Oscilloscope, serialNo);
             string oscPath = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), oscName);
             return oscPath;
         }
@@ -2301,7 +2298,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <returns>タスクのインスタンス</returns>
         private IOscilloscope InitializeMeasuringTask()
         {
-            IOscilloscope measuringTask = ServiceFactory.Instance.GetService<IOscilloscopeService>(Connection).CreateTask(GraphSwitchMode.Normal, GraphSwitchMode.Normal);
+            IOscilloscope measuringTask = ServiceFactory.Instance.GetService<IOscilloscopeService>(Connection).CreateTask(0, 0);
             measuringTask.ConnectionError += new ConnectionErrorEventHandler(OnConnectionError);
             measuringTask.DataRecieved += new DataRecievedEventHandler(OnDataRecieved);
             measuringTask.DataRecieved2 += new DataRecievedEventHandler(OnDataRecieved2);
@@ -2311,19 +2308,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             measuringTask.UnitMemory = unitService.CreateUnitMemory();
             if (this.statusProvider_ != null)
             {
-                measuringTask.StatusInfoMemoryList = this.statusProvider_.CreateStatusMemoryList();
                 measuringTask.DeviceStatusMemoryList = this.statusProvider_.CreateDeviceMemoryList();
                 measuringTask.AlarmStatusMemoryList = this.statusProvider_.CreateAlarmMemoryList();
-                measuringTask.WarningStatusMemoryList = this.statusProvider_.CreateWarningMemoryList();
-                measuringTask.NotificationStatusMemoryList = this.statusProvider_.CreateNotificationMemoryList();
                 measuringTask.EncoderStatusMemoryList = this.statusProvider_.CreateEncoderMemoryList();
                 measuringTask.MotorStatusMemoryList = this.statusProvider_.CreateMotorMemoryList();
-                measuringTask.StatusSupportMemory = this.statusProvider_.CreateStatusSupportMemory();
                 measuringTask.DeviceSupportMemory = this.statusProvider_.CreateDeviceSupportMemory();
                 measuringTask.AlarmSupportMemory = this.statusProvider_.CreateAlarmSupportMemory();
-                measuringTask.WarningSupportMemory = this.statusProvider_.CreateWarningSupportMemory();
-                measuringTask.NotificationSupportMemory =
-                    this.statusProvider_.CreateNotificationSupportMemory();
                 measuringTask.EncoderSupportMemory = this.statusProvider_.CreateEncoderSupportMemory();
                 measuringTask.MotorSupportMemory = this.statusProvider_.CreateMotorSupportMemory();
             }
@@ -2746,9 +2736,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     {
                         Usb.NetworkModes networkMode;
                         // The unit factor is worked out once, when USB goes from closed to open.
-                        if (usb.IsFunctionRestrictionDriver(out networkMode))
+                        if (usb.IsFunctionRestrictionVPH(out networkMode))
                         {
-                            if (Usb.NetworkModes.Netmode == networkMode)
+                            if (Usb.NetworkModes.Communication == networkMode)
                             {
                                 Communicatioflag = true;
                             }

@@ -11,25 +11,18 @@ using Microsoft.Win32;
 
 using ZalroRo.Application.Data;
 using ZalroRo.Application.DeviceControls;
-using ZalroRo.Application.IoBrick.Data;
 using ZalroRo.Application.Usb;
-using ZalroRo.Application.Windows.Controls;
 using ZalroRo.Common.Command;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Mvvm;
 using ZalroRo.Common.Utility;
 using ZalroRo.Service;
-using ZalroRo.Service.OscTest.PvtData;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.UnitSystem;
 using ZalroRo.GraphDataConverter;
 using ZalroRo.DataEditingSoftware.WindowSettings;
-using ZalroRo.DataEditingSoftware.ViewModels.Dialogs;
 using ZalroRo.Service.IOData;
 using ZalroRo.Service.Parameter;
-using ZalroRo.Common.Graph.DisplayComponents.Drawable;
-using ZalroRo.Common.Graph.DisplayComponents.Drawable.System;
-using ZalroRo.Common.Graph.Parts;
 using posdata = ZalroRo.Application.Data.ObdeLorData.posdata;
 using step = ZalroRo.Application.Data.ObdeLorData.step;
 
@@ -702,7 +695,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             {
                 for (int i = 0; i < this.ObdeLor_AI_Instance.PosDataList.Count; i++)
                 {
-                    posdata addpos = new posdata();
+                    ObdeLorData.posdata addpos = new ObdeLorData.posdata();
                     addpos.time = this.ObdeLor_AI_Instance.PosDataList[i].time;
                     addpos.chat = this.ObdeLor_AI_Instance.PosDataList[i].chat;
                     addpos.ptrq = this.ObdeLor_AI_Instance.PosDataList[i].ptrq;

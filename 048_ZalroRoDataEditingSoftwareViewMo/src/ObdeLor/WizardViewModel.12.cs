@@ -4,8 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.Logging;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Merge;
 using ZalroRo.Application.Usb;
@@ -904,7 +902,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             // path instead.
             GlobalVariableSet global = GlobalVariableSet.Instance;
             string fileVersion = global.GetStringValue(GlobalVariableSet.GlobalKeys.FileVersion);
-            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.MergedWindowSettingInformation, fileVersion, "ALL", ResourceUtility.FileType.XML, "ALL");
+            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, fileVersion, "ALL", ResourceUtility.FileType.GUI_ObdeLorTop, "ALL");
             var merged = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
             return merged;
         }
@@ -917,7 +915,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             GlobalVariableSet global = GlobalVariableSet.Instance;
             string fileVersion = global.GetStringValue(GlobalVariableSet.GlobalKeys.FileVersion);
             string mode_forward = global.GetStringValue(GlobalVariableSet.GlobalKeys.mode_forward);
-            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.MergedWindowSettingInformation, fileVersion, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.Config, mode_forward);
+            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, fileVersion, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_AutoParameter, mode_forward);
             var merged = Path.Combine(GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.getDataVersion()), fileName);
             return merged;
         }
@@ -930,7 +928,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             GlobalVariableSet global = GlobalVariableSet.Instance;
             string fileVersion = global.GetStringValue(GlobalVariableSet.GlobalKeys.FileVersion);
             string mode_forward = global.GetStringValue(GlobalVariableSet.GlobalKeys.mode_forward);
-            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.MergedWindowSettingInformation, fileVersion, "ALL", ResourceUtility.FileType.SettingCopy, "ALL");
+            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, fileVersion, "ALL", ResourceUtility.FileType.STD_DataCopy, "ALL");
             var merged = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
             return merged;
         }

@@ -10,7 +10,6 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows;
 using ZalroRo.DataEditingSoftware.WindowSettings;
-using ZalroRo.Resource.DataEditingSoftware;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 {
@@ -28,7 +27,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             try
             {
                 nd.TorqueFilterSelect =
-                    this.usb.ReadLongData(Usb.DeviceTypes.Ram, P330Devicenum, Usb.AccessModeCheck.NotCheckAccesMode);
+                    this.usb.ReadLongData(Usb.DeviceTypes.Ram, P330Devicenum, Usb.AccessModeCheck.AccessForce);
             }
             catch (Exception exception)
             {
@@ -275,7 +274,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             // 共通ノッチフィルタ
             CommonNotchFilters = new WizardViewModel.NotchFilters[CommonNotchFilterCount];
             // ゲインNoノッチフィルタ
-            GainNoNotchFilters = new WizardViewModel.NotchFilters[WizardViewModel.GainNoNotchFilterCount];
+            GainNoNotchFilters = new WizardViewModel.NotchFilters[GainNoNotchFilterCount];
 
             // Fills exactly 4 entries. CommonNotchFilterCount and GainNoNotchFilterCount must each
             // be at least 4, or this throws IndexOutOfRange.

@@ -9,24 +9,19 @@ using System.Windows.Controls;
 using ZalroRo.Application.Windows;
 using ZalroRo.Application.Merge;
 using ZalroRo;
-using ZalroRo.Xml;
 using ZalroRo.Application.Data;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.DataEditingSoftware.ViewModels.Interactivity.InteractionRequest;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
-using MessageNotification = ZalroRo.Application.Windows.Interactivity.InteractionRequest.MessageNotification;
 using OpenNewWindowNotification = ZalroRo.Common.Mvvm.Interactivity.InteractionRequest.OpenNewWindowNotification;
-using ZalroRo.DataEditingSoftware.ViewModels.Common.EventArgs;
 using ZalroRo.DeviceControls;
 using ZalroRo.GraphDataConverter; //追加
 using ZalroRo.Application.DeviceControls;
 using ZalroRo.DataEditingSoftware.ViewModels.OscTest;
 using ZalroRo.DataEditingSoftware.ViewModels.ObdeLor; //追加
-using ZalroRo.Service.Status.Status;
 using ZalroRo.Application.Usb;
 using static ZalroRo.Application.Usb.Usb;
 using System.Runtime.CompilerServices;
-using ZalroRo.Common.Mvvm.Input;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 {
@@ -252,7 +247,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             OscTestVM.Connection = Connection;
             try
             {
-                OscTestVM.Initialize();
+                OscTestVM.Initialize(null);
             }
             catch
             {
@@ -275,9 +270,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         private void AutoAdjustmentWindowExecute()
         {
             // Auto adjustment is offered only for the DISC series.
-            if (@global.GetValue(GlobalVariableSet.GlobalKeys.SeriesKey) as string != WizardData.DISC)
+            if (@global.GetValue(GlobalVariableSet.GlobalKeys.SeriesKey) as string != DISC)
             {
-                ShowTaskModalMessage_OK_Hand(WizardData.NOT_SUPPORT_AUTO_ADJUST_FUNC_MESSAGE);
+                ShowTaskModalMessage_OK_Hand(NOT_SUPPORT_AUTO_ADJUST_FUNC_MESSAGE);
                 return;
             }
             var confirm = new ZalroRo.Application.Windows.Interactivity.InteractionRequest.GetAlreadyOpenedWindowNotification()
@@ -318,7 +313,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         private bool AutoFrequencyResponseMeasurementWindow(out AutoFrequencyResponseMeasurementWindow window)
         {
             window = null;
-            var AutoFreqResMeasWindow = new AutoFrequencyResponseMeasurementWindow(Connection);
+            var AutoFreqResMeasWindow = new AutoFrequencyResponseMeasurementWindow(Connection, null);
             try
             {
                 AutoFreqResMeasWindow.Show();
@@ -341,7 +336,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             vm.Connection = Connection;
             try
             {
-                vm.Initialize();
+                vm.Initialize(null);
             }
             catch
             {
@@ -364,7 +359,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             vm.Connection = Connection;
             try
             {
-                vm.Initialize();
+                vm.Initialize(null);
             }
             catch
             {
@@ -388,7 +383,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             var vm = ObdeLorPredictiveHistoryViewModel.CreateInstance();
             try
             {
-                vm.Initialize();
+                vm.Initialize(null);
             }
             catch
             {
@@ -434,7 +429,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             {
                 vm = ObdeLorCollisionStopViewModel.CreateInstance();
                 vm.Connection = Connection;
-                vm.Initialize();
+                vm.Initialize(null);
             }
             catch
             {
@@ -464,14 +459,14 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             AdjustGraph.Connection = Connection;
             try
             {
-                AdjustGraph.Initialize();
+                AdjustGraph.Initialize(null);
             }
             catch
             {
                 NiEATlog = "AdjustGraph_Error";
                 //例外処理
                 ObdeLorChartViewModel.DestroyInstance();
-                ShowTaskModalMessage_OK_Hand(WizardData.WIZARD_ADJUSTGRAPH_FAIL);
+                ShowTaskModalMessage_OK_Hand(WIZARD_ADJUSTGRAPH_FAIL);
                 return;
             }
             var notification = new OpenNewWindowNotification { DataContext = AdjustGraph };
@@ -499,7 +494,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             paradiff.Connection = Connection;
             try
             {
-                paradiff.Initialize();
+                paradiff.Initialize(null);
             }
             catch
             {
@@ -507,7 +502,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 //例外処理
 
                 ObdeLorParaDiffViewModel.DestroyInstance();
-                ShowTaskModalMessage_OK_Hand(WizardData.WIZARD_PARADIFF_FAIL);
+                ShowTaskModalMessage_OK_Hand(WIZARD_PARADIFF_FAIL);
                 return;
             }
             var notification = new OpenNewWindowNotification { DataContext = paradiff };
@@ -536,7 +531,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             paradiff.Connection = Connection;
             try
             {
-                paradiff.Initialize();
+                paradiff.Initialize(null);
             }
             catch
             {
@@ -545,7 +540,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 ObdeLorParaDiffViewModel.DestroyInstance();                
                 Dispatcher_.BeginInvoke(new Action(() =>
                 {
-                    ShowTaskModalMessage_OK_Hand(WizardData.WIZARD_PARADIFF_FAIL);
+                    ShowTaskModalMessage_OK_Hand(WIZARD_PARADIFF_FAIL);
                     return;
                 }));
                 return;

@@ -1031,7 +1031,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             return ResourceUtility.GetExtension(
                 ResourceUtility.MODEL_TYPE_AUTO,
                 ResourceUtility.FUNCTION_AUTO,
-                ResourceUtility.FileType.ParameterDataFile,
+                ResourceUtility.FileType.DAT_Parameter,
                 version,
                 string.Empty,
                 true);

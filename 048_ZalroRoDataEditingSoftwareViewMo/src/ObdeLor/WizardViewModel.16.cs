@@ -417,6 +417,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             VC,
             VD,
             VE
+            , NONE, io
         }
 
 
@@ -440,6 +441,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             NiEATAIResult,              //11:ObdeLor-AI結果
             CommonResult,
             DataCopy_Gain,
+            // 同じ画面の別名
+            StartWindow = MainSelect, UseNW = Networkchange, OscPlus = SpecialParameter, UnitSetting_VBVDVE = UnitSettingVB_VD_VE,
+            PulseIn = PulseInput, PulseOut = PulseOutput, IOPort = IOsetting, Result = CommonResult,
         }
 
         public enum tuneselect
@@ -452,6 +456,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             Positioning,            //5:位置決め
             Data,                   //6:ゲイン
             AllAdjust
+            , File
         }
 
         private enum NotchStatus
@@ -618,7 +623,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                         {
                             temp = Visibility.Visible;
                         }
-                        else if ((usb.ReadLongData(Usb.DeviceTypes.parameter, OutPutDevicenum, Usb.AccessModeCheck.direct) & HCPbit) == 0)
+                        else if ((usb.ReadLongData(Usb.DeviceTypes.Parameter, OutPutDevicenum, Usb.AccessModeCheck.direct) & HCPbit) == 0)
                             temp = Visibility.Visible;
                     }
                     catch

@@ -1,9 +1,6 @@
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Xml;
-using ZalroRo.DataEditingSoftware.DeviceControlRW.WindowSettings.Wizard;
-using ZalroRo.DataEditingSoftware.ViewModels.Xml;
 using ZalroRo.DataEditingSoftware.WindowSettings.Wizard;
-using ZalroRo.DeviceControls.DeviceControl.Monitor;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

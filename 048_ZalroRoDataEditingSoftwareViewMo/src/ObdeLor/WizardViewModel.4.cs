@@ -1,18 +1,13 @@
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.DeviceControls;
-using ZalroRo.Application.DeviceControls.Controls;
-using ZalroRo.Application.DeviceControls.ViewModels;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows;
 using ZalroRo.Common;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Mvvm;
 using ZalroRo.Common.Utility;
-using ZalroRo.DataEditingSoftware.WindowSettings.CommonSettings;
-using ZalroRo.DataEditingSoftware.WindowSettings.ObdeLor;
 using ZalroRo.DeviceControlTask;
-using ZalroRo.DeviceControlTask.Args;
 using ZalroRo.Resource;
 using ZalroRo.Service;
 using ZalroRo.Service.DeviceConnection;
@@ -24,11 +19,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Windows;
-using DLocalize = ZalroRo.Application.DeviceControls.ViewModels.DeviceControlLocalize;
-using DSetting = ZalroRo.Application.DeviceControls.DeviceControlsSettings;
 using GlobalKeys = ZalroRo.Application.Data.GlobalVariableSet.GlobalKeys;
-using RRLocalize = ZalroRo.SystemCommon.Resources.ObdeLorWizard.Resources.Localize;
-using RRSetting = ZalroRo.SystemCommon.Resources.ObdeLorWizard.Resources.Settings;
 using Wizard = ZalroRo.DataEditingSoftware.WindowSettings.Wizard;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
@@ -55,7 +46,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 
         #region ウインドウ初期化イベント
 
-        protected override WindowManager.Types WindowType => WindowManager.Types.Wizard;
+        protected override WindowManager.Types WindowType => WindowManager.Types.ObdeLor;
 
         /// <summary>
         /// ウインドウ表示時処理
@@ -67,7 +58,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 
             if (this.WizData == null)
             {
-                string path = this.MakeSettingFilePath();
+                string path = MakeSettingFilePath();
                 this.WizData = Wizard.WizardReader.LoadSettingsFile(path);
             }
             // ノッチフィルタ情報読み込み(グローバル変数読込完了後)
@@ -295,7 +286,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             int coderead = 0;
             try
             {
-                coderead = this.usb.ReadWordData(Usb.DeviceTypes.ECU, 224, Usb.AccessModeCheck.Enabled);
+                coderead = this.usb.ReadWordData(Usb.DeviceTypes.DeviceD, 224, Usb.AccessModeCheck.AccessFollow);
             }
             catch
             {
@@ -538,17 +529,17 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             string filexAE = ZalroRo.Application.Windows.ResourceUtility.GetExtension(
                 SelectedMotor,
                 ZalroRo.Application.Windows.ResourceUtility.FUNCTION_AUTO,
-                ResourceUtility.FileType.ParameterSetting, CopySource, "", true
+                ResourceUtility.FileType.DAT_Parameter_Special, CopySource, "", true
 );
             string filexAll = ZalroRo.Application.Windows.ResourceUtility.GetExtension(
                  SelectedMotor,
                  ZalroRo.Application.Windows.ResourceUtility.FUNCTION_ALL,
-                 ResourceUtility.FileType.Excel, ZalroRo.Application.Windows.ResourceUtility.MOTORCLS_ALL, "", true
+                 ResourceUtility.FileType.DAT_EntirelyBackupData, ZalroRo.Application.Windows.ResourceUtility.MOTORCLS_ALL, "", true
 );
             string filex6 = ZalroRo.Application.Windows.ResourceUtility.GetExtension(
                 SelectedMotor,
                 ZalroRo.Application.Windows.ResourceUtility.FUNCTION_ALL,
-                ResourceUtility.FileType.ECUTestData, ZalroRo.Application.Windows.ResourceUtility.MOTORCLS_ALL, "", true
+                ResourceUtility.FileType.DAT_ParameterCsv, ZalroRo.Application.Windows.ResourceUtility.MOTORCLS_ALL, "", true
 );
 
             // Advanced専用

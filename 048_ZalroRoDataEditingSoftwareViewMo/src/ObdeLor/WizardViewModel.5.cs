@@ -17,21 +17,16 @@ using ZalroRo.Service.IOData;
 using ZalroRo.Common.Command;
 using ZalroRo.DeviceControls;
 using ZalroRo.Common.Data;
-using ZalroRo.Common.Graph.Lib.Controller;
 using ZalroRo.GraphDataConverter;
 using ZalroRo.Application.Merge;
 using ZalroRo.Application.Usb;
 
 using System.Drawing;
 using ZalroRo.Common.Config;
-using ZalroRo.Common.Utility.Logger;
-using ZalroRo.Application.Data.Device;
 using dv = ZalroRo.DeviceValue;
 using Wo =ZalroRo.DataEditingSoftware.WindowSettings.Wizard;
 using System.Windows.Forms;
-using GraphRuler = ZalroRo.Common.Graph.Lib.Controller.GraphRuler;
 using ZalroRo.Common.Xml;
-using ZalroRo.Common.Command.Commands;
 using System.ComponentModel.Design;
 using ZalroRo.Common.Graph;
 
@@ -141,27 +136,17 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
       private readonly string COMMON_OPEN_FILEERROR = LanguageXmlSettings.getValue("commonOpenFileError");
         //  Drop Down , Explanation
         private readonly string WIZARD_EXPLAIN_HOME_INVALID = LanguageXmlSettings.getValue("WizardExplainHomeInvalid");
-        private readonly string[] StartPositionSetText;
         private readonly string OBDELOR_START_POSITION_CANDIDATE = LanguageXmlSettings.getValue("ObdeLorStartPositionCandidate");
-        private readonly string[] operationDirectionText;
         private readonly string TEST_OPERATION_DIRECTION_CANDIDATE = LanguageXmlSettings.getValue("testOperationDirectionCandidate");
-        private readonly string[] HomeTypeText;
         private readonly string PARAMETER_A_DISC_CANDIDATE_P477_0 = LanguageXmlSettings.getValue("parameter.A_DISC_candidate_P477.0");
-        private readonly string[] HomeMarkerText;//P478.1
         private readonly string PARAMETER_A_DISC_CANDIDATE_P478_1 = LanguageXmlSettings.getValue("parameter.A_DISC_candidate_P478.1");
-        private readonly string[] HomeDirectionText;
         private readonly string PARAMETER_A_DISC_CANDIDATE_P478_4 = LanguageXmlSettings.getValue("parameter.A_DISC_candidate_P478.4");
-        private readonly string[] PulseInputTypeText;
         private readonly string PARAMETER_A_DISC_CANDIDATE_P470_1 = LanguageXmlSettings.getValue("parameter.A_DISC_candidate_P470.1");
-        private readonly string[] PulseDirectionText;
         private readonly string PARAMETER_A_DISC_CANDIDATE_P470_2 = LanguageXmlSettings.getValue("parameter.A_DISC_candidate_P470.2");
-        private readonly string[] PulseOutputTypeText;
         private readonly string WIZARD_PULSE_OUTPUT_SELECTION = LanguageXmlSettings.getValue("WizardPulseOutputSelection");
         //  Scale Scale Switching , Switching meas unit conversion meas unit decision
-        private readonly string[] scaleswitch;
         private readonly string WIZARD_MEASUREMENT_SCALE_COMBO = LanguageXmlSettings.getValue("WizardMeasurementScaleCombo");
         //  Scale time toggle , Switching meas unit conversion meas time determined
-        private readonly string[] timeswitch;
         private readonly string WIZARD_MEASUREMENTTIME_COMBO = LanguageXmlSettings.getValue("WizardMeasurementTimeCombo");
         //  Update OSC Graph Perform the following steps after Retrieving OSC Graph Data and Displaying dialog
         private readonly string WIZARD_CHECK_WRITE_PARADATAS = LanguageXmlSettings.getValue("WizardCheckWriteParadatas");
@@ -709,20 +694,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 
 
         #region NiEATwindow Public Flied
-        public double[] AdjustWindowsVisibility;
         //-I/O設定
 
 
 
-        public string[] IOinputInitial;
-        public int[] IOinputSignalNum;
-        public bool[] IOinputNegative;
-        public bool[] IOinputNegativeEnable;
 
-        public string[] IOoutputInitial;
-        public int[] IOoutputSignalNum;
-        public bool[] IOoutputNegative;
-        public bool[] IOoutputNegativeEnable;
 
 
         //-送受信処理 

@@ -5,10 +5,8 @@ using Microsoft.Practices.Prism.Commands;
 using ZalroRo.Common.Mvvm;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Xml;
-using ZalroRo.Composite;
 using ZalroRo.Service;
 using ZalroRo.Service.Parameter;
-using ZalroRo.Service.Parameter.Server;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.UnitSystem;
 using ZalroRo.SystemCommon;
@@ -17,11 +15,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using static ZalroRo.Common.Graph.Packages.ChildParts.Parts.ChildTexts.XAxisChildTexts.Lib.ChildTextConfiguration;
-using static ZalroRo.Common.Graph.Packages.LineGraph.Lib.LineGraphConfiguration;
-using static ZalroRo.Common.Graph.Packages.LineGraph.Lib.StandardLineConfiguration;
-using static ZalroRo.Common.Graph.Packages.YAxis.Lib.SeriesPlotConfiguration;
-using static ZalroRo.UiCommon.ObdeLor.Resources;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 {

@@ -145,9 +145,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 			{
 				// A restart is needed if either program number, ObdeLor or ObdeLor_V2, has its restart
 				// flag set.
-				if (usb.GetObdeLorRestartFlag((int)ProgramNo.ObdeLor) || usb.GetObdeLorRestartFlag((int)ProgramNo.ObdeLor_V2) )
+				if (usb.GetObdeLorRestartFlag((int)Restartflag.Start) || usb.GetObdeLorRestartFlag((int)Restartflag.Adjust) )
 				{
-					if (ShowTaskModalMessage(Resources.COMMON_DIALOG_WARNING_RESTART, ZalroRo.Resource.Common.SOFTWARE_NAME, MessageBoxButton.OKCancel, MessageBoxImage.Warning) != MessageBoxResult.OK)
+					if (ShowTaskModalMessage(COMMON_DIALOG_WARNING_RESTART, SOFTWARE_NAME, MessageBoxButton.OKCancel, MessageBoxImage.Warning) != MessageBoxResult.OK)
 					{
 						NiEATlog = "IsNeedRestartCancel";
 						return false;
@@ -179,8 +179,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 
 			// Pressing Start on the setting tabs only re-checks the unit and starts the run. The
 			// page list is not rebuilt.
-			if (WizardTabIndex == (int)Parameters.TabIndex.ObdeLorSetting ||
-				WizardTabIndex == (int)Parameters.TabIndex.NiEATAISetting)
+			if (WizardTabIndex == (int)tabselect.ObdeLorSetting ||
+				WizardTabIndex == (int)tabselect.NiEATAISetting)
 			{
 				NiEATlog = "ObdeLorSetting";
 				if (usb == null || !usb.CheckDevice())
@@ -205,10 +205,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 						ShowTaskModalMessageUSB_Error();
 						return;
 					}
-					if (UNITTYPE == (int)NeedUnitType.Network)
+					if (UNITTYPE == (int)Usb.NetworkModes.Communication)
 					{
 						NiEATlog = "network_Error";
-						ShowTaskModalMessage_OK_Hand(Resources.COMMON_COMMUNICATION_FUNCTION_RESTRICTION_MESSAGE);
+						ShowTaskModalMessage_OK_Hand(COMMON_COMMUNICATION_FUNCTION_RESTRICTION_MESSAGE);
 						return;
 					}
 				}
@@ -243,7 +243,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 			bool OptionBoard;
 			try
 			{
-				OptionBoard = usb.GetFunctionalLimitations((int)FunctionalLimitationsID.NEEDOPTIONBOARD1, (int)FunctionalLimitationsFlag.Activity);
+				OptionBoard = usb.ExtensionBordType() != Usb.ExtensionBordTypes.ExtensionBordNoUnit;
 			}
 			catch
 			{
@@ -291,7 +291,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 				{
 					SettingAutotune4Enable = false;
 					SettingAutotune5Enable = false;
-					ShowTaskModalMessage(Resources.WIZARD_UNSUPPORTED_AI, ZalroRo.Resource.Common.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Warning);
+					ShowTaskModalMessage(WIZARD_UNSUPPORTED_AI, SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Warning);
 					if (SelectedMode == tuneselect.ObdeLor_AI)
 					{
 						return;
@@ -360,7 +360,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 				}
 				else
 				{
-					ShowTaskModalMessage(Resources.WIZARD_SN_MISMATCH, ZalroRo.Resource.Common.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
+					ShowTaskModalMessage(WIZARD_SN_MISMATCH, SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
 					NiEATlog = "CheckSerialNum_Error";
 					return false;
 				}
@@ -516,7 +516,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 			}
 			catch
 			{
-				ShowTaskModalMessage_OK_Hand(Resources.USB_ACCESS_ERROR);
+				ShowTaskModalMessage_OK_Hand(USB_ACCESS_ERROR);
 				EnableButtonParadiff(true);
 				return;
 			}
@@ -585,7 +585,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 			}
 			catch
 			{
-				ShowTaskModalMessage_OK_Hand(Resources.WIZARD_PARADIFF_FAIL);
+				ShowTaskModalMessage_OK_Hand(WIZARD_PARADIFF_FAIL);
 			}
 
 			// The data set is marked clean even after a failure, so the values loaded for display
@@ -734,7 +734,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 		/// </summary>
 		private static void SetDeviceValueToItem(ParameterSettingDataSet.DataGridItem item, string value, int deviceValue, Dictionary<ParameterSettingDataSet.DataGridItem, string> errorItemDic)
 		{
-			if (item.GetValueStatus(value) == ParameterSettingDataSet.DataGridItem.ValueStatuses.Normal)
+			if (item.GetValueStatus(value) == ParameterSettingDataSet.DataGridItem.ValueStatuses.Valid)
 			{
 				item.Value = value;
 				return;
@@ -780,7 +780,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 			else
 			{//差異なし
 				NiEATlog = "ParadiffiniwindowBLANK";
-				ShowTaskModalMessage(Resources.COMPARE_NO_DIFFERENCE_DIALOGTEXT, ZalroRo.Resource.Common.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Information);
+				ShowTaskModalMessage(COMPARE_NO_DIFFERENCE_DIALOGTEXT, SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Information);
 			}
 		}
 		/// <summary>
@@ -791,7 +791,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 			if (DiffParaindexList.Count == 0)
 			{
 				NiEATlog = "ParadiffBLANK";
-				ShowTaskModalMessage(Resources.WIZARD_PARA_NO_DIFF, ZalroRo.Resource.Common.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Information);
+				ShowTaskModalMessage(WIZARD_PARA_NO_DIFF, SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Information);
 				return;
 			}
 
@@ -867,7 +867,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 			if (!File.Exists(nd.GetLogDirectory + ZipExtension))
 			{
 				NiEATlog = "DataCopy_Error";
-				ShowTaskModalMessage_OK_Warning(Resources.WIZARD_SAVED_QUERY_DATA_FAIL);
+				ShowTaskModalMessage_OK_Warning(WIZARD_SAVED_QUERY_DATA_FAIL);
 				return;
 			}
 
@@ -879,12 +879,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 					//クエリデータzipコピー
 					File.Copy(nd.GetLogDirectory + ZipExtension, saveFile, true);
 					NiEATlog = "DataCopy_Done";
-					ShowTaskModalMessage(Resources.WIZARD_SAVED_QUERY_DATA, ZalroRo.Resource.Common.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Information);
+					ShowTaskModalMessage(WIZARD_SAVED_QUERY_DATA, SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Information);
 				}
 				catch
 				{
 					NiEATlog = "DataCopy_Error";
-					ShowTaskModalMessage_OK_Warning(Resources.WIZARD_SAVED_QUERY_DATA_FAIL);
+					ShowTaskModalMessage_OK_Warning(WIZARD_SAVED_QUERY_DATA_FAIL);
 				}
 			}
 		}
@@ -897,9 +897,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 			SaveFileDialog saveFileDialog = new SaveFileDialog
 			{
 				InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal),
-				FileName = nd.LogDateFolderName.Replace(Resources.WIZARD, string.Empty) + Resources.QUERY_DATA_EXT,
-				DefaultExt = Resources.QUERY_DATA_EXT,
-				Filter = Resources.QUERY_DATA_FILE,
+				FileName = nd.LogDateFolderName.Replace(WIZARD, string.Empty) + QUERY_DATA_EXT,
+				DefaultExt = QUERY_DATA_EXT,
+				Filter = QUERY_DATA_FILE,
 				RestoreDirectory = true
 			};
 			if (ShowFileDialog(saveFileDialog) == DialogResult.OK)
@@ -908,7 +908,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 				// lower case.
 				if (Path.GetExtension(saveFileDialog.FileName).ToLower() != string.Format(".{0}", saveFileDialog.DefaultExt))
 				{
-					MessageBox.Show(Resources.COMMON_DIALOG_ERROR_READ_XML, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
+					MessageBox.Show(COMMON_DIALOG_ERROR_READ_XML, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
 					return null;
 				}
 				saveFile = saveFileDialog.FileName;
@@ -916,7 +916,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 				// Replace removes every occurrence of the file name, so a directory path that
 				// contains the same text would also be changed.
 				string directoryFilePath = saveFile.Replace(SelectFileName, "");                            //selectファイルディレクトリ
-				Settings.SetValue(Resources.CURRENT_DIRECTORY, directoryFilePath, true);
+				Settings.SetValue(CURRENT_DIRECTORY, directoryFilePath, true);
 			}
 			return saveFile;
 		}
@@ -927,7 +927,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 		protected DialogResult ShowFileDialog(System.Windows.Forms.FileDialog fd)
 		{
 			// ToString runs before the null check, so the check only applies to a non-null result.
-			string value = Settings.GetValue(Resources.CURRENT_DIRECTORY).ToString();
+			string value = Settings.GetValue(CURRENT_DIRECTORY).ToString();
 			if (value != null)
 			{
 				fd.InitialDirectory = value;
@@ -943,7 +943,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 		{
 			NiEATlog = "SelectAllAdjust_Call";
 			SelectedMode = tuneselect.AllAdjust;
-			WizardTuneSetting = Resources.WIZARD_TUNE_SETTING;
+			WizardTuneSetting = WIZARD_TUNE_SETTING;
 			SettingUnitEnable = true;                                   //単位系設定使用 = 可
 			SettingIOEnable = true;                                     //I/O設定使用 = 可
 			SettingAutotune1Enable = true;
@@ -984,7 +984,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 		{
 			NiEATlog = "SelectNiEATAI_Call";
 			SelectedMode = tuneselect.ObdeLor_AI;
-			WizardTuneSetting = Resources.WIZARD_AITUNE_SETTING;
+			WizardTuneSetting = WIZARD_AITUNE_SETTING;
 			SettingUnitEnable = false;                                  //単位系設定使用 = 不可
 			SettingIOEnable = false;                                    //I/O設定使用 = 不可
 			SettingAutotune1Enable = false;
@@ -1005,7 +1005,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 		{
 			NiEATlog = "SelectObdeLor_Call";
 			SelectedMode = tuneselect.ObdeLor;
-			WizardTuneSetting = Resources.WIZARD_TUNE_SETTING;
+			WizardTuneSetting = WIZARD_TUNE_SETTING;
 			SettingUnitEnable = false;                                 //単位系設定使用 = 不可
 			SettingIOEnable = false;                                   //I/O設定使用 = 不可
 			SettingAutotune1Enable = true;
@@ -1026,7 +1026,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 		{
 			NiEATlog = "SelectSimple_Call";
 			SelectedMode = tuneselect.Sweep_FrequencyResponse;
-			WizardTuneSetting = Resources.WIZARD_TUNE_SETTING;
+			WizardTuneSetting = WIZARD_TUNE_SETTING;
 			SettingUnitEnable = false;                                  //単位系設定使用 = 不可
 			SettingIOEnable = false;                                    //I/O設定使用 = 不可
 			SettingAutotune1Enable = true;
@@ -1047,7 +1047,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 		{
 			NiEATlog = "SelectAutotune2_Call";
 			SelectedMode = tuneselect.FrequencyResponse;
-			WizardTuneSetting = Resources.WIZARD_FILTER_TUNE_SETTING;
+			WizardTuneSetting = WIZARD_FILTER_TUNE_SETTING;
 			SettingUnitEnable = false;                                 //単位系設定使用 = 不可
 			SettingIOEnable = false;                                   //I/O設定使用 = 不可
 			SettingAutotune1Enable = false;

@@ -3,18 +3,13 @@ using System.IO;
 using Microsoft.Practices.Prism.Commands;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Merge;
-using ZalroRo.Application.Resources;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows;
-using ZalroRo.Application.Windows.GraphView;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Xml;
-using ZalroRo.DataEditingSoftware.Resources.Dictionary;
 using ZalroRo.DataEditingSoftware.WindowSettings;
-using ZalroRo.DataEditingSoftware.WindowSettings.Asi;
-using ZalroRo.DataEditingSoftware.WindowSettings.Unit;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.DeviceValue;
 using ZalroRo.Resource;
@@ -25,17 +20,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Xml;
-using Chart = ZalroRo.Common.Graph.Chart;
-using CharItemName = ZalroRo.Application.Data.CharacteristicsGraphView.ItemName;
 using Convert = System.Convert;
-using GrapviewData = ZalroRo.Common.Graph.Data;
-using ProControls = ZalroRo.Application.DeviceControls.DeviceSpecificUserControl;
-using TaskCommon = ZalroRo.Application.Resources.TaskCommon;
 using Window = System.Windows.Window;
 using System.Collections.Generic;
-using ZalroRo.DataEditingSoftware.ViewModels.Asi.HcpDiagnosticModule;
 //####[[VariableAcquisition
-using Zalroro.Service.Parameter;
+using ZalroRo.Service.Parameter;
 using ZalroRo.Common.Data;
 //####]]VariableAcquisition
 
@@ -253,7 +242,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         {
             // The lower bound is PermitAdjust, so a distance below the adjustable minimum is
             // refused.
-            distanceTextBox = CheckLostFocusRangeInt(distanceTextBox, predistanceText, PermitAdjust, int.MaxValue);
+            distanceTextBox = CheckLostFocusRangeInt(distanceTextBox, predistanceText, (int)PermitAdjust, int.MaxValue);
         }
 
         private void GotFocusMovetime()
@@ -485,7 +474,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 writeParaList.Add((int.Parse(StartAdjustdataSet.DataGridViewList[WriteParaindexList[i]].DeviceNo.Substring(1)), writePara));
             }
             // Call method with list
-            WriteLongDatas(DeviceKind, writeParaList);
+            WriteLongDatas(RDevicetype, writeParaList);
         }
 
         private void ObdeLorEndOpenSMT()
@@ -553,7 +542,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             var _extention = Path.GetExtension(filePath);
             string _deviceSeries = GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.DEVICE_SERIES);
             var _devTypeList = new List<ResourceUtility.FileType>();
-            _devTypeList.Add(ResourceUtility.FileType.DAT);
+            _devTypeList.Add(ResourceUtility.FileType.DAT_Parameter);
             // The checks run in order: known extension first, then an extension valid for the
             // current device series, then the file kind. Each failure returns a message that
             // carries the file name.
@@ -575,7 +564,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             // returns an empty string, which means no error.
             if (!ResourceUtility.CheckExtension(_extention, ResourceUtility.TYPE_DAT, _deviceSeries, ResourceUtility.FUNCTION_ALL, _devTypeList, out _reason))
             {
-                if (_reason == ResourceUtility.ExtCheckReason.WRONG_FILE_KIND)
+                if (_reason == ResourceUtility.ExtCheckReason.ERR_FileType)
                 {
                     _result = COMMON_INPUT_FILETYPE_ERROR_MESSAGE;
                     _result = string.Format(_result, _fileName);
@@ -619,7 +608,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             bool _result = true;
             // The temporary window is created only to get an empty ParameterSettingDataSet for the
             // current connection. It is closed immediately afterwards.
-            var tmpWindow = new ParameterSettingWindow(this.Connection, isCreate: false, isEditFile: false, displaySettingFileName: false);
+            var tmpWindow = new ParameterSettingWindow(this.Connection, false, false, false, false, false);
 
             dataSet = tmpWindow.GetDataSet() as ParameterSettingDataSet;
             XmlNodeList nodeList = null;
@@ -633,7 +622,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 
                 // The file is a compressed archive decrypted with DecryptKey. Any failure to
                 // decompress or parse it ends in the catch block and returns false.
-                var document = ArchiverUtility.DecompressZipToXml(filePath, DecryptKey);
+                var document = ArchiverUtility.DecompressZipToXml(filePath, ARCHIVE_PASSWORD);
                 nodeList = document.GetElementsByTagName(XML_PARAMETER_TAG);
 
                 // SetVariableSettings runs even when SetNodeListToDataSet returned false, so the
@@ -662,7 +651,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         {
             bool _result = true;
 
-            var tmpWindow = new ParameterSettingWindow(this.Connection, isCreate: false, isEditFile: false, displaySettingFileName: false);
+            var tmpWindow = new ParameterSettingWindow(this.Connection, false, false, false, false, false);
             dataSet = tmpWindow.GetDataSet() as ParameterSettingDataSet;
             tmpWindow.Close();
             tmpWindow = null;

@@ -6,25 +6,15 @@ using System.Windows.Media;
 
 using ZalroRo.Application.Data;
 using ZalroRo.Application.DeviceControls;
-using ZalroRo.Application.DeviceControls.Views.Controls;
-using ZalroRo.Application.IODeviceControls.Views.Controls;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows;
 using ZalroRo.Common.Config;
-using ZalroRo.Common.Config.Data;
-using ZalroRo.Common.Config.Data.ParameterData;
-using ZalroRo.Common.Config.Data.UnitData;
-using ZalroRo.Common.Config.Service;
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Graph;
 using ZalroRo.Common.Graph.Lib;
-using ZalroRo.Common.Graph.Lib.Control;
 using ZalroRo.Common.Mvvm;
 using ZalroRo.Common.Utility;
-using ZalroRo.DataEditingSoftware.WindowSettings.Common;
 using ZalroRo.DataEditingSoftware.WindowSettings.Wizard;
-using ZalroRo.DeviceValue.ObdeLor.ParameterData;
-using ZalroRo.DeviceValue.ObdeLor.ValueData;
 using ZalroRo.Service;
 using ZalroRo.Service.IOData;
 using ZalroRo.Service.Oscilloscope;
@@ -33,7 +23,6 @@ using ZalroRo.Service.Parameter;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.UnitSystem;
 using ZalroRo.SystemCommon;
-using DeviceComData = ZalroRo.DeviceCommunication.DeviceComData;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
     {
@@ -154,8 +143,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     if((int)tabselect.ObdeLorSetting == value)
                         {
                         // The device state is read only when a switch type is selected. With
-                        // SwitchTypes.NONE, no USB access happens and the move goes ahead.
-                        if (SwitchType != SwitchTypes.NONE)
+                        // switchtype.NONE, no USB access happens and the move goes ahead.
+                        if (SwitchType != switchtype.NONE)
                             {
                             int AIstate = 0;
 
@@ -213,7 +202,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                         {
                         // This repeats the same device check as the ObdeLorSetting branch above. The
                         // only difference is which setting text is applied afterwards.
-                        if (SwitchType != SwitchTypes.NONE)
+                        if (SwitchType != switchtype.NONE)
                             {
                             int AIstate = 0;
 
@@ -271,7 +260,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     // and the write-back confirmation. WizardTuneSetting is left as it is.
                     if ((int)tabselect.NiEATAISetting == value)
                         {
-                        if (SwitchType != SwitchTypes.NONE)
+                        if (SwitchType != switchtype.NONE)
                             {
                             int AIstate = 0;
 

@@ -6,6 +6,7 @@ using ZalroRo.SystemCommon;
 using System.Collections.Generic;
 using OutputChannel = ZalroRo.Service.IOData.OscTest.Channel; // 出力用のChannelデータ
 using InputChannel = ZalroRo.DataEditingSoftware.WindowSettings.OscTest.Channel; // 入力用のChannelデータ
+using ZalroRoException = ZalroRo.SystemCommon.ZalroRoException;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 {

@@ -414,7 +414,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
         protected override void OnInitialize(object parameter)
         {
-            var oscillo = (Oscilloscope)parameter;
+            var oscillo = (WindowSettings.OscTest.Oscilloscope)parameter;
             CreateCursorList(oscillo.CursorList, ChannelList);
             CursorDiff = CreateCursor(ChannelList, string.Empty);
             // Max and min show this localized text in place of a value while invalid; the diff row

@@ -2,6 +2,7 @@ using System;
 using ZalroRo.Common.Mvvm.ViewModel;
 using ZalroRo.DataEditingSoftware.WindowSettings.OscTest;
 using ZalroRo.DeviceValue;
+using DeviceAddress = ZalroRo.DataEditingSoftware.WindowSettings.OscTest.DeviceAddress;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 {

@@ -147,7 +147,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         {
             base.OnInitialize(parameter);
 
-            var data = (Oscilloscope)parameter;
+            var data = (WindowSettings.OscTest.Oscilloscope)parameter;
             this.CreateChannelList(data.ChannelList);
             this.CreateCursorList(data.CursorList);
             this.CreateThresholdColorList(data.Trigger.Threshold);

@@ -9,7 +9,6 @@ using ZalroRo.DeviceValue;
 using ZalroRo.Service;
 using ZalroRo.Common.Graph;
 using System.Windows;
-using ZalroRo.Common.Data.Merge;
 using ZalroRo.Application.Windows;
 using ZalroRo.Common.Xml;
 using ZalroRo.Resource;

@@ -4,14 +4,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using ZalroRo.Application;
-using ZalroRo.Application.Menu;
-using ZalroRo.Common.Mvvm.UICommand;
 using ZalroRo.Service.IOData.OscTest;
 using ZalroRo.DataEditingSoftware.WindowSettings;
 using Ds = ZalroRo.DataEditingSoftware.WindowSettings.OscTest;
 using OSC = ZalroRo.DataEditingSoftware.WindowSettings.OscTest.Oscilloscope;
 using Params = ZalroRo.Service.IOData.OscTest;
 using ZalroRo.Service.Oscilloscope;
+using MeasurementCondition = ZalroRo.Service.IOData.OscTest.MeasurementCondition;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 {

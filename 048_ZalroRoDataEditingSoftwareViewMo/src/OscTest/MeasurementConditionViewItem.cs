@@ -141,6 +141,16 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             }
         }
 
+        /// <summary>
+        /// 制御装置から受信した最大速度(r/min)
+        /// </summary>
+        public double MaxSpeedRPM { get; set; } = -1;
+
+        /// <summary>
+        /// 電子ギア比
+        /// </summary>
+        public float egear { get; set; } = -1;
+
         private float ratedTorque_ = -1.0f;
         /// <summary>
         /// 定格トルク
@@ -245,7 +255,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             }
             catch(ServiceException e)
             {
-                Common.Utility.Logger.InformationException(LOG_EVENT_ID, e);
+                Logger.InformationException(LOG_EVENT_ID, e);
             }
 
             return new UnitProvider(defaultUnit);

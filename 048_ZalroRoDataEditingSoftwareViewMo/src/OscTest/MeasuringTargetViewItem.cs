@@ -1134,7 +1134,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             // Targets a Speed channel with several units that can no longer change unit (MaxSpeed
             // is 0 or less) but still shows a unit other than Invalid. These are reset to the
             // speed unit.
-            bool isInvalidUnit = (this.CanSelectUnit && !this.CanChangeUnit && this.MeasurementType == MeasurementTypes.Speed && unit.UnitType != UnitTypes.Invalid);
+            bool isInvalidUnit = (this.CanSelectUnit && !this.CanChangeUnit && this.MeasurementType == MeasurementTypes.Speed && unit.UnitType != UnitTypes.None);
 
             // 最大速度の変更により、速度以外の単位が表示されていたら、速度にする。
             if (isInvalidUnit)
@@ -1938,7 +1938,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 // For Speed, the Invalid unit type is always allowed, while other unit types need
                 // a positive MaxSpeed. For Torque, Percent is always allowed, while other unit
                 // types need a positive RatedTorque.
-                return (unitType == UnitTypes.Invalid || 0 < this.MaxSpeed);
+                return (unitType == UnitTypes.None || 0 < this.MaxSpeed);
             }
 
             if (measurementType == MeasurementTypes.Torque)

@@ -7,11 +7,11 @@ using System.Windows.Threading;
 using Microsoft.Practices.Prism.Commands;
 using ZalroRo.Common.Graph;
 using ZalroRo.Common.Mvvm.Interactivity;
+using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
 using ZalroRo.Common.Mvvm.ViewModel;
 using ZalroRo.Common.Utility;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Windows;
-using ZalroRo.Application.Windows.WindowManager;
 using ZalroRo.Application.Xml;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.DeviceControls;
@@ -19,12 +19,13 @@ using ZalroRo.DataEditingSoftware.WindowSettings.OscTest;
 using ZalroRo.DataEditingSoftware.ViewModels.Interactivity.InteractionRequest.OscTest;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.Service;
-using ZalroRo.Service.IO;
 using ZalroRo.Service.IOData;
+using Device = ZalroRo.Service.IOData.Device;
+using MeasurementCondition = ZalroRo.DataEditingSoftware.WindowSettings.OscTest.MeasurementCondition;
 using ZalroRo.Service.IOData.OscTest;
-using ZalroRo.Service.Provider;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.OscTest;
+using ZalroRo.Service.Oscilloscope;
 using System.Collections.ObjectModel;
 using System.Windows.Forms;
 using ZalroRo.Application.Merge;
@@ -78,16 +79,16 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             };
 
             GlobalVariableSet.ParameterValues parameters = globalVariables.ParameterValuesInstance;
-            output.EncoderNo = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderNo);
-            output.EncoderResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderResolution);
-            output.EncoderInputDirection = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderInputDirection);
-            output.ScaleResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleResolution);
-            output.ScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScalePitch);
-            output.PulsePerScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.PulsePerScalePitch);
-            output.ScaleSetRadius = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleSetRadius);
-            output.MaxSpeed = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MaxSpeed);
-            output.MagneticPoleSensor = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MagneticPoleSensor);
-            output.MagneticPoleSensorOffset = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MagneticPoleSensorOffset);
+            output.EncoderNo = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P001);
+            output.EncoderResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P061);
+            output.EncoderInputDirection = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P066);
+            output.ScaleResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P062);
+            output.ScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P063);
+            output.PulsePerScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P064);
+            output.ScaleSetRadius = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P065);
+            output.MaxSpeed = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P013);
+            output.MagneticPoleSensor = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P002);
+            output.MagneticPoleSensorOffset = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P069);
 
             return output;
         }
@@ -752,11 +753,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             return new PositioningTestOperationDataSet();
         }
 
-        protected override Types WindowType
+        protected override WindowManager.Types WindowType
         {
             get
             {
-                return Types.OscTest;
+                return WindowManager.Types.OscPosTest;
             }
         }
 

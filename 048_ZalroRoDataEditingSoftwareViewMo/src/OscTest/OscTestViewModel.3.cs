@@ -24,7 +24,6 @@ using Microsoft.Practices.Prism.Interactivity;
 using System.Windows.Controls;
 
 using ZalroRo.Service.UnitSystem;
-using ZalroRo.Application.Merge.OVK;
 
 
 

@@ -10,7 +10,6 @@ using ZalroRo.Application.Xml;
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Xml;
-using ZalroRo.DataEditingSoftware.ViewModels.Commons;
 using ZalroRo.DataEditingSoftware.WindowSettings.OscTest;
 using ZalroRo.DeviceValue;
 using ZalroRo.Resource;

@@ -1,4 +1,3 @@
-using Microsoft.Practices.Prism.Regions;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Merge;
 using ZalroRo.Application.Usb;

@@ -7,11 +7,7 @@ using ZalroRo.Application.Xml;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Mvvm;
-using ZalroRo.Common.Mvvm.Output;
-using ZalroRo.Common.Mvvm.Window;
 using ZalroRo.Common.Xml;
-using ZalroRo.DataEditingSoftware.ViewModels.Common;
-using ZalroRo.Resource.Image.Wizard;
 using ZalroRo.Service;
 using ZalroRo.Service.IOData.OscTest;
 using ZalroRo.Service.OscTest;
@@ -284,15 +280,15 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         {
             // Registers 160 and 162 are read below as the plus and minus peak torque limits,
             // matching MaxTorque and MinTorque in the restore.
-            rambackupStoptime = ReadDeviceValue(Usb.DeviceTypes.U32, StoppingTimeDevicenum, DeviceValue.DeviceValueTypes.U32);
-            rambackupMove = ReadDeviceValue(Usb.DeviceTypes.U32, PositioningAmountDevicenum, DeviceValue.DeviceValueTypes.U32);
-            rambackupSpeed = ReadDeviceValue(Usb.DeviceTypes.U32, PositioningSpeedDevicenum, DeviceValue.DeviceValueTypes.U32);
-            rambackupAcctime = ReadDeviceValue(Usb.DeviceTypes.U32, AccTimeDevicenum, DeviceValue.DeviceValueTypes.U32);
-            rambackupDectime = ReadDeviceValue(Usb.DeviceTypes.U32, DecTimeDevicenum, DeviceValue.DeviceValueTypes.U32);
-            rambackupS1time = ReadDeviceValue(Usb.DeviceTypes.U32, SshapeTime1Devicenum, DeviceValue.DeviceValueTypes.U32);
-            rambackupS2time = ReadDeviceValue(Usb.DeviceTypes.U32, SshapeTime2Devicenum, DeviceValue.DeviceValueTypes.U32);
-            rambackupPeakTorque = ReadDeviceValue(Usb.DeviceTypes.U32, 160, DeviceValue.DeviceValueTypes.U32);
-            rambackupPeakTorqueN = ReadDeviceValue(Usb.DeviceTypes.U32, 162, DeviceValue.DeviceValueTypes.U32);
+            rambackupStoptime = ReadDeviceValue(Usb.DeviceTypes.U32, StoppingTimeDevicenum, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupMove = ReadDeviceValue(Usb.DeviceTypes.U32, PositioningAmountDevicenum, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupSpeed = ReadDeviceValue(Usb.DeviceTypes.U32, PositioningSpeedDevicenum, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupAcctime = ReadDeviceValue(Usb.DeviceTypes.U32, AccTimeDevicenum, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupDectime = ReadDeviceValue(Usb.DeviceTypes.U32, DecTimeDevicenum, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupS1time = ReadDeviceValue(Usb.DeviceTypes.U32, SshapeTime1Devicenum, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupS2time = ReadDeviceValue(Usb.DeviceTypes.U32, SshapeTime2Devicenum, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupPeakTorque = ReadDeviceValue(Usb.DeviceTypes.U32, 160, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupPeakTorqueN = ReadDeviceValue(Usb.DeviceTypes.U32, 162, ZalroRo.DeviceValue.DeviceValueTypes.U32);
 
             OscTestlog = DateTime.Now.ToString() +"\t"+ "//***共振確認前の段階で調整データのバックアップを更新する　いらないはず";
             OscTestlog = DateTime.Now.ToString() +"\t"+ "rambackupMove " + rambackupMove;
@@ -316,9 +312,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         {
             rambackupMove = cd.Distance;
             rambackupSpeed = cd.Speed;
-            rambackupStoptime = ReadDeviceValue(Usb.DeviceTypes.U32, StoppingTimeDevicenum, DeviceValue.DeviceValueTypes.U32);
-            rambackupPeakTorque = ReadDeviceValue(Usb.DeviceTypes.U32, 160, DeviceValue.DeviceValueTypes.U32);
-            rambackupPeakTorqueN = ReadDeviceValue(Usb.DeviceTypes.U32, 162, DeviceValue.DeviceValueTypes.U32);
+            rambackupStoptime = ReadDeviceValue(Usb.DeviceTypes.U32, StoppingTimeDevicenum, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupPeakTorque = ReadDeviceValue(Usb.DeviceTypes.U32, 160, ZalroRo.DeviceValue.DeviceValueTypes.U32);
+            rambackupPeakTorqueN = ReadDeviceValue(Usb.DeviceTypes.U32, 162, ZalroRo.DeviceValue.DeviceValueTypes.U32);
             rambackupAcctime = cd.AccelerationTime;
             rambackupDectime = cd.DecelerationTime;
             // The single S-curve time is split evenly into two halves. WriteRAMfromBackupData adds
@@ -867,7 +863,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             int almValue = 0;
             try
             {
-                deviceInfo.GetDeviceAlarm("AL", ref almType, ref almCaption, ref almDescription, ref almValue);
+                deviceInfo.GetDeviceAlarm("AL", out almType, out almCaption, out almDescription, out almValue);
             }
             catch (Exception)
             {
@@ -882,7 +878,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             int wngValue = 0;
             try
             {
-                deviceInfo.GetDeviceAlarm("FL", ref wngType, ref wngCaption, ref wngDescription, ref wngValue);
+                deviceInfo.GetDeviceAlarm("FL", out wngType, out wngCaption, out wngDescription, out wngValue);
             }
             catch (Exception)
             {

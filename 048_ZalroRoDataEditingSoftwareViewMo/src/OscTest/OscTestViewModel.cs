@@ -5,15 +5,12 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using ZalroRo.DataEditingSoftware.Presentation.Framework;
-using ZalroRo.DataEditingSoftware.Presentation.Framework.Graph;
 using ZalroRo.DataEditingSoftware.ViewModels.Interactivity.InteractionRequest.OscTest;
 using ZalroRo.DataEditingSoftware.ViewModels.OscTest;
 using ZalroRo.DataEditingSoftware.WindowSettings.OscTest;
 using Channel = ZalroRo.DataEditingSoftware.WindowSettings.OscTest.Channel;
 using OscTestIO = ZalroRo.Service.IOData.OscTest;
 using System.Xml.Serialization;
-using Resource = ZalroRo.Resource.Properties.Resources;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Graph;
 using ZalroRo.Common.Mvvm;
@@ -24,16 +21,16 @@ using ZalroRo.Application.DeviceControls;
 using ZalroRo.Application.Xml;
 using ZalroRo.Service;
 using ZalroRo.Service.IOData;
+using DeviceStatus = ZalroRo.Service.IOData.DeviceStatus;
 using ZalroRo.Application;
 using ZalroRo.Application.Usb;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.DeviceCommunication;
 using ZalroRo.DeviceValue;
 using ZalroRo.Service.OscTest;
-using ZalroRo.Presentation.Main;
-using ZalroRo.Presentation.Main.DataEditingSoftware.WindowSettings.Settings.Setting.Filter;
-using ZalroRo.Presentation.Main.DataEditingSoftware.WindowSettings.Settings.Setting.Power;
-using ZalroRo.Presentation.Main.ViewModels;
+using ZalroRo.Service.Oscilloscope;
+using InputOscilloData = ZalroRo.Service.OscTest.InputOscilloData;
+using OutputOscilloData = ZalroRo.Service.OscTest.OutputOscilloData;
 using ZalroRo.SystemCommon;
 using ZalroRo.Common.Data;
 using System.Windows.Forms;
@@ -212,7 +209,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest {
         private const Application.Usb.Usb.DeviceTypes RDevicetype = Application.Usb.Usb.DeviceTypes.R;
         private const Application.Usb.Usb.DeviceTypes DDevicetype = Application.Usb.Usb.DeviceTypes.Data;
         private const DeviceValueTypes WordDevice = DeviceValueTypes.Word;
-        private const DeviceValueTypes LongDevice = DeviceValueTypes.DoubleWord;
+        private const DeviceValueTypes LongDevice = DeviceValueTypes.Long;
 
         // モータ種別
         private const int MotorTypeDevicenum = 5020; //139C
@@ -710,7 +707,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest {
             return ResourceUtility.GetExtension(
                 GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.ProductName),
                 ResourceUtility.FUNCTION_ALL,
-                ResourceUtility.FileType.OscilloscopeCsv,
+                ResourceUtility.FileType.DAT_OscilloscopeCsv,
                 ResourceUtility.MOTORCLS_ALL,
                 string.Empty,
                 true);

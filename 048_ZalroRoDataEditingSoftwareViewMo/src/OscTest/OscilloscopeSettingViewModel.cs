@@ -653,7 +653,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             return ResourceUtility.GetExtension(
                 GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.FunctionSparatorString),
                 ResourceUtility.FUNCTION_ALL,
-                ResourceUtility.FileType.OscLog,
+                ResourceUtility.FileType.DAT_OscilloscopeLog,
                 ResourceUtility.MOTORCLS_ALL,
                 string.Empty,
                 true);

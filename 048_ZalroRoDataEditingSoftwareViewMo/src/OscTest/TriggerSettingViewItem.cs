@@ -7,6 +7,7 @@ using ZalroRo.Common.Mvvm.ViewModel;
 using ZalroRo.Common.Xml;
 using ZalroRo.DataEditingSoftware.WindowSettings.OscTest;
 using ZalroRo.Service.IOData.OscTest;
+using MeasurementCondition = ZalroRo.Service.IOData.OscTest.MeasurementCondition;
 
 #endregion //Using
 

@@ -9,6 +9,7 @@ using ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope;
 using ZalroRo.SystemCommon;
 using ChannelInput = ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope.Channel;
 using Channel = ZalroRo.Service.IOData.Oscilloscope.Channel;
+using ZalroRoException = ZalroRo.SystemCommon.ZalroRoException;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
 {
@@ -751,6 +752,14 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
                 }
                 vm.CH4MeasuringTargetList.Add(tgt);
             }
+        }
+
+        /// <summary>
+        /// ロング（2ワード）データを選んでいるか
+        /// </summary>
+        public bool IsLongDataSelect
+        {
+            get { return ConvertToAccessType() == "Long"; }
         }
 
         private string ConvertToAccessType()

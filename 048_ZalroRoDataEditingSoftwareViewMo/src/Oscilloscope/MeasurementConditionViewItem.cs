@@ -104,6 +104,16 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         }
 
         /// <summary>
+        /// 制御装置から受信した最大速度(r/min)
+        /// </summary>
+        public double MaxSpeedRPM { get; set; } = -1;
+
+        /// <summary>
+        /// 電子ギア比
+        /// </summary>
+        public float egear { get; set; } = -1;
+
+        /// <summary>
         /// 最大回転数
         /// </summary>
         public int MaxSpeed {

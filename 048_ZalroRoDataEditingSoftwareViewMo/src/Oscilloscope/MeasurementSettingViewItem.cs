@@ -5,6 +5,7 @@ using ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope;
 using ZalroRo.Service;
 using ZalroRo.Service.IOData.Oscilloscope;
 using ZalroRo.Service.Oscilloscope;
+using MeasurementCondition = ZalroRo.Service.IOData.Oscilloscope.MeasurementCondition;
 using ZalroRo.SystemCommon;
 using System;
 using System.Collections.Generic;

@@ -12,6 +12,7 @@ using MeasuringTarget = ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope.
 using SupportFlag = ZalroRo.DataEditingSoftware.WindowSettings.SupportFlag;
 using Unit = ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope.Unit;
 using Units = ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope.Units;
+using Channel = ZalroRo.Service.IOData.Oscilloscope.Channel;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope {
 	/// <summary>

@@ -651,7 +651,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         /// <returns>ファイルフィルタで使用する拡張子</returns>
         private static string CreateLogExtention()
         {
-            ResourceUtility.FileType fileType = ResourceUtility.FileType.CSV;
+            ResourceUtility.FileType fileType = ResourceUtility.FileType.DAT_OscilloscopeLog;
             return ResourceUtility.GetExtension(GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.Language),
                                                 ResourceUtility.FUNCTION_ALL, fileType, ResourceUtility.MOTORCLS_ALL, string.Empty, true);
         }
@@ -717,8 +717,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         {
             //ファイルの情報取得
             var oscData = ServiceFactory.Instance.GetService<IOscilloscopeService>(this.Connection).ReadConditionFromOscilloDataFile(filePath);
-            IOData.Oscilloscope.OscilloscopeData data = oscData.OscData;
-            IOData.Oscilloscope.MeasurementCondition condition = data.Condition;
+            Service.IOData.Oscilloscope.OscilloscopeData data = oscData.OscData;
+            Service.IOData.Oscilloscope.MeasurementCondition condition = data.Condition;
             Measurement.UpdateFromInputData(condition, ref outOfRangeList);
             int ch4sel = 0;
             //IO拡張の場合
@@ -744,9 +744,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         /// <summary>
         /// チャンネル情報の記録を行う。
         /// </summary>
-        private void UpdateChannelDataFromInputData(IOData.Oscilloscope.MeasurementResult condition,
-                                                    List<IOData.Oscilloscope.Channel> channels,
-                                                    List<IOData.Oscilloscope.IOChannel> IOchannels,
+        private void UpdateChannelDataFromInputData(Service.IOData.Oscilloscope.MeasurementResult condition,
+                                                    List<Service.IOData.Oscilloscope.Channel> channels,
+                                                    List<Service.IOData.Oscilloscope.IOChannel> IOchannels,
                                                     int Channel4sel,
                                                     ref List<string> outOfRangeList)
         {
@@ -754,7 +754,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             {
                 // Channel numbers in the file are 1-based while Id is 0-based; if no match is
                 // found, inputData is null.
-                IOData.Oscilloscope.Channel inputData = channels.Find(c => { return c.No == channel.Id + 1; });
+                Service.IOData.Oscilloscope.Channel inputData = channels.Find(c => { return c.No == channel.Id + 1; });
                 channel.UpdateFromInputData(condition, inputData, ref outOfRangeList);
 
                 if (channel.IsIOExpansion == true)

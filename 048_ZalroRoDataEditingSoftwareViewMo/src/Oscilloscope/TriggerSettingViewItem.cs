@@ -2,6 +2,8 @@ using ZalroRo.Common.Mvvm;
 using ZalroRo.Common.Mvvm.ViewModel;
 using ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope;
 using ZalroRo.Service.IOData.Oscilloscope;
+using MeasurementCondition = ZalroRo.Service.IOData.Oscilloscope.MeasurementCondition;
+using Channel = ZalroRo.Service.IOData.Oscilloscope.Channel;
 using System;
 using System.Collections.Generic;
 

@@ -1,7 +1,7 @@
 using System.Windows;
+using ZalroRo.Application.Windows;
 using ZalroRo.Application.Windows.ViewModel;
 using ZalroRo.Application.Usb;
-using ZalroRo.Application.Windows.Manager;
 using ZalroRo.Service.IOData;
 using ZalroRo.Service;
 using ZalroRo.Common.Utility;
@@ -9,7 +9,6 @@ using ZalroRo.Common.Command;
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Mvvm;
 using ZalroRo.DataEditingSoftware.WindowSettings;
-using ZalroRo.DataEditingSoftware.WindowSettings.Common;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.PositionMonitor {
 	/// <summary>

@@ -8,26 +8,15 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using ZalroRo.Common.Command;
 using ZalroRo.Common.Data;
-using ZalroRo.Common.Graph.GraphSettings;
 using ZalroRo.Common.Mvvm;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
 using ZalroRo.Common.Xml;
 using ZalroRo.DataEditingSoftware.WindowSettings.Wizard;
 using ZalroRo.DeviceValue;
-using ZalroRo.DeviceValue.Control;
-using ZalroRo.DeviceValue.Type;
-using ZalroRo.DeviceValue.Type.Wizard;
-using ZalroRo.DeviceValue.Type.Oscilloscope;
-using ZalroRo.DeviceValue.Type.Networks;
-using ZalroRo.DeviceValue.Type.Status;
-using ZalroRo.DeviceValue.Type.Convert;
-using ZalroRo.Service.Graph;
 using ZalroRo.Service.IOData;
-using ZalroRo.Service.Notifications;
 using ZalroRo.Service.Oscilloscope;
 using ZalroRo.Service.Parameter;
 using ZalroRo.Service.Status;
-using ZalroRo.Service.Unit;
 using ZalroRo.Service.UnitSystem;
 using ZalroRo.SystemCommon;
 using ZalroRo.Common.Utility;
@@ -42,9 +31,6 @@ using System.Windows.Controls;
 using Path = System.IO.Path;
 using ZalroRo.Service.OscTest;
 using ZalroRo.Application.Xml;
-using ZalroRo.Application.Reference;
-using ZalroRo.DataEditingSoftware.WindowSettings.Parameter;
-using ZalroRo.DeviceCommunication.Network.Reception;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 {

@@ -4,35 +4,26 @@ using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using ZalroRo.Application.Data;
-using ZalroRo.Application.Device;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows;
-using ZalroRo.Application.Windows.Commands;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Command;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Data;
-using ZalroRo.Common.File;
 using ZalroRo.Common.Graph;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.Common.Log;
 using ZalroRo.Common.Mvvm;
-using ZalroRo.Common.Mvvm.Controls;
-using ZalroRo.Common.Mvvm.Interactivity.InteractionMessagePack;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
-using ZalroRo.Common.Text;
-using ZalroRo.Common.Trace.Log;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Xml;
-using ZalroRo.Common.XmlParse;
 using ZalroRo.DataEditingSoftware.WindowSettings.Wizard;
-using ZalroRo.DataEditingSoftware.Settings;
-using ZalroRo.DataEditingSoftware.Properties;
 using ZalroRo.DataEditingSoftware.ViewModels.OscTest;
 using ZalroRo.Service;
 using ZalroRo.Service.IOData;
 using ZalroRo.Service.OscTest;
 using ZalroRo.Service.Oscilloscope;
+using OutputOscilloData = ZalroRo.Service.OscTest.OutputOscilloData;
 using ZalroRo.Service.Parameter;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.UnitSystem;
@@ -40,19 +31,11 @@ using System.Collections.Generic;
 using ZalroRo.Application.Controls;
 using System.IO;
 using ZalroRo.Service.DeviceConnection;
-using ZalroRo.Service.OscTest.OperatingModeSetting;
 using System.Threading;
 using System.Windows.Forms.DataVisualization.Charting;
-using ZalroRo.Service.OscTest.IOData;
 using ZalroRo.DataEditingSoftware.WindowSettings;
-using ZalroRo.Application.Service;
-using static ZalroRo.Application.Device.IParamItemInfo;
-using ZalroRo.DataEditingSoftware.ViewModels.Output;
 using System.Threading.Tasks;
-using ZalroRo.Service.OscTest.Logic;
 using System.Linq;
-using ZalroRo.DataEditingSoftware.ViewModels.RealtimeMonitor;
-using ZalroRo.Service.AsyncMagnetCorrection;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 {
@@ -796,19 +779,17 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 								int.TryParse(parainfo.DataGridItemList[i].DeviceNo.Substring(1), out int paraNo);
 								if(paraNo == tempNo)
 								{
-									paramsWin.ConvertDeviceDataToGridData(parainfo.DataGridItemList, temp, i, filterChanges);
+									paramsWin.ConvertDeviceDataToGridDataForSMT(parainfo.DataGridItemList, temp, i, filterChanges);
 									break;
 								}
 							}
 						}
 						parainfo.IsDirty = false;
-						// ProgressValue_ is passed by ref so the progress bar can follow the
-						// writer running on the worker thread.
-						oscTestService.WriteOscilloDataFile(outOscData, ref ProgressValue_, parainfo, FBFilterSettingSelection.ToString());
+						oscTestService.WriteOscilloDataFile(outOscData);
 					}
 					else
 					{
-						oscTestService.WriteOscilloDataFile(outOscData, ref ProgressValue_);
+						oscTestService.WriteOscilloDataFile(outOscData);
 					}
 				});
 			}

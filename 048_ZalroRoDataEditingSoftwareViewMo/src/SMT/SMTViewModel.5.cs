@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -12,7 +12,11 @@ using ZalroRo.Service;
 using ZalroRo.Service.IOData;
 using ZalroRo.Service.OscTest;
 using ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope;
-using ZalroRo.DataEditingSoftware.ViewModels.Labels;
+using MeasuringTargetViewItem = ZalroRo.DataEditingSoftware.ViewModels.OscTest.MeasuringTargetViewItem;
+using GraphData = ZalroRo.DataEditingSoftware.ViewModels.OscTest.GraphData;
+using GraphIOData = ZalroRo.DataEditingSoftware.ViewModels.OscTest.GraphIOData;
+using GraphDataQueue = ZalroRo.DataEditingSoftware.ViewModels.OscTest.GraphDataQueue;
+using GraphIODataQueue = ZalroRo.DataEditingSoftware.ViewModels.OscTest.GraphIODataQueue;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.Application.Usb;
 using ZalroRo.Common.Graph.Lib;
@@ -22,9 +26,7 @@ using System.Xml;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.UnitSystem;
 using ZalroRo.Common.Data;
-using ZalroRo.DataEditingSoftware.ViewModels.WindowSettings;
 using ZalroRo.Application.Windows;
-using ZalroRo.DataEditingSoftware.ViewModels.Utility;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 {
@@ -393,8 +395,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                 tmp = usb.ReadWordData(Usb.DeviceTypes.eeprom, SelfModeChangeNum, Usb.AccessModeCheck.UsbOnly);
                 if (tmp == (int)ModeChange.ListMode)
                 {
-                    usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SELFOPProcessSEL.LOCALTEMINATE);
-                    usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SELFOPProcessSEL.MEAS);
+                    usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SelfOperation.ForceStop);
+                    usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SelfOperation.TestRun);
                     usb.WriteBitData(Usb.DeviceTypes.input, 4, true);
                     
                 }
@@ -518,7 +520,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         /// </summary>
         public void DecelerationStop()
         {
-            usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SELFOPProcessSEL.QUIT);
+            usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SelfOperation.DecelerationStop);
         }
 
         /// <summary>
@@ -526,7 +528,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         /// </summary>
         public void CycleStop()
         {
-            usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SELFOPProcessSEL.CYCLE_QUIT);
+            usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SelfOperation.CycleStop);
         }
 
         /// <summary>
@@ -534,7 +536,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         /// </summary>
         private void ForceStopExecute()
         {
-            usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SELFOPProcessSEL.LOCALTEMINATE);
+            usb.WriteWordData(Usb.DeviceTypes.eeprom, SelfModeOperationNum, (int)SelfOperation.ForceStop);
         }
 
         #endregion
@@ -567,7 +569,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             }
 
             // Only the MEAS status counts as running; every other status means stopped.
-            if (ret == (int)Measuring.MEAS)
+            if (ret == (int)SelfStatus.Run)
             {
                 return true;
             }
@@ -593,8 +595,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             GlobalVariableSet.getMergedWindowSettingInformationRelativePath(
             GlobalVariableSet.getDataVersion()),
             ResourceUtility.GetFileName(
-            ResourceUtility.FileName.VPV, "VPV", ResourceUtility.FUNCTION_AUTO,
-            ResourceUtility.FileType.Xml,
+            ResourceUtility.FileName.Default, "VPV", ResourceUtility.FUNCTION_AUTO,
+            ResourceUtility.FileType.GUI_SelfDiagnosis,
             ResourceUtility.MOTORCLS_ALL, "", true)));
 
             //初期値設定ファイル読込 output_monitor
@@ -1038,9 +1040,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         /// </summary>
         private void RTD_ListReadParameter()
         {
-            string unit = ResourceUtility.global.GetValue(GlobalVariableSet.GlobalKeys.UnitSystem) as string;
-            string rom_path = ResourceUtility.global.GetValue(GlobalVariableSet.GlobalKeys.SOFTWARE_VERSION) as string;
-            XmlNodeList xnl = ParameterSettingWindow.GetxmlParameter(unit, rom_path);
+            string deviceSeries = ResourceUtility.global.GetValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey) as string;
+            string motorCls = ResourceUtility.global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey) as string;
+            // All parameter nodes of the standard-value file, searched for referenced precisions.
+            XmlNodeList xnl = LoadStdParameterNodes(deviceSeries, motorCls);
 
             for (int i = 0; i < RTD_List.Count; i++)
             {
@@ -1065,31 +1068,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                     continue;
                 }
 
-                XmlNode target = null;
-
                 string start_pos;
                 start_pos = RTD_List[i].Start_pos.ToString();
 
-                foreach (System.Xml.XmlNode node in xnl)
-                {
-                    if (LanguageXmlSettings.getTranslatedValue(node.Attributes[PARAMETER_NO])
-                         == RTD_List[i].Parameter_no)
-                    {
-                        // With a start position of 0, the first entry with the same number is
-                        // taken; otherwise the start position must match too.
-                        if (start_pos == "0")
-                        {
-                            target = node;
-                            break;
-                        }
-                        if (LanguageXmlSettings.getTranslatedValue(node.Attributes[START_POSITION])
-                             == start_pos)
-                        {
-                            target = node;
-                            break;
-                        }
-                    }
-                }
+                // With a start position of 0, the first entry with the same number is taken;
+                // otherwise the start position must match too.
+                XmlNode target = ParameterSettingWindow.GetParameterNode(deviceSeries, motorCls, RTD_List[i].Parameter_no, null, null, start_pos);
+
                 if (target != null)
                 {
 

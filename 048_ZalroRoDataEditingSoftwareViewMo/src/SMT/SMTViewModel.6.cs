@@ -16,24 +16,18 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
     using ZalroRo.DataEditingSoftware;
     using ZalroRo.DataEditingSoftware.ViewModels.OscTest;
     using ZalroRo.DataEditingSoftware.WindowSettings;
-    using ZalroRo.DataEditingSoftware.WindowSettings.Man;
-    using ZalroRo.DataEditingSoftware.WindowSettings.Navi;
     using ZalroRo.DeviceControlTask;
-    using ZalroRo.Resource.Common;
-    using ZalroRo.Resource.ViewModels;
     using ZalroRo.Service;
     using ZalroRo.Service.IOData;
-    using ZalroRo.Service.IOData.Navi;
     using ZalroRo.Service.OscTest;
+    using ZalroRo.Service.Oscilloscope;
+    using OutputOscilloData = ZalroRo.Service.OscTest.OutputOscilloData;
+    using MeasurementCondition = ZalroRo.Service.Oscilloscope.MeasurementCondition;
     using ZalroRo.Service.Status;
     using ZalroRo.Service.UnitSystem;
 
     using Xml = ZalroRo.Application.Xml;
-    using CommonResource = ZalroRo.Resource.Common;
-    using ZalroRo.Service.Navi;
     using ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope;
-    using ZalroRo.Application.Merge.OscTest;
-    using ZalroRo.Application.Merge.Man;
     using System.Windows.Controls;
 
     public partial class SMTViewModel : ViewModelBase
@@ -159,7 +153,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
                 ResourceUtility.FileName.Setting,
                 driverSeriesKey,
                 ResourceUtility.FUNCTION_AUTO,
-                ResourceUtility.FileType.Xml,
+                ResourceUtility.FileType.GUI_OscPosTest,
                 motorClassificationKey,
                 string.Empty,
                 true);
@@ -201,7 +195,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             try
             {
                 IOscTestService service = ServiceFactory.Instance.GetService<IOscTestService>(Connection);
-                return service.RecieveMaxSpeedRPM();
+                return service.RecieveMaxSpeed();
             }
             catch (ServiceException)
             {
@@ -232,7 +226,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             try
             {
                 IOscTestService service = ServiceFactory.Instance.GetService<IOscTestService>(Connection);
-                return service.RecieveEgearratio();
+                return (float)usb.ReadLongData(Usb.DeviceTypes.R, 5324) / usb.ReadLongData(Usb.DeviceTypes.R, 5326);
             }
             catch (ServiceException)
             {
@@ -275,11 +269,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             ConfirmMeasurementCondition(item);
         }
 
-        private IOscTestscope InitializeMeasuringTask()
+        private IOscilloscope InitializeMeasuringTask()
         {
             // IOscTestscope生成
             IOscTestService service = ServiceFactory.Instance.GetService<IOscTestService>(Connection);
-            IOscTestscope measuringTask = service.CreateTask(servoAmplifierNo: 0, uNo: 0);
+            IOscilloscope measuringTask = service.CreateTask((int)ZalroRo.Common.Config.Settings.GetValue("quietInterval"), (int)ZalroRo.Common.Config.Settings.GetValue("rushInterval"));
 
             // コールバック設定
             measuringTask.ConnectionError += OnConnectionError;
@@ -296,20 +290,14 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             if (statusProvider_ != null)
             {
                 // 実時間[ms]
-                measuringTask.StatusInfoMemoryList = statusProvider_.CreateStatusMemoryList();
                 measuringTask.DeviceStatusMemoryList = statusProvider_.CreateDeviceMemoryList();
                 measuringTask.AlarmStatusMemoryList = statusProvider_.CreateAlarmMemoryList();
-                measuringTask.WarningStatusMemoryList = statusProvider_.CreateWarningMemoryList();
-                measuringTask.NotificationStatusMemoryList = statusProvider_.CreateNotificationMemoryList();
                 measuringTask.EncoderStatusMemoryList = statusProvider_.CreateEncoderMemoryList();
                 measuringTask.MotorStatusMemoryList = statusProvider_.CreateMotorMemoryList();
 
                 // 制御装置サポート情報[xxxxxxxx]
-                measuringTask.StatusSupportMemory = statusProvider_.CreateStatusSupportMemory();
                 measuringTask.DeviceSupportMemory = statusProvider_.CreateDeviceSupportMemory();
                 measuringTask.AlarmSupportMemory = statusProvider_.CreateAlarmSupportMemory();
-                measuringTask.WarningSupportMemory = statusProvider_.CreateWarningSupportMemory();
-                measuringTask.NotificationSupportMemory = statusProvider_.CreateNotificationSupportMemory();
                 measuringTask.EncoderSupportMemory = statusProvider_.CreateEncoderSupportMemory();
                 measuringTask.MotorSupportMemory = statusProvider_.CreateMotorSupportMemory();
             }
@@ -372,13 +360,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
                 {
                     // Any exception is swallowed. If a receive fails partway, the earlier lists
                     // are already replaced and the later ones keep their old values.
-                    statusInfoList_ = statusProvider_.ReceiveStatusInfo(true);
-                    deviceStatusList_ = statusProvider_.ReceiveDeviceStatus(true);
-                    alarmStatusList_ = statusProvider_.ReceiveAlarmStatus();
-                    warningStatusList_ = statusProvider_.ReceiveWarningStatus();
-                    notificationStatusList_ = statusProvider_.ReceiveNotificationStatus();
-                    encoderStatusList_ = statusProvider_.ReceiveEncoderStatus(true);
-                    motorStatusList_ = statusProvider_.ReceiveMotorStatus(true);
+                    deviceStatusList_ = statusProvider_.RecieveDeviceStatus();
+                    alarmStatusList_ = statusProvider_.RecieveAlarmWarningStatus();
+                    encoderStatusList_ = statusProvider_.RecieveEncoderStatus();
+                    motorStatusList_ = statusProvider_.RecieveMotorStatus();
                 }
             }
             catch
@@ -562,11 +547,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             // 実時間[ms]
             int unitValue = e.UnitValue;
 
-            statusInfoList_ = statusProvider_.CreateStatusInfo(unitValue, e.StatusSupportFlag, e.StatusInfoList);
             deviceStatusList_ = statusProvider_.CreateDeviceStatus(unitValue, e.DeviceSupportFlag, e.DeviceStatusList);
-            alarmStatusList_ = statusProvider_.CreateAlarmStatus(e.AlarmSupportFlag, e.AlarmStatusList);
-            warningStatusList_ = statusProvider_.CreateWarningStatus(e.WarningSupportFlag, e.WarningStatusList);
-            notificationStatusList_ = statusProvider_.CreateNotificationStatus(e.NotificationSupportFlag, e.NotificationStatusList);
+            alarmStatusList_ = statusProvider_.CreateAlarmWarningStatus(e.AlarmSupportFlag, e.AlarmWarningStatusList);
             encoderStatusList_ = statusProvider_.CreateEncoderStatus(unitValue, e.EncoderSupportFlag, e.EncoderStatusList);
             motorStatusList_ = statusProvider_.CreateMotorStatus(unitValue, e.MotorSupportFlag, e.MotorStatusList);
         }
@@ -650,11 +632,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
                 DrawingOrders = CreateOutputDrawingOrder(),
                 Device = CreateOutputDevice(),
                 CursorInfosSpecified = true,
-                StatusInfoList = statusInfoList_,
                 DeviceStatusList = deviceStatusList_,
-                AlarmStatusList = alarmStatusList_,
-                WarningStatusList = warningStatusList_,
-                NotificationStatusList = notificationStatusList_,
+                AlarmWarningStatusList = alarmStatusList_,
                 EncoderStatusList = encoderStatusList_,
                 MotorStatusList = motorStatusList_
             };
@@ -798,16 +777,16 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             device.MotorType = globalValiables.GetStringValue(GlobalVariableSet.GlobalKeys.MotorType);
 
             GlobalVariableSet.ParameterValues parameters = globalValiables.ParameterValuesInstance;
-            device.EncoderNo = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderNo);
-            device.EncoderResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderResolution);
-            device.EncoderInputDirection = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.EncoderInputDirection);
-            device.ScaleResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleResolution);
-            device.ScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScalePitch);
-            device.PulsePerScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.PulsePerScalePitch);
-            device.ScaleSetRadius = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ScaleSetRadius);
-            device.MaxSpeed = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MaxSpeed);
-            device.MagneticPoleSensor = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MagneticPoleSensor);
-            device.MagneticPoleSensorOffset = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.MagneticPoleSensorOffset);
+            device.EncoderNo = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P001);
+            device.EncoderResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P061);
+            device.EncoderInputDirection = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P066);
+            device.ScaleResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P062);
+            device.ScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P063);
+            device.PulsePerScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P064);
+            device.ScaleSetRadius = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P065);
+            device.MaxSpeed = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P013);
+            device.MagneticPoleSensor = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P002);
+            device.MagneticPoleSensorOffset = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P069);
 
             return device;
         }

@@ -19,6 +19,8 @@ using ZalroRo.DataEditingSoftware.ViewModels.OscTest;
 using ZalroRo.Service.IOData;
 using ZalroRo.Common.Data;
 using ZalroRo.DeviceValue;
+using UsbBase = ZalroRo.Application.Usb.Usb;
+using DeviceStatus = ZalroRo.Application.Windows.Device.DeviceStatus;
 using static ZalroRo.Application.Data.GlobalVariableSet;
 using static ZalroRo.Application.Data.ParameterSettingDataSet;
 
@@ -225,7 +227,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         private static string CreateExtension()
         {
             string classification = GlobalVariableSet.Instance.GetValue(GlobalKeys.CLASSIFICATION_EN) as String;
-            ResourceUtility.FileType fileType = ResourceUtility.FileType.ParameterFile;
+            ResourceUtility.FileType fileType = ResourceUtility.FileType.DAT_Parameter;
 
             return ResourceUtility.GetExtension(ResourceUtility.MODEL_TYPE_AUTO, ResourceUtility.FUNCTION_AUTO, fileType, classification, string.Empty, true);
         }
@@ -593,7 +595,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         private List<XmlNode> GetDeviceInfoXmlNodeList()
         {
             string XmlFolder = GlobalVariableSet.getCommonDataRelativePath();
-            string XmlFile = ResourceUtility.GetFileName(ResourceUtility.FileName.DeviceInfo, ResourceUtility.MODEL_TYPE_ALL, ResourceUtility.FUNCTION_ALL, ResourceUtility.FileType.DeviceInfo, ResourceUtility.MOTORCLS_ALL, "", true);
+            string XmlFile = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, ResourceUtility.MODEL_TYPE_ALL, ResourceUtility.FUNCTION_ALL, ResourceUtility.FileType.STD_DeviceInformation, ResourceUtility.MOTORCLS_ALL, "", true);
             string filePath = Path.Combine(XmlFolder, XmlFile);
             XmlNodeList xmlNodeList = XmlDocuments.GetXmlDocument(filePath).GetElementsByTagName(XML_DEVICE_TAG);
             List<XmlNode> lstNode = new List<XmlNode>();
@@ -606,7 +608,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         private List<XmlNode> GetMotorInfoXmlNodeList()
         {
             string XmlFolder = GlobalVariableSet.getCommonDataRelativePath();
-            string XmlFile = ResourceUtility.GetFileName(ResourceUtility.FileName.DeviceInfo, ResourceUtility.MODEL_TYPE_ALL, ResourceUtility.FUNCTION_ALL, ResourceUtility.FileType.MotorInfo, ResourceUtility.MOTORCLS_ALL, "", true);
+            string XmlFile = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, ResourceUtility.MODEL_TYPE_ALL, ResourceUtility.FUNCTION_ALL, ResourceUtility.FileType.STD_MotorInformation, ResourceUtility.MOTORCLS_ALL, "", true);
             string filePath = Path.Combine(XmlFolder, XmlFile);
             XmlNodeList xmlNodeList = XmlDocuments.GetXmlDocument(filePath).GetElementsByTagName(XML_MOTOR_TAG);
             List<XmlNode> lstNode = new List<XmlNode>();
@@ -677,16 +679,16 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             string sjNo = global.GetValue(GlobalVariableSet.GlobalKeys.SJ_NO) as string;
             string motorType = global.GetValue(GlobalVariableSet.GlobalKeys.MOTOR_CLASSIFICATION_EN) as string;
 
-            string encoderVal = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ENCODER_VAL);
-            string encoderBits = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ENCODER_BITS);
-            string encoderResolutionType = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ENCODER_INPUT_DIRECTION);
-            string scaleResolution = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.SCALE_RESOLUTION);
-            string scaleInterval = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.SCALE_INTERVAL);
-            string scalePulse = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.SCALE_PULSE);
-            string scalePitch = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.SCALE_RADIUS);
-            string rotaryMaxSpeed = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.ROTARY_MAX_SPEED);
-            string pole = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.POLE);
-            string poleOffset = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.POLE_OFFSET);
+            string encoderVal = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P001);
+            string encoderBits = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P061);
+            string encoderResolutionType = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P066);
+            string scaleResolution = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P062);
+            string scaleInterval = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P063);
+            string scalePulse = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P064);
+            string scalePitch = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P065);
+            string rotaryMaxSpeed = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P013);
+            string pole = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P002);
+            string poleOffset = global.ParameterValuesInstance.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P069);
 
             if (!string.IsNullOrEmpty(seriesEn))
             {

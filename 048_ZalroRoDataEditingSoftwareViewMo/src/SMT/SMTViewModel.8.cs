@@ -366,7 +366,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                     {
                         Usb.NetworkModes netData;
                         //共通オブジェクトにあるTabSwitchのRadioButtonをチェックする処理
-                        if (usb.IsFunctionRestrictionDriver(out netData))
+                        if (usb.IsFunctionRestrictionVPH(out netData))
                         {
                             // In Remote network mode, test-run is disabled and the normal tab is
                             // switched over.
@@ -890,7 +890,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 
             // The converter gets half the FFT length and MaxVolt as the full-scale value, and
             // Hanning windowing is applied.
-            FrequencySpectrumDataConverter transcrp = FrequencySpectrumDataConverter.CreateInstance(FftWindowTypes.Hanning, length / 2, chlLink[0, 1]);
+            FrequencySpectrumDataConverter transcrp = FrequencySpectrumDataConverter.CreateInstance(FftWindowTypes.FftWindowHanning, length / 2, chlLink[0, 1]);
             transcrp.ToLinearGraphData(buffer, ref outputDatsLinear);
             transcrp.Dispose();
 

@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using ZalroRo.Application.Xml;
 using ZalroRo.Application.Windows;
 using ZalroRo.Application.Windows.ViewModel;
-using ZalroRo.Application.Windows.Manager;
 using ZalroRo.Application.Usb;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Mvvm;
@@ -23,27 +22,14 @@ using ZalroRo.Service.OscTest;
 using ZalroRo.Service.Oscilloscope;
 using ZalroRo.Service.Status;
 using ZalroRo.SystemCommon;
-using ZalroRo.SystemCommon.Signals;
-using ZalroRo.SystemCommon.Parameter;
-using ZalroRo.SystemCommon.Task;
-using ZalroRo.SystemCommon.Menu;
-using ZalroRo.Application.Usb.Exceptions;
 using ZalroRo.Common.Graph.Lib;
-using ZalroRo.Common.Utility.ExclusiveRelease;
 using ZalroRo.Application.Data;
-using ZalroRo.DataEditingSoftware.ViewModels.Common;
-using ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope.FFTSettings;
-using ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope.MeasurementSettings;
 using ZalroRo.DataEditingSoftware.WindowSettings;
 using ZalroRo.DataEditingSoftware.WindowSettings.Wizard;
-using ZalroRo.DataEditingSoftware.ViewModels.Common.Statuses;
-using ZalroRo.DataEditingSoftware.WindowSettings.Statuses;
 using ZalroRo.DeviceControlTask;
-using ZalroRo.DeviceControlTask.DeviceOperation;
 using ZalroRo.GraphDataConverter;
 using ZalroRo.DeviceControls;
 using ZalroRo.Service.Parameter;
-using ZalroRo.DeviceValue.ValueConvert;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 {
@@ -1317,27 +1303,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             /// 画面が閉じられた
             /// </summary>
             Close
-        }
-
-        /// <summary>
-        /// 位置指令方式を表します
-        /// </summary>
-        public enum StartPosSelect
-        {
-            /// <summary>
-            /// 位置非選択
-            /// </summary>
-            Invalid = 0,
-
-            /// <summary>
-            /// 絶対
-            /// </summary>
-            ABS = 1,
-
-            /// <summary>
-            /// 増分
-            /// </summary>
-            INC = 2,
         }
 
         /// <summary>

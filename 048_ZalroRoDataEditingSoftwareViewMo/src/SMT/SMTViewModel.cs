@@ -16,13 +16,11 @@ using ZalroRo.Common.Graph;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.Common.Mvvm;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
-using ZalroRo.Common.Mvvm.Window;
 using ZalroRo.Common.Utility;
 using ZalroRo.DataEditingSoftware.ViewModels.OscTest;
 using ZalroRo.DataEditingSoftware.WindowSettings.Wizard;
 using ZalroRo.DeviceCommunication;
 using ZalroRo.GraphDataConverter;  
-using ZalroRo.Resource.Resources;    
 using ZalroRo.Service.IOData;
 using ZalroRo.Service.UnitSystem;
 using ZalroRo.Service.Oscilloscope;
@@ -36,17 +34,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
     public partial class SMTViewModel : ViewModelBase
     {
         #region Enum
-        /// <summary>
-        /// 測定周期停止フラグ
-        /// </summary>
-        private enum StopMode
-        {
-            NON,            // 非該当
-            START,          // 波形取得開始
-            PAUSE,          // 波形取得一時停止
-            RESUME,         // 波形取得再開
-            END             // 波形取得停止
-        }
         #endregion
 
         #region Constant
@@ -355,7 +342,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         public MultiDeltaDataList MeasuringDataListPause;
 
         /// <summary>測定タスク</summary>
-        private IOscTestscope measuringTask_;
+        private IOscilloscope measuringTask_;
         /// <summary>測定データリスト</summary>
         private List<MeasurementData> measuredDataList_;
         /// <summary>外部入出力信号測定データリスト</summary>

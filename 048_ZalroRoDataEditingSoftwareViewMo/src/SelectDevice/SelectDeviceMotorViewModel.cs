@@ -10,11 +10,12 @@ using ZalroRo.Common.Config;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
 using ZalroRo.Common.Utility;
 using ZalroRo.DataEditingSoftware.ViewModels.Interactivity.InteractionRequest;
+using OpenNewWindowNotification = ZalroRo.DataEditingSoftware.ViewModels.Interactivity.InteractionRequest.OpenNewWindowNotification;
+using NetworkTypes = ZalroRo.Application.Data.Files.MotorDeviceFile.Function.NetworkTypes;
 using ZalroRo.DataEditingSoftware.ViewModels.MainToolbar;
 using ZalroRo.DataEditingSoftware.ViewModels.SwitchLanguage;
 using ZalroRo.Resource;
 using ZalroRo.Service;
-using ZalroRo.Service.Const.DeviceConnection;
 using ZalroRo.Service.DeviceConnection;
 using System;
 using System.Collections.Generic;
@@ -2829,7 +2830,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
             {
                 return null;
             }
-            return motorModelItem.Model.EnumEncoderResolution(encoderTypeItem.Model, ref selected);
+            return motorModelItem.Model.EnumEncoderResolution(encoderTypeItem.Model, out selected);
         }
         /// <summary>
         /// 指定したモータエンコーダ分解能の一覧とバックアップした選択内容からプロパティを復元します。
@@ -3003,7 +3004,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
             // null encoder type is guarded.
             return ServiceFactory.Instance.DeviceConnectService.EnumEncoderInputDirection(driverSeries.Model.DriverSeriesKey,
                                                                                           driverFunction.Model.DriverFunctionKey,
-                                                                                          motorClassfication.Model.MotorClassificationKey);
+                                                                                          motorClassfication.Model.MotorClassificationKey, null);
         }
         /// <summary>
         /// 指定したモータエンコーダ入力方向の一覧とバックアップした選択内容からプロパティを復元します。
@@ -3078,7 +3079,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
                                                                                           motorClassfication.Model.MotorClassificationKey,
                                                                                           motorModel.Model.MotorKey,
                                                                                           encoderType.Model.Key,
-                                                                                          ref defaultSensor);
+                                                                                          out defaultSensor);
             }
             // When the service gives no default, the first sensor becomes the default. An empty or
             // null list leaves it null.
@@ -3613,7 +3614,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
             ReadDeviceRestartInfo(service);
 
             // 接続機器情報を取得
-            ConnectingDevice connection = service.ConnectDevice(0);
+            ConnectingDevice connection = service.ConnectDevice(0, null);
             // A restart triggered during the compatibility check is reported to the connection so
             // that it polls the restart flag.
             if (connection != null && isRestarted_)
@@ -4272,8 +4273,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
             {
                 // デバイスから取得したデータからDBで型式を再取得
                 DeviceSelection selection = ServiceFactory.Instance.DeviceConnectService.SelectDevice(deviceData, isSpecialMotorMode_);
-                if (selection.Result != SelectDeviceResult.NotRegisted &&
-                    selection.Result != SelectDeviceResult.NotFound)
+                if (selection.Result != SelectDeviceResult.DriverNotFound &&
+                    selection.Result != SelectDeviceResult.DriverMotorNotFound)
                 {
                     ReflectToViewItem(selection, deviceData, true);
                     ShowMessage(MessageBoxButton.OK, MessageBoxImage.Asterisk, "selectDeviceDeviceAutoSelectInformationMessage");
@@ -4405,7 +4406,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
             if (selection.Result != SelectDeviceResult.Success)
             {
                 string messageKey = "selectDeviceNonCompliantMotorErrorMessage";
-                if (selection.Result == SelectDeviceResult.NotRegisted)
+                if (selection.Result == SelectDeviceResult.DriverNotFound)
                 {
                     messageKey = "selectDeviceNotRegistDeviceInfoErrorMessage";
                 }
@@ -4911,13 +4912,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
             // =============================================
             List<ResourceUtility.FileType> fileTypeKeys
                 = new List<ResourceUtility.FileType> {
-                    ResourceUtility.FileType.Parameter,			              //パラメータデータファイル
-                    ResourceUtility.FileType.ParameterImportFormat,			  //パラメータインポート対応ファイル
-                    ResourceUtility.FileType.ParameterSetImportFormat,		  //パラメータデータセットインポート対応ファイル
-                    ResourceUtility.FileType.ParameterSetExportFormat,		  //パラメータデータセットエクスポート用ファイル
-                    ResourceUtility.FileType.ParameterExportFormatM1,		  //パラメータエクスポートフォーマット用ファイル（一括設定M1用）
-                    ResourceUtility.FileType.ParameterExportFormatMR,		  //パラメータエクスポートフォーマット用ファイル（一括設定M1用）[MR J5]
-                    ResourceUtility.FileType.ParameterSetExportFormatMR,      //パラメータデータセットエクスポート用ファイル(一括設定M1用)
+                    ResourceUtility.FileType.DAT_Parameter,			              //パラメータデータファイル
+                    ResourceUtility.FileType.DAT_ParameterCsv,			  //パラメータインポート対応ファイル
                 };
 
             // The first check rejects extensions unknown to any series. The second rejects
@@ -5266,7 +5262,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
             ResourceUtility.ExtCheckReason checkReason;
             List<ResourceUtility.FileType> fileTypeKeys
                 = new List<ResourceUtility.FileType> { 
-                    ResourceUtility.FileType.Parameter	
+                    ResourceUtility.FileType.DAT_Parameter	
                 };
 
             // This file dialog accepts only the plain parameter file type, unlike drag-and-drop.
@@ -5377,10 +5373,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
             // This overload takes the data version from the globals, so it must run after
             // UpdateGlobalDeviceParameters.
             string versionRelativePath = ZalroRo.Application.Data.GlobalVariableSet.getMergedWindowSettingInformationRelativePath(ZalroRo.Application.Data.GlobalVariableSet.getDataVersion());
-            string fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.MainToolBar,
+            string fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Default,
                                                           ResourceUtility.MODEL_TYPE_AUTO,
                                                           ResourceUtility.FUNCTION_AUTO,
-                                                          ResourceUtility.FileType.MainToolbarWindowSettings,
+                                                          ResourceUtility.FileType.GUI_MainToolBar,
                                                           ResourceUtility.MOTORCLS_ALL, string.Empty);
             return Path.Combine(versionRelativePath, fileName);
         }
@@ -5396,10 +5392,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
         {
             dataVersion = GetDataVersion(dataVersion);
             string versionRelativePath = ZalroRo.Application.Data.GlobalVariableSet.getMergedWindowSettingInformationRelativePath(dataVersion);
-            string fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.MainToolBar,
+            string fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Default,
                                                           driverSeriesKey,
                                                           driverFunctionKey,
-                                                          ResourceUtility.FileType.MainToolbarWindowSettings,
+                                                          ResourceUtility.FileType.GUI_MainToolBar,
                                                           ResourceUtility.MOTORCLS_ALL, string.Empty);
             return Path.Combine(versionRelativePath, fileName);
         }

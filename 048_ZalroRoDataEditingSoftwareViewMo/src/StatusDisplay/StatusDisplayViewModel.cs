@@ -18,6 +18,7 @@ using ZalroRo.Service.IOData;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.UnitSystem;
 using ZalroRo.SystemCommon;
+using Unit = ZalroRo.Service.UnitSystem.Unit;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.StatusDisplay
 {

@@ -1,10 +1,8 @@
 using ZalroRo.Application.Windows;
 using ZalroRo.Application.Windows.ViewModel;
-using ZalroRo.Common.Mvvm.AtTimeMonitoring;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
 using ZalroRo.Common.Mvvm.View;
 using ZalroRo.Common.Mvvm.View.Actions;
-using ZalroRo.Common.Mvvm.View.AtTimeMonitoring;
 using ZalroRo.DataEditingSoftware.ViewModels.Interactivity.InteractionRequest;
 using System.Windows;
 

@@ -6,7 +6,6 @@ using ZalroRo.Application.Xml;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Data;
 using ZalroRo.Common.Mvvm.ViewModel;
-using ZalroRo.Common.Windows.Threading;
 using ZalroRo.Service;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.UnitSystem;

@@ -82,7 +82,7 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            WindowPosition(this);
+            ZalroRo.Common.Utility.WindowUtility.WindowPosition(this);
         }
         private void SetChart()
         {
@@ -116,7 +116,7 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
             if (SetWindowPosition)
             {
                 SetWindowPosition = false;
-                this.WindowPosition(this);
+                ZalroRo.Common.Utility.WindowUtility.WindowPosition(this);
             }
 
             // The cast yields null for any other DataContext. The catch below then hits the same

@@ -12,14 +12,14 @@ using ZalroRo.Common.Graph;
 using ZalroRo.Common.Graph.Lib;
 using ZalroRo.Common.Mvvm.ViewModel;
 using ZalroRo.Common.Utility;
-using ZalroRo.Common.Windows.View;
+using ScaleItem = ZalroRo.DataEditingSoftware.Views.Oscilloscope.ScaleItem;
+using ScaleSelector = ZalroRo.DataEditingSoftware.Views.Oscilloscope.ScaleSelector;
 using ZalroRo.DataEditingSoftware.ViewModels;
 using ZalroRo.DataEditingSoftware.ViewModels.OscTest;
 using ZalroRo.DataEditingSoftware.Views.ValueConverters;
 using Converters = ZalroRo.DataEditingSoftware.Views.ValueConverters;
 using MeasurementTypes = ZalroRo.DataEditingSoftware.ViewModels.OscTest.MeasurementTypes;
 using ZalroRo.Application.Data;
-using ZalroRo.Service.Parameter.Command;
 using ZalroRo.Service.Status;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows;
@@ -29,7 +29,6 @@ using ZalroRo.Application.Controls.ViewModel;
 using System.Linq;
 using Xml = ZalroRo.Application.Xml;
 using System.Text;
-using ZalroRo.Service.Status.FixedStatus;
 
 
 
@@ -240,9 +239,9 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
         }
         public OscTestWindow()
         {
-            cm_.SetFunction(ResourceUtility.Function.OSCILLOSCOPE);
-            cm_.SetFileTypeGUI(ResourceUtility.FileType.OSCILLOWAVEDATA);
-            cm_.SetFileTypeVIS(ResourceUtility.FileType.OSC_VIS_DATA);
+            cm_.SetFunction(ResourceUtility.Function.AutoFunction);
+            cm_.SetFileTypeGUI(ResourceUtility.FileType.GUI_OscPosTest);
+            cm_.SetFileTypeVIS(ResourceUtility.FileType.VIS_OscPosTest);
             this.InitializeComponent();
             ObdeLorData obdeLorData = ObdeLorData.Instance;
 
@@ -394,7 +393,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                 if (obdeLorData != null)
                 {
                     obdeLorData.StatusTextBlock = Xml.LanguageXmlSettings.getValue("commonOutOfMemoryExceptionMessage");
-                    obdeLorData.NiEATstep = ObdeLorData.step.error;
+                    obdeLorData.NiEATstep = ObdeLorData.step.Interrupt;
 
                 }
                 this.Close();
@@ -428,7 +427,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
 
             // 測定途中に画面遷移して戻ってきた場合に測定中の表示になるように
             if (obdeLorData != null && 
-                obdeLorData.NiEATstep != ObdeLorData.step.Void)
+                obdeLorData.NiEATstep != ObdeLorData.step.Stopping)
             {
                 vm.SwitchMeasuringStatus();
             }
@@ -1061,7 +1060,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                 {
                     this.UpdateScale(i, mTarget.DisplayMaxValue);
                 }
-                else if (mType == MeasurementTypes.Bit)
+                else if (mType == MeasurementTypes.Signal)
                 {
                     this.ChangeScaleOnOff(i);
                     this.UpdateOffset(i);
@@ -1663,7 +1662,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                 {
                     outputValues[i + 1, j] = cursors[j].ChannelValueList[i].Value;     // i+1なのでA,Bの時刻が入っているところを除いた部分
                 }
-                oscDataSet.CursorData.CursorFormats[i + 1] = DeviceValue.ToFormat(target.Unit.Precision);
+                oscDataSet.CursorData.CursorFormats[i + 1] = ViewModels.DeviceValue.ToFormat(target.Unit.Precision);
             }
             oscDataSet.CursorData.CursorSetAllValues(outputValues);
 
@@ -2065,16 +2064,16 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
 
             // 軸レンジ設定
             var scaleCh1 = this.chScaleItems_[0].Scale;             // ch1　　
-            scaleCh1.DirectionType = Scale.DirectionTypes.Right;
+            scaleCh1.DirectionType = Scale.DirectionTypes.DirectionLEFT;
             this.InitializeChannelScaleRange(scaleCh1);
 
-            this.chScaleItems_[1].Scale.DirectionType = Scale.DirectionTypes.Right;                      // ch2
+            this.chScaleItems_[1].Scale.DirectionType = Scale.DirectionTypes.DirectionLEFT;                      // ch2
 
             var scaleCh3 = this.chScaleItems_[2].Scale;             // ch3
-            scaleCh3.DirectionType = Scale.DirectionTypes.Left;
+            scaleCh3.DirectionType = Scale.DirectionTypes.DirectionRIGHT;
             this.InitializeChannelScaleRange(scaleCh3);
 
-            this.chScaleItems_[3].Scale.DirectionType = Scale.DirectionTypes.Left;                      // ch4
+            this.chScaleItems_[3].Scale.DirectionType = Scale.DirectionTypes.DirectionRIGHT;                      // ch4
 
             // 表示順の設定
             this.graphPanel.LayoutScale();
@@ -2172,7 +2171,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             this.yRuleScale_.Label = null;
             this.yRuleScale_.Start = -1;
             this.yRuleScale_.Span = 2;
-            this.yRuleScale_.DirectionType = Scale.DirectionTypes.Right;
+            this.yRuleScale_.DirectionType = Scale.DirectionTypes.DirectionLEFT;
             this.yRuleScale_.Visible = true;
         }
 
@@ -2187,7 +2186,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             this.IOyRuleScale_.Label = null;
             this.IOyRuleScale_.Start = -15;
             this.IOyRuleScale_.Span = 17;
-            this.IOyRuleScale_.DirectionType = Scale.DirectionTypes.Right;
+            this.IOyRuleScale_.DirectionType = Scale.DirectionTypes.DirectionLEFT;
             this.IOyRuleScale_.Visible = true;
         }
 
@@ -2924,7 +2923,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                     // Measurement is cleared through the view model and the displayed samples are
                     // copied into the backup list, so Redraw keeps showing this waveform after the
                     // stop. Copy failures are ignored so the window still closes.
-                    vm.StopandDataclear(logclear: false, dataclear: true);
+                    vm.StopandDataclear(false, true);
                     try
                     {
                         for (int j = 0; j < this.MeasuringDataList[0].Count; j++)
@@ -3146,7 +3145,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                     }
                     vm.OscTestlog = DateTime.Now.ToString() + "\t共振が発生";
 
-                    vm.StopandDataclear(logclear: false, dataclear: true);
+                    vm.StopandDataclear(false, true);
                     try
                     {
                         for (int j = 0; j < this.MeasuringDataList[0].Count; j++)
@@ -3542,7 +3541,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                     vm.OscTestlog = DateTime.Now.ToString() + "\t3rd time. Stop";
                     vm.OscTestlog = DateTime.Now.ToString() + "\t共振が発生";
 
-                    vm.StopandDataclear(logclear: false, dataclear: true);
+                    vm.StopandDataclear(false, true);
                     vm.CheckWindowEnd();
 
                     return false;
@@ -3629,7 +3628,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             }
             
             details.OscTestlog = DateTime.Now.ToString() + "\tCycleOverLoad:" + load.ToString();
-            details.StopandDataclear(logclear: true, dataclear: true);
+            details.StopandDataclear(true, true);
             details.CheckWindowEnd();
             return false;
         }

@@ -538,9 +538,9 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope {
             }
             
             {
-                graphDataConverterCH1_ = GraphDataConverter.FrequencySpectrum.FrequencySpectrumDataConverter.CreateInstance(GraphDataConverter.FftWindowTypes.Hanning, samplingCount / 2, ratioCH[0, 1]);
-                graphDataConverterCH2_ = GraphDataConverter.FrequencySpectrum.FrequencySpectrumDataConverter.CreateInstance(GraphDataConverter.FftWindowTypes.Hanning, samplingCount / 2, ratioCH[1, 1]);
-                graphDataConverterCH3_ = GraphDataConverter.FrequencySpectrum.FrequencySpectrumDataConverter.CreateInstance(GraphDataConverter.FftWindowTypes.Hanning, samplingCount / 2, ratioCH[2, 1]);
+                graphDataConverterCH1_ = GraphDataConverter.FrequencySpectrum.FrequencySpectrumDataConverter.CreateInstance(GraphDataConverter.FftWindowTypes.FftWindowHanning, samplingCount / 2, ratioCH[0, 1]);
+                graphDataConverterCH2_ = GraphDataConverter.FrequencySpectrum.FrequencySpectrumDataConverter.CreateInstance(GraphDataConverter.FftWindowTypes.FftWindowHanning, samplingCount / 2, ratioCH[1, 1]);
+                graphDataConverterCH3_ = GraphDataConverter.FrequencySpectrum.FrequencySpectrumDataConverter.CreateInstance(GraphDataConverter.FftWindowTypes.FftWindowHanning, samplingCount / 2, ratioCH[2, 1]);
                 graphDataConverterCH1_.ToLinearGraphData(dataCH1, ref LinearData[0]);
                 graphDataConverterCH2_.ToLinearGraphData(dataCH2, ref LinearData[1]);
                 graphDataConverterCH3_.ToLinearGraphData(dataCH3, ref LinearData[2]);

@@ -16,8 +16,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using ZalroRo.Application.Data;
 using ZalroRo.Service.Status;
-using ZalroRo.Application.Processes;
-using ZalroRo.Service.Channel;
 using ZalroRo.Service.UnitSystem;
 
 namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope

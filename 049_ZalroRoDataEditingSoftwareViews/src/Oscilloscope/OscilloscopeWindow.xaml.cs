@@ -16,7 +16,6 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.DeviceControls;
 using ZalroRo.Application.Usb;
 using ZalroRo.Application.Windows.Device;
-using ZalroRo.Application.Windows.Data;
 using ZalroRo.Application.Windows.View;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Graph;
@@ -106,9 +105,9 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
         public OscilloscopeWindow()
         {
             // 処理名、ファイルタイプGIU、ファイルタイプVIS初期化
-            this.cm_.SetFunction(ZalroRo.Application.Windows.ResourceUtility.Function.Unit);
-            this.cm_.SetFileTypeGUI(ZalroRo.Application.Windows.ResourceUtility.FileType.OscilloscopeGui);
-            this.cm_.SetFileTypeVIS(ZalroRo.Application.Windows.ResourceUtility.FileType.OscilloscopeVis);
+            this.cm_.SetFunction(ZalroRo.Application.Windows.ResourceUtility.Function.AutoFunction);
+            this.cm_.SetFileTypeGUI(ZalroRo.Application.Windows.ResourceUtility.FileType.GUI_Oscilloscope);
+            this.cm_.SetFileTypeVIS(ZalroRo.Application.Windows.ResourceUtility.FileType.VIS_Oscilloscope);
             InitializeComponent();
         }
 
@@ -561,6 +560,28 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             this.ExecutePrint(oscDataSet);
         }
 
+        private void FFTButton_Click(object sender, RoutedEventArgs e)
+        {
+            // 測定データのFFT画面（1つだけ開く）
+            OscilloscopeViewModel vm = this.DataContext as OscilloscopeViewModel;
+            if (!vm.FFTOpened)
+            {
+                vm.FFTOpened = true;
+                new OscilloscopeFFTWindow() { DataContext = vm, Owner = this }.Show();
+            }
+        }
+
+        private void SPDButton_Click(object sender, RoutedEventArgs e)
+        {
+            // 測定データのSPD画面（1つだけ開く）
+            OscilloscopeViewModel vm = this.DataContext as OscilloscopeViewModel;
+            if (!vm.SPDOpened)
+            {
+                vm.SPDOpened = true;
+                new OscilloscopeSPDWindow() { DataContext = vm, Owner = this }.Show();
+            }
+        }
+
         private void LoadFactorButton_Click(object sender, RoutedEventArgs e)
         {
             OscilloscopeViewModel vm = this.DataContext as OscilloscopeViewModel;
@@ -972,7 +993,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             OscilloscopeViewModel vm = this.DataContext as OscilloscopeViewModel;
 
             // フレーム表示,非表示
-            graphPanel.FrameLineType = GraphFrame.LineTypes.RightTopLeft;
+            graphPanel.FrameLineType = GraphFrame.LineTypes.Segment;
             // フレームの線の色変更
             graphPanel.FrameColor = ConvertToColor(vm.GraphVM.GraphBorderColor);
 
@@ -995,16 +1016,16 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
 
             // スクロールグループのスケールを設定.
             Scale chScale = this.chScaleItems_[0].Scale;
-            chScale.DirectionType = Scale.DirectionTypes.InsideScaleText;
+            chScale.DirectionType = Scale.DirectionTypes.DirectionLEFT;
             this.InitializeChannelScaleRange(chScale);
 
-            this.chScaleItems_[1].Scale.DirectionType = Scale.DirectionTypes.InsideScaleText;
+            this.chScaleItems_[1].Scale.DirectionType = Scale.DirectionTypes.DirectionLEFT;
 
             Scale chScale3 = this.chScaleItems_[2].Scale;
-            chScale3.DirectionType = Scale.DirectionTypes.OutsideScaleText;
+            chScale3.DirectionType = Scale.DirectionTypes.DirectionRIGHT;
             this.InitializeChannelScaleRange(chScale3);
 
-            this.chScaleItems_[3].Scale.DirectionType = Scale.DirectionTypes.OutsideScaleText;
+            this.chScaleItems_[3].Scale.DirectionType = Scale.DirectionTypes.DirectionRIGHT;
 
             this.graphPanel.LayoutScale();
             // カーソルを追加.
@@ -1043,7 +1064,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             OscilloscopeViewModel vm = this.DataContext as OscilloscopeViewModel;
 
             // フレーム表示,非表示
-            graphIOPanel.FrameLineType = GraphFrame.LineTypes.RightTopLeft;
+            graphIOPanel.FrameLineType = GraphFrame.LineTypes.Segment;
             // フレームの線の色変更
             graphIOPanel.FrameColor = ConvertToColor(vm.GraphVM.GraphBorderColor);
 
@@ -1086,7 +1107,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             this.yRuleScale_.Label = null;
             this.yRuleScale_.Start = -1.0;
             this.yRuleScale_.Span = 2.0;
-            this.yRuleScale_.DirectionType = Scale.DirectionTypes.InsideScaleText;
+            this.yRuleScale_.DirectionType = Scale.DirectionTypes.DirectionLEFT;
             this.yRuleScale_.Visible = true;
         }
         private void InitializeIOYRuleScale()
@@ -1098,7 +1119,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             this.IOyRuleScale_.Label = null;
             this.IOyRuleScale_.Start = -15.0;
             this.IOyRuleScale_.Span = 17;
-            this.IOyRuleScale_.DirectionType = Scale.DirectionTypes.InsideScaleText;
+            this.IOyRuleScale_.DirectionType = Scale.DirectionTypes.DirectionLEFT;
             this.IOyRuleScale_.Visible = true;
         }
 
@@ -1206,7 +1227,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
                 , graphPanel[0]);
             graphPanel.AddCursor(cursorB);
         }
-        private void InitializeCursor(GraphPanel graphPanel, GraphIOPanel graphIOPanel)
+        private void InitializeCursor(GraphPanel graphPanel, GraphPanel graphIOPanel)
         {
             List<GraphSettingCursorViewItem> cursorList = (this.DataContext as OscilloscopeViewModel).GraphSetting.LineColorCursorList;
             // graphPanel receives only the BarX cursors, for A and then B, and graphIOPanel
@@ -1403,7 +1424,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
                 {
                     this.UpdateScale(ch, target.DisplayMaxValue);
                 }
-                else if (measurementType == MeasurementTypes.Bit)
+                else if (measurementType == MeasurementTypes.Signal)
                 {
                     this.ChangeScaleOnOff(ch);
                     this.UpdateOffset(ch);
@@ -1449,7 +1470,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
         {
             OscilloscopeViewModel vm = this.DataContext as OscilloscopeViewModel;
             ChannelSettingViewModel channel = vm.ChannelList[index];
-            DoubleComboItem offset = channel.Offset;
+            ChannelScaleViewItem offset = channel.Offset;
             int offsetValue = (int)offset.Scale.Value;
             ScaleItem item = this.chScaleItems_[index];
             Scale scale = item.Scale;

@@ -7,6 +7,7 @@ using ZalroRo.Common.Utility;
 using ZalroRo.Common.Windows;
 using ZalroRo.DataEditingSoftware.ViewModels.SelectDevice;
 using ZalroRo.SystemCommon;
+using ZalroRoException = ZalroRo.SystemCommon.ZalroRoException;
 using System;
 using System.Reflection;
 using System.Windows;
@@ -49,9 +50,9 @@ namespace ZalroRo.DataEditingSoftware.Views.SelectDevice
         public SelectDeviceMotorWindow()
         {
             // ResourceUtilityインスタンスのメソッド呼出し
-            cm_.SetFunction(ResourceUtility.Function.SelectDevice);
-            cm_.SetFileTypeGUI(ResourceUtility.FileType.SelectDeviceAxis);
-            cm_.SetFileTypeVIS(ResourceUtility.FileType.all);
+            cm_.SetFunction(ResourceUtility.Function.ALL);
+            cm_.SetFileTypeGUI(ResourceUtility.FileType.GUI_SelectDeviceMotor);
+            cm_.SetFileTypeVIS(ResourceUtility.FileType.VIS_SelectDeviceMotor);
             this.InitializeComponent();
         }
 

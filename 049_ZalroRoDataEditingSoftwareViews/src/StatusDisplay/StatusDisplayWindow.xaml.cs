@@ -20,9 +20,9 @@ namespace ZalroRo.DataEditingSoftware.Views.StatusDisplay
         #region Constructor
         public StatusDisplayWindow()
         {
-            this.cm_.SetFunction(ZalroRo.Application.Windows.ResourceUtility.Function.MTP);
-            this.cm_.SetFileTypeGUI(ZalroRo.Application.Windows.ResourceUtility.FileType.JTMTS);
-            this.cm_.SetFileTypeVIS(ZalroRo.Application.Windows.ResourceUtility.FileType.HTMTSD);
+            this.cm_.SetFunction(ZalroRo.Application.Windows.ResourceUtility.Function.AutoFunction);
+            this.cm_.SetFileTypeGUI(ZalroRo.Application.Windows.ResourceUtility.FileType.GUI_StateDisplay);
+            this.cm_.SetFileTypeVIS(ZalroRo.Application.Windows.ResourceUtility.FileType.VIS_StateDisplay);
 
             InitializeComponent();
         }

@@ -29,6 +29,11 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         /// モーター
         /// </summary>
         Motor = 4,
+        SYSTEM = 5,
+        USER_CUSTOM = 6,
+        // Name 041 Device/DeviceStatus uses for the operation status group
+        OperationStatus = Status,
+        DeviceStatus = Device, AlarmWarning = Alarm, ALARMMESG = Alarm, EncoderStatus = Encoder, MotorStatus = Motor,
     }
 
     /// <summary>
@@ -64,6 +69,8 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         /// <summary>
         /// 符号有り
         /// </summary>
+        // Names 041 Device/DeviceStatus uses: alarm/warning items, decimal (normal), hex (unsigned), code execution (signed, shown as decimal)
+        AlarmWarning = Error, Decimal = Normal, Hex = Unsigned, CodeExecution = Signed,
         Signed = 5,
     }
 
@@ -90,6 +97,8 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         /// <summary>
         /// 上位8bit
         /// </summary>
+        // Names 041 Device/DeviceStatus uses: last digit, low byte, high byte
+        RotationSpeed = OneDigit, SmallByteValueData = Lower8bit, LargeByteValueData = Upper8bit,
         Upper8bit = 3,
     }
 
@@ -122,6 +131,8 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         /// <summary>
         /// 16進
         /// </summary>
+        // Name 041 Device/DeviceStatus uses
+        Hex = Hexadecimal,
         Hexadecimal = 1,
     }
 }

@@ -18,6 +18,7 @@ using ZalroRo.Service.IOData;
 using ZalroRo.Common.Utility;
 using ZalroRo.Service;
 using ZalroRo.SystemCommon;
+using ZalroRoException = ZalroRo.SystemCommon.ZalroRoException;
 
 namespace ZalroRo.Service.Common.DeviceConnection
 {
@@ -662,7 +663,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
             return result;
         }
 
-        DeviceMotorSetting IDeviceConnectService.ReadDeviceMotorSettingCapa_Voltage(int deviceId)
+        public DeviceMotorSetting ReadDeviceMotorSettingCapa_Voltage(int deviceId)
         {
             try
             {
@@ -774,7 +775,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
         /// </summary>
         /// <param name="motorType">モータ文字列</param>
 
-        bool IDeviceConnectService.WriteMotorTypeName(string motorType)
+        public bool WriteMotorTypeName(string motorType)
         {
             // Usbデバイス開く
             try
@@ -863,7 +864,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
                 if (motors.Count == 0)
                 {
                     // モーターが見つからないのでエラー
-                    selection.Result = SelectDeviceResult.InvalidSjNo;
+                    selection.Result = SelectDeviceResult.DriverMotorNotFound;
                     return selection;
                 }
 
@@ -872,7 +873,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
                 if (driver == null)
                 {
                     // ドライバーが見つからないので再検索
-                    selection.Result = SelectDeviceResult.NoDriver;
+                    selection.Result = SelectDeviceResult.DriverNotFound;
                     SelectDeviceForDriverNotFound(motors, device, selection);
                     return selection;
                 }
@@ -915,7 +916,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
                 if (selectedMotor == null)
                 {
                     // モーターが見つからないため再検索
-                    selection.Result = SelectDeviceResult.NoMotor;
+                    selection.Result = SelectDeviceResult.MotorNotFound;
                     SelectDeviceForMotorNotFound(motors, driver, selectedDriverMainPower, selection);
                     return selection;
                 }
@@ -926,7 +927,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
                 if (encoder1List.Count == 0)
                 {
                     // エンコーダが設定されていないので、エンコーダ解像度以外をセレクト
-                    selection.Result = SelectDeviceResult.NoEncoder;
+                    selection.Result = SelectDeviceResult.Encoder1NotFound;
                     SelectDeviceForEncoderNotFound(driver, selectedMotor, selectedDriverMainPower, isSpecialMotor, selection);
                     return selection;
                 }
@@ -939,10 +940,10 @@ namespace ZalroRo.Service.Common.DeviceConnection
                 {
                     encoder2 = SearchEncoder2(encoder1List, isSpecialMotor);                 // 種別番号無しで絞り込み
                     // A fallback encoder is accepted as OK only when the device holds a model
-                    // name. Without one, the result stays InvalidEncoderNo.
+                    // name. Without one, the result stays Encoder2NotFound.
                     if (string.IsNullOrEmpty(motorType))			// モータ形式名の情報なしを判断
                     {
-                        selection.Result = SelectDeviceResult.InvalidEncoderNo;             // エラー(前回の機器から切替)
+                        selection.Result = SelectDeviceResult.Encoder2NotFound;             // エラー(前回の機器から切替)
                         isSelectedNg = true;
                     }
 
@@ -971,7 +972,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
                         if (encoder1 == null)
                         {
                             // 一致するエンコーダがないので、機器選択をやり直し
-                            selection.Result = SelectDeviceResult.NoEncoder;
+                            selection.Result = SelectDeviceResult.Encoder1NotFound;
                             isSelectedNg = true;
                         }
                     }
@@ -982,7 +983,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
                 {                                                                       // モータ形式名情報あり
                     // When a model name is present, encoder1 is used here. If it stayed null
                     // because isSelectedNg was already set, this throws, and the outer catch
-                    // reports UnknownError.
+                    // reports DriverMotorNotFound.
                     magneticPoleSensor = SearchMagneticPoleSensor(encoder1.MagneticPoleSensorKey);  // 種別取得
                 }
                 else
@@ -998,7 +999,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
                     (0 < selection.EncoderInputDirectionList.Count && selection.SelectedEncoderInputDirection == null))
                 {
                     // エンコーダの入力方向がないので、機器選択をやり直し
-                    selection.Result = SelectDeviceResult.NoEncoder;
+                    selection.Result = SelectDeviceResult.Encoder1NotFound;
                     isSelectedNg = true;
                 }
 
@@ -1006,19 +1007,19 @@ namespace ZalroRo.Service.Common.DeviceConnection
                     (0 < selection.PoleSensorList.Count && selection.SelectedPoleSensor == null))
                 {
                     // モータの着磁センサがないので、機器選択をやり直し
-                    selection.Result = SelectDeviceResult.NoPoleSensor;
+                    selection.Result = SelectDeviceResult.PoleSensorNotFound;
                     isSelectedNg = true;
                 }
                 if (!isSelectedNg)
                 {
-                    selection.Result = SelectDeviceResult.OK;                 // 正常終了
+                    selection.Result = SelectDeviceResult.Success;                 // 正常終了
                 }
                 return selection;
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-                selection.Result = SelectDeviceResult.UnknownError;
+                selection.Result = SelectDeviceResult.DriverMotorNotFound;
                 return selection;
             }
         }
@@ -1046,7 +1047,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
             ServoDriver driver = SearchDriver(driverSeriesKey, driverSubSeriesKey, driverFunctionKey, driverVersion, inputCaption, capacityCaption, mainPowerTypeKey);
             if (driver == null)
             {
-                selection.Result = SelectDeviceResult.NoDriver;    // ドライバが見つからないので再検索
+                selection.Result = SelectDeviceResult.DriverNotFound;    // ドライバが見つからないので再検索
                 SelectDeviceForDriverNotFound(driverSeriesKey, driverSubSeriesKey, driverFunctionKey, driverVersion, inputCaption, capacityCaption, selection);
                 return selection;
             }
@@ -1061,7 +1062,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
             ServoMotor motor = SearchMotor(driverKey, sjNo, motorNo, motorClassification);
             if (motor == null)
             {
-                selection.Result = SelectDeviceResult.NoMotor;    // モータが見つからないので再検索
+                selection.Result = SelectDeviceResult.MotorNotFound;    // モータが見つからないので再検索
                 SelectDeviceForMotorNotFound(selectedDriverMainPower, driverKey, sjNo, motorNo, selection);
                 return selection;
             }
@@ -1071,7 +1072,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
             List<Encoder1> encoder1List = SearchEncoder1(motor);
             if (encoder1List.Count == 0)
             {
-                selection.Result = SelectDeviceResult.NoEncoder;    // エンコーダが設定されていないので、エンコーダ解像度以外をセレクト
+                selection.Result = SelectDeviceResult.Encoder1NotFound;    // エンコーダが設定されていないので、エンコーダ解像度以外をセレクト
                 SelectDeviceForEncoderNotFound(driver, motor, selectedDriverMainPower, isSpecialMotor, selection);
                 return selection;
             }
@@ -1084,9 +1085,9 @@ namespace ZalroRo.Service.Common.DeviceConnection
             Encoder2 encoder2 = SearchEncoder2(encoder1List, encoderType, isSpecialMotor);
             if (encoder2 == null)
             {
-                selection.Result = SelectDeviceResult.InvalidEncoderNo; // エラー(前回の機器から切替)
+                selection.Result = SelectDeviceResult.Encoder2NotFound; // エラー(前回の機器から切替)
                 isSelectedNg = true;
-                // In this overload, a fallback encoder always leaves the result InvalidEncoderNo
+                // In this overload, a fallback encoder always leaves the result Encoder2NotFound
                 // and skips resolution matching.
                 encoder2 = SearchEncoder2(encoder1List, isSpecialMotor);      // 種別番号無しで絞り込み
                 if (encoder2 == null)
@@ -1105,7 +1106,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
                 encoder1 = SearchEncoder1(encoder1List, encoder2.EncoderKey, resolution, isSpecialMotor);
                 if (encoder1 == null)
                 {
-                    selection.Result = SelectDeviceResult.NoEncoder;    // 一致するエンコーダがないので、機器選択をやり直し
+                    selection.Result = SelectDeviceResult.Encoder1NotFound;    // 一致するエンコーダがないので、機器選択をやり直し
                     isSelectedNg = true;
                 }
             }
@@ -1132,19 +1133,19 @@ namespace ZalroRo.Service.Common.DeviceConnection
             if (0 < selection.EncoderInputDirectionList.Count &&
                 selection.SelectedEncoderInputDirection == null)
             {
-                selection.Result = SelectDeviceResult.NoEncoder;    // エンコーダの指定がないので、機器選択をやり直し
+                selection.Result = SelectDeviceResult.Encoder1NotFound;    // エンコーダの指定がないので、機器選択をやり直し
                 isSelectedNg = true;
             }
 
             if (0 < selection.PoleSensorList.Count &&
                 selection.SelectedPoleSensor == null)
             {
-                selection.Result = SelectDeviceResult.NoPoleSensor;    // モータの指定がないので、機器選択をやり直し
+                selection.Result = SelectDeviceResult.PoleSensorNotFound;    // モータの指定がないので、機器選択をやり直し
                 isSelectedNg = true;
             }
             if (!isSelectedNg)
             {
-                selection.Result = SelectDeviceResult.OK;                 // 正常終了
+                selection.Result = SelectDeviceResult.Success;                 // 正常終了
             }
             return selection;
         }
@@ -1352,7 +1353,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
             this.Restart(connection, restartTask, checkCondition);
         }
 
-        void IDeviceConnectService.SwitchToNormalDriveMode(ConnectingDevice connection, bool maintenance)
+        public void SwitchToNormalDriveMode(ConnectingDevice connection, bool maintenance)
         {
             var checkCondition = SwitchSimModeCondition.CheckCondition;
             var period = checkCondition.Interval;
@@ -1360,7 +1361,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
             this.Restart(connection, restartTask, checkCondition);
         }
 
-        void IDeviceConnectService.SwitchToDriveSimMode(ConnectingDevice connection, bool maintenance)
+        public void SwitchToDriveSimMode(ConnectingDevice connection, bool maintenance)
         {
             var checkCondition = SwitchSimModeCondition.CheckCondition;
             var period = checkCondition.Interval;
@@ -1377,9 +1378,9 @@ namespace ZalroRo.Service.Common.DeviceConnection
             }
 
             var status = checker.Status;
-            // Wait means still checking. Any final status clears the checker and the restart flag,
+            // Restarting means still checking. Any final status clears the checker and the restart flag,
             // so the next call returns Normal.
-            if (status != RestartStatus.Wait)
+            if (status != RestartStatus.Restarting)
             {
                 connection.RestartChecker = null;
                 connection.IsExecutedRestart = false;
@@ -1433,8 +1434,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
             }
             catch (Exception e)
             {
-                // The message key ends with a comma, so the lookup uses that exact string.
-                throw new ServiceException(e, "commonOpenFileErrorWithFilePath,", filePath);
+                throw new ServiceException(e, "commonOpenFileErrorWithFilePath", filePath);
             }
         }
 
@@ -2398,17 +2398,17 @@ namespace ZalroRo.Service.Common.DeviceConnection
             selection.EncoderTypeList = motorModel.EnumEncoderType(isSpecialMotor, encoder2, out selectedEncoderType);
 
 
-            // After an InvalidEncoderNo result, the type list is still filled but no type or
-            // resolution is pre-selected. A NoEncoder result only suppresses the resolution
+            // After an Encoder2NotFound result, the type list is still filled but no type or
+            // resolution is pre-selected. An Encoder1NotFound result only suppresses the resolution
             // selection.
-            if (selection.Result != SelectDeviceResult.InvalidEncoderNo)
+            if (selection.Result != SelectDeviceResult.Encoder2NotFound)
             {
                 selection.SelectedEncoderType = selectedEncoderType;
 
                 EncoderResolution selectedEncoderResolution = null;               // 未選択状態で生成
                 selection.EncoderResolutionList = motorModel.EnumEncoderResolution(encoder1, selectedEncoderType, out selectedEncoderResolution);
 
-                if (selection.Result != SelectDeviceResult.NoEncoder)
+                if (selection.Result != SelectDeviceResult.Encoder1NotFound)
                 {
                     selection.SelectedEncoderResolution = selectedEncoderResolution;
                 }
@@ -2494,8 +2494,8 @@ namespace ZalroRo.Service.Common.DeviceConnection
             }
 
             // Both version slots are cleared, so exactly one of them is set when this returns.
-            global.SetValue(GlobalVariableSet.GlobalKeys.fileUpdateInfoNew, null);
-            global.SetValue(GlobalVariableSet.GlobalKeys.fileUpdateInfoOld, null);
+            global.SetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion, null);
+            global.SetValue(GlobalVariableSet.GlobalKeys.SpecialDataVersion, null);
             string version = dataVersion;
 
             if (string.IsNullOrEmpty(version) || !ManageXml.IsDataVersion(version))
@@ -2507,18 +2507,18 @@ namespace ZalroRo.Service.Common.DeviceConnection
             // Anything else falls back to the latest version in the new slot.
             if (Char.IsLetter(version[0]) && Char.IsUpper(version[0]))
             {
-                global.SetValue(GlobalVariableSet.GlobalKeys.fileUpdateInfoNew, version);
+                global.SetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion, version);
                 return;
             }
             else if (Char.IsLetter(version[0]) && Char.IsLower(version[0]))
             {
-                global.SetValue(GlobalVariableSet.GlobalKeys.fileUpdateInfoOld, version);
+                global.SetValue(GlobalVariableSet.GlobalKeys.SpecialDataVersion, version);
                 return;
             }
 
             // 型式が取得できない場合
             version = ManageXml.getLatestVersion();
-            global.SetValue(GlobalVariableSet.GlobalKeys.fileUpdateInfoNew, version);
+            global.SetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion, version);
         }
 
         /// <summary>
@@ -2913,7 +2913,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
             }
             catch (TaskPausingException e)
             {
-                throw new RestartException(RestartErrorStatus.OtherDeviceControlTask, e, e.MessageKey, (object[])e.MessageArgs);
+                throw new RestartException(RestartErrorStatus.PauseAllTaskError, e, e.MessageKey, (object[])e.MessageArgs);
             }
 
             taskScheduler.RegisterRestartDeviceTask(restartTask);

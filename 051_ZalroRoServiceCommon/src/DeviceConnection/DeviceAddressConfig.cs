@@ -4,6 +4,8 @@ using ZalroRo.Common.Utility;
 
 namespace ZalroRo.Service.Common.DeviceConnection
 {
+    using Parameter = ZalroRo.Service.Vph.DeviceConnection.Parameter;
+
     /// <summary>
     /// デバイスアドレス情報ＸＭＬを扱うクラスです。
     /// </summary>

@@ -22,7 +22,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
 		/// <summary>
 		/// エンコーダー識別名
 		/// </summary>
-		string IEncoderResolution.EncoderKey
+		public string EncoderKey
 		{
 			get { return encoders_[0].EncoderKey; }
 		}

@@ -17,6 +17,7 @@ using ZalroRo.DeviceControls;
 using ZalroRo.DeviceControls.Vph;
 using ZalroRo.Cryptography;
 using System.Xml.Serialization;
+using ZalroRoException = ZalroRo.SystemCommon.ZalroRoException;
 
 namespace ZalroRo.Service.Vph.DeviceConnection
 {
@@ -693,7 +694,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             List<ServoMotor> motors = SearchMotor(device.SjNo, device.DeviceMotorId, out isDeviceAccessable);
             if (motors.Count == 0)
             {
-                selection.Result = SelectDeviceResult.ModelNotFound;
+                selection.Result = SelectDeviceResult.DriverMotorNotFound;
                 return selection;
             }
 
@@ -727,7 +728,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             List<Encoder1> encoderList1 = SearchEncoder1(motor);
             if (encoderList1.Count == 0)
             {
-                selection.Result = SelectDeviceResult.EncoderNotFound;
+                selection.Result = SelectDeviceResult.Encoder1NotFound;
                 SelectDeviceForEncoderNotFound(driver, motor, driverMainPower, isSpecialMotor, selection);
                 return selection;
             }
@@ -738,7 +739,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             Encoder2 encoder2 = SearchEncoder2(encoderList1, device.EncoderNo, isSpecialMotor);
             if (encoder2 == null)
             {
-                selection.Result = SelectDeviceResult.EncoderModelNotFound;
+                selection.Result = SelectDeviceResult.Encoder2NotFound;
                 isCancelByEncoding = true;
 
                 // If the type number is unknown, the first compatible Encoder2 is used so the
@@ -757,7 +758,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
                 encoder1 = SearchEncoder1(encoderList1, encoder2.EncoderKey, device.EncoderResolution, isSpecialMotor);
                 if (encoder1 == null)
                 {
-                    selection.Result = SelectDeviceResult.EncoderNotFound;
+                    selection.Result = SelectDeviceResult.Encoder1NotFound;
                     isCancelByEncoding = true;
                 }
             }
@@ -766,13 +767,13 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             ServoMotorToDeviceSelection(driver, motor, isSpecialMotor, encoder1, encoder2, device.EncoderInputDirection, sensor, driverMainPower, selection);
             if (0 < selection.EncoderInputDirectionList.Count && selection.SelectedEncoderInputDirection == null)
             {
-                selection.Result = SelectDeviceResult.EncoderNotFound;
+                selection.Result = SelectDeviceResult.Encoder1NotFound;
                 isCancelByEncoding = true;
             }
 
             if (0 < selection.PoleSensorList.Count && selection.SelectedPoleSensor == null)
             {
-                selection.Result = SelectDeviceResult.MagneticPoleSensorNotFound;
+                selection.Result = SelectDeviceResult.PoleSensorNotFound;
                 isCancelByEncoding = true;
             }
 
@@ -836,7 +837,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             List<Encoder1> encoderList1 = SearchEncoder1(motor);
             if (encoderList1.Count == 0)
             {
-                selection.Result = SelectDeviceResult.EncoderNotFound;
+                selection.Result = SelectDeviceResult.Encoder1NotFound;
                 SelectDeviceForEncoderNotFound(driver, motor, driverMainPower, isSpecialMotor, selection);
                 return selection;
             }
@@ -850,7 +851,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             Encoder2 encoder2 = SearchEncoder2(encoderList1, encoderProduct, isSpecialMotor);
             if (encoder2 == null)
             {
-                selection.Result = SelectDeviceResult.EncoderModelNotFound;
+                selection.Result = SelectDeviceResult.Encoder2NotFound;
                 isCancelByEncoding = true;
 
                 encoder2 = SearchEncoder2(encoderList1, isSpecialMotor);
@@ -870,7 +871,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
                 encoder1 = SearchEncoder1(encoderList1, encoder2.EncoderKey, resolution, isSpecialMotor);
                 if (encoder1 == null)
                 {
-                    selection.Result = SelectDeviceResult.EncoderNotFound;
+                    selection.Result = SelectDeviceResult.Encoder1NotFound;
                     isCancelByEncoding = true;
                 }
             }
@@ -895,13 +896,13 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             ServoMotorToDeviceSelection(driver, motor, isSpecialMotor, encoder1, encoder2, encoderInputDirection, sensor, driverMainPower, selection);
             if (0 < selection.EncoderInputDirectionList.Count && selection.SelectedEncoderInputDirection == null)
             {
-                selection.Result = SelectDeviceResult.EncoderNotFound;
+                selection.Result = SelectDeviceResult.Encoder1NotFound;
                 isCancelByEncoding = true;
             }
 
             if (0 < selection.PoleSensorList.Count && selection.SelectedPoleSensor == null)
             {
-                selection.Result = SelectDeviceResult.MagneticPoleSensorNotFound;
+                selection.Result = SelectDeviceResult.PoleSensorNotFound;
                 isCancelByEncoding = true;
             }
 
@@ -1150,11 +1151,11 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             RestartCheckTask checker = connection.RestartChecker;
             if (checker == null)
             {
-                return RestartStatus.None;
+                return RestartStatus.Normal;
             }
 
             RestartStatus status = checker.Status;
-            if (status != RestartStatus.Doing)
+            if (status != RestartStatus.Restarting)
             {
                 // Once the check has finished, the checker is cleared so the next restart can
                 // register a new one.
@@ -1212,7 +1213,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             }
             catch (Exception e)
             {
-                throw new ServiceException(e, "commonOpenFileErrorWithFilePath,", filePath);
+                throw new ServiceException(e, "commonOpenFileErrorWithFilePath", filePath);
             }
         }
 
@@ -1268,7 +1269,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             Parameter param = addressConfig_.GetParameter(parameterName);
             if (param == null)
             {
-                throw new ServiceException("commonUsbWriteError,");
+                throw new ServiceException("commonUsbWriteError");
             }
             // Out-of-range values are skipped without writing and without an error.
             if (!param.IsInRange(deviceValue))
@@ -2085,15 +2086,15 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             EncoderType selectedEncoderType;
             selection.EncoderTypeList = motorModel.EnumEncoderType(isSpecialMotor, encoder2, out selectedEncoderType);
             // This depends on selection.Result as the caller set it before this call.
-            // EncoderModelNotFound leaves the type unselected, and EncoderNotFound leaves the
+            // Encoder2NotFound leaves the type unselected, and Encoder1NotFound leaves the
             // resolution unselected, while both lists are still filled.
-            if (selection.Result != SelectDeviceResult.EncoderModelNotFound)
+            if (selection.Result != SelectDeviceResult.Encoder2NotFound)
             {
                 selection.SelectedEncoderType = selectedEncoderType;
 
                 EncoderResolution selectedEncoderResolution = null;
                 selection.EncoderResolutionList = motorModel.EnumEncoderResolution(encoder1, selectedEncoderType, out selectedEncoderResolution);
-                if (selection.Result != SelectDeviceResult.EncoderNotFound)
+                if (selection.Result != SelectDeviceResult.Encoder1NotFound)
                 {
                     selection.SelectedEncoderResolution = selectedEncoderResolution;
                 }
@@ -2111,7 +2112,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
                 selection.PoleSensorList = this.EnumPoleSensor(driver.DriverSeriesKey, driver.DriverFunctionKey, motor.MotorClassificationKey, motor.MotorKey, encoderKey,
                                                                sensor, out selectedPoleSensor);
                 // With no sensor given, SelectedPoleSensor stays unset. The caller then sees a
-                // non-empty list with no selection and reports MagneticPoleSensorNotFound.
+                // non-empty list with no selection and reports PoleSensorNotFound.
                 if (sensor == null)
                 {
                     return;
@@ -2200,8 +2201,8 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             }
 
             // Both keys are cleared first so that only one of them holds a version afterwards.
-            global.SetValue(GlobalVariableSet.GlobalKeys.DataVersionLargeCaseLetter, null);
-            global.SetValue(GlobalVariableSet.GlobalKeys.DataVersionSmallCaseLetter, null);
+            global.SetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion, null);
+            global.SetValue(GlobalVariableSet.GlobalKeys.SpecialDataVersion, null);
 
             // An empty or unrecognised version falls back to the latest one. A leading upper-case
             // letter goes to the large-case key and a leading lower-case letter to the small-case
@@ -2214,18 +2215,18 @@ namespace ZalroRo.Service.Vph.DeviceConnection
 
             if (Char.IsLetter(read[0]) && Char.IsUpper(read[0]))
             {
-                global.SetValue(GlobalVariableSet.GlobalKeys.DataVersionLargeCaseLetter, read);
+                global.SetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion, read);
                 return;
             }
 
             if (Char.IsLetter(read[0]) && Char.IsLower(read[0]))
             {
-                global.SetValue(GlobalVariableSet.GlobalKeys.DataVersionSmallCaseLetter, read);
+                global.SetValue(GlobalVariableSet.GlobalKeys.SpecialDataVersion, read);
                 return;
             }
 
             read = ManageXml.getLatestVersion();
-            global.SetValue(GlobalVariableSet.GlobalKeys.DataVersionLargeCaseLetter, read);
+            global.SetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion, read);
         }
 
 
@@ -2451,7 +2452,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             selectedDirection = null;
             DeviceParameter<int> param = resourceManager_.GetDeviceParameter<int>("P066", driverSeries, motorClassification, driverFunction, 0);
             // An explicit direction wins over the P066 default. If it is not among the candidates,
-            // selectedDirection stays null and the caller reports EncoderNotFound.
+            // selectedDirection stays null and the caller reports Encoder1NotFound.
             int selected = selectDirection.HasValue ? selectDirection.Value : param.Value;
             List<IEncoderInputDirection> retLive = new List<IEncoderInputDirection>(param.CandidateValue.Count);
             for (int i = 0; i < param.CandidateValue.Count; ++i)
@@ -2631,7 +2632,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             }
             catch (TaskPausingException e)
             {
-                throw new RestartException(RestartErrorStatus.DevicePause, e, e.MessageKey, (object[])e.MessageArgs);
+                throw new RestartException(RestartErrorStatus.PauseAllTaskError, e, e.MessageKey, (object[])e.MessageArgs);
             }
             scheduler.RegisterRestartDeviceTask(restartTask);
             restartTask.Start();

@@ -12,6 +12,10 @@ namespace ZalroRo.Application.Data.Files.MotorDeviceFile
         {
             Unavailable = 0,
             Available = 1,
+            HighOrderCommunication = Available,
+            // Names 041 MainToolBarViewModel uses: Modbus (network communication, shows the function mode area), Analog (none)
+            Modbus = Available, Analog = Unavailable,
+            Ethernet = Available,
         }
 
         public enum FunctionTypes

@@ -1,6 +1,5 @@
 using ZalroRo.Application.Data.Bulk;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
-using ZalroRo.Common.Windows.Icommunicator;
 using ZalroRo.Service;
 
 namespace ZalroRo.Application.Windows.Interactivity.InteractionRequest

@@ -1,5 +1,4 @@
 using ZalroRo.Application.Windows.ViewModel.Cloud;
-using ZalroRo.Common.Controls.Controls.Umbrella;
 using System;
 using System.Windows;
 using System.Windows.Interop;

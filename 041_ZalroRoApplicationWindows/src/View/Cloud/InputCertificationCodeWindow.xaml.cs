@@ -1,7 +1,5 @@
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using ZalroRo.Application.Models;
 using ZalroRo.Application.Windows.ViewModel.Cloud;
-using ZalroRo.Common.Controls.Controls.Umbrella;
 using ZalroRo.Common.Windows;
 using System;
 using System.Threading.Tasks;

@@ -1,8 +1,6 @@
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using ZalroRo.Application.Models;
 using ZalroRo.Application.Windows.ViewModel.Cloud;
 using ZalroRo.Application.Xml;
-using ZalroRo.Common.Controls.Controls.Umbrella;
 using ZalroRo.Common.Windows;
 using System;
 using System.Threading.Tasks;

@@ -134,7 +134,7 @@ namespace ZalroRo.Application.Windows.View.MarkupExtensions
             string xpath = string.Format("strings/string[@name='{0}']/@value", key);
             // If no resource named "Strings" exists, provider is null and the dereference inside
             // the try is caught, so every lookup returns null.
-            XmlDataProvider provider = (XmlDataProvider)((System.Windows.Application)App.Current).Resources["Strings"];
+            XmlDataProvider provider = (XmlDataProvider)System.Windows.Application.Current.Resources["Strings"];
             try
             {
                 XmlNode resultNode = provider.Document.SelectSingleNode(xpath);

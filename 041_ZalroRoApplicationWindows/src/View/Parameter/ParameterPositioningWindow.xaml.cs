@@ -11,7 +11,7 @@ namespace ZalroRo.Application.Windows.View.Parameter
     /// <summary>
     /// ParameterPositioningWindow.xaml の相互作用ロジック
     /// </summary>
-    public partial class ParameterPositioningWindow
+    public partial class ParameterPositioningWindow : ZalroRo.Common.Mvvm.View.WindowBase
     {
         private const int GWL_STYLE = -16;
         private const int WS_MAX_MINBOX = 0x30000;

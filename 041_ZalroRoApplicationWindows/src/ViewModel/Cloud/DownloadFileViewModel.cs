@@ -1,8 +1,8 @@
 using Microsoft.Practices.Prism.Commands;
 using ZalroRo.Common.Command;
+using ZalroRo.Common.Command.Const;
 using ZalroRo.Common.Command.Utility;
 using ZalroRo.Common.Mvvm.View.Actions.Dialog;
-using ZalroRo.Common.Performance;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Windows;
 using System;
@@ -253,9 +253,9 @@ namespace ZalroRo.Application.Windows.ViewModel.Cloud
 
                 // CmdType, CmdStep and DataType are static on CommandExec, so they must be set
                 // just before each command that reads them.
-                CommandExec.CmdType = (int)EnumConst.CloudCmd.CloudAuto_DownloadFiles;
+                CommandExec.CmdType = (int)CmdTypeKind.SET_CONTENTS_INFO;
                 CommandExec.CmdStep = 1;
-                CommandExec.DataType = EnumConst.DataType.AbsData.ToString();
+                CommandExec.DataType = "AbsData";
 
                 string vrType = MotorTypeValue.Trim();
 
@@ -273,9 +273,9 @@ namespace ZalroRo.Application.Windows.ViewModel.Cloud
 
                 // The log upload runs after the download's results are read, because it reuses the
                 // same static command state.
-                CommandExec.CmdType = (int)EnumConst.CloudCmd.CloudAuto_SetLog;
+                CommandExec.CmdType = (int)CmdTypeKind.SET_LOG_PV_ACQUISITION;
                 CommandExec.CmdStep = 1;
-                CommandExec.DataType = EnumConst.DataType.LogData.ToString();
+                CommandExec.DataType = ConstCmdInfo.content_log_data;
 
                 await cmdExec.SetLogCmdProc();
 
@@ -302,7 +302,7 @@ namespace ZalroRo.Application.Windows.ViewModel.Cloud
             // finally block.
             View.Cloud.DownloadFileWindow.CloseProgress();
 
-            if (result == EnumConst.Result.succeed.ToString())
+            if (result == ConstCmdInfo.res_succeed)
             {
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {

@@ -1,4 +1,3 @@
-using ZalroRo.Application.Windows.Model.Frequency;
 using ZalroRo.Common.Graph;
 using ZalroRo.Common.Mvvm;
 using ZalroRo.DataEditingSoftware.IOData.Frequency;

@@ -87,6 +87,47 @@ namespace ZalroRo.Application.Windows.ViewModel.Frequency
             }
         }
 
+        /// <summary>
+        /// 比較画面用（読み取り専用）
+        /// </summary>
+        public NotchFilterPanelViewItem(bool isReadOnly) : this()
+        {
+            IsReadOnly = isReadOnly;
+        }
+
+        /// <summary>
+        /// 比較画面用の初期化（デバイスは読まない）
+        /// </summary>
+        public void InitializeCompare(NotchFilterPanelViewItemInitInfo initInfo)
+        {
+            Initialize(initInfo);
+        }
+
+        /// <summary>
+        /// 比較ファイルのノッチフィルタを表示する。ファイルに選択ゲインが無い場合は比較元と同じゲインを表示する。
+        /// </summary>
+        public void ReflectForCompareData(FrequencySpectrumData data, NotchFilterPanelViewItem baseItem)
+        {
+            SelectGainOf(baseItem);
+            ReflectFromInputData(data);
+            Reflect();
+        }
+
+        public void ReflectForCompareData(FrequencyResponseData data, NotchFilterPanelViewItem baseItem)
+        {
+            SelectGainOf(baseItem);
+            ReflectFromInputData(data);
+            Reflect();
+        }
+
+        private void SelectGainOf(NotchFilterPanelViewItem baseItem)
+        {
+            if (baseItem != null && baseItem.SelectedGain != null)
+            {
+                selectedGain_ = FindGain(baseItem.SelectedGain.No) ?? selectedGain_;
+            }
+        }
+
         public void Initialize(NotchFilterPanelViewItemInitInfo initInfo)
         {
             NotchFilters notchFilters = initInfo.Config;

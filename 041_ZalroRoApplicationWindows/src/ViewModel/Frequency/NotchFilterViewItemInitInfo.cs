@@ -2,6 +2,7 @@ using ZalroRo.Application.Data;
 using ZalroRo.DataEditingSoftware.WindowSettings.Frequency;
 using ZalroRo.Service;
 using ZalroRo.Service.Frequency;
+using NotchFilterParameter = ZalroRo.Service.Frequency.NotchFilterParameter;
 
 namespace ZalroRo.Application.Windows.ViewModel.Frequency
 {

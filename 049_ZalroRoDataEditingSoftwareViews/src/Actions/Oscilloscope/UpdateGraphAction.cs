@@ -55,7 +55,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Actions.Oscilloscope
             GraphDataQueue graphDataQueue = notification.GraphDataQueue;
             GraphIODataQueue graphIODataQueue = notification.GraphIODataQueue;
 
-            IDictionary<int, string[]> dic = Window.LegendDic;
+            var dic = Window.LegendDic;
             // Channel position i is mapped through ConvertToGraphIndex, so ChannelList order must
             // match the panel layout.
             for (int i = 0; i < ChannelList.Count; i++)

@@ -60,7 +60,7 @@ namespace ZalroRo.Application.Windows
                 //同じデバイスをリクエストしない。
                 if (address.DeviceNo != before)
                 {
-                    MemoryRange memoryRange = new MemoryRange(address, DeviceValueTypes.Int32);
+                    MemoryRange memoryRange = new MemoryRange(address, DeviceValueTypes.Long);
                     memoryRanges.Add(memoryRange);
                     before = address.DeviceNo;
                     parameterNum++;
@@ -69,7 +69,7 @@ namespace ZalroRo.Application.Windows
             }
 
             MemoryRange memoryRange_deviceType =
-                new MemoryRange(new DeviceAddress(Usb.DeviceMark(Usb.DeviceTypes.MANUAL) + (7518).ToString()), DeviceValueTypes.Int16);
+                new MemoryRange(new DeviceAddress(Usb.Usb.DeviceMark(Usb.Usb.DeviceTypes.DeviceR) + (7518).ToString()), DeviceValueTypes.Word);
             memoryRanges.Add(memoryRange_deviceType);
             // Counted in receivedInfoNum but not in parameterNum.
             receivedInfoNum++;
@@ -79,7 +79,7 @@ namespace ZalroRo.Application.Windows
             int? rushInterval = Settings.GetValue("rushInterval") as int?;
             var createdTask = memoryService.CreateTask(quietInterval.Value, rushInterval.Value, receivedInfoNum
                 , provideUnitService.CreateUnitMemory(), memoryRanges);
-            Common.Utility.Logger.Debug(1000, "parameterNum:{0}", parameterNum);
+            Logger.Debug(1000, "parameterNum:{0}", parameterNum);
             return createdTask;
         }
     }

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Xunit;
+using ZalroRo.Application.Data;
+using ZalroRo.Application.Data.Files.ExtensionDefinition;
+using ZalroRo.Application.Merge;
+using ZalroRo.Application.Windows;
+using ZalroRo.Application.Xml;
+using ZalroRo.Resource.Language;
+using ZalroRo.Service;
+using ZalroRo.Service.Vph;
+using File = System.IO.File;
+
+namespace ZalroRo.Tests.AppStart
+{
+    /// <summary>
+    /// The main program's start (060 App.Application_Startup) without its WPF parts, on the data files
+    /// the program ships (060_ZalroRoApplicationSolviNex/data, the layout beside the exe). It runs in a
+    /// fresh AppDomain, as the start runs in a fresh process: the language resource, the settings
+    /// store and the service factory are set once per domain.
+    /// </summary>
+    [Collection("CurrentDirectory")]
+    public class AppStartTests
+    {
+        private static readonly string DataDir = Path.Combine(
+            AppDomain.CurrentDomain.BaseDirectory.Substring(0, AppDomain.CurrentDomain.BaseDirectory.IndexOf(Path.Combine("tests", "ZalroRo.Tests"))),
+            "060_ZalroRoApplicationSolviNex", "data");
+
+        [Fact]
+        public void StartStepsLoadTheShippedLanguageVersionExtensionsAndDeviceFiles()
+        {
+            string cwd = Directory.GetCurrentDirectory();
+            AppDomain domain = AppDomain.CreateDomain("AppStart", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+            try
+            {
+                // The program runs with its own folder as working directory; the relative data paths resolve there.
+                Directory.SetCurrentDirectory(DataDir);
+                var start = (StartSteps)domain.CreateInstanceAndUnwrap(typeof(StartSteps).Assembly.FullName, typeof(StartSteps).FullName);
+                Dictionary<string, string> result = start.Run(DataDir);
+
+                Assert.Equal("English|False", result["language"]);
+                Assert.Equal("VPH", result["series"]);
+                Assert.Equal("True|True", result["styles+words"]);
+                Assert.Equal("A001_001", result["version"]);
+                Assert.Equal("HA", result["driverFunctions"]);
+                Assert.Equal("True|True|True", result["std+visibility"]);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+                AppDomain.Unload(domain);
+            }
+        }
+
+        /// <summary>
+        /// The App's resource manager paths (App.cs), handed to the service factory as the App does.
+        /// </summary>
+        private class AppResources : IResourceManager
+        {
+            private static string Common(ResourceUtility.FileType type, ResourceUtility.FileName name = ResourceUtility.FileName.Setting) => Path.Combine(GlobalVariableSet.getCommonDataRelativePath(),
+                ResourceUtility.GetFileName(name, ResourceUtility.MODEL_TYPE_ALL, ResourceUtility.FUNCTION_ALL, type, ResourceUtility.MOTORCLS_ALL, "", true));
+            public string DeviceXmlPath => Common(ResourceUtility.FileType.STD_DeviceInformation);
+            public string MotorXmlPath => Common(ResourceUtility.FileType.STD_MotorInformation);
+            public string Encoder1XmlPath => Common(ResourceUtility.FileType.STD_Encoder1Information);
+            public string Encoder2XmlPath => Common(ResourceUtility.FileType.STD_Encoder2Information);
+            public string MagneticPoleSensorXmlPath => Common(ResourceUtility.FileType.STD_PoleSensorInformation);
+            public string SelectDeviceVisibilityPath => Common(ResourceUtility.FileType.VIS_SelectDeviceMotor, ResourceUtility.FileName.Visibility);
+            public string DeviceAddressXmlPath => Path.Combine(GlobalVariableSet.getCommonDataRelativePath(),
+                ExtensionManager.GetFileName(ExtensionManager.FileTypes.Std, "VPH", "STD_DeviceInformationLoadDeviceInformation", "ALL", "ALL", string.Empty));
+            public string ImageDir => GlobalVariableSet.getImageRelativePath();
+            public DeviceParameter<T> GetDeviceParameter<T>(string paramNo, string series, string classfication, string function, T defaultValue = default(T)) => null;
+            public IList<DeviceParameter<T>> GetDeviceParameters<T>(string paramNo, string series, string classfication, string function, T defaultValue = default(T)) => null;
+            public string TranslateString(string src) => LanguageXmlSettings.getTranslatedValue(src);
+        }
+
+        public class StartSteps : MarshalByRefObject
+        {
+            public Dictionary<string, string> Run(string dataDir)
+            {
+                var result = new Dictionary<string, string>();
+                ZalroRo.Tests.Common.TestSettings.EnsureInitialized();
+                string commonData = Path.Combine(dataDir, GlobalVariableSet.getCommonDataRelativePath());
+
+                LanguageResource.Initialize(commonData, out bool usesDefault);
+                Language language = LanguageResource.Instance.CurrentLanguage;
+                result["language"] = language.Name + "|" + usesDefault;
+                // The App reads Styles.xaml from the language's folder and the words file by its name, both under the common data folder.
+                result["styles+words"] = File.Exists(Path.Combine(commonData, language.ResourceName, "Styles.xaml")) + "|" +
+                    File.Exists(Path.Combine(commonData, Path.GetFileName(language.WordsFilePath)));
+
+                new ManageXml();
+                GlobalVariableSet globals = GlobalVariableSet.Instance;
+                globals.SetValue(GlobalVariableSet.GlobalKeys.DeviceSeries, LanguageXmlSettings.getValue("settings.xxmci_series_VPH"));
+                globals.SetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng, "VPH");
+                globals.SetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion, ManageXml.getLatestVersion());
+                result["series"] = globals.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSeries);
+                result["version"] = GlobalVariableSet.getDataVersion();
+
+                ExtensionManager.Initialize();
+                VphServiceFactory.Initialize(new VphServiceInitInfo { ImageDir = GlobalVariableSet.getImageRelativePath(), ResourceManager = new AppResources() });
+                result["driverFunctions"] = string.Join(",", ServiceFactory.Instance.DeviceConnectService.EnumSoftTypeDriverFunction().Select(f => f.DriverFunction));
+
+                // The STD file the App's resource manager reads for a HA driver with a DISC motor, and the
+                // visibility files the splash and the device/motor selection check before they show.
+                string std = Path.Combine(GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.getDataVersion()),
+                    ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, "VPH", "HA", ResourceUtility.FileType.STD_Parameter, "DISC", "", false));
+                var doc = new XmlDocument();
+                doc.Load(std);
+                string splash = Path.Combine(GlobalVariableSet.getMergedVisibilitiesRelativePath(GlobalVariableSet.getDataVersion()),
+                    ResourceUtility.GetFileName(ResourceUtility.FileName.Visibility, "VPH", "ALL", ResourceUtility.FileType.VIS_Splash, "ALL", "", true));
+                result["std+visibility"] = (doc.SelectSingleNode("parameters/parameter[@parameter_no='P066']") != null) + "|" +
+                    File.Exists(splash) + "|" + File.Exists(new AppResources().SelectDeviceVisibilityPath);
+                return result;
+            }
+        }
+    }
+}
