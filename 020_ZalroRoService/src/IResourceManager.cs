@@ -12,6 +12,7 @@ namespace ZalroRo.Service
         string MagneticPoleSensorXmlPath { get; }
         string DeviceAddressXmlPath { get; }
         string SelectDeviceVisibilityPath { get; }
+        string SelectDeviceWindowSettingPath { get; }
         string ImageDir { get; }
         /// <summary>
         /// Returns defaultValue as configured for the lookup; the parameter is identified by number

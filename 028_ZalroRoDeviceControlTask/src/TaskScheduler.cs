@@ -277,7 +277,8 @@ namespace ZalroRo.DeviceControlTask
             var msec = 0.0d;
             foreach (TaskBase task in executeTasks)
             {
-                msec = (task.ScheduledTime - presentTime).TotalMilliseconds;
+                // A task never scheduled (MinValue) would overflow the int cast below.
+                msec = Math.Max(0, (task.ScheduledTime - presentTime).TotalMilliseconds);
                 execInterval = Math.Min(execInterval, (int)Math.Round(msec));
             }
             return execInterval;

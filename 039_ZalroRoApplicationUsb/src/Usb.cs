@@ -425,6 +425,8 @@ namespace ZalroRo.Application.Usb
             MW = DeviceD, Rw = DeviceSRW, Rx = DeviceSR, Ry = DeviceSRW,
             // Names core041 files use: FB01/DEVICE_INT (R3012, R7518) and MainControl/DEVICE_EXT/WOR (D978, D0x1D5E, D901/902/2624) as the ROM/MW names above; Dummy/Word/CD/ZR/ERROR are placeholders overwritten by SplitDeviceCode
             FB01 = DeviceR, DEVICE_INT = DeviceR, DEVICE_EXT = DeviceD, MainControl = DeviceD, WOR = DeviceD, Dummy = INVALID_DEVICE_NAME, Word = INVALID_DEVICE_NAME, CD = INVALID_DEVICE_NAME, ZR = INVALID_DEVICE_NAME, ERROR = INVALID_DEVICE_NAME,
+            // Names 051 uses as starting values that SplitDeviceCode overwrites.
+            Constant = INVALID_DEVICE_NAME, Writable = INVALID_DEVICE_NAME,
             INVALID_DEVICE_NAME = -1
         }
 

@@ -242,6 +242,22 @@ namespace ZalroRo.Usb {
 			}
 		}
 
+		public byte[] ReadByteData(Application.Usb.Usb.DeviceTypes deviceType, int deviceNo, int dataCount) {
+			try {
+				return usb_.ReadByteData(deviceType, deviceNo, dataCount);
+			} catch (Exception ex) {
+				throw new UsbException(ex, GetUsbErrorMessageKey(usb_.IsOpenReason));
+			}
+		}
+
+		public void WriteByteData(Application.Usb.Usb.DeviceTypes deviceType, int deviceNo, int dataCount, byte[] values) {
+			try {
+				usb_.WriteByteData(deviceType, deviceNo, dataCount, values);
+			} catch (Exception ex) {
+				throw new UsbException(ex, GetUsbErrorMessageKey(usb_.IsOpenReason));
+			}
+		}
+
 		/// <summary>
 		/// 接続デバイスのロングデバイスメモリへｎロング単位(4バイト)で書き込む
 		/// </summary>

@@ -378,6 +378,20 @@ namespace ZalroRo.Application.SolviNex
             }
         }
 
+        /// <summary>
+        /// Gets the select device window setting path.
+        /// </summary>
+        string IResourceManager.SelectDeviceWindowSettingPath
+        {
+            get
+            {
+                string fileName = ResourceUtility.GetFileName(
+                    ResourceUtility.FileName.Setting, ResourceUtility.MODEL_TYPE_ALL, ResourceUtility.FUNCTION_ALL,
+                    ResourceUtility.FileType.GUI_SelectDeviceMotor, ResourceUtility.MOTORCLS_ALL, string.Empty, true);
+                return Path.Combine(GlobalVariableSet.COMMON_DATA_PATH, fileName);
+            }
+        }
+
         string IResourceManager.DeviceAddressXmlPath
         {
             get

@@ -283,16 +283,18 @@ namespace System.Windows.Interactivity
 
         private void HookEvent(object source)
         {
-            if (this.source_ != null)
+            if (this.source_ != null && this.handler_ != null)
             {
                 this.source_.GetType().GetEvent(this.EventName).RemoveEventHandler(this.source_, this.handler_);
             }
             this.source_ = source;
-            if (source == null)
+            this.handler_ = null;
+            // A source without the event (e.g. the element, before a SourceObject binding resolves) is skipped.
+            var eventInfo = source?.GetType().GetEvent(this.EventName);
+            if (eventInfo == null)
             {
                 return;
             }
-            var eventInfo = source.GetType().GetEvent(this.EventName);
             this.handler_ = Delegate.CreateDelegate(eventInfo.EventHandlerType, this,
                 typeof(EventTrigger).GetMethod(nameof(this.OnEvent), Reflection.BindingFlags.NonPublic | Reflection.BindingFlags.Instance));
             eventInfo.AddEventHandler(source, this.handler_);

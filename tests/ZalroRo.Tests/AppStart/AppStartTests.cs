@@ -41,6 +41,7 @@ namespace ZalroRo.Tests.AppStart
                 var start = (StartSteps)domain.CreateInstanceAndUnwrap(typeof(StartSteps).Assembly.FullName, typeof(StartSteps).FullName);
                 Dictionary<string, string> result = start.Run(DataDir);
 
+                Assert.False(result.ContainsKey("error"), result.ContainsKey("error") ? result["error"] : null);
                 Assert.Equal("English|False", result["language"]);
                 Assert.Equal("VPH", result["series"]);
                 Assert.Equal("True|True", result["styles+words"]);
@@ -68,6 +69,7 @@ namespace ZalroRo.Tests.AppStart
             public string Encoder2XmlPath => Common(ResourceUtility.FileType.STD_Encoder2Information);
             public string MagneticPoleSensorXmlPath => Common(ResourceUtility.FileType.STD_PoleSensorInformation);
             public string SelectDeviceVisibilityPath => Common(ResourceUtility.FileType.VIS_SelectDeviceMotor, ResourceUtility.FileName.Visibility);
+            public string SelectDeviceWindowSettingPath => Common(ResourceUtility.FileType.GUI_SelectDeviceMotor);
             public string DeviceAddressXmlPath => Path.Combine(GlobalVariableSet.getCommonDataRelativePath(),
                 ExtensionManager.GetFileName(ExtensionManager.FileTypes.Std, "VPH", "STD_DeviceInformationLoadDeviceInformation", "ALL", "ALL", string.Empty));
             public string ImageDir => GlobalVariableSet.getImageRelativePath();
@@ -81,6 +83,20 @@ namespace ZalroRo.Tests.AppStart
             public Dictionary<string, string> Run(string dataDir)
             {
                 var result = new Dictionary<string, string>();
+                try
+                {
+                    Steps(dataDir, result);
+                }
+                catch (Exception ex)
+                {
+                    // Exceptions of the libraries do not cross the domain boundary; their text does.
+                    result["error"] = ex.ToString();
+                }
+                return result;
+            }
+
+            private static void Steps(string dataDir, Dictionary<string, string> result)
+            {
                 ZalroRo.Tests.Common.TestSettings.EnsureInitialized();
                 string commonData = Path.Combine(dataDir, GlobalVariableSet.getCommonDataRelativePath());
 
@@ -113,7 +129,6 @@ namespace ZalroRo.Tests.AppStart
                     ResourceUtility.GetFileName(ResourceUtility.FileName.Visibility, "VPH", "ALL", ResourceUtility.FileType.VIS_Splash, "ALL", "", true));
                 result["std+visibility"] = (doc.SelectSingleNode("parameters/parameter[@parameter_no='P066']") != null) + "|" +
                     File.Exists(splash) + "|" + File.Exists(new AppResources().SelectDeviceVisibilityPath);
-                return result;
             }
         }
     }

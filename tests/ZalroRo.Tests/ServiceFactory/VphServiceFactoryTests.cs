@@ -145,6 +145,8 @@ namespace ZalroRo.Tests.ServiceFactory
 
             service_.SwitchToMaintenanceMode(connection);
             Assert.Equal(5, usb_.ReadLongData("D960"));
+            service_.SwitchToCommunicationMode(connection);
+            Assert.Equal(4, usb_.ReadLongData("D960"));
 
             VphServiceFactory.Instance.GetService<IProvideUnitService>(connection);
             VphServiceFactory.Instance.UnInitialize(connection);

@@ -13,6 +13,7 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using Xunit;
 using ZalroRo.Common.Command.Command;
+using CommandExecConnect = CommonUpdateTool.Command.CommandExecConnect;
 
 namespace ZalroRo.Tests.UpdateTool
 {
