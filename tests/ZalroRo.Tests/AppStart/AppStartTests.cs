@@ -117,7 +117,7 @@ namespace ZalroRo.Tests.AppStart
 
                 ExtensionManager.Initialize();
                 VphServiceFactory.Initialize(new VphServiceInitInfo { ImageDir = GlobalVariableSet.getImageRelativePath(), ResourceManager = new AppResources() });
-                result["driverFunctions"] = string.Join(",", ServiceFactory.Instance.DeviceConnectService.EnumSoftTypeDriverFunction().Select(f => f.DriverFunction));
+                result["driverFunctions"] = string.Join(",", ZalroRo.Service.ServiceFactory.Instance.DeviceConnectService.EnumSoftTypeDriverFunction().Select(f => f.DriverFunction));
 
                 // The STD file the App's resource manager reads for a HA driver with a DISC motor, and the
                 // visibility files the splash and the device/motor selection check before they show.
