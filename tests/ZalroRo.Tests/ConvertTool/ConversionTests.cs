@@ -8,7 +8,7 @@ using Xunit;
 
 namespace ZalroRo.Tests.ConvertTool
 {
-    [Collection("ConvertTool")]
+    [Collection("CurrentDirectory")]
     public class ConversionTests
     {
         internal const string VphFile = @"<?xml version=""1.0"" encoding=""utf-8""?>

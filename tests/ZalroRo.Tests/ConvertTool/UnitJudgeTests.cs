@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ZalroRo.Tests.ConvertTool
 {
-    [Collection("ConvertTool")]
+    [Collection("CurrentDirectory")]
     public class UnitJudgeTests
     {
         [Fact]
