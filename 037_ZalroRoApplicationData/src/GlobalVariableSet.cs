@@ -140,7 +140,7 @@ namespace ZalroRo.Application.Data
             // Other names the 041 parameter/program/indirect/compare screens and FileControl use for the keys above.
             unitSeriesEng = DeviceSeriesEng, SwitchModel = DeviceSeriesEng, ModelType = DeviceSeriesEng, ModelTypeTest = DeviceSeriesEng, UnitSetting = DeviceSeriesEng, CurrentDeviceSeries = DeviceSeriesEng, TypeOfSeries = DeviceSeriesEng, TypeOfMotorClass = DeviceSeriesEng, DRIVER_SERIES_KEY = DeviceSeriesEng, SERIES_ENG_FOR_EXTERNAL_CALL = DeviceSeriesEng, DevHrdwreVersion = DeviceSeriesEng, InnerFileKey = DeviceSeriesEng, TargetYear = DeviceSeriesEng,
             SwitchType = SwicthType, unitFunctionEng = SwicthType, DevLinkType = SwicthType, DevFunction = SwicthType, FUNCTION_ENG_FOR_EXTERNAL_CALL = SwicthType, DRIVER_FUNCTION_KEY = SwicthType, DriverFunctionKey = SwicthType, TypeOfMotor = SwicthType, FirmWare = SwicthType, SELECT_DEVICE_INFO = SwicthType,
-            unitSeries = DeviceSeries, DeviceType = DeviceSeries, ProductFileName = DeviceSeries, SeriesName = DeviceSeries, UnitSeriesN = DeviceSeries,
+            unitSeries = DeviceSeries, DeviceType = DeviceSeries, ProductFileName = DeviceSeries, SeriesName = MotorClassification, UnitSeriesN = DeviceSeries,
             unitSubSeries = DeviceSubSeries, UnitSubSeriesN = DeviceSubSeries,
             unitSubSeriesEng = DeviceSubSeriesEng, DevGroup = DeviceSubSeriesEng,
             unitFunction = DeviceFunction, UnitUnitN = DeviceFunction,

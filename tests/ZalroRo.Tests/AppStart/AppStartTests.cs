@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml;
 using Xunit;
 using ZalroRo.Application.Data;
+using ZalroRo.Application.Data.Files;
 using ZalroRo.Application.Data.Files.ExtensionDefinition;
 using ZalroRo.Application.Merge;
 using ZalroRo.Application.Windows;
@@ -30,7 +31,7 @@ namespace ZalroRo.Tests.AppStart
             "060_ZalroRoApplicationSolviNex", "data");
 
         [Fact]
-        public void StartStepsLoadTheShippedLanguageVersionExtensionsAndDeviceFiles()
+        public void StartStepsLoadTheShippedFilesAndEveryDataFileTypeTheExtensionsNameIsShipped()
         {
             string cwd = Directory.GetCurrentDirectory();
             AppDomain domain = AppDomain.CreateDomain("AppStart", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
@@ -48,6 +49,7 @@ namespace ZalroRo.Tests.AppStart
                 Assert.Equal("A001_001", result["version"]);
                 Assert.Equal("HA", result["driverFunctions"]);
                 Assert.Equal("True|True|True", result["std+visibility"]);
+                Assert.Equal("", result["missing"]);
             }
             finally
             {
@@ -129,6 +131,23 @@ namespace ZalroRo.Tests.AppStart
                     ResourceUtility.GetFileName(ResourceUtility.FileName.Visibility, "VPH", "ALL", ResourceUtility.FileType.VIS_Splash, "ALL", "", true));
                 result["std+visibility"] = (doc.SelectSingleNode("parameters/parameter[@parameter_no='P066']") != null) + "|" +
                     File.Exists(splash) + "|" + File.Exists(new AppResources().SelectDeviceVisibilityPath);
+
+                // Every data file type the shipped extension definitions name (all but the DAT_ types, which
+                // name the user's own files) resolves through ExtensionManager, for its series, function and each
+                // motor classification it lists, to a shipped file in one of the folders the screens read.
+                var definitions = FileBase.Load<ExtensionDefinitionConfig>(Path.Combine(commonData, "settings.xxext"));
+                string version = GlobalVariableSet.getDataVersion();
+                string[] folders = { GlobalVariableSet.getCommonDataRelativePath(), GlobalVariableSet.getMergedSTDRelativePath(version),
+                    GlobalVariableSet.getMergedWindowSettingInformationRelativePath(version), GlobalVariableSet.getMergedVisibilitiesRelativePath(version) };
+                var kinds = new[] { ExtensionManager.FileTypes.Setting, ExtensionManager.FileTypes.Default, ExtensionManager.FileTypes.Std, ExtensionManager.FileTypes.Visibility };
+                result["missing"] = string.Join(", ",
+                    from series in definitions.DriverSerieses
+                    from entry in series.Files
+                    where !entry.Key.StartsWith("DAT_")
+                    from classification in entry.MotorClassification.Split('|')
+                    where !kinds.Any(kind => folders.Any(folder => File.Exists(Path.Combine(dataDir, folder,
+                        ExtensionManager.GetFileName(kind, series.Name, entry.Key, entry.DriverClassification, classification)))))
+                    select series.Name + "/" + entry.Key + "/" + entry.DriverClassification + "/" + classification);
             }
         }
     }
