@@ -200,6 +200,10 @@ namespace ZalroRo.Application.Windows {
             this.cm.SetFileTypeVIS(this.getFileTypeVIS());
             // The software name is read from the language settings each time a window is created.
             this.SoftwareName = LanguageXmlSettings.getValue("softwereName");
+            // A file dropped on the window goes through WindowBase_Drop to the window's own
+            // CheckInputFile and OnDropFile.
+            this.AllowDrop = true;
+            this.Drop += this.WindowBase_Drop;
         }
         #endregion
         #region イベント

@@ -2355,12 +2355,6 @@ namespace ZalroRo.DataEditingSoftware.Views
                {
 
                });
-
-            // 使い方画面（非表示に設定されていなければ表示）
-            if (!(Settings.ContainsName("HowToUseHide") && (bool)Settings.GetValue("HowToUseHide")))
-            {
-                new HowtoUse.HowtoUse().Show();
-            }
         }
 
         #endregion WizardWindowCommand
