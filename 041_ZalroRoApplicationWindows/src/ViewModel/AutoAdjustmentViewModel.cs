@@ -1059,8 +1059,13 @@ namespace ZalroRo.Application.Windows.ViewModel
                 autoAdjustTimer_.Tick -= new EventHandler(AutoAdjustmentTimerHandler);
             }
 
-            usbCheckTimer_.Stop();
-            usbCheckTimer_.Tick -= usbCheckTimer_Tick;
+            // The USB check timer exists only once Initialize has run; a window closed during
+            // OnInitialize has none.
+            if (usbCheckTimer_ != null)
+            {
+                usbCheckTimer_.Stop();
+                usbCheckTimer_.Tick -= usbCheckTimer_Tick;
+            }
             
             if(autoFreqResMeasureWin != null)
             {
