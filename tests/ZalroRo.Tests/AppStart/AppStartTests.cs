@@ -50,6 +50,7 @@ namespace ZalroRo.Tests.AppStart
                 Assert.Equal("HA", result["driverFunctions"]);
                 Assert.Equal("True|True|True", result["std+visibility"]);
                 Assert.Equal("", result["missing"]);
+                Assert.Equal("", result["screenFilesMissing"]);
             }
             finally
             {
@@ -148,6 +149,24 @@ namespace ZalroRo.Tests.AppStart
                     where !kinds.Any(kind => folders.Any(folder => File.Exists(Path.Combine(dataDir, folder,
                         ExtensionManager.GetFileName(kind, series.Name, entry.Key, entry.DriverClassification, classification)))))
                     select series.Name + "/" + entry.Key + "/" + entry.DriverClassification + "/" + classification);
+
+                // The names the screens build at open with the selected driver function (HA) and motor classification
+                // (DISC) resolve to a shipped file: the visibility files of the screens that ask with the driver function
+                // and the status window settings 041 DeviceStatus reads under the driver sub series.
+                var lookups = new[] {
+                    (ResourceUtility.FileName.Visibility, "VPH", ResourceUtility.FileType.VIS_StateDisplay, "ALL"),
+                    (ResourceUtility.FileName.Visibility, "VPH", ResourceUtility.FileType.VIS_Oscilloscope, "ALL"),
+                    (ResourceUtility.FileName.Visibility, "VPH", ResourceUtility.FileType.VIS_OscPosTest, "ALL"),
+                    (ResourceUtility.FileName.Visibility, "VPH", ResourceUtility.FileType.VIS_MainToolBar, "ALL"),
+                    (ResourceUtility.FileName.Setting, "VPH-H", ResourceUtility.FileType.GUI_StateDisplay, "DISC"),
+                };
+                result["screenFilesMissing"] = string.Join(", ",
+                    from lookup in lookups
+                    let name = ResourceUtility.GetFileName(lookup.Item1, lookup.Item2, "HA", lookup.Item3, lookup.Item4)
+                    let extension = Path.GetExtension(name)
+                    where extension.Length < 2 || !new[] { "settings", "default", "visibility" }.Any(baseName =>
+                        folders.Any(folder => File.Exists(Path.Combine(dataDir, folder, baseName + extension))))
+                    select lookup.Item3 + "=" + name);
             }
         }
     }
