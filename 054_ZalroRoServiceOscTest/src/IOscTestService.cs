@@ -17,7 +17,9 @@ namespace ZalroRo.Service.OscTest
         /// <summary>
         /// 計測タスク作成
         /// </summary>
-        IOscilloscope CreateTask(int quietInterval, int rushInterval);
+        /// <param name="servoAmplifierNo">サーボアンプ番号</param>
+        /// <param name="uNo">ユニット番号</param>
+        IOscTestscope CreateTask(int servoAmplifierNo, int uNo);
 
         /// <summary>
         /// ロガー作成

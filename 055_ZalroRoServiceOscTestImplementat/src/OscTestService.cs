@@ -106,14 +106,17 @@ namespace ZalroRo.Service.OscTest.Implementation
             get { return condition_; }
         }
 
-        /// <summary>オシロスコープ計測タスクを作成する</summary>
-        /// <param name="quietInterval">受信頻度</param>
-        /// <param name="rushInterval">送信頻度</param>
-        /// <returns>オシロスコープタスク</returns>
-        public IOscilloscope CreateTask(int quietInterval, int rushInterval)
+        /// <summary>オシロテスト計測タスクを作成する</summary>
+        /// <param name="servoAmplifierNo">サーボアンプ番号</param>
+        /// <param name="uNo">ユニット番号</param>
+        /// <returns>オシロテスト計測タスク</returns>
+        public IOscTestscope CreateTask(int servoAmplifierNo, int uNo)
         {
-            // The task is registered with the scheduler before it is returned.
-            var osc = new OscilloscopeTask(quietInterval, rushInterval, Condition);
+            // The service measures the one amplifier of its connection, so both numbers select
+            // nothing further. The task returns its own wait after each pass; with the default
+            // intervals it polls again at once after a batch. It is registered with the scheduler
+            // before it is returned.
+            var osc = new OscilloscopeTask(ZalroRo.DeviceControlTask.TaskBase.TASK_INTERVAL_DEFAULT, ZalroRo.DeviceControlTask.TaskBase.TASK_INTERVAL_DEFAULT, Condition);
             this.scheduler_.RegisterTask(osc);
             return osc;
         }

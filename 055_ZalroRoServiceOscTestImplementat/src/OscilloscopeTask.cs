@@ -15,7 +15,7 @@ namespace ZalroRo.Service.OscTest.Implementation
     /// オシロスコープの通信制御動作を行います。
     /// 呼び出し側はタスクの実行(Run)、中断(Cancel)以外の通信制御は本クラスのメソッドを使用してください。
     /// </summary>
-    public class OscilloscopeTask : ZalroRo.DeviceControlTask.TaskBase, IOscilloscope
+    public class OscilloscopeTask : ZalroRo.DeviceControlTask.TaskBase, IOscilloscope, IOscTestscope
     {
         private const int LOG_EVENT_ID = 102010102;
         private OscilloscopeCommands command_;
@@ -113,6 +113,16 @@ namespace ZalroRo.Service.OscTest.Implementation
         /// 停止直後データ
         /// </summary>
         public OscilloStoppedData StoppedData { get; private set; }
+
+        // 状態・ワーニング・通知の確認用メモリ情報（ペアデータ・リストデータ）
+        // The stop-time data holds the unit, device, alarm, encoder and motor values only, so
+        // these ranges are held for the callers and not read at stop.
+        public ZalroRo.DeviceValue.MemoryRange StatusSupportMemory { get; set; }
+        public ZalroRo.DeviceValue.MemoryRange WarningSupportMemory { get; set; }
+        public ZalroRo.DeviceValue.MemoryRange NotificationSupportMemory { get; set; }
+        public List<ZalroRo.DeviceValue.MemoryRange> StatusInfoMemoryList { get; set; }
+        public List<ZalroRo.DeviceValue.MemoryRange> WarningStatusMemoryList { get; set; }
+        public List<ZalroRo.DeviceValue.MemoryRange> NotificationStatusMemoryList { get; set; }
 
         #endregion 停止時デバイス情報
 
@@ -414,6 +424,126 @@ namespace ZalroRo.Service.OscTest.Implementation
 
             return statusFlag;
         }
+
+        #region 計測データの集計・保存
+
+        /// <summary>
+        /// 時間範囲内の各チャンネルの最大値を返す
+        /// </summary>
+        public MeasurementData GetMaxMeasurementData(int fromTimeIndex, int toTimeIndex)
+        {
+            return Aggregate(fromTimeIndex, toTimeIndex, (a, b) => System.Math.Max(a, b));
+        }
+
+        /// <summary>
+        /// 時間範囲内の各チャンネルの最小値を返す
+        /// </summary>
+        public MeasurementData GetMinMeasurementData(int fromTimeIndex, int toTimeIndex)
+        {
+            return Aggregate(fromTimeIndex, toTimeIndex, (a, b) => System.Math.Min(a, b));
+        }
+
+        /// <summary>
+        /// 時間範囲内の各チャンネルの最大値と最小値の差を返す
+        /// </summary>
+        public MeasurementData GetDiffMeasurementData(int fromTimeIndex, int toTimeIndex)
+        {
+            var max = GetMaxMeasurementData(fromTimeIndex, toTimeIndex);
+            var min = GetMinMeasurementData(fromTimeIndex, toTimeIndex);
+            if (max == null)
+            {
+                return null;
+            }
+            for (int ch = 0; ch < max.ChannelDataList.Length; ch++)
+            {
+                max.ChannelDataList[ch] = (short)(max.ChannelDataList[ch] - min.ChannelDataList[ch]);
+            }
+            return max;
+        }
+
+        /// <summary>
+        /// Combines the samples from fromTimeIndex to toTimeIndex, both included, channel by
+        /// channel. Null before measuring starts or when the range holds no sample.
+        /// </summary>
+        private MeasurementData Aggregate(int fromTimeIndex, int toTimeIndex, System.Func<short, short, short> pick)
+        {
+            var list = MeasuredDataList;
+            if (list == null)
+            {
+                return null;
+            }
+            MeasurementData result = null;
+            for (int i = System.Math.Max(fromTimeIndex, 0); i <= toTimeIndex && i < list.Count; i++)
+            {
+                if (result == null)
+                {
+                    result = new MeasurementData();
+                    result.CopyChannelDataListFrom(list[i]);
+                    continue;
+                }
+                for (int ch = 0; ch < result.ChannelDataList.Length; ch++)
+                {
+                    result.ChannelDataList[ch] = pick(result.ChannelDataList[ch], list[i].ChannelDataList[ch]);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// 計測データをオシロファイルに保存する
+        /// </summary>
+        public void WriteOscilloDataFile(string filePath)
+        {
+            new MeasurementDataWriter().WriteOscFile(CreateOutputOscilloData(filePath));
+        }
+
+        /// <summary>
+        /// 計測データをcsvファイルに保存する（値はデバイス値のまま）
+        /// </summary>
+        public void WriteCsvFile(string filePath)
+        {
+            var converters = new List<DeviceValueToCsvValue>();
+            for (int ch = 0; ch < 4; ch++)
+            {
+                converters.Add(value => value.ToString());
+            }
+            new MeasurementDataWriter().WriteCsvFile(CreateOutputOscilloData(filePath), converters);
+        }
+
+        /// <summary>
+        /// The file describes what the task knows: the data resolution and the channels of its
+        /// measurement condition, with the samples measured so far.
+        /// </summary>
+        private OutputOscilloData CreateOutputOscilloData(string filePath)
+        {
+            var channels = new List<ZalroRo.Service.IOData.OscTest.Channel>();
+            for (int i = 0; i < condition_.ChannelList.Count; i++)
+            {
+                var channel = condition_.ChannelList[i];
+                channels.Add(new ZalroRo.Service.IOData.OscTest.Channel
+                {
+                    No = i + 1,
+                    IsValid = channel.IsValid,
+                    HasDeviceType = true,
+                    DeviceAddress = channel.DeviceAddress,
+                    MaxDeviceValue = channel.MaxValue,
+                });
+            }
+            return new OutputOscilloData
+            {
+                FilePath = filePath,
+                OscData = new ZalroRo.Service.IOData.OscTest.OscTestData
+                {
+                    Condition = new ZalroRo.Service.IOData.OscTest.MeasurementCondition { DataResolution = condition_.DataResolution },
+                    Channels = channels,
+                    MeasurementResult = new ZalroRo.Service.IOData.OscTest.MeasurementResult { DataResolution = condition_.DataResolution },
+                },
+                MeasurementDataList = MeasuredDataList,
+                MeasurementIODataList = MeasuredIODataList,
+            };
+        }
+
+        #endregion
     }
 
     /// <summary>

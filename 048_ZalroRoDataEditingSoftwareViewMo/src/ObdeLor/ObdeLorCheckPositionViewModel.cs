@@ -205,7 +205,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         // measurement data used for auto save.
         private MeasurementConditionViewItem condition_ = new MeasurementConditionViewItem();
         // Measurementing data
-        private IOscilloscope measuringTask_;                                         // 測定タスクオブジェクト
+        private IOscTestscope measuringTask_;                                         // 測定タスクオブジェクト
         private List<MeasurementData> measuredDataList_;                              // 測定データリスト
         private List<MeasurementIOData> measuredIODataList_;                          // 測定IOデータリスト
         private int outputDataSize_;                                                  // 保存データのサイズ
@@ -3345,7 +3345,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <summary>
         /// 測定タスクを作成する
         /// </summary>
-        private IOscilloscope InitializeMeasuringTask()
+        private IOscTestscope InitializeMeasuringTask()
         {
             var task = Service.ServiceFactory.Instance.GetService<IOscTestService>(Connection).CreateTask(0, 0);
             task.ConnectionError += new ConnectionErrorEventHandler(OnConnectionError);

@@ -236,7 +236,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
         private IOscilloscope InitializeMeasuringTask()
         {
-            IOscilloscope task = ServiceFactory.Instance.GetService<IOscTestService>(Connection).CreateTask(oscData_.Condition.QuietInterval, oscData_.Condition.RushInterval);
+            IOscilloscope task = (IOscilloscope)ServiceFactory.Instance.GetService<IOscTestService>(Connection).CreateTask(servoAmplifierNo: 0, uNo: 0);
             ((ITask)task).ConnectionError += OnConnectionError;
             task.DataRecieved += OnDataRecieved;
             task.DataRecieved2 += OnDataRecieved2;

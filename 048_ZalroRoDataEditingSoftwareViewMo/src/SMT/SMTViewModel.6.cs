@@ -269,11 +269,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             ConfirmMeasurementCondition(item);
         }
 
-        private IOscilloscope InitializeMeasuringTask()
+        private IOscTestscope InitializeMeasuringTask()
         {
             // IOscTestscope生成
             IOscTestService service = ServiceFactory.Instance.GetService<IOscTestService>(Connection);
-            IOscilloscope measuringTask = service.CreateTask((int)ZalroRo.Common.Config.Settings.GetValue("quietInterval"), (int)ZalroRo.Common.Config.Settings.GetValue("rushInterval"));
+            IOscTestscope measuringTask = service.CreateTask(servoAmplifierNo: 0, uNo: 0);
 
             // コールバック設定
             measuringTask.ConnectionError += OnConnectionError;

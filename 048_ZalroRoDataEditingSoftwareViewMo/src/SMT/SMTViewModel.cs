@@ -342,7 +342,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         public MultiDeltaDataList MeasuringDataListPause;
 
         /// <summary>測定タスク</summary>
-        private IOscilloscope measuringTask_;
+        private IOscTestscope measuringTask_;
         /// <summary>測定データリスト</summary>
         private List<MeasurementData> measuredDataList_;
         /// <summary>外部入出力信号測定データリスト</summary>

@@ -24,7 +24,7 @@ namespace ZalroRo.Tests.Oscilloscope
                 service.Initialize(scheduler, null);
                 service.Condition.DataResolution = 250;
                 service.Condition.MaxStorageTime = 100;
-                IOscilloscope task = service.CreateTask(0, 0);
+                IOscTestscope task = service.CreateTask(servoAmplifierNo: 0, uNo: 0);
                 task.UnitMemory = new MemoryRange(new DeviceAddress("D100"), DeviceValueTypes.Word);
                 task.DeviceStatusMemoryList = new List<MemoryRange>();
                 task.AlarmStatusMemoryList = new List<MemoryRange>();
@@ -32,7 +32,7 @@ namespace ZalroRo.Tests.Oscilloscope
                 task.MotorStatusMemoryList = new List<MemoryRange>();
 
                 var logger = service.CreateLogger();
-                logger.Start(task, new ZalroRo.Service.OscTest.LoggingOscilloData
+                logger.Start((IOscilloscope)task, new ZalroRo.Service.OscTest.LoggingOscilloData
                 {
                     OscData = new IOData.OscTestData
                     {
