@@ -878,6 +878,19 @@ namespace ZalroRo.Application.Windows
         }
 
         /// <summary>
+        /// STD Fileのパラメータノードを全て返す
+        /// </summary>
+        /// <param name="deviceSeries">PS DP PX PRシリーズ</param>
+        /// <param name="motorCls">motorCls なければ空""</param>
+        /// <returns>parameterノードのリスト</returns>
+        public static XmlNodeList GetxmlParameter(string deviceSeries, string motorCls)
+        {
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.Load(GetSTDFilePath(deviceSeries, motorCls, false));
+            return xmlDoc.GetElementsByTagName("parameter");
+        }
+
+        /// <summary>
         /// STD FileからXmlNodeを探す
         /// </summary>
         /// <param name="deviceSeries">PS DP PX PRシリーズ</param>

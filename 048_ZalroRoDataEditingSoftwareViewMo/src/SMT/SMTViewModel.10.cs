@@ -398,19 +398,5 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             NotchReception();
         }
         #endregion
-
-        /// <summary>
-        /// Loads the parameter nodes of the merged standard-value file for the series and motor
-        /// class (the same file ParameterSettingWindow.GetParameterNode searches).
-        /// </summary>
-        private static System.Xml.XmlNodeList LoadStdParameterNodes(string deviceSeries, string motorCls)
-        {
-            string stdPath = System.IO.Path.Combine(
-                GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.getDataVersion()),
-                ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, deviceSeries, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_Parameter, motorCls, "", false));
-            System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
-            xmlDoc.Load(stdPath);
-            return xmlDoc.GetElementsByTagName("parameter");
-        }
     }
 }

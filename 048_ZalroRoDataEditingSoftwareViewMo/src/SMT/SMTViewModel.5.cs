@@ -1042,8 +1042,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         {
             string deviceSeries = ResourceUtility.global.GetValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey) as string;
             string motorCls = ResourceUtility.global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey) as string;
-            // All parameter nodes of the standard-value file, searched for referenced precisions.
-            XmlNodeList xnl = LoadStdParameterNodes(deviceSeries, motorCls);
+            XmlNodeList xnl = ParameterSettingWindow.GetxmlParameter(deviceSeries, motorCls);
 
             for (int i = 0; i < RTD_List.Count; i++)
             {
@@ -1068,13 +1067,31 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                     continue;
                 }
 
+                XmlNode target = null;
+
                 string start_pos;
                 start_pos = RTD_List[i].Start_pos.ToString();
 
-                // With a start position of 0, the first entry with the same number is taken;
-                // otherwise the start position must match too.
-                XmlNode target = ParameterSettingWindow.GetParameterNode(deviceSeries, motorCls, RTD_List[i].Parameter_no, null, null, start_pos);
-
+                foreach (System.Xml.XmlNode node in xnl)
+                {
+                    if (LanguageXmlSettings.getTranslatedValue(node.Attributes[PARAMETER_NO])
+                         == RTD_List[i].Parameter_no)
+                    {
+                        // With a start position of 0, the first entry with the same number is
+                        // taken; otherwise the start position must match too.
+                        if (start_pos == "0")
+                        {
+                            target = node;
+                            break;
+                        }
+                        if (LanguageXmlSettings.getTranslatedValue(node.Attributes[START_POSITION])
+                             == start_pos)
+                        {
+                            target = node;
+                            break;
+                        }
+                    }
+                }
                 if (target != null)
                 {
 
