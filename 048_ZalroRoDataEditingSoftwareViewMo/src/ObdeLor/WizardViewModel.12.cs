@@ -897,12 +897,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <returns>窗口设定信息文件的路径</returns>
         private static string MakeSettingFilePath()
         {
-            // The window setting and copy paths use "ALL" as both function and mode. The parameter
-            // file uses the auto function and the current forward mode, and sits under the STD
-            // path instead.
-            GlobalVariableSet global = GlobalVariableSet.Instance;
-            string fileVersion = global.GetStringValue(GlobalVariableSet.GlobalKeys.FileVersion);
-            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, fileVersion, "ALL", ResourceUtility.FileType.GUI_ObdeLorTop, "ALL");
+            // The window setting and copy files are common to all series, functions and motor
+            // classes. The parameter file is the connected series' and motor class's, with the
+            // auto function, and sits under the STD path instead.
+            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, ResourceUtility.MODEL_TYPE_ALL, "ALL", ResourceUtility.FileType.GUI_ObdeLorTop, "ALL");
             var merged = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
             return merged;
         }
@@ -913,9 +911,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         private static string MakeSettingParameterFilePath()
         {
             GlobalVariableSet global = GlobalVariableSet.Instance;
-            string fileVersion = global.GetStringValue(GlobalVariableSet.GlobalKeys.FileVersion);
-            string mode_forward = global.GetStringValue(GlobalVariableSet.GlobalKeys.mode_forward);
-            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, fileVersion, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_AutoParameter, mode_forward);
+            string driverSeriesKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
+            string motorClassificationKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey);
+            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, driverSeriesKey, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_AutoParameter, motorClassificationKey);
             var merged = Path.Combine(GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.getDataVersion()), fileName);
             return merged;
         }
@@ -925,10 +923,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <returns>窗口设定副本文件的路径</returns>
         private static string MakeSettingDataCopyFilePath()
         {
-            GlobalVariableSet global = GlobalVariableSet.Instance;
-            string fileVersion = global.GetStringValue(GlobalVariableSet.GlobalKeys.FileVersion);
-            string mode_forward = global.GetStringValue(GlobalVariableSet.GlobalKeys.mode_forward);
-            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, fileVersion, "ALL", ResourceUtility.FileType.STD_DataCopy, "ALL");
+            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, ResourceUtility.MODEL_TYPE_ALL, "ALL", ResourceUtility.FileType.STD_DataCopy, "ALL");
             var merged = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
             return merged;
         }

@@ -26,6 +26,8 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
             // this throws.
             datagridhidecontent.Visibility = vm.ChatteringVisibility;
             Datagrid.MouseDown += Datagrid_MouseDown;
+            // Bound here, after the opening action has set the window's own title.
+            SetBinding(TitleProperty, nameof(ObdeLorCheckPositionViewModel.NiEATCHPTitle));
         }
 
         void Datagrid_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
