@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Practices.Prism.Commands;
@@ -11,12 +12,16 @@ using ZalroRo.Application.Windows;
 using ZalroRo.Application.Xml;
 using ZalroRo.Common.Config;
 using ZalroRo.Common.Graph;
+using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
 using ZalroRo.DataEditingSoftware.ViewModels.Interactivity.InteractionRequest.Oscilloscope;
 using ZalroRo.DeviceControlTask;
+using ZalroRo.DeviceValue;
 using ZalroRo.Service;
+using ZalroRo.Service.IOData;
 using ZalroRo.Service.Oscilloscope;
 using ZalroRo.Service.UnitSystem;
 using OscIO = ZalroRo.Service.IOData.Oscilloscope;
+using DeviceStatus = ZalroRo.Service.IOData.DeviceStatus;
 
 namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
 {
@@ -53,11 +58,28 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         private int triggerRecievedDataSize_;
         private int recievedDataSize_;
         private int outputDataSize_;
+        private double inputStartTime_;
+        private double[] scrollValueList_ = new double[5];
+        private OscilloscopeSettingViewModel settingVM_;
+        private StatusProvider statusProvider_;
+        private IOscilloLogger logger_;
+        private List<DeviceStatus> deviceStatusList_;
+        private List<AlarmWarningStatus> alarmWarningStatusList_;
+        private List<DeviceStatus> encoderStatusList_;
+        private List<DeviceStatus> motorStatusList_;
 
+        private InteractionRequest<SelectSaveFileNotification> saveFileRequest_ = new InteractionRequest<SelectSaveFileNotification>();
+        private InteractionRequest<OpenNewWindowNotification> openOscSettingRequest_ = new InteractionRequest<OpenNewWindowNotification>();
+        private InteractionRequest<OpenNewWindowNotification> openGraphSettingRequest_ = new InteractionRequest<OpenNewWindowNotification>();
+        private InteractionRequest<OpenNewWindowNotification> openSelectSaveModeDialogRequest_ = new InteractionRequest<OpenNewWindowNotification>();
+        private InteractionRequest<UpdateGraphNotification> updateGraphRequest_ = new InteractionRequest<UpdateGraphNotification>();
         private InteractionRequest<DrawConditionNotification> initDrawConditionRequest_ = new InteractionRequest<DrawConditionNotification>();
         private InteractionRequest<DrawNotification> drawRequest_ = new InteractionRequest<DrawNotification>();
         private InteractionRequest<DrawNotification> drawTriggerRequest_ = new InteractionRequest<DrawNotification>();
         private DelegateCommand onSwitchMeasuringStatusCommand_;
+        private DelegateCommand onOpenOscilloSettingCommand_;
+        private DelegateCommand onOpenGraphSettingCommand_;
+        private DelegateCommand<double[]> onSaveCommand_;
 
         private OscilloscopeViewModel(bool isFileOpen)
         {
@@ -144,6 +166,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
                 inputOscData_ = input.OscData;
                 measuredDataList_ = input.MeasurementDataList;
                 measuredIODataList_ = input.MeasurementIODataList;
+                inputStartTime_ = input.StartTime;
             };
             progress.RunWorkCompleted += (s, e) =>
             {
@@ -248,6 +271,76 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         public IInteractionRequest DrawTriggerRequest
         {
             get { return drawTriggerRequest_; }
+        }
+
+        public IInteractionRequest SaveFileRequest
+        {
+            get { return saveFileRequest_; }
+        }
+
+        public IInteractionRequest OpenOscSettingRequest
+        {
+            get { return openOscSettingRequest_; }
+        }
+
+        public IInteractionRequest OpenGraphSettingRequest
+        {
+            get { return openGraphSettingRequest_; }
+        }
+
+        public IInteractionRequest OpenSelectSaveModeDialogRequest
+        {
+            get { return openSelectSaveModeDialogRequest_; }
+        }
+
+        public IInteractionRequest UpdateGraphRequest
+        {
+            get { return updateGraphRequest_; }
+        }
+
+        /// <summary>
+        /// 計測設定画面を開くコマンド
+        /// </summary>
+        public ICommand OpenOscilloSettingCommand
+        {
+            get
+            {
+                if (onOpenOscilloSettingCommand_ == null)
+                {
+                    onOpenOscilloSettingCommand_ = new DelegateCommand(OpenOscilloSetting);
+                }
+                return onOpenOscilloSettingCommand_;
+            }
+        }
+
+        /// <summary>
+        /// 表示設定画面を開くコマンド
+        /// </summary>
+        public ICommand OpenGraphSettingCommand
+        {
+            get
+            {
+                if (onOpenGraphSettingCommand_ == null)
+                {
+                    onOpenGraphSettingCommand_ = new DelegateCommand(OpenGraphSetting);
+                }
+                return onOpenGraphSettingCommand_;
+            }
+        }
+
+        /// <summary>
+        /// 波形を保存するコマンド（パラメータはCH1～CH4と時間軸のスクロール位置）
+        /// </summary>
+        public ICommand SaveCommand
+        {
+            get
+            {
+                if (onSaveCommand_ == null)
+                {
+                    onSaveCommand_ = new DelegateCommand<double[]>(Save);
+                }
+                return onSaveCommand_;
+            }
         }
 
         /// <summary>
@@ -357,6 +450,21 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             drawTimer_ = new DispatcherTimer();
             drawTimer_.Interval = TimeSpan.FromMilliseconds(oscData_.Condition.DrawTimerInterval);
             drawTimer_.Tick += DrawTimer_Tick;
+
+            if (!IsFileOpen)
+            {
+                // 計測停止時のステータスを読むアドレスとその変換（取得できなければステータス無しで計測する）
+                statusProvider_ = new StatusProvider(Connection);
+                try
+                {
+                    statusProvider_.Initialize();
+                }
+                catch (ServiceException ex)
+                {
+                    Logger.ErrorException(LOG_EVENT_ID, ex);
+                    statusProvider_ = null;
+                }
+            }
             base.AddManagedWindow();
         }
 
@@ -374,31 +482,44 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             }
             Trigger.UpdateFromInputData(inputOscData_, ChannelList, ref outOfRangeList);
             GraphVM.UpdateFromInputData(inputOscData_.Condition);
+            GraphVM.UpdateScrollValue(inputOscData_.Condition, inputOscData_.Channels);
 
             measurementDataSize_ = measuredDataList_.Count;
+            CreateGraphDataQueues();
+            existsGraph_ = true;
+        }
+
+        /// <summary>
+        /// 保持している計測データから描画用のキューを作る（IOデータが無ければIOのキューは空）
+        /// </summary>
+        private void CreateGraphDataQueues()
+        {
+            List<MeasurementIOData> ioDataList = measuredIODataList_ ?? new List<MeasurementIOData>();
             graphDataQueue_ = new GraphDataQueue(measuredDataList_.Count, false);
+            graphIODataQueue_ = new GraphIODataQueue(ioDataList.Count, false);
             graphData_ = new GraphData();
+            graphIOData_ = new GraphIOData();
             foreach (MeasurementData data in measuredDataList_)
             {
                 ConvertToGraphData(graphData_, data);
                 graphDataQueue_.Enqueue(graphData_);
             }
-            if (measuredIODataList_ != null)
+            foreach (MeasurementIOData data in ioDataList)
             {
-                graphIODataQueue_ = new GraphIODataQueue(measuredIODataList_.Count, false);
-                graphIOData_ = new GraphIOData();
-                foreach (MeasurementIOData data in measuredIODataList_)
-                {
-                    ConvertToGraphData(graphIOData_, data);
-                    graphIODataQueue_.Enqueue(graphIOData_);
-                }
+                ConvertToGraphData(graphIOData_, data);
+                graphIODataQueue_.Enqueue(graphIOData_);
             }
-            existsGraph_ = true;
         }
 
         protected override bool CanClose(object parameter)
         {
             return !IsMeasuring;
+        }
+
+        protected override bool OnClosing()
+        {
+            // 設定画面を開いている間は閉じない（強制終了を除く）
+            return base.IsForcedQuit || settingVM_ == null;
         }
 
         protected override void OnUninitialize(object parameter)
@@ -408,6 +529,328 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             {
                 instance_ = null;
             }
+        }
+        #endregion
+
+        #region 設定
+        private void OpenOscilloSetting()
+        {
+            if (settingVM_ != null)
+            {
+                settingVM_.Activate();
+                return;
+            }
+
+            settingVM_ = new OscilloscopeSettingViewModel();
+            settingVM_.ExistsGraph = existsGraph_;
+            settingVM_.IsFileOpen = IsFileOpen;
+            settingVM_.SettingEnd += OnSettingEnd;
+            condition_.UnitProvider = MeasurementConditionViewItem.ProvideCommonUnit(Connection);
+            settingVM_.Initialize(condition_);
+            openOscSettingRequest_.Raise(new OpenNewWindowNotification() { DataContext = settingVM_ });
+        }
+
+        /// <summary>
+        /// 設定画面が閉じられた：確定した条件を画面に反映し、グラフを描き直すかクリアする
+        /// </summary>
+        private void OnSettingEnd(object sender, SettingEndEventArgs e)
+        {
+            try
+            {
+                if (!e.IsConfirmed)
+                {
+                    return;
+                }
+
+                condition_ = e.Condition;
+                RaisePropertyChanged(() => ChannelList);
+                foreach (ChannelSettingViewModel channel in ChannelList)
+                {
+                    channel.ReflectSetting();
+                }
+                RaisePropertyChanged(() => Measurement);
+                RaisePropertyChanged(() => Trigger);
+                if (!IsFileOpen)
+                {
+                    ConfirmMeasurementCondition();
+                }
+
+                UpdateGraphNotification notification = new UpdateGraphNotification();
+                if (e.IsClearGraph || measuredDataList_ == null)
+                {
+                    measuredDataList_ = null;
+                    measuredIODataList_ = null;
+                    CursorVM.ClearCursor();
+                    existsGraph_ = false;
+                    initDrawConditionRequest_.Raise(new DrawConditionNotification() { TimeScale = GraphVM.TimeScale.Value });
+                }
+                else
+                {
+                    CreateGraphDataQueues();
+                    notification.GraphDataQueue = graphDataQueue_;
+                    notification.GraphIODataQueue = graphIODataQueue_;
+                }
+                updateGraphRequest_.Raise(notification);
+            }
+            finally
+            {
+                settingVM_.SettingEnd -= OnSettingEnd;
+                settingVM_ = null;
+            }
+        }
+
+        private void OpenGraphSetting()
+        {
+            openGraphSettingRequest_.Raise(new OpenNewWindowNotification() { DataContext = GraphSetting });
+        }
+        #endregion
+
+        #region 保存
+        /// <summary>
+        /// 保存範囲（全データ／カーソル間）と保存先を選び、オシロファイルかCSVファイルに書く
+        /// </summary>
+        private void Save(double[] scrollValues)
+        {
+            if (measuredDataList_ == null)
+            {
+                return;
+            }
+            scrollValueList_ = scrollValues;
+
+            SelectSaveModeViewModel saveMode = new SelectSaveModeViewModel();
+            openSelectSaveModeDialogRequest_.Raise(new OpenNewWindowNotification() { DataContext = saveMode });
+            if (!saveMode.Confirmed)
+            {
+                return;
+            }
+
+            string oscExt = CreateOscExtention();
+            string csvExt = CreateCsvExtention();
+            SelectSaveFileNotification notification = new SelectSaveFileNotification();
+            notification.DefaultExt = oscExt;
+            notification.Filter = string.Format("{0}|{1}", CreateOscFileFilter(oscExt), CreateOscFileFilter(csvExt));
+            notification.InitialDirectory = CreateInitialDirecotyPath();
+            notification.RestoreDirectory = true;
+            saveFileRequest_.Raise(notification);
+            if (!notification.Confirmed)
+            {
+                return;
+            }
+
+            string filePath = notification.FileName;
+            bool isCsv = string.Equals(Path.GetExtension(filePath), "." + csvExt, StringComparison.OrdinalIgnoreCase);
+            Save(filePath, isCsv, saveMode.IsSaveModeBetweenCursors);
+        }
+
+        private void Save(string filePath, bool isCsv, bool isBetweenCursors)
+        {
+            IOscilloscopeService service = ServiceFactory.Instance.GetService<IOscilloscopeService>(Connection);
+            OutputOscilloData outputData = CreateOutputOscilloData(filePath, isBetweenCursors);
+            double progressValue = 0;
+            try
+            {
+                if (!isCsv)
+                {
+                    service.WriteOscilloDataFile(outputData, ref progressValue);
+                }
+                else
+                {
+                    List<DeviceValueToCsvValue> converterList = new List<DeviceValueToCsvValue>();
+                    foreach (ChannelSettingViewModel channel in ChannelList)
+                    {
+                        converterList.Add(new DeviceValueToCsvValue(channel.ActualMeasuringTarget.ToCsvValue));
+                    }
+                    service.WriteCsvFile(outputData, converterList, ref progressValue);
+                }
+                Settings.SetValue("currentdirectory", Path.GetDirectoryName(filePath), true);
+                SavedFilePath = filePath;
+                IsSaved = true;
+            }
+            catch (ServiceException ex)
+            {
+                Logger.ErrorException(LOG_EVENT_ID, ex);
+                ShowErrorMessage(ex.MessageKey, ex.MessageArgs);
+            }
+        }
+
+        private static string CreateCsvExtention()
+        {
+            return ResourceUtility.GetExtension(
+                GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey),
+                ResourceUtility.FUNCTION_ALL,
+                ResourceUtility.FileType.DAT_OscilloscopeCsv,
+                ResourceUtility.MOTORCLS_ALL,
+                string.Empty,
+                true);
+        }
+
+        private OutputOscilloData CreateOutputOscilloData(string filePath, bool isBetweenCursors)
+        {
+            OutputOscilloData outputData = new OutputOscilloData();
+            outputData.FilePath = filePath;
+            outputData.OscData = CreateOscilloscopeData(isBetweenCursors);
+            outputData.MeasurementDataList = measuredDataList_;
+            outputData.MeasurementIODataList = measuredIODataList_;
+            outputData.StartTime = IsFileOpen ? inputStartTime_ : CalculateStartTime(measuredDataList_.Count);
+            if (isBetweenCursors)
+            {
+                // カーソル間（両端を含む）だけを残し、時間軸は左のカーソルから始める
+                int min;
+                int max;
+                CursorVM.CalcCursorIndexRange(out min, out max);
+                outputData.MeasurementDataList = measuredDataList_.GetRange(min, max - min + 1);
+                if (measuredIODataList_ != null)
+                {
+                    outputData.MeasurementIODataList = measuredIODataList_.GetRange(min, max - min + 1);
+                }
+                outputData.StartTime = CursorVM.MinTime;
+            }
+            return outputData;
+        }
+
+        /// <summary>
+        /// 計測データ先頭の時間：トリガー有りはトリガー点から、無しは最新のデータを0とする
+        /// </summary>
+        private double CalculateStartTime(int outputDataSize)
+        {
+            double interval = Measurement.DataResolution.Value / 1000;
+            if (Trigger.IsValid)
+            {
+                return (triggerDataSize_ - outputDataSize) * interval;
+            }
+            return -(outputDataSize - 1) * interval;
+        }
+
+        /// <summary>
+        /// ファイルやログのフッターに書く計測条件・チャンネル・装置・ステータスを作る
+        /// </summary>
+        private OscIO.OscilloscopeData CreateOscilloscopeData(bool isBetweenCursors)
+        {
+            OscIO.OscilloscopeData data = new OscIO.OscilloscopeData();
+            data.Software = new Software() { Version = Assembly.GetEntryAssembly().GetName().Version.ToString() };
+            data.Condition = CreateOutputCondition(isBetweenCursors);
+            data.TimeScaleIndex = GraphVM.TimeScaleIndex - 1;
+            data.TimeScaleInitIndex = oscData_.TimeScaleList.InitIndex - 1;
+            data.Channels = CreateOutputChannelList();
+            ChannelSettingViewModel ch4 = ChannelList[3];
+            if (ch4.IsIOExpansion)
+            {
+                data.IOChannels = new List<OscIO.IOChannel>();
+                for (int i = 0; i < ch4.selectedIndexCh.Length; i++)
+                {
+                    data.IOChannels.Add(new OscIO.IOChannel() { No = i + 1, MeasuringTargetItemNo = ch4.selectedIndexCh[i], MeasuringTargetName = ch4.CH4MeasuringTargetList[i].Caption });
+                }
+                data.Channel4sel = new List<OscIO.Channel4sel>() { new OscIO.Channel4sel() { No = ch4.selectedIndex } };
+            }
+            data.DrawingOrders = new List<OscIO.DrawingOrder>();
+            for (int i = 0; i < GraphSetting.DrawingOrderList.Count; i++)
+            {
+                data.DrawingOrders.Add(new OscIO.DrawingOrder() { No = i, Caption = GraphSetting.DrawingOrderList[i].Caption });
+            }
+            data.Device = CreateOutputDevice();
+            data.CursorInfosSpecified = true;
+            data.CursorInfos = new List<OscIO.CursorInfo>();
+            foreach (CursorViewItemList cursor in CursorVM.CursorList)
+            {
+                data.CursorInfos.Add(new OscIO.CursorInfo() { name = cursor.Caption, time = Math.Round(cursor.Time.Value * 100000d) / 100000d, visible = cursor.IsValid });
+            }
+            if (IsFileOpen)
+            {
+                // 開いたファイルの結果とステータスはそのまま書く
+                data.MeasurementResult = inputOscData_.MeasurementResult;
+                data.DeviceStatusList = inputOscData_.DeviceStatusList;
+                data.AlarmWarningStatusList = inputOscData_.AlarmWarningStatusList;
+                data.EncoderStatusList = inputOscData_.EncoderStatusList;
+                data.MotorStatusList = inputOscData_.MotorStatusList;
+                return data;
+            }
+            data.MeasurementResult = new OscIO.MeasurementResult();
+            data.MeasurementResult.DataResolution = Measurement.DataResolution.Value;
+            data.MeasurementResult.UnitIndex = condition_.UnitProvider.CaptionValue;
+            data.MeasurementResult.PrecisionIndex = condition_.UnitProvider.PrecisionValue;
+            data.MeasurementResult.DriverType = string.Format("VPH{0}", GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.DriverModel));
+            data.MeasurementResult.MaxSpeed = condition_.MaxSpeed;
+            data.MeasurementResult.RatedTorque = condition_.RatedTorque;
+            data.DeviceStatusList = deviceStatusList_;
+            data.AlarmWarningStatusList = alarmWarningStatusList_;
+            data.EncoderStatusList = encoderStatusList_;
+            data.MotorStatusList = motorStatusList_;
+            return data;
+        }
+
+        private OscIO.MeasurementCondition CreateOutputCondition(bool isBetweenCursors)
+        {
+            OscIO.MeasurementCondition condition = new OscIO.MeasurementCondition();
+            condition.CursorAColor = GraphSetting.LineColorCursorList[0].LineColor.Color.ToHexadecimal();
+            condition.CursorBColor = GraphSetting.LineColorCursorList[1].LineColor.Color.ToHexadecimal();
+            condition.DataResolution = Measurement.DataResolution.Value;
+            condition.MeasurementTime = Measurement.MeasurementTime.Value;
+            condition.TimeScale = GraphVM.TimeScale.Value;
+            condition.IsValidTrigger = Trigger.IsValid;
+            condition.TriggerType = (byte)Trigger.TriggerType;
+            condition.TriggerDelayTime = Trigger.DelayTimeValue;
+            condition.TriggerTarget = Trigger.Target.ChannelNo;
+            condition.IsTriggerTimingOn = Trigger.IsTimingOn;
+            condition.IsTriggerTimingOnSpecified = true;
+            condition.TriggerTreshold = Trigger.Target.ActualMeasuringTarget.TriggerThresoldValue;
+            if (!isBetweenCursors)
+            {
+                condition.ScrollValue = Math.Floor(scrollValueList_[4] * 100000d) / 100000d;
+                condition.ScrollValueSpecified = true;
+            }
+            return condition;
+        }
+
+        private List<OscIO.Channel> CreateOutputChannelList()
+        {
+            List<OscIO.Channel> channelList = new List<OscIO.Channel>();
+            for (int i = 0; i < ChannelList.Count; i++)
+            {
+                OscIO.Channel channel = ChannelList[i].ToOutputData();
+                channel.LineColor = GraphSetting.LineColorChannelList[i].LineColor.Color.ToHexadecimal();
+                WindowSettings.Oscilloscope.Graph graph = oscData_.ChannelList.ValueList[i].Graph;
+                channel.OffsetInitIndex = graph.OffsetList.InitIndex;
+                channel.ScaleInitIndex = graph.ScaleList.InitIndex;
+                channel.ScrollValue = Math.Floor(scrollValueList_[i] * 100000d) / 100000d;
+                channel.ScrollValueSpecified = true;
+                channelList.Add(channel);
+            }
+            return channelList;
+        }
+
+        private static Device CreateOutputDevice()
+        {
+            GlobalVariableSet globals = GlobalVariableSet.Instance;
+            Device device = new Device()
+            {
+                DriverSeriesKey = globals.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey),
+                DriverSubSeriesKey = globals.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSubSeriesKey),
+                DriverClassificationKey = globals.GetStringValue(GlobalVariableSet.GlobalKeys.DriverClassificationKey),
+                Version = globals.GetStringValue(GlobalVariableSet.GlobalKeys.Version),
+                Capacity = globals.GetStringValue(GlobalVariableSet.GlobalKeys.Capacity),
+                InputPowerCaption = globals.GetStringValue(GlobalVariableSet.GlobalKeys.InputPowerCaption),
+                MainPowerTypeKey = globals.GetStringValue(GlobalVariableSet.GlobalKeys.MainPowerTypeKey),
+                MotorNo = globals.GetStringValue(GlobalVariableSet.GlobalKeys.MotorNo),
+                MotorClassificationKey = globals.GetStringValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey),
+                SjNo = globals.GetStringValue(GlobalVariableSet.GlobalKeys.SjNo),
+                MotorType = globals.GetStringValue(GlobalVariableSet.GlobalKeys.MotorType)
+            };
+            if ("1" == globals.GetStringValue(GlobalVariableSet.GlobalKeys.RotationType))
+            {
+                device.MotorNo = "19999";
+            }
+            GlobalVariableSet.ParameterValues parameters = globals.ParameterValuesInstance;
+            device.EncoderNo = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P001);
+            device.EncoderResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P061);
+            device.EncoderInputDirection = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P066);
+            device.ScaleResolution = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P062);
+            device.ScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P063);
+            device.PulsePerScalePitch = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P064);
+            device.ScaleSetRadius = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P065);
+            device.MaxSpeed = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P013);
+            device.MagneticPoleSensor = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P002);
+            device.MagneticPoleSensorOffset = parameters.GetValue(GlobalVariableSet.ParameterValues.ParameterKeys.P069);
+            return device;
         }
         #endregion
 
@@ -443,6 +886,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             condition.Trigger.IsValid = Trigger.IsValid;
             condition.Trigger.IsTimingOn = Trigger.IsTimingOn;
             condition.Trigger.DelayTime = Trigger.DelayTimeValue;
+            // CH4のIO拡張：選んだ入出力のビットがCH4の波形になる（-1はIO無し）
+            ChannelSettingViewModel ch4 = ChannelList[3];
+            condition.CH4bit = ch4.IsIOExpansion ? 1 << ch4.selectedIndex : -1;
             condition.ClearChannelCondition();
             foreach (ChannelSettingViewModel channel in ChannelList)
             {
@@ -489,11 +935,62 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             task.DataRecieved2 += OnDataRecieved2;
             task.OscilloError += OnMeasuringError;
             task.UnitMemory = ServiceFactory.Instance.GetService<IProvideUnitService>(Connection).CreateUnitMemory();
+            // 停止時に読むステータス：設定に無いグループは空のリスト（停止時の変換で対応無しになる）
+            task.DeviceStatusMemoryList = statusProvider_?.CreateDeviceMemoryList() ?? new List<MemoryRange>();
+            task.AlarmStatusMemoryList = statusProvider_?.CreateAlarmMemoryList() ?? new List<MemoryRange>();
+            task.EncoderStatusMemoryList = statusProvider_?.CreateEncoderMemoryList() ?? new List<MemoryRange>();
+            task.MotorStatusMemoryList = statusProvider_?.CreateMotorMemoryList() ?? new List<MemoryRange>();
+            if (statusProvider_ != null)
+            {
+                task.DeviceSupportMemory = statusProvider_.CreateDeviceSupportMemory();
+                task.AlarmSupportMemory = statusProvider_.CreateAlarmSupportMemory();
+                task.EncoderSupportMemory = statusProvider_.CreateEncoderSupportMemory();
+                task.MotorSupportMemory = statusProvider_.CreateMotorSupportMemory();
+                RecieveStatus();
+            }
             measuringTask_ = task;
+            if (Measurement.IsLogging)
+            {
+                // 計測設定のロギング：計測データをログファイルに書き続ける
+                logger_ = service.CreateLogger();
+                logger_.LoggingError += OnLoggingError;
+                logger_.Start(task, new LoggingOscilloData()
+                {
+                    OscData = CreateOscilloscopeData(false),
+                    FilePath = Measurement.LogFilePath,
+                    StorageTimePerFile = oscData_.Logging.StorageTimePerFile,
+                    LoggingDataQueueSize = queueSize,
+                    StatusProvider = statusProvider_,
+                });
+            }
             drawTimer_.Start();
             task.Start();
             CommunicationToDeviceOn();
             RaisePropertyChanged(() => IsMeasuring);
+        }
+
+        /// <summary>
+        /// 計測開始時のステータスを読む（停止時に読めればそちらで置き換える）
+        /// </summary>
+        private void RecieveStatus()
+        {
+            try
+            {
+                deviceStatusList_ = statusProvider_.RecieveDeviceStatus();
+                alarmWarningStatusList_ = statusProvider_.RecieveAlarmWarningStatus();
+                encoderStatusList_ = statusProvider_.RecieveEncoderStatus();
+                motorStatusList_ = statusProvider_.RecieveMotorStatus();
+            }
+            catch (ServiceException ex)
+            {
+                Logger.InformationException(LOG_EVENT_ID, ex);
+            }
+        }
+
+        private void OnLoggingError(object sender, LoggingErrorEventArgs e)
+        {
+            Logger.ErrorException(LOG_EVENT_ID, e.Exception);
+            AsyncExecute(() => ShowErrorMessage(e.Exception.MessageKey, e.Exception.MessageArgs));
         }
 
         private void OnDataRecieved(object sender, DataRecievedEventArgs e)
@@ -581,9 +1078,24 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             task.OscilloError -= OnMeasuringError;
             measuredDataList_ = task.MeasuredDataList;
             measuredIODataList_ = task.MeasuredIODataList;
+            OscilloStoppedData stoppedData = task.StoppedData;
             measuringTask_ = null;
             AsyncExecute(() =>
             {
+                if (stoppedData != null && statusProvider_ != null)
+                {
+                    int unitValue = stoppedData.UnitValue;
+                    deviceStatusList_ = statusProvider_.CreateDeviceStatus(unitValue, stoppedData.DeviceSupportFlag, stoppedData.DeviceStatusList);
+                    alarmWarningStatusList_ = statusProvider_.CreateAlarmWarningStatus(stoppedData.AlarmSupportFlag, stoppedData.AlarmWarningStatusList);
+                    encoderStatusList_ = statusProvider_.CreateEncoderStatus(unitValue, stoppedData.EncoderSupportFlag, stoppedData.EncoderStatusList);
+                    motorStatusList_ = statusProvider_.CreateMotorStatus(unitValue, stoppedData.MotorSupportFlag, stoppedData.MotorStatusList);
+                }
+                if (logger_ != null)
+                {
+                    logger_.WaitForStop();
+                    logger_.LoggingError -= OnLoggingError;
+                    logger_ = null;
+                }
                 CommunicationToDeviceOff();
                 RaisePropertyChanged(() => IsMeasuring);
             });
