@@ -113,6 +113,12 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
         private int resonancestep = 0;
 
         private GraphPanel graphPanel = new GraphPanel();
+
+        /// <summary>波形のグラフ（設定変更後の再描画で使う）</summary>
+        public GraphPanel GraphPanel
+        {
+            get { return this.graphPanel; }
+        }
         private GraphPanel graphIOPanel = new GraphPanel();
 
         private bool checkPowerLineEndflag = false;
