@@ -10,13 +10,5 @@ namespace ZalroRo.Application.Windows
         public FrequencyResponseMeasurementViewer(ConnectingDevice connection) : base(connection)
         {
         }
-
-        /// <summary>
-        /// 表示中のファイルに別のファイルをドロップすると、2つを比較画面で開く
-        /// </summary>
-        protected override void OnDropFile(string file)
-        {
-            OpenCompareWindow(file);
-        }
     }
 }

@@ -347,14 +347,6 @@ namespace ZalroRo.Application.Windows
             if (!fRMesViewer.IsVisible) fRMesViewer.Close();
         }
 
-        /// <summary>
-        /// 表示中のデータとファイルのデータを比較画面で開く（ビューアへのドロップ）
-        /// </summary>
-        protected void OpenCompareWindow(string file)
-        {
-            new FrequencyResponseCompareWindow(ds, notchFilterVm_, amplGraphDataBuffer_, phaseGraphDataBuffer_, file, Title).Show();
-        }
-
         ///<summary>
         ///コマンドラインで設定されたファイルの入力チェックメソッドです。<para />
         ///コマンドラインから呼び出しfile＝XMLファイルであるかをチェックします。

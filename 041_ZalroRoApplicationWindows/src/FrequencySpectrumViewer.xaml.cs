@@ -13,13 +13,5 @@ namespace ZalroRo.Application.Windows
         public FrequencySpectrumViewer() : base(null, null)
         {
         }
-
-        /// <summary>
-        /// 表示中のファイルに別のファイルをドロップすると、2つを比較画面で開く
-        /// </summary>
-        protected override void OnDropFile(string file)
-        {
-            OpenCompareWindow(file);
-        }
     }
 }

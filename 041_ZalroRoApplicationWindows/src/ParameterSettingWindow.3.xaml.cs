@@ -347,17 +347,6 @@ namespace ZalroRo.Application.Windows
         }
 
         /// <summary>
-        /// 位置決めパラメータ設定ボタン押下時のイベントハンドラ
-        /// </summary>
-        void positioningButton_Click(object sender, RoutedEventArgs e)
-        {
-            var positioningWindow = new View.Parameter.ParameterPositioningWindow(
-                new ViewModel.Parameter.ParameterPositioningViewModel(Data as ParameterSettingDataSet), fileName);
-            positioningWindow.Owner = this;
-            positioningWindow.ShowDialog();
-        }
-
-        /// <summary>
         /// 単軸用電子ギア比パラメータリストの行ダブルクリック時のハンドラ
         /// </summary>
         private void ParameterSettingDataGridMouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
