@@ -371,7 +371,7 @@ namespace ZalroRo.Common.Utility
         SystemException,
         DirectSetting,
         Unspecified,
-        // Other names screens use: an error shown as a message; one that closes the window.
+        // An error shown as a message, and one that closes the window.
         MESSAGE_ERROR = Error, Internal = Critical, ShowAndClose = Critical,
     }
 }

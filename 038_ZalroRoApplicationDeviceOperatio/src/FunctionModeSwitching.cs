@@ -68,7 +68,7 @@ namespace ZalroRo.Application.DeviceOperation
             /// なし
             /// </summary>
             None = -1,
-            // Names 041 FunctionModeSwitchingViewModel uses; a DES maintenance mode cannot be switched from.
+            // Communication, maintenance, and the DES maintenance mode that cannot be switched to maintenance.
             COMMUNICATION = Communication, MAINTENANCE = Maintenance, CANT_SWITCH_TO_MAINTENANCE = MaintenanceDES,
         }
 
@@ -101,7 +101,7 @@ namespace ZalroRo.Application.DeviceOperation
             /// なし
             /// </summary>
             None = -1,
-            // Names 041 FunctionModeSwitchingViewModel / MainToolBarViewModel use: switchable from communication (send/receive off) or maintenance (scanner off), the MTON-on state, and the not-switchable ones.
+            // Switchable from communication (send/receive off) or maintenance (scanner off), the MTON-on state, and the not-switchable ones.
             SEND_RECEIVE_OFF = CommunicationSwitchable, Normal = CommunicationSwitchable, SCANNER_OFF = MaintenanceSwitchable, MotorMaintenance = MaintenanceSwitchable,
             DISPLAY_SEND_RECEIVE_OFF = MaintenanceNotSwitchableMTON, MtonSignalIsOn = MaintenanceNotSwitchableMTON, CommunicationMode = CommunicationNotSwitchable, MaintenanceMode = MaintenanceNotSwitchable,
         }

@@ -34,7 +34,7 @@ namespace ZalroRo.Common.Graph.Lib
         public enum TickStringTypes
         {
             TickStringNormal, TickStringAuto, TickStringRoundInt, TickStringOrderDecimalPoint, TickStringOnOff
-            // Names the 049 oscilloscope windows use: decimal ticks, fixed three-decimal ticks, and the 0/1 bit scale.
+            // Decimal ticks, fixed three-decimal ticks, and the 0/1 bit scale.
             , Float = TickStringAuto, Complex = TickStringAuto, Integer1 = TickStringNormal, Same = TickStringNormal, OnOff = TickStringOnOff, Simple = TickStringOnOff
         }
         private const double MIN_SPAN = 10;

@@ -30,7 +30,7 @@ namespace ZalroRo.Common.Graph.Lib
 			SymbolSquare,
 			///<summary>菱形</summary>
 			SymbolDiamond
-			// Names the screens use: time cursors are vertical lines (BarX in the analog panel, BarY in the IO panel), trigger marks are circles.
+			// Time cursors are vertical lines (BarX in the analog panel, BarY in the IO panel); trigger marks are circles.
 			, Circle = SymbolCircle, BarX = SymbolVLine, BarY = SymbolVLine, Cursor = SymbolVLine, TriggerCursor = SymbolCircle
 		} // SymbolTypes;
 

@@ -31,7 +31,7 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         Motor = 4,
         SYSTEM = 5,
         USER_CUSTOM = 6,
-        // Name 041 Device/DeviceStatus uses for the operation status group
+        // The operation status group
         OperationStatus = Status,
         DeviceStatus = Device, AlarmWarning = Alarm, ALARMMESG = Alarm, EncoderStatus = Encoder, MotorStatus = Motor,
     }
@@ -69,7 +69,7 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         /// <summary>
         /// 符号有り
         /// </summary>
-        // Names 041 Device/DeviceStatus uses: alarm/warning items, decimal (normal), hex (unsigned), code execution (signed, shown as decimal)
+        // Alarm/warning items, decimal (normal), hex (unsigned), code execution (signed, shown as decimal)
         AlarmWarning = Error, Decimal = Normal, Hex = Unsigned, CodeExecution = Signed,
         Signed = 5,
     }
@@ -97,7 +97,7 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         /// <summary>
         /// 上位8bit
         /// </summary>
-        // Names 041 Device/DeviceStatus uses: last digit, low byte, high byte
+        // Last digit, low byte, high byte
         RotationSpeed = OneDigit, SmallByteValueData = Lower8bit, LargeByteValueData = Upper8bit,
         Upper8bit = 3,
     }
@@ -131,7 +131,7 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         /// <summary>
         /// 16進
         /// </summary>
-        // Name 041 Device/DeviceStatus uses
+        // Hexadecimal
         Hex = Hexadecimal,
         Hexadecimal = 1,
     }
