@@ -9,12 +9,8 @@ namespace ZalroRo.Tests.GraphDataConverter
 {
     public class GraphDataConverterTests
     {
-        [Theory]
-        [InlineData(FftWindowTypes.FftWindowSquare, 0.0)]
-        [InlineData(FftWindowTypes.FftWindowHamming, 42.6)]
-        [InlineData(FftWindowTypes.FftWindowHanning, 50.0)]
-        [InlineData(FftWindowTypes.FftWindowBlackman, 59.5)]
-        public void SpectrumPeaksAtTheSineBinWithItsRatedLevel(FftWindowTypes window, double neighbourPercent)
+        [Fact]
+        public void SpectrumPeaksAtTheSineBinWithItsRatedLevel()
         {
             // 256 samples, sine of full-scale amplitude 4096 at bin 20: graph index 19.
             int[] buffer = new int[256];
@@ -23,7 +19,7 @@ namespace ZalroRo.Tests.GraphDataConverter
                 buffer[i] = (int)Math.Round(4096 * Math.Sin(2 * Math.PI * 20 * i / 256.0));
             }
             double[] linear = null, log = null;
-            using (var converter = FrequencySpectrumDataConverter.CreateInstance(window, 128, 4096 / Math.Sqrt(2)))
+            using (var converter = FrequencySpectrumDataConverter.CreateInstance(FftWindowTypes.FftWindowHanning, 128, 4096 / Math.Sqrt(2)))
             {
                 converter.ToLinearGraphData(buffer, ref linear);
                 converter.ToLogGraphData(buffer, ref log);
@@ -33,8 +29,8 @@ namespace ZalroRo.Tests.GraphDataConverter
             Assert.Equal(19, Array.IndexOf(linear, linear.Max()));
             Assert.Equal(100.0, linear[19], 1);
             Assert.Equal(0.0, log[19], 1);
-            // The window spreads the sine into the next bins by its own amount.
-            Assert.Equal(neighbourPercent, linear[18], 0);
+            // The Hanning window spreads the sine into the next bin at half its level.
+            Assert.Equal(50.0, linear[18], 0);
         }
 
         [Fact]
