@@ -103,7 +103,7 @@ namespace ZalroRo.Service
             int readData = condition_.PreviousRestartValue;
             switch (type)
             {
-                case DeviceValue.DeviceValueTypes.Word:
+                case DeviceValue.DeviceValueTypes.WORD:
                     // A word is widened to int, so a negative short compares as a negative int.
                     readData = (int)connection.ReadWordData(address);
                     break;

@@ -104,7 +104,7 @@ namespace ZalroRo.Service
             // Types other than WORD and LONG write nothing.
             switch (dataType)
             {
-                case DeviceValueTypes.Word:
+                case DeviceValueTypes.WORD:
                     // WORD values are cast to short, so ints outside -32768..32767 are cut to
                     // their low 16 bits.
                     connection.WriteWordData(deviceAddress, (short)data);

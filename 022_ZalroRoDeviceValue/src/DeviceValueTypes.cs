@@ -11,8 +11,9 @@ namespace ZalroRo.DeviceValue
         Word,
         /// <summary>ロング（倍長）型</summary>
         Long,
-        // Names 041 Device/DeviceStatus and SelectMenuWindow use for the long (two-word) type
-        DWord = Long, LongWordSigned = Long,
-        WORD = Word, INT = Long, U32 = Long,
+        /// <summary>バイト型</summary>
+        ByteValue,
+        // ワード（2 バイト）型とロング（倍長、32 ビット）型の呼び名
+        WORD = Word, Address2 = Word, DWord = Long, LongWordSigned = Long, INT = Long, U32 = Long,
     }
 }

@@ -164,7 +164,7 @@ namespace ZalroRo.DeviceControlTask
         {
             switch (dataType)
             {
-                case DeviceValueTypes.Bit:
+                case DeviceValueTypes.ByteValue:
                     return 32;
 
                 case DeviceValueTypes.Word:

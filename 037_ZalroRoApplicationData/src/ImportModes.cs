@@ -21,8 +21,19 @@ namespace ZalroRo.Application.Data
         /// 一括インポート済み
         /// </summary>
         Imported,
-        Import = Importing, ModelImport = ModelImporting, ModelImportWithImport = Imported,
-        // Names the 049 select-device window uses: /IMPORT and /MODEL_IMPORT starts (exit codes 20010/20011), and a finished regular import.
-        RegularImport = Importing, ModelDataImport = ModelImporting, RegularImportInitial = Imported,
+        /// <summary>
+        /// VPH から起動（終了コード 20000）
+        /// </summary>
+        VPHProject,
+        /// <summary>
+        /// 機種反映モードで開いたインポート（再起動しない）
+        /// </summary>
+        ModelImportWithImport,
+        /// <summary>
+        /// 有効化直後の一括インポート（言語切替のため終了する）
+        /// </summary>
+        RegularImportInitial,
+        // /IMPORT と /MODEL_IMPORT で起動したときの状態
+        Import = Importing, RegularImport = Importing, ModelImport = ModelImporting, ModelDataImport = ModelImporting,
     }
 }

@@ -62,11 +62,11 @@ namespace ZalroRo.Application.DeviceOperation
         public void Reset()
         {
             // ON→OFFと書き込む
-            Usb.WriteBitData(UsbDevice.DeviceTypes.DeviceX, 0, true);
+            Usb.WriteBitData(UsbDevice.DeviceTypes.X, 0, true);
             // The ON state is held for 100 ms so the device sees a pulse; the bit is always
             // cleared afterwards, leaving X0 off.
             Thread.Sleep(100);
-            Usb.WriteBitData(UsbDevice.DeviceTypes.DeviceX, 0, false);
+            Usb.WriteBitData(UsbDevice.DeviceTypes.X, 0, false);
         }
 
         #endregion

@@ -128,11 +128,15 @@ namespace ZalroRo.Application.Usb
             /// DCVPHディスク形
             /// </summary>
             MotorDiscVPH = 8,
-            UnKnow = MotorUnKnown, TYPEUNKNOWN = MotorUnKnown, NOT_MOTORLESS = MotorUnKnown,
+            UnKnow = MotorUnKnown, TYPEUNKNOWN = MotorUnKnown,
             /// <summary>
             /// 不明
             /// </summary>
-            MotorUnKnown = 99
+            MotorUnKnown = 99,
+            /// <summary>
+            /// モータレスでない
+            /// </summary>
+            NOT_MOTORLESS = 100
         }
         public enum MotorExTypes
         {
@@ -175,13 +179,18 @@ namespace ZalroRo.Application.Usb
             /// リセットの実行で更新可能
             /// </summary>
             Reset = 1,
-            Reflect = Restart,
             /// <summary>
             /// 異経路変更していても特に、リセット・再起動が必要ではない状態
             /// </summary>
-            // Name WindowBase uses for the status that needs a restart
-            NG = Restart,
-            None = 2
+            None = 2,
+            /// <summary>
+            /// 反映
+            /// </summary>
+            Reflect = 3,
+            /// <summary>
+            /// 不可
+            /// </summary>
+            NG = 4
         }
 
         public enum AbsTransferRequestResult
@@ -405,28 +414,15 @@ namespace ZalroRo.Application.Usb
             W = 8,
 
             M = 9,
-            Norm = DeviceN,
-            // Other names the screens use for the same devices.
-            D = DeviceD, WORD_DEVICE = DeviceD, CommonDev = DeviceD, U16 = DeviceD, SFR = DeviceD, Speed = DeviceD, Status = DeviceD,
-            eeprom = DeviceD, Controller = DeviceD, Data = DeviceD, VALUE_RAM = DeviceD, DataMemory = DeviceD,
-            R = DeviceR, LONG_DEVICE = DeviceR, MotorDev = DeviceR, U32 = DeviceR, Position = DeviceR, RAM = DeviceR, ram = DeviceR,
-            Parameter = DeviceR, Amplifier = DeviceR, Driver = DeviceR, IPD = DeviceR,
-            X = DeviceX, IO = DeviceX, input = DeviceX, RAMDEBUG = DeviceX, UserRegister = DeviceX,
-
-            // Names the ObdeLor wizard uses: parameters and RAM words from 1000 up (P000 = 5000, 1208, 7518) on R, the low words (46, 224, 486, 979) on D.
-            N_SEV = DeviceR, Dratelio = DeviceR, d = DeviceR, D_TYPE = DeviceR, Ram = DeviceR, Remote = DeviceR, PGMR = DeviceR,
-            P_Type = DeviceR, Sweep = DeviceR, PWM_Ram = DeviceR, System = DeviceR, SYSTEM = DeviceR, rom = DeviceR,
-            Common = DeviceD, COMMON = DeviceD, Analog = DeviceD, L_TYPE = DeviceD, L_Type = DeviceD, ObdeLor = DeviceD, m = M,
-            // Names the 041 parameter/program screens use: UDB (parameter words such as P000 = R5000) and ToMotor (R7518) on R; ROM (442/486/978), StatusArea and TableArea words on D.
-            UDB = DeviceR, ToMotor = DeviceR, ROM = DeviceD, StatusArea = DeviceD, TableArea = DeviceD, N = DeviceN, Error = INVALID_DEVICE_NAME,
-            // Names the frequency response, real-time gain and auto tuning level screens (041) use: the FFT status/analysis words (D900-902, D4110) on D; EEPROM gain parameters (428-668), R7518 and the level devices on R.
-            ＶＰ = DeviceD, PRM_R = DeviceD, Eeprom = DeviceR, POSITION = DeviceR, RcpMemory = DeviceR,
-            // Names the 041 free-curve and positioning-test screens use: MW words (900-902, 984) on D, as Usb.cs itself reads D900/901; Rw (command/status 966/968) and Ry (pattern blocks) read and written on SRW ("rw"), Rx (parameter block, read only) on SR ("r").
-            MW = DeviceD, Rw = DeviceSRW, Rx = DeviceSR, Ry = DeviceSRW,
-            // Names core041 files use: FB01/DEVICE_INT (R3012, R7518) and MainControl/DEVICE_EXT/WOR (D978, D0x1D5E, D901/902/2624) as the ROM/MW names above; Dummy/Word/CD/ZR/ERROR are placeholders overwritten by SplitDeviceCode
-            FB01 = DeviceR, DEVICE_INT = DeviceR, DEVICE_EXT = DeviceD, MainControl = DeviceD, WOR = DeviceD, Dummy = INVALID_DEVICE_NAME, Word = INVALID_DEVICE_NAME, CD = INVALID_DEVICE_NAME, ZR = INVALID_DEVICE_NAME, ERROR = INVALID_DEVICE_NAME,
-            // Names 051 uses as starting values that SplitDeviceCode overwrites.
-            Constant = INVALID_DEVICE_NAME, Writable = INVALID_DEVICE_NAME,
+            // 画面ごとに名づけたデバイス（デバイス記号のないもの）
+            Norm = 20,
+            WORD_DEVICE, CommonDev, U16, SFR, Speed, Status, eeprom, Controller, Data, VALUE_RAM, DataMemory, LONG_DEVICE, MotorDev, U32, Position,
+            RAM, ram, Parameter, Amplifier, Driver, IPD, IO, input, RAMDEBUG, UserRegister, N_SEV, Dratelio, d, Ram, Remote, PGMR, P_Type, Sweep,
+            PWM_Ram, System, SYSTEM, rom, Common, COMMON, Analog, L_TYPE, L_Type, ObdeLor, m, UDB, ToMotor, ROM, StatusArea, TableArea, Error, ＶＰ,
+            PRM_R, Eeprom, POSITION, RcpMemory, MW, Rw, Rx, Ry, FB01, DEVICE_INT, DEVICE_EXT, MainControl, WOR, Dummy, Word, CD, ZR, ERROR, Constant,
+            Writable, SystemRAM, SysCon, Imp, ＶＰＨ, MAX, AppMeasure, RAMTMP, Slaves, ECU, REAL_TIME, Fixed, ED200, ERD2S, b, MANUAL,
+            // デバイス記号 D、R、X、N の呼び名
+            D = DeviceD, D_TYPE = DeviceD, R = DeviceR, X = DeviceX, N = DeviceN,
             INVALID_DEVICE_NAME = -1
         }
 
@@ -441,8 +437,8 @@ namespace ZalroRo.Application.Usb
             SeriesVC2 = 20,
             SeriesVPS = 10,
             SeriesVPH = 30,
-            VC2 = SeriesVC2, VPS = SeriesVPS, VPH = SeriesVPH,
-            VCZ = SeriesVPS, VC2600LED = SeriesVC2,
+            VCZ = 40, VC2600LED, VP, VA2, M30,
+            VC2 = SeriesVC2, VPS = SeriesVPS, VPH = SeriesVPH, VG1000_VPH = SeriesVPH,
         }
 
         /// <summary>
@@ -608,16 +604,15 @@ namespace ZalroRo.Application.Usb
             AccessForce = 1,
             None = 2,
             Exceptration = 3,
-            AccessModeCheckOff = AccessForce,
-            // Names the ObdeLor wizard uses: the normal reads follow the access mode; the direct/any/development reads do not.
-            Normal = AccessFollow, NORMAL = AccessFollow, Nomal = AccessFollow, ACCESS = AccessFollow, READ = AccessFollow, g = AccessFollow,
-            AccessDevelopment = AccessForce, direct = AccessForce, ACCESS_ANY = AccessForce,
-            WithProtect = AccessFollow, CheckChange = AccessFollow, Check = AccessFollow, Disable = AccessForce, IsTouch = AccessForce, Monitor = AccessForce, UsbOnly = AccessForce, Raw = AccessForce,
-            Off = AccessForce, CHECK_OFF = AccessForce, FlagOff = AccessForce, DoAccessModeCheck = AccessFollow, OnlySaveBind = AccessFollow,
-            MESUREMENT = AccessFollow, ERROR = AccessFollow, CHECK = AccessFollow, DontAccess = AccessForce,
-            // Names core041 files use: ReadAccess/CheckMode2 checked reads, NO_MODE_CHECK/NOCHECK/READ_WRITE_ON unchecked reads
-            ReadAccess = AccessFollow, CheckMode2 = AccessFollow, NO_MODE_CHECK = AccessForce, NOCHECK = AccessForce, READ_WRITE_ON = AccessForce,
-            CheckOff = AccessForce, Disnable = AccessForce, NON_CHECK = AccessForce, No = AccessForce, none = None, Standard = AccessFollow,
+            // 画面ごとの読み込み方（AccessFollow 以外はアクセスモードを確かめずに読む）
+            ACCESS, READ, g, AccessDevelopment, direct, ACCESS_ANY, CheckChange, Disable, IsTouch, Monitor, UsbOnly, Raw, OnlySaveBind, MESUREMENT,
+            ERROR, DontAccess, ReadAccess, CheckMode2, READ_WRITE_ON, Disnable, none, FORCESTOP,
+            // アクセスモードを確かめる読み込み
+            Normal = AccessFollow, NORMAL = AccessFollow, Nomal = AccessFollow, Standard = AccessFollow, DoAccessModeCheck = AccessFollow,
+            Check = AccessFollow, CHECK = AccessFollow, WithProtect = AccessFollow,
+            // アクセスモードを確かめない読み込み
+            AccessModeCheckOff = AccessForce, CheckOff = AccessForce, CHECK_OFF = AccessForce, NO_MODE_CHECK = AccessForce, NOCHECK = AccessForce,
+            NON_CHECK = AccessForce, Off = AccessForce, FlagOff = AccessForce, No = AccessForce,
         }
 
         /// <summary>
@@ -635,16 +630,17 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             Communication = 1,
 
-            Advanced = Maintenance,
-            Tunning = Maintenance, Remote = Communication,
-            NoUsed = -1, Communicating = Communication,
+            NoUsed = -1,
 
             /// <summary>
             /// メンテナンスDES
             /// </summary>
-            // Names core041 files use for the port modes 0/1/2 (restriction flag, CN5 off / on-fixed / on-resolve, mode switching)
-            Normal = Maintenance, ExceptCommunication = Maintenance, NetworkModeDefault = Maintenance, MaintenanceMode = Maintenance, Busy = Communication, NetworkModePosFixed = Communication, CommunicationMode = Communication, CommunicateMode = Communication, NetworkModePosResolv = MaintenanceDES, NormalMode = MaintenanceDES,
-            MaintenanceDES = 2
+            MaintenanceDES = 2,
+
+            // 画面ごとの通信口の状態の呼び名（CN5 の OFF、ON 単位系固定、ON 単位系解除など）
+            Advanced, Tunning, Remote, Normal, ExceptCommunication, NetworkModeDefault, Busy, NetworkModePosFixed, NetworkModePosResolv, NormalMode, Netmode,
+            // メンテナンスと通信の呼び名
+            MaintenanceMode = Maintenance, Communicating = Communication, CommunicationMode = Communication, CommunicateMode = Communication,
         }
 
         /// <summary>
@@ -682,11 +678,13 @@ namespace ZalroRo.Application.Usb
             /// <summary>
             /// S3H標準
             /// </summary>
-            Motion = ExtensionBordM3, MechatrolinkIII_1Axis = ExtensionBordM3,
-            NotConnected = ExtensionBordNoUnit, No = ExtensionBordNoUnit, NONE = ExtensionBordNoUnit,
-            // Names core041 files use: no board, and the next-generation (M3) board that selects the M3 parameter files
-            None = ExtensionBordNoUnit, ExtensionBordTypeNone = ExtensionBordNoUnit, ExtensionBordTypeNext = ExtensionBordM3,
-            ExtensionBordS3H = 11
+            ExtensionBordS3H = 11,
+
+            // 画面ごとのボードの呼び名
+            Motion, ExtensionBordTypeNext, SSCNET_V, EXT_BOARD2_TYPEA, EXT_BOARD2_TYPEC,
+            // ボードなし、S3、M3 の呼び名
+            NotConnected = ExtensionBordNoUnit, No = ExtensionBordNoUnit, NONE = ExtensionBordNoUnit, None = ExtensionBordNoUnit, ExtensionBordTypeNone = ExtensionBordNoUnit,
+            SSCNET3 = ExtensionBordS3, SSCNETIII = ExtensionBordS3, Mechatrolink3 = ExtensionBordM3, MECHATROLINK_III = ExtensionBordM3, MechatrolinkIII_1Axis = ExtensionBordM3,
         }
 
         /// <summary>
@@ -699,12 +697,13 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             Normal = 0,
             NotExecude = Normal,
-            invalid = Normal,
 
             /// <summary>
             /// 自己診断
             /// </summary>
-            SelfDiagnosis = 1
+            SelfDiagnosis = 1,
+
+            invalid = 2
         }
 
         /// <summary>
@@ -731,16 +730,18 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             UsbAccessNG = 1,
 
-            // Names the 041 screens use: the access-error reasons and the different-device reasons.
-            CannotConnect = UsbAccessNG, Other = UsbAccessNG, PARAMETER_ACCESS_ERROR = UsbAccessNG, AbnormalFlameID = UsbAccessNG,
-            LannozaOPT8Or3 = DeviceDifferent, AppTypeError = DeviceDifferent, REVISION_DIFF_ERROR = DeviceDifferent, DevTypeMismatch = DeviceDifferent,
-            ILLEGALCOMMUNICATIONMODEL = UsbAccessNG, NotFindProduct = UsbAccessNG, DIFFSERIESMODEL = DeviceDifferent, DifferentSeries = DeviceDifferent,
             /// <summary>
             /// 接続しているデバイスがことなる
             /// </summary>
-            // Names core041 files use
-            DifferentDevice = DeviceDifferent, IsOpenReasonDifferentDevice = DeviceDifferent, ERROR_12 = DeviceDifferent, IsOpenReasonCorrect = NoReason, IsOpenReasonDriverNG = UsbAccessNG, WRONG_HANDLE = UsbAccessNG,
-            DeviceDifferent = 2
+            DeviceDifferent = 2,
+
+            // 画面ごとの理由の呼び名
+            Other, PARAMETER_ACCESS_ERROR, AbnormalFlameID, LannozaOPT8Or3, AppTypeError, REVISION_DIFF_ERROR, ILLEGALCOMMUNICATIONMODEL, ERROR_12, WRONG_HANDLE,
+            NEW_FW_ERROR, NO_APPLIC,
+            // 接続できている、アクセスエラー、デバイスが異なるの呼び名
+            IsOpenReasonCorrect = NoReason, CannotConnect = UsbAccessNG, NotFindProduct = UsbAccessNG, IsOpenReasonDriverNG = UsbAccessNG,
+            DifferentDevice = DeviceDifferent, IsOpenReasonDifferentDevice = DeviceDifferent, DevTypeMismatch = DeviceDifferent, DIFFSERIESMODEL = DeviceDifferent,
+            DifferentSeries = DeviceDifferent, DiffSeries = DeviceDifferent, SERIAL_DIFF = DeviceDifferent, DIFF_SERIES = DeviceDifferent, DIFFERENT_SERIES = DeviceDifferent,
         }
         #endregion
 

@@ -73,7 +73,7 @@ namespace ZalroRo.Application.VphControls
                 // The device address must be set on the shared Usb object before GetSJNo is
                 // called, because the read uses VPHSjnoDeviceNo as its target. Reversing these
                 // steps reads from whatever address was set last.
-                Usb.GetSJNo(out sjNo, out revNo, ZalroRo.Application.Usb.Usb.SeriesTypes.SeriesVPH, ZalroRo.Application.Usb.Usb.AccessModeCheck.None);
+                Usb.GetSJNo(out sjNo, out revNo, ZalroRo.Application.Usb.Usb.SeriesTypes.VG1000_VPH, ZalroRo.Application.Usb.Usb.AccessModeCheck.None);
             }
             catch (UsbException exception)
             {

@@ -492,16 +492,16 @@ namespace ZalroRo.Application.Windows
                             // モータタイプを取得する
                             motorType = usb.MotorType(Usb.Usb.SeriesTypes.VC2);
                             // 解析周波数リード
-                            analysisFreq = usb.ReadWordData(Usb.Usb.DeviceTypes.DeviceD, 0x100E, Usb.Usb.AccessModeCheck.AccessForce);
+                            analysisFreq = usb.ReadWordData(Usb.Usb.DeviceTypes.SystemRAM, 0x100E, Usb.Usb.AccessModeCheck.AccessForce);
 
                             // 解析周波数が未設定の場合のエラーチェック (SSCNET3/Mechatrolink3)
-                            if (analysisFreq == 0 && extensionBoard == Usb.Usb.ExtensionBordTypes.ExtensionBordS3)
+                            if (analysisFreq == 0 && extensionBoard == Usb.Usb.ExtensionBordTypes.SSCNET3)
                             {
                                 MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                                 showInfoFlag = false;
                                 Close();
                             }
-                            else if (analysisFreq == 0 && extensionBoard == Usb.Usb.ExtensionBordTypes.ExtensionBordM3)
+                            else if (analysisFreq == 0 && extensionBoard == Usb.Usb.ExtensionBordTypes.Mechatrolink3)
                             {
                                 MessageBox.Show(MESSAGE_MECHATROLINK3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                                 showInfoFlag = false;
@@ -536,7 +536,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else
                         {
-                            motorType = usb.MotorType(Usb.Usb.SeriesTypes.SeriesVPS);
+                            motorType = usb.MotorType(Usb.Usb.SeriesTypes.VP);
                             analysisFreq = VPH_EEPROM_TO_RAM_OFFSET;
                         }
                     }
@@ -616,7 +616,7 @@ namespace ZalroRo.Application.Windows
                         // has started.
                         if (niEATAData.NiEATstep != ObdeLorData.step.Stopping)
                         {
-                            niEATAData.NiEATstep = ObdeLorData.step.Interrupt;
+                            niEATAData.NiEATstep = ObdeLorData.step.step13;
                         }
 
                         // On failure the gain data is rolled back: the initial data for a full
@@ -676,7 +676,7 @@ namespace ZalroRo.Application.Windows
             // 取込み先のﾓｰﾄﾞ
             String mode = globalVariableSet.GetStringValue(GlobalVariableSet.GlobalKeys.ImportMode);
             // 自由ﾃﾞｰﾀ
-            String eddType = globalVariableSet.GetStringValue(GlobalVariableSet.GlobalKeys.Suffix);
+            String eddType = globalVariableSet.GetStringValue(GlobalVariableSet.GlobalKeys.EddType);
             // A non-empty free-data type becomes an "_" suffix on the extension. Empty or null
             // adds nothing.
             if (String.IsNullOrEmpty(eddType) == false)

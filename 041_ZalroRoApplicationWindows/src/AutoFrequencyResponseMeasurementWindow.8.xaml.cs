@@ -387,7 +387,7 @@ namespace ZalroRo.Application.Windows
                 int adrNum;
                 Usb.SplitDeviceCode(specialInertiaValue, out device, out adrNum);
 
-                double inertia = usb.ReadLongData(device, adrNum, Usb.AccessModeCheck.AccessFollow) * 1e-05;
+                double inertia = usb.ReadLongData(device, adrNum, Usb.AccessModeCheck.READ) * 1e-05;
                 return inertia.ToString("F5");
             }
             catch (Exception)

@@ -47,7 +47,7 @@ namespace ZalroRo.Application.Windows
 
             ObdeLorData dt = ObdeLorData.Instance;
             // NiEATの調整が中止された。
-            if (dt != null && dt.NiEATstep == ObdeLorData.step.Interrupt)
+            if (dt != null && dt.NiEATstep == ObdeLorData.step.ObdeLorAbortReq)
             {
                 FftResponceStop();
                 // If errMsgFlag is already set, the earlier and more specific error message is
@@ -141,9 +141,9 @@ namespace ZalroRo.Application.Windows
                         break;
                     }
                     // フランジ付き
-                    string inertiaFlange = global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaF) as string;
+                    string inertiaFlange = global.GetValue(GlobalVariableSet.GlobalKeys.ScaleModelInertiaFlangeKgm2) as string;
                     // フランジ無し
-                    string inertiaNoFlange = global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaL) as string;
+                    string inertiaNoFlange = global.GetValue(GlobalVariableSet.GlobalKeys.ScaleModelInertiaNoFlangeKgm2) as string;
 
                     string rotorInertia = GetInertiaValue(inertiaFlange, inertiaNoFlange);
 
@@ -657,25 +657,25 @@ namespace ZalroRo.Application.Windows
                     if (dt != null) 
                     {
                         dt.StatusTextBlock = LanguageXmlSettings.getValue("WizardStatus03");//調整完了
-                        if (dt.NiEATstep == ObdeLorData.step.Receptance) 
+                        if (dt.NiEATstep == ObdeLorData.step.FreqRes) 
                         {
-                            // Both the Receptance step and the filter-only step move on to
-                            // FrequencyResponseFinish. The filter-only step also clears onlyFilter and closes
+                            // Both the FreqRes step and the filter-only step move on to
+                            // FreqMainpas. The filter-only step also clears onlyFilter and closes
                             // this window.
-                            dt.NiEATstep = ObdeLorData.step.FrequencyResponseFinish; 
+                            dt.NiEATstep = ObdeLorData.step.FreqMainpas; 
                         }
                         // ノッチフィルタのみの設定ならば終了する
                         if (dt.onlyFilter)
                         {
-                            dt.NiEATstep = ObdeLorData.step.FrequencyResponseFinish;
+                            dt.NiEATstep = ObdeLorData.step.FreqMainpas;
                             dt.onlyFilter = false;
                             this.Close();
                         }
                         //外乱抑制ＯＮＯＦＦ-計測結果調整後の共振抑制OK
  
-                        if (dt.NiEATstep == ObdeLorData.step.OpenLoopRec)
+                        if (dt.NiEATstep == ObdeLorData.step.AllEstimate)
                         {
-                            dt.NiEATstep = ObdeLorData.step.FrequencyResponseFinish;
+                            dt.NiEATstep = ObdeLorData.step.DisturbInhibitCheckResponse;
                         }
 
                     }
@@ -697,10 +697,10 @@ namespace ZalroRo.Application.Windows
                     {
                         // Outside the main ObdeLor run, a failure here requests an abort of the
                         // whole sequence.
-                        if (dt.NiEATstep != ObdeLorData.step.ObdeLor)
+                        if (dt.NiEATstep != ObdeLorData.step.ObdeLorRunningMain)
                         {
                             //オートチューニングが失敗
-                            dt.NiEATstep = ObdeLorData.step.Interrupt;
+                            dt.NiEATstep = ObdeLorData.step.ObdeLorAbortReq;
                         }
                     }
                     break;
@@ -801,7 +801,7 @@ namespace ZalroRo.Application.Windows
             int filterData = filterFreq * 10 + (int)trqCmdOrder;
             try
             {
-                usb.WriteLongData(Usb.Usb.DeviceTypes.DeviceR, trqCmdFilterUsbNo, filterData);
+                usb.WriteLongData(Usb.Usb.DeviceTypes.ＶＰＨ, trqCmdFilterUsbNo, filterData);
             }
             catch (UsbException)
             {
@@ -1022,7 +1022,7 @@ namespace ZalroRo.Application.Windows
         /// <returns>成功した場合はtrue</returns>
         bool WriteRAMtoROM(string devAddress)
         {
-            Usb.Usb.DeviceTypes deviceType = Usb.Usb.DeviceTypes.DeviceR;
+            Usb.Usb.DeviceTypes deviceType = Usb.Usb.DeviceTypes.ＶＰＨ;
             int usbNo = 0;
             int paramData = 0;
 

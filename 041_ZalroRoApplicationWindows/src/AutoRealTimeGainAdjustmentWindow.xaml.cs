@@ -440,7 +440,7 @@ namespace ZalroRo.Application.Windows
             {
                 string message = MESSAGE_CONNECT_ERROR;
 
-                if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DeviceDifferent)
+                if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DiffSeries)
                 {
                     message = COMMON_DIFF_SERIES_ERROR;
                 }
@@ -2839,7 +2839,7 @@ namespace ZalroRo.Application.Windows
 		{
             var global = GlobalVariableSet.Instance;
             var seriesType = global.GetValue(GlobalKeys.DeviceSeries);
-            var deviceClassification = global.GetValue(GlobalKeys.MotorClassification);
+            var deviceClassification = global.GetValue(GlobalKeys.DeviceClassification);
 
             XmlDocument doc = XmlDocuments.GetXmlDocument(this.FileName);
 
@@ -2952,7 +2952,7 @@ namespace ZalroRo.Application.Windows
 
             GlobalVariableSet globalVals = GlobalVariableSet.Instance;
             var seriesType = globalVals.GetValue(GlobalKeys.DeviceSeries) as string;
-            var deviceClassification = globalVals.GetValue(GlobalKeys.MotorClassification) as string;
+            var deviceClassification = globalVals.GetValue(GlobalKeys.DeviceClassification) as string;
 
             item = this.GetParameterItem(item, seriesType, deviceClassification, item.ParameterNo, item.StartPos);
             return item;

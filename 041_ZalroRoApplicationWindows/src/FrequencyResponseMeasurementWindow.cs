@@ -434,13 +434,13 @@ namespace ZalroRo.Application.Windows
 			}
 			if (!usb.IsOpen)
 			{
-				if (usb.IsOpenReason == Usb.USBCloseReason.UsbAccessNG)
+				if (usb.IsOpenReason == Usb.USBCloseReason.NEW_FW_ERROR)
 				{
 					// 0x2000 is the Win32 task-modal flag, so the box blocks the application with
 					// no owner window.
 					MessageBoxW(System.IntPtr.Zero, USB_ACCESS_ERR, COMMON_DIALOGTITLE, 0x2000 + (int)MessageBoxButton.OK + (int)MessageBoxImage.Error);
 				}
-				else if (usb.IsOpenReason == Usb.USBCloseReason.DeviceDifferent)
+				else if (usb.IsOpenReason == Usb.USBCloseReason.SERIAL_DIFF)
 				{
 					MessageBoxW(System.IntPtr.Zero, COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, 0x2000 + (int)MessageBoxButton.OK + (int)MessageBoxImage.Error);
 				}
@@ -469,9 +469,9 @@ namespace ZalroRo.Application.Windows
 				Usb.SeriesTypes findDevice = usb.SeriesType(Usb.AccessModeCheck.ERROR);
 
 				//デバイス情報が取得できていない場合のチェック
-				if (@global.Contains(GlobalVariableSet.GlobalKeys.DeviceSeries))
+				if (@global.Contains(GlobalVariableSet.GlobalKeys.SeriesFlag))
 				{
-					string currentSeries = @global.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
+					string currentSeries = @global.GetValue(GlobalVariableSet.GlobalKeys.SeriesFlag) as string;
 
 					if ((currentSeries == "VC2" && findDevice == Usb.SeriesTypes.VC2) || (currentSeries == "VPS" && findDevice == Usb.SeriesTypes.VPS))
 					{
@@ -495,7 +495,7 @@ namespace ZalroRo.Application.Windows
 							if (PeakFreq == 0)
 							{
 								//機能拡張端子：メッセージ表示
-								if (extensionBoardType == Usb.ExtensionBordTypes.ExtensionBordS3)
+								if (extensionBoardType == Usb.ExtensionBordTypes.SSCNET3)
 								{
 									MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									button.IsRunning = false;
@@ -606,11 +606,11 @@ namespace ZalroRo.Application.Windows
 				//測定開始処理
 				if (!(usb.IsOpen))
 				{
-					if (usb.IsOpenReason == Usb.USBCloseReason.UsbAccessNG)
+					if (usb.IsOpenReason == Usb.USBCloseReason.NEW_FW_ERROR)
 					{
 						MessageBox.Show(USB_ACCESS_ERR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 					}
-					else if (usb.IsOpenReason == Usb.USBCloseReason.DeviceDifferent)
+					else if (usb.IsOpenReason == Usb.USBCloseReason.SERIAL_DIFF)
 					{
 						MessageBox.Show(COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 					}

@@ -1318,8 +1318,8 @@ namespace ZalroRo.Application.Windows
         public void UpdateSelectedMotorAndEncoder()
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
-            string encoderSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorName) as string;
-            string encoderCls = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderType) as string;
+            string encoderSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorEncoderSeries) as string;
+            string encoderCls = gv.GetValue(GlobalVariableSet.GlobalKeys.GetMotorEncoderClassification) as string;
             string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.SwicthType) as string;
             string motorType = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorType) as string;
@@ -1347,8 +1347,8 @@ namespace ZalroRo.Application.Windows
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
             string deviceSeries = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng);
-            string drvsbcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSubSeries);
-            string drvcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.SwicthType);
+            string drvsbcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSubClassification);
+            string drvcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSettingClassification);
             string suffix = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSubSeries);
             return GetDriverInfo(deviceSeries, drvcls, drvsbcls, suffix);
         }
@@ -1506,7 +1506,7 @@ namespace ZalroRo.Application.Windows
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
 
-            string motorSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderKind) as string;
+            string motorSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.GetMotorEncoderSeries) as string;
             string driverSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
 
 
@@ -1681,9 +1681,9 @@ namespace ZalroRo.Application.Windows
             GlobalVariableSet gv = GlobalVariableSet.Instance;
 
             // 特殊機能フラグ状態取得キーが有る場合
-            if (gv.Contains(GlobalVariableSet.GlobalKeys.IsSpMode) == true)
+            if (gv.Contains(GlobalVariableSet.GlobalKeys.SpecicalFunctionUnSupported) == true)
             {
-                string mode = gv.GetValue(GlobalVariableSet.GlobalKeys.IsSpMode) as string;
+                string mode = gv.GetValue(GlobalVariableSet.GlobalKeys.SpecicalFunctionUnSupported) as string;
                 // Only the exact string "1" counts as special mode. A missing key or any other
                 // value gives false.
                 return "1" == mode;

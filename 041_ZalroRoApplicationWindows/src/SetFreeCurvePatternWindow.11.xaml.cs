@@ -902,7 +902,7 @@ namespace ZalroRo.Application.Windows
 		{
 			// A connection closed because the device is of a different series gets its own
 			// message. Every other close reason is reported as a generic access error.
-			if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DeviceDifferent)
+			if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DIFFERENT_SERIES)
 			{
 				this.ShowUsbDifferentSeriesErrorMessage();
 			}

@@ -385,7 +385,7 @@ namespace ZalroRo.Application.Windows
                 desLog.LogWrite("ReadAbsoluteCorrectData DEF READ START");
 
                 // 旧エンコードによる読み取り
-                string encode = LanguageXmlSettings.GetOldEncoding(gvs.GetValue(GlobalVariableSet.GlobalKeys.Language) as string);
+                string encode = LanguageXmlSettings.GetOldEncoding(gvs.GetValue(GlobalVariableSet.GlobalKeys.Encode) as string);
                 using (var fs = new StreamReader(filePath, Encoding.GetEncoding(encode)))
                 {
                     int i = 0;

@@ -49,7 +49,7 @@ namespace ZalroRo.Application.Windows
 
                 // The first pass decodes with the encoding configured for CSV files, mapped
                 // through GetOldEncoding.
-                string enc = LanguageXmlSettings.GetOldEncoding(gvs.GetValue(GlobalVariableSet.GlobalKeys.Language) as string);
+                string enc = LanguageXmlSettings.GetOldEncoding(gvs.GetValue(GlobalVariableSet.GlobalKeys.CSV_ENCODING) as string);
                 using (StreamReader stdFile = new StreamReader(stdFilePath, System.Text.Encoding.GetEncoding(enc)))
                 {
                     string readLine;

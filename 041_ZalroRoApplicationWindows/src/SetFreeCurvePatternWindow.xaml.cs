@@ -603,10 +603,10 @@ namespace ZalroRo.Application.Windows
             // Defaults to "VPH" and is replaced only when the global key exists and holds a
             // string, so a missing key or a value of another type keeps the default. The later "as
             // string" cast cannot yield null here because the type was checked first.
-            if (gvs.Contains(GlobalVariableSet.GlobalKeys.DeviceSeries) &&
-                gvs.GetValueType(GlobalVariableSet.GlobalKeys.DeviceSeries) == typeof(string))
+            if (gvs.Contains(GlobalVariableSet.GlobalKeys.CURRENT_FUNCCLASSID) &&
+                gvs.GetValueType(GlobalVariableSet.GlobalKeys.CURRENT_FUNCCLASSID) == typeof(string))
             {
-                currentDeviceSeries = gvs.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
+                currentDeviceSeries = gvs.GetValue(GlobalVariableSet.GlobalKeys.CURRENT_FUNCCLASSID) as string;
             }
 
             // エンコーダ

@@ -696,7 +696,7 @@ namespace ZalroRo.Application.Windows
                 }
                 else
                 {
-                    var oldSettingEncoding = LanguageXmlSettings.GetOldEncoding(global.GetValue(Data.GlobalVariableSet.GlobalKeys.Language) as string);
+                    var oldSettingEncoding = LanguageXmlSettings.GetOldEncoding(global.GetValue(Data.GlobalVariableSet.GlobalKeys.APPLICATION_NAME) as string);
                     sw = new StreamWriter(fileName, isAppend, Encoding.GetEncoding(oldSettingEncoding));
                 }
 

@@ -1013,15 +1013,15 @@ namespace ZalroRo.Application.Windows {
             var series_version = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceVersion) as string;
             var capacity = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceOutputCapasity) as string;
             var voltage = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceInputV) as string;
-            var powerType = globalData.GetValue(GlobalVariableSet.GlobalKeys.MainPowerType) as string;
-            var motor_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.MotorNumber) as string;
+            var powerType = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeCondition) as string;
+            var motor_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeDestination) as string;
             // When the special flag is the string "1", motor_no is replaced by "19999" in the
             // output, whatever destination is stored.
             if ("1" == globalData.GetValue(GlobalVariableSet.GlobalKeys.GlobalMotorSpecialFlag) as string) {
                 motor_no = "19999";
             }
             var classification = globalData.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
-            var sj_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.SJ_No) as string;
+            var sj_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeProduct) as string;
             var motor_type = globalData.GetValue(GlobalVariableSet.GlobalKeys.MotorType) as string;
 
             // NEWDATAMODELから機種情報モーター情報の取得

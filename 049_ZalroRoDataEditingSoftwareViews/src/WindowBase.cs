@@ -245,7 +245,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             string caption = USB_ACCESS_ERR;
             // Only DifferentSeries gets its own text. Every other close reason shows the generic
             // USB access error.
-            if (reason == Usb.USBCloseReason.DeviceDifferent)
+            if (reason == Usb.USBCloseReason.DifferentSeries)
             {
                 // Modelが異なる場合
                 caption = LanguageXmlSettings.getValue("commonDifferentSeriesError");

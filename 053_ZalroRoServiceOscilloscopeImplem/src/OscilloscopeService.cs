@@ -164,7 +164,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
             int data = 0;
             string initialAddress = range.InitialAddress.Address;
             // データタイプが2ワード
-            if (range.DataType == DeviceValueTypes.Word)
+            if (range.DataType == DeviceValueTypes.Address2)
             {
                 data = DeviceAccesser.RecieveWordData( scheduler_, initialAddress );
             }

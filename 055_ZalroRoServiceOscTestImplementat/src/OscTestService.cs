@@ -83,7 +83,7 @@ namespace ZalroRo.Service.OscTest.Implementation
             var isSupportFlagOn = 0;
             var adress = range.InitialAddress.Address;
             // WORD items are read as words; every other data type is read as a long.
-            if (range.DataType == DeviceValueTypes.Word)
+            if (range.DataType == DeviceValueTypes.WORD)
             {
                 isSupportFlagOn = DeviceAccesser.RecieveWordData(scheduler_, adress);
             }

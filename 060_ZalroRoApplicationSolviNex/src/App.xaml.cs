@@ -96,7 +96,7 @@ namespace ZalroRo.Application.SolviNex
         /// </summary>
         private void initData()
         {
-            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.SendingDataWindow, "none");
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.CurrentMeasuringConditionFileRevision, "none");
         }
 
         /// <summary>
@@ -485,14 +485,14 @@ namespace ZalroRo.Application.SolviNex
                 // the comparisons below match, and the exit code is left as it is.
                 ImportModes? importModes = globalSetting.GetValue(GlobalVariableSet.GlobalKeys.ImportMode) as ImportModes?;
 
-                if (importModes == ImportModes.Imported)
+                if (importModes == ImportModes.VPHProject)
                 {// VPH 起動時
-                    // Set for a finished import whether or not a restart is pending. The codes
-                    // below apply only when a restart is pending (the language was switched during
-                    // an import), and they replace this one.
+                    // Set for VPHProject whether or not the caller is another application. The
+                    // codes below apply only when called from another application, and they
+                    // replace this one.
                     e.ApplicationExitCode = 20000; // VPH エラーコード
                 }
-                bool? isCallingFromOtherApplication = globalSetting.GetValue(GlobalVariableSet.GlobalKeys.RestartFlag) as bool?;
+                bool? isCallingFromOtherApplication = globalSetting.GetValue(GlobalVariableSet.GlobalKeys.IsCallingFromOtherApplication) as bool?;
                 if (isCallingFromOtherApplication == true)
                 {
                     if (importModes == ImportModes.Import) // VPU 起動時

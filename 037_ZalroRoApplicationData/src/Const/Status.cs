@@ -16,7 +16,7 @@ namespace ZalroRo.Application.Data.Const
             ManualTuning = Manual,
             Auto = 1,
             AutoPrimaryFixed = 2,
-            // Names core041 files use: the device clears the setting to 0 (Manual) when the estimate is done; 1 while it runs
+            // 0（手動）を無効・OFF・推定完了、1（自動）を推定実行中・実行・設定として読む値
             Invalid = Manual, FBFilterSettingOFF = Manual, COMPLETE = Manual, Complete = Manual, EstimateActive = Auto, PERFORM = Auto, Setting = Auto,
             AutoSecondaryFixed = 3
         }
@@ -40,20 +40,20 @@ namespace ZalroRo.Application.Data.Const
             TypeError,
             OutOfRange,
             Exception,
-            // Name MainToolBarModel uses for a failed read
-            ERROR = Exception,
+            /// <summary>
+            /// 読み込み失敗
+            /// </summary>
+            ERROR,
+            // 成功と型エラーの呼び名
             Success = Correct, FaildByParsingData = TypeError,
         }
 
         public enum NetworkFunction
         {
             Unsupported = 0,
-            Yes = Supported,
-            // Names MainToolBarModel uses
-            None = Unsupported, On = Supported,
-            // Name the 049 main toolbar uses (network mode hidden when the driver has no network function)
-            INVALID = Unsupported,
-            Supported = 1
+            Supported = 1,
+            // 非対応と対応の呼び名
+            None = Unsupported, INVALID = Unsupported, Yes = Supported, On = Supported,
         }
 
     }

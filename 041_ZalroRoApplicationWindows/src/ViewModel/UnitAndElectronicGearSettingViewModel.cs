@@ -721,7 +721,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             {
                 // The model loads its data from the project path held in the global variable set.
                 // Failures surface as ZalroRoException and close the dialog.
-                gearSettingModel_.Initialize(globalVariableSet.GetValue(GlobalVariableSet.GlobalKeys.MotorClassificationEng) as string);
+                gearSettingModel_.Initialize(globalVariableSet.GetValue(GlobalVariableSet.GlobalKeys.ProjectPath) as string);
 
                 #region 設定モードから単位取得
                 //設定モードから単位取得

@@ -2738,7 +2738,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                         // The unit factor is worked out once, when USB goes from closed to open.
                         if (usb.IsFunctionRestrictionVPH(out networkMode))
                         {
-                            if (Usb.NetworkModes.Communication == networkMode)
+                            if (Usb.NetworkModes.Netmode == networkMode)
                             {
                                 Communicatioflag = true;
                             }

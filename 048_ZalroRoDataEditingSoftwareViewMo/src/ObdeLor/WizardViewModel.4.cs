@@ -286,7 +286,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             int coderead = 0;
             try
             {
-                coderead = this.usb.ReadWordData(Usb.DeviceTypes.DeviceD, 224, Usb.AccessModeCheck.AccessFollow);
+                coderead = this.usb.ReadWordData(Usb.DeviceTypes.ECU, 224, Usb.AccessModeCheck.AccessFollow);
             }
             catch
             {

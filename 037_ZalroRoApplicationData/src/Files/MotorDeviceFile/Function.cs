@@ -12,10 +12,20 @@ namespace ZalroRo.Application.Data.Files.MotorDeviceFile
         {
             Unavailable = 0,
             Available = 1,
+            /// <summary>
+            /// Modbus 通信
+            /// </summary>
+            Modbus,
+            /// <summary>
+            /// アナログ
+            /// </summary>
+            Analog,
+            /// <summary>
+            /// Ethernet 通信
+            /// </summary>
+            Ethernet,
+            // 上位通信あり
             HighOrderCommunication = Available,
-            // Names 041 MainToolBarViewModel uses: Modbus (network communication, shows the function mode area), Analog (none)
-            Modbus = Available, Analog = Unavailable,
-            Ethernet = Available,
         }
 
         public enum FunctionTypes

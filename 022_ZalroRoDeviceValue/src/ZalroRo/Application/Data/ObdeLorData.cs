@@ -58,21 +58,21 @@ namespace ZalroRo.Application.Data
 			/// steps above take 0 to 34 in order.
 			/// </summary>
 			Interrupt = 35,     // 途中終了
-			// Steps of the ObdeLor wizard (048 WizardViewModel, 049 WizardWindow): runs per mode, the OSC test handshake, parameter save.
+			// Steps of the ObdeLor wizard and its window: runs per mode, the OSC test, parameter save.
 			SweepFR, FrequencyResponse, Positioning, ObdeLor, AdvancedTuning, NiEATRL, AutoFrequencyResponse, NiEATAI, AutoNiEATAI,
 			ObdeLorNiEATAIRL, PositioningNiEATAIRL, NiEATAIPositioning, AI2_Run, AI3_Run, AI4_Run, X_start, Osc_outc, setTStm, setVind,
 			setstop, setKai, setWind, step3MeasurementInProgress, step3Measurement2InProgress, setVredInProgress,
 			RESON_RECEIVED, PARAMETER_RECEIVED, SAVE_PARAMETER, USB_DISCONNECTED,
-			// Steps of the auto adjustment / auto frequency response handshake (041): an FR measurement requested (Receptance, OpenLoopRec) and finished; fftStop makes the auto FR window stop its measurement when it closes, autoTuneStop keeps that step.
+			// Steps the auto adjustment window sets and reads: an FR measurement requested (Receptance, OpenLoopRec) and finished, and the stop of the auto FR measurement (fftStop, autoTuneStop).
 			Receptance, OpenLoopRec, FrequencyResponseFinish, fftStop, autoTuneStop,
-			// Steps of the auto adjustment window (041 AutoAdjustmentViewModel): a sweep run that asks for an FR measurement (AutoAdjust) or an open-loop one (OpenLoop), the wizard ending it itself, and the wait for / end of the close.
+			// Steps of the auto adjustment window: a sweep run that asks for an FR measurement (AutoAdjust) or an open-loop one (OpenLoop), the wizard ending it itself, and the wait for / end of the close.
 			AutoAdjust, OpenLoop, ObdeLorOwnFinish, FinishWait, Finish,
 			WelcomePage, StartPositionTest, BACK, END_UPDATE, PhotoStep, TimeOverStopStep, UserAdjustStep, Flow78, Start,
-			// The same steps under the names the wizard uses: 0 is no run (NiEATstep "set to 0"); the OSC test steps log as Mode3/6/5step3Ready.
-			NoStep = Stopping, NONE = Stopping, before = Stopping, finished = Interrupt,
-			Idle = Stopping, HardwareEndInterrupt = Interrupt,
-			step3MeasurementReady = Mode3step3Ready, step3Measurement2Ready = Mode6step3Ready, setVred = Mode5step3Ready,
-			Wait = Stopping, Usberrorreturn = USB_DISCONNECTED,
+			finished, HardwareEndInterrupt, Wait, step3MeasurementReady, step3Measurement2Ready, setVred,
+			// 自動周波数応答画面のステップ
+			ObdeLorAbortReq, FreqRes, FreqMainpas, AllEstimate, DisturbInhibitCheckResponse, ObdeLorRunningMain, step13,
+			// 停止中（0）と USB 切断の、ウィザードと自動調整画面での呼び名
+			NoStep = Stopping, NONE = Stopping, before = Stopping, Idle = Stopping, Usberrorreturn = USB_DISCONNECTED,
         }
 
         #region ========================================================
@@ -86,7 +86,7 @@ namespace ZalroRo.Application.Data
             ObdeLor_AI_All,
             ObdeLor_AI_Pre,
             ObdeLor_AI_Only
-            // Selections the wizard counts (048 WizardViewModel.12 CountUpSelect).
+            // Selections the wizard counts.
             , Sweep_FrequencyResponse, FrequencyResponse, Positioning, ObdeLor, ObdeLor_AI, Auto
         }
 
@@ -98,11 +98,9 @@ namespace ZalroRo.Application.Data
             Saving,
             Error,
             Done
-            // The parameter-save handshake under the names the wizard (048) and WizardWindow (049) use:
-            // request, receiving, saving, then done or error; None is idle.
-            , before = None, checkStatus = None, START = SaveRequest, readStart = SaveRequest, waiting = SaveRequest,
-            PARAMETER_RECEIVING = Receiving, PARAMETER_RECEIVED = Saving, PARAMETER_OK = Done, ended = Done, done = Done,
-            FILE_OUTPUT_ERROR = Error, interrupted = Error
+            , checkStatus, waiting, PARAMETER_RECEIVING, PARAMETER_RECEIVED, FILE_OUTPUT_ERROR, interrupted
+            // パラメータ保存の要求と完了の、ウィザードとその画面での呼び名
+            , before = None, START = SaveRequest, readStart = SaveRequest, PARAMETER_OK = Done, ended = Done, done = Done
         }
 
         #endregion
