@@ -184,13 +184,13 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             None = 2,
             /// <summary>
-            /// 反映
+            /// 反映（再起動して反映する）
             /// </summary>
-            Reflect = 3,
+            Reflect = Restart,
             /// <summary>
-            /// 不可
+            /// 再起動が必要（CheckDeviceRestart が確認する状態）
             /// </summary>
-            NG = 4
+            NG = Restart
         }
 
         public enum AbsTransferRequestResult
@@ -411,18 +411,27 @@ namespace ZalroRo.Application.Usb
 
             DeviceZ = 153,
 
-            W = 8,
+            // W：装置の状態ワード（D900 装置モード、D972 反映状態、D973 リセットフラグ）と同じ D
+            W = DeviceD,
 
             M = 9,
-            // 画面ごとに名づけたデバイス（デバイス記号のないもの）
-            Norm = 20,
-            WORD_DEVICE, CommonDev, U16, SFR, Speed, Status, eeprom, Controller, Data, VALUE_RAM, DataMemory, LONG_DEVICE, MotorDev, U32, Position,
-            RAM, ram, Parameter, Amplifier, Driver, IPD, IO, input, RAMDEBUG, UserRegister, N_SEV, Dratelio, d, Ram, Remote, PGMR, P_Type, Sweep,
-            PWM_Ram, System, SYSTEM, rom, Common, COMMON, Analog, L_TYPE, L_Type, ObdeLor, m, UDB, ToMotor, ROM, StatusArea, TableArea, Error, ＶＰ,
-            PRM_R, Eeprom, POSITION, RcpMemory, MW, Rw, Rx, Ry, FB01, DEVICE_INT, DEVICE_EXT, MainControl, WOR, Dummy, Word, CD, ZR, ERROR, Constant,
-            Writable, SystemRAM, SysCon, Imp, ＶＰＨ, MAX, AppMeasure, RAMTMP, Slaves, ECU, REAL_TIME, Fixed, ED200, ERD2S, b, MANUAL,
-            // デバイス記号 D、R、X、N の呼び名
-            D = DeviceD, D_TYPE = DeviceD, R = DeviceR, X = DeviceX, N = DeviceN,
+            // 画面ごとのデバイスの呼び名。D：状態・測定のワード（46、224、486、900～902、956、972、978、4110 など）
+            D = DeviceD, WORD_DEVICE = DeviceD, CommonDev = DeviceD, U16 = DeviceD, SFR = DeviceD, Speed = DeviceD, Status = DeviceD,
+            eeprom = DeviceD, Controller = DeviceD, Data = DeviceD, VALUE_RAM = DeviceD, DataMemory = DeviceD, Common = DeviceD, COMMON = DeviceD,
+            Analog = DeviceD, L_TYPE = DeviceD, L_Type = DeviceD, ObdeLor = DeviceD, ROM = DeviceD, StatusArea = DeviceD, TableArea = DeviceD,
+            ＶＰ = DeviceD, PRM_R = DeviceD, MW = DeviceD, DEVICE_EXT = DeviceD, MainControl = DeviceD, WOR = DeviceD,
+            // R：ロングデバイス（パラメータ P000 = R5000 から、1036、1208、3012、7518、14400 など）
+            R = DeviceR, LONG_DEVICE = DeviceR, MotorDev = DeviceR, U32 = DeviceR, Position = DeviceR, RAM = DeviceR, ram = DeviceR,
+            Parameter = DeviceR, Amplifier = DeviceR, Driver = DeviceR, IPD = DeviceR, N_SEV = DeviceR, Dratelio = DeviceR, d = DeviceR,
+            D_TYPE = DeviceR, Ram = DeviceR, Remote = DeviceR, PGMR = DeviceR, P_Type = DeviceR, Sweep = DeviceR, PWM_Ram = DeviceR,
+            System = DeviceR, SYSTEM = DeviceR, rom = DeviceR, UDB = DeviceR, ToMotor = DeviceR, Eeprom = DeviceR, POSITION = DeviceR,
+            RcpMemory = DeviceR, FB01 = DeviceR, DEVICE_INT = DeviceR,
+            // X：入力ビット、N、rw（Rw、Ry）、r（Rx）、M
+            X = DeviceX, IO = DeviceX, input = DeviceX, RAMDEBUG = DeviceX, UserRegister = DeviceX, Norm = DeviceN, N = DeviceN,
+            Rw = DeviceSRW, Ry = DeviceSRW, Rx = DeviceSR, m = M,
+            // SplitDeviceCode が書き換える初期値
+            Dummy = INVALID_DEVICE_NAME, Word = INVALID_DEVICE_NAME, CD = INVALID_DEVICE_NAME, ZR = INVALID_DEVICE_NAME,
+            ERROR = INVALID_DEVICE_NAME, Error = INVALID_DEVICE_NAME, Constant = INVALID_DEVICE_NAME, Writable = INVALID_DEVICE_NAME,
             INVALID_DEVICE_NAME = -1
         }
 
@@ -437,8 +446,8 @@ namespace ZalroRo.Application.Usb
             SeriesVC2 = 20,
             SeriesVPS = 10,
             SeriesVPH = 30,
-            VCZ = 40, VC2600LED, VP, VA2, M30,
-            VC2 = SeriesVC2, VPS = SeriesVPS, VPH = SeriesVPH, VG1000_VPH = SeriesVPH,
+            // SeriesType が返すシリーズの、画面ごとの呼び名（VCZ は VPS、VC2600LED は VC2）
+            VC2 = SeriesVC2, VC2600LED = SeriesVC2, VPS = SeriesVPS, VCZ = SeriesVPS, VPH = SeriesVPH, VG1000_VPH = SeriesVPH,
         }
 
         /// <summary>
@@ -605,11 +614,13 @@ namespace ZalroRo.Application.Usb
             None = 2,
             Exceptration = 3,
             // 画面ごとの読み込み方（AccessFollow 以外はアクセスモードを確かめずに読む）
-            ACCESS, READ, g, AccessDevelopment, direct, ACCESS_ANY, CheckChange, Disable, IsTouch, Monitor, UsbOnly, Raw, OnlySaveBind, MESUREMENT,
-            ERROR, DontAccess, ReadAccess, CheckMode2, READ_WRITE_ON, Disnable, none, FORCESTOP,
+            g, AccessDevelopment, direct, ACCESS_ANY, Disable, IsTouch, Monitor, UsbOnly, Raw, OnlySaveBind, MESUREMENT,
+            ERROR, DontAccess, READ_WRITE_ON, Disnable,
+            none = None,
             // アクセスモードを確かめる読み込み
             Normal = AccessFollow, NORMAL = AccessFollow, Nomal = AccessFollow, Standard = AccessFollow, DoAccessModeCheck = AccessFollow,
-            Check = AccessFollow, CHECK = AccessFollow, WithProtect = AccessFollow,
+            Check = AccessFollow, CHECK = AccessFollow, WithProtect = AccessFollow, ACCESS = AccessFollow, READ = AccessFollow,
+            CheckChange = AccessFollow, ReadAccess = AccessFollow, CheckMode2 = AccessFollow,
             // アクセスモードを確かめない読み込み
             AccessModeCheckOff = AccessForce, CheckOff = AccessForce, CHECK_OFF = AccessForce, NO_MODE_CHECK = AccessForce, NOCHECK = AccessForce,
             NON_CHECK = AccessForce, Off = AccessForce, FlagOff = AccessForce, No = AccessForce,
@@ -637,10 +648,11 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             MaintenanceDES = 2,
 
-            // 画面ごとの通信口の状態の呼び名（CN5 の OFF、ON 単位系固定、ON 単位系解除など）
-            Advanced, Tunning, Remote, Normal, ExceptCommunication, NetworkModeDefault, Busy, NetworkModePosFixed, NetworkModePosResolv, NormalMode, Netmode,
-            // メンテナンスと通信の呼び名
-            MaintenanceMode = Maintenance, Communicating = Communication, CommunicationMode = Communication, CommunicateMode = Communication,
+            // GetFunctionMode が返す通信口の状態（0、1、2）の、画面ごとの呼び名：CN5 OFF（メンテナンス）、ON 単位系固定（通信）、ON 単位系解除（メンテナンスDES）
+            Advanced = Maintenance, Tunning = Maintenance, Normal = Maintenance, ExceptCommunication = Maintenance, NetworkModeDefault = Maintenance,
+            MaintenanceMode = Maintenance, Remote = Communication, Busy = Communication, NetworkModePosFixed = Communication, Netmode = Communication,
+            Communicating = Communication, CommunicationMode = Communication, CommunicateMode = Communication,
+            NetworkModePosResolv = MaintenanceDES, NormalMode = MaintenanceDES,
         }
 
         /// <summary>
@@ -680,11 +692,10 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             ExtensionBordS3H = 11,
 
-            // 画面ごとのボードの呼び名
-            Motion, ExtensionBordTypeNext, SSCNET_V, EXT_BOARD2_TYPEA, EXT_BOARD2_TYPEC,
-            // ボードなし、S3、M3 の呼び名
+            // ボードなし、S3、M3 の、画面ごとの呼び名（Motion、ExtensionBordTypeNext は M3 パラメータを選ぶ M3）
             NotConnected = ExtensionBordNoUnit, No = ExtensionBordNoUnit, NONE = ExtensionBordNoUnit, None = ExtensionBordNoUnit, ExtensionBordTypeNone = ExtensionBordNoUnit,
             SSCNET3 = ExtensionBordS3, SSCNETIII = ExtensionBordS3, Mechatrolink3 = ExtensionBordM3, MECHATROLINK_III = ExtensionBordM3, MechatrolinkIII_1Axis = ExtensionBordM3,
+            Motion = ExtensionBordM3, ExtensionBordTypeNext = ExtensionBordM3,
         }
 
         /// <summary>
@@ -703,7 +714,8 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             SelfDiagnosis = 1,
 
-            invalid = 2
+            // 自己診断モードでない
+            invalid = Normal
         }
 
         /// <summary>
@@ -735,11 +747,10 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             DeviceDifferent = 2,
 
-            // 画面ごとの理由の呼び名
-            Other, PARAMETER_ACCESS_ERROR, AbnormalFlameID, LannozaOPT8Or3, AppTypeError, REVISION_DIFF_ERROR, ILLEGALCOMMUNICATIONMODEL, ERROR_12, WRONG_HANDLE,
-            NEW_FW_ERROR, NO_APPLIC,
-            // 接続できている、アクセスエラー、デバイスが異なるの呼び名
+            // 接続できている、アクセスエラー、デバイスが異なるの、画面ごとの呼び名
             IsOpenReasonCorrect = NoReason, CannotConnect = UsbAccessNG, NotFindProduct = UsbAccessNG, IsOpenReasonDriverNG = UsbAccessNG,
+            Other = UsbAccessNG, PARAMETER_ACCESS_ERROR = UsbAccessNG, AbnormalFlameID = UsbAccessNG, ILLEGALCOMMUNICATIONMODEL = UsbAccessNG, WRONG_HANDLE = UsbAccessNG,
+            LannozaOPT8Or3 = DeviceDifferent, AppTypeError = DeviceDifferent, REVISION_DIFF_ERROR = DeviceDifferent, ERROR_12 = DeviceDifferent,
             DifferentDevice = DeviceDifferent, IsOpenReasonDifferentDevice = DeviceDifferent, DevTypeMismatch = DeviceDifferent, DIFFSERIESMODEL = DeviceDifferent,
             DifferentSeries = DeviceDifferent, DiffSeries = DeviceDifferent, SERIAL_DIFF = DeviceDifferent, DIFF_SERIES = DeviceDifferent, DIFFERENT_SERIES = DeviceDifferent,
         }

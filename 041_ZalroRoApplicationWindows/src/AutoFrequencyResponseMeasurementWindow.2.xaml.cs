@@ -492,7 +492,7 @@ namespace ZalroRo.Application.Windows
                             // モータタイプを取得する
                             motorType = usb.MotorType(Usb.Usb.SeriesTypes.VC2);
                             // 解析周波数リード
-                            analysisFreq = usb.ReadWordData(Usb.Usb.DeviceTypes.SystemRAM, 0x100E, Usb.Usb.AccessModeCheck.AccessForce);
+                            analysisFreq = usb.ReadWordData(Usb.Usb.DeviceTypes.DeviceD, 0x100E, Usb.Usb.AccessModeCheck.AccessForce);
 
                             // 解析周波数が未設定の場合のエラーチェック (SSCNET3/Mechatrolink3)
                             if (analysisFreq == 0 && extensionBoard == Usb.Usb.ExtensionBordTypes.SSCNET3)
@@ -536,7 +536,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else
                         {
-                            motorType = usb.MotorType(Usb.Usb.SeriesTypes.VP);
+                            motorType = usb.MotorType(Usb.Usb.SeriesTypes.SeriesVPS);
                             analysisFreq = VPH_EEPROM_TO_RAM_OFFSET;
                         }
                     }
@@ -612,7 +612,7 @@ namespace ZalroRo.Application.Windows
 
                     if (niEATAData != null)
                     {
-                        // A failure moves a started sequence to Interrupt; Stopping means no sequence
+                        // A failure moves a started sequence to step13; Stopping means no sequence
                         // has started.
                         if (niEATAData.NiEATstep != ObdeLorData.step.Stopping)
                         {

@@ -790,8 +790,8 @@ namespace ZalroRo.Application.Windows
                     int[] ConfigurationParameter = new int[] { 2000, 200, 1800, REFLECTION_WAIT_TIME };
                     int[] ConfigurationParameterRw = new int[] { 1300, 40, 0, 0, 0, 0 };
 
-                    this.usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.SysCon, 4162, ConfigurationParameter.Length, ConfigurationParameter);
-                    this.usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.SysCon, 4222, ConfigurationParameterRw.Length, ConfigurationParameterRw);
+                    this.usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 4162, ConfigurationParameter.Length, ConfigurationParameter);
+                    this.usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 4222, ConfigurationParameterRw.Length, ConfigurationParameterRw);
                 }
             }
         }

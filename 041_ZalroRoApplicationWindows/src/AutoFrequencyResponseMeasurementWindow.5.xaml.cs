@@ -509,7 +509,7 @@ namespace ZalroRo.Application.Windows
                             Usb.Usb.ExtensionBordTypes extensionBoards = extensionBoard;
                             if (series == "VC2")
                             {
-                                freq = usb.ReadWordData(Usb.Usb.DeviceTypes.IO, 4110, Usb.Usb.AccessModeCheck.CHECK);
+                                freq = usb.ReadWordData(Usb.Usb.DeviceTypes.DeviceD, 4110, Usb.Usb.AccessModeCheck.CHECK);
                                 extensionBoards = usb.ExtensionBordType();
                             }
 
@@ -781,7 +781,7 @@ namespace ZalroRo.Application.Windows
                 GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                 // スコープ要求フラグクリア(BUG#16479対応)
-                usb.WriteWordData(Usb.Usb.DeviceTypes.IO, 901, (int)0);
+                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, (int)0);
             }
         }
 
@@ -943,7 +943,7 @@ namespace ZalroRo.Application.Windows
                                 usb.WriteWordData(MEASUREMENT_CONDITION.measurementGainNo_DeviceType, MEASUREMENT_CONDITION.measurementGainNo_DeviceNo, gainNo);
                                 // Unlike the button path, the manual VPH start also writes 1 to IO
                                 // word 956 before the start command.
-                                usb.WriteWordData(Usb.Usb.DeviceTypes.IO, 956, 1);
+                                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 956, 1);
                                 writeLog("FftResponceStart()\tFftResponceStart", true);
                                 usb.FftResponceStart(Usb.Usb.SeriesTypes.VPH);
                             }
@@ -993,7 +993,7 @@ namespace ZalroRo.Application.Windows
                 GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                 // スコープ要求フラグクリア(BUG#16479対応)
-                usb.WriteWordData(Usb.Usb.DeviceTypes.IO, 901, (int)0);
+                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, (int)0);
             }
         }
 

@@ -58,7 +58,7 @@ namespace ZalroRo.Application.Windows
             while (count != MAX_COUNT)
             {
                 // 自己診断ステータス
-                selfDiagStatus = usb.ReadWordData(Usb.Usb.DeviceTypes.Imp, (int)MOTORMAIN_ADDRS.FFT_PROC_STAT, Usb.Usb.AccessModeCheck.Normal);
+                selfDiagStatus = usb.ReadWordData(Usb.Usb.DeviceTypes.DeviceD, (int)MOTORMAIN_ADDRS.FFT_PROC_STAT, Usb.Usb.AccessModeCheck.Normal);
                 // A self-diagnosis status of 3 or more stops the measurement; this method returns
                 // it as is, and the caller treats any result of 3 or more as a failure.
                 if (selfDiagStatus >= 3)
@@ -123,7 +123,7 @@ namespace ZalroRo.Application.Windows
                     // When all numberOfdata points are in, the self-diagnosis status is read again
                     // and returned as the result, so the caller sees the device's end state rather
                     // than the FFT bits.
-                    ret = usb.ReadWordData(Usb.Usb.DeviceTypes.Imp, (int)MOTORMAIN_ADDRS.FFT_PROC_STAT, Usb.Usb.AccessModeCheck.Normal);
+                    ret = usb.ReadWordData(Usb.Usb.DeviceTypes.DeviceD, (int)MOTORMAIN_ADDRS.FFT_PROC_STAT, Usb.Usb.AccessModeCheck.Normal);
                     return ret;
                 }
             }
@@ -270,7 +270,7 @@ namespace ZalroRo.Application.Windows
                 // FFT応答開始
                 try
                 {
-                    usb.FftResponceStart(Usb.Usb.SeriesTypes.M30);
+                    usb.FftResponceStart(Usb.Usb.SeriesTypes.VPH);
                 }
                 catch (UsbException)
                 {
@@ -336,7 +336,7 @@ namespace ZalroRo.Application.Windows
                 // Both the analysis frequency and the motor type must match for this to return
                 // true.
                 if (analysisFreq == usb.ReciveAnalysisFrequency() &&
-                    motorType == usb.MotorType(Usb.Usb.SeriesTypes.M30))
+                    motorType == usb.MotorType(Usb.Usb.SeriesTypes.VPH))
                 {
                     bRet = true;
                 }

@@ -1064,7 +1064,7 @@ namespace ZalroRo.Application.Windows
         {
             try
             {
-                int value = usb.ReadLongData(atlvItem.deviceTypeLevel, atlvItem.deviceNoLevel, Usb.Usb.AccessModeCheck.FORCESTOP);
+                int value = usb.ReadLongData(atlvItem.deviceTypeLevel, atlvItem.deviceNoLevel, Usb.Usb.AccessModeCheck.AccessForce);
                 
                 int gainIndex = ds.GainNo;
                 dataSet_.ItemData[gainIndex].ATLvList[0].DeviceValue = value;

@@ -141,9 +141,9 @@ namespace ZalroRo.Application.Windows
                         break;
                     }
                     // フランジ付き
-                    string inertiaFlange = global.GetValue(GlobalVariableSet.GlobalKeys.ScaleModelInertiaFlangeKgm2) as string;
+                    string inertiaFlange = global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaF) as string;
                     // フランジ無し
-                    string inertiaNoFlange = global.GetValue(GlobalVariableSet.GlobalKeys.ScaleModelInertiaNoFlangeKgm2) as string;
+                    string inertiaNoFlange = global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaL) as string;
 
                     string rotorInertia = GetInertiaValue(inertiaFlange, inertiaNoFlange);
 
@@ -801,7 +801,7 @@ namespace ZalroRo.Application.Windows
             int filterData = filterFreq * 10 + (int)trqCmdOrder;
             try
             {
-                usb.WriteLongData(Usb.Usb.DeviceTypes.ＶＰＨ, trqCmdFilterUsbNo, filterData);
+                usb.WriteLongData(Usb.Usb.DeviceTypes.DeviceR, trqCmdFilterUsbNo, filterData);
             }
             catch (UsbException)
             {
@@ -1022,7 +1022,7 @@ namespace ZalroRo.Application.Windows
         /// <returns>成功した場合はtrue</returns>
         bool WriteRAMtoROM(string devAddress)
         {
-            Usb.Usb.DeviceTypes deviceType = Usb.Usb.DeviceTypes.ＶＰＨ;
+            Usb.Usb.DeviceTypes deviceType = Usb.Usb.DeviceTypes.DeviceR;
             int usbNo = 0;
             int paramData = 0;
 

@@ -600,7 +600,7 @@ namespace ZalroRo.Application.Windows
             // Resolved after SETTING_FILE is final, because getSettingsFile may depend on it.
             this.rtgFileName = this.getSettingsFile();
 
-            dataFileSuffix = global.GetValue(GlobalVariableSet.GlobalKeys.FILEEXTENSION) as string;
+            dataFileSuffix = global.GetValue(GlobalVariableSet.GlobalKeys.Suffix) as string;
             // A non-empty extension gets a leading underscore, so "X" becomes "_X". An empty one
             // adds nothing to file names.
             if (dataFileSuffix.Length > 0)

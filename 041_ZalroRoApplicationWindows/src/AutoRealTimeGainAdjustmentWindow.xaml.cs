@@ -2839,7 +2839,7 @@ namespace ZalroRo.Application.Windows
 		{
             var global = GlobalVariableSet.Instance;
             var seriesType = global.GetValue(GlobalKeys.DeviceSeries);
-            var deviceClassification = global.GetValue(GlobalKeys.DeviceClassification);
+            var deviceClassification = global.GetValue(GlobalKeys.MotorClassification);
 
             XmlDocument doc = XmlDocuments.GetXmlDocument(this.FileName);
 
@@ -2952,7 +2952,7 @@ namespace ZalroRo.Application.Windows
 
             GlobalVariableSet globalVals = GlobalVariableSet.Instance;
             var seriesType = globalVals.GetValue(GlobalKeys.DeviceSeries) as string;
-            var deviceClassification = globalVals.GetValue(GlobalKeys.DeviceClassification) as string;
+            var deviceClassification = globalVals.GetValue(GlobalKeys.MotorClassification) as string;
 
             item = this.GetParameterItem(item, seriesType, deviceClassification, item.ParameterNo, item.StartPos);
             return item;

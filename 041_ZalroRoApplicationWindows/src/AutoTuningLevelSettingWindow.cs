@@ -178,7 +178,7 @@ namespace ZalroRo.Application.Windows {
                         if(usb.SeriesType(Usb.AccessModeCheck.DontAccess) == Usb.SeriesTypes.VC2600LED) {
                             // DontAccess is passed here, while the later checks in the up and down
                             // handlers read the same register without it.
-                            swVer = usb.ReadLongData(Usb.DeviceTypes.System, 9032, Usb.AccessModeCheck.DontAccess);
+                            swVer = usb.ReadLongData(Usb.DeviceTypes.DeviceD, 9032, Usb.AccessModeCheck.DontAccess);
                             initUsbStatus = true;
                         } else {
                             initUsbStatus = false;
@@ -870,7 +870,7 @@ namespace ZalroRo.Application.Windows {
                     // ＵＳＢ接続している状態で VC2600LED以降の場合はバージョンチェック
                     try {
                         if(usb.SeriesType(Usb.AccessModeCheck.DontAccess) == Usb.SeriesTypes.VC2600LED) {
-                            swVer = usb.ReadLongData(Usb.DeviceTypes.System, 9032);
+                            swVer = usb.ReadLongData(Usb.DeviceTypes.DeviceD, 9032);
                         }
                     } catch(Exception) {
                     }
@@ -943,7 +943,7 @@ namespace ZalroRo.Application.Windows {
                     // ＵＳＢ接続している状態で VC2600LED以降の場合はバージョンチェック
                     try {
                         if(usb.SeriesType(Usb.AccessModeCheck.DontAccess) == Usb.SeriesTypes.VC2600LED) {
-                            swVer = usb.ReadLongData(Usb.DeviceTypes.System, 9032);
+                            swVer = usb.ReadLongData(Usb.DeviceTypes.DeviceD, 9032);
                         }
                     } catch(Exception) {
                     }

@@ -304,14 +304,14 @@ namespace ZalroRo.Application.Windows
                         {
                             this.extensionBoard = this.usb.ExtensionBordType();
                             this.motorType = this.usb.MotorType(Usb.SeriesTypes.VC2);
-                            this.analysisFreq = this.usb.ReadWordData(Usb.DeviceTypes.MAX, 0x100E, Usb.AccessModeCheck.AccessFollow);
+                            this.analysisFreq = this.usb.ReadWordData(Usb.DeviceTypes.DeviceD, 0x100E, Usb.AccessModeCheck.AccessFollow);
 
                             // A zero analysis frequency from address 0x100E, paired with one of
                             // these extension boards, rejects the connection and closes the
                             // window. With any other board type the window stays open.
                             if (this.analysisFreq == 0)
                             {
-                                if (this.extensionBoard == Usb.ExtensionBordTypes.EXT_BOARD2_TYPEA)
+                                if (this.extensionBoard == Usb.ExtensionBordTypes.ExtensionBordS3)
                                 {
                                     MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE,
                                         MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -319,7 +319,7 @@ namespace ZalroRo.Application.Windows
                                     this.showInfoFlag = false;
                                     this.Close();
                                 }
-                                else if (this.extensionBoard == Usb.ExtensionBordTypes.EXT_BOARD2_TYPEC)
+                                else if (this.extensionBoard == Usb.ExtensionBordTypes.ExtensionBordM3)
                                 {
                                     MessageBox.Show(MESSAGE_MECHATROLINK3_CONNECT_ERROR, COMMON_DIALOGTITLE,
                                         MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -360,7 +360,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else
                         {
-                            this.motorType = this.usb.MotorType(Usb.SeriesTypes.VA2);
+                            this.motorType = this.usb.MotorType(Usb.SeriesTypes.SeriesVPS);
                             this.analysisFreq = 5000;
                         }
                     }

@@ -796,8 +796,8 @@ namespace ZalroRo.Application.Windows
                     int[] indata = { 2000, 200, 1800, 50 };
                     int[] outdata = { 1300, 40, 0, 0, 0, 0 };
 
-                    usb.WriteLongData(Usb.Usb.DeviceTypes.AppMeasure, 4162, indata.Length, indata);
-                    usb.WriteLongData(Usb.Usb.DeviceTypes.AppMeasure, 4222, outdata.Length, outdata);
+                    usb.WriteLongData(Usb.Usb.DeviceTypes.DeviceD, 4162, indata.Length, indata);
+                    usb.WriteLongData(Usb.Usb.DeviceTypes.DeviceD, 4222, outdata.Length, outdata);
                 }
             }
         }

@@ -434,7 +434,7 @@ namespace ZalroRo.Application.Windows
 			}
 			if (!usb.IsOpen)
 			{
-				if (usb.IsOpenReason == Usb.USBCloseReason.NEW_FW_ERROR)
+				if (usb.IsOpenReason == Usb.USBCloseReason.UsbAccessNG)
 				{
 					// 0x2000 is the Win32 task-modal flag, so the box blocks the application with
 					// no owner window.
@@ -469,9 +469,9 @@ namespace ZalroRo.Application.Windows
 				Usb.SeriesTypes findDevice = usb.SeriesType(Usb.AccessModeCheck.ERROR);
 
 				//デバイス情報が取得できていない場合のチェック
-				if (@global.Contains(GlobalVariableSet.GlobalKeys.SeriesFlag))
+				if (@global.Contains(GlobalVariableSet.GlobalKeys.DeviceSeries))
 				{
-					string currentSeries = @global.GetValue(GlobalVariableSet.GlobalKeys.SeriesFlag) as string;
+					string currentSeries = @global.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
 
 					if ((currentSeries == "VC2" && findDevice == Usb.SeriesTypes.VC2) || (currentSeries == "VPS" && findDevice == Usb.SeriesTypes.VPS))
 					{
@@ -606,7 +606,7 @@ namespace ZalroRo.Application.Windows
 				//測定開始処理
 				if (!(usb.IsOpen))
 				{
-					if (usb.IsOpenReason == Usb.USBCloseReason.NEW_FW_ERROR)
+					if (usb.IsOpenReason == Usb.USBCloseReason.UsbAccessNG)
 					{
 						MessageBox.Show(USB_ACCESS_ERR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 					}

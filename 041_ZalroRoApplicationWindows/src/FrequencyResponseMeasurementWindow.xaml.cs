@@ -584,7 +584,7 @@ namespace ZalroRo.Application.Windows
 
             // Example: device ID "A1" gives the suffix "_A1", and an empty ID gives no suffix. A
             // null value from the global set would throw on Length.
-            dataFileSuffix = (GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.CURRENT_MOUNTED_DEVICEID)) as string;
+            dataFileSuffix = (GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.Suffix)) as string;
             if (dataFileSuffix.Length > 0)
             {
                 dataFileSuffix = "_" + dataFileSuffix;

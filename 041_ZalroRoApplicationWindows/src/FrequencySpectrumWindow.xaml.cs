@@ -1424,10 +1424,10 @@ namespace ZalroRo.Application.Windows
 							motorType = usb.MotorType(ZalroRo.Application.Usb.Usb.SeriesTypes.VC2);
 							// Reads analysisFreq from RAM word 0x100E. A value of 0 with an SSCNET
 							// or MECHATROLINK board closes the window with a connection error.
-							analysisFreq = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAM, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT);
+							analysisFreq = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT);
 							if (analysisFreq == 0)
 							{
-								if (extensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.SSCNET_V)
+								if (extensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.ExtensionBordS3)
 								{
                                     MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									Close();
@@ -1593,8 +1593,8 @@ namespace ZalroRo.Application.Windows
 				int[] setWkDt1 = { 2000, 200, 1800, 50 };	// 全てのパラメータのデフォルト値から取得した値	
 				int[] setWkDt2 = { 1300,  40,    0,    0, 0, 0 };	// 慣性同定モードに関するデフォルト値から取得								
 
-				usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAMTMP, 0x1042, setWkDt1.Length, setWkDt1);
-				usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAMTMP, 0x107E, setWkDt2.Length, setWkDt2);
+				usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x1042, setWkDt1.Length, setWkDt1);
+				usb.WriteLongData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x107E, setWkDt2.Length, setWkDt2);
 			}
 		}
 
@@ -2209,7 +2209,7 @@ namespace ZalroRo.Application.Windows
 			
 			if (!usb.IsOpen) // VC2接続ができない場合はエラーメッセージを表示
 			{
-				if(usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.NO_APPLIC)
+				if(usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.UsbAccessNG)
 				{
 					MessageBoxW(IntPtr.Zero, USB_ACCESS_ERR, COMMON_DIALOGTITLE, MB_TASKMODAL | MB_ICONERROR);
 				}
@@ -2255,11 +2255,11 @@ namespace ZalroRo.Application.Windows
 								ZalroRo.Application.Usb.Usb.ExtensionBordTypes readExtensionBoard = extensionBoard;
 								if (currentDeviceSeries == "VC2")
 								{
-									readAnalysisFreq = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAM, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT);
+									readAnalysisFreq = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT);
 									readExtensionBoard = usb.ExtensionBordType();
 								}
 
-								if ((readAnalysisFreq == 0) && (readExtensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.SSCNET_V))
+								if ((readAnalysisFreq == 0) && (readExtensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.ExtensionBordS3))
 								{
                                     MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									control.IsRunning = false;
@@ -4332,7 +4332,7 @@ namespace ZalroRo.Application.Windows
 					{
 						rslt = false;
 					}
-					if (analysisFreq != usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.RAM, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT))
+					if (analysisFreq != usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceD, 0x100E, ZalroRo.Application.Usb.Usb.AccessModeCheck.MESUREMENT))
 					{
 						rslt = false;
 					}

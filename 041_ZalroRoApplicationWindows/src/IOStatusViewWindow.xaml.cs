@@ -173,7 +173,7 @@ namespace ZalroRo.Application.Windows
             string directory = GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion());
 
             //car_typeを格納
-            string charactaristicCode = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.CarType) as string;
+            string charactaristicCode = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
 
             //静止情報ファイルのファイル名を取得する。
             FileName = Path.Combine(directory, ResourceUtility.GetFileName(

@@ -317,7 +317,7 @@ namespace ZalroRo.Application.Windows
         {
             usb = Usb.Usb.GetUsbObjet();
             string versionDirPath = ApplicationSettings.getMergedSTDRelativePath(ApplicationSettings.getDataVersion());
-            string deviceMotorName = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.TypeOfMotorClass);
+            string deviceMotorName = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.DeviceSeriesEng);
             filePathSTD = System.IO.Path.Combine(versionDirPath, ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, deviceMotorName, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_IndirectData, ResourceUtility.MOTORCLS_ALL, "", true));
             // PARAMETER_FILE is readonly, so it can only be set here in the constructor.
             PARAMETER_FILE = GetParameterSettingFilePath();
@@ -333,7 +333,7 @@ namespace ZalroRo.Application.Windows
 	        }
 
             string serise = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.TypeOfSeries);
-            string controller = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.TypeOfMotor);
+            string controller = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.DriverFunctionKey);
             string extension = CreateExtension();
 
             fileExt = "." + extension;
@@ -3345,12 +3345,12 @@ namespace ZalroRo.Application.Windows
         /// <returns>ファイルパス</returns>
         private string GetParameterSettingFilePath()
         {
-            string driverControllerName = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.TypeOfMotor);
-            string seriesName = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.SeriesName);
+            string driverControllerName = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.DriverFunctionKey);
+            string seriesName = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.MotorClassification);
 
             // 標準設定ファイル読込み
             string versionDirPath = ApplicationSettings.getMergedSTDRelativePath(ApplicationSettings.getDataVersion());
-            string deviceMotorName = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.TypeOfMotorClass);
+            string deviceMotorName = GetGlobalKeyValue(ApplicationSettings.GlobalKeys.DeviceSeriesEng);
             return System.IO.Path.Combine(versionDirPath, ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, deviceMotorName, driverControllerName, ResourceUtility.FileType.STD_AutoParameter, seriesName, "", false));
         }
 
@@ -3934,15 +3934,15 @@ namespace ZalroRo.Application.Windows
 
         private static string CreateExtension()
         {
-            string controller = ApplicationSettings.Instance.GetValue(ApplicationSettings.GlobalKeys.TypeOfMotorClass) as string;
+            string controller = ApplicationSettings.Instance.GetValue(ApplicationSettings.GlobalKeys.DeviceSeriesEng) as string;
             return ResourceUtility.GetExtension(controller, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.DAT_IndirectData, ResourceUtility.MOTORCLS_ALL, string.Empty, true);
         }
 
         private static string CreateOpenFileFilter(string @extension)
         {
             ApplicationSettings settings = ApplicationSettings.Instance;
-            string driverSeriesKey = settings.GetValue(ApplicationSettings.GlobalKeys.TypeOfMotorClass) as string;
-            string driverFunctionKey = settings.GetValue(ApplicationSettings.GlobalKeys.TypeOfMotor) as string;
+            string driverSeriesKey = settings.GetValue(ApplicationSettings.GlobalKeys.DeviceSeriesEng) as string;
+            string driverFunctionKey = settings.GetValue(ApplicationSettings.GlobalKeys.DriverFunctionKey) as string;
             return CreateOpenFileFilter(driverSeriesKey, driverFunctionKey, @extension);
         }
 

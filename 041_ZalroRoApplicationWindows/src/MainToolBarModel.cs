@@ -620,7 +620,7 @@ namespace ZalroRo.Application.Windows
             gv.ClearCandidateDictionary();
 
             // Unit
-            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
+            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             string function = gv.GetValue(GlobalVariableSet.GlobalKeys.SwicthType) as string;
             string parameterNo = mtData.CommonUnit.ParameterNo;
@@ -940,7 +940,7 @@ namespace ZalroRo.Application.Windows
             try
             {
                 GlobalVariableSet gv = GlobalVariableSet.Instance;
-                string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
+                string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
                 string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
                 int intData;
 
@@ -1005,7 +1005,7 @@ namespace ZalroRo.Application.Windows
         public void UpdateGlobalValuesFromParameter()
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
-            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
+            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             string captionName;
             int captionPosition;
@@ -1318,8 +1318,8 @@ namespace ZalroRo.Application.Windows
         public void UpdateSelectedMotorAndEncoder()
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
-            string encoderSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorEncoderSeries) as string;
-            string encoderCls = gv.GetValue(GlobalVariableSet.GlobalKeys.GetMotorEncoderClassification) as string;
+            string encoderSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorName) as string;
+            string encoderCls = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderType) as string;
             string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.SwicthType) as string;
             string motorType = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorType) as string;
@@ -1347,8 +1347,8 @@ namespace ZalroRo.Application.Windows
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
             string deviceSeries = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng);
-            string drvsbcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSubClassification);
-            string drvcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSettingClassification);
+            string drvsbcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSubSeries);
+            string drvcls = gv.GetStringValue(GlobalVariableSet.GlobalKeys.SwicthType);
             string suffix = gv.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSubSeries);
             return GetDriverInfo(deviceSeries, drvcls, drvsbcls, suffix);
         }
@@ -1506,8 +1506,8 @@ namespace ZalroRo.Application.Windows
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
 
-            string motorSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.GetMotorEncoderSeries) as string;
-            string driverSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
+            string motorSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderKind) as string;
+            string driverSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
 
 
             // The user parameter file menu is shown only for the IPU motor encoder series.
@@ -1681,9 +1681,9 @@ namespace ZalroRo.Application.Windows
             GlobalVariableSet gv = GlobalVariableSet.Instance;
 
             // 特殊機能フラグ状態取得キーが有る場合
-            if (gv.Contains(GlobalVariableSet.GlobalKeys.SpecicalFunctionUnSupported) == true)
+            if (gv.Contains(GlobalVariableSet.GlobalKeys.IsSpMode) == true)
             {
-                string mode = gv.GetValue(GlobalVariableSet.GlobalKeys.SpecicalFunctionUnSupported) as string;
+                string mode = gv.GetValue(GlobalVariableSet.GlobalKeys.IsSpMode) as string;
                 // Only the exact string "1" counts as special mode. A missing key or any other
                 // value gives false.
                 return "1" == mode;

@@ -52,7 +52,7 @@ namespace ZalroRo.Application.Windows
                 //機器情報
                 String subSeriesEng = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevGroup) as string;
                 String seriesVersion = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevVersion) as string;
-                String capacity = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevOutputVoltage) as string;
+                String capacity = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.Capacity) as string;
                 String voltage = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevInputVoltage) as string;
                 String mainPowerType = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevMainPowerType) as string;
                 String classification = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevClassification) as string;
@@ -76,8 +76,8 @@ namespace ZalroRo.Application.Windows
  
                 }
 
-                String hrdwreVersion = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevHrdwreVersion) as string;
-			    String linkType = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevLinkType) as string;
+                String hrdwreVersion = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
+			    String linkType = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevFunction) as string;
                 String functionEng =
                     GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DevFunction) as string;
 
@@ -876,10 +876,10 @@ namespace ZalroRo.Application.Windows
                 }
                    
                 //機器情報が操作管理対象ならば処理を実行する
-                if (_gbs.Contains(GlobalVariableSet.GlobalKeys.DevLinkType))
+                if (_gbs.Contains(GlobalVariableSet.GlobalKeys.DevFunction))
                 {
                     //機種情報に「①設定操作管理対象機器」(フレーズで変更)が存在する
-                    if (SoftManage.IsSoftRule(this.ToString(), "1", _gbs.GetValue(GlobalVariableSet.GlobalKeys.DevLinkType) as string))
+                    if (SoftManage.IsSoftRule(this.ToString(), "1", _gbs.GetValue(GlobalVariableSet.GlobalKeys.DevFunction) as string))
                     {
                         // Master settings are kept in sync only when the link type passes soft
                         // rule "1" for this window.

@@ -744,7 +744,7 @@ namespace ZalroRo.Application.Windows
 
             // These changes apply only when the selected device passes SoftManage rule "1" for
             // this window.
-            if (global.Contains(GlobalVariableSet.GlobalKeys.SELECT_DEVICE_INFO) && SoftManage.IsSoftRule(ToString(), "1", global.GetValue(GlobalVariableSet.GlobalKeys.SELECT_DEVICE_INFO) as string))
+            if (global.Contains(GlobalVariableSet.GlobalKeys.DevFunction) && SoftManage.IsSoftRule(ToString(), "1", global.GetValue(GlobalVariableSet.GlobalKeys.DevFunction) as string))
             {
                 foreach (ParameterSettingDataSet.DataGridItem datagridItem in dataSet.DataGridItemList)
                 {

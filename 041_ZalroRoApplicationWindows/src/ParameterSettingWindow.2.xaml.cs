@@ -349,7 +349,7 @@ namespace ZalroRo.Application.Windows
             SCREEN_SETTING_FILE_PATH = getSettingsFile();
             // These globals are read before InitializeComponent because STD_FILE_PATH and
             // SWITCH_TYPE are readonly and can only be assigned in the constructor.
-            string deviceSeries = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.SwitchModel) as string;
+            string deviceSeries = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             string motorCls = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.MotorClass) as string;
             // 標準値ファイル
             STD_FILE_PATH = GetSTDFilePath(deviceSeries, motorCls, isMechatroLink3, null, ResourceUtility.FUNCTION_AUTO);

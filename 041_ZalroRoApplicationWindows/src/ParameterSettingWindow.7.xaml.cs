@@ -40,7 +40,7 @@ namespace ZalroRo.Application.Windows
             var dataSet = Data as ParameterSettingDataSet;
 
             // Exchange
-            if ((GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.UnitSetting) as string) == "VC2")
+            if ((GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string) == "VC2")
             {
                 // First pass, VC2 unit only: P161, and the master command unit when the firmware
                 // passes rule "1", are copied into every row with that number before the main pass
@@ -70,7 +70,7 @@ namespace ZalroRo.Application.Windows
                         }
                     }
                     if (parameterValue == MASTER_COMMAND_UNIT &&
-                        SoftManage.IsSoftRule(ToString(), "1", @global.GetValue(GlobalVariableSet.GlobalKeys.FirmWare) as string))
+                        SoftManage.IsSoftRule(ToString(), "1", @global.GetValue(GlobalVariableSet.GlobalKeys.DevFunction) as string))
                     {
                         foreach (var item in dataSet.DataGridItemList)
                         {
@@ -617,7 +617,7 @@ namespace ZalroRo.Application.Windows
         {
             if (SoftManage.VersionCheck(fileVersion, FILE_VERSION_3) == 1)
             {
-                var targetType = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.UnitSetting) as string;
+                var targetType = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
 
                 if (targetType == "VC2" && item.ParameterNo == "P505")
                 {

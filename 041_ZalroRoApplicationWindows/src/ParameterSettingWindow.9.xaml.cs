@@ -686,7 +686,7 @@ namespace ZalroRo.Application.Windows
             string sName = "";
             string sIndex;
 
-            string sFileYear = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.TargetYear) as string;
+            string sFileYear = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             var extension = System.IO.Path.GetExtension(path);
             string prefix;
             string model;

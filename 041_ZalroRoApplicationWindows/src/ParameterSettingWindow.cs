@@ -505,7 +505,7 @@ namespace ZalroRo.Application.Windows {
         /// <param name="e"></param>
         private void multiEdit_InputValueChangedHandler(object sender, EventArgs e) {
             var set = (ParameterSettingDataSet)this.Data;
-            string parameter_no = @global.GetValue(GlobalVariableSet.GlobalKeys.SelectedParameterNo) as string;
+            string parameter_no = @global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             var gridItem = sender as ParameterSettingDataSet.DataGridItem;
             // Both branches do the same thing. A change to the first AllContent entry's parameter
             // rebuilds the visible group, because that parameter can change which rows exist. The
@@ -730,7 +730,7 @@ namespace ZalroRo.Application.Windows {
                 }
             }
             string parameter_no;
-            parameter_no = @global.GetValue(GlobalVariableSet.GlobalKeys.SelectedParameterNo) as string;
+            parameter_no = @global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             // The grid is refreshed here as well, in addition to the refresh from the selection
             // change.
             paraSet.ChangeDataGridGroup(parameterSettingDataGrid, parameter_no, currentGroup);
@@ -769,7 +769,7 @@ namespace ZalroRo.Application.Windows {
                 currentGroup = paraSet.AllContent.ItemList[selectIndex].Group;
             }
             string parameter_no;
-            parameter_no = @global.GetValue(GlobalVariableSet.GlobalKeys.SelectedParameterNo) as string;
+            parameter_no = @global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             paraSet.ChangeDataGridGroup(parameterSettingDataGrid, parameter_no, currentGroup);
         }
 

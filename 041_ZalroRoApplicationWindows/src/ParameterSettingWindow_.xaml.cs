@@ -312,7 +312,7 @@ namespace ZalroRo.Application.Windows {
         private static string CreateExtension(bool isMechatroLink3)
         {
             // The as cast gives null if the firmware type is not a string.
-            var firmwareType = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.FIRMWARE_TYPE) as string;
+            var firmwareType = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             var fileType = ResourceUtility.FileType.DAT_Parameter;
             if (isMechatroLink3)
             {

@@ -404,7 +404,7 @@ namespace ZalroRo.Application.Windows
             // グローバル変数参照
             global = GlobalVariableSet.Instance;
 
-            string modelType = global.GetValue(GlobalVariableSet.GlobalKeys.ServoDriveType) as string;
+            string modelType = global.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeries) as string;
             string fileTypeMotorClassification = global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             // The parameter file name is built from the drive type and motor classification stored
             // in the global settings.

@@ -744,7 +744,7 @@ namespace ZalroRo.Application.Windows
             usb = Usb.Usb.GetUsbObjet();
 
             String drivseriesKey = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
-            String innerFileKey = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.InnerFileKey);
+            String innerFileKey = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng);
             string mergedDataversion = GlobalVariableSet.getDataVersion();
 
             // マージ先の情報の相対パスを取得
@@ -3279,7 +3279,7 @@ namespace ZalroRo.Application.Windows
                                          string startPos = "")
         {
             // UnitIndexで取得したパラメータ構成内容のPN番号からパラメータ値を取得
-            string unitIndex = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.UnitIndex);
+            string unitIndex = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.MotorClassification);
             return ParameterSettingWindow.GetParameterNode("VPH", unitIndex, parameterNo, null, null, startPos: startPos);
         }
 
@@ -4956,7 +4956,7 @@ namespace ZalroRo.Application.Windows
             bool ret = true;
             try
             {
-                XmlNode paramNode1 = ParameterSettingWindow.GetParameterNode("VPH", GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.UnitIndex), "P161"
+                XmlNode paramNode1 = ParameterSettingWindow.GetParameterNode("VPH", GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.MotorClassification), "P161"
                     , startPos: "2"); // 設定単位
                 XmlAttribute xa = paramNode1.Attributes["device_no"];
                 settingUnitDeviceNo = LanguageXmlSettings.getTranslatedValue(xa);
@@ -4965,7 +4965,7 @@ namespace ZalroRo.Application.Windows
                 xa = paramNode1.Attributes["candidate_value"];
                 settingUnitCandidateValue = LanguageXmlSettings.getTranslatedValue(xa);
 
-                XmlNode paramNode2 = ParameterSettingWindow.GetParameterNode("VPH", GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.UnitIndex), "P161"
+                XmlNode paramNode2 = ParameterSettingWindow.GetParameterNode("VPH", GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.MotorClassification), "P161"
                     , startPos: "3"); // 指令単位
                 xa = paramNode2.Attributes["device_no"];
                 commandUnitDeviceNo = LanguageXmlSettings.getTranslatedValue(xa);
@@ -5521,14 +5521,14 @@ namespace ZalroRo.Application.Windows
         private static string CreateExtension()
         {
             GlobalVariableSet variable = GlobalVariableSet.Instance;
-            string extensionKey = variable.GetValue(GlobalVariableSet.GlobalKeys.InnerFileKey) as string;
+            string extensionKey = variable.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             return ResourceUtility.GetExtension(extensionKey, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.DAT_Program, ResourceUtility.MOTORCLS_ALL, string.Empty, true);
         }
 
         private static string CreateOpenFileFilter(string extension)
         {
             GlobalVariableSet variable = GlobalVariableSet.Instance;
-            string drivseriesKey = variable.GetValue(GlobalVariableSet.GlobalKeys.InnerFileKey) as string;
+            string drivseriesKey = variable.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             string driverFunctionKey = variable.GetValue(GlobalVariableSet.GlobalKeys.DriverFunctionKey) as string;
 
             return CreateOpenFileFilter(drivseriesKey, driverFunctionKey, extension);

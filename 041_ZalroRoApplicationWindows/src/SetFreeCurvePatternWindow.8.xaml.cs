@@ -776,7 +776,7 @@ namespace ZalroRo.Application.Windows
 
             // This word is written after the mode switch and before the communication state is
             // set; the order of these steps is kept.
-            usb.WriteWordData(Usb.Usb.DeviceTypes.Slaves, 972, 2);
+            usb.WriteWordData(Usb.Usb.DeviceTypes.D, 972, 2);
 
             SetCommunicationState();
 

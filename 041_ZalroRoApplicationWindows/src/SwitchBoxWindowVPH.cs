@@ -2052,7 +2052,7 @@ namespace ZalroRo.Application.Windows
             returnVal = null;
             initValue = 0;
             GlobalVariableSet g = GlobalVariableSet.Instance;
-            String settingType = g.GetValue(GlobalVariableSet.GlobalKeys.SCR_CONNECT_MODE) as string;
+            String settingType = g.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             string filepath = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting,
                 "VC2",
                 ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_Parameter, settingType, "", false);

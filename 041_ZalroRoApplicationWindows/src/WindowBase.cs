@@ -537,10 +537,10 @@ namespace ZalroRo.Application.Windows {
             string allChar = "extCharForDeviceALL";
 
             var settings = GlobalVariableSet.Instance;
-            if (settings.Contains(GlobalVariableSet.GlobalKeys.TypeSeries)) {
-                if (settings.GetValueType(GlobalVariableSet.GlobalKeys.TypeSeries) == typeof(string)) {
+            if (settings.Contains(GlobalVariableSet.GlobalKeys.FUNCTION)) {
+                if (settings.GetValueType(GlobalVariableSet.GlobalKeys.FUNCTION) == typeof(string)) {
                     string valueChar = "";
-                    valueChar = settings.GetValue(GlobalVariableSet.GlobalKeys.TypeSeries) as string;
+                    valueChar = settings.GetValue(GlobalVariableSet.GlobalKeys.FUNCTION) as string;
 
                     // デシジョンテーブルによりソースのシンプル化　020206
                     if (valueChar.Equals("D")) {
@@ -1009,19 +1009,19 @@ namespace ZalroRo.Application.Windows {
             var globalData = GlobalVariableSet.Instance;
             var series_en = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             var sub_series_en = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceSubSeriesEng) as string;
-            var function = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeSeries) as string;
+            var function = globalData.GetValue(GlobalVariableSet.GlobalKeys.FUNCTION) as string;
             var series_version = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceVersion) as string;
             var capacity = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceOutputCapasity) as string;
             var voltage = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceInputV) as string;
-            var powerType = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeCondition) as string;
-            var motor_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeDestination) as string;
+            var powerType = globalData.GetValue(GlobalVariableSet.GlobalKeys.MainPowerType) as string;
+            var motor_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.MotorNumber) as string;
             // When the special flag is the string "1", motor_no is replaced by "19999" in the
             // output, whatever destination is stored.
             if ("1" == globalData.GetValue(GlobalVariableSet.GlobalKeys.GlobalMotorSpecialFlag) as string) {
                 motor_no = "19999";
             }
             var classification = globalData.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
-            var sj_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeProduct) as string;
+            var sj_no = globalData.GetValue(GlobalVariableSet.GlobalKeys.SJ_No) as string;
             var motor_type = globalData.GetValue(GlobalVariableSet.GlobalKeys.MotorType) as string;
 
             // NEWDATAMODELから機種情報モーター情報の取得

@@ -968,7 +968,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
 
                 // 表示判定から必要なものだけを辞書に保持する
                 string[] displayNums = item.Disp.Split('|');
-                string resourceCategory = GlobalVariableSet.Instance.GetStringValue(GlobalKeys.ResourceCategory);
+                string resourceCategory = GlobalVariableSet.Instance.GetStringValue(GlobalKeys.DeviceSeries);
 
                 foreach (string strDisplay in displayNums)
                 {

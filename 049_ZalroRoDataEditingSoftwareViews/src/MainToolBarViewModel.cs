@@ -296,7 +296,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             // GetGlobalKeyValue returns false for a missing key, so "as string" yields null here
             // rather than throwing.
             string series = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.DEVICE_SERIES) as string;
-            string func = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.PRODUCT_TYPE) as string;
+            string func = GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.FUNCTION) as string;
 
             List<ResourceUtility.FileType> fileTypes = new List<ResourceUtility.FileType>
             {
@@ -2229,7 +2229,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         private void AutoAdjustmentWindowExecute()
         {
             //VPHの場合はディスパラに限定する。
-            if (global.GetValue(GlobalVariableSet.GlobalKeys.ENCODER_SERIES) as string != "DISC")
+            if (global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string != "DISC")
             {
                 // エラーダイアログ表示
                 ShowMessage(NOT_SUPPORT_AUTO_ADJUST_FUNC_MESSAGE,
@@ -2293,7 +2293,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         private void WizardWindowExecute()
         {
             //VPHの場合はディスパラに限定する。
-            if (global.GetValue(GlobalVariableSet.GlobalKeys.ENCODER_SERIES) as string != "DISC")
+            if (global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string != "DISC")
             {
                 // エラーダイアログ表示
                 ShowMessage(NOT_SUPPORT_AUTO_ADJUST_FUNC_MESSAGE,
@@ -3887,7 +3887,7 @@ namespace ZalroRo.DataEditingSoftware.Views
         public void GetFileDialogParameters(GlobalVariableSet global, out string series, out string func, out string suffix)
         {
             series = global.GetValue(GlobalVariableSet.GlobalKeys.DEVICE_SERIES) as string;
-            func = global.GetValue(GlobalVariableSet.GlobalKeys.PRODUCT_TYPE) as string;
+            func = global.GetValue(GlobalVariableSet.GlobalKeys.FUNCTION) as string;
             suffix = global.GetValue(GlobalVariableSet.GlobalKeys.SUFFIX_NAME) as string;
             // A non-empty suffix gets a leading underscore. For example, "A" becomes "_A", while
             // an empty suffix stays empty.

@@ -18,7 +18,7 @@ namespace ZalroRo.DataEditingSoftware.Views
     public class ObdeLorDeadMansViewModel : ViewModelBase
     {
         private const Usb.DeviceTypes DDevicetype = Usb.DeviceTypes.COMMON;
-        private const Usb.DeviceTypes RDevicetype = Usb.DeviceTypes.REAL_TIME;
+        private const Usb.DeviceTypes RDevicetype = Usb.DeviceTypes.DeviceR;
         /// <summary>
         /// Parameter number that holds the command unit setting; the constructor reads it and keeps
         /// only its third decimal digit.

@@ -128,8 +128,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         private const string XML_FEEDBACK_TAG = "feedback_filter_setting_info";
         private const string XML_PARAMETER_TAG = "parameter";
         ///** デバイスコードの定数定義 */
-        private const Usb.DeviceTypes RDevicetype = Usb.DeviceTypes.ERD2S;
-        private const Usb.DeviceTypes DDevicetype = Usb.DeviceTypes.ED200;
+        private const Usb.DeviceTypes RDevicetype = Usb.DeviceTypes.DeviceR;
+        private const Usb.DeviceTypes DDevicetype = Usb.DeviceTypes.DeviceD;
         /// <summary>
         /// 960 is 0x03C0, as the trailing note says. It is a separate address from the P-parameter
         /// block above.

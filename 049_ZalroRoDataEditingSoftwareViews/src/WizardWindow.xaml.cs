@@ -1548,7 +1548,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                     GetPositionUnit(paramDs, out settingUnit, out commandUnit);
                     double.TryParse(commandUnit, out this.commandUnit);
                     //変数取得
-                    string GetLALm = Usb.DeviceMark(Usb.DeviceTypes.b) + 7518.ToString();
+                    string GetLALm = Usb.DeviceMark(Usb.DeviceTypes.DeviceR) + 7518.ToString();
                     // This value must have arrived during the read, or the indexer throws before
                     // the file is written.
                     int iGetLALm = recievedDataList[GetLALm];

@@ -97,6 +97,8 @@ namespace ZalroRo.Application.SolviNex
         private void initData()
         {
             GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.CurrentMeasuringConditionFileRevision, "none");
+            // 全読込み・送受信中のウィンドウなし
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.SendingDataWindow, "none");
         }
 
         /// <summary>
@@ -198,6 +200,8 @@ namespace ZalroRo.Application.SolviNex
             // Application_Exit reads ImportMode to choose the exit code. When startup stops before
             // this line, the key is unset and the exit code is left alone.
             GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.ImportMode, importMode);
+            // /IMPORT（VPU）と /MODEL_IMPORT（AS）は他のアプリケーションからの起動
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.IsCallingFromOtherApplication, importMode != ImportModes.Normal);
             #endregion
 
             // "app.config"チェック

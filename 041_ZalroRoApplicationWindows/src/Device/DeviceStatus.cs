@@ -109,7 +109,7 @@ namespace ZalroRo.Application.Windows.Device
 
             string subModelType = global_.GetValue(GlobalVariableSet.GlobalKeys.DeviceSubSeriesEng) as string;
 
-            string languageType = global_.GetValue(GlobalVariableSet.GlobalKeys.LANGUAGE_TYPE) as string;
+            string languageType = global_.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
 
             // ステータス表示
             string filepath;

@@ -639,7 +639,7 @@ namespace ZalroRo.Application.Windows.Model
             SetFunction(ResourceUtility.Function.ALL);
 
             // 機種分類
-            string desiredClassification = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.TargetClassification) as string;
+            string desiredClassification = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             SetClassification(desiredClassification);
 
             bool retval = true;

@@ -560,10 +560,10 @@ namespace ZalroRo.Application.Windows.View
                 string serise = ResourceUtility.MOTORCLS_ALL;
                 GlobalVariableSet globalVariableSet = GlobalVariableSet.Instance;
                 string serialNo = string.Empty;
-                if (globalVariableSet.Contains(GlobalVariableSet.GlobalKeys.SerialNo) &&
-                    globalVariableSet.GetValueType(GlobalVariableSet.GlobalKeys.SerialNo) == typeof(string))
+                if (globalVariableSet.Contains(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) &&
+                    globalVariableSet.GetValueType(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) == typeof(string))
                 {
-                    serialNo = globalVariableSet.GetValue(GlobalVariableSet.GlobalKeys.SerialNo) as string;
+                    serialNo = globalVariableSet.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
                 }
                 string baseName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, 
                                                             serialNo,

@@ -1221,8 +1221,8 @@ namespace ZalroRo.Application.Windows.ViewModel
                     }
 
                     //ロータイナーシャ値を取得する
-                    string rInertiaF = (global.GetValue(GlobalVariableSet.GlobalKeys.Result_RInertiaF) as string);        //ロータイナーシャ上位
-                    string rInertiaL = (global.GetValue(GlobalVariableSet.GlobalKeys.Result_RInertiaL) as string);        //ロータイナーシャ下位
+                    string rInertiaF = (global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaF) as string);        //ロータイナーシャ上位
+                    string rInertiaL = (global.GetValue(GlobalVariableSet.GlobalKeys.RotorInertiaL) as string);        //ロータイナーシャ下位
 
                     rInertiaValue = Model.GetInertiaValue(rInertiaF, rInertiaL);
 

@@ -270,7 +270,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         private void AutoAdjustmentWindowExecute()
         {
             // Auto adjustment is offered only for the DISC series.
-            if (@global.GetValue(GlobalVariableSet.GlobalKeys.SeriesKey) as string != DISC)
+            if (@global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassificationEng) as string != DISC)
             {
                 ShowTaskModalMessage_OK_Hand(NOT_SUPPORT_AUTO_ADJUST_FUNC_MESSAGE);
                 return;

@@ -1025,7 +1025,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <returns>Ext</returns>
         private static string CreateExtension()
         {
-            string version = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.MachineType) as string;
+            string version = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.MotorClassificationEng) as string;
 
             // データファイルを合成する。
             return ResourceUtility.GetExtension(

@@ -286,7 +286,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             int coderead = 0;
             try
             {
-                coderead = this.usb.ReadWordData(Usb.DeviceTypes.ECU, 224, Usb.AccessModeCheck.AccessFollow);
+                coderead = this.usb.ReadWordData(Usb.DeviceTypes.DeviceD, 224, Usb.AccessModeCheck.AccessFollow);
             }
             catch
             {
@@ -522,7 +522,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 return;
             }
 
-            string SelectedMotor = GetGlobalKeyValue(GlobalKeys.SelectedMotorClass) as string;
+            string SelectedMotor = GetGlobalKeyValue(GlobalKeys.DeviceSeries) as string;
             string CopySource = GetGlobalKeyValue(GlobalKeys.FBAutoSetting_CopySource) as string;
             // The expected extensions are built from the selected motor class and copy source
             // stored in global variables, so they compare against filex without the dot.

@@ -651,7 +651,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         private static string CreateLogExtention()
         {
             return ResourceUtility.GetExtension(
-                GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.FunctionSparatorString),
+                GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.DeviceSeries),
                 ResourceUtility.FUNCTION_ALL,
                 ResourceUtility.FileType.DAT_OscilloscopeLog,
                 ResourceUtility.MOTORCLS_ALL,

@@ -449,7 +449,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.StatusDisplay
         {
             GlobalVariableSet globalValue = GlobalVariableSet.Instance;
 
-            string unitSystem = globalValue.GetStringValue(ZalroRo.Application.Data.GlobalVariableSet.GlobalKeys.SystemCommonUnit);
+            string unitSystem = globalValue.GetStringValue(ZalroRo.Application.Data.GlobalVariableSet.GlobalKeys.CommonPrecision);
             int precision = 0;
             globalValue.GetCommonPrecisionValue(unitSystem, out precision);
 

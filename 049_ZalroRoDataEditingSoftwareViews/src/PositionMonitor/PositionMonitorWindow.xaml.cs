@@ -260,7 +260,7 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                 // every 21 ticks, or about 0.65 s. Position is still read on every tick.
                 if(checkinertiacount == 1) {
                     //現在の制御軸
-                    int Axis = usb.ReadLongData(Usb.DeviceTypes.Fixed, 214, Usb.AccessModeCheck.Normal);
+                    int Axis = usb.ReadLongData(Usb.DeviceTypes.DeviceD, 214, Usb.AccessModeCheck.Normal);
 
                     // Each axis has a block of 60 parameters, so axis 2 reads offset 5462 + 120 =
                     // 5582.
@@ -297,7 +297,7 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                 checkinertiacount++;
 
                 // 現在位置取得
-                CurrentPosition = usb.ReadLongData(Usb.DeviceTypes.Fixed, 42, Usb.AccessModeCheck.Normal);
+                CurrentPosition = usb.ReadLongData(Usb.DeviceTypes.DeviceD, 42, Usb.AccessModeCheck.Normal);
                 C021Text.Text = CurrentPosition.ToString();
                 UpDateMotorDraw();
             } catch(UsbException) {

@@ -68,11 +68,17 @@ namespace ZalroRo.Application.Data
 			// Steps of the auto adjustment window: a sweep run that asks for an FR measurement (AutoAdjust) or an open-loop one (OpenLoop), the wizard ending it itself, and the wait for / end of the close.
 			AutoAdjust, OpenLoop, ObdeLorOwnFinish, FinishWait, Finish,
 			WelcomePage, StartPositionTest, BACK, END_UPDATE, PhotoStep, TimeOverStopStep, UserAdjustStep, Flow78, Start,
-			finished, HardwareEndInterrupt, Wait, step3MeasurementReady, step3Measurement2Ready, setVred,
-			// 自動周波数応答画面のステップ
-			ObdeLorAbortReq, FreqRes, FreqMainpas, AllEstimate, DisturbInhibitCheckResponse, ObdeLorRunningMain, step13,
-			// 停止中（0）と USB 切断の、ウィザードと自動調整画面での呼び名
-			NoStep = Stopping, NONE = Stopping, before = Stopping, Idle = Stopping, Usberrorreturn = USB_DISCONNECTED,
+			step3MeasurementReady, step3Measurement2Ready, setVred,
+			// 調整の中止（WizardStatus20）：ウィザードの中断（finished）を自動調整画面（HardwareEndInterrupt）と自動周波数応答画面（ObdeLorAbortReq）が読む
+			HardwareEndInterrupt, finished = HardwareEndInterrupt, ObdeLorAbortReq = HardwareEndInterrupt,
+			// 自動周波数応答画面の測定失敗
+			step13,
+			// 自動調整画面が要求した周波数応答測定（FreqRes、AllEstimate）とその完了（FreqMainpas、DisturbInhibitCheckResponse）の、自動周波数応答画面での呼び名
+			FreqRes = Receptance, AllEstimate = OpenLoopRec, FreqMainpas = FrequencyResponseFinish, DisturbInhibitCheckResponse = FrequencyResponseFinish,
+			// ウィザードの ObdeLor 調整実行中の、自動周波数応答画面での呼び名
+			ObdeLorRunningMain = ObdeLor,
+			// 停止中（0）と USB 切断の、ウィザード、自動調整画面、OSC テスト画面での呼び名
+			NoStep = Stopping, NONE = Stopping, before = Stopping, Idle = Stopping, Wait = Stopping, Usberrorreturn = USB_DISCONNECTED,
         }
 
         #region ========================================================
@@ -98,9 +104,10 @@ namespace ZalroRo.Application.Data
             Saving,
             Error,
             Done
-            , checkStatus, waiting, PARAMETER_RECEIVING, PARAMETER_RECEIVED, FILE_OUTPUT_ERROR, interrupted
-            // パラメータ保存の要求と完了の、ウィザードとその画面での呼び名
-            , before = None, START = SaveRequest, readStart = SaveRequest, PARAMETER_OK = Done, ended = Done, done = Done
+            , checkStatus, PARAMETER_RECEIVING, PARAMETER_RECEIVED
+            // パラメータ読み込みの要求、完了、失敗の、ウィザード（waiting、readStart、ended、done、interrupted）とその画面（START、PARAMETER_OK、FILE_OUTPUT_ERROR）での呼び名
+            , before = None, START = SaveRequest, waiting = SaveRequest, readStart = SaveRequest, PARAMETER_OK = Done, ended = Done, done = Done
+            , FILE_OUTPUT_ERROR = Error, interrupted = Error
         }
 
         #endregion

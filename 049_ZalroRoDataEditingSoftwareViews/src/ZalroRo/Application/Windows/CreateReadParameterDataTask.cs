@@ -69,7 +69,7 @@ namespace ZalroRo.Application.Windows
             }
 
             MemoryRange memoryRange_deviceType =
-                new MemoryRange(new DeviceAddress(Usb.Usb.DeviceMark(Usb.Usb.DeviceTypes.MANUAL) + (7518).ToString()), DeviceValueTypes.Word);
+                new MemoryRange(new DeviceAddress(Usb.Usb.DeviceMark(Usb.Usb.DeviceTypes.DeviceR) + (7518).ToString()), DeviceValueTypes.Word);
             memoryRanges.Add(memoryRange_deviceType);
             // Counted in receivedInfoNum but not in parameterNum.
             receivedInfoNum++;
