@@ -128,11 +128,15 @@ namespace ZalroRo.Application.Usb
             /// DCVPHディスク形
             /// </summary>
             MotorDiscVPH = 8,
-            UnKnow = MotorUnKnown, TYPEUNKNOWN = MotorUnKnown, NOT_MOTORLESS = MotorUnKnown,
+            UnKnow = MotorUnKnown, TYPEUNKNOWN = MotorUnKnown,
             /// <summary>
             /// 不明
             /// </summary>
-            MotorUnKnown = 99
+            MotorUnKnown = 99,
+            /// <summary>
+            /// モータレスでない
+            /// </summary>
+            NOT_MOTORLESS = 100
         }
         public enum MotorExTypes
         {
@@ -175,13 +179,18 @@ namespace ZalroRo.Application.Usb
             /// リセットの実行で更新可能
             /// </summary>
             Reset = 1,
-            Reflect = Restart,
             /// <summary>
             /// 異経路変更していても特に、リセット・再起動が必要ではない状態
             /// </summary>
-            // Name WindowBase uses for the status that needs a restart
-            NG = Restart,
-            None = 2
+            None = 2,
+            /// <summary>
+            /// 反映（再起動して反映する）
+            /// </summary>
+            Reflect = Restart,
+            /// <summary>
+            /// 再起動が必要（CheckDeviceRestart が確認する状態）
+            /// </summary>
+            NG = Restart
         }
 
         public enum AbsTransferRequestResult
@@ -402,31 +411,27 @@ namespace ZalroRo.Application.Usb
 
             DeviceZ = 153,
 
-            W = 8,
+            // W：装置の状態ワード（D900 装置モード、D972 反映状態、D973 リセットフラグ）と同じ D
+            W = DeviceD,
 
             M = 9,
-            Norm = DeviceN,
-            // Other names the screens use for the same devices.
+            // 画面ごとのデバイスの呼び名。D：状態・測定のワード（46、224、486、900～902、956、972、978、4110 など）
             D = DeviceD, WORD_DEVICE = DeviceD, CommonDev = DeviceD, U16 = DeviceD, SFR = DeviceD, Speed = DeviceD, Status = DeviceD,
-            eeprom = DeviceD, Controller = DeviceD, Data = DeviceD, VALUE_RAM = DeviceD, DataMemory = DeviceD,
+            eeprom = DeviceD, Controller = DeviceD, Data = DeviceD, VALUE_RAM = DeviceD, DataMemory = DeviceD, Common = DeviceD, COMMON = DeviceD,
+            Analog = DeviceD, L_TYPE = DeviceD, L_Type = DeviceD, ObdeLor = DeviceD, ROM = DeviceD, StatusArea = DeviceD, TableArea = DeviceD,
+            ＶＰ = DeviceD, PRM_R = DeviceD, MW = DeviceD, DEVICE_EXT = DeviceD, MainControl = DeviceD, WOR = DeviceD,
+            // R：ロングデバイス（パラメータ P000 = R5000 から、1036、1208、3012、7518、14400 など）
             R = DeviceR, LONG_DEVICE = DeviceR, MotorDev = DeviceR, U32 = DeviceR, Position = DeviceR, RAM = DeviceR, ram = DeviceR,
-            Parameter = DeviceR, Amplifier = DeviceR, Driver = DeviceR, IPD = DeviceR,
-            X = DeviceX, IO = DeviceX, input = DeviceX, RAMDEBUG = DeviceX, UserRegister = DeviceX,
-
-            // Names the ObdeLor wizard uses: parameters and RAM words from 1000 up (P000 = 5000, 1208, 7518) on R, the low words (46, 224, 486, 979) on D.
-            N_SEV = DeviceR, Dratelio = DeviceR, d = DeviceR, D_TYPE = DeviceR, Ram = DeviceR, Remote = DeviceR, PGMR = DeviceR,
-            P_Type = DeviceR, Sweep = DeviceR, PWM_Ram = DeviceR, System = DeviceR, SYSTEM = DeviceR, rom = DeviceR,
-            Common = DeviceD, COMMON = DeviceD, Analog = DeviceD, L_TYPE = DeviceD, L_Type = DeviceD, ObdeLor = DeviceD, m = M,
-            // Names the 041 parameter/program screens use: UDB (parameter words such as P000 = R5000) and ToMotor (R7518) on R; ROM (442/486/978), StatusArea and TableArea words on D.
-            UDB = DeviceR, ToMotor = DeviceR, ROM = DeviceD, StatusArea = DeviceD, TableArea = DeviceD, N = DeviceN, Error = INVALID_DEVICE_NAME,
-            // Names the frequency response, real-time gain and auto tuning level screens (041) use: the FFT status/analysis words (D900-902, D4110) on D; EEPROM gain parameters (428-668), R7518 and the level devices on R.
-            ＶＰ = DeviceD, PRM_R = DeviceD, Eeprom = DeviceR, POSITION = DeviceR, RcpMemory = DeviceR,
-            // Names the 041 free-curve and positioning-test screens use: MW words (900-902, 984) on D, as Usb.cs itself reads D900/901; Rw (command/status 966/968) and Ry (pattern blocks) read and written on SRW ("rw"), Rx (parameter block, read only) on SR ("r").
-            MW = DeviceD, Rw = DeviceSRW, Rx = DeviceSR, Ry = DeviceSRW,
-            // Names core041 files use: FB01/DEVICE_INT (R3012, R7518) and MainControl/DEVICE_EXT/WOR (D978, D0x1D5E, D901/902/2624) as the ROM/MW names above; Dummy/Word/CD/ZR/ERROR are placeholders overwritten by SplitDeviceCode
-            FB01 = DeviceR, DEVICE_INT = DeviceR, DEVICE_EXT = DeviceD, MainControl = DeviceD, WOR = DeviceD, Dummy = INVALID_DEVICE_NAME, Word = INVALID_DEVICE_NAME, CD = INVALID_DEVICE_NAME, ZR = INVALID_DEVICE_NAME, ERROR = INVALID_DEVICE_NAME,
-            // Names 051 uses as starting values that SplitDeviceCode overwrites.
-            Constant = INVALID_DEVICE_NAME, Writable = INVALID_DEVICE_NAME,
+            Parameter = DeviceR, Amplifier = DeviceR, Driver = DeviceR, IPD = DeviceR, N_SEV = DeviceR, Dratelio = DeviceR, d = DeviceR,
+            D_TYPE = DeviceR, Ram = DeviceR, Remote = DeviceR, PGMR = DeviceR, P_Type = DeviceR, Sweep = DeviceR, PWM_Ram = DeviceR,
+            System = DeviceR, SYSTEM = DeviceR, rom = DeviceR, UDB = DeviceR, ToMotor = DeviceR, Eeprom = DeviceR, POSITION = DeviceR,
+            RcpMemory = DeviceR, FB01 = DeviceR, DEVICE_INT = DeviceR,
+            // X：入力ビット、N、rw（Rw、Ry）、r（Rx）、M
+            X = DeviceX, IO = DeviceX, input = DeviceX, RAMDEBUG = DeviceX, UserRegister = DeviceX, Norm = DeviceN, N = DeviceN,
+            Rw = DeviceSRW, Ry = DeviceSRW, Rx = DeviceSR, m = M,
+            // SplitDeviceCode が書き換える初期値
+            Dummy = INVALID_DEVICE_NAME, Word = INVALID_DEVICE_NAME, CD = INVALID_DEVICE_NAME, ZR = INVALID_DEVICE_NAME,
+            ERROR = INVALID_DEVICE_NAME, Error = INVALID_DEVICE_NAME, Constant = INVALID_DEVICE_NAME, Writable = INVALID_DEVICE_NAME,
             INVALID_DEVICE_NAME = -1
         }
 
@@ -441,8 +446,8 @@ namespace ZalroRo.Application.Usb
             SeriesVC2 = 20,
             SeriesVPS = 10,
             SeriesVPH = 30,
-            VC2 = SeriesVC2, VPS = SeriesVPS, VPH = SeriesVPH,
-            VCZ = SeriesVPS, VC2600LED = SeriesVC2,
+            // SeriesType が返すシリーズの、画面ごとの呼び名（VCZ は VPS、VC2600LED は VC2）
+            VC2 = SeriesVC2, VC2600LED = SeriesVC2, VPS = SeriesVPS, VCZ = SeriesVPS, VPH = SeriesVPH, VG1000_VPH = SeriesVPH,
         }
 
         /// <summary>
@@ -608,16 +613,17 @@ namespace ZalroRo.Application.Usb
             AccessForce = 1,
             None = 2,
             Exceptration = 3,
-            AccessModeCheckOff = AccessForce,
-            // Names the ObdeLor wizard uses: the normal reads follow the access mode; the direct/any/development reads do not.
-            Normal = AccessFollow, NORMAL = AccessFollow, Nomal = AccessFollow, ACCESS = AccessFollow, READ = AccessFollow, g = AccessFollow,
-            AccessDevelopment = AccessForce, direct = AccessForce, ACCESS_ANY = AccessForce,
-            WithProtect = AccessFollow, CheckChange = AccessFollow, Check = AccessFollow, Disable = AccessForce, IsTouch = AccessForce, Monitor = AccessForce, UsbOnly = AccessForce, Raw = AccessForce,
-            Off = AccessForce, CHECK_OFF = AccessForce, FlagOff = AccessForce, DoAccessModeCheck = AccessFollow, OnlySaveBind = AccessFollow,
-            MESUREMENT = AccessFollow, ERROR = AccessFollow, CHECK = AccessFollow, DontAccess = AccessForce,
-            // Names core041 files use: ReadAccess/CheckMode2 checked reads, NO_MODE_CHECK/NOCHECK/READ_WRITE_ON unchecked reads
-            ReadAccess = AccessFollow, CheckMode2 = AccessFollow, NO_MODE_CHECK = AccessForce, NOCHECK = AccessForce, READ_WRITE_ON = AccessForce,
-            CheckOff = AccessForce, Disnable = AccessForce, NON_CHECK = AccessForce, No = AccessForce, none = None, Standard = AccessFollow,
+            // 画面ごとの読み込み方（AccessFollow 以外はアクセスモードを確かめずに読む）
+            g, AccessDevelopment, direct, ACCESS_ANY, Disable, IsTouch, Monitor, UsbOnly, Raw, OnlySaveBind, MESUREMENT,
+            ERROR, DontAccess, READ_WRITE_ON, Disnable,
+            none = None,
+            // アクセスモードを確かめる読み込み
+            Normal = AccessFollow, NORMAL = AccessFollow, Nomal = AccessFollow, Standard = AccessFollow, DoAccessModeCheck = AccessFollow,
+            Check = AccessFollow, CHECK = AccessFollow, WithProtect = AccessFollow, ACCESS = AccessFollow, READ = AccessFollow,
+            CheckChange = AccessFollow, ReadAccess = AccessFollow, CheckMode2 = AccessFollow,
+            // アクセスモードを確かめない読み込み
+            AccessModeCheckOff = AccessForce, CheckOff = AccessForce, CHECK_OFF = AccessForce, NO_MODE_CHECK = AccessForce, NOCHECK = AccessForce,
+            NON_CHECK = AccessForce, Off = AccessForce, FlagOff = AccessForce, No = AccessForce,
         }
 
         /// <summary>
@@ -635,16 +641,18 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             Communication = 1,
 
-            Advanced = Maintenance,
-            Tunning = Maintenance, Remote = Communication,
-            NoUsed = -1, Communicating = Communication,
+            NoUsed = -1,
 
             /// <summary>
             /// メンテナンスDES
             /// </summary>
-            // Names core041 files use for the port modes 0/1/2 (restriction flag, CN5 off / on-fixed / on-resolve, mode switching)
-            Normal = Maintenance, ExceptCommunication = Maintenance, NetworkModeDefault = Maintenance, MaintenanceMode = Maintenance, Busy = Communication, NetworkModePosFixed = Communication, CommunicationMode = Communication, CommunicateMode = Communication, NetworkModePosResolv = MaintenanceDES, NormalMode = MaintenanceDES,
-            MaintenanceDES = 2
+            MaintenanceDES = 2,
+
+            // GetFunctionMode が返す通信口の状態（0、1、2）の、画面ごとの呼び名：CN5 OFF（メンテナンス）、ON 単位系固定（通信）、ON 単位系解除（メンテナンスDES）
+            Advanced = Maintenance, Tunning = Maintenance, Normal = Maintenance, ExceptCommunication = Maintenance, NetworkModeDefault = Maintenance,
+            MaintenanceMode = Maintenance, Remote = Communication, Busy = Communication, NetworkModePosFixed = Communication, Netmode = Communication,
+            Communicating = Communication, CommunicationMode = Communication, CommunicateMode = Communication,
+            NetworkModePosResolv = MaintenanceDES, NormalMode = MaintenanceDES,
         }
 
         /// <summary>
@@ -682,11 +690,12 @@ namespace ZalroRo.Application.Usb
             /// <summary>
             /// S3H標準
             /// </summary>
-            Motion = ExtensionBordM3, MechatrolinkIII_1Axis = ExtensionBordM3,
-            NotConnected = ExtensionBordNoUnit, No = ExtensionBordNoUnit, NONE = ExtensionBordNoUnit,
-            // Names core041 files use: no board, and the next-generation (M3) board that selects the M3 parameter files
-            None = ExtensionBordNoUnit, ExtensionBordTypeNone = ExtensionBordNoUnit, ExtensionBordTypeNext = ExtensionBordM3,
-            ExtensionBordS3H = 11
+            ExtensionBordS3H = 11,
+
+            // ボードなし、S3、M3 の、画面ごとの呼び名（Motion、ExtensionBordTypeNext は M3 パラメータを選ぶ M3）
+            NotConnected = ExtensionBordNoUnit, No = ExtensionBordNoUnit, NONE = ExtensionBordNoUnit, None = ExtensionBordNoUnit, ExtensionBordTypeNone = ExtensionBordNoUnit,
+            SSCNET3 = ExtensionBordS3, SSCNETIII = ExtensionBordS3, Mechatrolink3 = ExtensionBordM3, MECHATROLINK_III = ExtensionBordM3, MechatrolinkIII_1Axis = ExtensionBordM3,
+            Motion = ExtensionBordM3, ExtensionBordTypeNext = ExtensionBordM3,
         }
 
         /// <summary>
@@ -699,12 +708,14 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             Normal = 0,
             NotExecude = Normal,
-            invalid = Normal,
 
             /// <summary>
             /// 自己診断
             /// </summary>
-            SelfDiagnosis = 1
+            SelfDiagnosis = 1,
+
+            // 自己診断モードでない
+            invalid = Normal
         }
 
         /// <summary>
@@ -731,16 +742,17 @@ namespace ZalroRo.Application.Usb
             /// </summary>
             UsbAccessNG = 1,
 
-            // Names the 041 screens use: the access-error reasons and the different-device reasons.
-            CannotConnect = UsbAccessNG, Other = UsbAccessNG, PARAMETER_ACCESS_ERROR = UsbAccessNG, AbnormalFlameID = UsbAccessNG,
-            LannozaOPT8Or3 = DeviceDifferent, AppTypeError = DeviceDifferent, REVISION_DIFF_ERROR = DeviceDifferent, DevTypeMismatch = DeviceDifferent,
-            ILLEGALCOMMUNICATIONMODEL = UsbAccessNG, NotFindProduct = UsbAccessNG, DIFFSERIESMODEL = DeviceDifferent, DifferentSeries = DeviceDifferent,
             /// <summary>
             /// 接続しているデバイスがことなる
             /// </summary>
-            // Names core041 files use
-            DifferentDevice = DeviceDifferent, IsOpenReasonDifferentDevice = DeviceDifferent, ERROR_12 = DeviceDifferent, IsOpenReasonCorrect = NoReason, IsOpenReasonDriverNG = UsbAccessNG, WRONG_HANDLE = UsbAccessNG,
-            DeviceDifferent = 2
+            DeviceDifferent = 2,
+
+            // 接続できている、アクセスエラー、デバイスが異なるの、画面ごとの呼び名
+            IsOpenReasonCorrect = NoReason, CannotConnect = UsbAccessNG, NotFindProduct = UsbAccessNG, IsOpenReasonDriverNG = UsbAccessNG,
+            Other = UsbAccessNG, PARAMETER_ACCESS_ERROR = UsbAccessNG, AbnormalFlameID = UsbAccessNG, ILLEGALCOMMUNICATIONMODEL = UsbAccessNG, WRONG_HANDLE = UsbAccessNG,
+            LannozaOPT8Or3 = DeviceDifferent, AppTypeError = DeviceDifferent, REVISION_DIFF_ERROR = DeviceDifferent, ERROR_12 = DeviceDifferent,
+            DifferentDevice = DeviceDifferent, IsOpenReasonDifferentDevice = DeviceDifferent, DevTypeMismatch = DeviceDifferent, DIFFSERIESMODEL = DeviceDifferent,
+            DifferentSeries = DeviceDifferent, DiffSeries = DeviceDifferent, SERIAL_DIFF = DeviceDifferent, DIFF_SERIES = DeviceDifferent, DIFFERENT_SERIES = DeviceDifferent,
         }
         #endregion
 

@@ -518,7 +518,7 @@ namespace ZalroRo.Application.Windows
                             // instead.
                             if (freq == 0)
                             {
-                                if (extensionBoards == Usb.Usb.ExtensionBordTypes.ExtensionBordS3)
+                                if (extensionBoards == Usb.Usb.ExtensionBordTypes.SSCNETIII)
                                 {
                                     System.Windows.MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                                     btn.IsRunning = false;

@@ -440,7 +440,7 @@ namespace ZalroRo.Application.Windows
             {
                 string message = MESSAGE_CONNECT_ERROR;
 
-                if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DeviceDifferent)
+                if (this.usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DiffSeries)
                 {
                     message = COMMON_DIFF_SERIES_ERROR;
                 }

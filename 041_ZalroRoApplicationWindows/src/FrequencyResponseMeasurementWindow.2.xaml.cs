@@ -421,9 +421,9 @@ namespace ZalroRo.Application.Windows
         {
             var instance = ZalroRo.Application.Data.GlobalVariableSet.Instance;
 
-            var command = instance.GetStringValue(GlobalVariableSet.GlobalKeys.ImportMode);
+            var command = instance.GetStringValue(GlobalVariableSet.GlobalKeys.StartCommand);
             var variationCommand =
-                instance.GetStringValue(GlobalVariableSet.GlobalKeys.Suffix);
+                instance.GetStringValue(GlobalVariableSet.GlobalKeys.LaunchedFromComPlotCommandWithVariation);
 
             // A variation suffix such as "X" becomes "_X" and is appended to the extension. An
             // empty variation leaves the extension unchanged.

@@ -440,7 +440,7 @@ namespace ZalroRo.Application.Windows
 					// no owner window.
 					MessageBoxW(System.IntPtr.Zero, USB_ACCESS_ERR, COMMON_DIALOGTITLE, 0x2000 + (int)MessageBoxButton.OK + (int)MessageBoxImage.Error);
 				}
-				else if (usb.IsOpenReason == Usb.USBCloseReason.DeviceDifferent)
+				else if (usb.IsOpenReason == Usb.USBCloseReason.SERIAL_DIFF)
 				{
 					MessageBoxW(System.IntPtr.Zero, COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, 0x2000 + (int)MessageBoxButton.OK + (int)MessageBoxImage.Error);
 				}
@@ -495,7 +495,7 @@ namespace ZalroRo.Application.Windows
 							if (PeakFreq == 0)
 							{
 								//機能拡張端子：メッセージ表示
-								if (extensionBoardType == Usb.ExtensionBordTypes.ExtensionBordS3)
+								if (extensionBoardType == Usb.ExtensionBordTypes.SSCNET3)
 								{
 									MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									button.IsRunning = false;
@@ -610,7 +610,7 @@ namespace ZalroRo.Application.Windows
 					{
 						MessageBox.Show(USB_ACCESS_ERR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 					}
-					else if (usb.IsOpenReason == Usb.USBCloseReason.DeviceDifferent)
+					else if (usb.IsOpenReason == Usb.USBCloseReason.SERIAL_DIFF)
 					{
 						MessageBox.Show(COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 					}

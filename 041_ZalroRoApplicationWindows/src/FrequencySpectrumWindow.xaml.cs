@@ -1432,7 +1432,7 @@ namespace ZalroRo.Application.Windows
                                     MessageBox.Show(MESSAGE_SSCNET3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									Close();
 								}
-								else if (extensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.ExtensionBordM3)
+								else if (extensionBoard == ZalroRo.Application.Usb.Usb.ExtensionBordTypes.MECHATROLINK_III)
 								{
                                     MessageBox.Show(MESSAGE_MECHATROLINK3_CONNECT_ERROR, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
 									Close();
@@ -2213,7 +2213,7 @@ namespace ZalroRo.Application.Windows
 				{
 					MessageBoxW(IntPtr.Zero, USB_ACCESS_ERR, COMMON_DIALOGTITLE, MB_TASKMODAL | MB_ICONERROR);
 				}
-				else if (usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DeviceDifferent)
+				else if (usb.IsOpenReason == ZalroRo.Application.Usb.Usb.USBCloseReason.DIFF_SERIES)
 				{
 					MessageBoxW(IntPtr.Zero, COMMON_DIFF_SERIES_ERROR, COMMON_DIALOGTITLE, MB_TASKMODAL | MB_ICONERROR);
 				}
@@ -4278,12 +4278,6 @@ namespace ZalroRo.Application.Windows
 			{
 				f.Close();
 			}
-		}
-
-		/// <summary>表示中のデータとファイルのデータを比較画面で開く（ビューアへのドロップ）</summary>
-		protected void OpenCompareWindow(string file)
-		{
-			new FrequencySpectrumCompareWindow(ds, notchFilterVm_, linearGraphData_, logGraphData_, file, Title).Show();
 		}
 
 		public override bool CheckInputFile(string filePath)

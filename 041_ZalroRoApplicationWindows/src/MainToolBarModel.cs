@@ -620,7 +620,7 @@ namespace ZalroRo.Application.Windows
             gv.ClearCandidateDictionary();
 
             // Unit
-            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
+            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             string function = gv.GetValue(GlobalVariableSet.GlobalKeys.SwicthType) as string;
             string parameterNo = mtData.CommonUnit.ParameterNo;
@@ -940,7 +940,7 @@ namespace ZalroRo.Application.Windows
             try
             {
                 GlobalVariableSet gv = GlobalVariableSet.Instance;
-                string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
+                string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
                 string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
                 int intData;
 
@@ -1005,7 +1005,7 @@ namespace ZalroRo.Application.Windows
         public void UpdateGlobalValuesFromParameter()
         {
             GlobalVariableSet gv = GlobalVariableSet.Instance;
-            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
+            string deviceSeriesKey = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             string drvClsKey = gv.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             string captionName;
             int captionPosition;
@@ -1507,7 +1507,7 @@ namespace ZalroRo.Application.Windows
             GlobalVariableSet gv = GlobalVariableSet.Instance;
 
             string motorSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderKind) as string;
-            string driverSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.EncoderSeries) as string;
+            string driverSeries = gv.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
 
 
             // The user parameter file menu is shown only for the IPU motor encoder series.

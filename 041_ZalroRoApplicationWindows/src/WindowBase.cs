@@ -541,10 +541,10 @@ namespace ZalroRo.Application.Windows {
             string allChar = "extCharForDeviceALL";
 
             var settings = GlobalVariableSet.Instance;
-            if (settings.Contains(GlobalVariableSet.GlobalKeys.TypeSeries)) {
-                if (settings.GetValueType(GlobalVariableSet.GlobalKeys.TypeSeries) == typeof(string)) {
+            if (settings.Contains(GlobalVariableSet.GlobalKeys.FUNCTION)) {
+                if (settings.GetValueType(GlobalVariableSet.GlobalKeys.FUNCTION) == typeof(string)) {
                     string valueChar = "";
-                    valueChar = settings.GetValue(GlobalVariableSet.GlobalKeys.TypeSeries) as string;
+                    valueChar = settings.GetValue(GlobalVariableSet.GlobalKeys.FUNCTION) as string;
 
                     // デシジョンテーブルによりソースのシンプル化　020206
                     if (valueChar.Equals("D")) {
@@ -1013,7 +1013,7 @@ namespace ZalroRo.Application.Windows {
             var globalData = GlobalVariableSet.Instance;
             var series_en = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceSeriesEng) as string;
             var sub_series_en = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceSubSeriesEng) as string;
-            var function = globalData.GetValue(GlobalVariableSet.GlobalKeys.TypeSeries) as string;
+            var function = globalData.GetValue(GlobalVariableSet.GlobalKeys.FUNCTION) as string;
             var series_version = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceVersion) as string;
             var capacity = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceOutputCapasity) as string;
             var voltage = globalData.GetValue(GlobalVariableSet.GlobalKeys.DeviceInputV) as string;

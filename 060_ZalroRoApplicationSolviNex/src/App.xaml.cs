@@ -96,6 +96,8 @@ namespace ZalroRo.Application.SolviNex
         /// </summary>
         private void initData()
         {
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.CurrentMeasuringConditionFileRevision, "none");
+            // 全読込み・送受信中のウィンドウなし
             GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.SendingDataWindow, "none");
         }
 
@@ -198,6 +200,8 @@ namespace ZalroRo.Application.SolviNex
             // Application_Exit reads ImportMode to choose the exit code. When startup stops before
             // this line, the key is unset and the exit code is left alone.
             GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.ImportMode, importMode);
+            // /IMPORT（VPU）と /MODEL_IMPORT（AS）は他のアプリケーションからの起動
+            GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.IsCallingFromOtherApplication, importMode != ImportModes.Normal);
             #endregion
 
             // "app.config"チェック
@@ -485,14 +489,14 @@ namespace ZalroRo.Application.SolviNex
                 // the comparisons below match, and the exit code is left as it is.
                 ImportModes? importModes = globalSetting.GetValue(GlobalVariableSet.GlobalKeys.ImportMode) as ImportModes?;
 
-                if (importModes == ImportModes.Imported)
+                if (importModes == ImportModes.VPHProject)
                 {// VPH 起動時
-                    // Set for a finished import whether or not a restart is pending. The codes
-                    // below apply only when a restart is pending (the language was switched during
-                    // an import), and they replace this one.
+                    // Set for VPHProject whether or not the caller is another application. The
+                    // codes below apply only when called from another application, and they
+                    // replace this one.
                     e.ApplicationExitCode = 20000; // VPH エラーコード
                 }
-                bool? isCallingFromOtherApplication = globalSetting.GetValue(GlobalVariableSet.GlobalKeys.RestartFlag) as bool?;
+                bool? isCallingFromOtherApplication = globalSetting.GetValue(GlobalVariableSet.GlobalKeys.IsCallingFromOtherApplication) as bool?;
                 if (isCallingFromOtherApplication == true)
                 {
                     if (importModes == ImportModes.Import) // VPU 起動時
