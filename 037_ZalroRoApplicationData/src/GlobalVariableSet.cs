@@ -90,7 +90,7 @@ namespace ZalroRo.Application.Data
             CommonUnit, Language, STAGE, CONNECT_DEVICE_IND_FLG, INFO_ENABLE_ON_OFF, INFO_ENABLE_ON_OFF_NUM, INFO_INIT_ON_OFF, motorOtherName, controlledMotorNo,
             sensorCorrCaption, deviceMode_Index, masterSetting_Index, masterSpeed, masterCurr, masterGain, masterSegCha, masterSpeedL, masterP835, masterP840,
             P001, P001_5_MREF_UNIT, REF_TARGET_PREC, REF_UNIT_SELECT, UNIT_FROM_TO_PTSELECT, UNIT_FROM_TO_PTSELECT_PRECISION, PulseModelPrecision,
-            NormalModelPrecision, ServoStatusKeyBase, WPButt, WNButt, WPosiLimButt, WNegaLimButt, ParameterFormatting, PrecisionUnit, SelectedAbsDataEditFrom,
+            NormalModelPrecision, WPButt, WNButt, WPosiLimButt, WNegaLimButt, ParameterFormatting, PrecisionUnit, SelectedAbsDataEditFrom,
             企画域限界チェック, MotorKind, EncoderKind, EncoderType, AxisFineTune, CurrentDataFileRevision, BaseUnitComboSelectedKey_, MmAxisDefaultValue_,
             MmAxisDefaultStep_, BaseUnitComboRankSelectedKey_, RankAxisDefaultValue_, RankAxisDefaultStep_,
             IsHulft8, ProductName, FunctionSparatorString, ResourceCategory, ParameterMetaDataVersion, StatusViewMetaDataVersion,
@@ -108,7 +108,7 @@ namespace ZalroRo.Application.Data
             Result_RInertiaL, ProjectPath, TypeCondition, TypeDestination, TypeProduct, IsCallingFromOtherApplication, CurrentMeasuringConditionFileRevision,
             // Other names of the keys above: each reads and writes the value of the key it equals.
             // 全読込み・送受信中のウィンドウ名（none、program、parameter、indirect）
-            RunningStatus = SendingDataWindow, deviceName = SendingDataWindow,
+            RunningStatus = SendingDataWindow, deviceName = SendingDataWindow, ServoStatusKeyBase = SendingDataWindow,
             ModelTypeTest = DeviceSeriesEng, DEVELOPMENT_SERIES = DeviceSeriesEng, DevGroup = DeviceSubSeriesEng, DevClassification = MotorClassificationEng,
             MotorDetails = MotorClassification, DriverModel = DeviceDriverType, IskDataFileExt = Suffix, ENCODER_SPECIFICATION = EncoderType,
             IS_VariableNo = GlobalMotorSpecialFlag, PreSettingRInertiaF = RotorInertiaF, PreSettingRInertiaL = RotorInertiaL,
