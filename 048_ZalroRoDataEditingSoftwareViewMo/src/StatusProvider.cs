@@ -142,7 +142,44 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
         public List<DeviceStatus> RecieveDeviceStatus()
         {
-            return RecieveDeviceStatus(GroupTypes.DeviceStatus);
+            return RecieveDeviceStatus(GroupTypes.DeviceStatus, true);
+        }
+
+        /// <summary>
+        /// デバイスステータスを受信して、変換されたステータスのリストを返します。
+        /// </summary>
+        /// <param name="isSupportCheck">グループのサポートフラグをデバイスで確認するかどうか</param>
+        /// <returns>変換されたデバイスステータスのリスト<br />
+        /// サポートしていない機能は<see langword="null"/></returns>
+        /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
+        public List<DeviceStatus> ReceiveDeviceStatus(bool isSupportCheck)
+        {
+            return RecieveDeviceStatus(GroupTypes.DeviceStatus, isSupportCheck);
+        }
+
+        /// <summary>
+        /// ステータス情報(ステータスグループ)を受信して、変換されたステータスのリストを返します。
+        /// </summary>
+        /// <param name="isSupportCheck">グループのサポートフラグをデバイスで確認するかどうか</param>
+        /// <returns>変換されたステータスのリスト<br />
+        /// サポートしていない機能は<see langword="null"/></returns>
+        /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
+        public List<DeviceStatus> ReceiveStatusInfo(bool isSupportCheck)
+        {
+            return RecieveDeviceStatus(GroupTypes.Status, isSupportCheck);
+        }
+
+        /// <summary>
+        /// モニタデータからステータス情報(ステータスグループ)のリストを生成します
+        /// </summary>
+        /// <param name="unitValue">単位(32bitの値)</param>
+        /// <param name="supportFlagValue">サポートフラグ(32bitの値)</param>
+        /// <param name="dataList">ステータスデータ(32bitの値)</param>
+        /// <returns>変換されたステータスのリスト<br />
+        /// サポートしていない機能は<see langword="null"/></returns>
+        public List<DeviceStatus> CreateStatusInfo(int unitValue, int supportFlagValue, List<int> dataList)
+        {
+            return CreateDeviceStatus(GroupTypes.Status, unitValue, supportFlagValue, dataList);
         }
 
         /// <summary>
@@ -199,12 +236,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         /// ステータスを受信して、変換されたステータスのリストを返します。<br />
         /// </summary>
         /// <param name="groupType"><see cref="GroupTypes"/>のグループ種別</param>
+        /// <param name="isSupportCheck">グループのサポートフラグをデバイスで確認するかどうか</param>
         /// <returns>
         /// 変換されたデバイスステータスのリスト<br />
         /// サポートしていない機能は<see langword="null"/>
         /// </returns>
         /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
-        private List<DeviceStatus> RecieveDeviceStatus(GroupTypes groupType)
+        private List<DeviceStatus> RecieveDeviceStatus(GroupTypes groupType, bool isSupportCheck)
         {
             // リストからグループタイプで各要素を検索してくる
             // 対応をチェック
@@ -219,7 +257,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
             }
 
             // 対応のチェック処理
-            if (!IsSupported(connectingDevice_,
+            if (isSupportCheck &&
+                !IsSupported(connectingDevice_,
                              group.SupportFlag))
             {
                 return null;
@@ -312,6 +351,91 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         }
 
         /// <summary>
+        /// アラームステータスを受信して、アラーム項目のリストを返します。
+        /// </summary>
+        /// <returns>変換されたアラームステータスのリスト<br />
+        /// サポートしていない機能は<see langword="null"/></returns>
+        /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
+        public List<AlarmWarningStatus> ReceiveAlarmStatus()
+        {
+            return SelectAlarmWarningStatus(RecieveAlarmWarningStatus(), false);
+        }
+
+        /// <summary>
+        /// モニタデータからアラームステータス(アラーム項目)のリストを生成します
+        /// </summary>
+        /// <param name="supportFlagValue">サポートフラグ(32bitの値)</param>
+        /// <param name="dataList">警報グループのステータスデータ(32bitの値)</param>
+        /// <returns>変換されたアラームステータスのリスト<br />
+        /// サポートしていない機能は<see langword="null"/></returns>
+        public List<AlarmWarningStatus> CreateAlarmStatus(int supportFlagValue, List<int> dataList)
+        {
+            return SelectAlarmWarningStatus(CreateAlarmWarningStatus(supportFlagValue, dataList), false);
+        }
+
+        /// <summary>
+        /// ワーニングステータスを受信して、ワーニング項目のリストを返します。
+        /// </summary>
+        /// <returns>変換されたワーニングステータスのリスト<br />
+        /// サポートしていない機能は<see langword="null"/></returns>
+        /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
+        public List<AlarmWarningStatus> ReceiveWarningStatus()
+        {
+            return SelectAlarmWarningStatus(RecieveAlarmWarningStatus(), true);
+        }
+
+        /// <summary>
+        /// モニタデータからワーニングステータス(ワーニング項目)のリストを生成します
+        /// </summary>
+        /// <param name="supportFlagValue">サポートフラグ(32bitの値)</param>
+        /// <param name="dataList">警報グループのステータスデータ(32bitの値)</param>
+        /// <returns>変換されたワーニングステータスのリスト<br />
+        /// サポートしていない機能は<see langword="null"/></returns>
+        public List<AlarmWarningStatus> CreateWarningStatus(int supportFlagValue, List<int> dataList)
+        {
+            return SelectAlarmWarningStatus(CreateAlarmWarningStatus(supportFlagValue, dataList), true);
+        }
+
+        /// <summary>
+        /// 通知ステータスを受信します。
+        /// </summary>
+        /// <returns>ステータス画面表示設定に通知のグループがないため、常に<see langword="null"/></returns>
+        public List<AlarmWarningStatus> ReceiveNotificationStatus()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// モニタデータから通知ステータスのリストを生成します
+        /// </summary>
+        /// <param name="supportFlagValue">サポートフラグ(32bitの値)</param>
+        /// <param name="dataList">通知ステータスデータ(32bitの値)</param>
+        /// <returns>ステータス画面表示設定に通知のグループがないため、常に<see langword="null"/></returns>
+        public List<AlarmWarningStatus> CreateNotificationStatus(int supportFlagValue, List<int> dataList)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Warnings stand in the alarm group beside the alarms; an item is a warning when its label
+        /// is one of the warning codes (present and latest warning), any other item is an alarm.
+        /// </summary>
+        /// <param name="statusList">警報グループのステータスのリスト</param>
+        /// <param name="isWarning">ワーニング項目を取り出すかどうか</param>
+        /// <returns>取り出したステータスのリスト。元が<see langword="null"/>なら<see langword="null"/></returns>
+        private static List<AlarmWarningStatus> SelectAlarmWarningStatus(List<AlarmWarningStatus> statusList, bool isWarning)
+        {
+            if (statusList == null)
+            {
+                return null;
+            }
+
+            return statusList.FindAll(s =>
+                (s.Label == ZalroRo.Application.Windows.Device.DeviceStatus.AlarmCode.WARNING_PRESENT ||
+                 s.Label == ZalroRo.Application.Windows.Device.DeviceStatus.AlarmCode.WARNING_LATEST) == isWarning);
+        }
+
+        /// <summary>
         /// エンコーダステータスを受信して、変換されたエンコーダステータスのリストを返します。
         /// </summary>
         /// <returns>変換されたエンコーダステータスのリスト<br />
@@ -319,7 +443,19 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
         public List<DeviceStatus> RecieveEncoderStatus()
         {
-            return RecieveDeviceStatus(GroupTypes.EncoderStatus);
+            return RecieveDeviceStatus(GroupTypes.EncoderStatus, true);
+        }
+
+        /// <summary>
+        /// エンコーダステータスを受信して、変換されたエンコーダステータスのリストを返します。
+        /// </summary>
+        /// <param name="isSupportCheck">グループのサポートフラグをデバイスで確認するかどうか</param>
+        /// <returns>変換されたエンコーダステータスのリスト<br />
+        /// サポートしていない機能は<see langword="null"/></returns>
+        /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
+        public List<DeviceStatus> ReceiveEncoderStatus(bool isSupportCheck)
+        {
+            return RecieveDeviceStatus(GroupTypes.EncoderStatus, isSupportCheck);
         }
 
         /// <summary>
@@ -345,7 +481,19 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
         public List<DeviceStatus> RecieveMotorStatus()
         {
-            return RecieveDeviceStatus(GroupTypes.MotorStatus);
+            return RecieveDeviceStatus(GroupTypes.MotorStatus, true);
+        }
+
+        /// <summary>
+        /// モータステータスを受信して、変換されたモータステータスのリストを返します。
+        /// </summary>
+        /// <param name="isSupportCheck">グループのサポートフラグをデバイスで確認するかどうか</param>
+        /// <returns>変換されたモータステータスのリスト<br />
+        /// サポートしていない機能は<see langword="null"/></returns>
+        /// <exception cref="ServiceException">デバイスとの通信処理の途中に失敗した場合</exception>
+        public List<DeviceStatus> ReceiveMotorStatus(bool isSupportCheck)
+        {
+            return RecieveDeviceStatus(GroupTypes.MotorStatus, isSupportCheck);
         }
 
         /// <summary>
@@ -655,6 +803,33 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         }
 
         /// <summary>
+        /// ステータス情報(ステータスグループ)のメモリレンジリストを作ります
+        /// </summary>
+        /// <returns>メモリレンジのリスト</returns>
+        public List<MemoryRange> CreateStatusMemoryList()
+        {
+            return CreateMemoryRangeList(GroupTypes.Status);
+        }
+
+        /// <summary>
+        /// ワーニングのメモリレンジリストを作ります。ワーニングは警報グループの項目なので、警報グループのメモリレンジリストです
+        /// </summary>
+        /// <returns>メモリレンジのリスト</returns>
+        public List<MemoryRange> CreateWarningMemoryList()
+        {
+            return CreateAlarmMemoryList();
+        }
+
+        /// <summary>
+        /// 通知のメモリレンジリストを作ります
+        /// </summary>
+        /// <returns>ステータス画面表示設定に通知のグループがないため、空のリスト</returns>
+        public List<MemoryRange> CreateNotificationMemoryList()
+        {
+            return new List<MemoryRange>();
+        }
+
+        /// <summary>
         /// サポートフラグ確認用のメモリレンジを作ります
         /// </summary>
         /// <returns>メモリレンジ</returns>
@@ -688,6 +863,33 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         public MemoryRange CreateMotorSupportMemory()
         {
             return CreateSupportMemoryRange(GroupTypes.MotorStatus);
+        }
+
+        /// <summary>
+        /// ステータス情報(ステータスグループ)のサポートフラグ確認用のメモリレンジを作ります
+        /// </summary>
+        /// <returns>メモリレンジ</returns>
+        public MemoryRange CreateStatusSupportMemory()
+        {
+            return CreateSupportMemoryRange(GroupTypes.Status);
+        }
+
+        /// <summary>
+        /// ワーニングのサポートフラグ確認用のメモリレンジを作ります(警報グループのサポートフラグ)
+        /// </summary>
+        /// <returns>メモリレンジ</returns>
+        public MemoryRange CreateWarningSupportMemory()
+        {
+            return CreateAlarmSupportMemory();
+        }
+
+        /// <summary>
+        /// 通知のサポートフラグ確認用のメモリレンジを作ります
+        /// </summary>
+        /// <returns>ステータス画面表示設定に通知のグループがないため、<see langword="null"/></returns>
+        public MemoryRange CreateNotificationSupportMemory()
+        {
+            return null;
         }
 
         /// <summary>
@@ -749,15 +951,15 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         /// </summary>
         /// <param name="groupType"><see cref="GroupTypes"/>のグループ種別</param>
         /// <returns>メモリレンジのリスト<br />
-        /// デバイスへのアクセスに失敗してた場合は<see langword="null"/></returns>
+        /// グループがない場合は空のリスト</returns>
         private List<MemoryRange> CreateMemoryRangeList(GroupTypes groupType)
         {
             // 指定したグループのリストを取り出してくる
             Group group = settings_.GroupList.Find(g => g.Type == groupType);
-            // A missing group gives null here, not an empty list.
+            // A missing group has no ranges to read, so the measuring tasks read nothing for it.
             if (group == null)
             {
-                return null;
+                return new List<MemoryRange>();
             }
 
             return CreateMemoryRangeList(group.ItemList);

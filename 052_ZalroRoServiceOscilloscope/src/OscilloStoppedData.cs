@@ -51,5 +51,45 @@ namespace ZalroRo.Service.Oscilloscope
         /// 取得・設定 Motor Status
         /// </summary>
         public List<int> MotorStatusList { get; set; }
+
+        /// <summary>
+        /// 取得・設定 Status Info Valid
+        /// </summary>
+        public int StatusSupportFlag { get; set; }
+
+        /// <summary>
+        /// 取得・設定 Warning Status Valid
+        /// </summary>
+        public int WarningSupportFlag { get; set; }
+
+        /// <summary>
+        /// 取得・設定 Notification Status Valid
+        /// </summary>
+        public int NotificationSupportFlag { get; set; }
+
+        /// <summary>
+        /// 取得・設定 Status Info
+        /// </summary>
+        public List<int> StatusInfoList { get; set; }
+
+        /// <summary>
+        /// 取得・設定 Alarm Status: the values read from the alarm status memory, the same list as
+        /// AlarmWarningStatusList
+        /// </summary>
+        public List<int> AlarmStatusList
+        {
+            get { return AlarmWarningStatusList; }
+            set { AlarmWarningStatusList = value; }
+        }
+
+        /// <summary>
+        /// 取得・設定 Warning Status
+        /// </summary>
+        public List<int> WarningStatusList { get; set; }
+
+        /// <summary>
+        /// 取得・設定 Notification Status
+        /// </summary>
+        public List<int> NotificationStatusList { get; set; }
     }
 }

@@ -62,6 +62,16 @@ namespace ZalroRo.Service.OscTest
         int RecieveMaxSpeed();
 
         /// <summary>
+        /// 最大速度(r/min)を取得する
+        /// </summary>
+        int RecieveMaxSpeedRPM();
+
+        /// <summary>
+        /// 電子ギア比を取得する
+        /// </summary>
+        float RecieveEgearratio();
+
+        /// <summary>
         /// 定格トルクを取得する
         /// </summary>
         float RecieveRatedTorque();

@@ -18,6 +18,10 @@ namespace ZalroRo.Service.OscTest.Implementation
         private const string ADRS_MAX_SPEED = "D0948";
         /// <summary>機種定格トルクのアドレス</summary>
         private const string ADRS_RATED_TORQUE = "D2110";
+        /// <summary>電子ギア比 分子のアドレス</summary>
+        private const string ADRS_EGEAR_NUMERATOR = "R5324";
+        /// <summary>電子ギア比 分母のアドレス</summary>
+        private const string ADRS_EGEAR_DENOMINATOR = "R5326";
 
         /// <summary>計測条件</summary>
         private MeasurementCondition condition_ = new MeasurementCondition();
@@ -50,6 +54,20 @@ namespace ZalroRo.Service.OscTest.Implementation
         public int RecieveMaxSpeed()
         {
             return DeviceAccesser.RecieveLongData(scheduler_, ADRS_MAX_SPEED);
+        }
+
+        /// <summary>最大速度(r/min)を要求する</summary>
+        /// <returns>最大速度(r/min)：最大回転数</returns>
+        public int RecieveMaxSpeedRPM()
+        {
+            return RecieveMaxSpeed();
+        }
+
+        /// <summary>電子ギア比を要求する</summary>
+        /// <returns>電子ギア比(分子/分母)</returns>
+        public float RecieveEgearratio()
+        {
+            return (float)DeviceAccesser.RecieveLongData(scheduler_, ADRS_EGEAR_NUMERATOR) / DeviceAccesser.RecieveLongData(scheduler_, ADRS_EGEAR_DENOMINATOR);
         }
 
         /// <summary>機種定格トルクを要求する</summary>

@@ -115,14 +115,13 @@ namespace ZalroRo.Service.OscTest.Implementation
         public OscilloStoppedData StoppedData { get; private set; }
 
         // 状態・ワーニング・通知の確認用メモリ情報（ペアデータ・リストデータ）
-        // The stop-time data holds the unit, device, alarm, encoder and motor values only, so
-        // these ranges are held for the callers and not read at stop.
+        // Read at stop like the others; a caller that sets no list for them has nothing read.
         public ZalroRo.DeviceValue.MemoryRange StatusSupportMemory { get; set; }
         public ZalroRo.DeviceValue.MemoryRange WarningSupportMemory { get; set; }
         public ZalroRo.DeviceValue.MemoryRange NotificationSupportMemory { get; set; }
-        public List<ZalroRo.DeviceValue.MemoryRange> StatusInfoMemoryList { get; set; }
-        public List<ZalroRo.DeviceValue.MemoryRange> WarningStatusMemoryList { get; set; }
-        public List<ZalroRo.DeviceValue.MemoryRange> NotificationStatusMemoryList { get; set; }
+        public List<ZalroRo.DeviceValue.MemoryRange> StatusInfoMemoryList { get; set; } = new List<ZalroRo.DeviceValue.MemoryRange>();
+        public List<ZalroRo.DeviceValue.MemoryRange> WarningStatusMemoryList { get; set; } = new List<ZalroRo.DeviceValue.MemoryRange>();
+        public List<ZalroRo.DeviceValue.MemoryRange> NotificationStatusMemoryList { get; set; } = new List<ZalroRo.DeviceValue.MemoryRange>();
 
         #endregion 停止時デバイス情報
 
@@ -188,6 +187,18 @@ namespace ZalroRo.Service.OscTest.Implementation
             {
                 data.MotorSupportFlag = RecieveData(connection, MotorSupportMemory);
             }
+            if (StatusSupportMemory != null)
+            {
+                data.StatusSupportFlag = RecieveData(connection, StatusSupportMemory);
+            }
+            if (WarningSupportMemory != null)
+            {
+                data.WarningSupportFlag = RecieveData(connection, WarningSupportMemory);
+            }
+            if (NotificationSupportMemory != null)
+            {
+                data.NotificationSupportFlag = RecieveData(connection, NotificationSupportMemory);
+            }
 
             // Every status list must be set, even if empty. The result lists keep the same order
             // as the memory lists, one value per range.
@@ -195,6 +206,9 @@ namespace ZalroRo.Service.OscTest.Implementation
             data.AlarmWarningStatusList = RecieveDataList(connection, AlarmStatusMemoryList);
             data.EncoderStatusList = RecieveDataList(connection, EncoderStatusMemoryList);
             data.MotorStatusList = RecieveDataList(connection, MotorStatusMemoryList);
+            data.StatusInfoList = RecieveDataList(connection, StatusInfoMemoryList);
+            data.WarningStatusList = RecieveDataList(connection, WarningStatusMemoryList);
+            data.NotificationStatusList = RecieveDataList(connection, NotificationStatusMemoryList);
 
             // StoppedData is assigned only after every read has finished, so readers never see a
             // partly filled object. It stays null if a read throws.

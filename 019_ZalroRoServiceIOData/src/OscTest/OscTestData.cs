@@ -61,6 +61,18 @@ namespace ZalroRo.Service.IOData.OscTest
         [XmlElement("motor_info")]
         public List<DeviceStatus> MotorStatusList { get; set; }
 
+        [XmlElement("status_info")]
+        public List<DeviceStatus> StatusInfoList { get; set; }
+
+        [XmlElement("alarm_info")]
+        public List<AlarmWarningStatus> AlarmStatusList { get; set; }
+
+        [XmlElement("warning_info")]
+        public List<AlarmWarningStatus> WarningStatusList { get; set; }
+
+        [XmlElement("notification_info")]
+        public List<AlarmWarningStatus> NotificationStatusList { get; set; }
+
         [XmlElement("device_motor_info")]
         public Device Device { get; set; }
 

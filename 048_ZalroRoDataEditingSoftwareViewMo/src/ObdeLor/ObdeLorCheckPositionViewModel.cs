@@ -1505,8 +1505,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 DrawingOrders = CreateOutputDrawingOrder(),
                 Device = CreateOutputDevice(),
                 CursorInfosSpecified = true,
+                StatusInfoList = statusInfoList_,
                 DeviceStatusList = deviceStatusList_,
-                AlarmWarningStatusList = alarmStatusList_,
+                AlarmStatusList = alarmStatusList_,
+                WarningStatusList = warningStatusList_,
+                NotificationStatusList = notificationStatusList_,
                 EncoderStatusList = encoderStatusList_,
                 MotorStatusList = motorStatusList_,
             };
@@ -3358,12 +3361,18 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             task.UnitMemory = unitService.CreateUnitMemory();
             if (statusProvider_ != null)
             {
+                task.StatusInfoMemoryList = statusProvider_.CreateStatusMemoryList();
                 task.DeviceStatusMemoryList = statusProvider_.CreateDeviceMemoryList();
                 task.AlarmStatusMemoryList = statusProvider_.CreateAlarmMemoryList();
+                task.WarningStatusMemoryList = statusProvider_.CreateWarningMemoryList();
+                task.NotificationStatusMemoryList = statusProvider_.CreateNotificationMemoryList();
                 task.EncoderStatusMemoryList = statusProvider_.CreateEncoderMemoryList();
                 task.MotorStatusMemoryList = statusProvider_.CreateMotorMemoryList();
+                task.StatusSupportMemory = statusProvider_.CreateStatusSupportMemory();
                 task.DeviceSupportMemory = statusProvider_.CreateDeviceSupportMemory();
                 task.AlarmSupportMemory = statusProvider_.CreateAlarmSupportMemory();
+                task.WarningSupportMemory = statusProvider_.CreateWarningSupportMemory();
+                task.NotificationSupportMemory = statusProvider_.CreateNotificationSupportMemory();
                 task.EncoderSupportMemory = statusProvider_.CreateEncoderSupportMemory();
                 task.MotorSupportMemory = statusProvider_.CreateMotorSupportMemory();
             }
@@ -3498,10 +3507,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             {
                 if (statusProvider_ != null)
                 {
-                    deviceStatusList_ = statusProvider_.RecieveDeviceStatus();
-                    alarmStatusList_ = statusProvider_.RecieveAlarmWarningStatus();
-                    encoderStatusList_ = statusProvider_.RecieveEncoderStatus();
-                    motorStatusList_ = statusProvider_.RecieveMotorStatus();
+                    statusInfoList_ = statusProvider_.ReceiveStatusInfo(true);
+                    deviceStatusList_ = statusProvider_.ReceiveDeviceStatus(true);
+                    alarmStatusList_ = statusProvider_.ReceiveAlarmStatus();
+                    warningStatusList_ = statusProvider_.ReceiveWarningStatus();
+                    notificationStatusList_ = statusProvider_.ReceiveNotificationStatus();
+                    encoderStatusList_ = statusProvider_.ReceiveEncoderStatus(true);
+                    motorStatusList_ = statusProvider_.ReceiveMotorStatus(true);
                 }
             }
             catch
@@ -4022,8 +4034,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             var unit = (int)e.UnitValue;
 
             // 各ステータス情報を生成する
+            statusInfoList_ = statusProvider_.CreateStatusInfo(unit, e.StatusSupportFlag, e.StatusInfoList);
             deviceStatusList_ = statusProvider_.CreateDeviceStatus(unit, e.DeviceSupportFlag, e.DeviceStatusList);
-            alarmStatusList_ = statusProvider_.CreateAlarmWarningStatus(e.AlarmSupportFlag, e.AlarmWarningStatusList);
+            alarmStatusList_ = statusProvider_.CreateAlarmStatus(e.AlarmSupportFlag, e.AlarmStatusList);
+            warningStatusList_ = statusProvider_.CreateWarningStatus(e.WarningSupportFlag, e.WarningStatusList);
+            notificationStatusList_ = statusProvider_.CreateNotificationStatus(e.NotificationSupportFlag, e.NotificationStatusList);
             encoderStatusList_ = statusProvider_.CreateEncoderStatus(unit, e.EncoderSupportFlag, e.EncoderStatusList);
             motorStatusList_ = statusProvider_.CreateMotorStatus(unit, e.MotorSupportFlag, e.MotorStatusList);
         }

@@ -195,7 +195,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             try
             {
                 IOscTestService service = ServiceFactory.Instance.GetService<IOscTestService>(Connection);
-                return service.RecieveMaxSpeed();
+                return service.RecieveMaxSpeedRPM();
             }
             catch (ServiceException)
             {
@@ -226,7 +226,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             try
             {
                 IOscTestService service = ServiceFactory.Instance.GetService<IOscTestService>(Connection);
-                return (float)usb.ReadLongData(Usb.DeviceTypes.R, 5324) / usb.ReadLongData(Usb.DeviceTypes.R, 5326);
+                return service.RecieveEgearratio();
             }
             catch (ServiceException)
             {
@@ -290,14 +290,20 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             if (statusProvider_ != null)
             {
                 // 実時間[ms]
+                measuringTask.StatusInfoMemoryList = statusProvider_.CreateStatusMemoryList();
                 measuringTask.DeviceStatusMemoryList = statusProvider_.CreateDeviceMemoryList();
                 measuringTask.AlarmStatusMemoryList = statusProvider_.CreateAlarmMemoryList();
+                measuringTask.WarningStatusMemoryList = statusProvider_.CreateWarningMemoryList();
+                measuringTask.NotificationStatusMemoryList = statusProvider_.CreateNotificationMemoryList();
                 measuringTask.EncoderStatusMemoryList = statusProvider_.CreateEncoderMemoryList();
                 measuringTask.MotorStatusMemoryList = statusProvider_.CreateMotorMemoryList();
 
                 // 制御装置サポート情報[xxxxxxxx]
+                measuringTask.StatusSupportMemory = statusProvider_.CreateStatusSupportMemory();
                 measuringTask.DeviceSupportMemory = statusProvider_.CreateDeviceSupportMemory();
                 measuringTask.AlarmSupportMemory = statusProvider_.CreateAlarmSupportMemory();
+                measuringTask.WarningSupportMemory = statusProvider_.CreateWarningSupportMemory();
+                measuringTask.NotificationSupportMemory = statusProvider_.CreateNotificationSupportMemory();
                 measuringTask.EncoderSupportMemory = statusProvider_.CreateEncoderSupportMemory();
                 measuringTask.MotorSupportMemory = statusProvider_.CreateMotorSupportMemory();
             }
@@ -360,10 +366,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
                 {
                     // Any exception is swallowed. If a receive fails partway, the earlier lists
                     // are already replaced and the later ones keep their old values.
-                    deviceStatusList_ = statusProvider_.RecieveDeviceStatus();
-                    alarmStatusList_ = statusProvider_.RecieveAlarmWarningStatus();
-                    encoderStatusList_ = statusProvider_.RecieveEncoderStatus();
-                    motorStatusList_ = statusProvider_.RecieveMotorStatus();
+                    statusInfoList_ = statusProvider_.ReceiveStatusInfo(true);
+                    deviceStatusList_ = statusProvider_.ReceiveDeviceStatus(true);
+                    alarmStatusList_ = statusProvider_.ReceiveAlarmStatus();
+                    warningStatusList_ = statusProvider_.ReceiveWarningStatus();
+                    notificationStatusList_ = statusProvider_.ReceiveNotificationStatus();
+                    encoderStatusList_ = statusProvider_.ReceiveEncoderStatus(true);
+                    motorStatusList_ = statusProvider_.ReceiveMotorStatus(true);
                 }
             }
             catch
@@ -547,8 +556,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             // 実時間[ms]
             int unitValue = e.UnitValue;
 
+            statusInfoList_ = statusProvider_.CreateStatusInfo(unitValue, e.StatusSupportFlag, e.StatusInfoList);
             deviceStatusList_ = statusProvider_.CreateDeviceStatus(unitValue, e.DeviceSupportFlag, e.DeviceStatusList);
-            alarmStatusList_ = statusProvider_.CreateAlarmWarningStatus(e.AlarmSupportFlag, e.AlarmWarningStatusList);
+            alarmStatusList_ = statusProvider_.CreateAlarmStatus(e.AlarmSupportFlag, e.AlarmStatusList);
+            warningStatusList_ = statusProvider_.CreateWarningStatus(e.WarningSupportFlag, e.WarningStatusList);
+            notificationStatusList_ = statusProvider_.CreateNotificationStatus(e.NotificationSupportFlag, e.NotificationStatusList);
             encoderStatusList_ = statusProvider_.CreateEncoderStatus(unitValue, e.EncoderSupportFlag, e.EncoderStatusList);
             motorStatusList_ = statusProvider_.CreateMotorStatus(unitValue, e.MotorSupportFlag, e.MotorStatusList);
         }
@@ -632,8 +644,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
                 DrawingOrders = CreateOutputDrawingOrder(),
                 Device = CreateOutputDevice(),
                 CursorInfosSpecified = true,
+                StatusInfoList = statusInfoList_,
                 DeviceStatusList = deviceStatusList_,
-                AlarmWarningStatusList = alarmStatusList_,
+                AlarmStatusList = alarmStatusList_,
+                WarningStatusList = warningStatusList_,
+                NotificationStatusList = notificationStatusList_,
                 EncoderStatusList = encoderStatusList_,
                 MotorStatusList = motorStatusList_
             };
