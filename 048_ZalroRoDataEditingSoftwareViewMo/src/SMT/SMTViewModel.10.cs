@@ -84,9 +84,22 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             }
         }
 
+        /// <summary>
+        /// Same two-step refresh as the notch view: the real-time adjustment rows reload their entry
+        /// when their Id changes.
+        /// </summary>
         private void UpdateRTD_ListView()
         {
-            RaisePropertyChanged(() => RTD_List);
+            for (int i = 0; i < Para_ID.Length; i++)
+            {
+                Para_ID[i] = -1;
+            }
+            RaisePropertyChanged(() => Para_ID);
+            for (int i = 0; i < Para_ID.Length; i++)
+            {
+                Para_ID[i] = i;
+            }
+            RaisePropertyChanged(() => Para_ID);
         }
 
         /// <summary>
@@ -300,7 +313,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                 MessageBox.Show(MESSAGE_CONNECT_ERROR, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             RaisePropertyChanged(() => Notchfilters);
-            RaisePropertyChanged(() => Notch_List);
+            UpdateNotchView();
         }
 
         /// <summary>
@@ -315,7 +328,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             Notch_List[index].Freq = ResonanceCandidate[index];
             Notch_List[index].Width = DefFilterWidth.ToString();
             Notch_List[index].Depth = DefFilterDepth.ToString();
-            RaisePropertyChanged(() => Notch_List);
+            UpdateNotchView();
         }
 
         /// <summary>
@@ -373,7 +386,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             notch.Freq = filter.CentralFrequency.ToString();
             notch.Width = filter.BandwidthRatio.ToString();
             notch.Depth = filter.Depth.ToString();
-            RaisePropertyChanged(() => Notch_List);
+            UpdateNotchView();
         }
 
         /// <summary>
