@@ -4,8 +4,14 @@
 // and answers on the response pipe with a 4-byte status (0, success) and the data read.
 // Memory is kept by device code and number, one 16-bit word per number; a long is the high word at
 // the number and the low word at the next one. Bits are kept apart, one per number, and travel
-// packed 8 to a byte, first bit in the top bit. Any other command succeeds with no data. Nothing is
-// ever streamed on the data pipe.
+// packed 8 to a byte, first bit in the top bit. Writing -2 to D900 (the restart command) restarts
+// the driver: its D words start again at 0, the other areas keep what was written.
+// The oscilloscope: OscSetting (0x10) keeps its four channel device fields, OscStart (0x11) starts
+// and OscStop (0x12) stops the measurement. While it runs, each read of the data pipe gets a
+// 64-byte packet of 8 samples of the values then held at the channels: 8 words for each of
+// channels 1-3, then 8 words for channel 4 (its value in the low byte), the status (1, logging) in
+// byte 48. A channel code 0x90 + c is a word of device c, 0x10 a bit of X, any other a long of
+// device c (code & 0x0F), sent as its low 16 bits. Any other command succeeds with no data.
 using System;
 using System.Collections.Generic;
 
@@ -17,13 +23,16 @@ namespace UsbHost
 		public const string DevicePath = @"\\?\usb#vid_0000&pid_0000#servo#{9af40fbf-59a7-4cbb-9375-4c0435e30e7c}";
 		public const byte ResponsePipe = 0x81;
 		public const byte CommandPipe = 0x02;
+		public const byte DataPipe = 0x83;
 		// Endpoints in interface order: response (IN), command (OUT), measurement data (IN).
-		public static readonly byte[] Endpoints = { ResponsePipe, CommandPipe, 0x83 };
+		public static readonly byte[] Endpoints = { ResponsePipe, CommandPipe, DataPipe };
 		public static readonly byte[] DeviceDescriptor = { 18, 1, 0x00, 0x02, 0xFF, 0, 0, 64, 0, 0, 0, 0, 0x00, 0x01, 0, 0, 0, 1 };
 		private const long BitSpace = 1L << 32;
 		private static readonly Dictionary<long, int> memory = new Dictionary<long, int>();
 		// Only the reply to the last command waits; a command whose reply is not read loses it.
 		private static byte[] response;
+		private static readonly long[] oscChannels = new long[4];
+		private static bool isOscRunning;
 
 		public static void Command(byte[] packet)
 		{
@@ -67,17 +76,43 @@ namespace UsbHost
 						{
 							memory[address + i] = packet[8 + i * 2] << 8 | packet[9 + i * 2];
 						}
+						if (command == 4 && address == 900 && memory[address] == 0xFFFE)
+						{
+							// D words are the keys with device code 0 below the bit space.
+							foreach (long key in new List<long>(memory.Keys))
+							{
+								if (key >> 24 == 0)
+								{
+									memory.Remove(key);
+								}
+							}
+						}
+						break;
+					case 0x10:
+						for (int ch = 0; ch < 4; ch++)
+						{
+							oscChannels[ch] = (long)packet[4 + ch * 4] << 24 | (long)packet[5 + ch * 4] << 16 | (long)packet[6 + ch * 4] << 8 | packet[7 + ch * 4];
+						}
+						break;
+					case 0x11:
+					case 0x12:
+						isOscRunning = command == 0x11;
 						break;
 				}
 				response = reply.ToArray();
 			}
 		}
 
-		// Hands out what waits on an IN pipe (null when nothing does) and empties it.
+		// Hands out what waits on an IN pipe (null when nothing does) and empties it; the data pipe
+		// has a new packet for each read while a measurement runs.
 		public static byte[] TakeData(byte pipeId)
 		{
 			lock (memory)
 			{
+				if (pipeId == DataPipe)
+				{
+					return isOscRunning ? OscPacket() : null;
+				}
 				byte[] data = pipeId == ResponsePipe ? response : null;
 				if (pipeId == ResponsePipe)
 				{
@@ -85,6 +120,33 @@ namespace UsbHost
 				}
 				return data;
 			}
+		}
+
+		private static byte[] OscPacket()
+		{
+			byte[] packet = new byte[64];
+			for (int ch = 0; ch < 4; ch++)
+			{
+				int value = Sample(oscChannels[ch]);
+				for (int i = 0; i < 8; i++)
+				{
+					packet[ch * 16 + i * 2] = ch < 3 ? (byte)(value >> 8) : (byte)0;
+					packet[ch * 16 + i * 2 + 1] = (byte)value;
+				}
+			}
+			packet[48] = 1;
+			return packet;
+		}
+
+		private static int Sample(long channel)
+		{
+			int code = (int)(channel >> 24);
+			long key = (long)(code & 0x0F) << 24 | channel & 0xFFFFFF;
+			if (code == 0x10)
+			{
+				return Get(BitSpace + channel);
+			}
+			return Get(code >= 0x90 ? key : key + 1);
 		}
 
 		private static int Get(long key)
