@@ -8,9 +8,9 @@ using ZalroRo.Service.IOData;
 namespace ZalroRo.Tests.Oscilloscope
 {
     /// <summary>
-    /// Device side of a measurement: the USB stand-in's data pipe delivers nothing, so this
-    /// communication hands out a fixed number of oscilloscope batches (8 samples each, as the
-    /// receive buffer holds), then reports an empty buffer. Memory reads come from Memory.
+    /// Device side of a measurement with a known end: this communication hands out a fixed number
+    /// of oscilloscope batches (8 samples each, as the receive buffer holds, with IO bits), then
+    /// reports an empty buffer. Memory reads come from Memory.
     /// </summary>
     internal class OscilloDevice : IDeviceCommunication
     {

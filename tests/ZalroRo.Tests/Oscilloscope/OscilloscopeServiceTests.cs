@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 using ZalroRo.DeviceControlTask;
 using ZalroRo.DeviceControls;
@@ -9,11 +10,13 @@ using ZalroRo.DeviceValue;
 using ZalroRo.Service;
 using ZalroRo.Service.Oscilloscope;
 using ZalroRo.Service.Oscilloscope.Implementation;
+using ZalroRo.Tests.ServiceFactory;
 using IOData = ZalroRo.Service.IOData.Oscilloscope;
 using MeasurementCondition = ZalroRo.Service.Oscilloscope.MeasurementCondition;
 
 namespace ZalroRo.Tests.Oscilloscope
 {
+    [Collection("CurrentDirectory")]
     public class OscilloscopeServiceTests
     {
         internal static string NewDir()
@@ -58,55 +61,83 @@ namespace ZalroRo.Tests.Oscilloscope
         }
 
         [Fact]
-        public void MeasuredRunIsLoggedToSplitFilesAndReadBack()
+        public void MeasurementFollowsTheDeviceAndItsLogFilesReadBack()
         {
-            var device = new OscilloDevice(3);
-            device.Memory["D100"] = 0x21;
+            ShippedApp.Run(MeasureAndLog);
+        }
+
+        /// <summary>
+        /// A measurement through the factory's service on the simulated driver: channel 1 the speed
+        /// target of the shipped settings (a long), channel 2 unused, channels 3 and 4 words (channel 4
+        /// a bit). After the first 8 samples the device's values change; after 24 the screen stops.
+        /// </summary>
+        private static void MeasureAndLog()
+        {
+            ConnectingDevice connection = ShippedApp.Connect();
+            var usb = new ZalroRo.Usb.Usb();
+            usb.WriteWordData("D0100", 0x21);
+            usb.WriteLongData("R6500", -1234);
+            usb.WriteWordData("D0200", 7);
+            usb.WriteWordData("D0201", 1);
             string dir = NewDir();
-            WithScheduler(device, scheduler =>
+            var service = ZalroRo.Service.ServiceFactory.Instance.GetService<IOscilloscopeService>(connection);
+            service.Condition.DataResolution = 1000;   // 1 ms per sample
+            service.Condition.MaxStorageTime = 100;
+            service.Condition.CH4bit = -1;
+            service.Condition.ClearChannelCondition();
+            foreach (var channel in new[] { ("R6500", true, false), ("D0000", false, true), ("D0200", true, true), ("D0201", true, true) })
             {
-                var service = new OscilloscopeService();
-                service.Initialize(scheduler, null);
-                service.Condition.DataResolution = 1000;   // 1 ms per sample
-                service.Condition.MaxStorageTime = 100;
-                service.Condition.CH4bit = -1;
-                IOscilloscope task = service.CreateTask(0, 0);
-                task.UnitMemory = new MemoryRange(new DeviceAddress("D100"), DeviceValueTypes.Word);
-                task.DeviceStatusMemoryList = new List<MemoryRange>();
-                task.AlarmStatusMemoryList = new List<MemoryRange>();
-                task.EncoderStatusMemoryList = new List<MemoryRange>();
-                task.MotorStatusMemoryList = new List<MemoryRange>();
-
-                IOscilloLogger logger = service.CreateLogger();
-                ServiceException loggingError = null;
-                logger.LoggingError += (s, e) => loggingError = e.Exception;
-                logger.Start(task, new LoggingOscilloData
+                service.Condition.AddChannelCondition(new ChannelMeasurmentCondition { DeviceAddress = channel.Item1, IsValid = channel.Item2, IsWordAccess = channel.Item3, MaxValue = 10000 });
+            }
+            IOscilloscope task = service.CreateTask(0, 0);
+            task.UnitMemory = new MemoryRange(new DeviceAddress("D0100"), DeviceValueTypes.Word);
+            task.DeviceStatusMemoryList = new List<MemoryRange>();
+            task.AlarmStatusMemoryList = new List<MemoryRange>();
+            task.EncoderStatusMemoryList = new List<MemoryRange>();
+            task.MotorStatusMemoryList = new List<MemoryRange>();
+            int count = 0;
+            task.DataRecieved += (s, e) =>
+            {
+                if (++count == 8)
                 {
-                    OscData = NewOscData(1000, false),
-                    FilePath = Path.Combine(dir, "run.xml"),
-                    StorageTimePerFile = 16,                // 16 samples per file
-                    LoggingDataQueueSize = 100,
-                    StatusProvider = new StatusTable(),
-                });
-                Measure(scheduler, task, device);
-                logger.WaitForStop();
+                    usb.WriteLongData("R6500", 300);
+                    usb.WriteWordData("D0200", -5);
+                    usb.WriteWordData("D0201", 0);
+                }
+                e.Stop = count == 24;
+            };
 
-                Assert.Null(loggingError);
-                Assert.Same(service.Condition, device.Condition);
-                Assert.Equal(0, device.Select);
-                Assert.True(device.IsStopped);
-                Assert.Equal(0x21, task.StoppedData.UnitValue);
-                Assert.Equal(device.Samples, Channels(task.MeasuredDataList));
-
-                InputOscilloData first = service.ReadOscilloDataFile(Path.Combine(dir, "run_0001.xml"));
-                InputOscilloData second = service.ReadOscilloDataFile(Path.Combine(dir, "run_0002.xml"));
-                Assert.False(File.Exists(Path.Combine(dir, "run_0003.xml")));
-                Assert.Equal(0, first.StartTime);
-                Assert.Equal(16, second.StartTime);
-                Assert.Equal(device.Samples, Channels(first.MeasurementDataList.Concat(second.MeasurementDataList).ToList()));
-                Assert.Equal(1000, second.OscData.Condition.DataResolution);
-                Assert.Equal("33", second.OscData.DeviceStatusList.Single().Data);
+            IOscilloLogger logger = service.CreateLogger();
+            ServiceException loggingError = null;
+            logger.LoggingError += (s, e) => loggingError = e.Exception;
+            logger.Start(task, new LoggingOscilloData
+            {
+                OscData = NewOscData(1000, false),
+                FilePath = Path.Combine(dir, "run.xml"),
+                StorageTimePerFile = 16,                // 16 samples per file
+                LoggingDataQueueSize = 100,
+                StatusProvider = new StatusTable(),
             });
+            var stopped = new ManualResetEvent(false);
+            task.TaskStopped += (s, e) => stopped.Set();
+            task.Start();
+            Assert.True(stopped.WaitOne(10000), "The measurement did not end.");
+            logger.WaitForStop();
+
+            short[][] expected = Enumerable.Repeat(new short[] { -1234, 0, 7, 1 }, 8).Concat(Enumerable.Repeat(new short[] { 300, 0, -5, 0 }, 16)).ToArray();
+            Assert.Null(loggingError);
+            Assert.Equal(0x21, task.StoppedData.UnitValue);
+            Assert.Equal(expected, Channels(task.MeasuredDataList));
+
+            InputOscilloData first = service.ReadOscilloDataFile(Path.Combine(dir, "run_0001.xml"));
+            InputOscilloData second = service.ReadOscilloDataFile(Path.Combine(dir, "run_0002.xml"));
+            Assert.False(File.Exists(Path.Combine(dir, "run_0003.xml")));
+            Assert.Equal(0, first.StartTime);
+            Assert.Equal(16, second.StartTime);
+            Assert.Equal(expected, Channels(first.MeasurementDataList.Concat(second.MeasurementDataList).ToList()));
+            Assert.Equal(1000, second.OscData.Condition.DataResolution);
+            Assert.Equal("33", second.OscData.DeviceStatusList.Single().Data);
+            ShippedApp.Disconnect(connection);
         }
 
         [Fact]

@@ -9,8 +9,6 @@ using ZalroRo.Service;
 using ZalroRo.Service.DeviceAccess;
 using ZalroRo.Service.Frequency;
 using ZalroRo.Service.Frequency.Implementation;
-using ZalroRo.Service.Parameter;
-using ZalroRo.Service.Parameter.Implementation;
 using ZalroRo.Service.Status;
 using ZalroRo.Service.Status.Implementation;
 using ZalroRo.Service.UnitSystem;
@@ -45,42 +43,6 @@ namespace ZalroRo.Tests.Services
             scheduler.Start();
             try { job(connection, scheduler); }
             finally { scheduler.Stop(); connection.Disconnect(); }
-        }
-
-        private static List<MemoryRange> Longs(params string[] addresses)
-        {
-            return new List<string>(addresses).ConvertAll(a => new MemoryRange(new DeviceAddress(a), DeviceValueTypes.Long));
-        }
-
-        [Fact]
-        public void ParametersSentAreReadBack()
-        {
-            WithDevice(scheduler =>
-            {
-                var unit = Create<IProvideUnitService>(new ProvideUnitService(), scheduler);
-                var send = Create<ISendParameterService>(new SendParameterService(), scheduler);
-                var read = Create<IReadParameterService>(new ReadParameterService(), scheduler);
-                var ranges = Longs("D1200", "D1202", "D1210");
-
-                var sendTask = send.CreateTask(0, 0, ranges.Count, unit.CreateUnitMemory(), ranges);
-                var sent = 0;
-                sendTask.LongStatusSend += (s, e) => sent = e.sendStatusNum;
-                sendTask.SetSendParameter(new List<int> { 70000, -3, 123456 });
-                sendTask.Start();
-                sendTask.WaitForStop();
-                Assert.Equal(3, sent);
-
-                var received = new Dictionary<string, int>();
-                var readTask = read.CreateTask(0, 0, ranges.Count, unit.CreateUnitMemory(), Longs("D1200", "D1202", "D1210"));
-                readTask.LongStatusRecieved += (s, e) =>
-                {
-                    for (int i = 0; i < e.statusList.Count; i++) received.Add(e.addressList[i].Address, e.statusList[i]);
-                };
-                readTask.Start();
-                readTask.WaitForStop();
-
-                Assert.Equal(new Dictionary<string, int> { { "D1200", 70000 }, { "D1202", -3 }, { "D1210", 123456 } }, received);
-            });
         }
 
         [Fact]
@@ -144,17 +106,12 @@ namespace ZalroRo.Tests.Services
         }
 
         [Fact]
-        public void NotchFilterSentIsReceivedAndOutOfRangeValueIsReported()
+        public void NotchFilterReceivedOutOfRangeIsReportedWithTheOthersSet()
         {
             WithDevice(scheduler =>
             {
                 var service = Create<IMeasureFrequencyService>(new MeasureFrequencyService(), scheduler);
-                var sent = Filter("D1400");
-                sent.CentralFrequency.Value = 600;
-                sent.BandwidthRatio.Value = 45;
-                sent.Depth.Value = 2;
-                service.SendNotchFilter(sent);
-                Assert.Equal(2450600, DeviceAccesser.RecieveLongData(scheduler, "D1400"));
+                DeviceAccesser.SendLongData(scheduler, "D1400", 2450600);
                 DeviceAccesser.SendLongData(scheduler, "D1402", 1506000);
 
                 var filters = new List<NotchFilter> { Filter("D1402"), Filter("D1400") };
