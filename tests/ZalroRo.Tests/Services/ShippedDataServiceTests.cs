@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Windows;
@@ -76,30 +77,36 @@ namespace ZalroRo.Tests.Services
                 GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()),
                 ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, "VPH", ResourceUtility.FUNCTION_ALL,
                     ResourceUtility.FileType.GUI_FrequencyResponse, ResourceUtility.MOTORCLS_ALL, "", true))).NotchFilters;
-            Settings.NotchFilter config = settings.NotchFilterList[0];
             NotchFilterParameter Model(Settings.NotchFilterParameter p) =>
                 new NotchFilterParameter { StartDigit = p.StartDigit, EndDigit = p.EndDigit, MinValue = p.MinValue, MaxValue = p.MaxValue, Value = p.InitValue };
-            var filter = new NotchFilter
+            List<NotchFilter> filters = settings.NotchFilterList.Concat(new[] { settings.GainList[0].NotchFilter }).Select(config => new NotchFilter
             {
                 DeviceAddress = config.DeviceAddress,
                 CentralFrequency = Model(config.CentralFrequency),
                 BandwidthRatio = Model(config.BandwidthRatio),
                 Depth = Model(config.Depth),
-            };
+            }).ToList();
 
-            // Cursors A and B at 400 and 900 Hz.
-            NotchFilterCalculateResult result = service.CalculateNotchFilter(new NotchFilterCalculateParameter
+            // Each filter set from its cursors A and B, then all read back at once as the panel reads
+            // them: its notch filters and the selected gain's.
+            double[][] cursors = { new double[] { 400, 900 }, new double[] { 2000, 3000 } };
+            for (int i = 0; i < filters.Count; i++)
             {
-                InitBandwidthRatio = settings.BandwidthRatio.InitValue, MaxBandWidthRatio = config.BandwidthRatio.MaxValue, FrequencyA = 400, FrequencyB = 900,
-            });
-            var sent = new NotchFilter(filter);
-            sent.CentralFrequency.Value = result.CentralFrequency;
-            sent.BandwidthRatio.Value = result.BandwidthRatio;
-            service.SendNotchFilter(sent);
+                NotchFilterCalculateResult result = service.CalculateNotchFilter(new NotchFilterCalculateParameter
+                {
+                    InitBandwidthRatio = settings.BandwidthRatio.InitValue, MaxBandWidthRatio = filters[i].BandwidthRatio.MaxValue,
+                    FrequencyA = cursors[i][0], FrequencyB = cursors[i][1],
+                });
+                var sent = new NotchFilter(filters[i]);
+                sent.CentralFrequency.Value = result.CentralFrequency;
+                sent.BandwidthRatio.Value = result.BandwidthRatio;
+                service.SendNotchFilter(sent);
+            }
 
-            var filters = new List<NotchFilter> { filter };
-            service.RecieveNotchFilter(ref filters);
-            Assert.Equal(new[] { 600, 83, 0 }, new[] { filter.CentralFrequency.Value, filter.BandwidthRatio.Value, filter.Depth.Value });
+            var receive = Task.Run(() => service.RecieveNotchFilter(ref filters));
+            Assert.True(receive.Wait(10000), "The notch filters were not read back.");
+            Assert.Equal(new[] { 600, 83, 0, 2449, 40, 0 },
+                filters.SelectMany(f => new[] { f.CentralFrequency.Value, f.BandwidthRatio.Value, f.Depth.Value }));
             ShippedApp.Disconnect(connection);
         }
     }
