@@ -26,9 +26,7 @@ namespace ZalroRo.Tests.AppStart
     [Collection("CurrentDirectory")]
     public class AppStartTests
     {
-        private static readonly string DataDir = Path.Combine(
-            AppDomain.CurrentDomain.BaseDirectory.Substring(0, AppDomain.CurrentDomain.BaseDirectory.IndexOf(Path.Combine("tests", "ZalroRo.Tests"))),
-            "060_ZalroRoApplicationSolviNex", "data");
+        private static readonly string DataDir = ServiceFactory.ShippedApp.DataDir;
 
         [Fact]
         public void StartStepsLoadTheShippedFilesAndEveryDataFileTypeTheExtensionsNameIsShipped()
@@ -57,28 +55,6 @@ namespace ZalroRo.Tests.AppStart
                 Directory.SetCurrentDirectory(cwd);
                 AppDomain.Unload(domain);
             }
-        }
-
-        /// <summary>
-        /// The App's resource manager paths (App.cs), handed to the service factory as the App does.
-        /// </summary>
-        private class AppResources : IResourceManager
-        {
-            private static string Common(ResourceUtility.FileType type, ResourceUtility.FileName name = ResourceUtility.FileName.Setting) => Path.Combine(GlobalVariableSet.getCommonDataRelativePath(),
-                ResourceUtility.GetFileName(name, ResourceUtility.MODEL_TYPE_ALL, ResourceUtility.FUNCTION_ALL, type, ResourceUtility.MOTORCLS_ALL, "", true));
-            public string DeviceXmlPath => Common(ResourceUtility.FileType.STD_DeviceInformation);
-            public string MotorXmlPath => Common(ResourceUtility.FileType.STD_MotorInformation);
-            public string Encoder1XmlPath => Common(ResourceUtility.FileType.STD_Encoder1Information);
-            public string Encoder2XmlPath => Common(ResourceUtility.FileType.STD_Encoder2Information);
-            public string MagneticPoleSensorXmlPath => Common(ResourceUtility.FileType.STD_PoleSensorInformation);
-            public string SelectDeviceVisibilityPath => Common(ResourceUtility.FileType.VIS_SelectDeviceMotor, ResourceUtility.FileName.Visibility);
-            public string SelectDeviceWindowSettingPath => Common(ResourceUtility.FileType.GUI_SelectDeviceMotor);
-            public string DeviceAddressXmlPath => Path.Combine(GlobalVariableSet.getCommonDataRelativePath(),
-                ExtensionManager.GetFileName(ExtensionManager.FileTypes.Std, "VPH", "STD_DeviceInformationLoadDeviceInformation", "ALL", "ALL", string.Empty));
-            public string ImageDir => GlobalVariableSet.getImageRelativePath();
-            public DeviceParameter<T> GetDeviceParameter<T>(string paramNo, string series, string classfication, string function, T defaultValue = default(T)) => null;
-            public IList<DeviceParameter<T>> GetDeviceParameters<T>(string paramNo, string series, string classfication, string function, T defaultValue = default(T)) => null;
-            public string TranslateString(string src) => LanguageXmlSettings.getTranslatedValue(src);
         }
 
         public class StartSteps : MarshalByRefObject
@@ -119,7 +95,7 @@ namespace ZalroRo.Tests.AppStart
                 result["version"] = GlobalVariableSet.getDataVersion();
 
                 ExtensionManager.Initialize();
-                VphServiceFactory.Initialize(new VphServiceInitInfo { ImageDir = GlobalVariableSet.getImageRelativePath(), ResourceManager = new AppResources() });
+                VphServiceFactory.Initialize(new VphServiceInitInfo { ImageDir = GlobalVariableSet.getImageRelativePath(), ResourceManager = new ServiceFactory.ShippedApp.AppResources() });
                 result["driverFunctions"] = string.Join(",", ZalroRo.Service.ServiceFactory.Instance.DeviceConnectService.EnumSoftTypeDriverFunction().Select(f => f.DriverFunction));
 
                 // The STD file the App's resource manager reads for a HA driver with a DISC motor, and the
@@ -131,7 +107,7 @@ namespace ZalroRo.Tests.AppStart
                 string splash = Path.Combine(GlobalVariableSet.getMergedVisibilitiesRelativePath(GlobalVariableSet.getDataVersion()),
                     ResourceUtility.GetFileName(ResourceUtility.FileName.Visibility, "VPH", "ALL", ResourceUtility.FileType.VIS_Splash, "ALL", "", true));
                 result["std+visibility"] = (doc.SelectSingleNode("parameters/parameter[@parameter_no='P066']") != null) + "|" +
-                    File.Exists(splash) + "|" + File.Exists(new AppResources().SelectDeviceVisibilityPath);
+                    File.Exists(splash) + "|" + File.Exists(new ServiceFactory.ShippedApp.AppResources().SelectDeviceVisibilityPath);
 
                 // Every data file type the shipped extension definitions name (all but the DAT_ types, which
                 // name the user's own files) resolves through ExtensionManager, for its series, function and each

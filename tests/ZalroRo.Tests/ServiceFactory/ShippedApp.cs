@@ -25,7 +25,7 @@ namespace ZalroRo.Tests.ServiceFactory
     /// </summary>
     internal static class ShippedApp
     {
-        private static readonly string DataDir = Path.Combine(
+        internal static readonly string DataDir = Path.Combine(
             AppDomain.CurrentDomain.BaseDirectory.Substring(0, AppDomain.CurrentDomain.BaseDirectory.IndexOf(Path.Combine("tests", "ZalroRo.Tests"))),
             "060_ZalroRoApplicationSolviNex", "data");
 
@@ -88,7 +88,7 @@ namespace ZalroRo.Tests.ServiceFactory
         /// The App's resource manager (App.cs): its file paths, and the parameters of the merged STD
         /// file of the series, function and motor classification asked for.
         /// </summary>
-        private class AppResources : IResourceManager
+        internal class AppResources : IResourceManager
         {
             private static string Common(ResourceUtility.FileType type, ResourceUtility.FileName name = ResourceUtility.FileName.Setting) => Path.Combine(GlobalVariableSet.getCommonDataRelativePath(),
                 ResourceUtility.GetFileName(name, ResourceUtility.MODEL_TYPE_ALL, ResourceUtility.FUNCTION_ALL, type, ResourceUtility.MOTORCLS_ALL, "", true));
