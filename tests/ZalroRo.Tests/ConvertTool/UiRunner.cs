@@ -95,6 +95,20 @@ namespace ZalroRo.Tests.ConvertTool
             target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
         }
 
+        /// <summary>
+        /// Queues an Escape key for the control. Mono's drag loop (DoDragDrop) runs until a key or
+        /// button message arrives, so a drag started after this ends at once, as a released mouse
+        /// would end it.
+        /// </summary>
+        public static void QueueEscape(Control target)
+        {
+            Assembly forms = typeof(Control).Assembly;
+            Type msg = forms.GetType("System.Windows.Forms.Msg");
+            forms.GetType("System.Windows.Forms.XplatUI")
+                .GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null)
+                .Invoke(null, new object[] { target.Handle, Enum.ToObject(msg, 0x0100), (IntPtr)0x1B, IntPtr.Zero });
+        }
+
         private static void AnswerDialogs(List<string> messages)
         {
             foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray())
