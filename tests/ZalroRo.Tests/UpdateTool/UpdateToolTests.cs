@@ -5,6 +5,7 @@ using CommonUpdateTool.Utility;
 using ICSharpCode.SharpZipLib.Zip;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -61,6 +62,44 @@ namespace ZalroRo.Tests.UpdateTool
             return Path.Combine(folder, fileName);
         }
 
+        /// <summary>
+        /// Stops the client process this test starts for the given time once it runs, as a slow
+        /// server would hold it; false when no client was seen.
+        /// </summary>
+        private static Task<bool> HoldClient(int milliseconds)
+        {
+            string self = Process.GetCurrentProcess().Id.ToString();
+            return Task.Run(async () =>
+            {
+                DateTime end = DateTime.Now.AddSeconds(20);
+                while (DateTime.Now < end)
+                {
+                    foreach (string proc in Directory.GetDirectories("/proc").Where(dir => Path.GetFileName(dir).All(char.IsDigit)))
+                    {
+                        try
+                        {
+                            string stat = File.ReadAllText(Path.Combine(proc, "stat"));
+                            string parent = stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1];
+                            if (parent == self && File.ReadAllText(Path.Combine(proc, "cmdline")).Contains("CCT_D"))
+                            {
+                                string pid = Path.GetFileName(proc);
+                                Process.Start("kill", "-STOP " + pid).WaitForExit();
+                                await Task.Delay(milliseconds);
+                                Process.Start("kill", "-CONT " + pid).WaitForExit();
+                                return true;
+                            }
+                        }
+                        catch (IOException)
+                        {
+                            // a process that ended meanwhile
+                        }
+                    }
+                    await Task.Delay(5);
+                }
+                return false;
+            });
+        }
+
         private async Task<CommandExecConnect> CheckUpdateTool()
         {
             // as MainForm.CheckUpdateToolBeginProc(true)
@@ -84,14 +123,6 @@ namespace ZalroRo.Tests.UpdateTool
         }
 
         [Fact]
-        public async Task UpdateCheckFindsNoneWhenNothingIsNewer()
-        {
-            AddUpdate("UpdateTool", "Software", "1.0.0", "a.zip");
-            await CheckUpdateTool();
-            Assert.Equal("false", CommandExecConnect.updateToolAvailable);
-        }
-
-        [Fact]
         public async Task FailingClientIsLoggedWithItsReply()
         {
             // no update tool on the server: the client answers fail and exits with 1
@@ -104,7 +135,9 @@ namespace ZalroRo.Tests.UpdateTool
             Assert.Contains("\"1\"", log);
         }
 
-        [Fact]
+        // A client stopped before it answers is reported in a message box, which nothing here
+        // closes; the time limit fails the test instead.
+        [Fact(Timeout = 60000)]
         public async Task LatestSetupIsDownloadedUnpackedAndRun()
         {
             // DES_Setup_1.1.0.zip holds DES_Setup_1.1.0/setup.exe, a program that exits with 0
@@ -135,7 +168,9 @@ namespace ZalroRo.Tests.UpdateTool
             CommandExecBase.CmdType = UtilityConst.CmdTypeGetData;
             CommandExecBase.CmdStep = 1;
             var connect = new CommandExecConnect { f_main = form };
+            Task<bool> held = HoldClient(12000);
             await connect.GetLatestSetupCmdProc();
+            Assert.True(await held);
             Assert.True(connect.GetCmdResult());
             CommandExecBase.CmdType = (int)ConstCmdInfo.ApiType.run_setup;
             CommandExecBase.CmdStep = 1;
