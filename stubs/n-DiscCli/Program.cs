@@ -2,12 +2,13 @@
 // (n-DiscCli.exe) start as a process. It takes one JSON argument {"api": ..., ...}, answers from a
 // local folder that stands in for the update server, prints the reply as one JSON object
 // {"result": "succeed"|"fail", ...} on standard output and exits with 0 (succeed) or 1 (fail).
+// The application-id registration check (check_appid) always answers unregistered. A missing
+// server folder fails every request with ERROR_SERVER_FOLDER_NOT_FOUND.
 // Server folder layout:
 //   <app_type>\<data_type>\<version>\     files of one update; UpdateDetails_<language>.txt are its details
 //   AbsData\<series>\<motor_type>\<motor_serial>\   files of get_content AbsData
-//   appid.list                           registered application ids, one a line
 //   <content_type>\<app_type>\           files uploaded by set_content
-//   cert\<mail_address>.txt              sign-in code written by get_cert_code
+//   collect_agree_info.json              the last request of set_collect_agree_info
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -39,8 +40,16 @@ namespace NDiscCli
                     server = ConfigurationManager.AppSettings["ServerFolder"] ?? "";
                 }
                 server = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, server);
-                var request = Json.Deserialize<Dictionary<string, string>>(args.Length > 0 ? args[0] : "");
-                succeed = Run(request, reply);
+                if (!Directory.Exists(server))
+                {
+                    Fail(reply, "ERROR_SERVER_FOLDER_NOT_FOUND");
+                    reply["detail"] = server;
+                }
+                else
+                {
+                    var request = Json.Deserialize<Dictionary<string, string>>(args.Length > 0 ? args[0] : "");
+                    succeed = Run(request, reply);
+                }
             }
             catch (Exception ex)
             {
@@ -58,11 +67,6 @@ namespace NDiscCli
             switch (api)
             {
                 case "check_appid":
-                    string appIdList = Path.Combine(server, "appid.list");
-                    if (File.Exists(appIdList) && File.ReadAllLines(appIdList).Select(line => line.Trim()).Contains(Get(request, "id")))
-                    {
-                        return true;
-                    }
                     return Fail(reply, "ERROR_COM_NO_ID");
 
                 case "check_update_list":
@@ -117,25 +121,9 @@ namespace NDiscCli
                     }
                     return true;
 
-                case "get_date_time":
-                    reply["date_time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
-                    return true;
-
-                case "check_guid":
                 case "set_collect_agree_info":
+                    File.WriteAllText(Path.Combine(server, "collect_agree_info.json"), Json.Serialize(request));
                     return true;
-
-                case "get_cert_code":
-                    Directory.CreateDirectory(Path.Combine(server, "cert"));
-                    File.WriteAllText(CertCodePath(request), new Random().Next(100000, 1000000).ToString());
-                    return true;
-
-                case "check_cert_code":
-                    if (File.Exists(CertCodePath(request)) && File.ReadAllText(CertCodePath(request)).Trim() == Get(request, "cert_code"))
-                    {
-                        return true;
-                    }
-                    return Fail(reply, "ERROR_CERT_CODE");
 
                 default:
                     return Fail(reply, "ERROR_API_UNDEFINED");
@@ -150,11 +138,6 @@ namespace NDiscCli
         private static string UploadDateTime(string folder)
         {
             return Directory.GetLastWriteTime(folder).ToString("yyyy/MM/dd HH:mm:ss");
-        }
-
-        private static string CertCodePath(Dictionary<string, string> request)
-        {
-            return Path.Combine(server, "cert", Get(request, "mail_address") + ".txt");
         }
 
         private static bool Fail(Dictionary<string, string> reply, string code)
