@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Management;
 using System.Reflection;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -14,6 +16,8 @@ namespace ZalroRo.Common.Command.Utility
     /// </summary>
     public static class UtilityGeneral
     {
+        private const string InfoUnknown = "Unknown";
+
         /// <summary>
         /// Dictionary to JSON; double quotes are escaped once more so the text can be wrapped in
         /// quotes as one command-line argument
@@ -65,15 +69,38 @@ namespace ZalroRo.Common.Command.Utility
         public static string DecodeUnicodeEscapes(string input)
         {
             return Regex.Replace(input, @"\\u([0-9A-Fa-f]{4})", match =>
-                char.ConvertFromUtf32(int.Parse(match.Groups[1].Value, NumberStyles.HexNumber)));
+            {
+                int codePoint = int.Parse(match.Groups[1].Value, NumberStyles.HexNumber);
+                return char.ConvertFromUtf32(codePoint);
+            });
         }
 
         /// <summary>
-        /// OS name and bitness
+        /// OS caption (WMI Win32_OperatingSystem) and bitness; "Unknown" when WMI gives none
         /// </summary>
         public static string GetOSEditionName()
         {
-            return Environment.OSVersion.VersionString + " " + (Environment.Is64BitOperatingSystem ? "64bit" : "32bit");
+            try
+            {
+                using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+                {
+                    var os = searcher.Get().OfType<ManagementObject>().FirstOrDefault();
+                    if (os != null)
+                    {
+                        string osArch = Environment.Is64BitOperatingSystem ? "64bit" : "32bit";
+                        return os["Caption"].ToString() + " " + osArch;
+                    }
+                    else
+                    {
+                        return InfoUnknown;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+                return InfoUnknown;
+            }
         }
 
         /// <summary>
@@ -86,27 +113,57 @@ namespace ZalroRo.Common.Command.Utility
         }
 
         /// <summary>
-        /// True when compareVersion is greater than currentVersion; an empty current is always older
+        /// True only when compareVersion is greater; an empty compare is never newer, an empty
+        /// current is always older, and unparsable input logs and returns false.
         /// </summary>
         public static bool IsNewerVersion(string currentVersion, string compareVersion)
         {
             try
             {
-                if (string.IsNullOrEmpty(compareVersion))
+                if (String.IsNullOrEmpty(compareVersion))
                 {
                     return false;
                 }
-                if (string.IsNullOrEmpty(currentVersion))
+                if (String.IsNullOrEmpty(currentVersion))
                 {
                     return true;
                 }
-                return new Version(currentVersion) < new Version(compareVersion);
+
+                // Both sides are padded to equal length because Version treats a missing part as
+                // lower, e.g. "1.2" vs "1.2.0": "1.2" becomes "1.2.0" and they compare equal.
+                string newCurrentVersion = NormalizeVersion(currentVersion, compareVersion);
+                string newCompareVersion = NormalizeVersion(compareVersion, currentVersion);
+
+                Version current = new Version(newCurrentVersion);
+                Version compare = new Version(newCompareVersion);
+
+                return current < compare;
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                SaveLog.AddLogInfo("IsNewerVersion", "Exception", "", e.Message);
+                SaveLog.AddLogInfo("IsNewerVersion", "Exception", "", ex.Message);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Pads only the first argument with ".0" parts up to the part count of the second; a
+        /// longer first argument is returned unchanged.
+        /// </summary>
+        private static string NormalizeVersion(string currentVersion, string compareVersion)
+        {
+            int partsCountCurrent = currentVersion.Split(new char[] { '.' }).Length;
+            int partsCountCompare = compareVersion.Split(new char[] { '.' }).Length;
+
+            if (partsCountCurrent < partsCountCompare)
+            {
+                int num = partsCountCompare - partsCountCurrent;
+                for (int i = 0; i < num; i++)
+                {
+                    currentVersion += ".0";
+                }
+            }
+            return currentVersion;
         }
 
         /// <summary>
