@@ -11,6 +11,7 @@ using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.Serialization;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using ZalroRo.Common.Command.Command;
@@ -63,16 +64,18 @@ namespace ZalroRo.Tests.UpdateTool
         }
 
         /// <summary>
-        /// Stops the client process this test starts for the given time once it runs, as a slow
-        /// server would hold it; false when no client was seen.
+        /// Stops the client process this test starts, for the given time once it runs, as a slow
+        /// server would hold it. The watch runs on its own thread until the returned function
+        /// ends it; that function tells whether a client was held.
         /// </summary>
-        private static Task<bool> HoldClient(int milliseconds)
+        private static Func<bool> HoldClient(int milliseconds)
         {
             string self = Process.GetCurrentProcess().Id.ToString();
-            return Task.Run(async () =>
+            bool held = false;
+            var stop = new ManualResetEventSlim();
+            var watcher = new Thread(() =>
             {
-                DateTime end = DateTime.Now.AddSeconds(20);
-                while (DateTime.Now < end)
+                while (!held && !stop.Wait(5))
                 {
                     foreach (string proc in Directory.GetDirectories("/proc").Where(dir => Path.GetFileName(dir).All(char.IsDigit)))
                     {
@@ -84,9 +87,10 @@ namespace ZalroRo.Tests.UpdateTool
                             {
                                 string pid = Path.GetFileName(proc);
                                 Process.Start("kill", "-STOP " + pid).WaitForExit();
-                                await Task.Delay(milliseconds);
+                                Thread.Sleep(milliseconds);
                                 Process.Start("kill", "-CONT " + pid).WaitForExit();
-                                return true;
+                                held = true;
+                                break;
                             }
                         }
                         catch (IOException)
@@ -94,10 +98,15 @@ namespace ZalroRo.Tests.UpdateTool
                             // a process that ended meanwhile
                         }
                     }
-                    await Task.Delay(5);
                 }
-                return false;
             });
+            watcher.Start();
+            return () =>
+            {
+                stop.Set();
+                watcher.Join();
+                return held;
+            };
         }
 
         private async Task<CommandExecConnect> CheckUpdateTool()
@@ -168,9 +177,9 @@ namespace ZalroRo.Tests.UpdateTool
             CommandExecBase.CmdType = UtilityConst.CmdTypeGetData;
             CommandExecBase.CmdStep = 1;
             var connect = new CommandExecConnect { f_main = form };
-            Task<bool> held = HoldClient(12000);
+            Func<bool> held = HoldClient(12000);
             await connect.GetLatestSetupCmdProc();
-            Assert.True(await held);
+            Assert.True(held());
             Assert.True(connect.GetCmdResult());
             CommandExecBase.CmdType = (int)ConstCmdInfo.ApiType.run_setup;
             CommandExecBase.CmdStep = 1;
