@@ -560,28 +560,6 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             this.ExecutePrint(oscDataSet);
         }
 
-        private void FFTButton_Click(object sender, RoutedEventArgs e)
-        {
-            // 測定データのFFT画面（1つだけ開く）
-            OscilloscopeViewModel vm = this.DataContext as OscilloscopeViewModel;
-            if (!vm.FFTOpened)
-            {
-                vm.FFTOpened = true;
-                new OscilloscopeFFTWindow() { DataContext = vm, Owner = this }.Show();
-            }
-        }
-
-        private void SPDButton_Click(object sender, RoutedEventArgs e)
-        {
-            // 測定データのSPD画面（1つだけ開く）
-            OscilloscopeViewModel vm = this.DataContext as OscilloscopeViewModel;
-            if (!vm.SPDOpened)
-            {
-                vm.SPDOpened = true;
-                new OscilloscopeSPDWindow() { DataContext = vm, Owner = this }.Show();
-            }
-        }
-
         private void LoadFactorButton_Click(object sender, RoutedEventArgs e)
         {
             OscilloscopeViewModel vm = this.DataContext as OscilloscopeViewModel;
