@@ -132,7 +132,7 @@ namespace ZalroRo.Tests.ConvertTool
                 Assert.Equal(program, UiRunner.Field<TextBox>(form, "VPHProPath").Text);
 
                 // Convert opens the program window; the user drags HOME to the home row, POS to
-                // program 1 and INDX to program 3, then presses OK.
+                // program 1 and INDX to programs 2 to 20, then presses OK.
                 var timer = new System.Windows.Forms.Timer { Interval = 200 };
                 timer.Tick += (s, e) =>
                 {
@@ -144,7 +144,10 @@ namespace ZalroRo.Tests.ConvertTool
                     timer.Stop();
                     DragRow(window, 0, "VPVHome_GridView", 0);
                     DragRow(window, 1, "VPVPro_GridView", 0);
-                    DragRow(window, 2, "VPVPro_GridView", 2);
+                    for (int row = 1; row < 20; row++)
+                    {
+                        DragRow(window, 2, "VPVPro_GridView", row);
+                    }
                     UiRunner.Field<Button>(window, "completion").PerformClick();
                 };
                 timer.Start();
@@ -161,9 +164,11 @@ namespace ZalroRo.Tests.ConvertTool
             Assert.Equal(new[] { "1", "1", "200.0", "300.0", "50000" }, new[] { Value("P477", "0"), Value("P478", "4"), Value("P479", "0"), Value("P480", "0"), Value("P481", "0") });
             // Program 1: POS-INC with slot 1 (gain number 3 and its times).
             Assert.Equal(new[] { "2", "3", "150.0", "250.0", "150000", "-2500" }, new[] { Value("P500", "1"), Value("P500", "2"), Value("P501", "0"), Value("P502", "0"), Value("P503", "0"), Value("P504", "0") });
-            // Program 2 keeps its initial values; program 3: INDX-Shortest with slot 0.
-            Assert.Equal("0", Value("P505", "1"));
-            Assert.Equal(new[] { "5", "0", "200.0", "300.0", "20000", "3000" }, new[] { Value("P510", "1"), Value("P510", "2"), Value("P511", "0"), Value("P512", "0"), Value("P513", "0"), Value("P514", "0") });
+            // Programs 2 to 20: INDX-Shortest with slot 0.
+            for (int no = 505; no < 600; no += 5)
+            {
+                Assert.Equal(new[] { "5", "0", "200.0", "300.0", "20000", "3000" }, new[] { Value("P" + no, "1"), Value("P" + no, "2"), Value("P" + (no + 1), "0"), Value("P" + (no + 2), "0"), Value("P" + (no + 3), "0"), Value("P" + (no + 4), "0") });
+            }
         }
 
         [Fact]
