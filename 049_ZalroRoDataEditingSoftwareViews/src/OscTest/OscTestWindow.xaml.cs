@@ -446,6 +446,13 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
         }
 
 
+        private void SaveButton_Click(object sender, RoutedEventArgs e)
+        {
+            // 保存コマンドにスクロールバーの位置（CH1～CH4、時間軸の順）を渡す
+            OscTestViewModel vm = this.DataContext as OscTestViewModel;
+            vm?.SaveCommand.Execute(new[] { ch1ScrollBar.Value, ch2ScrollBar.Value, ch3ScrollBar.Value, ch4ScrollBar.Value, timeScrollBar.Value });
+        }
+
         /// <summary>Activatedイベントハンドラ</summary>
         /// <param name="sender">イベント送信元</param>
         /// <param name="e">イベントクラス</param>
