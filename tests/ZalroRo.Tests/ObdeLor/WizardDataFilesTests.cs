@@ -15,9 +15,7 @@ namespace ZalroRo.Tests.ObdeLor
     /// </summary>
     public class WizardDataFilesTests
     {
-        private static readonly string DataDir = Path.Combine(
-            AppDomain.CurrentDomain.BaseDirectory.Substring(0, AppDomain.CurrentDomain.BaseDirectory.IndexOf(Path.Combine("tests", "ZalroRo.Tests"))),
-            "060_ZalroRoApplicationSolviNex", "data", "Resources");
+        private static readonly string DataDir = Path.Combine(ServiceFactory.ShippedApp.DataDir, "Resources");
 
         private static string AllGroupExtension(string type)
         {

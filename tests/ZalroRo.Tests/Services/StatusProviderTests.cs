@@ -30,9 +30,7 @@ namespace ZalroRo.Tests.Services
     [Collection("CurrentDirectory")]
     public class StatusProviderTests
     {
-        private static readonly string DataDir = Path.Combine(
-            AppDomain.CurrentDomain.BaseDirectory.Substring(0, AppDomain.CurrentDomain.BaseDirectory.IndexOf(Path.Combine("tests", "ZalroRo.Tests"))),
-            "060_ZalroRoApplicationSolviNex", "data", "Resources");
+        private static readonly string DataDir = Path.Combine(ServiceFactory.ShippedApp.DataDir, "Resources");
 
         /// <summary>
         /// The program folder as the provider reads it: the extension definitions, the status window
