@@ -36,6 +36,7 @@ namespace CommonUpdateTool
 		private static MainForm instance = null;
 		private CommandExecConnect cmdExecCCT = new CommandExecConnect();
 		private CommandExecUpdate cmdExecUpdate = new CommandExecUpdate();
+		private Task checkAppID = Task.CompletedTask;
 
 		/// <summary>
 		/// メインフォーム初期化
@@ -90,6 +91,9 @@ namespace CommonUpdateTool
 		{
 			try
 			{
+				// The app-id check started by InitSetting ends (its reply handled) before any
+				// other command or progress window starts.
+				await checkAppID;
 				bool updateCheckDisabled = Settings.Default.UpdateCheckDisabled;
 				string api;
 				ArgData.TryGetValue("api", out api);
@@ -256,7 +260,7 @@ namespace CommonUpdateTool
 			{
 				CommandExecBase.CmdType = 1;
 				CommandExecBase.CmdStep = 1;
-				cmdExecCCT.CheckAppIDCmdProc();
+				checkAppID = cmdExecCCT.CheckAppIDCmdProc();
 			}
 
 			// Leftover batch files from an earlier run are removed at startup.

@@ -49,7 +49,9 @@ namespace CommonUpdateTool
 			this.panelProgressBar.Controls.Add(this.progressBar);
 			this.panelProgressBar.Controls.Add(this.labelProgressValue);
 			this.buttonClose = new Button { Location = new Point(273, 84), Size = new Size(75, 25) };
-			this.buttonClose.Click += (sender, e) => Close();
+			// The button closes the window through MainForm.CloseProgress, which lets the window go
+			// so the next ShowProgress opens a new one.
+			this.buttonClose.Click += async (sender, e) => await MainForm.Instance.CloseProgress();
 			this.ClientSize = new Size(360, 118);
 			this.Controls.Add(this.labelMessage);
 			this.Controls.Add(this.panelProgressBar);

@@ -34,7 +34,7 @@ namespace CommonUpdateTool.Command
         /*******************************************************************************
         * チェック：AppID確認
         *******************************************************************************/
-        public void CheckAppIDCmdProc()
+        public async Task CheckAppIDCmdProc()
         {
             Dictionary<string, string> dicCmd = [];
 
@@ -43,7 +43,7 @@ namespace CommonUpdateTool.Command
                 CmdStep++;
                 dicCmd.Add("api", "check_appid");
                 dicCmd.Add("id", "YOUR_APP_ID");//AppID
-                SetCommandData(dicCmd);
+                await SetCommandData(dicCmd);
             }
         }
 
@@ -500,6 +500,12 @@ namespace CommonUpdateTool.Command
         {
             // ファイル名設定
             cmdData.Name = UtilityResources.GetConnectToolFilePath();
+            // Downloads and log uploads get the base's long timeout; the base picks it by its own
+            // ApiType numbers, which are not this tool's.
+            if (CmdType == UtilityConst.CmdTypeGetData || CmdType == UtilityConst.CmdTypeSetLog)
+            {
+                cmdData.TimeOut = CmdTimeOutLong;
+            }
         }
 
         protected override void SetCmdDataArguments(Dictionary<string, string> dicCmd)

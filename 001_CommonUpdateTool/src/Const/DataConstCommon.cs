@@ -35,8 +35,6 @@ namespace CommonUpdateTool.Const
         //----------------------
         // APIコマンド共通
         //----------------------
-        // CommandExecBase (042) picks each command's timeout by this number read as its own
-        // ApiType, so get_content and set_content keep the numbers they have there (6 and 7).
         public enum ApiType
         {
             begin = 0,
@@ -45,10 +43,10 @@ namespace CommonUpdateTool.Const
             check_update_tool_manual,
             replace_update_tool,
             check_update_list,
-            get_content,
-            set_content,
             get_update_list,
             get_update_details,
+            get_content,
+            set_content,
             run_setup,
             end,
         }

@@ -170,18 +170,18 @@ namespace ZalroRo.Tests.UpdateTool
             Directory.CreateDirectory(unpacked);
             File.WriteAllText(Path.Combine(unpacked, "stale.txt"), "");
 
-            // as MainForm.UpdateExecCmdProc for the latest setup
+            // as MainForm.UpdateExecCmdProc for the latest setup, with its command numbers
             CommandExecBase.DataType = UtilityUpdate.UpdateList.setup_latest.ToString();
             CommandExecBase.DataList.Clear();
             CommandExecBase.DataList.Add("DES;Setup;1.1.0");
-            CommandExecBase.CmdType = UtilityConst.CmdTypeGetData;
+            CommandExecBase.CmdType = 8;
             CommandExecBase.CmdStep = 1;
             var connect = new CommandExecConnect { f_main = form };
             Func<bool> held = HoldClient(12000);
             await connect.GetLatestSetupCmdProc();
             Assert.True(held());
             Assert.True(connect.GetCmdResult());
-            CommandExecBase.CmdType = (int)ConstCmdInfo.ApiType.run_setup;
+            CommandExecBase.CmdType = 10;
             CommandExecBase.CmdStep = 1;
             await new CommandExecUpdate { f_main = form }.RunSetupCmdProc();
 
