@@ -705,7 +705,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest {
 
         private string CreateCsvExtention() {
             return ResourceUtility.GetExtension(
-                GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.ProductName),
+                GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey),
                 ResourceUtility.FUNCTION_ALL,
                 ResourceUtility.FileType.DAT_OscilloscopeCsv,
                 ResourceUtility.MOTORCLS_ALL,

@@ -652,7 +652,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         private static string CreateLogExtention()
         {
             ResourceUtility.FileType fileType = ResourceUtility.FileType.DAT_OscilloscopeLog;
-            return ResourceUtility.GetExtension(GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.Language),
+            return ResourceUtility.GetExtension(GlobalVariableSet.Instance.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey),
                                                 ResourceUtility.FUNCTION_ALL, fileType, ResourceUtility.MOTORCLS_ALL, string.Empty, true);
         }
 

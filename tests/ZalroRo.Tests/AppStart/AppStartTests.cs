@@ -49,6 +49,10 @@ namespace ZalroRo.Tests.AppStart
                 Assert.Equal("True|True|True", result["std+visibility"]);
                 Assert.Equal("", result["missing"]);
                 Assert.Equal("", result["screenFilesMissing"]);
+                Assert.Equal("csv|csv|xxd09", result["csv+log"]);
+                Assert.Equal("", result["badFilters"]);
+                Assert.Equal("3|3|3|0", result["wizardRanges"]);
+                Assert.Equal("True|True|True", result["smtLists"]);
             }
             finally
             {
@@ -143,6 +147,54 @@ namespace ZalroRo.Tests.AppStart
                     where extension.Length < 2 || !new[] { "settings", "default", "visibility" }.Any(baseName =>
                         folders.Any(folder => File.Exists(Path.Combine(dataDir, folder, baseName + extension))))
                     select lookup.Item3 + "=" + name);
+
+                // The CSV save branches (oscilloscope, OscTest, position check, frequency response) and the
+                // oscilloscope log file dialog take their extensions under the series the start set.
+                string seriesKey = globals.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
+                result["csv+log"] = string.Join("|", new[] { ResourceUtility.FileType.DAT_OscilloscopeCsv, ResourceUtility.FileType.DAT_FrequencyResponseCsv, ResourceUtility.FileType.DAT_OscilloscopeLog }
+                    .Select(type => ResourceUtility.GetExtension(seriesKey, ResourceUtility.FUNCTION_ALL, type, ResourceUtility.MOTORCLS_ALL, string.Empty, true)));
+
+                // The words the reached screens hand to a file dialog, formatted with the arguments their readers
+                // pass, are description|pattern pairs; the description-only ones get "(*.x)|*.x" appended.
+                Func<string, string> word = LanguageXmlSettings.getValue;
+                var filters = new Dictionary<string, string>
+                {
+                    ["selectDeviceParameterAllFileFilterVPH"] = word("selectDeviceParameterAllFileFilterVPH"),
+                    ["mergeSelectFiles"] = word("mergeSelectFiles"),
+                    ["commonCSVFileFilter"] = word("commonCSVFileFilter"),
+                    ["WizardQueryDataFile"] = word("WizardQueryDataFile"),
+                    ["mainToolBarExtFilterAdb"] = string.Format(word("mainToolBarExtFilterAdb"), "HA", "xxd07", "xxd07"),
+                    ["mainToolBarExtFilterAdbWild"] = string.Format(word("mainToolBarExtFilterAdbWild"), "HA", "xxd07", "xxd07"),
+                    ["parameterSettingSaveFileFilter"] = string.Format(word("parameterSettingSaveFileFilter"), "VPH", "HA", "xxd00", ""),
+                    ["parameterSettingFileFilter"] = string.Format(word("parameterSettingFileFilter"), "VPH", "HA", "xxd00", word("SpecialParaExcelExtension")),
+                    ["programSettingSaveFilter"] = string.Format(word("programSettingSaveFilter"), "VPH", "HA", "xxd01", ""),
+                    ["programSettingFilter"] = string.Format(word("programSettingFilter"), "VPH", "HA", "xxd01"),
+                    ["indirectDataSaveFileFilter"] = string.Format(word("indirectDataSaveFileFilter"), "VPH", "HA", "xxd02", ""),
+                    ["indirectDataFileFilter"] = string.Format(word("indirectDataFileFilter"), "VPH", "HA", "xxd02"),
+                    ["frequencySpectrumSaveFileFilterVPH"] = string.Format(word("frequencySpectrumSaveFileFilterVPH"), "", ""),
+                    ["frequencySpectrumLoadFileFilterVPH"] = word("frequencySpectrumLoadFileFilterVPH"),
+                    ["frequencyResponseSaveFileFilterVPH"] = string.Format(word("frequencyResponseSaveFileFilterVPH"), "csv", "csv"),
+                    ["frequencyResponseLoadFileFilterVPH"] = word("frequencyResponseLoadFileFilterVPH"),
+                    ["oscDataFileFilter"] = string.Format(word("oscDataFileFilter"), "csv", "csv"),
+                    ["oscLogFileFilter"] = string.Format(word("oscLogFileFilter"), "xxd09", "xxd09"),
+                    ["WizardCheckDataFileFilter"] = string.Format(word("WizardCheckDataFileFilter"), "csv", "csv"),
+                };
+                foreach (string description in new[] { "commonAllFileFilter", "oldParameterSettingFileFilter", "programSettingOldFilter", "indirectDataOldFileFilter" })
+                {
+                    filters[description] = word(description) + "(*.x)|*.x";
+                }
+                result["badFilters"] = string.Join(", ", filters.Where(f => f.Value.Contains("![key:") || f.Value.Split('|').Length % 2 != 0).Select(f => f.Key));
+
+                // The ObdeLor wizard's constructor splits its range words into min|separator|max and later parses
+                // the maximum speed's minimum; the SMT window parses its scale and time lists without their unit
+                // words (the time list without its first entry) at the indexes it starts on (16, 6 and 18).
+                result["wizardRanges"] = string.Join("|", new[] { "NiEATstartDisatanceRange", "NiEATdisatanceRange", "NiEATmaxspeedRange" }
+                    .Select(key => word(key).Split('|').Length)) + "|" + int.Parse(word("NiEATmaxspeedRange").Split('|')[0]);
+                string time = word("WizardMeasurementTimeCombo");
+                double[] scales = word("WizardMeasurementScaleCombo").Replace(word("commonPercent"), "").Split('|').Select(double.Parse).ToArray();
+                double[] times = time.Substring(time.IndexOf('|') + 1).Replace(word("commonSec"), "").Split('|').Select(double.Parse).ToArray();
+                double[] autoTimes = word("SMTAutoZSTtimeCombo").Split('|').Select(double.Parse).ToArray();
+                result["smtLists"] = (scales.Length > 16) + "|" + (times.Length > 6) + "|" + (autoTimes.Length > 18);
             }
         }
     }
