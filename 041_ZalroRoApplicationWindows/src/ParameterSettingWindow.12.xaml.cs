@@ -178,7 +178,7 @@ namespace ZalroRo.Application.Windows
         private string GetTestOperationSettingFileName()
         {
             string series = global.GetValue(GlobalVariableSet.GlobalKeys.SERIES_ENG_FOR_EXTERNAL_CALL) as string;
-            string motorClassification = global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
+            string function = global.GetValue(GlobalVariableSet.GlobalKeys.MotorClassification) as string;
             string directory = GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion());
 
             ResourceUtility.Function fnc = ResourceUtility.Function.AutoFunction;
@@ -189,7 +189,7 @@ namespace ZalroRo.Application.Windows
                 series,
                 ResourceUtility.ConvFunctionString(fnc),
                 fileType,
-                motorClassification);
+                function);
 
             return new Uri(
                 Path.Combine(Environment.CurrentDirectory, directory, fileName),

@@ -35,7 +35,7 @@ namespace ZalroRo.Application.Windows.View
                 this.WindowState = WindowState.Minimized;
                 this.Hide();
             }
-            // 最小化されたウィンドウは通常の大きさに戻して表示する
+            // ウィンドウが最小化のままだとよくわからなかったので修正
             if (this.WindowState == WindowState.Minimized)
             {
                 this.WindowState = WindowState.Normal;

@@ -22,7 +22,7 @@ namespace ZalroRo.Application.Windows.View
 
         private void AutoTuning_Activated(object sender, EventArgs e)
         {
-            // 最小化されたウィンドウは通常の大きさに戻して表示する
+            // ウィンドウが最小化のままだとよくわからなかったので修正
             if (this.WindowState == WindowState.Minimized)
             {
                 this.WindowState = WindowState.Normal;

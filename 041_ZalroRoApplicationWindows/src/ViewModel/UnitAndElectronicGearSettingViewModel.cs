@@ -719,8 +719,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             //ユニット量の設定ガイドのモデルで初期化
             try
             {
-                // The model is set up for the motor classification held in the global variable
-                // set. Failures surface as ZalroRoException and close the dialog.
+                // Failures surface as ZalroRoException and close the dialog.
                 gearSettingModel_.Initialize(globalVariableSet.GetValue(GlobalVariableSet.GlobalKeys.MotorClassificationEng) as string);
 
                 #region 設定モードから単位取得

@@ -1912,10 +1912,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         private static string MakeSettingFilePath()
         {
             GlobalVariableSet global = GlobalVariableSet.Instance;
-            string driverSeriesKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
-            string motorClassificationKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey);
+            string productCode = global.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
+            string serialNo = global.GetStringValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey);
 
-            string oscName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, driverSeriesKey, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.GUI_Oscilloscope, motorClassificationKey);
+            string oscName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, productCode, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.GUI_Oscilloscope, serialNo);
             string oscPath = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), oscName);
             return oscPath;
         }

@@ -22,8 +22,8 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
         const int GWL_STYLE = -16;
         const int WS_SYSMENU = 0x80000;
         /// <summary>
-        /// The user cannot close this window from the title bar; it closes through its OK and
-        /// Cancel buttons, so the wizard always gets an answer.
+        /// The user cannot close this window from the title bar; the code that opens it must close
+        /// it.
         /// </summary>
         protected override void OnSourceInitialized(System.EventArgs e)
         {

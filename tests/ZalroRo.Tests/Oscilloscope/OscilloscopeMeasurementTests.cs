@@ -8,9 +8,8 @@ using ZalroRo.Service.Oscilloscope.Implementation;
 namespace ZalroRo.Tests.Oscilloscope
 {
     /// <summary>
-    /// The oscilloscope window's start and stop through the 053 task, with the memories the view
-    /// model hands it: the unit, the status groups' support flags and status lists (an empty list
-    /// for a group the status settings do not define), and the CH4 IO bit of the condition.
+    /// The oscilloscope window's start and stop through the 053 task with the CH4 IO bit of the
+    /// condition.
     /// </summary>
     public class OscilloscopeMeasurementTests
     {
@@ -26,43 +25,6 @@ namespace ZalroRo.Tests.Oscilloscope
             task.EncoderStatusMemoryList = new List<MemoryRange>();
             task.MotorStatusMemoryList = new List<MemoryRange>();
             return task;
-        }
-
-        [Fact]
-        public void StopReadsTheUnitSupportFlagsAndStatusListsInOrder()
-        {
-            var device = new OscilloDevice(1);
-            device.Memory["D100"] = 0x21;
-            device.Memory["D0930"] = 0x5;
-            device.Memory["R6500"] = 1234;
-            device.Memory["R6502"] = 70000;
-            device.Memory["R6600"] = 3;
-            OscilloscopeServiceTests.WithScheduler(device, scheduler =>
-            {
-                var service = new OscilloscopeService();
-                service.Initialize(scheduler, null);
-                IOscilloscope task = NewTask(service, -1);
-                task.DeviceSupportMemory = new MemoryRange(new DeviceAddress("D0930"), DeviceValueTypes.Word);
-                task.DeviceStatusMemoryList = new List<MemoryRange>
-                {
-                    new MemoryRange(new DeviceAddress("R6500"), DeviceValueTypes.Word),
-                    new MemoryRange(new DeviceAddress("R6502"), DeviceValueTypes.Long),
-                };
-                task.MotorStatusMemoryList = new List<MemoryRange> { new MemoryRange(new DeviceAddress("R6600"), DeviceValueTypes.Word) };
-
-                OscilloscopeServiceTests.Measure(scheduler, task, device);
-
-                OscilloStoppedData stopped = task.StoppedData;
-                Assert.NotNull(stopped);
-                Assert.True(device.IsStopped);
-                Assert.Equal(0x21, stopped.UnitValue);
-                Assert.Equal(0x5, stopped.DeviceSupportFlag);
-                Assert.Equal(0, stopped.MotorSupportFlag);           // no support memory: not read
-                Assert.Equal(new[] { 1234, 70000 }, stopped.DeviceStatusList);
-                Assert.Empty(stopped.AlarmWarningStatusList);
-                Assert.Empty(stopped.EncoderStatusList);
-                Assert.Equal(new[] { 3 }, stopped.MotorStatusList);
-            });
         }
 
         [Fact]

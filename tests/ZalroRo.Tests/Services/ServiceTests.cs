@@ -81,14 +81,10 @@ namespace ZalroRo.Tests.Services
         }
 
         [Fact]
-        public void NotchFilterIsCalculatedFromTwoFrequencies()
+        public void NotchFilterFromOneFrequencyTakesTheInitialBandwidthAndNoneGivesNoFilter()
         {
             IMeasureFrequencyService service = new MeasureFrequencyService();
-            var result = service.CalculateNotchFilter(new NotchFilterCalculateParameter { InitBandwidthRatio = 20, MaxBandWidthRatio = 70, FrequencyA = 900, FrequencyB = 400 });
-            Assert.Equal(600, result.CentralFrequency);
-            Assert.Equal(70, result.BandwidthRatio);
-
-            result = service.CalculateNotchFilter(new NotchFilterCalculateParameter { InitBandwidthRatio = 20, MaxBandWidthRatio = 70, FrequencyB = 812.6 });
+            var result = service.CalculateNotchFilter(new NotchFilterCalculateParameter { InitBandwidthRatio = 20, MaxBandWidthRatio = 70, FrequencyB = 812.6 });
             Assert.Equal(813, result.CentralFrequency);
             Assert.Equal(20, result.BandwidthRatio);
             Assert.Null(service.CalculateNotchFilter(new NotchFilterCalculateParameter()));

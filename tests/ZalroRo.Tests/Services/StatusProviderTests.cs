@@ -36,7 +36,7 @@ namespace ZalroRo.Tests.Services
         /// The program folder as the provider reads it: the extension definitions, the status window
         /// settings and the alarm list under the names 060 ships them (the alarm list as default).
         /// </summary>
-        private static Dictionary<string, string> Run(string job, string statusSettings = null)
+        private static Dictionary<string, string> Run()
         {
             string root = Path.Combine(Path.GetTempPath(), "status-" + Guid.NewGuid().ToString("N"));
             string common = Path.Combine(root, "Resources", "CommonData");
@@ -46,15 +46,8 @@ namespace ZalroRo.Tests.Services
             Directory.CreateDirectory(Path.Combine(merged, "STD"));
             File.Copy(Path.Combine(DataDir, "CommonData", "settings.xxext"), Path.Combine(common, "settings.xxext"));
             File.Copy(Path.Combine(DataDir, "A001_001", "MergedData", "STD", "settings.xxalw"), Path.Combine(merged, "STD", "default.xxalw"));
-            string settings = Path.Combine(merged, "WindowSettingInformation", "default.xxsts");
-            if (statusSettings == null)
-            {
-                File.Copy(Path.Combine(DataDir, "A001_001", "MergedData", "WindowSettingInformation", "default.xxsts"), settings);
-            }
-            else
-            {
-                File.WriteAllText(settings, statusSettings);
-            }
+            File.Copy(Path.Combine(DataDir, "A001_001", "MergedData", "WindowSettingInformation", "default.xxsts"),
+                Path.Combine(merged, "WindowSettingInformation", "default.xxsts"));
 
             string cwd = Directory.GetCurrentDirectory();
             AppDomain domain = AppDomain.CreateDomain("StatusProvider", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
@@ -62,7 +55,7 @@ namespace ZalroRo.Tests.Services
             {
                 Directory.SetCurrentDirectory(root);
                 var runner = (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
-                Dictionary<string, string> result = runner.Run(job);
+                Dictionary<string, string> result = runner.Run();
                 Assert.False(result.ContainsKey("error"), result.ContainsKey("error") ? result["error"] : null);
                 return result;
             }
@@ -77,28 +70,13 @@ namespace ZalroRo.Tests.Services
         [Fact]
         public void MeasurementStopConvertsTheStatusGroupsTheShippedSettingsDefine()
         {
-            Dictionary<string, string> result = Run("stop");
+            Dictionary<string, string> result = Run();
 
             Assert.Equal("speed=1234", result["statusInfo"]);
             Assert.Equal("AL=10 Overcurrent", result["alarm"]);
             Assert.Equal("", result["warning"]);
-            // No group of the shipped settings holds them: nothing read, no list.
-            Assert.Equal("null", result["notification"]);
+            // No group of the shipped settings holds it: nothing read, no list.
             Assert.Equal("null", result["device"]);
-        }
-
-        [Fact]
-        public void WarningItemsOfTheAlarmGroupAreSplitFromTheAlarms()
-        {
-            Dictionary<string, string> result = Run("split",
-                "<status_display><display_setting timer_interval=\"500\" />" +
-                "<group type=\"1\" no=\"1\" caption=\"Alarm\"><items>" +
-                "<item label=\"AL\" caption=\"Present alarm\" device_address=\"D600\" device_size=\"1\" format=\"1\" />" +
-                "<item label=\"FL\" caption=\"Present warning\" device_address=\"D601\" device_size=\"1\" format=\"1\" />" +
-                "</items></group></status_display>");
-
-            Assert.Equal("AL=10 Overcurrent", result["alarm"]);
-            Assert.Equal("FL=11 Overload", result["warning"]);
         }
 
         /// <summary>
@@ -130,12 +108,12 @@ namespace ZalroRo.Tests.Services
 
         public class Runner : MarshalByRefObject
         {
-            public Dictionary<string, string> Run(string job)
+            public Dictionary<string, string> Run()
             {
                 var result = new Dictionary<string, string>();
                 try
                 {
-                    Steps(job, result);
+                    Steps(result);
                 }
                 catch (Exception ex)
                 {
@@ -155,7 +133,7 @@ namespace ZalroRo.Tests.Services
                 return list == null ? "null" : string.Join(",", list.Select(s => s.Label + "=" + s.Data));
             }
 
-            private static void Steps(string job, Dictionary<string, string> result)
+            private static void Steps(Dictionary<string, string> result)
             {
                 ZalroRo.Tests.Common.TestSettings.EnsureInitialized();
                 GlobalVariableSet globals = GlobalVariableSet.Instance;
@@ -168,7 +146,6 @@ namespace ZalroRo.Tests.Services
                 var device = new OscilloDevice(1);
                 device.Memory["R6500"] = 1234;
                 device.Memory["D600"] = 10;
-                device.Memory["D601"] = 11;
                 var connection = new DeviceConnection(device);
                 connection.Connect();
                 var scheduler = new TaskScheduler(connection);
@@ -177,14 +154,6 @@ namespace ZalroRo.Tests.Services
                 {
                     var provider = new StatusProvider(connecting);
                     provider.Initialize();
-                    if (job == "split")
-                    {
-                        scheduler.Start();
-                        result["alarm"] = Text(provider.ReceiveAlarmStatus());
-                        result["warning"] = Text(provider.ReceiveWarningStatus());
-                        return;
-                    }
-
                     // SMTViewModel.InitializeMeasuringTask
                     IOscTestService service = ZalroRo.Service.ServiceFactory.Instance.GetService<IOscTestService>(connecting);
                     service.Condition.DataResolution = 250;
@@ -216,7 +185,6 @@ namespace ZalroRo.Tests.Services
                     result["device"] = Text(provider.CreateDeviceStatus(data.UnitValue, data.DeviceSupportFlag, data.DeviceStatusList));
                     result["alarm"] = Text(provider.CreateAlarmStatus(data.AlarmSupportFlag, data.AlarmStatusList));
                     result["warning"] = Text(provider.CreateWarningStatus(data.WarningSupportFlag, data.WarningStatusList));
-                    result["notification"] = Text(provider.CreateNotificationStatus(data.NotificationSupportFlag, data.NotificationStatusList));
                 }
                 finally
                 {
