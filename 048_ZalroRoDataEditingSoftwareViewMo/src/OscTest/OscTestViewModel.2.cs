@@ -253,7 +253,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 catch
                 {
                     ObdeLorData nieatdata = ObdeLorData.Instance;
-                    nieatdata.usbError = true;
+                    if (nieatdata != null)
+                    {
+                        nieatdata.usbError = true;
+                    }
 
                     if (nieatdata != null && nieatdata.NiEATstep != ObdeLorData.step.Wait)
                     {
@@ -1107,7 +1110,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             }
 
             drawTimer_.Stop();
-            nieatdata.StatusTextBlock = LanguageXmlSettings.getValue("WizardStatus13");
+            if (nieatdata != null)
+            {
+                nieatdata.StatusTextBlock = LanguageXmlSettings.getValue("WizardStatus13");
+            }
             OscTestlog = DateTime.Now.ToString() + "\t Osc Measurement Error";
             beginningEnable = false;
 

@@ -1018,13 +1018,16 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
             // Returns early once the oscilloscope data has been saved, so the USB error is not
             // reported.
-            if (niEATdata.OscSaved)
+            if (niEATdata != null && niEATdata.OscSaved)
             {
                 return;
             }
 
             OscTestlog = DateTime.Now.ToString() + "USB_Error Stop";
-            niEATdata.usbError = true;
+            if (niEATdata != null)
+            {
+                niEATdata.usbError = true;
+            }
             drawTimer_.Stop();
             StopMeasuring();
             beginningEnable = true;//無限ループを抜ける

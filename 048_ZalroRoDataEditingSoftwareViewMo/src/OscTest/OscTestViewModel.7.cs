@@ -431,7 +431,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         /// </summary>
         public void LogSave()
         {
-            ObdeLorData obdeLorData = ObdeLorData.Instance;
+            // Without the wizard's data (OscTest from the tool bar) a data object of its own gives
+            // the log folder; the shared wizard data stays unset.
+            ObdeLorData obdeLorData = ObdeLorData.Instance ?? new ObdeLorData();
             string path = obdeLorData.GetLogDirectory;
             //OSに適したディレクトリの区切り文字を取得
             path += Path.DirectorySeparatorChar + "OscPosTestData";

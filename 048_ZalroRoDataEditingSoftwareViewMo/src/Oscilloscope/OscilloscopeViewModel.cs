@@ -43,6 +43,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         private List<MeasurementData> measuredDataList_;
         private List<MeasurementIOData> measuredIODataList_;
         private MeasurementDataQueue triggerDataQueue_;
+        private MeasurementIODataQueue triggerIODataQueue_;
         private MeasurementData prevRecievedData_;
         private GraphDataQueue graphDataQueue_;
         private GraphIODataQueue graphIODataQueue_;
@@ -70,7 +71,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
 
         private InteractionRequest<SelectSaveFileNotification> saveFileRequest_ = new InteractionRequest<SelectSaveFileNotification>();
         private InteractionRequest<OpenNewWindowNotification> openOscSettingRequest_ = new InteractionRequest<OpenNewWindowNotification>();
-        private InteractionRequest<OpenNewWindowNotification> openGraphSettingRequest_ = new InteractionRequest<OpenNewWindowNotification>();
         private InteractionRequest<OpenNewWindowNotification> openSelectSaveModeDialogRequest_ = new InteractionRequest<OpenNewWindowNotification>();
         private InteractionRequest<UpdateGraphNotification> updateGraphRequest_ = new InteractionRequest<UpdateGraphNotification>();
         private InteractionRequest<DrawConditionNotification> initDrawConditionRequest_ = new InteractionRequest<DrawConditionNotification>();
@@ -78,7 +78,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         private InteractionRequest<DrawNotification> drawTriggerRequest_ = new InteractionRequest<DrawNotification>();
         private DelegateCommand onSwitchMeasuringStatusCommand_;
         private DelegateCommand onOpenOscilloSettingCommand_;
-        private DelegateCommand onOpenGraphSettingCommand_;
         private DelegateCommand<double[]> onSaveCommand_;
 
         private OscilloscopeViewModel(bool isFileOpen)
@@ -172,6 +171,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             {
                 progress.Exception = e.Error;
                 OpenedFilePath = filePath;
+                if (e.Error == null)
+                {
+                    // 読み込んだ条件とデータで表示を用意する（画面の読込がこれを読む）
+                    Initialize(null);
+                }
             };
             return progress;
         }
@@ -283,11 +287,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             get { return openOscSettingRequest_; }
         }
 
-        public IInteractionRequest OpenGraphSettingRequest
-        {
-            get { return openGraphSettingRequest_; }
-        }
-
         public IInteractionRequest OpenSelectSaveModeDialogRequest
         {
             get { return openSelectSaveModeDialogRequest_; }
@@ -310,21 +309,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
                     onOpenOscilloSettingCommand_ = new DelegateCommand(OpenOscilloSetting);
                 }
                 return onOpenOscilloSettingCommand_;
-            }
-        }
-
-        /// <summary>
-        /// 表示設定画面を開くコマンド
-        /// </summary>
-        public ICommand OpenGraphSettingCommand
-        {
-            get
-            {
-                if (onOpenGraphSettingCommand_ == null)
-                {
-                    onOpenGraphSettingCommand_ = new DelegateCommand(OpenGraphSetting);
-                }
-                return onOpenGraphSettingCommand_;
             }
         }
 
@@ -483,6 +467,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             Trigger.UpdateFromInputData(inputOscData_, ChannelList, ref outOfRangeList);
             GraphVM.UpdateFromInputData(inputOscData_.Condition);
             GraphVM.UpdateScrollValue(inputOscData_.Condition, inputOscData_.Channels);
+            GraphVM.StartTime = inputStartTime_;
+            CursorVM.Update(ChannelList, inputOscData_);
 
             measurementDataSize_ = measuredDataList_.Count;
             CreateGraphDataQueues();
@@ -597,11 +583,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
                 settingVM_.SettingEnd -= OnSettingEnd;
                 settingVM_ = null;
             }
-        }
-
-        private void OpenGraphSetting()
-        {
-            openGraphSettingRequest_.Raise(new OpenNewWindowNotification() { DataContext = GraphSetting });
         }
         #endregion
 
@@ -922,6 +903,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             graphDataQueue_ = new GraphDataQueue(queueSize, true);
             graphIODataQueue_ = new GraphIODataQueue(queueSize, true);
             triggerDataQueue_ = new MeasurementDataQueue(measurementDataSize_, true);
+            triggerIODataQueue_ = new MeasurementIODataQueue(measurementDataSize_, true);
             graphData_ = new GraphData();
             graphIOData_ = new GraphIOData();
             drawNotification_ = new DrawNotification();
@@ -1027,6 +1009,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
                         ConvertToGraphData(graphData, data);
                         graphDataQueue_.Enqueue(graphData);
                     }
+                    // 描画は波形1つにIOデータ1つを読むので、同じ区間のIOデータも送る
+                    foreach (MeasurementIOData data in triggerIODataQueue_.ToLatestList(measurementDataSize_))
+                    {
+                        GraphIOData graphIOData = new GraphIOData();
+                        ConvertToGraphData(graphIOData, data);
+                        graphIODataQueue_.Enqueue(graphIOData);
+                    }
                     drawNotification_.ExistsTriggerGraph = true;
                 }
                 isTrigger_ = false;
@@ -1051,11 +1040,14 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
 
         private void OnDataRecieved2(object sender, DataRecievedEventArgs e)
         {
-            ConvertToGraphData(graphIOData_, e.RecievedData2);
-            if (!Trigger.IsValid)
+            if (Trigger.IsValid)
             {
-                graphIODataQueue_.Enqueue(graphIOData_);
+                // トリガー有り：波形と同じくトリガー区間がそろうまでためる
+                triggerIODataQueue_.Enqueue(e.RecievedData2);
+                return;
             }
+            ConvertToGraphData(graphIOData_, e.RecievedData2);
+            graphIODataQueue_.Enqueue(graphIOData_);
         }
 
         private void OnMeasuringError(object sender, OscilloErrorEventArgs e)

@@ -282,8 +282,33 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
         {
             base.OnInitialized(e);
 
+            this.PlaceGraphControls();
             this.InitializeGraphPanel();
             this.InitializeGraphIOPanel();
+        }
+
+        /// <summary>
+        /// コードで作ったグラフとスクロールバーを画面の枠に置き、スクロールバーの操作をハンドラにつなぐ
+        /// </summary>
+        private void PlaceGraphControls()
+        {
+            foreach (ScrollBar scrollBar in new[] { this.ch1ScrollBar, this.ch2ScrollBar, this.ch3ScrollBar, this.ch4ScrollBar })
+            {
+                scrollBar.ValueChanged += this.ChannelScrollBar_ValueChanged;
+                scrollBar.Scroll += this.ChannelScrollBar_Scroll;
+                scrollBar.AddHandler(Thumb.DragStartedEvent, new DragStartedEventHandler(this.ChannelScrollBar_DragStarted));
+                scrollBar.AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler(this.ChannelScrollBar_DragCompleted));
+            }
+            this.timeScrollBar.Orientation = Orientation.Horizontal;
+            this.timeScrollBar.ValueChanged += this.TimeScrollBar_ValueChanged;
+
+            this.ch1ScrollBarHost.Content = this.ch1ScrollBar;
+            this.ch2ScrollBarHost.Content = this.ch2ScrollBar;
+            this.ch3ScrollBarHost.Content = this.ch3ScrollBar;
+            this.ch4ScrollBarHost.Content = this.ch4ScrollBar;
+            this.timeScrollBarHost.Content = this.timeScrollBar;
+            this.graphPanelHost.Content = this.graphPanel;
+            this.graphIOPanelHost.Content = this.graphIOPanel;
         }
 
         /// <summary>
