@@ -898,8 +898,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         private static string MakeSettingFilePath()
         {
             // The window setting and copy files are common to all series, functions and motor
-            // classes. The parameter file is the connected series' and motor class's, with the
-            // auto function, and sits under the STD path instead.
+            // classes. The parameter file is the connected series' and motor class's default list,
+            // with the auto function, and sits under the STD path instead.
             var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, ResourceUtility.MODEL_TYPE_ALL, "ALL", ResourceUtility.FileType.GUI_ObdeLorTop, "ALL");
             var merged = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
             return merged;
@@ -913,7 +913,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             GlobalVariableSet global = GlobalVariableSet.Instance;
             string driverSeriesKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
             string motorClassificationKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey);
-            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, driverSeriesKey, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_AutoParameter, motorClassificationKey);
+            var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Default, driverSeriesKey, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_AutoParameter, motorClassificationKey);
             var merged = Path.Combine(GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.getDataVersion()), fileName);
             return merged;
         }

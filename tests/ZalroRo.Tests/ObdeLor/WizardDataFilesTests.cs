@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml;
 using Xunit;
 using ZalroRo.Common.Utility;
@@ -46,6 +48,54 @@ namespace ZalroRo.Tests.ObdeLor
                 Assert.NotEqual("", g.GetAttribute("parameter_no"));
                 Assert.NotEqual("", g.GetAttribute("device_no"));
             });
+        }
+
+        [Fact]
+        public void IoPageReadsTheTerminalSignalsInitialValuesAsTheParameterWindowDoes()
+        {
+            // The IO page (WizardViewModel.IOsettingInit) reads the STD default parameter list as the
+            // program ships it, zipped at build into the main program's output folder.
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            string testDir = Path.Combine("tests", "ZalroRo.Tests");
+            int at = baseDir.IndexOf(testDir);
+            string zip = Path.Combine(baseDir.Substring(0, at) + "060_ZalroRoApplicationSolviNex" + baseDir.Substring(at + testDir.Length),
+                "Resources", "A001_001", "MergedData", "STD", "default.xxprm");
+
+            // As the page reads it: 500 lines skipped, then the parameter number in quote field 1
+            // and the initial value in quote field 15, inputs P670-P673 and outputs P674-P677.
+            string[] inputNames = { "P670", "P671", "P672", "P673" }, outputNames = { "P674", "P675", "P676", "P677" };
+            var inputs = new List<string>();
+            var outputs = new List<string>();
+            using (var reader = new StreamReader(new MemoryStream(ArchiverUtility.DecompressZipToByte(zip, "ZIP_PASSWORD_PLACEHOLDER")), new UTF8Encoding(false)))
+            {
+                for (int i = 0; i < 500; i++)
+                {
+                    reader.ReadLine();
+                }
+                while (!reader.EndOfStream && outputs.Count < 16)
+                {
+                    string[] values = reader.ReadLine().Split('"');
+                    if (inputNames.Contains(values[1]))
+                    {
+                        inputs.Add(values[15]);
+                    }
+                    else if (outputNames.Contains(values[1]))
+                    {
+                        outputs.Add(values[15]);
+                    }
+                }
+            }
+            Assert.Equal(16, inputs.Count);
+            Assert.Equal(16, outputs.Count);
+
+            // The parameter window reads the same rows' initial values from settings.xxprm.
+            var doc = new XmlDocument();
+            doc.Load(Path.Combine(DataDir, "A001_001", "MergedData", "STD", "settings.xxprm"));
+            var rows = doc.GetElementsByTagName("parameter").Cast<XmlElement>()
+                .Where(p => inputNames.Concat(outputNames).Contains(p.GetAttribute("parameter_no")))
+                .Select(p => p.GetAttribute("init_value")).ToList();
+            Assert.Equal(rows, inputs.Concat(outputs));
+            Assert.All(rows, v => int.Parse(v));
         }
     }
 }

@@ -65,8 +65,8 @@ namespace ZalroRo.Application.Data
 			RESON_RECEIVED, PARAMETER_RECEIVED, SAVE_PARAMETER, USB_DISCONNECTED,
 			// Steps the auto adjustment window sets and reads: an FR measurement requested (Receptance, OpenLoopRec) and finished, and the stop of the auto FR measurement (fftStop, autoTuneStop).
 			Receptance, OpenLoopRec, FrequencyResponseFinish, fftStop, autoTuneStop,
-			// Steps of the auto adjustment window: a sweep run that asks for an FR measurement (AutoAdjust) or an open-loop one (OpenLoop), the wizard ending it itself, and the wait for / end of the close.
-			AutoAdjust, OpenLoop, ObdeLorOwnFinish, FinishWait, Finish,
+			// Steps of the auto adjustment window: a sweep run that asks for an open-loop FR measurement (OpenLoop), the wizard ending it itself, and the wait for / end of the close.
+			OpenLoop, ObdeLorOwnFinish, FinishWait, Finish,
 			WelcomePage, StartPositionTest, BACK, END_UPDATE, PhotoStep, TimeOverStopStep, UserAdjustStep, Flow78, Start,
 			step3MeasurementReady, step3Measurement2Ready, setVred,
 			// 調整の中止（WizardStatus20）：ウィザードの中断（finished）を自動調整画面（HardwareEndInterrupt）と自動周波数応答画面（ObdeLorAbortReq）が読む
@@ -77,6 +77,8 @@ namespace ZalroRo.Application.Data
 			FreqRes = Receptance, AllEstimate = OpenLoopRec, FreqMainpas = FrequencyResponseFinish, DisturbInhibitCheckResponse = FrequencyResponseFinish,
 			// ウィザードの ObdeLor 調整実行中の、自動周波数応答画面での呼び名
 			ObdeLorRunningMain = ObdeLor,
+			// ウィザードの sweep・FR 一体調整（スイープ後に周波数応答測定）の、自動調整画面での呼び名
+			AutoAdjust = SweepFR,
 			// 停止中（0）と USB 切断の、ウィザード、自動調整画面、OSC テスト画面での呼び名
 			NoStep = Stopping, NONE = Stopping, before = Stopping, Idle = Stopping, Wait = Stopping, Usberrorreturn = USB_DISCONNECTED,
         }
