@@ -418,6 +418,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             VD,
             VE
             , NONE, io
+            // The VPH driver classes (HA to HE) are VA to VE under their VPH names: the same input and
+            // output terminal counts, and the same A to E rows of the candidate lists.
+            , HA = VA, HB = VB, HC = VC, HD = VD, HE = VE
         }
 
 
