@@ -75,8 +75,7 @@ namespace ZalroRo.Tests.Services
             Assert.Equal("speed=1234", result["statusInfo"]);
             Assert.Equal("AL=10 Overcurrent", result["alarm"]);
             Assert.Equal("", result["warning"]);
-            // No group of the shipped settings holds it: nothing read, no list.
-            Assert.Equal("null", result["device"]);
+            Assert.Equal("SJNO=1201,CAP=400,VOLT=0", result["device"]);
         }
 
         /// <summary>
@@ -146,6 +145,8 @@ namespace ZalroRo.Tests.Services
                 var device = new OscilloDevice(1);
                 device.Memory["R6500"] = 1234;
                 device.Memory["D600"] = 10;
+                device.Memory["D420"] = 1201;
+                device.Memory["R14000"] = 400;
                 var connection = new DeviceConnection(device);
                 connection.Connect();
                 var scheduler = new TaskScheduler(connection);
