@@ -719,7 +719,8 @@ namespace ZalroRo.Application.Windows
         private bool accessUsb(string readWriteType, int index)
         {
             DeviceMonitorDataSet dataSet = this.Data as DeviceMonitorDataSet;
-            string mode = global.GetValue(GlobalKeys.MotorType) as string;
+            // The device symbols allowed depend on the device series (VC2, VPS, VPH).
+            string mode = global.GetValue(GlobalKeys.DeviceSeriesEng) as string;
             // Clears the result first so a stale OK or NG is not left on screen if a validation
             // check below returns early.
             dataSet.IoResult(index, " ");

@@ -72,7 +72,7 @@ namespace ZalroRo.Tests.Services
         {
             Dictionary<string, string> result = Run();
 
-            Assert.Equal("speed=1234", result["statusInfo"]);
+            Assert.Equal("speed=1234,C002=0,C107=0", result["statusInfo"]);
             Assert.Equal("AL=10 Overcurrent", result["alarm"]);
             Assert.Equal("", result["warning"]);
             Assert.Equal("SJNO=1201,CAP=400,VOLT=0", result["device"]);
