@@ -132,6 +132,19 @@ namespace ZalroRo.Tests.UpdateTool
         }
 
         [Fact]
+        public void JapaneseWordsFileHoldsTheEnglishKeys()
+        {
+            // MainForm reads the words file of the language the argument or the OS locale picks.
+            UtilityResources.ReadManageFile();
+            Func<string, List<string>> keys = language =>
+            {
+                UtilityResources.SelectedLanguage = language;
+                return System.Xml.Linq.XDocument.Load(UtilityResources.GetStringsFilePath()).Root.Elements("string").Select(e => (string)e.Attribute("name")).ToList();
+            };
+            Assert.Equal(keys("en-US"), keys("ja-JP"));
+        }
+
+        [Fact]
         public async Task FailingClientIsLoggedWithItsReply()
         {
             // no update tool on the server: the client answers fail and exits with 1
