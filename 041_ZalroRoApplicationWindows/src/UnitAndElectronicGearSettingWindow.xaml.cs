@@ -1,4 +1,7 @@
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using ZalroRo.Application.Windows.ViewModel;
 using ZalroRo.Common.Mvvm.Interactivity.InteractionRequest;
 
@@ -28,6 +31,19 @@ namespace ZalroRo.Application.Windows
                         n.IconStyle ?? MessageBoxImage.None, n.DefaultButton ?? MessageBoxResult.None);
                 };
             };
+        }
+
+        /// <summary>
+        /// 設定モード・設定単位・指令単位の選択肢をクリックした後、その組の選択肢を ViewModel の値で表示し直す。
+        /// </summary>
+        private void Choice_Click(object sender, RoutedEventArgs e)
+        {
+            // A choice the view model refuses (a cancelled confirmation or a failed check) leaves
+            // its value as it was and raises no change, so each choice of the group is read back.
+            foreach (UIElement choice in ((Panel)sender).Children)
+            {
+                BindingOperations.GetBindingExpression(choice, ToggleButton.IsCheckedProperty)?.UpdateTarget();
+            }
         }
     }
 }
