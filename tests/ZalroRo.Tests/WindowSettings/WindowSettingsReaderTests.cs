@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 using ZalroRo.DataEditingSoftware.WindowSettings;
 using ZalroRo.DataEditingSoftware.WindowSettings.OscTest;
 using ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay;
 using ZalroRo.SystemCommon;
+using Osc = ZalroRo.DataEditingSoftware.WindowSettings.Oscilloscope;
 
 namespace ZalroRo.Tests.WindowSettings
 {
@@ -87,6 +90,34 @@ namespace ZalroRo.Tests.WindowSettings
             {
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void ShippedOscilloscopeAndOscTestChannelsAreNumberedAsTheWindowsIndexThem()
+        {
+            string folder = Path.Combine(ServiceFactory.ShippedApp.DataDir, "Resources", "A001_001", "MergedData", "WindowSettingInformation");
+            var osc = Osc.OscilloscopeReader.LoadSettingsFile(Path.Combine(folder, "settings.xxosc"), Path.Combine(folder, "default.xxosc"));
+            var opt = OscilloscopeReader.LoadSettingsFile(Path.Combine(folder, "settings.xxopt"));
+
+            AssertNumberedAsIndexed(osc.ChannelList.ValueList.Select(c => (c.No, c.Caption, c.Graph.ScaleList.ValueList.Count, c.Graph.ScaleList.InitIndex, c.Graph.OffsetList.ValueList.Count, c.Graph.OffsetList.InitIndex)).ToList(),
+                osc.Trigger.TargetChannelList.InitNo, osc.Trigger.TargetChannelList.ValueList.Select(t => (t.No, t.Caption)).Single(), osc.TimeScaleList.ValueList.Count, osc.TimeScaleList.InitIndex);
+            AssertNumberedAsIndexed(opt.ChannelList.ValueList.Select(c => (c.No, c.Caption, c.Graph.ScaleList.ValueList.Count, c.Graph.ScaleList.InitIndex, c.Graph.OffsetList.ValueList.Count, c.Graph.OffsetList.InitIndex)).ToList(),
+                opt.Trigger.TargetChannelList.InitNo, opt.Trigger.TargetChannelList.ValueList.Select(t => (t.No, t.Caption)).Single(), opt.TimeScaleList.ValueList.Count, opt.TimeScaleList.InitIndex);
+        }
+
+        /// <summary>
+        /// Both windows index their channel list and channel scales by the channel no (048
+        /// ChannelSettingViewModel.Id) and take as trigger target the channel whose Id is the target
+        /// no; the channel selectors offer the graph's scales and offsets, the time scale box the time scales.
+        /// </summary>
+        private static void AssertNumberedAsIndexed(List<(byte No, string Caption, int Scales, int ScaleInit, int Offsets, int OffsetInit)> channels,
+            byte targetInitNo, (byte No, string Caption) target, int timeScales, int timeScaleInit)
+        {
+            Assert.Equal(Enumerable.Range(0, channels.Count), channels.Select(c => (int)c.No));
+            Assert.All(channels, c => Assert.True(c.Scales > 1 && c.ScaleInit >= 0 && c.Offsets > 1 && c.OffsetInit >= 0, c.Caption));
+            Assert.Equal(targetInitNo, target.No);
+            Assert.Equal(target.Caption, channels[target.No].Caption);
+            Assert.True(timeScales > 1 && timeScaleInit >= 0);
         }
     }
 }
