@@ -93,7 +93,7 @@ namespace ZalroRo.Tests.WindowSettings
         }
 
         [Fact]
-        public void ShippedOscilloscopeAndOscTestChannelsAreNumberedAsTheWindowsIndexThem()
+        public void ShippedOscilloscopeAndOscTestChannelsAreNumberedAndTargetedAsTheWindowsReadThem()
         {
             string folder = Path.Combine(ServiceFactory.ShippedApp.DataDir, "Resources", "A001_001", "MergedData", "WindowSettingInformation");
             var osc = Osc.OscilloscopeReader.LoadSettingsFile(Path.Combine(folder, "settings.xxosc"), Path.Combine(folder, "default.xxosc"));
@@ -103,6 +103,27 @@ namespace ZalroRo.Tests.WindowSettings
                 osc.Trigger.TargetChannelList.InitNo, osc.Trigger.TargetChannelList.ValueList.Select(t => (t.No, t.Caption)).Single(), osc.TimeScaleList.ValueList.Count, osc.TimeScaleList.InitIndex);
             AssertNumberedAsIndexed(opt.ChannelList.ValueList.Select(c => (c.No, c.Caption, c.Graph.ScaleList.ValueList.Count, c.Graph.ScaleList.InitIndex, c.Graph.OffsetList.ValueList.Count, c.Graph.OffsetList.InitIndex)).ToList(),
                 opt.Trigger.TargetChannelList.InitNo, opt.Trigger.TargetChannelList.ValueList.Select(t => (t.No, t.Caption)).Single(), opt.TimeScaleList.ValueList.Count, opt.TimeScaleList.InitIndex);
+
+            // The oscilloscope's channel view model takes a channel's first two targets as its input
+            // and output targets, and its setting dialog names CH4's IO lines after the sub-targets
+            // of those two; the default target measures at a device address.
+            foreach (var channel in osc.ChannelList.ValueList.Concat(osc.IOChannelList.ValueList))
+            {
+                Osc.MeasuringTargets targets = channel.MeasuringTargetList;
+                Assert.True(targets.ValueList.Count >= 2, channel.Caption);
+                Assert.Equal(targets.InitNo, targets.ValueList[0].No);
+                Assert.False(string.IsNullOrEmpty(Measured(targets).DeviceAddress), channel.Caption);
+            }
+            Assert.All(osc.ChannelList.ValueList[3].MeasuringTargetList.ValueList.Take(2), t => Assert.NotEmpty(t.MeasuringTargetList.ValueList));
+        }
+
+        /// <summary>
+        /// The target a channel measures by default: its init target, or that target's init sub-target.
+        /// </summary>
+        private static Osc.MeasuringTarget Measured(Osc.MeasuringTargets targets)
+        {
+            Osc.MeasuringTarget target = targets.ValueList.Single(t => t.No == targets.InitNo);
+            return target.MeasuringTargetList == null ? target : Measured(target.MeasuringTargetList);
         }
 
         /// <summary>
