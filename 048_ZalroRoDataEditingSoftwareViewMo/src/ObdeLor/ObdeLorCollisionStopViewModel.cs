@@ -1137,7 +1137,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         protected override void OnInitialize(object parameter)
         {
             string path = MakeSettingFilePath();
-            this.OscData = OscilloscopeReader.LoadSettingsFile<WindowSettings.Oscilloscope.Oscilloscope>(path);
+            this.OscData = OscilloscopeReader.LoadSettingsFile(path, Path.Combine(Path.GetDirectoryName(path), "default" + Path.GetExtension(path)));
             OscConditionIni();
         }
 

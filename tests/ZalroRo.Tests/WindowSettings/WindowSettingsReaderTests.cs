@@ -115,6 +115,26 @@ namespace ZalroRo.Tests.WindowSettings
                 Assert.False(string.IsNullOrEmpty(Measured(targets).DeviceAddress), channel.Caption);
             }
             Assert.All(osc.ChannelList.ValueList[3].MeasuringTargetList.ValueList.Take(2), t => Assert.NotEmpty(t.MeasuringTargetList.ValueList));
+
+            // The target view models take the address from a target's device address list when it
+            // has one, so a target at its own address lists none. The ObdeLor collision stop sets a
+            // device number on CH1-CH3's one-word device target (No 99); SMT and the CheckPosition
+            // screen read CH4's default sub-target address as a letter and hex digits.
+            Assert.All(osc.ChannelList.ValueList.Concat(osc.IOChannelList.ValueList).SelectMany(c => c.MeasuringTargetList.ValueList)
+                .Where(t => !string.IsNullOrEmpty(t.DeviceAddress)), t => Assert.Null(t.DeviceAddressList));
+            Assert.All(opt.ChannelList.ValueList.SelectMany(c => c.MeasuringTargetList.ValueList)
+                .Where(t => !string.IsNullOrEmpty(t.DeviceAddress)), t => Assert.Null(t.DeviceAddressList));
+            Assert.All(osc.ChannelList.ValueList.Take(3), c =>
+            {
+                Osc.MeasuringTarget word = c.MeasuringTargetList.ValueList.Single(t => t.No == 99);
+                Assert.True(word.IsWordAccess);
+                Assert.Contains(word.DeviceAddressList.ValueList, d => d.No == word.DeviceAddressList.InitNo);
+            });
+            MeasuringTargets ch4 = opt.ChannelList.ValueList[3].MeasuringTargetList;
+            MeasuringTargets ch4Sub = ch4.ValueList.Single(t => t.No == ch4.InitNo).MeasuringTargetList;
+            string ioAddress = ch4Sub.ValueList.Single(t => t.No == ch4Sub.InitNo).DeviceAddress;
+            Assert.StartsWith("X", ioAddress);
+            Assert.True(int.TryParse(ioAddress.Substring(1), System.Globalization.NumberStyles.HexNumber, null, out _), ioAddress);
         }
 
         /// <summary>
