@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Xunit;
 using ZalroRo.Application.Data;
@@ -60,6 +61,12 @@ namespace ZalroRo.Tests.ServiceFactory
             Assert.Equal(20, selection.SelectedEncoderResolution.EncoderResolution);
             Assert.Equal(1, selection.SelectedEncoderInputDirection.Direction);
             Assert.Equal(1, selection.SelectedPoleSensor.Type);
+
+            // Every motor model the selection lists carries both rotor inertias (RotorInertiaF/L), which
+            // the auto adjustment, the auto frequency response and the wizard average.
+            var models = selection.MotorProductClassificationList.SelectMany(c => c.EnumMotorSeries()).SelectMany(s => s.EnumMotorModel()).ToList();
+            Assert.Equal(new[] { "DISC-01", "LINER-01" }, models.Select(m => m.MotorKey).OrderBy(k => k));
+            Assert.All(models, m => Assert.True(double.Parse(m.RotorInertiaF) > 0 && double.Parse(m.RotorInertiaL) > 0, m.MotorKey));
 
             // The connection hands out the services the factory maps, then releases them.
             ConnectingDevice connection = Service.ConnectDevice(0, setting);
