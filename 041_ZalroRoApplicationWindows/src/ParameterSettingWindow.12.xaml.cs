@@ -72,7 +72,7 @@ namespace ZalroRo.Application.Windows
 
             foreach (KeyValuePair<string, string> item in motorEncoderParameters)
             {   // シストリーに保持したパラメーター値をデーターベースと比較
-                Usb.Usb.SplitDeviceCode(ZalroRo.Application.Xml.LanguageXmlSettings.getTranslatedValue(GetParameterNode(series, function, item.Key).Attributes["device_no"]),
+                Usb.Usb.SplitDeviceCode(ZalroRo.Application.Xml.LanguageXmlSettings.getTranslatedValue(GetParameterNode(series, GetGlobalKeyValue(GlobalVariableSet.GlobalKeys.MotorClass) as string, item.Key, null, function).Attributes["device_no"]),
                     out deviceTypes, out deviceNo);
                 int v = usb.ReadLongData(deviceTypes, deviceNo, Usb.Usb.AccessModeCheck.CHECK_OFF);
                 double.TryParse(item.Value, out dUDBVal);

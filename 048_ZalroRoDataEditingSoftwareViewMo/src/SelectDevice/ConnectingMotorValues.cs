@@ -5,12 +5,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
     /// </summary>
     public enum ConnectingMotorValues
     {
-        DriverSeries,
-        DriverSubSeries,
         DriverFunction,
+        DriverSubSeries,
+        DriverSeries,
+        /// <summary>サービスはこの位置をドライババージョンとして読む（空はどのバージョンにも一致）</summary>
         EncoderType,
-        DriverOutputCapacity,
         DriverPowerInputVoltage,
+        DriverOutputCapacity,
         MainPowerType,
         MotorNo,
         MotorClassification,
@@ -49,7 +50,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
         P069,
         P080 = 80,
         P081,
-        /// <summary>モータのパラメータは P160 まで</summary>
-        ParameterMaxCount = 161
+        /// <summary>モータのパラメータ配列（ServoMotor.Parameters）の大きさ、パラメータ番号 0～899</summary>
+        ParameterMaxCount = 900
     }
 }

@@ -189,7 +189,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
         /// <summary>
         /// 黒塗りのBitmap。
         /// </summary>
-        private BitmapImage noImage_ = new BitmapImage(new Uri(@"pack://application:,,,/ZalroRo.DataEditingSoftware.ViewModels;component/img/noImage.png"));
+        private BitmapImage noImage_ = new BitmapImage(new Uri(@"pack://application:,,,/ZalroRo.Application.Windows;component/img/noImage.png"));
 
         #region [ドライバ情報]
         /// <summary>
@@ -5103,12 +5103,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
                 {
                     // The order here must match the ConnectingMotorValues indexes that
                     // SelectDeviceSettings reads.
-                    info.Add(series);
-                    info.Add(sub_series);
                     info.Add(function);
+                    info.Add(sub_series);
+                    info.Add(series);
                     info.Add(series_version);
-                    info.Add(capacity);
                     info.Add(voltage);
+                    info.Add(capacity);
                     info.Add(power_type);
                     info.Add(motor_no);
                     info.Add(classification);

@@ -6,6 +6,7 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Files;
 using ZalroRo.Application.Data.Files.MainToolBarFile;
 using ZalroRo.Application.Windows;
+using ZalroRo.DataEditingSoftware.ViewModels.SelectDevice;
 using ZalroRo.DeviceValue;
 using ZalroRo.Service;
 using ZalroRo.Service.DeviceConnection;
@@ -61,6 +62,31 @@ namespace ZalroRo.Tests.ServiceFactory
             Assert.Equal(20, selection.SelectedEncoderResolution.EncoderResolution);
             Assert.Equal(1, selection.SelectedEncoderInputDirection.Direction);
             Assert.Equal(1, selection.SelectedPoleSensor.Type);
+            // Decide takes the last character of the driver type as the controller suffix.
+            Assert.NotEmpty(selection.SelectedDriver.DriverType);
+
+            // Go Back: the selection as SaveUserConfig stores it, at the ConnectingMotorValues indexes
+            // where LoadUserConfig puts it, selects the same driver and motor.
+            IDriverMainPower power = selection.SelectedDriverMainPower;
+            var saved = new string[(int)ConnectingMotorValues.ValuesMaxCount];
+            saved[(int)ConnectingMotorValues.DriverSeries] = power.DriverSeriesKey;
+            saved[(int)ConnectingMotorValues.DriverSubSeries] = power.DriverSubSeriesKey;
+            saved[(int)ConnectingMotorValues.DriverFunction] = power.DriverFunctionKey;
+            saved[(int)ConnectingMotorValues.EncoderType] = string.Empty;
+            saved[(int)ConnectingMotorValues.DriverOutputCapacity] = power.OutputCapacityCaption;
+            saved[(int)ConnectingMotorValues.DriverPowerInputVoltage] = power.InputPowerCaption;
+            saved[(int)ConnectingMotorValues.MainPowerType] = power.MainPowerKey;
+            saved[(int)ConnectingMotorValues.MotorNo] = selection.SelectedMotorModel.MotorNo.ToString();
+            saved[(int)ConnectingMotorValues.MotorClassification] = selection.SelectedMotorModel.MotorClassificationKey;
+            saved[(int)ConnectingMotorValues.MotorSJNo] = selection.SelectedMotorModel.SjNo;
+            saved[(int)ConnectingMotorValues.MotorEncoder] = selection.SelectedEncoderType.Type.ToString();
+            saved[(int)ConnectingMotorValues.EncoderResolution] = selection.SelectedEncoderResolution.EncoderResolution.ToString();
+            saved[(int)ConnectingMotorValues.EncoderInputDirection] = selection.SelectedEncoderInputDirection.Direction.ToString();
+            saved[(int)ConnectingMotorValues.PoleSensor] = selection.SelectedPoleSensor.Type.ToString();
+            DeviceSelection restored = Service.SelectDevice(saved.ToList(), false);
+            Assert.Equal(SelectDeviceResult.Success, restored.Result);
+            Assert.Equal("VPH-HA0075", restored.SelectedDriver.DriverKey);
+            Assert.Equal("LINER-01", restored.SelectedMotorModel.MotorKey);
 
             // Every motor model the selection lists carries both rotor inertias (RotorInertiaF/L), which
             // the auto adjustment, the auto frequency response and the wizard average.
