@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Xunit;
 using ZalroRo.Application.Data;
@@ -53,6 +54,7 @@ namespace ZalroRo.Tests.AppStart
                 Assert.Equal("", result["badFilters"]);
                 Assert.Equal("3|3|3|0", result["wizardRanges"]);
                 Assert.Equal("True|True|True", result["smtLists"]);
+                Assert.Equal("True|", result["viewWords"]);
             }
             finally
             {
@@ -195,6 +197,16 @@ namespace ZalroRo.Tests.AppStart
                 double[] times = time.Substring(time.IndexOf('|') + 1).Replace(word("commonSec"), "").Split('|').Select(double.Parse).ToArray();
                 double[] autoTimes = word("SMTAutoZSTtimeCombo").Split('|').Select(double.Parse).ToArray();
                 result["smtLists"] = (scales.Length > 16) + "|" + (times.Length > 6) + "|" + (autoTimes.Length > 18);
+
+                // Every key a LanguageString names in the views of 041 and 049 has a word; a missing one
+                // would show as the bare key.
+                string root = Path.GetFullPath(Path.Combine(dataDir, "..", ".."));
+                string[] viewKeys = (
+                    from part in new[] { "041_ZalroRoApplicationWindows", "049_ZalroRoDataEditingSoftwareViews" }
+                    from xaml in Directory.GetFiles(Path.Combine(root, part, "src"), "*.xaml", SearchOption.AllDirectories)
+                    from Match use in Regex.Matches(File.ReadAllText(xaml), @"\{lang:LanguageString ([^,}\s]+)")
+                    select use.Groups[1].Value).Distinct().ToArray();
+                result["viewWords"] = (viewKeys.Length > 0) + "|" + string.Join(", ", viewKeys.Where(key => word(key).StartsWith("![key:")));
             }
         }
     }
