@@ -5,8 +5,11 @@ using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Files;
 using ZalroRo.Application.Data.Files.ExtensionDefinition;
 using ZalroRo.Application.Data.Files.SelectMotorEncoderFile;
+using ZalroRo.Application.Data.Files.TestOperation;
 using ZalroRo.Common.Utility;
 using File = System.IO.File;
+using XmlDocument = System.Xml.XmlDocument;
+using XmlElement = System.Xml.XmlElement;
 
 namespace ZalroRo.Tests.AppData
 {
@@ -89,6 +92,45 @@ namespace ZalroRo.Tests.AppData
 
             Assert.Equal(new[] { "10_0_0", "12_1_3" }, new List<string>(alarms.Keys));
             Assert.Equal("Over current", alarms["10_0_0"].Name);
+        }
+
+        [Fact]
+        public void ShippedIndirectRowsFillTheUnitWordsAndTheTestRunStartWordSharesOneDevice()
+        {
+            string merged = Path.Combine(ServiceFactory.ShippedApp.DataDir, "Resources", "A001_001", "MergedData");
+            var ind = new XmlDocument();
+            ind.Load(Path.Combine(merged, "STD", "settings.xxind"));
+            var indDs = new IndirectDataSettingDataSet();
+            var words = new List<int>();
+            foreach (XmlElement row in ind.GetElementsByTagName("parameter"))
+            {
+                indDs.AddDataGridItem(new IndirectDataSettingDataSet.DataGridItem("mm", "1")
+                    { IsInputDataCheck = false, Value = row.GetAttribute("value"), Precision = "1", UnitAddressPos = int.Parse(row.GetAttribute("unit_address_pos")) });
+                // The window sends the rows' longs in blocks from a block's first row, so they follow on.
+                int no = int.Parse(row.GetAttribute("device_no").Substring(1));
+                Assert.True(words.Count == 0 || no == words[words.Count - 1] + 1);
+                words.AddRange(new[] { no, no + 1 });
+            }
+            // The 13 unit words go to row 0's unit address.
+            int unitAddress = int.Parse(((XmlElement)ind.GetElementsByTagName("parameter")[0]).GetAttribute("unit_address").Substring(1));
+            for (int i = 0; i < 13; i++)
+            {
+                words.Add(unitAddress + i);
+            }
+            indDs.GetValuesAndUnits(out _, out List<int> units);
+            Assert.Equal(13, units.Count);
+            Assert.Equal(words.Count, new HashSet<int>(words).Count);
+            Assert.DoesNotContain(words, w => 5000 <= w && w <= 6399);
+
+            // Start writes stop time x 1000 + SEL x 100 + direction x 10 + start position to one long.
+            var op = new TestOperationStruct();
+            new PositioningTestOperationFile().Load(Path.Combine(merged, "WindowSettingInformation", "settings.xxpos"), ref op);
+            Assert.Equal("R" + op.OperationDirection.device_number, op.StartPositions.DeviceAddress);
+            Assert.All(new[] { op.SELSelection.device_number, op.StopTime.device_number, op.OldStopTime.device_number },
+                n => Assert.Equal(op.OperationDirection.device_number, n));
+            Assert.Equal(new[] { 1, 1, 2, 2, 3, 3, 4, 4 }, new int[] { op.StartPositions.StartDigit, op.StartPositions.EndDigit,
+                op.OperationDirection.start_pos, op.OperationDirection.end_pos, op.SELSelection.start_pos, op.SELSelection.end_pos,
+                op.StopTime.start_pos, op.OldStopTime.start_pos });
         }
     }
 }
