@@ -124,17 +124,34 @@ namespace ZalroRo.Tests.WindowSettings
                 .Where(t => !string.IsNullOrEmpty(t.DeviceAddress)), t => Assert.Null(t.DeviceAddressList));
             Assert.All(opt.ChannelList.ValueList.SelectMany(c => c.MeasuringTargetList.ValueList)
                 .Where(t => !string.IsNullOrEmpty(t.DeviceAddress)), t => Assert.Null(t.DeviceAddressList));
+            // The FFT window tells CH1-CH3's target by address: [0] speed, [1] or [3] current, [2]
+            // the one-word device.
             Assert.All(osc.ChannelList.ValueList.Take(3), c =>
             {
-                Osc.MeasuringTarget word = c.MeasuringTargetList.ValueList.Single(t => t.No == 99);
+                Osc.MeasuringTarget word = c.MeasuringTargetList.ValueList[2];
+                Assert.Equal(99, word.No);
                 Assert.True(word.IsWordAccess);
                 Assert.Contains(word.DeviceAddressList.ValueList, d => d.No == word.DeviceAddressList.InitNo);
+                Assert.NotEqual(c.MeasuringTargetList.ValueList[0].DeviceAddress, c.MeasuringTargetList.ValueList[3].DeviceAddress);
             });
+            // A sample is drawn as sample x full scale (init value) / 32767 for every target but a signal (type 2).
+            Assert.All(osc.ChannelList.ValueList.SelectMany(c => c.MeasuringTargetList.ValueList).Where(t => t.Type != 2), t => Assert.True(t.InitValue > 0, t.Caption));
+            Assert.All(opt.ChannelList.ValueList.SelectMany(c => c.MeasuringTargetList.ValueList).Where(t => t.Type != 2), t => Assert.True(t.InitValue > 0, t.Caption));
+            // SMT measures CH3's first target as the position deviation; the check-position Start
+            // records CH3's third as the position, a long at one R address, and reads CH4's seventh
+            // sub-target as the in-position input, which SMT looks up by No 207.
+            List<MeasuringTarget> ch3 = opt.ChannelList.ValueList[2].MeasuringTargetList.ValueList;
+            Assert.Equal("Position deviation", ch3[0].Caption);
+            Assert.True(ZalroRo.Application.Usb.Usb.SplitDeviceCode(ch3[2].DeviceAddress, out var type, out _) && type == ZalroRo.Application.Usb.Usb.DeviceTypes.DeviceR, ch3[2].DeviceAddress);
+            Assert.True(ch3[2].DeviceAddressList == null && !ch3[2].IsWordAccess);
             MeasuringTargets ch4 = opt.ChannelList.ValueList[3].MeasuringTargetList;
             MeasuringTargets ch4Sub = ch4.ValueList.Single(t => t.No == ch4.InitNo).MeasuringTargetList;
-            string ioAddress = ch4Sub.ValueList.Single(t => t.No == ch4Sub.InitNo).DeviceAddress;
-            Assert.StartsWith("X", ioAddress);
-            Assert.True(int.TryParse(ioAddress.Substring(1), System.Globalization.NumberStyles.HexNumber, null, out _), ioAddress);
+            Assert.Contains(ch4Sub.ValueList, t => t.No == 207);
+            foreach (string ioAddress in new[] { ch4Sub.ValueList.Single(t => t.No == ch4Sub.InitNo).DeviceAddress, ch4Sub.ValueList[6].DeviceAddress })
+            {
+                Assert.StartsWith("X", ioAddress);
+                Assert.True(int.TryParse(ioAddress.Substring(1), System.Globalization.NumberStyles.HexNumber, null, out _), ioAddress);
+            }
         }
 
         /// <summary>
