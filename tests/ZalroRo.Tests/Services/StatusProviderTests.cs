@@ -72,9 +72,9 @@ namespace ZalroRo.Tests.Services
         {
             Dictionary<string, string> result = Run();
 
-            Assert.Equal("speed=1234,C002=0,C107=0", result["statusInfo"]);
+            Assert.Equal("speed=1234,C002=0,C107=0,C106=0,C108=0", result["statusInfo"]);
             Assert.Equal("AL=10 Overcurrent", result["alarm"]);
-            Assert.Equal("", result["warning"]);
+            Assert.Equal("FL=11 Overload", result["warning"]);
             Assert.Equal("SJNO=1201,CAP=400,VOLT=0", result["device"]);
         }
 
@@ -145,6 +145,7 @@ namespace ZalroRo.Tests.Services
                 var device = new OscilloDevice(1);
                 device.Memory["R6500"] = 1234;
                 device.Memory["D600"] = 10;
+                device.Memory["D602"] = 11;
                 device.Memory["D420"] = 1201;
                 device.Memory["R14000"] = 400;
                 var connection = new DeviceConnection(device);

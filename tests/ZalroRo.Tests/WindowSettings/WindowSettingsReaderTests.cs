@@ -59,6 +59,36 @@ namespace ZalroRo.Tests.WindowSettings
         }
 
         [Fact]
+        public void ShippedSwitchBoxModesAreFoundByTheirTabNamesAndTheirCandidatesSplit()
+        {
+            // 041 SwitchBoxWindowVPH keeps one ModeData per <mode> under its mode_ctrl_id, looks each
+            // up by its tab's name (Set, button registration), splits the candidates on '|' and writes
+            // a number as device_data_length X bits; Create_D_AccessArray places even D addresses only.
+            var doc = new System.Xml.XmlDocument();
+            doc.Load(Path.Combine(ServiceFactory.ShippedApp.DataDir, "Resources", "A001_001", "MergedData", "WindowSettingInformation", "settings.xxrmo"));
+            var data = new ZalroRo.Application.Data.SwitchBoxVPHDataSet { ModeDataList = new List<ZalroRo.Application.Data.ModeData>() };
+            foreach (System.Xml.XmlElement mode in doc.GetElementsByTagName("mode"))
+            {
+                var combo = (System.Xml.XmlElement)mode.SelectSingleNode("combobox");
+                data.ModeDataList.Add(new ZalroRo.Application.Data.ModeData
+                {
+                    Ctl_id = mode.GetAttribute("mode_ctrl_id"),
+                    Device_d_address = mode.GetAttribute("device_d_address"),
+                    CommoData = new ZalroRo.Application.Data.CommboBoxData { Candidate = combo.GetAttribute("candidate_caption"), Device_data_Length = int.Parse(combo.GetAttribute("device_data_length")) },
+                });
+            }
+
+            foreach (string tab in new[] { "mode1TabItem", "mode2TabItem", "mode3TabItem", "mode4TabItem" })
+            {
+                ZalroRo.Application.Data.ModeData mode = data.GetModeData(tab);
+                Assert.True(mode != null, tab);
+                Assert.All(mode.CommoData.Candidate.Split('|'), c => Assert.InRange(int.Parse(c), 0, (1 << mode.CommoData.Device_data_Length) - 1));
+                ZalroRo.Application.Usb.Usb.SplitDeviceCode(mode.Device_d_address, out _, out int readNo);
+                Assert.True(readNo % 2 == 0, tab + " reads " + mode.Device_d_address);
+            }
+        }
+
+        [Fact]
         public void OscilloscopeChannelsTakeTheSharedScalesColoursAndTargetUnits()
         {
             string path = WriteFile(
