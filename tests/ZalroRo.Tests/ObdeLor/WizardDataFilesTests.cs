@@ -43,11 +43,39 @@ namespace ZalroRo.Tests.ObdeLor
             XmlDocument copy = ArchiverUtility.DecompressZipToXml(Path.Combine(folder, "settings." + AllGroupExtension("STD_DataCopy")), "ARCHIVE_PASSWORD_PLACEHOLDER");
             var gains = copy.GetElementsByTagName("DataCopy_Gain").Cast<XmlElement>().ToList();
             Assert.NotEmpty(gains);
+
+            // Each copied gain is read and written at its parameter's address in the STD list
+            // (banks at device_no + 60 n, WizardViewModel.MakeDataList).
+            var prm = new XmlDocument();
+            prm.Load(Path.Combine(DataDir, "A001_001", "MergedData", "STD", "settings.xxprm"));
             Assert.All(gains, g =>
             {
-                Assert.NotEqual("", g.GetAttribute("parameter_no"));
-                Assert.NotEqual("", g.GetAttribute("device_no"));
+                var row = (XmlElement)prm.SelectSingleNode("parameters/parameter[@parameter_no='" + g.GetAttribute("parameter_no") + "']");
+                Assert.Equal(row.GetAttribute("device_no"), g.GetAttribute("device_no"));
             });
+        }
+
+        [Fact]
+        public void ParameterListIsTheShapeTheChunkedReadAndWriteTake()
+        {
+            // ParameterSettingWindow.ReadDeviceValue / WriteDatasetValue hand 14 words from the
+            // first row's address to the next 14 parameter numbers in list order, and look one row
+            // ahead past a packed row: every number from P000 in order at R(5000+2n), the rows of
+            // one number next to each other, the list ending with a whole-word row.
+            var doc = new XmlDocument();
+            doc.Load(Path.Combine(DataDir, "A001_001", "MergedData", "STD", "settings.xxprm"));
+            var rows = doc.GetElementsByTagName("parameter").Cast<XmlElement>().ToList();
+            int n = 0;
+            for (int i = 0; i < rows.Count; i++)
+            {
+                bool packed = rows[i].HasAttribute("start_pos");
+                if (i > 0 && !(packed && rows[i - 1].HasAttribute("start_pos") && rows[i].GetAttribute("parameter_no") == rows[i - 1].GetAttribute("parameter_no")))
+                {
+                    n++;
+                }
+                Assert.Equal("P" + n.ToString("000") + " R" + (5000 + 2 * n), rows[i].GetAttribute("parameter_no") + " " + rows[i].GetAttribute("device_no"));
+            }
+            Assert.False(rows.Last().HasAttribute("start_pos"));
         }
 
         [Fact]
