@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
+using ZalroRo.Application.Windows;
 using ZalroRo.Common.Data;
 
 namespace ZalroRo.Tests.Common
@@ -53,6 +55,14 @@ namespace ZalroRo.Tests.Common
             Assert.Equal(new[] { 1.5, 7.0 }, values);
             File.Delete(path);
             Assert.False(new ExcelDataRead().Openxlsx(path, ref numbers, ref starts, ref values));
+        }
+
+        [Fact]
+        public void VersionWindowReadsItsReleaseDate()
+        {
+            // 041 VersionInformationWindow and SplashWindow show Properties.Resources.ReleaseDate.
+            Type resources = typeof(ResourceUtility).Assembly.GetType("ZalroRo.Application.Windows.Properties.Resources");
+            Assert.Equal("20220218", resources.GetProperty("ReleaseDate", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
         }
 
         private static string Str(string cell, string text)
