@@ -10,6 +10,7 @@ using ZalroRo.Common.Data;
 
 namespace ZalroRo.Tests.Common
 {
+    [Collection("CurrentDirectory")]
     public class DataReadTests
     {
         private static readonly string[] Names = { "Motor selection data", "s", "ttar", "t_1", "t_5", "t_s", "v0", "sr", "j_l", "jm", "drv_series", "drv_type", "mot_model", "mot_type", "enc_type", "enc_pulse" };
@@ -63,6 +64,23 @@ namespace ZalroRo.Tests.Common
             // 041 VersionInformationWindow and SplashWindow show Properties.Resources.ReleaseDate.
             Type resources = typeof(ResourceUtility).Assembly.GetType("ZalroRo.Application.Windows.Properties.Resources");
             Assert.Equal("20220218", resources.GetProperty("ReleaseDate", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+        }
+
+        [Fact]
+        public void SavedDataFilesPassTheirWindowsCheckForTheDriverFunction()
+        {
+            ServiceFactory.ShippedApp.Run(SavedFilesPassTheCheck);
+        }
+
+        private static void SavedFilesPassTheCheck()
+        {
+            // The parameter, program and indirect windows and the tool bar's drop check a file with the
+            // driver function (HA), under the extension the window saves it with.
+            foreach (var type in new[] { ResourceUtility.FileType.DAT_Parameter, ResourceUtility.FileType.DAT_Program, ResourceUtility.FileType.DAT_IndirectData })
+            {
+                string ext = "." + ResourceUtility.GetExtension("VPH", "HA", type, ResourceUtility.MOTORCLS_ALL, "");
+                Assert.True(ResourceUtility.CheckExtension(ext, ResourceUtility.TYPE_DAT, "VPH", "HA", new List<ResourceUtility.FileType> { type }, out var reason), type + ": " + reason);
+            }
         }
 
         private static string Str(string cell, string text)
