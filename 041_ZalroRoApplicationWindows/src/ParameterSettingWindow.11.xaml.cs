@@ -390,7 +390,7 @@ namespace ZalroRo.Application.Windows
                         int endPos = parameterSettingDataSet.DataGridItemList[index + j + index2].EndPos;
 
                         // This may correct startPos and endPos before the packed-row test below.
-                        CompensateStartPosEndPos(parameterSettingDataSet, ref startPos, ref endPos, index);
+                        CompensateStartPosEndPos(parameterSettingDataSet, ref startPos, ref endPos, index + j + index2);
 
                         if (startPos != 0 && endPos != 0)
                         {

@@ -85,6 +85,10 @@ namespace ZalroRo.Tests.AppStart
                 ZalroRo.Tests.Common.TestSettings.EnsureInitialized();
                 string commonData = Path.Combine(dataDir, GlobalVariableSet.getCommonDataRelativePath());
 
+                // A start after the first: the selection window stored the chosen language's resource name as CurrentCulture.
+                var languages = new XmlDocument();
+                languages.Load(Path.Combine(commonData, "settings.xxlan"));
+                ZalroRo.Common.Config.Settings.SetValue("CurrentCulture", languages.SelectSingleNode("languages/language/@resource_name").Value);
                 LanguageResource.Initialize(commonData, out bool usesDefault);
                 Language language = LanguageResource.Instance.CurrentLanguage;
                 result["language"] = language.Name + "|" + usesDefault;

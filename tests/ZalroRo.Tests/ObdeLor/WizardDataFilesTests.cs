@@ -128,7 +128,7 @@ namespace ZalroRo.Tests.ObdeLor
             // Each initial value picks its signal's name from the shipped words' candidate list of
             // the device's row (HA is row A), P670.1 for the inputs and P674.1 for the outputs.
             var words = new XmlDocument();
-            words.Load(Path.Combine(DataDir, "CommonData", "Strings_English.xml"));
+            words.Load(Path.Combine(DataDir, "CommonData", "Strings_en-US.xml"));
             Func<string, int> candidates = key => ((XmlElement)words.SelectSingleNode("strings/string[@name='" + key + "']")).GetAttribute("value").Split('|').Length;
             Assert.All(inputs, v => Assert.InRange(int.Parse(v), 0, candidates("parameter.A_DISC_candidate_P670.1") - 1));
             Assert.All(outputs, v => Assert.InRange(int.Parse(v), 0, candidates("parameter.A_DISC_candidate_P674.1") - 1));
