@@ -6,6 +6,7 @@ using Xunit;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Windows;
 using ZalroRo.DataEditingSoftware.WindowSettings.Frequency.Response;
+using ZalroRo.DataEditingSoftware.WindowSettings.Frequency.Spectrum;
 using ZalroRo.DeviceValue;
 using ZalroRo.Service;
 using ZalroRo.Service.Frequency;
@@ -71,42 +72,48 @@ namespace ZalroRo.Tests.Services
         {
             ConnectingDevice connection = ShippedApp.Connect();
             var service = Get<IMeasureFrequencyService>(connection);
-            // The frequency response screen's notch filter settings, made into the service's filter as
-            // the notch filter panel does.
-            Settings.NotchFilters settings = FrequencyResponseReader.LoadSettingsFile(Path.Combine(
+            // The frequency response and spectrum screens' notch filter settings, made into the service's
+            // filters as the notch filter panel does: its four fixed rows, each filled from its own entry.
+            string File(ResourceUtility.FileType type) => Path.Combine(
                 GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()),
-                ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, "VPH", ResourceUtility.FUNCTION_ALL,
-                    ResourceUtility.FileType.GUI_FrequencyResponse, ResourceUtility.MOTORCLS_ALL, "", true))).NotchFilters;
+                ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, "VPH", ResourceUtility.FUNCTION_ALL, type, ResourceUtility.MOTORCLS_ALL, "", true));
             NotchFilterParameter Model(Settings.NotchFilterParameter p) =>
                 new NotchFilterParameter { StartDigit = p.StartDigit, EndDigit = p.EndDigit, MinValue = p.MinValue, MaxValue = p.MaxValue, Value = p.InitValue };
-            List<NotchFilter> filters = settings.NotchFilterList.Concat(new[] { settings.GainList[0].NotchFilter }).Select(config => new NotchFilter
+            foreach (Settings.NotchFilters settings in new[] {
+                FrequencyResponseReader.LoadSettingsFile(File(ResourceUtility.FileType.GUI_FrequencyResponse)).NotchFilters,
+                FrequencySpectrumReader.LoadSettingsFile(File(ResourceUtility.FileType.GUI_FrequencySpectrum)).NotchFilterList })
             {
-                DeviceAddress = config.DeviceAddress,
-                CentralFrequency = Model(config.CentralFrequency),
-                BandwidthRatio = Model(config.BandwidthRatio),
-                Depth = Model(config.Depth),
-            }).ToList();
-
-            // Each filter set from its cursors A and B, then all read back at once as the panel reads
-            // them: its notch filters and the selected gain's.
-            double[][] cursors = { new double[] { 400, 900 }, new double[] { 2000, 3000 } };
-            for (int i = 0; i < filters.Count; i++)
-            {
-                NotchFilterCalculateResult result = service.CalculateNotchFilter(new NotchFilterCalculateParameter
+                Assert.Equal(4, settings.NotchFilterList.Count);
+                List<NotchFilter> filters = settings.NotchFilterList.Concat(new[] { settings.GainList[0].NotchFilter }).Select(config => new NotchFilter
                 {
-                    InitBandwidthRatio = settings.BandwidthRatio.InitValue, MaxBandWidthRatio = filters[i].BandwidthRatio.MaxValue,
-                    FrequencyA = cursors[i][0], FrequencyB = cursors[i][1],
-                });
-                var sent = new NotchFilter(filters[i]);
-                sent.CentralFrequency.Value = result.CentralFrequency;
-                sent.BandwidthRatio.Value = result.BandwidthRatio;
-                service.SendNotchFilter(sent);
-            }
+                    DeviceAddress = config.DeviceAddress,
+                    CentralFrequency = Model(config.CentralFrequency),
+                    BandwidthRatio = Model(config.BandwidthRatio),
+                    Depth = Model(config.Depth),
+                }).ToList();
 
-            var receive = Task.Run(() => service.RecieveNotchFilter(ref filters));
-            Assert.True(receive.Wait(10000), "The notch filters were not read back.");
-            Assert.Equal(new[] { 600, 83, 0, 2449, 40, 0 },
-                filters.SelectMany(f => new[] { f.CentralFrequency.Value, f.BandwidthRatio.Value, f.Depth.Value }));
+                // Each filter set from its cursors A and B, then all read back at once as the panel reads
+                // them: its notch filters and the selected gain's. Each filter gets its own value back
+                // only from its own address and digit positions.
+                double[][] cursors = { new double[] { 400, 900 }, new double[] { 2000, 3000 }, new double[] { 1000, 1000 }, new double[] { 500, 800 }, new double[] { 3000, 4000 } };
+                for (int i = 0; i < filters.Count; i++)
+                {
+                    NotchFilterCalculateResult result = service.CalculateNotchFilter(new NotchFilterCalculateParameter
+                    {
+                        InitBandwidthRatio = settings.BandwidthRatio.InitValue, MaxBandWidthRatio = filters[i].BandwidthRatio.MaxValue,
+                        FrequencyA = cursors[i][0], FrequencyB = cursors[i][1],
+                    });
+                    var sent = new NotchFilter(filters[i]);
+                    sent.CentralFrequency.Value = result.CentralFrequency;
+                    sent.BandwidthRatio.Value = result.BandwidthRatio;
+                    service.SendNotchFilter(sent);
+                }
+
+                var receive = Task.Run(() => service.RecieveNotchFilter(ref filters));
+                Assert.True(receive.Wait(10000), "The notch filters were not read back.");
+                Assert.Equal(new[] { 600, 83, 0, 2449, 40, 0, 1000, 0, 0, 632, 47, 0, 3464, 28, 0 },
+                    filters.SelectMany(f => new[] { f.CentralFrequency.Value, f.BandwidthRatio.Value, f.Depth.Value }));
+            }
             ShippedApp.Disconnect(connection);
         }
     }
