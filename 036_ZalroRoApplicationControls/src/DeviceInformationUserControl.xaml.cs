@@ -355,13 +355,14 @@ namespace ZalroRo.Application.Controls
 
         private void RaiseChanged()
         {
-            if (ClearIoResult != null)
-            {
-                ClearIoResult(this, EventArgs.Empty);
-            }
+            // 行の設定を先に記憶させる（結果のクリアで記憶済みのデバイス種別が本コントロールに書き戻されるため）
             if (DeviceInformationChanged != null)
             {
                 DeviceInformationChanged(this, EventArgs.Empty);
+            }
+            if (ClearIoResult != null)
+            {
+                ClearIoResult(this, EventArgs.Empty);
             }
         }
 

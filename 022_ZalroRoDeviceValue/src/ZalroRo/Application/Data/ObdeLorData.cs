@@ -338,9 +338,13 @@ namespace ZalroRo.Application.Data
 
         public string ATlvlTextBlock { get; set; } = "---";
 
-        public string AllowWidthTextBlock { get; set; } = "---";
+        /// <summary>
+        /// OscTest takes half the allowed width as its resonance limit (10, its own default) and ten
+        /// times the allowed load as its Load_Max (1000, as settings.xxopt gives it).
+        /// </summary>
+        public string AllowWidthTextBlock { get; set; } = "20";
 
-        public string AllowLoadTextBlock { get; set; } = "---";
+        public string AllowLoadTextBlock { get; set; } = "100";
 
         public string SLevelTextBlock { get; set; } = "1";
 
