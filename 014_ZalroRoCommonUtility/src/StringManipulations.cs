@@ -379,7 +379,7 @@ namespace ZalroRo.Common.Utility
             /// 候補の値にある一致するものがない。
             /// </summary>
             NoCorresponding = 2,
-            None = NoCorresponding, COMPLETED = Success,
+            None = Success, COMPLETED = Success,
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace ZalroRo.Application.Windows
             }
 
             // 920でFB Filterが選択ずみの場合、920から書き込んでいるのでコピーしない
-            int fbFilterSelected = usb.ReadLongData(DeviceTypes.RAM, 7518);
+            int fbFilterSelected = usb.ReadWordData(DeviceTypes.RAM, 7518);
             // The prompt only appears when the device's RAM value differs from the chosen one.
             // Both values are used as indexes into the same '|' list, so each must be a valid
             // position in FB_FILTER_SETTING_CANDIDATE.

@@ -79,6 +79,27 @@ namespace ZalroRo.Tests.ObdeLor
         }
 
         [Fact]
+        public void ChunkedReadOfAChoiceRowHoldingACandidateKeepsItsCaption()
+        {
+            // ParameterSettingWindow.ReadDeviceValue cuts a packed row's digits out of the received
+            // word and looks them up through DataGridItem.GetCandidateCaption (the row's candidate
+            // and candidate_value); CandidateResults.None keeps the caption, anything else lists the
+            // row as invalid. P161 digit 2 is the setting unit, digit 3 the command unit.
+            var doc = new XmlDocument();
+            doc.Load(Path.Combine(DataDir, "A001_001", "MergedData", "STD", "settings.xxprm"));
+            var rows = doc.GetElementsByTagName("parameter").Cast<XmlElement>().Where(p => p.GetAttribute("parameter_no") == "P161").ToList();
+            string word = "321";
+            var captions = rows.Select(row =>
+            {
+                int value = StringManipulations.ResolutValue(word, int.Parse(row.GetAttribute("start_pos")), int.Parse(row.GetAttribute("end_pos")));
+                Assert.Equal(StringManipulations.CandidateResults.None,
+                    StringManipulations.GetCandidateCaption(row.GetAttribute("candidate"), row.GetAttribute("candidate_value"), value, out string caption));
+                return caption;
+            });
+            Assert.Equal(new[] { "m", "0.001" }, captions);
+        }
+
+        [Fact]
         public void IoPageReadsTheTerminalSignalsInitialValuesAsTheParameterWindowDoes()
         {
             // The IO page (WizardViewModel.IOsettingInit) reads the STD default parameter list as the
