@@ -2465,12 +2465,12 @@ namespace ZalroRo.Application.Windows
             ApplicationSettings debDs = ApplicationSettings.Instance;
 
             //使用単位取得
-            if (debDs.Contains(ApplicationSettings.GlobalKeys.CommandUnit)
-                && debDs.GetValueType(ApplicationSettings.GlobalKeys.CommandUnit) == typeof(string))
+            if (debDs.Contains(ApplicationSettings.GlobalKeys.SettingUnit)
+                && debDs.GetValueType(ApplicationSettings.GlobalKeys.SettingUnit) == typeof(string))
             {
-                // The setting unit is read from the global CommandUnit key. A missing or
-                // non-string value gives "".
-                unitWord = debDs.GetValue(ApplicationSettings.GlobalKeys.CommandUnit) as string;
+                // The setting unit is the P161 digit 2 text the parameter window stores. A missing
+                // or non-string value gives "".
+                unitWord = debDs.GetValue(ApplicationSettings.GlobalKeys.SettingUnit) as string;
             }
 
             return unitWord;
@@ -2487,11 +2487,11 @@ namespace ZalroRo.Application.Windows
             ApplicationSettings debDs = ApplicationSettings.Instance;
 
             //使用単位取得
-            if (debDs.Contains(ApplicationSettings.GlobalKeys.PrecisionUnit)
-                && debDs.GetValueType(ApplicationSettings.GlobalKeys.PrecisionUnit) == typeof(string))
+            if (debDs.Contains(ApplicationSettings.GlobalKeys.CommandUnit)
+                && debDs.GetValueType(ApplicationSettings.GlobalKeys.CommandUnit) == typeof(string))
             {
-                // The command unit is read from the global PrecisionUnit key.
-                unitWord = debDs.GetValue(ApplicationSettings.GlobalKeys.PrecisionUnit) as string;
+                // The command unit is the P161 digit 3 text the parameter window stores.
+                unitWord = debDs.GetValue(ApplicationSettings.GlobalKeys.CommandUnit) as string;
             }
 
             return unitWord;

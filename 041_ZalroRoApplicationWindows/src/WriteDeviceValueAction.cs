@@ -106,6 +106,10 @@ namespace ZalroRo.Application.Windows
                 notification.ErrorMessage = string.Format(formatMessages, errorTarget);
                 notification.Confirmed = false;
             }
+
+            // The callback shows the error message of a handled failure; other exception types
+            // bypass it.
+            e.Callback();
         }
     }
 }

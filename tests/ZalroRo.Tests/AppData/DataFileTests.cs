@@ -132,5 +132,82 @@ namespace ZalroRo.Tests.AppData
                 op.OperationDirection.start_pos, op.OperationDirection.end_pos, op.SELSelection.start_pos, op.SELSelection.end_pos,
                 op.StopTime.start_pos, op.OldStopTime.start_pos });
         }
+
+        [Fact]
+        public void NewIndirectDataSavedAndOpenedAgainKeepsItsUnitsAndRows()
+        {
+            string std = Path.Combine(ServiceFactory.ShippedApp.DataDir, "Resources", "A001_001", "MergedData", "STD");
+            var prm = new XmlDocument();
+            prm.Load(Path.Combine(std, "settings.xxprm"));
+            var global = GlobalVariableSet.Instance;
+            var unitLists = new List<List<string>>();
+            try
+            {
+                // A New parameter window stores P161's setting unit (digit 2) and command unit (digit 3) texts;
+                // the indirect window lists their candidates and reads the units back for its rows and Save.
+                foreach (XmlElement p in prm.GetElementsByTagName("parameter"))
+                {
+                    if (p.GetAttribute("parameter_no") != "P161") continue;
+                    StringManipulations.ToStringValueList(p.GetAttribute("candidate"), out List<string> list, '|');
+                    unitLists.Add(list);
+                    global.SetValue(p.GetAttribute("start_pos") == "2" ? GlobalVariableSet.GlobalKeys.deviceMode : GlobalVariableSet.GlobalKeys.deviceSigrip,
+                        list[int.Parse(p.GetAttribute("value"))]);
+                }
+                string settingUnit = global.GetValue(GlobalVariableSet.GlobalKeys.SettingUnit) as string;
+                string commandUnit = global.GetValue(GlobalVariableSet.GlobalKeys.CommandUnit) as string;
+
+                // New rows from the STD file, one edited; Save writes the unit indexes and each row's unit and raw value.
+                var saved = new XmlDocument();
+                saved.LoadXml(string.Format("<parameters><unit_data command_unit=\"{0}\" setting_unit=\"{1}\" /></parameters>",
+                    unitLists[1].IndexOf(commandUnit), unitLists[0].IndexOf(settingUnit)));
+                var ind = new XmlDocument();
+                ind.Load(Path.Combine(std, "settings.xxind"));
+                var rows = new List<IndirectDataSettingDataSet.DataGridItem>();
+                foreach (XmlElement row in ind.GetElementsByTagName("parameter"))
+                {
+                    var item = IndirectRow(row, settingUnit, commandUnit);
+                    item.Value = rows.Count == 1 ? "25" : item.Value;
+                    rows.Add(item);
+                    var written = (XmlElement)saved.DocumentElement.AppendChild(saved.ImportNode(row, false));
+                    written.SetAttribute("unit", item.UnitValue.ToString());
+                    written.SetAttribute("value", item.GetRawValue().ToString());
+                }
+
+                // Open takes the units from unit_data and reads the rows with them.
+                System.Xml.XmlNode unitData = saved.SelectSingleNode("//parameters/unit_data");
+                Assert.True(ZalroRo.Common.Xml.XmlReaderUtility.GetTargetAttribute(unitData, "setting_unit", out int settingIndex, -1));
+                Assert.True(ZalroRo.Common.Xml.XmlReaderUtility.GetTargetAttribute(unitData, "command_unit", out int commandIndex, -1));
+                Assert.Equal(new[] { "deg", "0.01" }, new[] { unitLists[0][settingIndex], unitLists[1][commandIndex] });
+                var opened = saved.GetElementsByTagName("parameter");
+                Assert.Equal(rows.Count, opened.Count);
+                for (int i = 0; i < rows.Count; i++)
+                {
+                    var item = IndirectRow((XmlElement)opened[i], unitLists[0][settingIndex], unitLists[1][commandIndex]);
+                    Assert.Equal(new[] { rows[i].ParameterNo, rows[i].Unit, rows[i].Value }, new[] { item.ParameterNo, item.Unit, item.Value });
+                }
+                Assert.Equal(new[] { "deg", "25" }, new[] { rows[1].Unit, rows[1].Value });
+            }
+            finally
+            {
+                global.SetValue(GlobalVariableSet.GlobalKeys.SettingUnit, null);
+                global.SetValue(GlobalVariableSet.GlobalKeys.CommandUnit, null);
+            }
+        }
+
+        // A row as the indirect window reads it: its unit is the entry of unit_candidate at the file's unit
+        // value, with P161 standing for the setting unit.
+        private static IndirectDataSettingDataSet.DataGridItem IndirectRow(XmlElement row, string settingUnit, string commandUnit)
+        {
+            var item = new IndirectDataSettingDataSet.DataGridItem(settingUnit, commandUnit)
+            {
+                ParameterNo = row.GetAttribute("indirect_no"), UnitCandidate = row.GetAttribute("unit_candidate"),
+                UnitCandidateValue = row.GetAttribute("unit_candidate_value"), PrecisionCandidate = row.GetAttribute("precision_candidate"),
+                MinValue = row.GetAttribute("min_value"), MaxValue = row.GetAttribute("max_value"),
+            };
+            int unit = System.Array.IndexOf(item.UnitCandidateValue.Split('|'), row.GetAttribute("unit"));
+            item.SetUnit(item.ViewUnitCandidate.Split('|')[unit]);
+            item.Value = row.GetAttribute("value");
+            return item;
+        }
     }
 }
