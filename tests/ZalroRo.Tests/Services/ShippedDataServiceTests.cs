@@ -84,6 +84,13 @@ namespace ZalroRo.Tests.Services
                 FrequencySpectrumReader.LoadSettingsFile(File(ResourceUtility.FileType.GUI_FrequencySpectrum)).NotchFilterList })
             {
                 Assert.Equal(4, settings.NotchFilterList.Count);
+                // Every filter's depth, the fixed ones' and each gain's, names the device word and bit that Send
+                // reads before it sends a nonzero depth.
+                Assert.All(settings.NotchFilterList.Concat(settings.GainList.Select(g => g.NotchFilter)), config =>
+                {
+                    var flag = config.Depth.SupportFlag;
+                    Assert.True(flag != null && flag.DeviceDataSizeValueSpecified && flag.BitSpecified && new DeviceAddress(flag.DeviceAddress).DeviceNo > 0, config.ParameterNo);
+                });
                 List<NotchFilter> filters = settings.NotchFilterList.Concat(new[] { settings.GainList[0].NotchFilter }).Select(config => new NotchFilter
                 {
                     DeviceAddress = config.DeviceAddress,
