@@ -11,7 +11,8 @@
 // reports its rates as longs in Hz: the analysis frequency at D940 (8000, which lists the frequency
 // response's measurement frequencies 800-4000 Hz, the notch filters' range) and the oscilloscope's
 // sampling frequency at D942 (1000, a sample every 1 ms, the finest data resolution the shipped
-// settings offer). R0 reports the motor the driver was set up with: the number P000 (R5000) holds.
+// settings offer), and at D980 bit 0 that its notch filters take a depth. R0 reports the motor the
+// driver was set up with: the number P000 (R5000) holds.
 // The oscilloscope: OscSetting (0x10) keeps its four channel device fields, OscStart (0x11) starts
 // and OscStop (0x12) stops the measurement. While it runs, each read of the data pipe gets a
 // 64-byte packet of 8 samples of the values then held at the channels: 8 words for each of
@@ -233,6 +234,7 @@ namespace UsbHost
 			memory[941] = AnalysisFrequency & 0xFFFF;
 			memory[942] = SamplingFrequency >> 16;
 			memory[943] = SamplingFrequency & 0xFFFF;
+			memory[980] = 1;
 		}
 
 		private static int Sample(long channel)
