@@ -169,15 +169,15 @@ namespace ZalroRo.Application.Windows
 
             // ツールバー
             frequencyResponse_ToolBar = new ToolBar();
-            saveAsButton = new Button();
-            printButton = new Button();
-            captureButton = new Button();
+            saveAsButton = new Button { Content = "Save as" };
+            printButton = new Button { Content = "Print" };
+            captureButton = new Button { Content = "Capture" };
             frequencyResponse_ToolBar.Items.Add(saveAsButton);
             frequencyResponse_ToolBar.Items.Add(printButton);
             frequencyResponse_ToolBar.Items.Add(captureButton);
 
             // 表示条件
-            dispConditionGp = new GroupBox();
+            dispConditionGp = new GroupBox { Header = "Display condition" };
             amplitudeSelectionComboBox = new ComboBox();
             phaseSelectionComboBox = new ComboBox();
             colorSelectionComboBox = new ComboBox();
@@ -194,7 +194,7 @@ namespace ZalroRo.Application.Windows
             dispConditionGp.Content = dispConditionPanel;
 
             beginningAndStopButton = new SwitchingButtonUserControl();
-            closeButton = new Button();
+            closeButton = new Button { Content = "Close" };
 
             // 測定条件
             accelerationGrid = new Grid();
@@ -222,26 +222,26 @@ namespace ZalroRo.Application.Windows
 
             // ピーク設定
             notchFilterGrid = new Grid();
-            toggleButtonPeakSet = new ToggleButton();
+            toggleButtonPeakSet = new ToggleButton { Content = "Peak" };
             AddGridRow(notchFilterGrid, toggleButtonPeakSet);
 
             // カーソル移動
             cursorMove = new StackPanel { Orientation = Orientation.Horizontal };
-            leftMovementButton = new RepeatButton();
-            rightMovementButton = new RepeatButton();
+            leftMovementButton = new RepeatButton { Content = "◀" };
+            rightMovementButton = new RepeatButton { Content = "▶" };
             cursorMove.Children.Add(leftMovementButton);
             cursorMove.Children.Add(rightMovementButton);
 
             // カーソル値
             cursorGrid = new Grid();
-            master = new TextBlock();
-            cursorASelectionButton = new Button();
-            cursorBSelectionButton = new Button();
-            amplitudeTextBlock = new Label();
+            master = new TextBlock { Text = "Cursor" };
+            cursorASelectionButton = new Button { Content = "A" };
+            cursorBSelectionButton = new Button { Content = "B" };
+            amplitudeTextBlock = new Label { Content = "Amplitude" };
             amplitudeATextBox = new Label();
             amplitudeBTextBox = new Label();
             amplitudeDifferenceTextBox = new Label();
-            phaseLabel = new Label();
+            phaseLabel = new Label { Content = "Phase" };
             phaseATextBox = new Label();
             phaseBTextBox = new Label();
             phaseDifferenceTextBox = new Label();
@@ -251,13 +251,13 @@ namespace ZalroRo.Application.Windows
             AddGridRow(cursorGrid, master, cursorASelectionButton, cursorBSelectionButton);
             AddGridRow(cursorGrid, amplitudeTextBlock, amplitudeATextBox, amplitudeBTextBox, amplitudeDifferenceTextBox);
             AddGridRow(cursorGrid, phaseLabel, phaseATextBox, phaseBTextBox, phaseDifferenceTextBox);
-            AddGridRow(cursorGrid, new Label(), freqATextBox, freqBTextBox, freqDifferenceTextBox);
+            AddGridRow(cursorGrid, new Label { Content = "Frequency" }, freqATextBox, freqBTextBox, freqDifferenceTextBox);
 
             // 自動調整
             testGrid = new Grid();
-            logLabel = new Label();
-            autoButton = new Button();
-            autoTuneSet = new CheckBox();
+            logLabel = new Label { Content = "Log" };
+            autoButton = new Button { Content = "Adjust" };
+            autoTuneSet = new CheckBox { Content = "Auto adjustment" };
             logSet = new TextBox();
             AddGridRow(testGrid, logLabel, autoButton, autoTuneSet);
             AddGridRow(testGrid, logSet);
