@@ -153,7 +153,10 @@ namespace ZalroRo.Application.Windows
             {
                 // パラメータ調整画面は停止中でないと繊細値などが変わる可能性
                 //（syncCursorDisplay()内でGetAvgCursorFrequency()が呼ばれた際に例外となる可能性がある）
-                ((AutoRealTimeGainAdjustmentWindow)win.ManagedWindow).SetTimerEnable = false;
+                if (win != null)
+                {
+                    ((AutoRealTimeGainAdjustmentWindow)win.ManagedWindow).SetTimerEnable = false;
+                }
 
                 writeLog("FftDataReceive()\tStart", true);
 
@@ -161,7 +164,10 @@ namespace ZalroRo.Application.Windows
                 // the UI thread.
                 fftStatus = await Task.Run( () => FftDataReceive(progress) );
 
-                ((AutoRealTimeGainAdjustmentWindow)win.ManagedWindow).SetTimerEnable = true;
+                if (win != null)
+                {
+                    ((AutoRealTimeGainAdjustmentWindow)win.ManagedWindow).SetTimerEnable = true;
+                }
             }
             catch (Exception)
             {
@@ -174,7 +180,10 @@ namespace ZalroRo.Application.Windows
                     FftResponceStop();
                     SuppressControlInRunning(true);
                     isRun = false;
-                    ((AutoRealTimeGainAdjustmentWindow)win.ManagedWindow).SetTimerEnable = true;
+                    if (win != null)
+                    {
+                        ((AutoRealTimeGainAdjustmentWindow)win.ManagedWindow).SetTimerEnable = true;
+                    }
                 }
                 return;
             }
