@@ -13,6 +13,12 @@
 // sampling frequency at D942 (1000, a sample every 1 ms, the finest data resolution the shipped
 // settings offer), and at D980 bit 0 that its notch filters take a depth. R0 reports the motor the
 // driver was set up with: the number P000 (R5000) holds.
+// It is the one driver the shipped model files describe, the VPH-HA0075 of settings.xxdvi with the
+// DISC-01 motor of settings.xxmti, and reports that identity as longs at the numbers std.xxdai
+// gives: capacity 750 (0.75 kW x 1000) at R14000, input voltage 200 at R14002, power type 12 (input
+// power 1 times 10 plus main power 2) at R14004, device/motor id 1 at R14400 (held from start like
+// other R words) and SJ number 1001 at D420 (set again at each restart). Its motor is not set up:
+// P000 reads 0 until a motor number is written.
 // The oscilloscope: OscSetting (0x10) keeps its four channel device fields, OscStart (0x11) starts
 // and OscStop (0x12) stops the measurement. While it runs, each read of the data pipe gets a
 // 64-byte packet of 8 samples of the values then held at the channels: 8 words for each of
@@ -59,6 +65,10 @@ namespace UsbHost
 
 		static ServoDriver()
 		{
+			SetLong(RDevice | 14000, 750);
+			SetLong(RDevice | 14002, 200);
+			SetLong(RDevice | 14004, 12);
+			SetLong(RDevice | 14400, 1);
 			Start();
 		}
 
@@ -220,7 +230,7 @@ namespace UsbHost
 		}
 
 		// Starts the driver: its D words at 0 (D words are the keys with device code 0 below the bit
-		// space) but the rates it reports.
+		// space) but the rates and the SJ number it reports.
 		private static void Start()
 		{
 			foreach (long key in new List<long>(memory.Keys))
@@ -230,11 +240,16 @@ namespace UsbHost
 					memory.Remove(key);
 				}
 			}
-			memory[940] = AnalysisFrequency >> 16;
-			memory[941] = AnalysisFrequency & 0xFFFF;
-			memory[942] = SamplingFrequency >> 16;
-			memory[943] = SamplingFrequency & 0xFFFF;
+			SetLong(940, AnalysisFrequency);
+			SetLong(942, SamplingFrequency);
+			SetLong(420, 1001);
 			memory[980] = 1;
+		}
+
+		private static void SetLong(long key, int value)
+		{
+			memory[key] = value >> 16 & 0xFFFF;
+			memory[key + 1] = value & 0xFFFF;
 		}
 
 		private static int Sample(long channel)

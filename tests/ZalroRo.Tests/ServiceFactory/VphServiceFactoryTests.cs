@@ -42,7 +42,7 @@ namespace ZalroRo.Tests.ServiceFactory
             usb.WriteLongData("R14002", 200);
             usb.WriteLongData("R14004", 12);
             usb.WriteLongData("R14400", 2);
-            usb.WriteLongData("D420", 10002);
+            usb.WriteLongData("D420", 1002);
             usb.WriteLongData("R5000", 2);
             usb.WriteLongData("R5002", 2);
             usb.WriteLongData("R5004", 1);
@@ -99,6 +99,44 @@ namespace ZalroRo.Tests.ServiceFactory
             Assert.IsType<ZalroRo.Service.UnitSystem.Implementation.ProvideUnitService>(
                 ZalroRo.Service.ServiceFactory.Instance.GetService<IProvideUnitService>(connection));
             ShippedApp.Disconnect(connection);
+        }
+
+        [Fact]
+        public void DecideOnAFreshDriverSetsUpTheShippedMotor()
+        {
+            ShippedApp.Run(SetUp);
+        }
+
+        private static void SetUp()
+        {
+            // The driver as it starts reports the shipped driver and motor SJ number, but motor number 0: the
+            // selection's driver check (CheckDriverCompatibility) passes and its motor check
+            // (CheckMotorCompatibility) asks to set the motor up.
+            DeviceMotorSetting setting = Service.ReadDeviceMotorSetting(0);
+            DeviceSelection selection = Service.SelectDevice(setting, false);
+            IDriver driver = selection.SelectedDriver;
+            IMotorModel motor = selection.MotorProductClassificationList.SelectMany(c => c.EnumMotorSeries()).SelectMany(s => s.EnumMotorModel()).Single(m => m.MotorKey == "DISC-01");
+            IEncoderType encoder = motor.EnumEncoderType().Single();
+            Assert.False(setting.IsDeviceAccessPermitMode);
+            Assert.Equal(new[] { driver.InputPowerType, driver.InputPowerValue, driver.MainPowerType, driver.Capacity },
+                new[] { setting.InputPowerType, setting.InputVoltage, setting.MainPowerType, setting.DeviceCapacity });
+            Assert.True(motor.ContainsSjNo(setting.SjNo));
+            Assert.Equal(0, setting.MotorNo);
+
+            // Yes writes the motor and its encoder (WriteMotorParameters) and restarts the driver (RestartDevice).
+            Service.WriteDeviceMotorSetting(0, new DeviceMotorSetting
+            {
+                MotorNo = motor.MotorNo, EncoderNo = encoder.Type, EncoderResolution = motor.EnumEncoderResolution(encoder, out _).First().EncoderResolution,
+            });
+            var usb = new ZalroRo.Usb.Usb();
+            usb.WriteWordData("D900", -1);
+            usb.WriteWordData("D900", -2);
+
+            DeviceMotorSetting after = Service.ReadDeviceMotorSetting(0);
+            Assert.Equal(new[] { setting.DeviceCapacity, setting.InputVoltage, setting.PowerType, setting.DeviceMotorId, motor.MotorNo, encoder.Type },
+                new[] { after.DeviceCapacity, after.InputVoltage, after.PowerType, after.DeviceMotorId, after.MotorNo, after.EncoderNo });
+            Assert.Equal(setting.SjNo, after.SjNo);
+            Assert.Equal(motor.MotorNo, usb.ReadLongData("R0"));
         }
 
         [Fact]
