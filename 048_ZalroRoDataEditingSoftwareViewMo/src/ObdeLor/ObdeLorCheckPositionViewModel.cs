@@ -1199,7 +1199,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     {
                         // 失敗
                         string errorMessage = LanguageXmlSettings.getValue(MSG_KEY_WRITE_ERR);
-                        ShowErrorMessage(errorMessage);
+                        ShowErrorMessageText(errorMessage);
                         return;
                     }
                 }
