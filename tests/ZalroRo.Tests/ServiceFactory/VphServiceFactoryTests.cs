@@ -115,7 +115,8 @@ namespace ZalroRo.Tests.ServiceFactory
             DeviceMotorSetting setting = Service.ReadDeviceMotorSetting(0);
             DeviceSelection selection = Service.SelectDevice(setting, false);
             IDriver driver = selection.SelectedDriver;
-            IMotorModel motor = selection.MotorProductClassificationList.SelectMany(c => c.EnumMotorSeries()).SelectMany(s => s.EnumMotorModel()).Single(m => m.MotorKey == "DISC-01");
+            IMotorProductClassification classification = selection.MotorProductClassificationList.Single(c => c.EnumMotorSeries().SelectMany(s => s.EnumMotorModel()).Any(m => m.MotorKey == "DISC-01"));
+            IMotorModel motor = classification.EnumMotorSeries().SelectMany(s => s.EnumMotorModel()).Single(m => m.MotorKey == "DISC-01");
             IEncoderType encoder = motor.EnumEncoderType().Single();
             Assert.False(setting.IsDeviceAccessPermitMode);
             Assert.Equal(new[] { driver.InputPowerType, driver.InputPowerValue, driver.MainPowerType, driver.Capacity },
@@ -123,10 +124,16 @@ namespace ZalroRo.Tests.ServiceFactory
             Assert.True(motor.ContainsSjNo(setting.SjNo));
             Assert.Equal(0, setting.MotorNo);
 
-            // Yes writes the motor and its encoder (WriteMotorParameters) and restarts the driver (RestartDevice).
+            // Yes writes the motor and its encoder as WriteMotorParameters does (hidden fields -1, the input
+            // direction box's first choice, the default pole sensor) and restarts the driver (RestartDevice).
+            string[] keys = { selection.SelectedDriverSeries.DriverSeriesKey, selection.SelectedDriverFunction.DriverFunctionKey, classification.MotorClassificationKey };
+            Service.EnumPoleSensor(keys[0], keys[1], keys[2], motor.MotorKey, encoder.Key, out IPoleSensor sensor);
             Service.WriteDeviceMotorSetting(0, new DeviceMotorSetting
             {
                 MotorNo = motor.MotorNo, EncoderNo = encoder.Type, EncoderResolution = motor.EnumEncoderResolution(encoder, out _).First().EncoderResolution,
+                ScaleResolution = -1, ScalePitch = -1, PulsePerScalePitch = -1, ScaleSetRadius = -1, MagneticPoleSensorOffset = -1,
+                EncoderInputDirection = encoder.IsInputDirectionVisible ? Service.EnumEncoderInputDirection(keys[0], keys[1], keys[2], null).First().Direction : -1,
+                MagneticPoleSensorType = sensor?.Type ?? -1,
             });
             var usb = new ZalroRo.Usb.Usb();
             usb.WriteWordData("D900", -1);
@@ -137,6 +144,12 @@ namespace ZalroRo.Tests.ServiceFactory
                 new[] { after.DeviceCapacity, after.InputVoltage, after.PowerType, after.DeviceMotorId, after.MotorNo, after.EncoderNo });
             Assert.Equal(setting.SjNo, after.SjNo);
             Assert.Equal(motor.MotorNo, usb.ReadLongData("R0"));
+
+            // Read from device then finds the motor it has just set up, its input direction selected.
+            DeviceSelection reread = Service.SelectDevice(after, false);
+            Assert.Equal(SelectDeviceResult.Success, reread.Result);
+            Assert.Equal("DISC-01", reread.SelectedMotorModel.MotorKey);
+            Assert.Equal(0, reread.SelectedEncoderInputDirection.Direction);
         }
 
         [Fact]
