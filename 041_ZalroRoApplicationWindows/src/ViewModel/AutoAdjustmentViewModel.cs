@@ -1218,7 +1218,8 @@ namespace ZalroRo.Application.Windows.ViewModel
                 case AutoAdjustmentModel.SweepStatuses.None:
                     return true;
                 case AutoAdjustmentModel.SweepStatuses.Start:
-                    obdeLorData.SweepSaved = false;
+                    if (obdeLorData != null)
+                        obdeLorData.SweepSaved = false;
                     ATStartInit();
                     if (obdeLorData != null)
                     {
@@ -1760,7 +1761,8 @@ namespace ZalroRo.Application.Windows.ViewModel
                 else
                 {
                     statusText = LanguageXmlSettings.getValue("WizardStatus14");
-                    obdeLorData.usbError = true;
+                    if (obdeLorData != null)
+                        obdeLorData.usbError = true;
                 }
             }
 
