@@ -675,7 +675,7 @@ namespace CommonUpdateTool.Command
                     // as a reply, and then the process ends.
                     UtilityGeneral.SetReplyData("result", "fail");
                     if (!string.IsNullOrEmpty(code)) { UtilityGeneral.SetReplyData("response_code", code); }
-                    if (!string.IsNullOrEmpty(details)) { UtilityGeneral.SetReplyData("response_code", details); }
+                    if (!string.IsNullOrEmpty(details)) { UtilityGeneral.SetReplyData("detail", details); }
                     await UtilityGeneral.OutputReplyData();
                     MainForm.CloseApp();
                     break;
