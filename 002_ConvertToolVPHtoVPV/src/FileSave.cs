@@ -197,16 +197,23 @@ namespace ConvertTool_VPHtoVPV
             return true;
         }
         /// <summary>
-        /// Appends one zero per character of difference between the two precision strings' lengths,
-        /// whichever is longer. Only zeros are ever added, never removed. For example, precisions
-        /// "0.1" (3 chars) and "0.001" (5 chars) turn "12" into "1200".
+        /// Appends one zero per character by which the VPV precision string is longer than the VPH
+        /// one. For example, precisions "0.1" (3 chars) and "0.001" (5 chars) turn "12" into "1200".
+        /// When it is shorter, the value is cut toward zero to the VPV decimal places, so "5.05" at
+        /// "0.01" becomes "5.0" at "0.1" and "5" at "1".
         /// </summary>
         private string ChangePrecision(string precisionVPH, string precisionVPV, string CnValue)
         {
             var VPH = precisionVPH.Length;
             var VPV = precisionVPV.Length - VPH;
 
-            if (VPV < 0) VPV *= -1;
+            if (VPV < 0)
+            {
+                var places = Math.Max(precisionVPV.Length - 2, 0);
+                var factor = (decimal)Math.Pow(10, places);
+                var cut = decimal.Truncate(decimal.Parse(CnValue, System.Globalization.CultureInfo.InvariantCulture) * factor) / factor;
+                return cut.ToString("F" + places, System.Globalization.CultureInfo.InvariantCulture);
+            }
 
             for (var i = 0; i < VPV; i++)
             {
