@@ -600,6 +600,9 @@ namespace ConvertTool_VPHtoVPV
                     case "ko-KR":
                         selectIndex = 4;
                         break;
+                    default:
+                        selectIndex = 1;
+                        break;
                 }
             }
             else
