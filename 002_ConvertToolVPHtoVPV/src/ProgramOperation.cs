@@ -282,7 +282,7 @@ namespace ConvertTool_VPHtoVPV
 
         /// <summary>
         /// Checks the first 256 commands and gathers one error string per bad command. Fewer than
-        /// 256 rows throws IndexOutOfRange, since the loop count is fixed.
+        /// 256 rows is reported as a program file error, since the loop count is fixed.
         /// </summary>
         private bool ProRangeJudge(string filePath)
         {
@@ -293,6 +293,12 @@ namespace ConvertTool_VPHtoVPV
             bool ErrorFlag = false;
             int argCount = 0;
             string cmdCheck = "";
+            if (ProgramDataTable1.Rows.Count < 256)
+            {
+                MessageBox.Show(FunctionCall, FunctionCall.GetLanguage("commonNonProgramFileError") + System.IO.Path.GetFileName(filePath), FunctionCall.GetLanguage("Convert_MessageTitle"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                FunctionCall.proc_CSV("error", "プログラムファイルエラー\r\n" + filePath, filePath);
+                return false;
+            }
             for (int Rows = 0; Rows < 256; Rows++)
             {
                 cmdCheck = ProgramDataTable1.Rows[Rows][0].ToString();
