@@ -310,10 +310,9 @@ namespace ConvertTool_VPHtoVPV
                                     // VPV固有値がVPHの値と等しいとき、行を削除
                                     int i2 = functionCall.VPV_Count(parameter_no, start_pos);
                                     // i2 is used as a row index into parameterDataTableVPV, and
-                                    // its column 5 is compared as a number. double.Parse throws on
-                                    // a null or non-numeric value, so flag 4 needs every listed
-                                    // value to be numeric.
-                                    if (double.Parse(value) != double.Parse(FunctionCall.parameterDataTableVPV.Rows[i2][5].ToString()))
+                                    // its column 5 is compared as a number. A null or non-numeric
+                                    // value cannot be compared, so its row is kept.
+                                    if (!double.TryParse(value, out double valueNum) || !double.TryParse(FunctionCall.parameterDataTableVPV.Rows[i2][5].ToString(), out double vpvNum) || valueNum != vpvNum)
                                     {
                                         if (FunctionCall.A_ConversionDatas[i].candidate_value != null)
                                         {
