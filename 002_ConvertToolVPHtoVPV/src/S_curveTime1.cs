@@ -104,30 +104,38 @@ namespace ConvertTool_VPHtoVPV
             // Table columns used: 0 is the parameter number, 1 the unit, 5 the stored value, 6 the
             // name, 7 the initial value and 10 the start position.
             currentRow = VPHCount(Rule7_Para[0].parameter_no, Rule7_Para[0].start_pos);
-            all = "[" + Rule7_Para[0].parameter_no + "：" + FunctionCall.parameterDataTable.Rows[currentRow][6].ToString() + "]";
-            // The unit comes from the first parameter's row only. It is reused for the second
-            // button, the initial-value button and the result label.
-            Unit = "[" + FunctionCall.parameterDataTable.Rows[currentRow][1].ToString() + "]";
-            InitValue = FunctionCall.parameterDataTable.Rows[currentRow][7].ToString();
-            P470Button.Text = all + "\r\n" + P180Value(Rule7_Para[0].parameter_no, Rule7_Para[0].start_pos);
-            // Stored values that render as "IX..." can't be picked, and no unit is appended to
-            // them.
-            if (P180Value(Rule7_Para[0].parameter_no, Rule7_Para[0].start_pos).Contains("IX")) P470Button.Enabled = false;
+            if (currentRow == 9999) P470Button.Enabled = false;
             else
             {
-                P470Button.Text += Unit;
-                P470Button.BackColor = System.Drawing.Color.White;
+                all = "[" + Rule7_Para[0].parameter_no + "：" + FunctionCall.parameterDataTable.Rows[currentRow][6].ToString() + "]";
+                // The unit comes from the first parameter's row only. It is reused for the second
+                // button, the initial-value button and the result label.
+                Unit = "[" + FunctionCall.parameterDataTable.Rows[currentRow][1].ToString() + "]";
+                InitValue = FunctionCall.parameterDataTable.Rows[currentRow][7].ToString();
+                P470Button.Text = all + "\r\n" + P180Value(Rule7_Para[0].parameter_no, Rule7_Para[0].start_pos);
+                // Stored values that render as "IX..." can't be picked, and no unit is appended to
+                // them.
+                if (P180Value(Rule7_Para[0].parameter_no, Rule7_Para[0].start_pos).Contains("IX")) P470Button.Enabled = false;
+                else
+                {
+                    P470Button.Text += Unit;
+                    P470Button.BackColor = System.Drawing.Color.White;
+                }
             }
 
 
             currentRow = VPHCount(Rule7_Para[1].parameter_no, Rule7_Para[1].start_pos);
-            all = "[" + Rule7_Para[1].parameter_no + "：" + FunctionCall.parameterDataTable.Rows[currentRow][6].ToString() + "]";
-            P522Button.Text = all + "\r\n" + P180Value(Rule7_Para[1].parameter_no, Rule7_Para[1].start_pos);
-            if (P180Value(Rule7_Para[1].parameter_no, Rule7_Para[1].start_pos).Contains("IX")) P522Button.Enabled = false;
+            if (currentRow == 9999) P522Button.Enabled = false;
             else
             {
-                P522Button.Text += Unit;
-                P522Button.BackColor = System.Drawing.Color.White;
+                all = "[" + Rule7_Para[1].parameter_no + "：" + FunctionCall.parameterDataTable.Rows[currentRow][6].ToString() + "]";
+                P522Button.Text = all + "\r\n" + P180Value(Rule7_Para[1].parameter_no, Rule7_Para[1].start_pos);
+                if (P180Value(Rule7_Para[1].parameter_no, Rule7_Para[1].start_pos).Contains("IX")) P522Button.Enabled = false;
+                else
+                {
+                    P522Button.Text += Unit;
+                    P522Button.BackColor = System.Drawing.Color.White;
+                }
             }
 
             InutButton.Text = FunctionCall.GetLanguage("commonInitialValue") + "\r\n" + InitValue + Unit;
