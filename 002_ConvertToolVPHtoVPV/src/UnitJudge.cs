@@ -48,10 +48,10 @@ namespace ConvertTool_VPHtoVPV
             string[] strDispPrecision = FunctionCall.GetLanguage("parameter.A_DISC_candidate_P161.3").Split('|');
 
 
-            // Both units and precisions are used as indexes into the localized lists, so each must
-            // lie within that list's range.
+            // Both units and precisions are used as indexes into the localized lists. A program
+            // precision outside its list is shown as its original text.
             string strUnit = strDispPrecision[ParaPrecision] + strDispUnit[ParaUnit];
-            string strProgram = strDispPrecision[ReadPrecision] + strDispUnit[ReadUnit];
+            string strProgram = (ReadPrecision < strDispPrecision.Length ? strDispPrecision[ReadPrecision] : ProPrecision) + strDispUnit[ReadUnit];
 
             // Unit and precision are checked together, so a mismatch in either one fails the whole
             // check.
