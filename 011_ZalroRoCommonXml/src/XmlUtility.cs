@@ -65,7 +65,10 @@ namespace ZalroRo.Common.Xml
                         }
 
                         //発見情報格納
-                        dictionary.Add(wantKeyAttr, conditionElements.Current);
+                        if (wantKeyAttr != null)
+                        {
+                            dictionary.Add(wantKeyAttr, conditionElements.Current);
+                        }
                     }
                 }
             }
@@ -134,7 +137,7 @@ namespace ZalroRo.Common.Xml
                         else
                         {
                             //dstElement候補要素階層取得失敗
-                            continue;
+                            break;
                         }
 
                         // After an overwrite or delete, deeper levels are not searched for this
