@@ -13,8 +13,8 @@ namespace ZalroRo.DeviceControls
     public class DeviceConnection
     {
         /// <summary>
-        /// Set to null by Disconnect; from then on every call except Disconnect throws
-        /// InvalidOperationException, so an instance cannot be reopened.
+        /// Set to null by Disconnect; from then on every method except Disconnect throws
+        /// InvalidOperationException and the state properties return false, so an instance cannot be reopened.
         /// </summary>
         IDeviceCommunication deviceCommunication_;
         const int LOG_EVENT_ID = 1020201;
@@ -24,11 +24,10 @@ namespace ZalroRo.DeviceControls
         /// </summary>
         public bool IsConnecting
         {
-            // Reads the link directly, so after Disconnect this throws NullReferenceException
-            // instead of returning false.
+            // Returns false once Disconnect has cleared the link.
             get
             {
-                return deviceCommunication_.IsOpen;
+                return deviceCommunication_ != null && deviceCommunication_.IsOpen;
             }
         }
         /// <summary>
@@ -38,7 +37,7 @@ namespace ZalroRo.DeviceControls
         {
             get
             {
-                return deviceCommunication_.IsDifferentDevice;
+                return deviceCommunication_ != null && deviceCommunication_.IsDifferentDevice;
             }
         }
 
