@@ -37,6 +37,7 @@ namespace ZalroRo.Common.Utility
         {
             // The order matters. j_l is filled here before the acc/dec time uses it, ta/td feed
             // positioning and torque, and the RMS step needs tp/tb and tt or tt_1.
+            MotorSpdSetting(ms);
             InertiaRatioCalc(ms);           // 負荷イナーシャ比
             MotorAccDecTimeCalc(ms);
             PositioningTimeCalc(ms);
