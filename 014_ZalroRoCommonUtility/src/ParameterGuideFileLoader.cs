@@ -1,5 +1,6 @@
 using ICSharpCode.SharpZipLib.Zip;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -148,7 +149,8 @@ namespace ZalroRo.Common.Utility
                 {
                     logger.Uninitialize();
                 }
-            }, tokenSource.Token).ContinueWith(
+            }, tokenSource.Token);
+            this.unzipTask_.ContinueWith(
                 (Task task) =>
                 {
                     // A missing entry or read error is reported through the event with null text
@@ -249,6 +251,20 @@ namespace ZalroRo.Common.Utility
             {
                 string path = GetImgSrcPath(htmlDir, img);
                 ExractFile(this.zipFile_, outDir, path);
+            }
+
+            return new Uri(Path.Combine(outDir, htmlPath));
+        }
+
+        private Uri ExtractRefFiles(string htmlPath, List<string> srcList)
+        {
+            string outDir = Path.Combine(Path.GetTempPath(), this.tmpDir_);
+            ExractFile(this.zipFile_, outDir, htmlPath);
+
+            string htmlDir = Path.GetDirectoryName(htmlPath).Replace("\\", "/");
+            foreach (string src in srcList)
+            {
+                ExractFile(this.zipFile_, outDir, GetAbsolutePath(htmlDir, src.Replace("about:", string.Empty)));
             }
 
             return new Uri(Path.Combine(outDir, htmlPath));
@@ -389,6 +405,12 @@ namespace ZalroRo.Common.Utility
 
             Uri extractedHtmlPath = null;
 
+            List<string> imgSrcList = new List<string>();
+            foreach (HtmlElement img in imgList)
+            {
+                imgSrcList.Add(img.GetAttribute("src"));
+            }
+
             CancellationTokenSource tokenSource = new CancellationTokenSource();
             this.unzipTask_ = Task.Factory.StartNew(() =>
             {
@@ -397,7 +419,7 @@ namespace ZalroRo.Common.Utility
 
                 try
                 {
-                    extractedHtmlPath = this.ExtractRefFiles(analyzeHtmlPath, imgList);
+                    extractedHtmlPath = this.ExtractRefFiles(analyzeHtmlPath, imgSrcList);
                 }
                 catch (Exception ex)
                 {
@@ -411,7 +433,8 @@ namespace ZalroRo.Common.Utility
                 {
                     logger.Uninitialize();
                 }
-            }, tokenSource.Token, TaskCreationOptions.AttachedToParent, TaskScheduler.Default).ContinueWith(
+            }, tokenSource.Token, TaskCreationOptions.AttachedToParent, TaskScheduler.Default);
+            this.unzipTask_.ContinueWith(
                 (Task task) =>
                 {
                     // The result is raised only if no newer request has replaced this one.
