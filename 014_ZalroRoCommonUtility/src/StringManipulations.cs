@@ -162,7 +162,7 @@ namespace ZalroRo.Common.Utility
         public static int ToHexValue(string str, int init)
         {
             int iRet = init;
-            string strPatn = GetRegPattern(str, "[^0-9]");
+            string strPatn = GetRegPattern(str, "[^0-9a-fA-F]");
             if (strPatn == "")
             {
                 iRet = Convert.ToInt32(str, 16);
