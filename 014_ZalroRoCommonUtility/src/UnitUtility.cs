@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ZalroRo.Common.Utility
 {
@@ -97,6 +98,8 @@ namespace ZalroRo.Common.Utility
             // then "1.23"; -1.239 gives "-1.23".
             double roundedValue = value;
             roundedValue *= Math.Pow(10, placesOfDecimals);
+            // Keeps the 15 significant digits a double holds, so 28.999999999999996 reads as 29.
+            roundedValue = double.Parse(roundedValue.ToString("G15", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             // Floor for non-negative and Ceiling for negative values both drop the fraction toward
             // zero.
             if (roundedValue >= 0)
@@ -284,8 +287,7 @@ namespace ZalroRo.Common.Utility
 
         /// <summary>
         /// Round up the number to specified decimal place.<br />
-        /// This fucntion doesn't consider the error posibility by floating point calculation.<br />
-        /// It needs to be refined and carefully used.
+        /// The scaled value is read to 15 significant digits first, so 0.56 at 2 places stays 0.56.
         /// </summary>
         /// <param name="val">The number to be rounded up</param>
         /// <param name="digits">Decimal place to be left</param>
@@ -306,20 +308,20 @@ namespace ZalroRo.Common.Utility
 
             // Rounds away from zero on both sides, e.g. 1.231 at 2 places gives 1.24 and -1.231
             // gives -1.24.
+            double scaled = double.Parse((val * multiplier).ToString("G15", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             if (val < 0)
             {
-                return Math.Floor(val * multiplier) / multiplier;
+                return Math.Floor(scaled) / multiplier;
             }
             else
             {
-                return Math.Ceiling(val * multiplier) / multiplier;
+                return Math.Ceiling(scaled) / multiplier;
             }
         }
 
         /// <summary>
         /// Round down the number to specified decimal place.<br />
-        /// This fucntion doesn't consider the error posibility by floating point calculation.<br />
-        /// It needs to be refined and carefully used.
+        /// The scaled value is read to 15 significant digits first, so 0.29 at 2 places stays 0.29.
         /// </summary>
         /// <param name="val">The number to be rounded down</param>
         /// <param name="digits">Decimal place to be left</param>
@@ -339,7 +341,7 @@ namespace ZalroRo.Common.Utility
 
             // Truncate drops the fraction toward zero, e.g. 1.239 at 2 places gives 1.23 and
             // -1.239 gives -1.23.
-            return Math.Truncate(val * multiplier) / multiplier;
+            return Math.Truncate(double.Parse((val * multiplier).ToString("G15", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)) / multiplier;
         }
 
         /// <summary>
