@@ -15,8 +15,7 @@ namespace ZalroRo.Service.IOData
         [XmlAttribute("item_no")]
         public string XmlLabel
         {
-            // Saving fails with NullReferenceException if Label is null, because ConvertToXmlText
-            // calls Replace on it.
+            // If Label is null, ConvertToXmlText returns null and no attribute is written.
             get { return ConvertToXmlText(Label); }
             set { Label = value; }
         }
@@ -88,7 +87,7 @@ namespace ZalroRo.Service.IOData
         /// </summary>
         private static string ConvertToXmlText(string text)
         {
-            return text.Replace(Environment.NewLine, " ");
+            return text == null ? null : text.Replace(Environment.NewLine, " ");
         }
     }
 }
