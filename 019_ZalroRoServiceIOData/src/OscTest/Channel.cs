@@ -61,6 +61,10 @@ namespace ZalroRo.Service.IOData.OscTest
                 {
                     SelectedUnit = value;
                 }
+                else
+                {
+                    UnitIndexSpecified = true;
+                }
             }
         }
 
