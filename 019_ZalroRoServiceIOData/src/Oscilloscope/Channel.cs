@@ -48,6 +48,7 @@ namespace ZalroRo.Service.IOData.Oscilloscope
             set
             {
                 this.unitIndex_ = value;
+                this.UnitIndexSpecified = true;
                 // Mirrors the unit into selected_unit only for files that carried that attribute.
                 if (this.SelectedUnitSpecified)
                 {
