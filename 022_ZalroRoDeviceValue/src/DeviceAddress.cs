@@ -96,9 +96,11 @@ namespace ZalroRo.DeviceValue
         /// </summary>
         public override int GetHashCode()
         {
-            // This hash is by reference, so two equal addresses can hash differently and will not
-            // match as dictionary keys.
-            return base.GetHashCode();
+            // The hash is built from kind and number, matching Equals.
+            unchecked
+            {
+                return (DeviceType.GetHashCode() * 397) ^ DeviceNo;
+            }
         }
 
         /// <summary>
