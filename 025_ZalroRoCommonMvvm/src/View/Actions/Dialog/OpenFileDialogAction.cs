@@ -61,9 +61,9 @@ namespace ZalroRo.Common.Mvvm.View.Actions.Dialog
 			var notification = n as SelectOpenFileNotification;
 			var openDlg = dlg as OpenFileDialog;
 
-			openDlg.Multiselect = notification.Multiselect ?? this.Multiselect ?? openDlg.Multiselect;
-			openDlg.ReadOnlyChecked = notification.ReadOnlyChecked ?? this.ReadOnlyChecked ?? openDlg.ReadOnlyChecked;
-			openDlg.ShowReadOnly = notification.ShowReadOnly ?? this.ShowReadOnly ?? openDlg.ShowReadOnly;
+			openDlg.Multiselect = notification?.Multiselect ?? this.Multiselect ?? openDlg.Multiselect;
+			openDlg.ReadOnlyChecked = notification?.ReadOnlyChecked ?? this.ReadOnlyChecked ?? openDlg.ReadOnlyChecked;
+			openDlg.ShowReadOnly = notification?.ShowReadOnly ?? this.ShowReadOnly ?? openDlg.ShowReadOnly;
 			base.ApplyMessagePropertyeValues(n, dlg);
 		}
 
@@ -74,7 +74,7 @@ namespace ZalroRo.Common.Mvvm.View.Actions.Dialog
 			// Copies the open-only settings back next to the shared ones, so the notification
 			// shows the options the dialog actually used, including whether several files could be
 			// picked.
-			if (n != null)
+			if (notification != null)
 			{
 				notification.Multiselect = openDlg.Multiselect;
 				notification.ReadOnlyChecked = openDlg.ReadOnlyChecked;

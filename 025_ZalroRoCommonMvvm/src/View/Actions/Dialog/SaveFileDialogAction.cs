@@ -24,7 +24,7 @@ namespace ZalroRo.Common.Mvvm.View.Actions.Dialog
 			var saveDlg = dlg as SaveFileDialog;
 			// OverwritePrompt is taken only from the notification; there is no action property for
 			// it. When the notification leaves it null, the dialog keeps its own default.
-			if (notification.OverwritePrompt != null) saveDlg.OverwritePrompt = notification.OverwritePrompt.Value;
+			if (notification?.OverwritePrompt != null) saveDlg.OverwritePrompt = notification.OverwritePrompt.Value;
 			base.ApplyMessagePropertyeValues(n, dlg);
 		}
 
