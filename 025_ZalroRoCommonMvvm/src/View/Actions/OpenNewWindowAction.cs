@@ -57,7 +57,7 @@ namespace ZalroRo.Common.Mvvm.View.Actions
             DependencyProperty.Register(nameof(IsOwnerEnabled), typeof(bool), typeof(OpenNewWindowAction),
                 new PropertyMetadata(true));
         private static readonly DependencyProperty WindowStartupLocationProperty =
-            DependencyProperty.Register(nameof(WindowStartupLocation), typeof(WindowStartupLocation),
+            DependencyProperty.Register(nameof(WindowStartupLocation), typeof(WindowStartupLocation?),
                 typeof(OpenNewWindowAction),
                 new PropertyMetadata(null));
         private static readonly DependencyProperty DataContextProperty =
