@@ -54,6 +54,7 @@ namespace ZalroRo.Common.Mvvm.View.Actions
             TargetDataGrid.ScrollIntoView(targetItem);
             // Without TargetColumn the grid's current column is kept, which may itself be null.
             var column = TargetColumn ?? TargetDataGrid.CurrentColumn;
+            if (column == null) return;
             // An ArgumentOutOfRangeException from setting CurrentCell is logged under LOG_EVENT_ID
             // and not rethrown, so the scroll already done stays.
             try
