@@ -67,7 +67,7 @@ namespace ZalroRo.Application.Merge
             }
 
             // イメージファイルをマージパスへコピー
-            bool getImgFileResult = copyParticularFiles(conditionDirPathList, dstDirPath, IMAGE_FILE_EXTENTION_LIST);
+            bool getImgFileResult = copyParticularFiles(html_file_copyDirList, dstDirPath, IMAGE_FILE_EXTENTION_LIST);
             if (!getImgFileResult)
             {
                 return false;
@@ -812,6 +812,7 @@ namespace ZalroRo.Application.Merge
             catch (Exception)
             {
                 ApplicationException ex = new ApplicationException(MANAGE_FILE_IS_INVALIED_XML_STYLE_ERROR);
+                throw ex;
             }
 
             List<XElement> nodeElementlist = new List<XElement>();
