@@ -187,6 +187,10 @@ namespace ZalroRo.Application.Merge
                     {
                         return true;
                     }
+                    else
+                    {
+                        return true;
+                    }
                 }
                 else if (os.Version.Major > 6)
                 {
