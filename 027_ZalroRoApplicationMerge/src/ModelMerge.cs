@@ -597,6 +597,7 @@ namespace ZalroRo.Application.Merge
                             // The VisualBasic copy merges into an existing destination and throws
                             // if a file is already there, since overwrite is not requested.
                             Microsoft.VisualBasic.FileIO.FileSystem.CopyDirectory(copySource, dest);
+                            break;
                         }
                     }
                 }
