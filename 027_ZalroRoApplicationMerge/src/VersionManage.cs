@@ -345,9 +345,7 @@ namespace ZalroRo.Application.Merge
                         }
 
                     }
-                    // These two lists line up by position with ManageTableList. The copy loop
-                    // further down reads them with the index of overwriteAndDeleteVersions, so
-                    // both rely on the same position i referring to the same version.
+                    // These two lists line up by position with ManageTableList.
                     matchmedVersionList.Add(table.UseVersions[0]);
                     matchedVersionList.Add(table.UseVersions[1]);
                 }
@@ -571,6 +569,7 @@ namespace ZalroRo.Application.Merge
                         // chain, has to be rebuilt, because its merged data was built on the old
                         // content.
                         getOverwriteVersions(this.ManageTableList[i], overwriteVersions);
+                        overwriteVersions = overwriteVersions.Distinct().ToList();
                         foreach (ManageTable overwriteVersion in overwriteVersions)
                         {
                             // Setting the source to the import root makes
@@ -608,9 +607,7 @@ namespace ZalroRo.Application.Merge
                                 return false;
                             }
                         }
-                        // The overwritten version is listed before its dependents, which means
-                        // matchmedVersionList positions no longer follow
-                        // overwriteAndDeleteVersions after this point.
+                        // The overwritten version is listed before its dependents.
                         overwriteAndDeleteVersions.Add(this.ManageTableList[i]);
                         overwriteAndDeleteVersions.AddRange(overwriteVersions);
                     }
@@ -648,6 +645,11 @@ namespace ZalroRo.Application.Merge
 
                 for (int i = 0; i < overwriteAndDeleteVersions.Count; i++)
                 {
+                    // A version listed again by another overwrite is copied once.
+                    if (overwriteAndDeleteVersions.FindIndex(t => t.Version == overwriteAndDeleteVersions[i].Version) < i)
+                    {
+                        continue;
+                    }
                     // データコピー 3.3
                     progress.ProgressMessagge = MESSAGE_IMPORT_DATACOPY_INFO + overwriteAndDeleteVersions[i].Version;
 
@@ -665,20 +667,21 @@ namespace ZalroRo.Application.Merge
                         try
                         {
                             DirectorySecurity ds = System.IO.Directory.GetAccessControl(dest);
+                            ds.RemoveAccessRule(ruleFullCtrl);
                             ds.AddAccessRule(rule);
                             System.IO.Directory.SetAccessControl(dest, ds);
                         }
                         catch { }
 
                         // ver9.6対応 起点となるバージョンのゴミ掃除
-                        string[] sverlist = matchmedVersionList[i].Split('_');
-                        string[] everlist = matchedVersionList[i].Split('_');
+                        string[] sverlist = overwriteAndDeleteVersions[i].UseVersions[0].Split('_');
+                        string[] everlist = overwriteAndDeleteVersions[i].UseVersions[1].Split('_');
                         // When the base version and the new version share the part before the
                         // underscore, for example "C010_004" and "C010_005", the base folder is
                         // removed from Resources after the new one is in place.
                         if (sverlist[0] == everlist[0])
                         {
-                            string pregMerge = Path.Combine(ResourcesDirectory, matchmedVersionList[i]);
+                            string pregMerge = Path.Combine(ResourcesDirectory, overwriteAndDeleteVersions[i].UseVersions[0]);
                             try
                             {
                                 DirectorySecurity ds = System.IO.Directory.GetAccessControl(pregMerge);
@@ -708,6 +711,7 @@ namespace ZalroRo.Application.Merge
                             try
                             {
                                 DirectorySecurity ds = System.IO.Directory.GetAccessControl(dest);
+                                ds.RemoveAccessRule(ruleFullCtrl);
                                 ds.AddAccessRule(rule);
                                 System.IO.Directory.SetAccessControl(dest, ds);
                             }
@@ -759,6 +763,7 @@ namespace ZalroRo.Application.Merge
                 try
                 {
                     DirectorySecurity ds = System.IO.Directory.GetAccessControl(Path.Combine(ResourcesDirectory, COMMON_DATA_DIRECTORY_NAME));
+                    ds.RemoveAccessRule(ruleFullCtrl);
                     ds.AddAccessRule(rule);
                     System.IO.Directory.SetAccessControl(Path.Combine(ResourcesDirectory, COMMON_DATA_DIRECTORY_NAME), ds);
                 }
@@ -793,6 +798,7 @@ namespace ZalroRo.Application.Merge
                 try
                 {
                     DirectorySecurity ds = System.IO.Directory.GetAccessControl(Path.Combine(ResourcesDirectory, MANAGE_FILE_NAME));
+                    ds.RemoveAccessRule(ruleFullCtrl);
                     ds.AddAccessRule(rule);
                     System.IO.Directory.SetAccessControl(Path.Combine(ResourcesDirectory, MANAGE_FILE_NAME), ds);
                 }
@@ -1182,6 +1188,7 @@ namespace ZalroRo.Application.Merge
             try
             {
                 DirectorySecurity ds = System.IO.Directory.GetAccessControl(ResourcesDirectory);
+                ds.RemoveAccessRule(ruleFullCtrl);
                 ds.AddAccessRule(rule);
                 System.IO.Directory.SetAccessControl(ResourcesDirectory, ds);
             }
