@@ -115,7 +115,7 @@ namespace ZalroRo.DeviceControlTask
             Recieve(deviceConnection, currrentAddress_, bulkDataCount, recievedEventArgs);
 
             // Copied before the address shifts so the event describes the chunk just read.
-            recievedEventArgs.CopyFrom(currrentAddress_, bulkDataCount);
+            if (recievedEventArgs != null) recievedEventArgs.CopyFrom(currrentAddress_, bulkDataCount);
 
             if (0 < remainingDataCount_)
             {
