@@ -41,6 +41,8 @@ namespace ZalroRo.DeviceControlTask
         {
             if (taskThread_ == null)
             {
+                // A new event, so a loop that outlived Stop keeps its own set one and ends.
+                terminateTaskRequest_ = new ManualResetEvent(false);
                 // LongRunning gives the loop its own thread, since it blocks between passes.
                 taskThread_ = Task.Factory.StartNew(RunTasks, TaskCreationOptions.LongRunning);
                 Logger.Debug(LOG_EVENT_ID, "TaskScheduler start");
@@ -163,6 +165,7 @@ namespace ZalroRo.DeviceControlTask
                     if (pausedAllTaskRequest_ != null) pausedAllTaskRequest_.Set();
                 }
             } while (WaitHandle.WaitAny(waitHandles, sleepInterval) != 0);
+            executeTasks.AddRange(pausingTasks);
             ForceStopTasks(taskParam, executeTasks);
         }
 
