@@ -186,6 +186,7 @@ namespace ZalroRo.Application.Xml
       XmlElement documentElement = DocumentElement;
       if (documentElement == null)
         throw new ZalroRoException("Language File not found!", Array.Empty<object>());
+      LanguageXmlSettings.stringDictionary.Clear();
       foreach (XmlNode childNode in documentElement.ChildNodes)
       {
         // When a name repeats, only its first value is kept.
