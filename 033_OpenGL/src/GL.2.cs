@@ -3,7 +3,7 @@ namespace OpenGL
     public static partial class GL
     {
         /// <summary>
-        /// Pinned-array overloads in this class all follow one pattern: the array is pinned, its
+        /// Most pinned-array overloads in this class follow one pattern: the array is pinned, its
         /// first element's address goes to the driver, and the pin is released once the call
         /// returns. Pinning stops the garbage collector from moving the array while native code
         /// reads through the raw address. This byte[] is read as signed bytes, so 0xFF arrives as
@@ -687,10 +687,12 @@ namespace OpenGL
             {
                 Delegates.glVertexAttribIPointerEXT.Invoke(index, size, type, stride, handle.AddrOfPinnedObject());
             }
-            finally
+            catch
             {
                 handle.Free();
+                throw;
             }
+            KeepArrayPointerPin("attrib" + index, handle);
         }
         /// <summary>
         /// Passed through unchanged. GL treats pointer as a byte offset when an array buffer is
@@ -710,8 +712,25 @@ namespace OpenGL
             Delegates.glVertexAttribPointer.Invoke(index, size, type, normalized, stride, pointer);
         }
         /// <summary>
-        /// The pin lasts only for this call. GL records the address for later draw calls when no
-        /// array buffer is bound, and the object can move once the handle is freed. A struct passed
+        /// Pins of client arrays whose address GL records for later draw calls when no buffer is
+        /// bound. Each pin is held until the next call that sets the same array.
+        /// </summary>
+        private static readonly System.Collections.Generic.Dictionary<string, System.Runtime.InteropServices.GCHandle> arrayPointerPins = new System.Collections.Generic.Dictionary<string, System.Runtime.InteropServices.GCHandle>();
+        private static void KeepArrayPointerPin(string array, System.Runtime.InteropServices.GCHandle handle)
+        {
+            lock (arrayPointerPins)
+            {
+                System.Runtime.InteropServices.GCHandle previous;
+                if (arrayPointerPins.TryGetValue(array, out previous))
+                {
+                    previous.Free();
+                }
+                arrayPointerPins[array] = handle;
+            }
+        }
+        /// <summary>
+        /// The pin is held until the next call for the same index, because GL records the address
+        /// for later draw calls when no array buffer is bound. A struct passed
         /// here is boxed, and the box is what gets pinned. Alloc throws ArgumentException for an
         /// object that holds references.
         /// </summary>
@@ -722,10 +741,12 @@ namespace OpenGL
             {
                 Delegates.glVertexAttribPointer.Invoke(index, size, type, normalized, stride, handle.AddrOfPinnedObject());
             }
-            finally
+            catch
             {
                 handle.Free();
+                throw;
             }
+            KeepArrayPointerPin("attrib" + index, handle);
         }
         public static void VertexAttribPointerARB(uint index, int size, int type, int normalized, int stride, System.IntPtr pointer)
         {
@@ -738,13 +759,16 @@ namespace OpenGL
             {
                 Delegates.glVertexAttribPointerARB.Invoke(index, size, type, normalized, stride, handle.AddrOfPinnedObject());
             }
-            finally
+            catch
             {
                 handle.Free();
+                throw;
             }
+            KeepArrayPointerPin("attrib" + index, handle);
         }
         /// <summary>
-        /// fsize is passed through as the component count. The pin ends when this call returns.
+        /// fsize is passed through as the component count. The pin is held until the next call
+        /// for the same index.
         /// </summary>
         public static void VertexAttribPointerNV(uint index, int fsize, int type, int stride, object pointer)
         {
@@ -753,10 +777,12 @@ namespace OpenGL
             {
                 Delegates.glVertexAttribPointerNV.Invoke(index, fsize, type, stride, handle.AddrOfPinnedObject());
             }
-            finally
+            catch
             {
                 handle.Free();
+                throw;
             }
+            KeepArrayPointerPin("attribNV" + index, handle);
         }
         public static void VertexAttribPointerNV(uint index, int fsize, int type, int stride, System.IntPtr pointer)
         {

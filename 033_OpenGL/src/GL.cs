@@ -609,14 +609,16 @@ namespace OpenGL
 
             try
             {
-                // The pin is released when this method returns, so the address passed here is only
-                // pinned for the duration of this call.
+                // The pin is held until the next call that sets the index array, because GL reads
+                // through this address at later draw calls.
                 Delegates.glIndexPointer(type, stride, hPointer.AddrOfPinnedObject());
             }
-            finally
+            catch
             {
                 hPointer.Free();
+                throw;
             }
+            KeepArrayPointerPin("index", hPointer);
         }
 
         public static void IndexPointerEXT(Int32 type, Int32 stride, Int32 count, IntPtr pointer)
@@ -635,10 +637,12 @@ namespace OpenGL
             {
                 Delegates.glIndexPointerEXT(type, stride, count, hPointer.AddrOfPinnedObject());
             }
-            finally
+            catch
             {
                 hPointer.Free();
+                throw;
             }
+            KeepArrayPointerPin("index", hPointer);
         }
 
         /// <summary>
@@ -653,10 +657,12 @@ namespace OpenGL
             {
                 Delegates.glIndexPointerListIBM(type, stride, hPointer.AddrOfPinnedObject(), ptrstride);
             }
-            finally
+            catch
             {
                 hPointer.Free();
+                throw;
             }
+            KeepArrayPointerPin("indexList", hPointer);
         }
 
         public static void IndexPointerListIBM(Int32 type, Int32 stride, IntPtr pointer, Int32 ptrstride)
@@ -762,10 +768,12 @@ namespace OpenGL
             {
                 Delegates.glInterleavedArrays(format, stride, hPointer.AddrOfPinnedObject());
             }
-            finally
+            catch
             {
                 hPointer.Free();
+                throw;
             }
+            KeepArrayPointerPin("interleaved", hPointer);
         }
 
         /// <summary>
