@@ -46,6 +46,7 @@ namespace ZalroRo.Application.Controls
             // Trims the rows that did not fit. Example: 40 rows left and 25 fit removes 15 and
             // leaves 25.
             printDataList.RemoveRange(rowCount_, printDataList.Count - rowCount_);
+            this.commentPrintDataGrid.DataContext = new List<CompareDataSet.ProgramDataGridItem>(printDataList);
         }
         /// <summary>
         /// コンストラクタ

@@ -44,6 +44,7 @@ namespace ZalroRo.Application.Controls
             rowCount_ = LayoutAdjuster.CalcVisibleDataGridRowCount(size, this, this.table.commentPrintDataGrid);
             // Keeps only the rows that fit; the caller starts the next page at this RowCount.
             printDataList.RemoveRange(rowCount_, printDataList.Count - rowCount_);
+            this.table.commentPrintDataGrid.DataContext = new List<CompareDataSet.ProgramDataGridItem>(printDataList);
         }
         /// <summary>
         /// コンストラクタ

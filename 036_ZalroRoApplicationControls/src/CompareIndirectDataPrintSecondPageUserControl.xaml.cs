@@ -41,6 +41,7 @@ namespace ZalroRo.Application.Controls
             rowCount_ = LayoutAdjuster.CalcVisibleDataGridRowCount(size, this, this.comparePrintDataGrid);
             // Example: 30 rows left and 20 fit removes 10, leaving 20 on this page.
             printDataList.RemoveRange(rowCount_, printDataList.Count - rowCount_);
+            this.comparePrintDataGrid.DataContext = new List<CompareDataSet.IndirectDataGridItem>(printDataList);
         }
 
         public CompareIndirectDataPrintSecondPageUserControl(CompareDataSet printData, int firstIndex, int rowCount)

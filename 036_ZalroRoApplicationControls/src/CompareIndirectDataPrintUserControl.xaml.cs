@@ -41,6 +41,7 @@ namespace ZalroRo.Application.Controls
             rowCount_ = LayoutAdjuster.CalcVisibleDataGridRowCount(size, this, this.comparePrintDataGrid);
             // Keeps only the rows that fit under the header on this page.
             printDataList.RemoveRange(rowCount_, printDataList.Count - rowCount_);
+            this.comparePrintDataGrid.DataContext = new List<CompareDataSet.IndirectDataGridItem>(printDataList);
         }
         /// <summary>
         /// コンストラクタ

@@ -43,6 +43,7 @@ namespace ZalroRo.Application.Controls
             rowCount_ = LayoutAdjuster.CalcVisibleDataGridRowCount(size, this, this.comparePrintDataGrid);
             // Example: 50 rows left and 30 fit removes 20, leaving 30.
             printDataList.RemoveRange(rowCount_, printDataList.Count - rowCount_);
+            this.comparePrintDataGrid.DataContext = new List<CompareDataSet.ParameterDataGridItem>(printDataList);
         }
 
         public CompareParamDataPrintSecondPageUserControl(CompareDataSet printData, int firstIndex, int rowCount)

@@ -59,6 +59,7 @@ namespace ZalroRo.Application.Controls
             // returned by CompareParamDataListCopy, not on ParamDataGridItemList.
             printParameterDataGridItemList.RemoveRange(rowCount_,
                 printParameterDataGridItemList.Count - rowCount_);
+            comparePrintDataGrid.DataContext = new List<CompareDataSet.ParameterDataGridItem>(printParameterDataGridItemList);
         }
         #endregion
 

@@ -37,6 +37,7 @@ namespace ZalroRo.Application.Controls
             // is 40, and the next page starts at 70.
             rowCount_ = LayoutAdjuster.CalcVisibleDataGridRowCount(size, this, comparePrintDataGrid);
             items.RemoveRange(rowCount_, items.Count - rowCount_);
+            this.comparePrintDataGrid.DataContext = new List<CompareDataSet.ProgramDataGridItem>(items);
         }
 
         public CompareProgramDataPrintSecondPageUserControl (CompareDataSet printData, int firstIndex, int rowCount)
