@@ -34,6 +34,7 @@ namespace ZalroRo.Application.Controls
             // grid is bound first so the measure sees real rows. This page always starts at row 0.
             rowCount_ = LayoutAdjuster.CalcVisibleDataGridRowCount(size, this, table.comparePrintDataGrid);
             items.RemoveRange(rowCount_, items.Count - rowCount_);
+            this.table.comparePrintDataGrid.DataContext = new List<CompareDataSet.ProgramDataGridItem>(items);
         }
 
         public CompareProgramDataPrintUserControl(CompareDataSet printData, int rowCount)
