@@ -419,9 +419,9 @@ namespace ZalroRo.Application.Controls
                     MultiInputComboBox.SelectedIndex--;
                 }
             }
-            // Every key is marked handled, not only the arrows, so the ComboBox's own key handling
-            // never runs; Up and Down move one step and stop at the first and last item.
-            e.Handled = true;
+            // Only the arrows are marked handled, so the ComboBox's own handling of them never
+            // runs; Up and Down move one step and stop at the first and last item.
+            e.Handled = (e.Key == Key.Down || e.Key == Key.Up);
         }
 
         private void MultiInputStringTextBox_GotFocus(object sender, RoutedEventArgs e)
