@@ -86,7 +86,7 @@ namespace ZalroRo.Application.Controls
             if ((d as NumericInputUserControl).CardinalNumber.Equals(CardinalNumbers.BinaryDigit))
             {
                 // 現在の数値を表示
-                (d as NumericInputUserControl).inputTextBox.Text = (d as NumericInputUserControl).CurrentValue.ToString();                
+                (d as NumericInputUserControl).inputTextBox.Text = Convert.ToString((d as NumericInputUserControl).CurrentValue, 2);                
             }
             // 10進数への切り替え
             else if (e.NewValue.Equals(CardinalNumbers.DecimalDigit))
@@ -124,7 +124,7 @@ namespace ZalroRo.Application.Controls
         /// </summary>
         private static void OnTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            (d as NumericInputUserControl).Text = e.NewValue.ToString();
+            (d as NumericInputUserControl).inputTextBox.Text = (e.NewValue as string) ?? "";
         }
 
 
@@ -319,7 +319,14 @@ namespace ZalroRo.Application.Controls
             {
                 // The cast truncates toward zero: 12.7 becomes 12 and -3.7 becomes -3. The box is
                 // then rewritten with the whole number.
-                CurrentValue = (int)number;                
+                if (number > int.MaxValue || number < int.MinValue)
+                {
+                    check = false;
+                }
+                else
+                {
+                    CurrentValue = (int)number;
+                }
             }
             else
             {
@@ -386,10 +393,17 @@ namespace ZalroRo.Application.Controls
             // 0と1のみ
             else if (System.Text.RegularExpressions.Regex.IsMatch(input, "^[0-1]+$"))
             {
-                // The digits are read as a decimal integer, so "0010" gives 10 and the box is
+                // The digits are read as a binary integer, so "0010" gives 2 and the box is
                 // rewritten as "10".
-                CurrentValue = int.Parse(input);
-                check = true;
+                try
+                {
+                    CurrentValue = Convert.ToInt32(input, 2);
+                    check = true;
+                }
+                catch (System.OverflowException)
+                {
+                    check = false;
+                }
             }
             else
             {
@@ -469,7 +483,7 @@ namespace ZalroRo.Application.Controls
 
             if (CardinalNumber.Equals(CardinalNumbers.BinaryDigit))
             {
-                inputTextBox.Text = currentValue.ToString();
+                inputTextBox.Text = Convert.ToString(currentValue, 2);
             }
         }
 
