@@ -299,10 +299,10 @@ namespace ZalroRo.Application.Controls {
         /// ここでデータバンディングのためのパラメータを設定する
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e) {
-            // Always formats in fixed-point decimal, even in hexadecimal mode, and overwrites any
+            // Formats in fixed-point decimal, or in hexadecimal in hexadecimal mode, and overwrites any
             // Text assigned before loading. Loaded can fire again when the control is re-attached,
             // and it rewrites the box each time.
-            SpinBoxTextBox.Text = value_.ToString("f" + Digits.ToString());
+            SpinBoxTextBox.Text = CardinalNumber == CardinalNumbers.HexaDecimal ? ConvertValueToCardinalStr(value_) : value_.ToString("f" + Digits.ToString());
             unitTextBlock.Text = Unit;
             SpinBoxTextBox.MaxLength = textBoxMaxLength_;
         }
@@ -464,13 +464,13 @@ namespace ZalroRo.Application.Controls {
                     cnvVal = checkVal;
                     isPassed = true;
                 } else {
-                    // A step that lands outside the range is clamped by its sign: a positive step
-                    // gives MaxValue and a negative one gives MinValue. With min 0, max 100 and
+                    // A step that lands outside the range is clamped to the bound it passed: above
+                    // the range gives MaxValue and below it gives MinValue. With min 0, max 100 and
                     // text 99.5, a step of +1 gives 100.
-                    if (inDecVal > 0.0) {
+                    if (inDecVal != 0.0 && checkVal > maxValue_) {
                         cnvVal = maxValue_;
                         isPassed = true;
-                    } else if (inDecVal < 0.0) {
+                    } else if (inDecVal != 0.0) {
                         cnvVal = minValue_;
                         isPassed = true;
                     } else {
