@@ -37,9 +37,8 @@ namespace ZalroRo.Application.Data
             set 
             { 
                 device_d_address = value;
-                // The name passed is the field name in lowercase, so a binding on the property
-                // name Device_d_address would not see this change.
-                FirePropertyChanged("device_d_address");
+                // The name passed is the property name, so a binding on Device_d_address sees this change.
+                FirePropertyChanged("Device_d_address");
             }
         }
         /// <summary>
@@ -51,8 +50,8 @@ namespace ZalroRo.Application.Data
             set 
             { 
                 read_bit = value;
-                // Same as above: it fires "read_bit", not "Read_bit".
-                FirePropertyChanged("read_bit");
+                // Same as above: it fires the property name "Read_bit".
+                FirePropertyChanged("Read_bit");
             }
         }
         /// <summary>
