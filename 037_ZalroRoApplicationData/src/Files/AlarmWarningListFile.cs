@@ -133,10 +133,10 @@ namespace ZalroRo.Application.Data.Files
                     if (!(string.IsNullOrEmpty(typeTmp)) && dispType == typeTmp)
                     {
                         // The key is No_Ex_board_Ex_board_type. A duplicate key makes Add throw,
-                        // and the catch then ends the whole load, so every later entry in the file
-                        // is dropped and no error is reported.
+                        // and the catch then skips only that entry, so the first one is kept and
+                        // loading goes on with the later entries in the file.
                         try { alarmDic.Add(AlarmAndWarning.No + "_" + AlarmAndWarning.Ex_board + "_" + AlarmAndWarning.Ex_board_type, AlarmAndWarning); }
-                        catch (Exception) { return; }
+                        catch (Exception) { continue; }
                     }
                 }
             }
