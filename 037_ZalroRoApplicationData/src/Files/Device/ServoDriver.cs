@@ -278,7 +278,7 @@ namespace ZalroRo.Application.Data.Files.Device
         {
             get 
             {
-                return suffix_ = string.Empty; 
+                return suffix_; 
             }
             set 
             { 
