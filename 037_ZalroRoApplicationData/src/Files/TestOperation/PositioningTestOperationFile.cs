@@ -324,8 +324,8 @@ namespace ZalroRo.Application.Data.Files.TestOperation
                 }
             }
             // After the loop, device_no, init_value, min_value and max_value are read again
-            // directly. As a result these attributes must be present on every input node and must
-            // parse as integers, or an exception is thrown, whatever the loop found.
+            // directly. device_no and init_value must be present on every input node, and any of
+            // these that is present must parse as an integer, or an exception is thrown.
             deviceNumber = LanguageXmlSettings.getTranslatedValue(node.Attributes[DEVICE_NO_ATTR]);
             if (int.TryParse(LanguageXmlSettings.getTranslatedValue(node.Attributes[INIT_VALUE_ATTR]), out tempValue))
             {
@@ -336,22 +336,22 @@ namespace ZalroRo.Application.Data.Files.TestOperation
                 throw new Exception();
             }
 
-            if (int.TryParse(LanguageXmlSettings.getTranslatedValue(node.Attributes[MIN_VALUE_ATTR]), out tempValue))
+            if (node.Attributes[MIN_VALUE_ATTR] != null && int.TryParse(LanguageXmlSettings.getTranslatedValue(node.Attributes[MIN_VALUE_ATTR]), out tempValue))
             {
                 minimumValue = tempValue;
                 isSetMin = true;
             }
-            else
+            else if (node.Attributes[MIN_VALUE_ATTR] != null)
             {
                 throw new Exception();
             }
 
-            if (int.TryParse(LanguageXmlSettings.getTranslatedValue(node.Attributes[MAX_VALUE_ATTR]), out tempValue))
+            if (node.Attributes[MAX_VALUE_ATTR] != null && int.TryParse(LanguageXmlSettings.getTranslatedValue(node.Attributes[MAX_VALUE_ATTR]), out tempValue))
             {
                 maximumValue = tempValue;
                 isSetMax = true;
             }
-            else
+            else if (node.Attributes[MAX_VALUE_ATTR] != null)
             {
                 throw new Exception();
             }
