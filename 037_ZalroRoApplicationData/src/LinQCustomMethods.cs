@@ -22,7 +22,7 @@ namespace ZalroRo.Application.Data
 
             double avg = newArray.Average();
 
-            return Math.Sqrt((newArray.Select(a => a * a).Sum() / newArray.Count()) - (avg * avg));
+            return Math.Sqrt(Math.Max(0.0, (newArray.Select(a => a * a).Sum() / newArray.Count()) - (avg * avg)));
         }
     }
 }
