@@ -127,6 +127,7 @@ namespace ZalroRo.Application.Data
             private bool isValueUpdate_;
             private string indexNo_ = string.Empty;
             private string tmpValue;        // 編集完了した項目を編集可能状態にした際、直前の値を保持
+            private double tmpOrgValue;     // 編集開始時のOrgValueを保持
             #endregion
 
             #region プロパティ
@@ -567,6 +568,7 @@ namespace ZalroRo.Application.Data
             {
                 this.IsEditMode = true;
                 tmpValue = this.value;
+                tmpOrgValue = this.orgValue;
             }
 
             /// <summary>
@@ -583,6 +585,8 @@ namespace ZalroRo.Application.Data
                         // P000は拡張オブジェクトを生成する機能なので元に戻さない
                         // Candidateがあるアイテムはコンボボックス表示のため元に戻さない
                         this.value = tmpValue;
+                        this.orgValue = tmpOrgValue;
+                        this.FirePropertyChanged("Value");
                     }
                     tmpValue = null;
                 }
@@ -1429,6 +1433,11 @@ namespace ZalroRo.Application.Data
                     else if(this.value_type == VALUE_TYPE_HEX)
                     {
                         this.value = this.hexFormatString(value);
+                        double hexOrgValue = 0;
+                        if (GetHexValue(value, out hexOrgValue))
+                        {
+                            this.OrgValue = (int)(uint)hexOrgValue;
+                        }
                     }
                     else
                     {
