@@ -1089,16 +1089,17 @@ namespace ZalroRo.Application.Data
             }
 
             /// <summary>
-            /// Input is upper-cased, then checked. CheckValue may switch valueType as it runs, so
-            /// the old type is restored when the input is rejected. FormatValue and the change
-            /// event run even on rejection, so a bound control shows the kept value again.
+            /// Input other than a selection is upper-cased, then checked. CheckValue may switch
+            /// valueType as it runs, so the old type is restored when the input is rejected.
+            /// FormatValue and the change event run even on rejection, so a bound control shows
+            /// the kept value again.
             /// </summary>
             public string Value
             {
                 get { return value; }
                 set
                 {
-                    string inVal = value.ToUpper();
+                    string inVal = (this.Type == ArgumentType.Select) ? value : value.ToUpper();
                     string orgType = this.valueType;
                     bool ret = CheckValue(inVal);
                     if (ret)
