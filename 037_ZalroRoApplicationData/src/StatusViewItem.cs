@@ -153,7 +153,7 @@ namespace ZalroRo.Application.Data
                 // device_int_no.
                 device_access_value = value;
 
-                FirePropertyChanged("device_size");
+                FirePropertyChanged("device_access_value");
             }
         }
 
