@@ -985,9 +985,9 @@ namespace ZalroRo.Application.Usb
         /// </summary>
         public bool IsError
         {
-            // Reads usbDevice.ErrorCode directly, so usbDevice must not be null here, unlike
-            // DeviceErrorCode.
-            get { return errorMessageCode != 0 || usbDevice.ErrorCode != UsbDevice.ErrorTypes.ErrorNone; }
+            // Reads the driver error through DeviceErrorCode, which reports an error when
+            // usbDevice is null.
+            get { return errorMessageCode != 0 || DeviceErrorCode != UsbDevice.ErrorTypes.ErrorNone; }
         }
 
         /// <summary>
@@ -1240,6 +1240,7 @@ namespace ZalroRo.Application.Usb
                 DebugLogging("CheckDevice NG");
                 FlushDebugLog();
                 CloseDevice();
+                return false;
             }
             else
             {
@@ -4992,7 +4993,7 @@ namespace ZalroRo.Application.Usb
 
             for (int i = 0; i <= 2; i++)
             {
-                pc.ValDT[i] = (int)longDatauint[i];
+                pc.ValDT[i] = (int)longDatauint[i + 1];
             }
             for (int i = 3; i <= 4; i++)
             {
@@ -5087,7 +5088,7 @@ namespace ZalroRo.Application.Usb
             // The last long carries two signed 16-bit operands: the high half goes to ValDT[3] and
             // the low half to ValDT[4].
             pc.ValDT[3] = (Int16)(bitLongDatas[4] >> 16);
-            pc.ValDT[4] = (int)((bitLongDatas[4] << 16) >> 16);
+            pc.ValDT[4] = (Int16)(bitLongDatas[4] & 0xFFFF);
             return pc;
         }
 
@@ -5159,14 +5160,13 @@ namespace ZalroRo.Application.Usb
             int work2 = 0;
             int[] ar = new int[5];
 
-            // Flag bit 4 is placed at shift 4, so FlagDT must hold 0 or 1 for each flag to land
-            // back on its own bit.
+            // Each non-zero FlagDT entry sets its own flag bit; for example FlagDT[4] sets bit 4.
             work = ((cmd.Code & 0xff) << 8) |
-            ((cmd.FlagDT[4] & 0xff) << 4) |
-            ((cmd.FlagDT[3] & 0xff) << 3) |
-            ((cmd.FlagDT[2] & 0xff) << 2) |
-            ((cmd.FlagDT[1] & 0xff) << 1) |
-            (cmd.FlagDT[0] & 0xff);
+            (cmd.FlagDT[4] != 0 ? 0x10 : 0) |
+            (cmd.FlagDT[3] != 0 ? 0x08 : 0) |
+            (cmd.FlagDT[2] != 0 ? 0x04 : 0) |
+            (cmd.FlagDT[1] != 0 ? 0x02 : 0) |
+            (cmd.FlagDT[0] != 0 ? 0x01 : 0);
 
             work2 = work << 16;
 
@@ -5400,30 +5400,33 @@ namespace ZalroRo.Application.Usb
             UsbDevice.SetData(ref ix, buf, 2, (int)commndType);
             SetDevieCode(ref ix, buf, deviceType, deviceAddress);
             UsbDevice.SetData(ref ix, buf, 2, n);
-            // Unlike ReadNByteData, this exchange takes no pipe lock and does not retry on busy.
-            usbWriteCommand(size, buf);
+            // Unlike ReadNByteData, this exchange does not retry on busy.
+            lock (pipeLock)
+            {
+                usbWriteCommand(size, buf);
 
-            int rsize = 4 + n * 4;
-            byte[] rbuf = new byte[rsize];
-            int stat = usbDevice.Read(pipe0, rbuf);
-            ix = 0;
-            statusCode = UsbDevice.GetData(ref ix, rbuf, 4);
-            if (statusCode != 0)
-            {
+                int rsize = 4 + n * 4;
+                byte[] rbuf = new byte[rsize];
+                int stat = usbDevice.Read(pipe0, rbuf);
+                ix = 0;
+                statusCode = UsbDevice.GetData(ref ix, rbuf, 4);
+                if (statusCode != 0)
+                {
+                    return result;
+                }
+                if (stat != rsize)
+                {
+                    DebugLogging("USB Read Data Length Unmatch " + stat + "/" + rsize);
+                    usbDevice.ErrorCode = UsbDevice.ErrorTypes.ErrorAccess;
+                    return result;
+                }
+                for (int i = 0; i < n; i++)
+                {
+                    readData[i] = UsbDevice.GetData(ref ix, rbuf, 4);
+                }
+                result = true;
                 return result;
             }
-            if (stat != rsize)
-            {
-                DebugLogging("USB Read Data Length Unmatch " + stat + "/" + rsize);
-                usbDevice.ErrorCode = UsbDevice.ErrorTypes.ErrorAccess;
-                return result;
-            }
-            for (int i = 0; i < n; i++)
-            {
-                readData[i] = UsbDevice.GetData(ref ix, rbuf, 4);
-            }
-            result = true;
-            return result;
         }
 
         private bool AbsolutePositiondDataResolveWrite(CommandTypes commndType, DeviceTypes deviceType, int deviceAddress, int nbyte, int[] writeData)
@@ -5441,17 +5444,20 @@ namespace ZalroRo.Application.Usb
             {
                 UsbDevice.SetData(ref ix, buf, nbyte, writeData[i]);
             }
-            usbWriteCommand(size, buf);
+            lock (pipeLock)
+            {
+                usbWriteCommand(size, buf);
 
-            if (!UsbReadRespose(out statusCode))
-            {
-                return false;
+                if (!UsbReadRespose(out statusCode))
+                {
+                    return false;
+                }
+                if (statusCode != 0)
+                {
+                    return false;
+                }
+                return true;
             }
-            if (statusCode != 0)
-            {
-                return false;
-            }
-            return true;
         }
 
         /// <summary>
@@ -5535,30 +5541,33 @@ namespace ZalroRo.Application.Usb
             UsbDevice.SetData(ref ix, buf, 2, (int)commndType);
             SetDevieCode(ref ix, buf, deviceType, deviceAddress);
             UsbDevice.SetData(ref ix, buf, 2, n);
-            usbWriteCommand(size, buf);
+            lock (pipeLock)
+            {
+                usbWriteCommand(size, buf);
 
-            int rsize = 4 + n * nbyte;
-            byte[] rbuf = new byte[rsize];
-            int stat = usbDevice.Read(pipe0, rbuf);
-            ix = 0;
-            statusCode = UsbDevice.GetData(ref ix, rbuf, 4);
-            if (statusCode != 0)
-            {
-                return false;
+                int rsize = 4 + n * nbyte;
+                byte[] rbuf = new byte[rsize];
+                int stat = usbDevice.Read(pipe0, rbuf);
+                ix = 0;
+                statusCode = UsbDevice.GetData(ref ix, rbuf, 4);
+                if (statusCode != 0)
+                {
+                    return false;
+                }
+                if (stat != rsize)
+                {
+                    DebugLogging("USB Read Data Length Unmatch " + stat + "/" + rsize);
+                    usbDevice.ErrorCode = UsbDevice.ErrorTypes.ErrorAccess;
+                    return false;
+                }
+                for (int i = 0; i < n; i++)
+                {
+                    // Values are read as unsigned so that the hexadecimal join in the caller does not
+                    // see a sign.
+                    readData[i] = (int)UsbDevice.GetUData(ref ix, rbuf, nbyte);
+                }
+                return true;
             }
-            if (stat != rsize)
-            {
-                DebugLogging("USB Read Data Length Unmatch " + stat + "/" + rsize);
-                usbDevice.ErrorCode = UsbDevice.ErrorTypes.ErrorAccess;
-                return false;
-            }
-            for (int i = 0; i < n; i++)
-            {
-                // Values are read as unsigned so that the hexadecimal join in the caller does not
-                // see a sign.
-                readData[i] = (int)UsbDevice.GetUData(ref ix, rbuf, nbyte);
-            }
-            return true;
         }
 
         private bool AbsolutePositionUserParameterWrite(CommandTypes commndType, DeviceTypes deviceType, int deviceAddress, int nbyte, int[] writeData)
@@ -5576,17 +5585,20 @@ namespace ZalroRo.Application.Usb
             {
                 UsbDevice.SetData(ref ix, buf, nbyte, writeData[i]);
             }
-            usbWriteCommand(size, buf);
+            lock (pipeLock)
+            {
+                usbWriteCommand(size, buf);
 
-            if (!UsbReadRespose(out statusCode))
-            {
-                return false;
+                if (!UsbReadRespose(out statusCode))
+                {
+                    return false;
+                }
+                if (statusCode != 0)
+                {
+                    return false;
+                }
+                return true;
             }
-            if (statusCode != 0)
-            {
-                return false;
-            }
-            return true;
         }
         #endregion
 
