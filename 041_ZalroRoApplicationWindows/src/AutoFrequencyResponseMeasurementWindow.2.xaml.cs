@@ -410,10 +410,10 @@ namespace ZalroRo.Application.Windows
             }
             catch (Exception ex)
             {
-                // When graph setup fails, Close is called but the method goes on. The code after
-                // this still uses phYScale and the combo boxes.
+                // When graph setup fails, the window is closed and the rest of the setup is skipped.
                 MessageBox.Show(ex.Message, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                 Close();
+                return;
             }
             // 画面切替設定
             for (int i = 0; i < DISPLAY_SETTING.screenSwitch_ContentCaption.Length; i++)
@@ -594,24 +594,23 @@ namespace ZalroRo.Application.Windows
                 string sMessage = null;
                 try
                 {
-                    // Exceptions are swallowed, so only a non-empty sMessage marks a failure.
+                    // An exception's message is taken as sMessage, so a non-empty sMessage marks a failure.
                     AdjustmentProc(CurrentMode, out sMessage);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    sMessage = ex.Message;
                 }
                 beginningAndStopButton.IsRunning = false;
                 if (!string.IsNullOrEmpty(sMessage))
                 {
                     // 失敗
                     ObdeLorData niEATAData = ObdeLorData.Instance;
-                    // niEATAData is used here before its null check just below, which therefore
-                    // comes too late.
-                    niEATAData.StatusTextBlock = sMessage;
                     CurrentMode = AdjustmentMode.Failure;
 
                     if (niEATAData != null)
                     {
+                        niEATAData.StatusTextBlock = sMessage;
                         // A failure moves a started sequence to step13; Stopping means no sequence
                         // has started.
                         if (niEATAData.NiEATstep != ObdeLorData.step.Stopping)
