@@ -565,7 +565,6 @@ namespace ZalroRo.Application.Windows
                                     analysisFreq = VPH_EEPROM_TO_RAM_OFFSET;
                                 }
 
-                                motorType = usb.MotorType(Usb.Usb.SeriesTypes.VC2);
                                 getDeviceInfomation();
                                 // Clearing the graphs is needed because the analysis frequency may
                                 // have changed, which makes the old points and both cursors
@@ -1070,17 +1069,22 @@ namespace ZalroRo.Application.Windows
             string status = null;
             try
             {
-                // Exceptions from a step are swallowed. Only the returned status decides failure,
-                // so an exception without a status counts as success for that tick.
+                // An exception's message is taken as the status, so it counts as a failure.
                 AdjustmentProc(CurrentMode, out status);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                status = ex.Message;
+            }
             if (!string.IsNullOrEmpty(status))
             {
                 writeLog(status, true);
                 var niEATdata = ObdeLorData.Instance;
-                // niEATdata is used here before the null check below.
-                niEATdata.StatusTextBlock = status;
+                // niEATdata may be null, so the status text is only set when an instance exists.
+                if (niEATdata != null)
+                {
+                    niEATdata.StatusTextBlock = status;
+                }
                 writeLog("\r\n" + "@最終モード" + CurrentMode.ToString(), true);
                 CurrentMode = AdjustmentMode.Failure;
                 //初期ゲインに戻して、変更画面を閉じる(失敗した時、初期ゲインに戻して、測定ゲイン変更画面を閉じる)
