@@ -1054,10 +1054,10 @@ namespace ZalroRo.Application.Windows
 
                     //ピーク値の判定と格納*
                     //ピークのインデックス
-                    int peakIndex = j;
+                    int peakIndex = Math.Max(j, 0);
 
                     // peakIndex前後q個のうち最大値をピークとする
-                    for (int k = j - q; k <= (j + q); ++k)
+                    for (int k = Math.Max(0, j - q); k <= (j + q); ++k)
                     {
                         if (ampGraphData[k].Y > ampGraphData[peakIndex].Y)
                         {
