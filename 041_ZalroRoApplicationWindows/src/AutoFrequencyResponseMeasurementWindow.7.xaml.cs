@@ -100,6 +100,7 @@ namespace ZalroRo.Application.Windows
             GraphCursor ampCursor = amplitudePanel.GetCursor(0);
             GraphCursor phCursor = phasePanel.GetCursor(0);
             double[] cursorValue = new double[3] { 0, 0, 0 };
+            int index = 0;
 
             // A zero or negative cursorSetFreq selects the first peak in the list.
             if (cursorSetFreq <= 0)
@@ -112,17 +113,16 @@ namespace ZalroRo.Application.Windows
             {
                 // FindIndex needs an exact double match against a listed peak frequency. A value
                 // not in the list yields -1, and indexing with it throws.
-                int index = peakAmpList.FindIndex(f => f.X == cursorSetFreq);
+                index = peakAmpList.FindIndex(f => f.X == cursorSetFreq);
                 cursorValue[0] = peakAmpList[index].Y;
                 cursorValue[1] = peakPhList[index].Y;
                 cursorValue[2] = peakAmpList[index].X;
             }
             ds.CursorData.CursorSetValues(0, cursorValue);
 
-            // The drawn cursor always goes to the first peak, even when the stored cursor values
-            // come from the peak chosen by cursorSetFreq.
-            ampCursor.Location = cursorLocation(peakAmpList[0]);
-            phCursor.Location = cursorLocation(peakPhList[0]);
+            // The drawn cursor goes to the same peak as the stored cursor values.
+            ampCursor.Location = cursorLocation(peakAmpList[index]);
+            phCursor.Location = cursorLocation(peakPhList[index]);
             RedrawGraphPanel();
             cursor.SelectSingleAB(true, false);
             syncCursorDisplay();
@@ -223,9 +223,13 @@ namespace ZalroRo.Application.Windows
             int p2 = pointList.FindIndex(p => phaseMax >= p.Y);
             double responsefreq = 0;
             int count = 0;
-            // If either phase threshold is never crossed, FindIndex returns -1 and the loop starts
-            // at index -1. The divisor is p2 - p1 + 1, which is zero when p2 is exactly one below
+            // If either phase threshold is never crossed, FindIndex returns -1 and 0 is returned.
+            // The divisor is p2 - p1 + 1, which is zero when p2 is exactly one below
             // p1, giving an infinite or NaN result instead of an exception.
+            if (p1 < 0 || p2 < 0)
+            {
+                return responsefreq;
+            }
             for (int i = p1; i <= p2; i++)
             {
                 responsefreq += pointList[i].X;
@@ -257,10 +261,10 @@ namespace ZalroRo.Application.Windows
 
             double freq = ds.CursorData.CursorGetValue(2, cursorNo);
 
-            // The index is moved by value steps with no bounds check, so stepping past either end
-            // of the data throws. The amplitude and phase data are assumed to share indices.
+            // The index is moved by value steps and held within the data range. The amplitude and
+            // phase data are assumed to share indices.
             int index = ampGraphData.GetIndexFromX(freq);
-            index += value;
+            index = Math.Max(0, Math.Min(index + value, ampGraphData.Count - 1));
 
             Point ampPoint = ampGraphData[index];
             Point phPoint = phGraphData[index];
