@@ -729,12 +729,12 @@ namespace ZalroRo.Application.Windows
         private void SetItemInitValue(RealTimeGainItem item)
         {
             int precision = model_.ConvertPrecision(item);
-            // Example: precision 2 with Init_value 1.5 stores 1 * 100 = 100, because the value is
-            // truncated to int before scaling.
+            // Example: precision 2 with Init_value 1.5 stores 1.5 * 100 = 150, because the value is
+            // scaled before it is converted to int.
             int magnification = (int)Math.Pow(10, precision);
-            int initValue = (int)item.Init_value;
+            int initValue = (int)Math.Round(item.Init_value * magnification);
 
-            dataSet_.SetItemDataDeviceValue(item, initValue * magnification);
+            dataSet_.SetItemDataDeviceValue(item, initValue);
         }
 
         #region FB_フィルタ設定値読み込み
@@ -987,7 +987,7 @@ namespace ZalroRo.Application.Windows
         private void AtLvDown(int gainNo)
         {
             // ゲインアップ ダウン 値の取得
-            int value = dataSet_.ItemData[gainNo].ATLvList[gainNo].DeviceValue;
+            int value = dataSet_.ItemData[gainNo].ATLvList[0].DeviceValue;
 
             try
             {
@@ -1010,7 +1010,7 @@ namespace ZalroRo.Application.Windows
         private void AtLvUp(int gainNo)
         {
             // ゲインアップ ダウン 値の取得
-            int value = dataSet_.ItemData[gainNo].ATLvList[gainNo].DeviceValue;
+            int value = dataSet_.ItemData[gainNo].ATLvList[0].DeviceValue;
 
             try
             {
