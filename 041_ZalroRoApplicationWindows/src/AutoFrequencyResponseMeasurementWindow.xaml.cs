@@ -578,6 +578,7 @@ namespace ZalroRo.Application.Windows
                             {
                                 MessageBox.Show(this.DEVICE_UNSUPPORTED, this.COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
                                 this.showInfoFlag = false;
+                                usb = null;
                                 this.Close();
                                 return;
                             }

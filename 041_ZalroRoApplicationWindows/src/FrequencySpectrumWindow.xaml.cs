@@ -395,6 +395,7 @@ namespace ZalroRo.Application.Windows
 					if(usb.VPSSoftVersion() < 10)
 					{
 					    MessageBox.Show(LanguageXmlSettings.getValue("commonFrequencyUnsupportedMessage"), COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
+						usb = null;
 						Close();
 						return;
 					}
