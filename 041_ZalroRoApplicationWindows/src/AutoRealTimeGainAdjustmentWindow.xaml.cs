@@ -1905,7 +1905,7 @@ namespace ZalroRo.Application.Windows
                     // method is selected.
                     if (0 != data)
                     {
-                        fbFilterSettingComboBox.SelectedIndex = data - 1;
+                        SetFBFilterSettingComboBox((FBFilterSetting)(data - 1));
                     }
                     else
                     {
@@ -2051,12 +2051,11 @@ namespace ZalroRo.Application.Windows
             // 10の乗数にかける
             int len = this.model_.ConvertPrecision(item);
             // The device holds the value times 10^precision. An init value of 3 with a precision
-            // of 2 is stored as 300. The init value is cast to int first, so 1.5 becomes 1 and is
-            // stored as 100.
+            // of 2 is stored as 300, and 1.5 is stored as 150.
             int multiple = (int)Math.Pow(10, len);
-            int value = (int)item.Init_value;
+            int value = (int)Math.Round(item.Init_value * multiple);
 
-            dataSet_.SetItemDataDeviceValue(item, value * multiple);
+            dataSet_.SetItemDataDeviceValue(item, value);
         }
 
         /// <summary>
@@ -3413,7 +3412,7 @@ namespace ZalroRo.Application.Windows
             int len = this.usb.ReadWordData(Usb.Usb.DeviceTypes.RAM, 7518, Usb.Usb.AccessModeCheck.Normal);        // FBフィルタ調整方法でのステップ位置
             if (len != 0)
             {
-                this.fbFilterSettingComboBox.SelectedIndex = len - 1;
+                this.SetFBFilterSettingComboBox((FBFilterSetting)(len - 1));
             }
             else
             {
