@@ -1045,7 +1045,9 @@ namespace ZalroRo.Application.Windows {
                             MessageBox.Show(MESSAGE_USB_CONNECT_ERROR, SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                         //更新を指示した値は復帰動作不要とする
-                        this.levelData[data.GainSelection] = -1;
+                        for(int i = 0; i < levelData.Count; i++) {
+                            this.levelData[i] = -1;
+                        }
                     }
                 }
 
