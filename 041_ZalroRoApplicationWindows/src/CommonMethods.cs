@@ -90,6 +90,7 @@ namespace ZalroRo.Application.Windows
         private ResourceUtility.FileType fileTypeDAT = ResourceUtility.FileType.Unknown;
         private ResourceUtility.FileType fileTypeVIS = ResourceUtility.FileType.Unknown;
         private string motorClassification = ResourceUtility.MOTORCLS_ALL;
+        private int modalCount = 0;
 
         #endregion
 
@@ -1077,11 +1078,11 @@ namespace ZalroRo.Application.Windows
             dialog_closed = (object sender, EventArgs e) =>
             {
                 dialog.Closed -= dialog_closed;
+                modalCount--;
 
-                // IsInModal is one flag shared by every modal shown through this instance. If a
-                // later ShowWinModalDialog call or outside code has already cleared it, this
-                // handler returns early. The parent then keeps IsEnabled false, and closedAction
-                // is never invoked.
+                // IsInModal is one flag shared by every modal shown through this instance. If
+                // outside code has already cleared it, this handler returns early. The parent
+                // then keeps IsEnabled false, and closedAction is never invoked.
                 if (IsInModal == false)
                 {
                     return;
@@ -1094,7 +1095,7 @@ namespace ZalroRo.Application.Windows
                 parent.IsEnabled = oldIsEnabled;
                 // The parent's enabled state is restored to the value captured before it was
                 // disabled, not forced to true. A parent that was already disabled stays disabled.
-                IsInModal = false;
+                IsInModal = modalCount > 0;
 
                 // Processing after modal
                 closedAction(dialog);
@@ -1108,6 +1109,7 @@ namespace ZalroRo.Application.Windows
             // The parent is disabled and the flag is set before Show(). Show() does not block, so
             // this is what makes the dialog behave as modal while the caller keeps running. The
             // owner is set after Show().
+            modalCount++;
             IsInModal = true;
 
             // Show sub window
