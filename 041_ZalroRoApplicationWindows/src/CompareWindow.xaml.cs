@@ -876,6 +876,7 @@ namespace ZalroRo.Application.Windows
 
                         if (values == null)
                         {
+                            CommunicationToDeviceOff();
                             return;
                         }
                     }
@@ -1645,7 +1646,7 @@ namespace ZalroRo.Application.Windows
 
                 // A UsbException stops the loop, and the rows read so far are still returned and
                 // compared.
-                programData.IsDirty = false;
+                prgDs.IsDirty = false;
             }
             catch (UsbException)
             {
@@ -1807,8 +1808,8 @@ namespace ZalroRo.Application.Windows
                     Psw.SetFile(comparedFilePath);
                     if (Psw.SetNodeListToDataSet(parameterNodes, fileVersion, true))
                     {
-                        paramData = (Psw.GetDataSet() as ParameterSettingDataSet);
-                        foreach (ParameterSettingDataSet.DataGridItem item in paramData.DataGridItemList)
+                        ParameterSettingDataSet fileParamData = (Psw.GetDataSet() as ParameterSettingDataSet);
+                        foreach (ParameterSettingDataSet.DataGridItem item in fileParamData.DataGridItemList)
                         {
                             CompareDataSet.ParameterDataGridItem cItem = new CompareDataSet.ParameterDataGridItem();
                             cItem.InputOutOfValue += OutOfValueChangedHandler;
@@ -1904,7 +1905,7 @@ namespace ZalroRo.Application.Windows
                     {
                         ret = null;
                     }
-                    paramData.IsDirty = false;
+                    (Psw.GetDataSet() as ParameterSettingDataSet).IsDirty = false;
                     Psw.Close();
 
                 }
@@ -2079,6 +2080,7 @@ namespace ZalroRo.Application.Windows
                 //以下DataGrid用の成形を行なう
                 for (int i = 0; i < comAry.Count; i++)
                 {
+                    bool matched = false;
                     for (int n = retry; n < targetDataList.Count; n++)
                     {
                         String paraA = comAry[i].ParameterNo.Substring(1);
@@ -2105,6 +2107,7 @@ namespace ZalroRo.Application.Windows
                             }
                             // A match consumes this target item. The break moves on to the next
                             // source row without looking further.
+                            matched = true;
                             retry++;
                             break;
                         }
@@ -2114,6 +2117,7 @@ namespace ZalroRo.Application.Windows
                             int retIndex = ret.Count - 1;
                             ret[retIndex].OriginalValue = GetParameterDisplayValue(comAry[i]);
                             ret[retIndex].CompareValue = string.Empty;
+                            matched = true;
                             break;
                         }
                         else if (iParaA > iParaB)
@@ -2127,18 +2131,25 @@ namespace ZalroRo.Application.Windows
                             retry++;
                         }
                     }
-                    // Once every target item has been used, the next source row is added here with
-                    // an empty compare value. On the next pass the inner loop does not run, so
-                    // that row is not added twice by the merge.
+                    // Once every target item has been used, a source row that the merge did not
+                    // place is added here with an empty compare value.
                     if (retry >= targetDataList.Count)
                     {
-                        if (i < comAry.Count - 1)
+                        if (!matched)
                         {
-                            ret.Add(comAry[i + 1]);
+                            ret.Add(comAry[i]);
                             string val = "";
                             ret[ret.Count - 1].CompareValue = val;
                         }
                     }
+                }
+                // Target items left after the last source row are added as target-only rows.
+                for (int n = retry; n < targetDataList.Count; n++)
+                {
+                    ret.Add(targetDataList[n]);
+                    ret[ret.Count - 1].OriginalValue = string.Empty;
+                    ret[ret.Count - 1].CompareValue = GetParameterDisplayValue(targetDataList[n]);
+                    ret[ret.Count - 1].IsTrgError = targetDataList[n].IsTrgError;
                 }
             }
             return ret;
@@ -2816,6 +2827,7 @@ namespace ZalroRo.Application.Windows
             for (int i = 0; i < comAry.Count; i++)
             {
                 CompareDataSet.IndirectDataGridItem iDsDgi = comAry[i];
+                bool matched = false;
 
                 for (int n = retry; n < targetDataList.Count; n++)
                 {
@@ -2886,6 +2898,7 @@ namespace ZalroRo.Application.Windows
                             iDsDgi.ErrorFontSize = iDsDgiComp.ErrorFontSize;
                             ret.Add(iDsDgi);
                         }
+                        matched = true;
                         retry++;
                         break;
                     }
@@ -2893,6 +2906,7 @@ namespace ZalroRo.Application.Windows
                     {
                         iDsDgi.CompareValue = string.Empty;
                         ret.Add(iDsDgi);
+                        matched = true;
                         break;
                     }
                     else if (iParaA > iParaB)
@@ -2903,17 +2917,25 @@ namespace ZalroRo.Application.Windows
                         retry++;
                     }
                 }
-                // The next source row is added with an empty compare value once all targets are
-                // consumed, in the same way as the parameter merge.
+                // A source row the merge did not place is added with an empty compare value once
+                // all targets are consumed, in the same way as the parameter merge.
                 if (retry >= targetDataList.Count)
                 {
-                    if (i < comAry.Count - 1)
+                    if (!matched)
                     {
-                        CompareDataSet.IndirectDataGridItem cItem = comAry[i + 1];
+                        CompareDataSet.IndirectDataGridItem cItem = comAry[i];
                         cItem.CompareValue = string.Empty;
                         ret.Add(cItem);
                     }
                 }
+            }
+            // Target items left after the last source row are added as target-only rows.
+            for (int n = retry; n < targetDataList.Count; n++)
+            {
+                CompareDataSet.IndirectDataGridItem trgItem = targetDataList[n];
+                trgItem.OriginalValue = string.Empty;
+                trgItem.CompareValue = trgItem.Value;
+                ret.Add(trgItem);
             }
             return ret;
         }
