@@ -802,9 +802,7 @@ namespace ZalroRo.Application.Data
                 // arguments.
                 bool generalFlg = false;
                 #region フラグが立っているかを確認
-                // Iterating as XmlElement assumes every child node is an element. A comment or
-                // text node here would throw InvalidCastException.
-                foreach (XmlElement argNode in node.ChildNodes)
+                foreach (XmlElement argNode in node.SelectNodes("*"))
                 {
                     if (argNode.HasAttribute("position") && argNode.Attributes["position"].Value == "8")
                     {
@@ -813,7 +811,7 @@ namespace ZalroRo.Application.Data
                 }
                 #endregion
 
-                foreach (XmlElement argNode in node.ChildNodes)
+                foreach (XmlElement argNode in node.SelectNodes("*"))
                 {
                     Argument arg = null;
                     if (argNode.HasAttribute("candidate"))

@@ -1082,7 +1082,7 @@ namespace ZalroRo.Application.Windows
                 // The count checks run once per child element, using values accumulated so far, so
                 // a mismatch is judged after each child rather than only at the end of the device
                 // node.
-                foreach (System.Xml.XmlElement node in deviceNode.ChildNodes)
+                foreach (System.Xml.XmlElement node in deviceNode.SelectNodes("*"))
                 {
 
                     foreach (System.Xml.XmlAttribute attribute in node.Attributes)

@@ -3466,7 +3466,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 // 指令一つあたりの引数数だけforを回して、引数情報 読み込
-                foreach (XmlElement argNode in cmdNode.ChildNodes)
+                foreach (XmlElement argNode in cmdNode.SelectNodes("*"))
                 {
                     item = this.GetArgumentNodeInfo(argNode, item, fileVersion, out retFlag, isStdFile);
                     if (retFlag != 0)
