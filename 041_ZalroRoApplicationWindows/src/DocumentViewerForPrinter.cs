@@ -121,7 +121,7 @@ namespace ZalroRo.Application.Windows
                         if (i == 0)
                         {
                             fixDoc.Pages[0].Child.Children.RemoveAt(0);
-                            this.FixedDoc.Pages[0].Child.Children.Add(node);
+                            this.FixedDoc.Pages[0].Child.Children.Insert(0, node);
                         }
                     }
                     // If the range skipped page 0, the child is still on the temporary page and
@@ -129,7 +129,7 @@ namespace ZalroRo.Application.Windows
                     if (fromNum != 0)
                     {
                         fixDoc.Pages[0].Child.Children.RemoveAt(0);
-                        this.FixedDoc.Pages[0].Child.Children.Add(node);
+                        this.FixedDoc.Pages[0].Child.Children.Insert(0, node);
                     }
                 }
             }
