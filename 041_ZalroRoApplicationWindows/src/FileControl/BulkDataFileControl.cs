@@ -66,8 +66,8 @@ namespace ZalroRo.Application.Windows.FileControl
         /// </summary>
         public void WriteFile(StreamWriter sw, GlobalVariableSet global, BulkData bulkData)
         {
-            // Any exception during writing is swallowed, so a failure leaves a truncated file
-            // behind and the caller gets no signal.
+            // Any exception during writing is passed on to the caller, and a failure may leave a
+            // truncated file behind.
             try
             {
                 var enc = new UTF8Encoding(false);
@@ -129,6 +129,7 @@ namespace ZalroRo.Application.Windows.FileControl
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
