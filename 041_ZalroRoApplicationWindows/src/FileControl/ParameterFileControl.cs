@@ -44,7 +44,7 @@ namespace ZalroRo.Application.Windows.FileControl
         /// </summary>
         public void WriteFile(StreamWriter sw, GlobalVariableSet global, BulkData bulkData, string motorSettingInfo)
         {
-            // Exceptions are swallowed, so a partial file can remain with no error reported.
+            // Exceptions are passed on to the caller, though a partial file can remain.
             try
             {
                 var enc = new UTF8Encoding(false);
@@ -75,7 +75,7 @@ namespace ZalroRo.Application.Windows.FileControl
 
                 sw.WriteLine(XML_PARAMETER_END_TAG);
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace ZalroRo.Application.Windows.FileControl
 
                 sw.WriteLine(XML_PARAMETER_END_TAG);
             }
-            catch { }
+            catch { throw; }
         }
         /// <summary>
         /// パラメータファイルを開きます。
