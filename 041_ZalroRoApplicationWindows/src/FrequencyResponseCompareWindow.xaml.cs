@@ -2003,6 +2003,7 @@ namespace ZalroRo.Application.Windows
 
 			double x = ds.CursorData.CursorGetValue(6, cursorIndex_);
 			int index = ampGraphData.GetIndexFromX(x) + value;
+			index = Math.Max(0, Math.Min(index, ampGraphData.Count - 1));
 
 			if (ampGraphData[index].X > max1)
 			{
@@ -2015,7 +2016,7 @@ namespace ZalroRo.Application.Windows
 			// neighbour is at least as close in Hz to the new source frequency.
 			index = ampGraphDataC.GetIndexFromX(pointGain.X);
 			double d1 = Math.Abs(ampGraphDataC[index].X - pointGain.X);
-			double d2 = Math.Abs(ampGraphDataC[index + value].X - pointGain.X);
+			double d2 = (index + value >= 0 && index + value < ampGraphDataC.Count) ? Math.Abs(ampGraphDataC[index + value].X - pointGain.X) : double.MaxValue;
 
 			if (d1 >= d2)
 			{
