@@ -232,10 +232,11 @@ namespace ZalroRo.Application.Windows
             }
             catch (Exception ex)
             {
-                // The message shows the exception text, and the window closes. Execution still
-                // continues to the lines below.
+                // The message shows the exception text, and the window closes. Execution does
+                // not continue to the lines below.
                 MessageBox.Show(ex.Message, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
                 this.Close();
+                return;
             }
             //表示拡大を取得
             for (int i = 0; i < (this.DISPLAY_SETTING.screenSwitch_ContentCaption.Length); i++)
