@@ -394,6 +394,10 @@ namespace ZalroRo.Application.Windows
             double freqValue = ds.CursorData.CursorGetValue(2, selectedCursor);
             //移動や場所を探すための変数Xに指定した値を足す。
             int searchArrayNo = ampGraphData.GetIndexFromX(freqValue) + value;
+            if (searchArrayNo < 0 || searchArrayNo >= ampGraphData.Count)
+            {
+                return;
+            }
             //探した変数の入れる
             Point ampPoint = ampGraphData[searchArrayNo];
             // The same index is used for phase, on the same shared-X assumption as the click
