@@ -531,9 +531,6 @@ namespace ZalroRo.Application.Windows
 									motorType = usb.MotorType(Usb.SeriesTypes.VPS);
 									analysisFreq = 5000;
 								}
-								// This overwrites the motor type set just above with the VC2
-								// reading for every series.
-								motorType = usb.MotorType(Usb.SeriesTypes.VC2);
 								getDeviceInfomation();
 
 								//グラフエリアクリア
