@@ -556,6 +556,7 @@ namespace ZalroRo.Application.Windows
                                 MessageBox.Show(this.DEVICE_UNSUPPORTED, COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Error);
                                 this.showInfoFlag = false;
                                 this.Close();
+                                this.usb = null;
                                 return;
                             }
                         }
