@@ -1967,8 +1967,8 @@ namespace ZalroRo.Application.Windows {
                     // is the first sample.
                     double[] cursorValues = new double[4];
                     cursorValues[0] = 0;
-                    cursorValues[1] = cd.FreqBase;
-                    cursorValues[2] = 0;
+                    cursorValues[1] = 0;
+                    cursorValues[2] = cd.FreqBase;
                     cursorValues[3] = cd.FreqBase;
 
                     graphDataC.StartX = cd.FreqBase;
