@@ -2351,6 +2351,7 @@ namespace ZalroRo.Application.Windows
 				{
 					isRun = false;
 					control.IsRunning = isRun;
+					ReleaseFrequencySpectrumMesurementState();
 					return;
 				}
 				
@@ -2945,8 +2946,8 @@ namespace ZalroRo.Application.Windows
 				}
 				else
 				{
-					// The safety state is set for the length of the save and unlock and is always
-					// released in finally. Any exception during close is swallowed.
+					// The safety state is set for the length of the save and unlock and is
+					// released in finally unless a run is active. Any exception during close is swallowed.
 					this.SetFrequencySpectrumMesurementState();
 					base.OnClosing(e);
 					this.myClose();
@@ -2957,7 +2958,10 @@ namespace ZalroRo.Application.Windows
 			}
 			finally
 			{
-				this.ReleaseFrequencySpectrumMesurementState();
+				if (!isRun)
+				{
+					this.ReleaseFrequencySpectrumMesurementState();
+				}
 			}
 		}
 
@@ -3696,7 +3700,7 @@ namespace ZalroRo.Application.Windows
 			double freqMinValue = this.notchFilterVm_.MinFrequency.Model.Value;
 			ZalroRo.Common.Graph.Lib.GraphCursor selCursor = this.graphPanel.GetCursor(0);
 			int idx = grahpData.GetIndexFromX(freqMinValue);
-			Point maxPoint = grahpData[idx];
+			Point maxPoint = (idx < 0) ? new Point() : grahpData[idx];
 			// Searches upward from the notch filter's lower frequency for the largest value and
 			// puts cursor A there. The index is reset to that point.
 			for (int i = idx; i < grahpData.Count; i++)
