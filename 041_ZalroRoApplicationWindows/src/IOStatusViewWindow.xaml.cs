@@ -304,17 +304,15 @@ namespace ZalroRo.Application.Windows
 
         protected override void OnInitialized(EventArgs e)
         {
-            // A UsbException here leaves isUsbOpen false; IsConnectionOK then reads IsOpen again
-            // without a guard.
+            // A UsbException here leaves isUsbOpen false.
             try
             {
                 isUsbOpen = usb.IsOpen;
+                IsConnectionOK();
             }
             catch (UsbException)
             {
             }
-
-            IsConnectionOK();
 
             // With no link the user is warned, but loading goes on so the lamps can still be laid
             // out and shown as off.
@@ -334,6 +332,13 @@ namespace ZalroRo.Application.Windows
             {
                 MessageBox.Show(SETTING_FILE_NOREQUIRED_ERROR, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
                 this.Close();
+                usb = null;
+                return;
+            }
+
+            // A null usb means ReadSettingFile closed the window, so loading stops here.
+            if (usb == null)
+            {
                 return;
             }
 
@@ -719,7 +724,7 @@ namespace ZalroRo.Application.Windows
                 // left out of the range.
                 if (deviceDataList.ContainsValue(machingsData.Onoff_device_no) == false && int.TryParse(machingsData.Onoff_device_no.Remove(0, 1), out tempDevelopNo))
                 {
-                    deviceDataList.Add(tempDevelopNo, machingsData.Onoff_device_no);
+                    deviceDataList[tempDevelopNo] = machingsData.Onoff_device_no;
                 }
             }
             // Max and Min throw InvalidOperationException when no entry yielded a number, so the
@@ -727,10 +732,10 @@ namespace ZalroRo.Application.Windows
             int devMax = deviceDataList.Keys.Max();
             int devMin = deviceDataList.Keys.Min();
 
-            // Number of 28-word read blocks, rounded up. For example, devices 100 to 160 span 60:
-            // 60 / 28 = 2, remainder 4, so 3 blocks covering 100 to 183.
-            int bigAccessArrayLength = (devMax - devMin) / this.littleAccessArray.Length;
-            if ((devMax - devMin) % this.littleAccessArray.Length > 0)
+            // Number of 28-word read blocks, rounded up. For example, devices 100 to 160 are 61
+            // words: 61 / 28 = 2, remainder 5, so 3 blocks covering 100 to 183.
+            int bigAccessArrayLength = (devMax - devMin + 1) / this.littleAccessArray.Length;
+            if ((devMax - devMin + 1) % this.littleAccessArray.Length > 0)
             {
                 bigAccessArrayLength++;
             }
@@ -1737,9 +1742,9 @@ namespace ZalroRo.Application.Windows
             if (isSetDataError)
             {
                 MessageBox.Show(SETTING_FILE_ERROR, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
-                // Closing here takes effect after ReadSettingFile returns, so OnInitialized
-                // carries on and starts the timer for a window that is closing.
+                // A null usb tells OnInitialized to stop loading and Show to skip the window.
                 Close();
+                usb = null;
             }
         }
         #endregion
