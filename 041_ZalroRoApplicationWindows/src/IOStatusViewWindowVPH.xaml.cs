@@ -59,6 +59,7 @@ namespace ZalroRo.Application.Windows
         private bool isUsbOpen;
         /// <summary>１つ前の通信状態</summary>
         private bool prePort = false;
+        private bool settingCriticalError = false;
 
 
         /// <summary>
@@ -101,8 +102,9 @@ namespace ZalroRo.Application.Windows
         public new void Show()
         {
             // The window is shown only when a USB object was obtained. A constructor that returned
-            // early leaves usb null, so nothing is shown.
-            if (this.usb != null)
+            // early leaves usb null, so nothing is shown. Initialisation that closed the window
+            // leaves the timer null, so nothing is shown either.
+            if (this.usb != null && this.RefreshTimer != null)
             {
                 base.Show();
             }
@@ -243,14 +245,14 @@ namespace ZalroRo.Application.Windows
         {
             try
             {
-                // An exception from the open check leaves isUsbOpen false. The connection check
-                // below then reads IsOpen again without a catch.
+                // An exception from the open check leaves isUsbOpen false, and the connection
+                // check inside the same try is then skipped.
                 this.isUsbOpen = this.usb.IsOpen;
+                this.IsConnectionOK();
             }
             catch (UsbException)
             {
             }
-            this.IsConnectionOK();
 
             //起動時接続チェックでOpenしていなければエラーメッセージを出して終了
             if (!this.isUsbOpen)
@@ -269,6 +271,10 @@ namespace ZalroRo.Application.Windows
             {
                 MessageBox.Show(SETTING_FILE_NOREQUIRED_ERROR, CONST_ERROR_TITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
                 this.Close();
+                return;
+            }
+            if (this.settingCriticalError)
+            {
                 return;
             }
 
@@ -631,7 +637,7 @@ namespace ZalroRo.Application.Windows
             foreach (MachingsData machingData in ds.MachingsDataList)
             {
                 // Codes already seen are skipped. The dictionary is keyed by the parsed number, so
-                // the same code is never added twice.
+                // two codes with the same number keep one entry.
                 if (!WholeDeviceCountDic.ContainsValue(machingData.Onoff_device_no))
                 {
                     int onoffDeviceNo;
@@ -640,7 +646,7 @@ namespace ZalroRo.Application.Windows
                     // range.
                     if (int.TryParse(machingData.Onoff_device_no.Remove(0, 1), out onoffDeviceNo))
                     {
-                        WholeDeviceCountDic.Add(onoffDeviceNo, machingData.Onoff_device_no);
+                        WholeDeviceCountDic[onoffDeviceNo] = machingData.Onoff_device_no;
                     }
                 }
             }
@@ -1622,7 +1628,8 @@ namespace ZalroRo.Application.Windows
             {
                 MessageBox.Show(SETTING_FILE_ERROR, CONST_ERROR_TITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
                 // Close is called from inside the try in OnInitialized. Because no exception is
-                // thrown, initialisation still continues after this point.
+                // thrown, the flag set here makes initialisation stop after this method returns.
+                this.settingCriticalError = true;
                 this.Close();
             }
         }
