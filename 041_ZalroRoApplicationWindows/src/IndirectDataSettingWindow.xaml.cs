@@ -1507,11 +1507,13 @@ namespace ZalroRo.Application.Windows
             string saveFilePath = SelectSaveFile();
             if (saveFilePath != "")
             {
-                // The title and clean state are updated even when writing failed here, unlike Save
+                // The title and clean state are updated only when writing succeeded, as in Save
                 // As.
-                SaveIndirectDataFile(saveFilePath);
-                this.SetFile(saveFilePath);
-                indDs.IsDirty = false;
+                if (SaveIndirectDataFile(saveFilePath))
+                {
+                    this.SetFile(saveFilePath);
+                    indDs.IsDirty = false;
+                }
             }
         }
 
@@ -2554,7 +2556,10 @@ namespace ZalroRo.Application.Windows
                 // in XML_UNITDATA. GetFileUnit reads them back by attribute name.
                 sw.WriteLine(string.Format(XML_UNITDATA,this.GetCommandUnitValue(),this.GetSettingUnitValue()));
 
-                WriteIndirectDataToStream(indDs, sw, 0);
+                if (!WriteIndirectDataToStream(indDs, sw, 0))
+                {
+                    throw new Exception();
+                }
                 
                 // Motor定数監査用データ情報
                 sw.WriteLine(GetMotorSettingInfo());
@@ -2643,7 +2648,7 @@ namespace ZalroRo.Application.Windows
                                         + MIN_VALUE + XML_EQUAL_START + target.OrgMinValue + XML_EQUAL_END
                                         + MAX_VALUE + XML_EQUAL_START + target.OrgMaxValue + XML_EQUAL_END
                                         + VALUE + XML_EQUAL_START + doubleValue.ToString() + XML_EQUAL_END
-                                        + NAME + XML_EQUAL_START + target.Name + XML_EQUAL_END
+                                        + NAME + XML_EQUAL_START + XmlDocuments.ReplaceXmlString(target.Name) + XML_EQUAL_END
                                         + COMMENT + XML_EQUAL_START + XmlDocuments.ReplaceXmlString(target.Comment) + XML_EQUAL_END
                                         + XML_PARAMETER_END_TAG);
                 }
