@@ -775,6 +775,11 @@ namespace ZalroRo.Application.Windows
             {
                 this.Cut(isRestarted, isPrevCommunication);
             }
+            catch (Exception)
+            {
+                this.isUsbCheckNow = false;
+                throw;
+            }
 
             // Runs after every outcome except a skipped re-entrant tick, so the unit, precision
             // and selected motor displays follow the global values.
