@@ -372,7 +372,7 @@ namespace ZalroRo.Application.Windows.Model
             {
                 throw new ZalroRoException(INVALID_VALUE_MESSAGE_KEY, ExceptionTypes.Error);
             }
-            int value = (int)(input * Math.Pow(10, data.Digit));
+            int value = (int)Math.Round(input * Math.Pow(10, data.Digit));
             if (!CheckValue.CheckMinMaxValue(value, data.MinValue, data.MaxValue, out value))
             {
                 throw new ZalroRoException(OUT_OF_RANGE_VALUE_MESSAGE_KEY, ExceptionTypes.Error);

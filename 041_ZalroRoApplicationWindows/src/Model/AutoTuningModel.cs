@@ -1079,9 +1079,9 @@ namespace ZalroRo.Application.Windows.Model
             {
                 var digit = textBoxData.Digit;
                 // Turns the typed decimal into the device's fixed-point integer. With 2 digits,
-                // "1.5" gives 150. The cast truncates toward zero, so any extra decimals are
-                // dropped, not rounded.
-                value = (int)(input * Math.Pow(10, digit));
+                // "1.5" gives 150. The scaled value is rounded to the nearest count, so any extra
+                // decimals are rounded, not dropped.
+                value = (int)Math.Round(input * Math.Pow(10, digit));
                 int minValue = textBoxData.MinValue;
                 int maxValue = textBoxData.MaxValue;
 
@@ -1496,16 +1496,18 @@ namespace ZalroRo.Application.Windows.Model
             Usb.Usb.DeviceTypes type = Usb.Usb.DeviceTypes.FB01;
             int ramAddress = 0;
             Usb.Usb.SplitDeviceCode(atData_.FBFilterOrder.Address, out type, out ramAddress);
-            // The EEPROM copy of the order and frequency word sits a fixed 5000 above its RAM
-            // address. For example, RAM address 1234 reads from 6234.
+            // The RAM copy of the order and frequency word sits a fixed 5000 above the address in
+            // the data, which is the EEPROM address (as in WriteRAMToEEPROM of the real-time
+            // models). For example, address 1234 is read from 6234. The variable names are the
+            // other way round.
             int eepromAddress = VPH_EEPROM_TO_RAM_OFFSET + ramAddress;
 
-            // Reads from the EEPROM address and writes the value back to the RAM address through a
-            // word write, even though the value was read as a long.
+            // Reads the long word from RAM (address + 5000) and writes it to the data's address
+            // as a long.
             int orderAndFrequencyValue = usb.ReadLongData(type, eepromAddress);
 
             // RAMに書き込まれた値をEEPROMに転送する
-            usb.WriteWordData(type, ramAddress, orderAndFrequencyValue);
+            usb.WriteLongData(type, ramAddress, orderAndFrequencyValue);
         }
 
         /// <summary>
