@@ -191,12 +191,14 @@ namespace ZalroRo.Application.Windows
                 // データ検証の設定値
                 if (validCheck == true)
                 {
-                    // Only the chosen flag is set to true; the other one keeps its current value.
+                    // The chosen flag is set to true and the other one to false.
                     this.ValidCheck = true;
+                    this.InvalidCheck = false;
                     global.SetValue(GlobalVariableSet.GlobalKeys.AbsDataIsValid, 1);
                 }
                 else
                 {
+                    this.ValidCheck = false;
                     this.InvalidCheck = true;
                     global.SetValue(GlobalVariableSet.GlobalKeys.AbsDataIsValid, 0);
                 }
