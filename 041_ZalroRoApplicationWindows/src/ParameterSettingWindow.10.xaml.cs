@@ -357,15 +357,9 @@ namespace ZalroRo.Application.Windows
                 // 終了タグ部
                 writer.WriteLine(XML_END_TAG);
             }
-            //Argumentの処理の場合は、何もしない。
-            catch (ArgumentNullException)
-            { 
-            }
-            //Argument以外の場合は、メッセージを表示する
             catch
             {
-                // Any failure other than ArgumentNullException shows the write-error dialog. An
-                // ArgumentNullException is silently ignored.
+                // Any failure shows the write-error dialog.
                 MessageBox.Show(COMMON_CANNOT_WRITE_FILE_ERROR, DIALOG_TITLE,
                     MessageBoxButton.OK, MessageBoxImage.Hand);
             }
@@ -542,16 +536,17 @@ namespace ZalroRo.Application.Windows
                     "/>");
                     #endregion
 
-                    // Any exception stops the loop and is swallowed, so the file may hold only
-                    // some of the rows.
+                    // Any exception stops the loop and is passed on to the caller.
                     i++;
                 }
             }
             catch (ArgumentNullException)
             {
+                throw;
             }
             catch
             {
+                throw;
             }
 
         }
@@ -770,9 +765,8 @@ namespace ZalroRo.Application.Windows
 
                 if (myItem.SignalType == "SIGA" || myItem.SignalType == "SIGB")
                 {
-                    // A trailing "*" sets the signal logic to false. An empty pasted value throws
-                    // here, because Substring gets -1.
-                    if (myItem.Value.Substring(myItem.Value.Length - 1, 1) == "*") { myItem.SignalLogic = false; }
+                    // A trailing "*" sets the signal logic to false.
+                    if (myItem.Value.EndsWith("*", StringComparison.Ordinal)) { myItem.SignalLogic = false; }
                     else { myItem.SignalLogic = true; }
                 }
 
