@@ -140,9 +140,9 @@ namespace ZalroRo.Application.Windows
 
                             //複数行がない場合は0
                             int j = 0;
-                            // This loop has no bound on the list length. It stops only at a row
+                            // The loop condition has no bound on the list length. It stops at a row
                             // whose StartPos or EndPos is 0, or at the break below when the
-                            // ParameterNo changes.
+                            // ParameterNo changes or the list ends.
                             for (int m = j2; paramItemList[index + i + m + count].StartPos != 0 && paramItemList[index + i + m + count].EndPos != 0; count++)
                             {
                                 int indexPosition = index + i + m + count;
@@ -218,6 +218,12 @@ namespace ZalroRo.Application.Windows
                                         j = 0;
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    j2 += j;
+                                    j = 0;
+                                    break;
                                 }
 
                             }
@@ -412,16 +418,19 @@ namespace ZalroRo.Application.Windows
                                     SplitParamSelectType(parameterSettingDataSet, m, ref sendDataValue);
                                 }
 
-                                // The end-of-list test uses the start row of the group, not m. On
-                                // the last row of the list, m + 1 can therefore be read past the
-                                // end; the catch-all catches that.
-                                if (index + j + indexAry + 1 != parameterSettingDataSet.DataGridItemList.Count)
+                                // The end-of-list test uses m, so the group stops at the last row
+                                // of the list.
+                                if (m + 1 != parameterSettingDataSet.DataGridItemList.Count)
                                 {
                                     if (parameterSettingDataSet.DataGridItemList[m].ParameterNo != parameterSettingDataSet.DataGridItemList[m + 1].ParameterNo)
                                     {
                                         break;
                                     }
                                     count++;
+                                }
+                                else
+                                {
+                                    break;
                                 }
 
                             }
