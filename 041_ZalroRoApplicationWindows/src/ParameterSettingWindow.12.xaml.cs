@@ -234,6 +234,10 @@ namespace ZalroRo.Application.Windows
 
             if (!ret1)
             {
+                ReleaseCommunicationState();
+
+                this.IsEnabled = true;
+
                 return ret1;
             }
 
