@@ -522,7 +522,7 @@ namespace ZalroRo.Application.Windows
                         {
                             // For hex rows the unscaled OrgValue is formatted with "X", so
                             // Precision has no effect on what is shown.
-                            string valueHexadecimal = newItem.OrgValue.ToString("X");
+                            string valueHexadecimal = ((int)newItem.OrgValue).ToString("X");
                             item.Value = valueHexadecimal;
                         }
                         else
