@@ -3968,6 +3968,11 @@ namespace ZalroRo.Application.Windows
                             ParameterSettingWindow.SetDeviceValueToItem(firstItem, data.ToString(), pair.Value, errorItemDic);
                         }
                     }
+                    else if (firstItem.CandidatePairDic.Count == 0)
+                    {
+                        firstItem = trgItemList[firstIndex];
+                        ParameterSettingWindow.SetDeviceValueToItem(firstItem, pair.Value.ToString(), pair.Value, errorItemDic);
+                    }
                     //候補がある時は候補値で変換
                     if (firstItem.CandidatePairDic.Count != 0)
                     {

@@ -45,7 +45,7 @@ namespace ZalroRo.Application.Windows
                 // The run walks forward while the next item has the same DeviceNo as the first, so
                 // every row in one bit-split word is filled from one read. The look-ahead at
                 // firstIndex + offsetIndex + 1 needs an item after the run; if the run reaches the
-                // end of the list the index is out of range.
+                // end of the list the loop stops there.
                 do
                 {
                     ParameterSettingDataSet.DataGridItem paraItem = ParameterItemList[firstIndex + offsetIndex];
@@ -105,6 +105,10 @@ namespace ZalroRo.Application.Windows
                         SetDeviceValueToItem(paraItem, dVal.ToString(), iValue, errorItemDic);
                     }
 
+                    if (firstIndex + offsetIndex + 1 >= ParameterItemList.Count)
+                    {
+                        break;
+                    }
                     devNo = ParameterItemList[firstIndex + offsetIndex + 1].DeviceNo;
                     ++offsetIndex;
 
@@ -137,6 +141,10 @@ namespace ZalroRo.Application.Windows
                             FirstItem.Value = hex16;
                             SetDeviceValueToItem(FirstItem, hex16, pair.Value, errorItemDic);
                         }
+                    }
+                    else if (FirstItem.CandidatePairDic.Count == 0)
+                    {
+                        SetDeviceValueToItem(FirstItem, pair.Value.ToString(), pair.Value, errorItemDic);
                     }
                 }
 

@@ -1734,7 +1734,8 @@ namespace ZalroRo.DataEditingSoftware.Views
                         // 現在値を求めて、変更する
                         SetDeviceValueToItem(nextItem, value.ToString(), tmpPair, errorItemDic);
                     }
-                    nextDeviceNo = ParameterItemList[firstIndex + itemCnt + 1].DeviceNo;
+                    nextDeviceNo = (firstIndex + itemCnt + 1 < ParameterItemList.Count)
+                        ? ParameterItemList[firstIndex + itemCnt + 1].DeviceNo : null;
                     itemCnt++;
                 } while (currentDeviceNo == nextDeviceNo);
             }
@@ -1759,6 +1760,10 @@ namespace ZalroRo.DataEditingSoftware.Views
                         item.Value = tmpValue;
                         SetDeviceValueToItem(item, tmpValue, pair, errorItemDic);
                     }
+                }
+                else if (item.CandidatePairDic.Count == 0)
+                {
+                    SetDeviceValueToItem(item, pair.ToString(), pair, errorItemDic);
                 }
                 if (item.CandidatePairDic.Count != 0)
                 {

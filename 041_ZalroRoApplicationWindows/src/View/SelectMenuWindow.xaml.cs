@@ -734,6 +734,10 @@ namespace ZalroRo.Application.Windows.View
                         }
 
                     }
+                    else if (firstItem.CandidatePairDic.Count == 0)
+                    {
+                        ParameterSettingWindow.SetDeviceValueToItem(firstItem, pair.Value.ToString(), pair.Value, errorItemDic);
+                    }
                     if (firstItem.CandidatePairDic.Count != 0)
                     {
                         if (firstItem.SignalLogicBoundary != 0) // SignalLogicBoundary is not 0

@@ -658,9 +658,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 						}
 						SetDeviceValueToItem(item, viewValue.ToString(), partValue, errorItemDic);
 					}
-					// This reads one item past the current one, so the last group in the list must
-					// be followed by another item, or the index goes out of range.
-					nextDeviceNo = ParameterItemList[firstIndex + offset + 1].DeviceNo;
+					// This reads one item past the current one; at the end of the list the loop stops.
+					nextDeviceNo = (firstIndex + offset + 1 < ParameterItemList.Count)
+						? ParameterItemList[firstIndex + offset + 1].DeviceNo : null;
 					offset++;
 				} while (deviceNo == nextDeviceNo);
 				return;
@@ -686,6 +686,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 					firstItem.Value = hexValue;
 					SetDeviceValueToItem(firstItem, hexValue, pair, errorItemDic);
 				}
+			}
+			else if (firstItem.CandidatePairDic.Count == 0)
+			{
+				SetDeviceValueToItem(firstItem, pair.ToString(), pair, errorItemDic);
 			}
 
 			// A hex item that also has choices gets its value set twice, and the choice caption is

@@ -305,9 +305,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                         }
                         ParameterSettingWindow.SetDeviceValueToItem(dataGridItem, transFormValue.ToString(), resolutValue, errorItemDic);
                     }
-                    // This reads the item after the current one, so a composite group is expected
-                    // to be followed by at least one more grid item.
-                    devNo2 = ParameterItemList[firstIndex + j + 1].DeviceNo;
+                    // This reads the item after the current one; at the end of the list the loop stops.
+                    devNo2 = (firstIndex + j + 1 < ParameterItemList.Count)
+                        ? ParameterItemList[firstIndex + j + 1].DeviceNo : null;
                     j++;
                 }
                 while (devNo1 == devNo2);
@@ -336,6 +336,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                     firstItem.Value = transFormValue;
                     ParameterSettingWindow.SetDeviceValueToItem(firstItem, transFormValue, pair.Value, errorItemDic);
                 }
+            }
+            else if (firstItem.CandidatePairDic.Count == 0)
+            {
+                ParameterSettingWindow.SetDeviceValueToItem(firstItem, pair.Value.ToString(), pair.Value, errorItemDic);
             }
             //set value for candidateCollection setting
             if (firstItem.CandidatePairDic.Count != 0)
