@@ -174,7 +174,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 // Index Search
-                if (dataSet.DataGridItemList[dataGridListNo].ParameterNo != parameterNo)
+                if (dataGridListNo >= dataSet.DataGridItemList.Count || dataSet.DataGridItemList[dataGridListNo].ParameterNo != parameterNo)
                 {
                     var keyCheck = false;
                     var def = dataGridListNo;
@@ -309,7 +309,7 @@ namespace ZalroRo.Application.Windows
                     while (true)
                     {
                         dataGridListNo++;
-                        if (dataSet.DataGridItemList[dataGridListNo].ParameterNo != parameterNo) { dataGridListNo--; break; }
+                        if (dataGridListNo >= dataSet.DataGridItemList.Count || dataSet.DataGridItemList[dataGridListNo].ParameterNo != parameterNo) { dataGridListNo--; break; }
                         checkValue = value.Substring(value.Length - dataSet.DataGridItemList[dataGridListNo].EndPos, dataSet.DataGridItemList[dataGridListNo].EndPos - dataSet.DataGridItemList[dataGridListNo].StartPos + 1);
                         tempCandidateList = dataSet.DataGridItemList[dataGridListNo].Candidate.Split('|');
                         tempValueList = dataSet.DataGridItemList[dataGridListNo].CandidateValue.Split('|');
@@ -532,8 +532,8 @@ namespace ZalroRo.Application.Windows
                     }
                     // The sum is computed in decimal and then written as hex, so the result is the
                     // hex form of the decimal total of the digit-field strings.
-                    dataSet.DataGridItemList[dataGridListNo].Value = (int.Parse(valueFlagD0E0) + int.Parse(tempString)).ToString("X8");
-                    valueFlagD0E0 = dataSet.DataGridItemList[dataGridListNo].Value;
+                    valueFlagD0E0 = (int.Parse(valueFlagD0E0) + int.Parse(tempString)).ToString("00000000");
+                    dataSet.DataGridItemList[dataGridListNo].Value = int.Parse(valueFlagD0E0).ToString("X8");
                     dataGridListNo--;
                 }
                 else
@@ -574,9 +574,9 @@ namespace ZalroRo.Application.Windows
                             break;
                         }
                     }
-                    // When no candidate matches, the running total takes the row's current display
-                    // text. The next field's int.Parse then depends on that text.
-                    valueFlagD0E0 = dataSet.DataGridItemList[dataGridListNo].Value;
+                    // The running total keeps the merged number, so the next field entry with the
+                    // same number adds to it.
+                    valueFlagD0E0 = tempString;
                     dataGridListNo--;
                 }
                 else
