@@ -795,7 +795,8 @@ namespace ZalroRo.Application.Windows
                 }
                 if (targetIndex > -1 && (targetIndex) < candidateBufferArray.Length)
                 {
-                    init_value = candidateBufferArray[targetIndex];
+                    string[] candidateValueArray = setting.DataGridItemList[index].Candidate.Split('|');
+                    init_value = candidateValueArray[targetIndex];
                 }
             }
             else if(rule == 4)
