@@ -269,9 +269,9 @@ namespace ZalroRo.Application.Windows
                                                 // contiguously in DataGridItemList, starting at
                                                 // index i, and to share the ParameterNo. The loop
                                                 // stops at the first row whose ParameterNo differs.
-                                                // If the list ends first, the indexer throws and the
-                                                // outer catch fails the whole read.
-                                                if (DataSet.DataGridItemList[i].ParameterNo != sParameterNo)
+                                                // It also stops when the end of the list is
+                                                // reached.
+                                                if (i >= DataSet.DataGridItemList.Count || DataSet.DataGridItemList[i].ParameterNo != sParameterNo)
                                                 { break; }
 
                                                 string minValue = "";
