@@ -272,9 +272,12 @@ namespace ZalroRo.Application.Windows {
                     multiEdit_CheckedEnable = false;
                     ParameterSettingDataSet.DataGridItem gridItem =
                         (ParameterSettingDataSet.DataGridItem)e.Row.Item;
-                    // A null editor value leaves the item's Value unchanged.
-                    if (v != null) {
+                    // A cancelled edit or a null editor value leaves the item's Value unchanged; a
+                    // cancel only puts back the "*" removed for editing.
+                    if (v != null && e.EditAction == DataGridEditAction.Commit) {
                         gridItem.Value = v;
+                    } else if (e.EditAction == DataGridEditAction.Cancel) {
+                        SignalLogicCommit(gridItem);
                     }
                 }
             }
