@@ -2588,10 +2588,12 @@ namespace ZalroRo.Application.Windows
             double t = 0;
             string str = "";
             GlobalVariableSet.Instance.GetCommonPrecision(this.commandUnit, out str);
-            // If the precision text does not parse, t stays 0 and CommandUnit becomes 0.
-            Double.TryParse(str, out t);
-            dataSet.CommandUnit = t;
-            dataSet.CommandUnitInv = this.CalcDoubleDivide(1, t);
+            // If the precision text does not parse, CommandUnit and CommandUnitInv keep their values.
+            if (Double.TryParse(str, NumberStyles.Any, NumberFormatInfo.InvariantInfo, out t))
+            {
+                dataSet.CommandUnit = t;
+                dataSet.CommandUnitInv = this.CalcDoubleDivide(1, t);
+            }
 
             SetCommandUnitAndSettingUnit(
                 (PositioningTestOperationDataSet)this.Data,

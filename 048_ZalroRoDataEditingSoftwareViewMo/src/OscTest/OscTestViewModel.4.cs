@@ -545,11 +545,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             double tmpvalue = 0.0;
             string tmpbuff = "";
             GlobalVariableSet.Instance.GetCommonPrecision(commandUnit, out tmpbuff);
-            double.TryParse(tmpbuff, out tmpvalue);
-            ds.CommandUnit = tmpvalue;
             // The inverse is rounded to an int by CalcDoubleDivide. Example: a unit of 0.01 gives
-            // 100.
-            ds.CommandUnitInv = CalcDoubleDivide(1, tmpvalue);
+            // 100. A precision text that does not parse leaves both values as they are.
+            if (double.TryParse(tmpbuff, System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out tmpvalue))
+            {
+                ds.CommandUnit = tmpvalue;
+                ds.CommandUnitInv = CalcDoubleDivide(1, tmpvalue);
+            }
 
             SetCommandUnitAndSettingUnit(ds, commandUnit, settingUnit);
         }
