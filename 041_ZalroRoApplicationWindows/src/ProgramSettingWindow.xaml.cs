@@ -1472,11 +1472,13 @@ namespace ZalroRo.Application.Windows
 
                 if (!filename.Equals(BLANK))
                 {
-                    // Save As clears the dirty flag and changes the title before writing. A failed
-                    // write still shows a message.
-                    prgDs.IsDirty = false;
-                    SetFile(filename);
-                    this.saveProgramFile(filename);
+                    // Save As clears the dirty flag and changes the title only after a successful
+                    // write. A failed write shows a message.
+                    if (this.saveProgramFile(filename) == true)
+                    {
+                        prgDs.IsDirty = false;
+                        SetFile(filename);
+                    }
                 }
             }
         }
@@ -1492,9 +1494,11 @@ namespace ZalroRo.Application.Windows
 
             if (fileName != BLANK)
             {
-                prgDs.IsDirty = false;
-                SetFile(fileName);
-                this.saveProgramFile(fileName);
+                if (this.saveProgramFile(fileName) == true)
+                {
+                    prgDs.IsDirty = false;
+                    SetFile(fileName);
+                }
             }
         }
 
@@ -1795,43 +1799,51 @@ namespace ZalroRo.Application.Windows
 
             if (usbReOpen() == true)
             {
-                int nowVersion = checkSoftwareVersion();
-                // The GSEL check runs only for device software versions 0 to 199. A version of -1
-                // (not read) skips it.
-                if ((0 <= nowVersion && nowVersion <= 199) && isDoWrite == true)
+                try
                 {
-                    if (checkGselCommand() == false)
+                    int nowVersion = checkSoftwareVersion();
+                    // The GSEL check runs only for device software versions 0 to 199. A version of -1
+                    // (not read) skips it.
+                    if ((0 <= nowVersion && nowVersion <= 199) && isDoWrite == true)
                     {
+                        if (checkGselCommand() == false)
+                        {
+                            isDoWrite = false;
+                        }
+                    }
+
+                    // 指令単位・設定単位の値を取得
+                    int settingUnitValue, commandUnitValue;
+                    int unitValue = GetCurrentUnit(out settingUnitValue, out commandUnitValue);
+                    string tmpSettingUnit = GetSettingUnit(settingUnitValue);
+                    string tmpCommandUnit = GetCommandUnit(commandUnitValue);
+
+                    //指令単位・設定単位をチェック
+                    if (UnitUtility.CompareUnits(tmpSettingUnit, tmpCommandUnit,
+                            settingUnit, UnitUtility.ConvertPrecisionToString(commandUnit)) == false)
+                    {
+                        ShowTaskModalMessage(this.COMMON_UNIT_UNMATCH_MESSAGE, this.DIALOG_TITLE, 0x0030);
                         isDoWrite = false;
                     }
-                }
 
-                // 指令単位・設定単位の値を取得
-                int settingUnitValue, commandUnitValue;
-                int unitValue = GetCurrentUnit(out settingUnitValue, out commandUnitValue);
-                string tmpSettingUnit = GetSettingUnit(settingUnitValue);
-                string tmpCommandUnit = GetCommandUnit(commandUnitValue);
-
-                //指令単位・設定単位をチェック
-                if (UnitUtility.CompareUnits(tmpSettingUnit, tmpCommandUnit,
-                        settingUnit, UnitUtility.ConvertPrecisionToString(commandUnit)) == false)
-                {
-                    ShowTaskModalMessage(this.COMMON_UNIT_UNMATCH_MESSAGE, this.DIALOG_TITLE, 0x0030);
-                    isDoWrite = false;
-                }
-
-                // 書き込み確認
-                if (isDoWrite == true)
-                {
-                    // A return of 1 means OK in the 0x21 OK/Cancel dialog.
-                    if (1 == ShowTaskModalMessage(WRITE_TO_DEVICE, DIALOG_TITLE, 0x0021))
+                    // 書き込み確認
+                    if (isDoWrite == true)
                     {
-                        WriteToDevice(this, unitValue);
-                        // After writing, the program's setting unit index follows the device's
-                        // value.
-                        orgSettingUnit = GetUnitIndex(settingUnitValue);
-                        SaveProgramNameToDevice();
+                        // A return of 1 means OK in the 0x21 OK/Cancel dialog.
+                        if (1 == ShowTaskModalMessage(WRITE_TO_DEVICE, DIALOG_TITLE, 0x0021))
+                        {
+                            WriteToDevice(this, unitValue);
+                            // After writing, the program's setting unit index follows the device's
+                            // value.
+                            orgSettingUnit = GetUnitIndex(settingUnitValue);
+                            SaveProgramNameToDevice();
+                        }
                     }
+                }
+                catch (UsbException)
+                {
+                    //デバイスとの通信に失敗した時、エラーダイアログを出す
+                    MessageBoxW(IntPtr.Zero, USB_ACCESS_ERROR, DIALOG_TITLE, 0x2010);
                 }
             }
 
@@ -4129,7 +4141,7 @@ namespace ZalroRo.Application.Windows
         {
             // 正規表現と文字列が一致するかどうか、bool値で返す。
             bool res = false;
-            if (Regex.IsMatch(input, "^[0-9,a-f,A-F]+$"))
+            if (Regex.IsMatch(input, "^[0-9a-fA-F]+$"))
             {
                 res = true;
             }
@@ -4196,6 +4208,11 @@ namespace ZalroRo.Application.Windows
             {
                 //デバイスとの通信に失敗した時、エラーダイアログを出す
                 MessageBoxW(IntPtr.Zero, USB_ACCESS_ERROR, DIALOG_TITLE, 0x2010);
+            }
+            catch (FormatException)
+            {
+                // 指令コードを数値化できない時、エラーダイアログを出す
+                MessageBox.Show(MESSAGE_SETTING_DATA_ERROR, DIALOG_TITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
             finally
             {
@@ -4596,7 +4613,7 @@ namespace ZalroRo.Application.Windows
                 else if (j <= 4)
                 {
                     // まずは引数入力文字列から間接RAM参照指示を無条件でチェックし、あった場合フラグを立てる
-                    if (item.Arguments[j].Value.Length > 3)
+                    if (item.Arguments[j].Value.Length > 2)
                     {
                         if (item.Arguments[j].Value.Substring(0, 2) == VALUE_INDIRECT)
                         {
