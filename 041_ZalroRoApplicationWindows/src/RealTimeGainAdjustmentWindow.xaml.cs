@@ -1918,13 +1918,20 @@ namespace ZalroRo.Application.Windows
             preTabIndex_ = index;
 
             int gainIndex = adjGainListComboBox.SelectedIndex;
-            if (index == 0)
+            try
             {
-                autoTuningLevelSettingButton.IsEnabled = CheckAutoTuningAlreadyExecuted(gainIndex, false);
-                SetATLvItemDeviceValues(gainIndex);
+                if (index == 0)
+                {
+                    autoTuningLevelSettingButton.IsEnabled = CheckAutoTuningAlreadyExecuted(gainIndex, false);
+                    SetATLvItemDeviceValues(gainIndex);
+                }
+                // The step values are re-read on every tab change, including to the ATLv tab.
+                SetStepItemDeviceValues(gainIndex);
             }
-            // The step values are re-read on every tab change, including to the ATLv tab.
-            SetStepItemDeviceValues(gainIndex);
+            catch (UsbException)
+            {
+                // エラー表示はデータ更新タイマーでやるため、なにもしない。
+            }
         }
 
         /// <summary>
