@@ -1526,6 +1526,7 @@ namespace ZalroRo.Application.Windows
                 if (CheckDeviceRestart(Usb.Usb.ParameterStatus.Restart) == false)
                 {
                     // 再起動しない場合は再起動を行わず画面を閉じる
+                    forceQuitFlg = false;
                     this.Activate();
                     return false;
                 }
