@@ -13,7 +13,7 @@ namespace ZalroRo.Application.Windows
         "TargetWindow", typeof(Window), typeof(SetDialogResultAction), new PropertyMetadata(null));
 
     public static readonly DependencyProperty DialogResultProperty = DependencyProperty.Register(
-        "DialogResult", typeof(bool), typeof(SetDialogResultAction), new PropertyMetadata(null));
+        "DialogResult", typeof(bool), typeof(SetDialogResultAction), new PropertyMetadata(false));
 
     public Window TargetWindow
     {
