@@ -230,9 +230,19 @@ namespace ZalroRo.Application.Windows
 
             if (Double.TryParse(temp, out dValue))
             {
-                // On Enter, every box is checked against the position limits as they stand, with
-                // no unit scaling. LostFocus goes through DecideSlave, which scales them.
-                if (ds.MinPositionMin <= dValue && dValue <= ds.MinPositionMax)
+                // On Enter, the position limits are divided by CommandUnit once for speed, twice
+                // for acceleration and three times for jerk, as DecideSlave does on LostFocus.
+                double limitMin = ds.MinPositionMin;
+                double limitMax = ds.MinPositionMax;
+                int divCount = (targetBox == maximalRateFromTextBox || targetBox == maximalRateToTextBox) ? 1
+                    : (targetBox == maxAccelerationFromTextBox || targetBox == maxAccelerationToTextBox) ? 2
+                    : (targetBox == maxThrobFromTextBox || targetBox == maxThrobToTextBox) ? 3 : 0;
+                for (int i = 0; i < divCount; i++)
+                {
+                    limitMin = limitMin / ds.CommandUnit;
+                    limitMax = limitMax / ds.CommandUnit;
+                }
+                if (limitMin <= dValue && dValue <= limitMax)
                 {
                     // The partner check may nudge dValue by 0.01 when both ends are equal, so the
                     // stored value can differ from the typed one.
