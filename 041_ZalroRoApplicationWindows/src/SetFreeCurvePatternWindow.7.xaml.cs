@@ -89,7 +89,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else
                         {
-                            vRanges[i] = new Vector(SLAVES.displacement_upperValue * ds.CommandUnit * ds.EncoderResolution, SLAVES.displacement_lowerValue * ds.CommandUnit * ds.EncoderResolution);
+                            vRanges[i] = new Vector(SLAVES.displacement_lowerValue * ds.CommandUnit * ds.EncoderResolution, SLAVES.displacement_upperValue * ds.CommandUnit * ds.EncoderResolution);
                         }
                         break;
                     case 3:                               // スレーブ加加速度
