@@ -573,8 +573,8 @@ namespace ZalroRo.Application.Windows
         protected override void OnInitialized(EventArgs e)
         {
             // InvalidCastException means a bad address value, and any other exception means a
-            // required item is missing. Both close the window. A ZalroRo exception closes it only
-            // when it is internal.
+            // required item is missing. Both close the window. A ZalroRo exception closes it when
+            // it is internal or when the device status was not created.
             try {
                 this.ReadSettingFile();
                 GlobalVariableSet globals = GlobalVariableSet.Instance;
@@ -589,7 +589,7 @@ namespace ZalroRo.Application.Windows
                 System.Windows.MessageBox.Show(ZalroRo.Application.Xml.LanguageXmlSettings.getTranslatedValue(ex.MessageKey), ZalroRo.
                     Application.Xml.LanguageXmlSettings
                     .SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
-                if(ex.ExType == ExceptionTypes.Internal) {
+                if(ex.ExType == ExceptionTypes.Internal || this.devSt_ == null) {
                     this.Close();
                     return;
                 }
@@ -1443,8 +1443,12 @@ namespace ZalroRo.Application.Windows
                 if(paraList_[i].ramValue != paraList_[i].romValue || paraList_[i].iniValue != paraList_[i].romValue) {
                     writeval = int.Parse(paraList_[i].romValue.Replace(".", ""));
                     // Re-packing here joins at most two fields of one device, the current entry
-                    // and the next.
-                    if(i + 1 != paraList_.Count && paraList_[i].device == paraList_[i + 1].device) {
+                    // and the next, or the previous entry and the current one.
+                    if(i != 0 && paraList_[i].device == paraList_[i - 1].device) {
+                        writeval = int.Parse(paraList_[i - 1].romValue.Replace(".", ""))
+                                 + (int)(writeval * Math.Pow(10, (paraList_[i].start - 1)));
+                    }
+                    else if(i + 1 != paraList_.Count && paraList_[i].device == paraList_[i + 1].device) {
                         writeval = writeval
                                  + (int)((int.Parse(paraList_[++i].romValue.Replace(".", ""))
                                              * Math.Pow(10, (paraList_[i].start - 1))));
@@ -1483,7 +1487,11 @@ namespace ZalroRo.Application.Windows
                 }
                 if(paracmbList_[i].ramValue != paracmbList_[i].romValue || paracmbList_[i].iniValue != paracmbList_[i].romValue) {
                     writeval = paracmbList_[i].romValue;
-                    if(i + 1 != paracmbList_.Count && paracmbList_[i].device == paracmbList_[i + 1].device) {
+                    if(i != 0 && paracmbList_[i].device == paracmbList_[i - 1].device) {
+                        writeval = paracmbList_[i - 1].romValue
+                                 + (int)(writeval * Math.Pow(10, (paracmbList_[i].start - 1)));
+                    }
+                    else if(i + 1 != paracmbList_.Count && paracmbList_[i].device == paracmbList_[i + 1].device) {
                         writeval = writeval
                                  + (int)((paracmbList_[++i].romValue * Math.Pow(10, (paracmbList_[i].start - 1))));
                     }
@@ -1867,9 +1875,13 @@ namespace ZalroRo.Application.Windows
                 try {
                     int device_no = 8;
                     int device_length = 1;
-                    // After this loop, the values from the last mode in the list are used. When it
+                    TabItem selectedTab = this.mode1TabItem.IsSelected ? this.mode1TabItem : this.mode2TabItem.IsSelected ? this.mode2TabItem : this.mode3TabItem;
+                    // After this loop, the values from the mode of the selected tab are used. When it
                     // has no combo data, 3 ... are replaced by device 8 with a length of 1.
                     foreach(ModeData modeData in ds.ModeDataList) {
+                        if(modeData.Ctl_id != selectedTab.Name) {
+                            continue;
+                        }
                         if(modeData.CommoData != null) {
                             device_no = modeData.CommoData.Start_device_x_address;
                             device_length = modeData.CommoData.Device_data_Length;
@@ -2464,16 +2476,16 @@ namespace ZalroRo.Application.Windows
             int checkMax = sortFirstList.Max();
 
             // The D packet count comes from the address span. Device numbers step by 2 and there
-            // are 14 per packet. For example, min 100 and max 130 give 30 / 2 = 15, 15 / 14 = 1
-            // remainder 1, so 2 packets. A span below 2 still gives one packet.
+            // are 14 per packet. For example, min 100 and max 130 give 30 / 2 + 1 = 16 devices,
+            // 16 / 14 = 1 remainder 2, so 2 packets. A span below 2 still gives one packet.
             int boardNum = 0;
             if((checkMax - checkMin) / 2 == 0) {
                 boardNum = 1;
             }
             else {
-                boardNum = (((checkMax - checkMin) / 2) / 14);
+                boardNum = (((checkMax - checkMin) / 2) + 1) / 14;
             }
-            if(((checkMax - checkMin) / 2) % 14 > 0)
+            if((checkMax - checkMin) / 2 != 0 && (((checkMax - checkMin) / 2) + 1) % 14 > 0)
                 boardNum++;
 
             this.paketDAccessArray = new PaketDAccessArray[boardNum];
