@@ -477,9 +477,9 @@ namespace ZalroRo.Application.Windows
             catch (ZalroRo.Common.Utility.ZalroRoException ex)
             {
                 MessageBox.Show(LanguageXmlSettings.getTranslatedValue(ex.MessageKey), CONSTANT_ERROR_TITLE, MessageBoxButton.OK, MessageBoxImage.Error);
-                // A ZalroRoException closes the window only when its type is ShowAndClose.
-                // Otherwise initialization continues after the message.
-                if (ex.ExType == ExceptionTypes.ShowAndClose)
+                // A ZalroRoException closes the window when its type is ShowAndClose or when the
+                // device status was not created. Otherwise initialization continues after the message.
+                if (ex.ExType == ExceptionTypes.ShowAndClose || this.devSt_ == null)
                 {
                     this.Close();
                     return;
@@ -1080,7 +1080,7 @@ namespace ZalroRo.Application.Windows
             for (int index = 0; index < this.paketXAccessArray.Length; index++)
             {
                 address = this.paketXAccessArray[index].AccessArrayList[0].DeviceNo;
-                this.usb.ReadBitData(Usb.DeviceTypes.D, address, 32, bitArray, Usb.AccessModeCheck.Standard);
+                this.usb.ReadBitData(Usb.DeviceTypes.X, address, 32, bitArray, Usb.AccessModeCheck.Standard);
                 for (int j = 0; j < 32; j++)
                 {
                     this.paketXAccessArray[index].AccessArrayList[j].DeviceValue = bitArray[j];
@@ -1218,11 +1218,15 @@ namespace ZalroRo.Application.Windows
                 {
                     int writeDeviceNo = 8;
                     int writeDeviceLength = 1;
-                    // The loop does not stop at a match, so the last mode in the list decides
-                    // which address and length are read. A mode without combo data falls back to
-                    // address 8 with length 1.
+                    // The mode of the selected tab decides which address and length are read. A
+                    // mode without combo data falls back to address 8 with length 1.
+                    TabItem selectedTab = mode1TabItem.IsSelected ? mode1TabItem : (mode2TabItem.IsSelected ? mode2TabItem : mode3TabItem);
                     foreach (ModeData innerMode in ds.ModeDataList)
                     {
+                        if (innerMode.Ctl_id != selectedTab.Name)
+                        {
+                            continue;
+                        }
                         if(innerMode.CommoData != null)
                         {
                             writeDeviceNo = innerMode.CommoData.Start_device_x_address;
@@ -1764,8 +1768,8 @@ namespace ZalroRo.Application.Windows
             int fromValue = sortedList.Min();
             int toValue = sortedList.Max();
             int accessArrayNeedCount = 0;
-            // Packet count from the span in longs. With min 100 and max 130: (130 - 100) / 2 = 15
-            // longs, 15 / 14 = 1 packet, and the remainder 1 adds one more, giving 2. With min
+            // Packet count from the longs covered. With min 100 and max 130: (130 - 100) / 2 + 1 = 16
+            // longs, 16 / 14 = 1 packet, and the remainder 2 adds one more, giving 2. With min
             // equal to max the span is 0 and exactly one packet is made.
             if ((toValue - fromValue) / 2 == 0)
             {
@@ -1773,9 +1777,9 @@ namespace ZalroRo.Application.Windows
             }
             else
             {
-                accessArrayNeedCount = (toValue - fromValue) / 2 / 14;
+                accessArrayNeedCount = ((toValue - fromValue) / 2 + 1) / 14;
             }
-            if ((toValue - fromValue) / 2 % 14 > 0)
+            if ((toValue - fromValue) / 2 > 0 && ((toValue - fromValue) / 2 + 1) % 14 > 0)
             {
                 accessArrayNeedCount++;
             }
