@@ -1685,10 +1685,13 @@ namespace ZalroRo.Application.Windows
                 {
                     // These fields are overwritten only after all three values pass the range
                     // check. Linear motors skip position range and code switching, so those two
-                    // fields become 0 here.
+                    // fields keep their values here.
                     machineMovement_ = double.Parse(machineMovementValue.ToString(format));              // 丸め結果を変数詰め
-                    positionRange_ = double.Parse(positionRangeValue.ToString(format));
-                    codeSwitching_ = double.Parse(codeSwitchingValue.ToString(format));
+                    if (this.MotorType != CLASSIFICATION_ENG_LINER)
+                    {
+                        positionRange_ = double.Parse(positionRangeValue.ToString(format));
+                        codeSwitching_ = double.Parse(codeSwitchingValue.ToString(format));
+                    }
                 }
                 else
                 {
