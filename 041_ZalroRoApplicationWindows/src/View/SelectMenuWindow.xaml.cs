@@ -142,6 +142,8 @@ namespace ZalroRo.Application.Windows.View
 
                 // デバイス通信中変数をTRUEに設定
                 SetCommunicationState();
+                errorItemDic.Clear();
+                OutRangeRead = false;
 
                 // 読込処理
                 readParameterTask_ = CreateReadParameterTask(viewModel.Connection);
@@ -182,13 +184,14 @@ namespace ZalroRo.Application.Windows.View
             }
 
             int recievedParameterNum = recievedDataList.Count;
+            int totalParameterNum = totalReceivedParameterNum;
             base.Dispatcher.BeginInvoke((Action)(() =>
             {
                 // The count is captured before BeginInvoke so the UI thread uses the total at the
                 // time of this batch. totalReceivedParameterNum is the number of ranges requested
                 // in CreateReadParameterTask. For example, 50 received of 200 requested with
                 // Maximum 100 gives 25.
-                this.progress.Value = (recievedParameterNum * this.progress.Maximum) / totalReceivedParameterNum;
+                this.progress.Value = (recievedParameterNum * this.progress.Maximum) / totalParameterNum;
             }), null);
         }
 
@@ -304,9 +307,10 @@ namespace ZalroRo.Application.Windows.View
                 longStatusList.Add(address, status);
             }            
             int recievedParameterNum = recievedDataList.Count;
+            int totalParameterNum = totalReceivedParameterNum;
             base.Dispatcher.BeginInvoke((Action)(() =>
             {
-                this.progress.Value = (recievedParameterNum * this.progress.Maximum) / totalReceivedParameterNum;
+                this.progress.Value = (recievedParameterNum * this.progress.Maximum) / totalParameterNum;
             }), null);
 
             // デバイスアドレスごとにValue設定を行う
@@ -698,7 +702,8 @@ namespace ZalroRo.Application.Windows.View
                     }
 
                     // フィールドを指定
-                    nextData = ParameterItemList[firstIndex + DataGridItemCounter + 1].DeviceNo;
+                    nextData = (firstIndex + DataGridItemCounter + 1 < ParameterItemList.Count)
+                        ? ParameterItemList[firstIndex + DataGridItemCounter + 1].DeviceNo : null;
                     DataGridItemCounter++;
                 } while (currentData == nextData);
                 // loop end
