@@ -83,7 +83,7 @@ namespace ZalroRo.Application.Windows.View.ViewConverter
         {
             // Inverse still applies through the base call, so with Inverse set the element is
             // visible on a mismatch.
-            if ((bool)base.Convert(value, typeof(bool), parameter, culture))
+            if (true.Equals(base.Convert(value, typeof(bool), parameter, culture)))
             {
                 return Visibility.Visible;
             }
