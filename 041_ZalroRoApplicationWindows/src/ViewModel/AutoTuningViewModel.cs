@@ -1147,21 +1147,28 @@ namespace ZalroRo.Application.Windows.ViewModel
 
                 lastUsbState_ = usb.IsOpen;
 
-                // 開いたらパラメータ受信
-                ReceiveParameters();
+                try
+                {
+                    // 開いたらパラメータ受信
+                    ReceiveParameters();
 
-                // FBフィルタの設定値読み込み
-                int fBFilterSetting = usb.ReadWordData( Usb.Usb.DeviceTypes.RAM, 7518, Usb.Usb.AccessModeCheck.CheckMode2 );
-                if ( fBFilterSetting != 0 )
-                {
-                    // The device stores the FB filter setting 1-based and uses 0 for "unset", so a
-                    // nonzero value minus one is the combo index. For example, 2 selects index 1.
-                    FBFilterSettingSelectedIndex = fBFilterSetting - 1;
+                    // FBフィルタの設定値読み込み
+                    int fBFilterSetting = usb.ReadWordData( Usb.Usb.DeviceTypes.RAM, 7518, Usb.Usb.AccessModeCheck.CheckMode2 );
+                    if ( fBFilterSetting != 0 )
+                    {
+                        // The device stores the FB filter setting 1-based and uses 0 for "unset", so a
+                        // nonzero value minus one is the combo index. For example, 2 selects index 1.
+                        FBFilterSettingSelectedIndex = fBFilterSetting - 1;
+                    }
+                    else
+                    {
+                        MessageBox.Show( messageOpenUnsetFBFilter, messageTitle, MessageBoxButton.OK, MessageBoxImage.Information );
+                        FBFilterSettingSelectedIndex = 0;
+                    }
                 }
-                else
+                catch ( Usb.UsbException )
                 {
-                    MessageBox.Show( messageOpenUnsetFBFilter, messageTitle, MessageBoxButton.OK, MessageBoxImage.Information );
-                    FBFilterSettingSelectedIndex = 0;
+                    // メッセージ表示なしで何もせず処理終了
                 }
 
                 return;
