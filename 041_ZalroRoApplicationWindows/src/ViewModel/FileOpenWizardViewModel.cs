@@ -802,6 +802,7 @@ namespace ZalroRo.Application.Windows.ViewModel
 
                     //Visibilityファイル反映の確認メッセージ表示
                     Confirmation confirmation = new Confirmation();
+                    bool reflectCanceled = false;
                     // Choosing cancel in the Visibility confirmation closes the window; confirming
                     // just lets initialization continue.
                     this.visibilityFileReflectRequest_.Raise(confirmation,
@@ -810,9 +811,14 @@ namespace ZalroRo.Application.Windows.ViewModel
                             //中止を押下された場合
                             if (!n.Confirmed)
                             {
+                                reflectCanceled = true;
                                 CloseAction();
                             }
                         });
+                    if (reflectCanceled)
+                    {
+                        return;
+                    }
 
                     // The range labels depend on the min/max values loaded by ReadSettingFile and
                     // GetVisibilityFilePath. They are raised here because the bindings read them
