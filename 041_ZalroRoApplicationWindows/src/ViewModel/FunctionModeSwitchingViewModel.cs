@@ -184,6 +184,9 @@ namespace ZalroRo.Application.Windows.ViewModel {
 
             this.CreateIconImage(SystemIcons.Warning);
             this.SetCaption();
+            if (this.isClosing_) {
+                return;
+            }
             this.SetSwitchingCode();
             this.StartUsbCheckTimer();
 
@@ -193,6 +196,9 @@ namespace ZalroRo.Application.Windows.ViewModel {
         }
 
         protected override void OnUninitialize(object parameter) {
+            if (this.usbCheckTimer_ != null) {
+                this.usbCheckTimer_.Stop();
+            }
             this.RemoveManagedWindow();
             base.OnUninitialize(parameter);
         }
@@ -224,6 +230,7 @@ namespace ZalroRo.Application.Windows.ViewModel {
             finally {
                 if (isNotOpen) {
                     //対象機器と接続できていない場合はエラーメッセージを出して画面を閉じる。
+                    this.usbCheckTimer_.Stop();
                     ShowUsbErrorMessage();
                     this.Close();
                 }
@@ -293,6 +300,7 @@ namespace ZalroRo.Application.Windows.ViewModel {
                 }
             }
             catch (UsbException) {
+                ShowUsbErrorMessage();
                 this.Close();
             }
         }
