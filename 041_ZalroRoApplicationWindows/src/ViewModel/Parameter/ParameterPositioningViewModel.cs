@@ -1331,7 +1331,7 @@ namespace ZalroRo.Application.Windows.ViewModel.Parameter
                     // therefore 10^-requested, for example 0.1 for one place and 1 for none.
                     returnvalue_s = value.Substring(0, value.IndexOf('.') + decimalpoint + 1);
                     // 小数点を消す
-                    returnvalue = double.Parse(returnvalue_s.Substring(0, returnvalue_s.IndexOf('.') + decimalpoint--));
+                    returnvalue = double.Parse(returnvalue_s.Substring(0, returnvalue_s.IndexOf('.') + decimalpoint--) + "0");
 
 
                     // 四捨五入のために小数が５より大きいかみる（上限に満たないとき３重判定）
