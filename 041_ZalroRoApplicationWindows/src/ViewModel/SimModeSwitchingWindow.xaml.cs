@@ -322,6 +322,7 @@ namespace ZalroRo.Application.Windows.ViewModel
             // USBデバイスのアクセス状態を確認する
             if (!modelInstance_.IsUsbOpen)
             {
+                StopUsbCheckTimer();
                 ShowTaskModalMessage(USB_ACCESS_ERROR, SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
                 // USBアクセスエラーが送出されたので画面を閉じる
                 this.CloseAction();
