@@ -235,6 +235,7 @@ namespace ZalroRo.Common.Command.Command
             cmdData.Result = false;
             cmdData.Redirect = true;
             cmdData.WorkingDir = "";
+            cmdData.Mutex = CmdMutex;
             
             IsCmdFinished = false;
             CmdResult.Clear();
@@ -280,10 +281,19 @@ namespace ZalroRo.Common.Command.Command
 
                 using (var cmdProcess = new Process())
                 {
-                    // The mutex is requested as initially owned, but hasCreatedMutex is not
-                    // checked, so a second run with the same name is not stopped here.
+                    // The mutex is requested as initially owned; a second run with the same name
+                    // is stopped when hasCreatedMutex is false.
                     using (var mutex = new Mutex(true, cmdData.Mutex, out var hasCreatedMutex))
                     {
+                        // Another command already holds the mutex, so this run is not started.
+                        if (!hasCreatedMutex)
+                        {
+                            SaveLog.AddLogInfo(cmdData.Arguments, "", "", @"Cmd_AlreadyRunning");
+                            cmdData.ExitCode = -1;
+                            await (CmdExecFinished());
+                            return;
+                        }
+
                         //Setting ProcessInfo
                         cmdProcess.StartInfo.FileName = cmdData.Name;
                         cmdProcess.StartInfo.Arguments = cmdData.Arguments;
@@ -368,8 +378,9 @@ namespace ZalroRo.Common.Command.Command
                             cmdProcess.WaitForExit();
                         }
 
-                        // Disposing here releases the name before the result is handled; the using
-                        // block disposes it again, which has no further effect.
+                        // Releasing and disposing here frees the name before the result is handled;
+                        // the using block disposes it again, which has no further effect.
+                        mutex.ReleaseMutex();
                         mutex.Dispose();
 
                         // After a timed wait, HasExited tells a normal exit from a timeout; on
