@@ -389,6 +389,8 @@ namespace ZalroRo.Common.Command
                 
                 using (Process process = new Process())
                 {
+                    Task<string> outputTask = null;
+                    Task<string> errorTask = null;
                     bool createdNew;
                     // The named mutex is system-wide, so a second request from any process using
                     // the same name finds createdNew false and is refused instead of running
@@ -424,6 +426,8 @@ namespace ZalroRo.Common.Command
 
                         // 呼び出し開始を行う
                         process.Start();
+                        outputTask = process.StandardOutput.ReadToEndAsync();
+                        errorTask = process.StandardError.ReadToEndAsync();
 
                         // 呼び出しの完了まで実行
                         if (cmdData.TimeOut >= 0)
@@ -439,11 +443,10 @@ namespace ZalroRo.Common.Command
                     // プロセスが終了したか
                     if (process.HasExited)
                     {
-                        // Output and error are read only after exit; a tool that writes more than
-                        // the pipe buffer holds can block before exiting and then hits the
-                        // timeout.
-                        cmdData.Output = process.StandardOutput.ReadToEnd();
-                        cmdData.Error = process.StandardError.ReadToEnd();
+                        // Output and error are read while the tool runs, so a large output cannot
+                        // fill the pipe and block the tool before it exits.
+                        cmdData.Output = outputTask.Result;
+                        cmdData.Error = errorTask.Result;
                         cmdData.ExitCode = process.ExitCode;
                         if (this.CmdFinished != null)
                         {
