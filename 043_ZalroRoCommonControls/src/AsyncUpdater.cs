@@ -46,6 +46,7 @@ namespace ZalroRo.Common.Controls
             // 0 ms and 300 ms and interval 1000, the first wakes at 1000 ms, sees ID 2 instead of
             // 1, and skips; the second runs at 1300 ms.
             int curUpdaterId = updateId_;
+            CancellationToken token = cts_.Token;
 
             // 指定時間待ち後、タスクの状態を確認し画面が閉じていなければ
             Task
@@ -60,7 +61,7 @@ namespace ZalroRo.Common.Controls
                 .ContinueWith(task =>
                 {
                     // 指定時間待ち中に自身が最新の更新でなければ、何もしない
-                    if(curUpdaterId == updateId_)
+                    if(!token.IsCancellationRequested && curUpdaterId == updateId_)
                     {
                         // 指定時間待ち中に更新がされていなければ、指定処理を呼ぶ
                         action.Invoke();
@@ -80,6 +81,7 @@ namespace ZalroRo.Common.Controls
             // Repeated Dispose calls do nothing.
             if (cts_ != null)
             {
+                cts_.Cancel();
                 cts_.Dispose();
                 cts_ = null;
             }
