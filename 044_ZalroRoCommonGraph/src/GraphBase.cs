@@ -223,8 +223,8 @@ namespace ZalroRo.Common.Graph
                     glGraph = null,
                     Background = background, 
                     time = time,
-                    frameLineType = frameLineType,
-                    frameColor = frameColor,
+                    FrameLineType = frameLineType,
+                    FrameColor = frameColor,
                     Margin = this.Margin,
                     IsOpenGL = false
                 };
