@@ -229,7 +229,7 @@ namespace ZalroRo.Common.Graph.Lib
                 }
             }
 
-            return i;
+            return i - 1;
         }
 
         /// <summary>
@@ -280,6 +280,8 @@ namespace ZalroRo.Common.Graph.Lib
         public void RemoveAt(int index)
         {
             pointList.RemoveAt(index);
+            if (isLineList != null)
+                isLineList.RemoveAt(index);
         }
     }
 }
