@@ -165,8 +165,7 @@ namespace ZalroRo.Common.Graph.Lib
         {
             Scale copy = new Scale();
             // Shares brushes and dashArray with the original but deep-copies the tick list.
-            // decimalPointNum, tickStringNum and isLastTickLabelVisible_ are not copied, so they
-            // stay at their defaults.
+            // decimalPointNum, tickStringNum and isLastTickLabelVisible_ are copied as well.
             this.CopyMembers(ref copy);
             return copy;
         }
@@ -193,6 +192,9 @@ namespace ZalroRo.Common.Graph.Lib
             copy.tickFontSize = this.tickFontSize;
             copy.rate = this.rate;
             copy.tickStringType = this.tickStringType;
+            copy.decimalPointNum = this.decimalPointNum;
+            copy.tickStringNum = this.tickStringNum;
+            copy.isLastTickLabelVisible_ = this.isLastTickLabelVisible_;
             copy.tickMarkList = new List<tickMark>();
             for (int i = 0; i < this.tickMarkList.Count; i++)
             {
