@@ -198,7 +198,7 @@ namespace ZalroRo.Common.Graph.Lib
 
             // The test is widened by one delta on each side, so a trace just outside the view
             // still gives its edge segment.
-            if (end >= this.StartX - this.deltaX && start <= this.EndX + this.deltaX)
+            if (this.dataList.Count > 0 && end >= this.StartX - this.deltaX && start <= this.EndX + this.deltaX)
             {
                 // 左右両端は対応する表示座標を算出
                 int i1 = (int)Math.Floor((start - this.startX) / this.deltaX);
@@ -268,7 +268,7 @@ namespace ZalroRo.Common.Graph.Lib
             // No dot-based thinning is done here, because spacing on a log axis is not even.
             int step = 1;
 
-            if (end >= this.StartX - this.deltaX && start <= this.EndX + this.deltaX)
+            if (this.dataList.Count > 0 && end >= this.StartX - this.deltaX && start <= this.EndX + this.deltaX)
             {
                 // 左右両端は対応する表示座標を算出
                 int i1 = (int)Math.Floor((start - this.startX) / this.deltaX);
