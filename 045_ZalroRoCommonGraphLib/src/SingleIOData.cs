@@ -188,7 +188,7 @@ namespace ZalroRo.Common.Graph.Lib
 
 			// The view must overlap the data, widened by one sample on each side, or nothing is
 			// returned.
-			if (viewEndX >= StartX - deltaX && viewStartX <= EndX + deltaX)
+			if (dataList.Count > 0 && viewEndX >= StartX - deltaX && viewStartX <= EndX + deltaX)
 			{
 				// Rounding the start down and the end up takes in the sample just outside each
 				// edge, so the line reaches the view border.
@@ -276,7 +276,7 @@ namespace ZalroRo.Common.Graph.Lib
 			// 間引くためのデータ数を算出する
 			int thinOutItv = 1;
 
-			if (viewEndX >= StartX - deltaX && viewStartX <= EndX + deltaX)
+			if (dataList.Count > 0 && viewEndX >= StartX - deltaX && viewStartX <= EndX + deltaX)
 			{
 				iViewSt = (int)Math.Floor((viewStartX - startX) / deltaX);
 				if (iViewSt < 0)
