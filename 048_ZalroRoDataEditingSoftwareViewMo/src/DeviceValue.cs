@@ -235,12 +235,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
         public static int ConvertToDeviceValue(double value, double precision)
         {
             int digit = CalcDigit(precision);
-            value *= Math.Pow(10, digit);
+            double scale = Math.Pow(10, digit);
+            value = precision > 0 ? value * scale / (precision * scale) : value * scale;
             var deviceValue = (int)Math.Round(value, MidpointRounding.AwayFromZero);
 
-            // Scales by 10^digit rather than dividing by precision, so resolutions that are not a
-            // power of ten lose their step size: precision 0.5 gives digit 0 and input 3.5 becomes
-            // 4, not 7.
+            // Divides by precision (scaled so a power of ten divides by exactly 1), so resolutions
+            // that are not a power of ten keep their step size: precision 0.5 and input 3.5 give 7.
             return deviceValue;
         }
         protected int ConvertToDeviceValue(double value)
