@@ -2651,9 +2651,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             if (MotorType == "LINER")//リニアなら
             {
                 int divmove = usb.ReadLongData(Usb.DeviceTypes.R, 5034, Usb.AccessModeCheck.READ);
-                // Pulses are converted to mm. divmove / 1000 is integer division, so 1500 gives 1
-                // before the double division.
-                convert = divmove / 1000 / docode * maxRevo / maxCount;
+                // Pulses are converted to mm. divmove / 1000.0 keeps the fraction, so 1500 gives
+                // 1.5 before the division by docode.
+                convert = divmove / 1000.0 / docode * maxRevo / maxCount;
             }
             else//回転
             {
