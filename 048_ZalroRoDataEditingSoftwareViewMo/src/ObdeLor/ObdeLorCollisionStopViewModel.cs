@@ -1757,6 +1757,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             }
             catch
             {
+                throw;
             }
         }
 
@@ -1771,6 +1772,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             }
             catch
             {
+                throw;
             }
         }
 
