@@ -25,8 +25,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             int numAdd = 0;
             double writeValue = 0.0;
             // Walks consecutive rows from writeCnt while both StartPos and EndPos are non-zero; a
-            // row with either at zero ends the group, and with no such row the index runs past the
-            // list end.
+            // row with either at zero ends the group, and the last row of the list also ends it.
             for (int currentcounts = writeCnt; paramDs.DataGridItemList[currentcounts].StartPos != 0 && paramDs.DataGridItemList[currentcounts].EndPos != 0; currentcounts++)
             {
                 // SplitParamのメソッド、InputとSelectで切替を決定。もし、候補値が入っているもの全てがInput(数値入力)であるならば、SplitParamInputTypeを呼び出す形となる。
@@ -40,7 +39,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 }
 
                 // 一番最後のパラメータは配列の0番目(int[] prmReadValues)に書き込みを行わない
-                if (writeCnt + 1 != paramDs.DataGridItemList.Count)
+                if (currentcounts + 1 != paramDs.DataGridItemList.Count)
                 {
                     // Rows that share a ParameterNo are packed into one device value; the first
                     // row with a different ParameterNo ends the group.
@@ -51,6 +50,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     // numAdd counts the extra rows folded into this value so the caller can skip
                     // them through repitPar.
                     numAdd++;
+                }
+                else
+                {
+                    break;
                 }
             }
             repitPar += numAdd;
