@@ -21,6 +21,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
       {
         isValid_ = value;
         RaisePropertyChanged(() => IsValid);
+        RaisePropertyChanged(() => DisplayValue);
       }
     }
     private bool isValid_;
