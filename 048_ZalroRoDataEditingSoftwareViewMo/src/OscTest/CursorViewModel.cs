@@ -65,8 +65,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 canEditCursor_ = value;
                 // Both commands take their CanExecute from this flag, so bound buttons only
                 // re-query when they are told here.
-                onSelectCursorChannelCommand_.RaiseCanExecuteChanged();
-                onSelectCursorCommand_.RaiseCanExecuteChanged();
+                if (onSelectCursorChannelCommand_ != null) onSelectCursorChannelCommand_.RaiseCanExecuteChanged();
+                if (onSelectCursorCommand_ != null) onSelectCursorCommand_.RaiseCanExecuteChanged();
             }
         }
 
