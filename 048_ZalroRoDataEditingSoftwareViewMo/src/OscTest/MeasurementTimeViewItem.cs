@@ -67,8 +67,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
         public override int GetHashCode()
         {
-            // The hash code is not based on Caption, so equal items can hash differently.
-            return base.GetHashCode();
+            // The hash code is based on Caption, matching Equals.
+            return (Caption == null) ? 0 : Caption.GetHashCode();
         }
 
         public MeasurementTimeViewItem Copy()
