@@ -2056,6 +2056,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             }
 
             this.RaisePropertyChanged(() => this.DeviceNo);
+            this.DeviceAddress = ZalroRo.DeviceValue.DeviceAddress.GetAddress(this.DeviceType.Type, this.deviceNo_.Value);
         }
 
         /// <summary>
