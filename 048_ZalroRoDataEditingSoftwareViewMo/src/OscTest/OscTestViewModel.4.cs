@@ -245,6 +245,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             {
                 MotorMaxCurrent = Maxtorque;
             }
+            PermitRatedTorh = RatedTorh * MotorMaxCurrent / 100;
 
             // The minimum clamp uses the min torque device, independent of the max torque clamp
             // above it.
