@@ -400,7 +400,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         /// torque-dependent terms. For example, with a motor maximum of 300, a measured 330 and a
         /// target of 270, the ratio is (630*629.9)/(570*569.9), about 1.2216. Its square root is
         /// about 1.105, so 1000 becomes 1105. A measured torque above the target lengthens the
-        /// time, and one below shortens it. Deceleration always follows acceleration.
+        /// time, and one below shortens it. Deceleration is scaled the same way from its own torque.
         /// </summary>
         private void ChangeAccDec(int Accflag, int Decflag, double Acctrq, double DecTrq, double Max90trq)
         {
@@ -411,31 +411,47 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             
             OscTestlog = DateTime.Now.ToString() + "\tacceleration time" + data.AccelerationTime.ToString();
             int temp2 = data.AccelerationTime;
-            data.AccelerationTime = (int)(data.AccelerationTime * Math.Sqrt(temp1 / temp));
-            // A negative result, from a NaN or an overflow of the cast, falls back to
-            // SAFETY_MARGIN.
-            if (data.AccelerationTime < 0)
+            if (Accflag != 0)
             {
-                data.AccelerationTime = SAFETY_MARGIN;
-            }
-            // Truncation can leave the time unchanged. Adding 3 makes sure each call moves it, so
-            // the loop cannot repeat the same run.
-            if (temp2 == data.AccelerationTime)
-            {
-                data.AccelerationTime+=3;
-            }
-            // maxTime is the upper bound for both times, because deceleration copies acceleration.
-            if (data.AccelerationTime > maxTime)
-            {
-                data.AccelerationTime = maxTime;
+                data.AccelerationTime = (int)(data.AccelerationTime * Math.Sqrt(temp1 / temp));
+                // A negative result, from a NaN or an overflow of the cast, falls back to
+                // SAFETY_MARGIN.
+                if (data.AccelerationTime < 0)
+                {
+                    data.AccelerationTime = SAFETY_MARGIN;
+                }
+                // Truncation can leave the time unchanged. Adding 3 makes sure each call moves it, so
+                // the loop cannot repeat the same run.
+                if (temp2 == data.AccelerationTime)
+                {
+                    data.AccelerationTime+=3;
+                }
+                // maxTime is the upper bound for both times.
+                if (data.AccelerationTime > maxTime)
+                {
+                    data.AccelerationTime = maxTime;
+                }
             }
             OscTestlog = DateTime.Now.ToString() + "\tUpdate acceleration time" + data.AccelerationTime.ToString();
             usb.WriteLongData(Usb.DeviceTypes.Position, AccTimeDevicenum, data.AccelerationTime);
 
-            data.DecelerationTime = data.AccelerationTime;
-            if (temp2 == data.DecelerationTime)
+            if (Decflag != 0)
             {
-                data.DecelerationTime+=3;
+                double tempdec = 6.283185307179586 * data.Speed / 360.0 / 1000.0 * LoadInertia / ((DecTrq + MotorMaxCurrent) * (DecTrq + MotorMaxCurrent - 0.1));
+                int temp3 = data.DecelerationTime;
+                data.DecelerationTime = (int)(data.DecelerationTime * Math.Sqrt(temp1 / tempdec));
+                if (data.DecelerationTime < 0)
+                {
+                    data.DecelerationTime = SAFETY_MARGIN;
+                }
+                if (temp3 == data.DecelerationTime)
+                {
+                    data.DecelerationTime+=3;
+                }
+                if (data.DecelerationTime > maxTime)
+                {
+                    data.DecelerationTime = maxTime;
+                }
             }
 
             OscTestlog = DateTime.Now.ToString() + "\tUpdate deceleration time" + data.DecelerationTime.ToString();
@@ -480,10 +496,16 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             OscTestlog = DateTime.Now.ToString() + "\tUpdate acceleration time" + data.AccelerationTime.ToString();
             usb.WriteLongData(Usb.DeviceTypes.Position, AccTimeDevicenum, data.AccelerationTime);
 
-            data.DecelerationTime = data.AccelerationTime;
-            if (temp2 == data.DecelerationTime)
+            double tempdec = 6.283185307179586 * data.Speed / 360.0 / 1000.0 * LoadInertia / ((DecTrq + MotorMaxCurrent) * (DecTrq + MotorMaxCurrent - 0.1));
+            int temp3 = data.DecelerationTime;
+            data.DecelerationTime = (int)(data.DecelerationTime * Math.Sqrt(temp1 / tempdec));
+            if (temp3 == data.DecelerationTime)
             {
                 data.DecelerationTime+=3;
+            }
+            if (data.DecelerationTime > maxTime)
+            {
+                data.DecelerationTime = maxTime;
             }
 
             OscTestlog = DateTime.Now.ToString() + "\tUpdate deceleration time" + data.DecelerationTime.ToString();
