@@ -597,8 +597,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 outputData = CreateOutputOscilloData(filePath, isBetweenCursors);
             }
 
-            // A ServiceException from the write is dropped with no log entry, so a failed save
-            // looks the same to the caller as a good one.
+            // A ServiceException from the write is logged. LogSave still sets OscSaved, which tells
+            // the wizard that the save step has finished.
             try
             {
                 if (!isCsv)
@@ -610,8 +610,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                     service.WriteCsvFile(outputData, CreateConverterList());
                 }
             }
-            catch (ServiceException)
+            catch (ServiceException ex)
             {
+                OscTestlog = DateTime.Now.ToString() +"."+ DateTime.Now.Millisecond + "\t" + "OscSave_failed" + "\t" + ex.Message;
             }
         }
 
