@@ -699,7 +699,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest {
                 SavedFilePath = filePath;
                 this.isSaved_ = true;
             }
-            catch(ServiceException) {
+            catch(ServiceException ex) {
+                ShowErrorMessage(ex.MessageKey, ex.MessageArgs);
             }
         }
 
