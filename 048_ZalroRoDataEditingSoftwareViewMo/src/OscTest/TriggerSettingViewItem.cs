@@ -250,9 +250,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             isValid_ = trigger.IsValid;
             triggerType_ = trigger.TriggerType;
             IsTimingOn = trigger.IsTimingOn;
-            // The delay value object is shared with the source, not copied, so later edits affect
-            // both items.
-            delayTime_ = trigger.delayTime_;
+            // The delay value object is copied from the source, so later edits affect only this
+            // item.
+            delayTime_ = trigger.delayTime_.Copy();
 
             var targetCh = trigger.Target;
             var targetIndex = trigger.TargetList.FindIndex(c => c == targetCh);
