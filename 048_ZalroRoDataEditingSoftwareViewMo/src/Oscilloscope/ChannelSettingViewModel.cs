@@ -156,7 +156,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         /// </summary>
         private void selectedindexChChange()
         {
-            if (CH4IOEnable && IsIOExpansion && preindexchvalue != selectedIndexCh_[selectedIndex])
+            if (CH4IOEnable && IsIOExpansion && selectedIndex_ >= 0 && preindexchvalue != selectedIndexCh_[selectedIndex])
             {
                 preindexchvalue = selectedIndexCh_[selectedIndex];
                 if (indexChangeCheckflag)
@@ -416,11 +416,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
                 return false;
             }
 
-            // ActualMeasuringTarget of the other channel must not be null here, because Equals is
-            // called on it.
+            // ActualMeasuringTarget of either channel may be null; two null targets count as equal.
             return (channel.ChannelNo == ChannelNo
                 && channel.Id == Id
-                && channel.ActualMeasuringTarget.Equals(ActualMeasuringTarget)
+                && object.Equals(channel.ActualMeasuringTarget, ActualMeasuringTarget)
                 && channel.IsIOExpansion == IsIOExpansion
                 );
         }
@@ -699,9 +698,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
                 }
             }
 
-            // Input and output targets are made only when there are at most two definitions. In
+            // Input and output targets are made only when there are exactly two definitions. In
             // that case ValueList needs both index 0 and 1.
-            if (measuringTargets.ValueList.Count > 2)
+            if (measuringTargets.ValueList.Count != 2)
             {
                 return;
             }
