@@ -20,12 +20,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             {
                 return this.isValid_;
             }
-            // DisplayValue is not re-raised here, so a binding on it refreshes only when Value is
-            // set.
+            // DisplayValue is re-raised here too, so a binding on it refreshes when validity
+            // changes.
             set
             {
                 this.isValid_ = value;
                 RaisePropertyChanged(() => IsValid);
+                RaisePropertyChanged(() => DisplayValue);
             }
         }
 
