@@ -51,8 +51,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             // the bound controls keep their old enabled state.
             set {
                 canEditCursor_ = value;
-                onSelectCursorChannelCommand_.RaiseCanExecuteChanged();
-                onSelectCursorCommand_.RaiseCanExecuteChanged();
+                if (onSelectCursorChannelCommand_ != null) onSelectCursorChannelCommand_.RaiseCanExecuteChanged();
+                if (onSelectCursorCommand_ != null) onSelectCursorCommand_.RaiseCanExecuteChanged();
             }
         }
 
