@@ -72,12 +72,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         }
 
         /// <summary>
-        /// The hash stays per-instance, so items that are Equal can land in different hash buckets;
-        /// lookups that rely on Equals should not use hash collections.
+        /// The hash is based on Caption and DeviceValue, so it agrees with Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ((Caption ?? string.Empty).GetHashCode() * 397) ^ DeviceValue.GetHashCode();
         }
 
         public DataResolutionViewItem Copy()

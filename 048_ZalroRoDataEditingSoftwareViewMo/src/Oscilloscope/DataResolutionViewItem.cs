@@ -58,7 +58,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ((Caption ?? string.Empty).GetHashCode() * 397) ^ DeviceValue.GetHashCode();
         }
 
         /// <summary>
