@@ -76,12 +76,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         }
 
         /// <summary>
-        /// This keeps the reference-based hash, which does not agree with the caption-based Equals.
-        /// Hash lookups may therefore miss items that Equals treats as the same.
+        /// The hash is based on Caption, so it agrees with the caption-based Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.Caption == null ? 0 : this.Caption.GetHashCode();
         }
 
         /// <summary>
