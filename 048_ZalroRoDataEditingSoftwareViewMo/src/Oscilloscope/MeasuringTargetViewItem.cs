@@ -672,11 +672,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope {
 			channel.IsValid = IsValid;
 			double maxValue = DisplayMaxValue;
 			UnitViewItem unit = Unit;
-			// Signal channels always save a maximum of 0. Speed channels always save the maximum
-			// converted to the speed unit, whatever unit is selected.
+			// Signal channels always save a maximum of 0. Speed channels that have a speed unit
+			// always save the maximum converted to the speed unit, whatever unit is selected.
 			if (channel.IsSignal) {
 				maxValue = 0;
-			} else if (MeasurementType == MeasurementTypes.Speed) {
+			} else if (MeasurementType == MeasurementTypes.Speed && GetSpeedUnit() != null) {
 				unit = GetSpeedUnit();
 				maxValue = GetSpeedValue();
 				channel.SelectedUnitSpecified = true;
@@ -1607,12 +1607,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope {
 		private void UpdateDisplayMaxValue(int deviceValue, bool round = false) {
 			var newDeviceValue = deviceValue;
 			if (round) {
-				UpdateTrrigerThresholdRange();
-				this.TriggerThresoldDeviceValue = deviceValue;
 				// Rounds the value up to the next multiple of its leading power of ten, for
 				// example 1234 gives digit 1000 and (1234 + 999) / 1000 * 1000 = 2000, while 3000
-				// stays 3000. The trigger threshold was already set to the unrounded value on the
-				// line above, so only the display maximum is rounded.
+				// stays 3000. The trigger threshold is set to the unrounded value further below,
+				// so only the display maximum is rounded.
 				var digit = (int)Math.Pow(10, newDeviceValue.ToString().Length - 1);
 				newDeviceValue = ((newDeviceValue + digit - 1) / digit) * digit;
 			}
@@ -1626,13 +1624,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope {
 			}
 			this.DeviceValue = newDeviceValue;
 			this.RaisePropertyChanged(() => DisplayMaxValueText);
-			// In the non-rounding path the trigger range is widened after the new maximum is
-			// stored, and the threshold is reset to that maximum. In the rounding path this
-			// happened earlier, against the old maximum.
-			if (!round) {
-				UpdateTrrigerThresholdRange();
-				TriggerThresoldDeviceValue = newDeviceValue;
-			}
+			// The trigger range is widened after the new maximum is stored. In the non-rounding
+			// path the threshold is reset to that maximum, in the rounding path to the unrounded
+			// value, kept within that maximum.
+			UpdateTrrigerThresholdRange();
+			TriggerThresoldDeviceValue = round ? Math.Min(deviceValue, newDeviceValue) : newDeviceValue;
 			this.RaisePropertyChanged(() => TriggerThreshold);
 		}
 
