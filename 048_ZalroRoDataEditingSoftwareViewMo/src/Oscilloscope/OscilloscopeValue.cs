@@ -166,9 +166,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         private static double DeviceValueToSpeedPercent(int value, int maxSpeed)
         {
             double percent = value * 100.0 / maxSpeed;
-            // Values below 0.01%, including zero and negative values, are raised to 0.01, so the
-            // display never shows 0.
-            if (percent < 0.01)     //0.01以下だと0になる
+            // Positive values below 0.01% are raised to 0.01, so a nonzero speed is not shown
+            // as 0.
+            if (percent > 0 && percent < 0.01)     //0.01以下だと0になる
             {
                 percent = 0.01;
             }
@@ -191,9 +191,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
         private static double DeviceValueToRpm(int value, double speedPrecision)
         {
             double rpm = OscilloscopeValue.DeviceValueToSpeed(value, speedPrecision) / 6;
-            // Like the percent case, results below 0.01, including zero and negative values, are
-            // shown as 0.01.
-            if(rpm < 0.01)  //0.01以下だと0になる
+            // Like the percent case, positive results below 0.01 are shown as 0.01.
+            if(rpm > 0 && rpm < 0.01)  //0.01以下だと0になる
             {
                 rpm = 0.01;
             }
