@@ -296,9 +296,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             isValid_ = trigger.IsValid;
             triggerType_ = trigger.TriggerType;
             IsTimingOn = trigger.IsTimingOn;
-            // The DeviceValue instance is shared with the source, not copied as Copy does, so
-            // later changes to either one affect both.
-            delayTime_ = trigger.delayTime_;
+            // The DeviceValue instance is copied from the source, as Copy does, so later changes
+            // to either one do not affect the other.
+            delayTime_ = trigger.delayTime_.Copy();
             ChannelSettingViewModel targetCh = trigger.Target;
             int index = trigger.TargetList.FindIndex(c => c == targetCh);
             // This also requires targetList_ to have the same order as the source's TargetList. No
