@@ -1787,7 +1787,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 
                 // Each position i is summed across all evaluations, stepping by one evaluation
                 // (num rows) at a time.
-                for (int j = 0; j < AllDatalist.Count; j += num)
+                for (int j = 0; j + num <= AllDatalist.Count; j += num)
                 {
                     for (int i = 0; i < num; i++)
                     {
@@ -1900,7 +1900,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     minload[j] = double.MaxValue;
                 }
 
-                for (int j = 0; j < AllDatalist.Count; j += num)
+                for (int j = 0; j + num <= AllDatalist.Count; j += num)
                 {
                     for (int i = 0; i < num; i++)
                     {

@@ -794,7 +794,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 				});
 			}
 			catch
-			{ }
+			{
+				MessageBox.Show(COMMON_CANNOT_WRITE_FILE_ERROR, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Hand);
+			}
 			// The UI is restored and saving cleared whether the write succeeded or threw.
 			SaveVisibility = Visibility.Visible;
 			ProgressVisibility = Visibility.Collapsed;
@@ -910,7 +912,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 				double[] _sigmaSum = new double[cyclenum];
 				// Each position's sums add the same slot of every block, so position l collects
 				// rows l, l+cyclenum, l+2·cyclenum and so on.
-				for(int p = 0; p < AllDatalist.Count;)
+				for(int p = 0; p + cyclenum <= AllDatalist.Count;)
 				{
 					for(int l = 0; l < cyclenum; l++)
 					{
@@ -986,7 +988,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 					minchat[p] = double.MaxValue;
 					minsigma[p] = double.MaxValue;
 				}
-				for(int l = 0; l < AllDatalist.Count;)
+				for(int l = 0; l + cyclenum <= AllDatalist.Count;)
 				{
 					for(int m = 0; m < cyclenum; m++)
 					{
