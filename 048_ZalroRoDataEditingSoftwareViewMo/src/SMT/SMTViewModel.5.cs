@@ -1162,8 +1162,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                     // Limits in raw units, rounded half away from zero. For example, 100.0 with
                     // Decimal 0.1 gives 1000, and -100.0 gives -1000. A Decimal of 0 would divide
                     // by zero.
-                    RTD_List[i].Max_value = (int)(RTD_List[i].Max_val / RTD_List[i].Decimal + 0.5);
-                    RTD_List[i].Min_value = (int)(RTD_List[i].Min_val / RTD_List[i].Decimal - 0.5);
+                    RTD_List[i].Max_value = (int)Math.Round(RTD_List[i].Max_val / RTD_List[i].Decimal, MidpointRounding.AwayFromZero);
+                    RTD_List[i].Min_value = (int)Math.Round(RTD_List[i].Min_val / RTD_List[i].Decimal, MidpointRounding.AwayFromZero);
 
                     s = LanguageXmlSettings.getTranslatedValue(target.Attributes[UNIT]);
                     if (s != null)
