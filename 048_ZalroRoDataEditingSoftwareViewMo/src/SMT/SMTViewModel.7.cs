@@ -553,11 +553,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             }
             catch (ArgumentNullException)
             {
-
+                System.Windows.MessageBox.Show(COMMON_CANNOT_WRITE_FILE_ERROR, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
             }
             catch
             {
                 System.Windows.MessageBox.Show(COMMON_CANNOT_WRITE_FILE_ERROR, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
             }
             finally
             {
@@ -569,8 +571,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 
             try
             {
-                // Compression runs even when writing failed, so the temporary file may be
-                // incomplete. A false result is reported to the user, and exceptions are ignored.
+                // Compression runs once the file is written. A false result or an exception from
+                // compression is reported to the user.
                 if (!ArchiverUtility.CompressFileToZip(filePath, tempFilePath, true, false))
                 {
                     System.Windows.MessageBox.Show(COMMON_CANNOT_WRITE_FILE_ERROR, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -578,7 +580,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             }
             catch
             {
-
+                System.Windows.MessageBox.Show(COMMON_CANNOT_WRITE_FILE_ERROR, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
         /// <summary>
