@@ -416,8 +416,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                             int pnlcount = usb.ReadLongData(Usb.DeviceTypes.RAM, 0x13AA);
                             // Conversion factor from input values to displayed mm or deg, scaled
                             // by the gear ratio numerator/denominator. For the linear type,
-                            // pnlcount / 1000 is integer division and drops the remainder.
-                            convert = pnlcount / 1000 / maxSpeed * numerator / denominator;
+                            // pnlcount / 1000.0 keeps the fractional part.
+                            convert = pnlcount / 1000.0 / maxSpeed * numerator / denominator;
 
                         }else
                         {
