@@ -2622,11 +2622,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
                 target = classificationList.FirstOrDefault(c => c.MotorClassificationKey == prevSelection.MotorClassificationKey);
             }
             ReflectToViewItem(classificationList, target);
-            // If the previous classification is not found, the cascade stops here. Motor series,
-            // model and encoder lists keep whatever they held before.
+            // If the previous classification is not found, the first entry is selected and the
+            // cascade continues, so the motor series, model and encoder lists are rebuilt.
             if (target == null)
             {
-                return;
+                SelectedMotorProductClassificationIndex = 0;
             }
             RaisePropertyChanged(() => SelectedMotorProductClassification);
             RaisePropertyChanged(() => MotorSoftType);
@@ -3843,8 +3843,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
             global.SetValue(GlobalVariableSet.GlobalKeys.RatingTorque, motor.RatingTorque);
             global.SetValue(GlobalVariableSet.GlobalKeys.RatingSpeed, motor.RatingSpeed);
             global.SetValue(GlobalVariableSet.GlobalKeys.RatingOutput, motor.RatingOutput);
-            // The PeakTorque key receives the motor's PeakOutput value.
-            global.SetValue(GlobalVariableSet.GlobalKeys.PeakTorque, motor.PeakOutput);
+            // The PeakTorque key receives the motor's PeakTorque value.
+            global.SetValue(GlobalVariableSet.GlobalKeys.PeakTorque, motor.PeakTorque);
             global.SetValue(GlobalVariableSet.GlobalKeys.RotorInertiaF, motor.RotorInertiaF);
             global.SetValue(GlobalVariableSet.GlobalKeys.RotorInertiaL, motor.RotorInertiaL);
             global.SetValue(GlobalVariableSet.GlobalKeys.SensorType, motor.SensorType);
@@ -4632,6 +4632,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SelectDevice
                 // The device integers are compared against the same truncated scaling that writes
                 // use, so a round trip compares equal.
                 if (IsEncoderScaleResolutionVisible && deviceData.ScaleResolution != (int)(encoderScaleResolution_ * 100000))
+                {
+                    return true;
+                }
+                if (IsEncoderScalePitchVisible && deviceData.ScalePitch != (int)Math.Round(encoderScalePitch_ * 100000))
                 {
                     return true;
                 }
