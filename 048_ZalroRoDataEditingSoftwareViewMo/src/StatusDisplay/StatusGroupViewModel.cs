@@ -239,9 +239,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.StatusDisplay
 
             caption_ = LanguageXmlSettings.getTranslatedValue(setting_.Caption);
             List<ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay.Item> itemList = setting_.ItemList;
-            // A group with no items gets no subgroups and no task either, even when SubGroups is
-            // set.
-            if (itemList.Count == 0)
+            // A group with no items and no SubGroups gets no task.
+            if (itemList.Count == 0 && setting_.SubGroups == null)
             {
                 return;
             }
