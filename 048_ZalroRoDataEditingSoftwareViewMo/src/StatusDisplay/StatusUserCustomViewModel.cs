@@ -712,7 +712,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.StatusDisplay
             }
 
             // 上記の処理で追加できなかった項目はIndexが小さい順に末尾へ入れていく
-            List<int> indexList = notVisibleDic.Values.ToList();
+            List<int> indexList = notVisibleDic.Values.Distinct().ToList();
             indexList.Sort();
             foreach (int index in indexList)
             {
