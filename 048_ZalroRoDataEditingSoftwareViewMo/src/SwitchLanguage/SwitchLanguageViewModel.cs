@@ -104,13 +104,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SwitchLanguage
         protected override void OnUninitialize(object parameter)
         {
             // Only a selection is persisted; SwitchLanguage sets the value without saving.
-            if (CanSaveUserConfig)
+            if (CanSaveUserConfig && SelectedLanguage != null)
             {
                 // ユーザが選択した言語を記憶させるために設定を保存する
                 if (Settings.ContainsName("CurrentCulture"))
                 {
-                    // SelectedLanguage must not be null here, or this throws when the current
-                    // language was filtered out.
                     Settings.SetValue("CurrentCulture", SelectedLanguage.Model.ResourceName, false);
                     Settings.Save();
                 }
