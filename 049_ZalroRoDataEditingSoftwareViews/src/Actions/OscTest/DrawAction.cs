@@ -834,6 +834,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Actions.OscTest
                                     {
                                         CursorBindex = ii;
                                         waitdispdata = 3;
+                                        break;
                                     }
                                 }
                                 else
