@@ -441,7 +441,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else
                         {
-                            val = OneParam(parameterSettingDataSet, val, precision, index + j + index2);
+                            val = OneParam(parameterSettingDataSet, 0, precision, index + j + index2);
                         }
                         // The value is truncated toward zero to fit the device word.
                         data[j] = (int)val;

@@ -241,9 +241,8 @@ namespace ZalroRo.Application.Windows
                     }
                     else
                     {
-                        // writeValue from the previous word is passed in. OneParam returns it
-                        // unchanged when no candidate caption matches.
-                        writeValue = OneParam(paramDs, writeValue, tmpPrecision, writeCnt);
+                        // OneParam returns the 0 passed in when no candidate caption matches.
+                        writeValue = OneParam(paramDs, 0, tmpPrecision, writeCnt);
                     }
 
                     // The double is cast to int with no range check, and any fraction is

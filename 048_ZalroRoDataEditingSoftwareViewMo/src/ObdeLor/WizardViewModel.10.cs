@@ -967,7 +967,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     }
                     else
                     {
-                        int_org_val = OneParam(paramDs, int_org_val, double_org_val, i);
+                        int_org_val = OneParam(paramDs, 0, double_org_val, i);
                     }
                     sendDatas.Add((int)int_org_val);
                 }

@@ -517,7 +517,7 @@ namespace ZalroRo.DataEditingSoftware.Views.BulkIO
             int effectiveDigit = 0;
             double digit = 0.1;
 
-            if (commandUnit < 1)
+            if (commandUnit > 0 && commandUnit < 1)
             {
                 int convertedDigit = 0;
                 while (commandUnit != 1)
@@ -595,9 +595,8 @@ namespace ZalroRo.DataEditingSoftware.Views.BulkIO
                     int tmpIntVal7;
                     if (!Int32.TryParse(tmpStrVal, out tmpIntVal7))
                     {//7408が数値に変換できなかった
-                        // Any failure stops the conversion and shows a message, and the rows
-                        // converted so far are still returned, so writeLst can be shorter than the
-                        // parameter addresses.
+                        // Any failure stops the conversion, shows a message and is passed on to
+                        // the caller, so no partial list is returned.
                         throw new Exception();
                     }
                     Usb.ConvertDeviceCode(tmpTypeStrVal, tmpIntVal7, out dType, out tmpVal);
@@ -616,7 +615,7 @@ namespace ZalroRo.DataEditingSoftware.Views.BulkIO
                     }
                     else
                     {
-                        tmpDoubleVal = OneParam(paramDs, tmpDoubleVal, tmpPrecision, writeCnt);
+                        tmpDoubleVal = OneParam(paramDs, 0, tmpPrecision, writeCnt);
                     }
                     writeLst.Add((int)tmpDoubleVal);
                     writeCnt++;
@@ -632,6 +631,7 @@ namespace ZalroRo.DataEditingSoftware.Views.BulkIO
                     DIALOG_TITLE,
                     MessageBoxButton.OK,
                     MessageBoxImage.Hand);
+                throw;
             }
 
             return writeLst;
@@ -841,7 +841,7 @@ namespace ZalroRo.DataEditingSoftware.Views.BulkIO
                 string[] split = paramDs.DataGridItemList[writeCnt].Candidate.Split('|');//選択肢の項目を配列に保存しておく
                 string writeCandidate = paramDs.DataGridItemList[writeCnt].Value;//現在の選択表示を取っておく
                 // If no candidate matches, the incoming deviceValue is returned, and the caller
-                // passes the value left over from the previous row.
+                // passes 0.
                 for (int j = 0; j < split.Length; j++)
                 {
                     if (split[j].Equals(writeCandidate))
