@@ -19,6 +19,7 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
 
         protected override void OnSourceInitialized(EventArgs e)
         {
+            base.OnSourceInitialized(e);
             vm = this.DataContext as ObdeLorCheckPositionViewModel;
             // The column's visibility is copied from the view model here and again on each grid
             // mouse press, so it only follows ChatteringVisibility at those moments. This needs
@@ -40,6 +41,7 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
             // Detaching the handler pairs with the subscription made in OnSourceInitialized.
             Datagrid.MouseDown -= Datagrid_MouseDown;
             GC.Collect();
+            base.OnClosed(e);
         }
     }
 }

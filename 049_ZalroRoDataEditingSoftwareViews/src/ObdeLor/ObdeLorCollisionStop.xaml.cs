@@ -51,6 +51,7 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
         #region Method
         protected override void OnSourceInitialized(EventArgs e)
         {
+            base.OnSourceInitialized(e);
             // The view model is read here because DataContext is expected to be set by the time
             // the window source is initialized; the refresh loop starts from here.
             vm = DataContext as ObdeLorCollisionStopViewModel;

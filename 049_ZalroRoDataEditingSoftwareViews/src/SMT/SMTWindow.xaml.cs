@@ -39,6 +39,7 @@ namespace ZalroRo.DataEditingSoftware.Views.SMT
 
 		protected override void OnSourceInitialized(EventArgs e)
 		{
+			base.OnSourceInitialized(e);
 			this.vm = this.DataContext as SMTViewModel;
 
 			DeviceStatusasync();
