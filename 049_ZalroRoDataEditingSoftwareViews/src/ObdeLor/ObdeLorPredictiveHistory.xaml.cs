@@ -224,11 +224,10 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
 
                 if (series[j].Points.Count == 0)
                 {
-                    // A placeholder point at (-1, -1) keeps an empty series on the chart. The
-                    // range is then forced to -1..1, which SetAxisY turns into 0..1.
+                    // A placeholder point at (-1, -1) keeps an empty series on the chart. If no
+                    // series has points, the range is then forced to -1..1, which SetAxisY
+                    // raises to start at 0.
                     series[j].Points.AddXY(-1, -1);
-                    maxvalue = 1;
-                    minvalue = -1;
                 }
                 else
                 {
@@ -246,6 +245,11 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
 
                 series[j].LegendText = legend[j];
                 chart.Series.Add(series[j]);
+            }
+            if (maxvalue == double.MinValue)
+            {
+                maxvalue = 1;
+                minvalue = -1;
             }
             // Example: a max of 50 and a min of 10 give an axis from 55 to 9.1.
             SetAxisY(axisY, maxvalue * 1.1, minvalue - 0.9);
@@ -346,11 +350,15 @@ namespace ZalroRo.DataEditingSoftware.Views.ObdeLor
         }
         private void SetAxisY(Axis axis, double max, double min)
         {
-            // Any negative minimum collapses the axis to 0..1, whatever the maximum.
+            // A negative minimum is raised to 0; the axis collapses to 0..1 only when the
+            // maximum is not above 0.
             if (min < 0)
             {
-                max = 1;
                 min = 0;
+                if (max <= min)
+                {
+                    max = 1;
+                }
             }
 
             axis.Maximum = max;
