@@ -320,10 +320,10 @@ namespace ZalroRo.DataEditingSoftware.Views
                             pos.chat = buf[3];
                             pos.ptrq = buf[4];
                             pos.ntrq = buf[5];
-                            // Parsed with the current culture, so decimal separators depend on the
-                            // machine.
-                            pos.Sint = double.Parse(buf[6]);
-                            pos.Pgin = double.Parse(buf[7]);
+                            // Parsed with the invariant culture, so a period is the decimal
+                            // separator on every machine.
+                            pos.Sint = double.Parse(buf[6], System.Globalization.CultureInfo.InvariantCulture);
+                            pos.Pgin = double.Parse(buf[7], System.Globalization.CultureInfo.InvariantCulture);
                             temp.Add(pos);
                         }
                     }

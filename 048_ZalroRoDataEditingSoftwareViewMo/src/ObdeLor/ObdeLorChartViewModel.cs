@@ -351,9 +351,8 @@ LanguageXmlSettings.getTranslatedValue("_@_commonOpenFileError"),
                         Posdata posdata = new Posdata();
 
                         // int.Parse and double.Parse throw on bad text, and the catch below then
-                        // drops the whole file rather than skipping this row. Parsing uses the
-                        // current culture, so a decimal comma locale would split values
-                        // differently.
+                        // drops the whole file rather than skipping this row. Decimals are parsed
+                        // with the invariant culture, so a period is the separator on every machine.
                         posdata.No = int.Parse(cells[0]);
 
                         posdata.Atlv = int.Parse(cells[1]);
@@ -366,9 +365,9 @@ LanguageXmlSettings.getTranslatedValue("_@_commonOpenFileError"),
 
                         posdata.Ntrq = cells[5];
 
-                        posdata.Sint = double.Parse(cells[6]);
+                        posdata.Sint = double.Parse(cells[6], System.Globalization.CultureInfo.InvariantCulture);
 
-                        posdata.Pgin = double.Parse(cells[7]);
+                        posdata.Pgin = double.Parse(cells[7], System.Globalization.CultureInfo.InvariantCulture);
 
                         PosdataList.Add(posdata);
                     }

@@ -509,8 +509,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                     posdatalistloop += obdeLorData.PosDataList[i].chat + ",\t";
                     posdatalistloop += obdeLorData.PosDataList[i].ptrq + ",\t";
                     posdatalistloop += obdeLorData.PosDataList[i].ntrq + ",\t";
-                    posdatalistloop += obdeLorData.PosDataList[i].Sint + ",\t";
-                    posdatalistloop += obdeLorData.PosDataList[i].Pgin + ",\r\n";
+                    posdatalistloop += obdeLorData.PosDataList[i].Sint.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\t";
+                    posdatalistloop += obdeLorData.PosDataList[i].Pgin.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\r\n";
                 }
 
                 using (StreamWriter writer2 = new StreamWriter(fileInternal2, false, Encoding.GetEncoding("utf-8")))
