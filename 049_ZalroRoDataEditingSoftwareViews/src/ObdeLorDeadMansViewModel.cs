@@ -289,10 +289,9 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (unit < 1)
             {
                 int i;
-                // The loop ends only when unit becomes exactly 1.0. A unit that never scales to
-                // exactly 1.0 through repeated ×10, or a unit of 0 or less, keeps the loop
-                // running.
-                for (i = 0; unit != 1; i++)
+                // The loop ends when unit reaches 1.0 or more through repeated ×10. A unit of 0
+                // or less is not scaled.
+                for (i = 0; unit > 0 && unit < 1; i++)
                 {
                     unit *= 10.0;
                 }

@@ -236,7 +236,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             if (unit < 1)
             {
                 int tmpMultStoreData = 0;
-                while (unit != 1)
+                while (unit > 0 && unit < 1)
                 {
                     unit = unit * 10;
                     tmpMultStoreData++;
