@@ -1379,8 +1379,8 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
         {
             int graphIndex = ConvertToGraphIndex(chIndex);
             Scale scale = this.graphPanel[graphIndex].YScale;
-            scale.Start = displayMaxValue;
-            scale.MinStart = displayMaxValue;
+            scale.Start = -displayMaxValue;
+            scale.MinStart = -displayMaxValue;
             // The span is symmetric: displayMaxValue 5 gives a span of 10.
             double span = Math.Abs(displayMaxValue) * 2.0;
             scale.MaxSpan = span;
@@ -2050,8 +2050,8 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
         private void UpdateCursorTime(CursorViewItem cursorTime, int moveIndex)
         {
             int newIndex = this.CalcCursorTimeIndex(cursorTime.Value, moveIndex);
-            // newIndex is not clamped here, so moving past the first or last sample goes out of
-            // the data range.
+            // newIndex is clamped here so that it stays within the first and last sample.
+            newIndex = Math.Max(0, Math.Min(newIndex, this.measuringDataList_[0].Count - 1));
             cursorTime.Value = this.measuringDataList_[0][newIndex].X;
         }
 
