@@ -109,7 +109,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             base.OnInitialized(e);
 
             // Visibility settings are read only when the VIS file type is not NONE. A missing file
-            // shows a message, closes the window and returns before any visibility is applied.
+            // shows a message, closes the window once it has loaded and returns before any visibility is applied.
             if (cm_.getFileTypeVIS() != ResourceUtility.FileType.Unknown)
             {
                 string filePath = GetVisibilityFilePath();
@@ -117,7 +117,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                 {
                     string msg = string.Format("{0}{1}{2}", LanguageXmlSettings.getValue("visibilitySettingFileError"), Environment.NewLine, filePath);
                     System.Windows.MessageBox.Show(this, msg);
-                    Close();
+                    Loaded += (sender, args) => Close();
                     return;
                 }
                 ReflectControlVisibility(filePath);
