@@ -353,8 +353,8 @@ namespace ZalroRo.DataEditingSoftware.Views
                         break;
                     case 8://AutoTunings
                         // Entering AutoTunings repeats the restart-or-reset sequence that runs on
-                        // leaving page 2. Here, though, every refusal or failure decrements
-                        // processNo no matter which page is the origin.
+                        // leaving page 2. A refusal or failure undoes the move's step of processNo:
+                        // it is incremented after a backward move and decremented after a forward one.
                         if (usb.CheckDevice())
                         {
                             try // CheckNeedRestartで例外（？）飛んだ場合を想定して
@@ -364,13 +364,13 @@ namespace ZalroRo.DataEditingSoftware.Views
                                     if (ShowTaskModalMessage(LanguageXmlSettings.getValue("commonDialogWarningReStart"), VPH_COMMON_DIALOGTITLE, MessageBoxButton.OKCancel, MessageBoxImage.Warning) != MessageBoxResult.OK) // OKじゃなかったら何もしない
                                     {
                                         NiEATlog = "Cancel Restart";
-                                        processNo--;
+                                        processNo += (WizardTabIndex_ > value) ? 1 : -1;
                                         return;
                                     }
                                     if (!usb.Restart()) // 再起動
                                     {
                                         NiEATlog = "Fail Restart";
-                                        processNo--;
+                                        processNo += (WizardTabIndex_ > value) ? 1 : -1;
                                         return;
                                     }
                                     Thread.Sleep(1000);
@@ -412,7 +412,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                             catch
                             {
                                 ShowTaskModalMessage(USB_OPEN_ERROR, VPH_COMMON_DIALOGTITLE, MessageBoxButton.OK, MessageBoxImage.Hand);
-                                processNo--;
+                                processNo += (WizardTabIndex_ > value) ? 1 : -1;
                                 return;
                             }
                         }
