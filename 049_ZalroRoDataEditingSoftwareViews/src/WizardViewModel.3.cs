@@ -72,13 +72,14 @@ namespace ZalroRo.DataEditingSoftware.Views
                 NiEATlog = "UnitDecimalpointIndex" + value.ToString();
 
                 int number = 0;
+                double parsedValue;
                 bool isgoto = false;
                 // The enum's integer value is the number of decimal places, so two places gives
                 // the format "f2", which rounds to two digits.
                 string formatstr = "f" + ((int)value).ToString();
 
                 //入力値チェック
-                string machinemoveTextBox_Calcu = double.Parse(machinemoveTextBox).ToString(formatstr);
+                string machinemoveTextBox_Calcu = double.TryParse(machinemoveTextBox, out parsedValue) ? parsedValue.ToString(formatstr) : "";
                 // The three values are reformatted to the new precision and must still fit in an
                 // int with the point removed. For example, "360" at two places becomes "360.00",
                 // which is the count 36000. A value that overflows int or fails to parse means the
@@ -91,13 +92,13 @@ namespace ZalroRo.DataEditingSoftware.Views
                 {
                     isgoto = true;
                 }
-                string positionrangeTextBox_Calcu = double.Parse(positionrangeTextBox).ToString(formatstr);
+                string positionrangeTextBox_Calcu = double.TryParse(positionrangeTextBox, out parsedValue) ? parsedValue.ToString(formatstr) : "";
                 if (!int.TryParse(positionrangeTextBox_Calcu.Replace(".", ""), out number))
                 {
                     isgoto = true;
                 }
 
-                string positionrangeswitchTextBox_Calcu = double.Parse(positionrangeswitchTextBox).ToString(formatstr);
+                string positionrangeswitchTextBox_Calcu = double.TryParse(positionrangeswitchTextBox, out parsedValue) ? parsedValue.ToString(formatstr) : "";
                 if (!int.TryParse(positionrangeswitchTextBox_Calcu.Replace(".", ""), out number))
                 {
                     isgoto = true;
