@@ -783,9 +783,11 @@ namespace ZalroRo.DataEditingSoftware.Views
             if (UnitSelectdetail)
             {
                 // These are parsed only when the detailed ratio is selected; otherwise the ratio
-                // is fixed at 1/1. A non-numeric entry throws out of this method.
-                P162_Cal = Int32.Parse(numeratorTextBox);
-                P163_Cal = Int32.Parse(denominatorTextBox);
+                // is fixed at 1/1. A non-numeric entry makes this method return false.
+                if (!Int32.TryParse(numeratorTextBox, out P162_Cal))
+                    return false;
+                if (!Int32.TryParse(denominatorTextBox, out P163_Cal))
+                    return false;
             }
             else
             {
@@ -794,11 +796,15 @@ namespace ZalroRo.DataEditingSoftware.Views
             }
             // The decimal point is removed before parsing, so "12.5" is written as 125. The device
             // value therefore depends on how many digits follow the point in the text box. Text
-            // that is empty or not numeric throws here, before the try block, so the caller gets
-            // an exception instead of false.
-            int P164_Cal = Int32.Parse(machinemoveTextBox.Replace(".", ""));
-            int P165_Cal = Int32.Parse(positionrangeTextBox.Replace(".", ""));
-            int P166_Cal = Int32.Parse(positionrangeswitchTextBox.Replace(".", ""));
+            // that is empty or not numeric makes this method return false before anything is
+            // written.
+            int P164_Cal, P165_Cal, P166_Cal;
+            if (!Int32.TryParse(machinemoveTextBox.Replace(".", ""), out P164_Cal))
+                return false;
+            if (!Int32.TryParse(positionrangeTextBox.Replace(".", ""), out P165_Cal))
+                return false;
+            if (!Int32.TryParse(positionrangeswitchTextBox.Replace(".", ""), out P166_Cal))
+                return false;
 
             string writealert = "";
             try
