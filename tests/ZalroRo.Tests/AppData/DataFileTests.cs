@@ -95,6 +95,22 @@ namespace ZalroRo.Tests.AppData
         }
 
         [Fact]
+        public void AlarmWarningListGoesOnAfterADuplicateNumber()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path,
+                "<list><AlarmWarning no=\"10\" type=\"A\" name=\"Overcurrent\" seg=\"OC\" disp=\"VPH\" />" +
+                "<AlarmWarning no=\"10\" type=\"A\" name=\"Overcurrent 2\" seg=\"OC\" disp=\"VPH\" />" +
+                "<AlarmWarning no=\"12\" type=\"A\" name=\"Encoder\" seg=\"EN\" disp=\"VPH\" /></list>");
+            var alarms = new Dictionary<string, AlarmItem>();
+            new AlarmWarningListFile().Load(path, "VPH", ref alarms);
+            File.Delete(path);
+
+            Assert.Equal(new[] { "10_0_0", "12_0_0" }, new List<string>(alarms.Keys));
+            Assert.Equal("Overcurrent", alarms["10_0_0"].Name);
+        }
+
+        [Fact]
         public void ShippedIndirectRowsFillTheUnitWordsAndTheTestRunStartWordSharesOneDevice()
         {
             string merged = Path.Combine(ServiceFactory.ShippedApp.DataDir, "Resources", "A001_001", "MergedData");

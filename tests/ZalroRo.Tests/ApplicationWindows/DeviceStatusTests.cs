@@ -1,6 +1,7 @@
 using Xunit;
 using ZalroRo.Application.Windows.Device;
 using ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay;
+using InputValue = ZalroRo.DataEditingSoftware.ViewModels.DeviceValue;
 
 namespace ZalroRo.Tests.ApplicationWindows
 {
@@ -23,6 +24,17 @@ namespace ZalroRo.Tests.ApplicationWindows
             Assert.Equal("123.4", DeviceStatus.GetAlarmNo("4660", 1));
             Assert.Equal("12", DeviceStatus.GetAlarmNo("12", 0));
             Assert.Equal("x1", DeviceStatus.GetAlarmNo("x1", 1));
+        }
+
+        [Fact]
+        public void InputIsDividedByAResolutionThatIsNoPowerOfTen()
+        {
+            Assert.Equal(7, InputValue.ConvertToDeviceValue(3.5, 0.5));
+            Assert.Equal(2, InputValue.ConvertToDeviceValue(0.15, 0.1));
+            Assert.Equal(1234, InputValue.ConvertToDeviceValue(12.34, 0.01));
+            var value = new InputValue(0, 0.5, 0, 100);
+            value.Update("3.5");
+            Assert.Equal(7, value.Value);
         }
     }
 }

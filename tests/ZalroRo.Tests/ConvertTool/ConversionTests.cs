@@ -75,6 +75,26 @@ namespace ZalroRo.Tests.ConvertTool
             Assert.Equal("0.400", root.Element("device_motor_info").Attribute("capacity").Value);
         }
 
+        [Fact]
+        public void ValueWithMoreDecimalsThanTheVpvPrecisionIsCutToTheVpvDecimals()
+        {
+            // P100 (rule 1) at 0.01 in the VPH file, at 1 in the VPV template.
+            string vph = TempFile("sample.c0pa0", VphFile.Replace(@"value=""50"" name=""Gain"" init_value=""10"" hidden=""0"" precision=""1""", @"value=""5.05"" name=""Gain"" init_value=""10"" hidden=""0"" precision=""0.01"""));
+            string vpv = Path.ChangeExtension(vph, ".e0pa0");
+            UiRunner.Run(messages =>
+            {
+                var form = new FunctionCall();
+                form.Show();
+                Drop(form, vph);
+                UiRunner.Field<Button>(form, "ConversionButton").PerformClick();
+                Assert.Equal(vpv, UiRunner.Field<TextBox>(form, "VPVParaPath").Text);
+                form.Close();
+            });
+
+            XElement root = ZipRead.DecompressZipToXElement(vpv, "");
+            Assert.Equal("5", root.Elements("parameter").Single(p => (string)p.Attribute("parameter_no") == "P100").Attribute("value").Value);
+        }
+
         /// <summary>
         /// A VPH program of 256 steps: HOME, POS and INDX, the rest NOP. Values are in 0.01
         /// units (commandUnit), the parameter file's P161.3 = 2.

@@ -30,6 +30,25 @@ namespace ZalroRo.Tests.DeviceAccess
         }
 
         [Fact]
+        public void ProgramCommandWrittenToTheDeviceIsReadBack()
+        {
+            var usb = new ZalroRo.Usb.Usb();
+            usb.Open();
+            var cmd = new CoreUsb.ProgramCommand { Code = 0x12 };
+            cmd.FlagDT[2] = 4;
+            cmd.ValDT[0] = 1000;
+            cmd.ValDT[3] = 7;
+            cmd.ValDT[4] = -5;
+            Assert.True(CoreUsb.GetUsbObjet().writeProgramCode(new System.Collections.Generic.List<CoreUsb.ProgramCommand> { cmd }, 7000));
+
+            var read = CoreUsb.GetUsbObjet().readProgramCode(7000)[0];
+            Assert.Equal(0x12, read.Code);
+            Assert.Equal(0x04, read.Flags);
+            Assert.Equal(new[] { 1000, 7, -5 }, new[] { read.ValDT[0], read.ValDT[3], read.ValDT[4] });
+            usb.Suspend();
+        }
+
+        [Fact]
         public void InvalidDeviceCodeIsRefused()
         {
             Assert.False(CoreUsb.SplitDeviceCode("K100", out _, out _));

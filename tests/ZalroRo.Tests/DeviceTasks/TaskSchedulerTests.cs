@@ -30,6 +30,17 @@ namespace ZalroRo.Tests.DeviceTasks
             }
         }
 
+        private class CountTask : TaskBase
+        {
+            public int Runs;
+            public CountTask() : base(0, 0) { }
+            public override int OnTaskExecute(DeviceConnection deviceConnection)
+            {
+                System.Threading.Interlocked.Increment(ref Runs);
+                return 10;
+            }
+        }
+
         private static void WithScheduler(System.Action<DeviceConnection, TaskScheduler> job)
         {
             var connection = new CommonConnection(new ZalroRo.Usb.Usb());
@@ -53,6 +64,24 @@ namespace ZalroRo.Tests.DeviceTasks
                 Assert.Equal(new[] { 1, 2, 3 }, order);
                 Assert.False(tasks[2].IsRunning);
                 Assert.Equal(3, DeviceAccesser.RecieveWordData(scheduler, "D200"));
+            });
+        }
+
+        [Fact]
+        public void SchedulerStartedAgainAfterStopKeepsRunningTasks()
+        {
+            WithScheduler((connection, scheduler) =>
+            {
+                scheduler.Start();
+                scheduler.Stop();
+                var task = new CountTask();
+                scheduler.RegisterTask(task);
+                task.Start();
+                scheduler.Start();
+                System.Threading.Thread.Sleep(1000);
+
+                Assert.True(task.Runs > 1, "runs: " + task.Runs);
+                Assert.True(task.IsRunning);
             });
         }
 
