@@ -410,27 +410,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             double temp1 = 6.283185307179586 * data.Speed / 360.0 / 1000.0 * LoadInertia / ((Max90trq + MotorMaxCurrent) * (Max90trq + MotorMaxCurrent - 0.1));
             
             OscTestlog = DateTime.Now.ToString() + "\tacceleration time" + data.AccelerationTime.ToString();
-            int temp2 = data.AccelerationTime;
             if (Accflag != 0)
             {
-                data.AccelerationTime = (int)(data.AccelerationTime * Math.Sqrt(temp1 / temp));
-                // A negative result, from a NaN or an overflow of the cast, falls back to
-                // SAFETY_MARGIN.
-                if (data.AccelerationTime < 0)
-                {
-                    data.AccelerationTime = SAFETY_MARGIN;
-                }
-                // Truncation can leave the time unchanged. Adding 3 makes sure each call moves it, so
-                // the loop cannot repeat the same run.
-                if (temp2 == data.AccelerationTime)
-                {
-                    data.AccelerationTime+=3;
-                }
-                // maxTime is the upper bound for both times.
-                if (data.AccelerationTime > maxTime)
-                {
-                    data.AccelerationTime = maxTime;
-                }
+                data.AccelerationTime = ScaleTimeByTorque(data.AccelerationTime, temp1, temp, true);
             }
             OscTestlog = DateTime.Now.ToString() + "\tUpdate acceleration time" + data.AccelerationTime.ToString();
             usb.WriteLongData(Usb.DeviceTypes.Position, AccTimeDevicenum, data.AccelerationTime);
@@ -438,20 +420,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             if (Decflag != 0)
             {
                 double tempdec = 6.283185307179586 * data.Speed / 360.0 / 1000.0 * LoadInertia / ((DecTrq + MotorMaxCurrent) * (DecTrq + MotorMaxCurrent - 0.1));
-                int temp3 = data.DecelerationTime;
-                data.DecelerationTime = (int)(data.DecelerationTime * Math.Sqrt(temp1 / tempdec));
-                if (data.DecelerationTime < 0)
-                {
-                    data.DecelerationTime = SAFETY_MARGIN;
-                }
-                if (temp3 == data.DecelerationTime)
-                {
-                    data.DecelerationTime+=3;
-                }
-                if (data.DecelerationTime > maxTime)
-                {
-                    data.DecelerationTime = maxTime;
-                }
+                data.DecelerationTime = ScaleTimeByTorque(data.DecelerationTime, temp1, tempdec, true);
             }
 
             OscTestlog = DateTime.Now.ToString() + "\tUpdate deceleration time" + data.DecelerationTime.ToString();
@@ -473,6 +442,25 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             AccDectoBackup(data);
         }
         /// <summary>
+        /// Scales a time by the square root of target / measured. With negativeFallback, a negative
+        /// result, from a NaN or an overflow of the cast, falls back to SAFETY_MARGIN. Truncation
+        /// can leave the time unchanged, so adding 3 makes sure each call moves it and the loop
+        /// cannot repeat the same run. maxTime is the upper bound.
+        /// </summary>
+        private int ScaleTimeByTorque(int time, double target, double measured, bool negativeFallback)
+        {
+            int scaled = (int)(time * Math.Sqrt(target / measured));
+            if (negativeFallback && scaled < 0)
+            {
+                scaled = SAFETY_MARGIN;
+            }
+            if (scaled == time)
+            {
+                scaled += 3;
+            }
+            return (scaled > maxTime) ? maxTime : scaled;
+        }
+        /// <summary>
         /// Same as ChangeAccDec but toward the 85% torque and with no negative fallback. It is
         /// reached only through case 8.
         /// </summary>
@@ -483,30 +471,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             double temp1 = 6.283185307179586 * data.Speed / 360.0 / 1000.0 * LoadInertia / ((Max85trq + MotorMaxCurrent) * (Max85trq + MotorMaxCurrent - 0.1));
 
             OscTestlog = DateTime.Now.ToString() + "\tacceleration time" + data.AccelerationTime.ToString();
-            int temp2 = data.AccelerationTime;
-            data.AccelerationTime = (int)(data.AccelerationTime * Math.Sqrt(temp1 / temp));
-            if (temp2 == data.AccelerationTime)
-            {
-                data.AccelerationTime+=3;
-            }
-            if (data.AccelerationTime > maxTime)
-            {
-                data.AccelerationTime = maxTime;
-            }
+            data.AccelerationTime = ScaleTimeByTorque(data.AccelerationTime, temp1, temp, false);
             OscTestlog = DateTime.Now.ToString() + "\tUpdate acceleration time" + data.AccelerationTime.ToString();
             usb.WriteLongData(Usb.DeviceTypes.Position, AccTimeDevicenum, data.AccelerationTime);
 
             double tempdec = 6.283185307179586 * data.Speed / 360.0 / 1000.0 * LoadInertia / ((DecTrq + MotorMaxCurrent) * (DecTrq + MotorMaxCurrent - 0.1));
-            int temp3 = data.DecelerationTime;
-            data.DecelerationTime = (int)(data.DecelerationTime * Math.Sqrt(temp1 / tempdec));
-            if (temp3 == data.DecelerationTime)
-            {
-                data.DecelerationTime+=3;
-            }
-            if (data.DecelerationTime > maxTime)
-            {
-                data.DecelerationTime = maxTime;
-            }
+            data.DecelerationTime = ScaleTimeByTorque(data.DecelerationTime, temp1, tempdec, false);
 
             OscTestlog = DateTime.Now.ToString() + "\tUpdate deceleration time" + data.DecelerationTime.ToString();
             usb.WriteLongData(Usb.DeviceTypes.Position, DecTimeDevicenum, data.DecelerationTime);
