@@ -226,6 +226,7 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
             if (!dst.InvisibileValueSpecified)
             {
                 dst.InvisibileValue = this.InvisibileValue;
+                dst.InvisibileValueSpecified = this.InvisibileValueSpecified;
             }
 
             if (!dst.AlarmNoFormatValueSpecified)
