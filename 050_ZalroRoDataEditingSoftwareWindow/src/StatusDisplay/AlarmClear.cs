@@ -38,7 +38,7 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         /// 監視データサイズが定義されているかどうかを表す値を取得・設定します。
         /// </summary>
         [XmlIgnore]
-        public bool DeviceDataSizeSpecified { get; set; }
+        public bool DeviceDataSizeValueSpecified { get; set; }
         /// <summary>
         /// 監視データサイズを、データタイプの形で表す値を取得します。
         /// </summary>
@@ -63,7 +63,7 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
                 dst.DeviceValue = this.DeviceValue;
             }
 
-            if (!dst.DeviceDataSizeSpecified)
+            if (!dst.DeviceDataSizeValueSpecified)
             {
                 dst.DeviceDataSizeValue = this.DeviceDataSizeValue;
             }

@@ -63,7 +63,7 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
         /// </remarks>
         /// </summary>
         [XmlIgnore]
-        public bool DeviceDataSizeSpecified { get; set; }
+        public bool DeviceDataSizeValueSpecified { get; set; }
 
         /// <summary>
         /// Holds the device data size
@@ -111,7 +111,7 @@ namespace ZalroRo.DataEditingSoftware.WindowSettings.StatusDisplay
 
             // The stored byte is what gets copied, not the DeviceDataSize enum view. Because of
             // this, even an undefined size value from the source is carried over unchanged.
-            if (dst.DeviceDataSizeSpecified == false)
+            if (dst.DeviceDataSizeValueSpecified == false)
             {
                 dst.DeviceDataSizeValue = this.DeviceDataSizeValue;
             }
