@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -153,8 +154,13 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
             //時間
             double time = 0.0;
             // A failed parse leaves 0, so a malformed value turns silently into a zero time or
-            // sample.
-            double.TryParse( matches[0].Groups[1].Value, out time );
+            // sample. The invariant culture is tried first, so "0.5" reads the same in every
+            // locale; a time written under a comma decimal culture ("0,5") is then read with the
+            // current culture.
+            if (!double.TryParse( matches[0].Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out time ))
+            {
+                double.TryParse( matches[0].Groups[1].Value, out time );
+            }
             inMeasurementData.Time = time;
 
             //計測波形

@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 using System.Xml.Serialization;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using ZalroRo.Service;
 using ZalroRo.Service.IOData.OscTest;
 
@@ -176,9 +177,13 @@ namespace ZalroRo.Service.OscTest.Implementation
             // ArgumentOutOfRangeException.
             var matches = reMeasurementData_.Matches(line);
             double time = 0;
-            // An unparsable time is left at 0 without error; parsing uses the current culture, so
-            // a comma decimal locale reads "0.5" differently.
-            double.TryParse(matches[0].Groups[1].Value, out time);
+            // An unparsable time is left at 0 without error. The invariant culture is tried first,
+            // so "0.5" reads the same in every locale; a time written under a comma decimal
+            // culture ("0,5") is then read with the current culture.
+            if (!double.TryParse(matches[0].Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out time))
+            {
+                double.TryParse(matches[0].Groups[1].Value, out time);
+            }
             retVal.Time = time;
             
             // Indexes 1..4 fill channel slots 0..3; extra attributes such as CH_5..CH_12 from IO
