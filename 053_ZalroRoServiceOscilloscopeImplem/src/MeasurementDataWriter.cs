@@ -171,7 +171,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
             dataCount_++;
             
             // 小数点以下誤差発生するのですべて四捨五入してから判定
-            if (Math.Round( resolutionMsec * dataCount_ ) == Math.Round( storageTimePerFile_ ))
+            if (Math.Round( resolutionMsec * dataCount_, 8 ) >= Math.Round( storageTimePerFile_, 8 ))
             {
                 CloseLogFile();
             }
@@ -207,7 +207,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
             dataCount_++;
 
             // 小数点以下誤差発生するのですべて四捨五入してから判定
-            if (Math.Round( resolutionMsec * dataCount_ ) == Math.Round( storageTimePerFile_ ))
+            if (Math.Round( resolutionMsec * dataCount_, 8 ) >= Math.Round( storageTimePerFile_, 8 ))
             {
                 CloseLogFile();
             }

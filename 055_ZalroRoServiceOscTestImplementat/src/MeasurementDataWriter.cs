@@ -126,7 +126,7 @@ namespace ZalroRo.Service.OscTest.Implementation
             dataCount_++;
             
             // 1つのファイルに保存する指定時間が経過したら閉じる
-            if((int)Math.Round(dataResolution * dataCount_) == (int)Math.Round(storageTimePerFile_))
+            if(Math.Round(dataResolution * dataCount_, 8) >= Math.Round(storageTimePerFile_, 8))
             {
                 // The next WriteData then opens a fresh numbered file with the same header_.
                 CloseLogFile();
@@ -160,7 +160,7 @@ namespace ZalroRo.Service.OscTest.Implementation
             dataCount_++;
             
             // 1つのファイルに保存する指定時間が経過したら閉じる
-            if ((int)Math.Round(dataResolution * dataCount_) == (int)Math.Round(storageTimePerFile_))
+            if (Math.Round(dataResolution * dataCount_, 8) >= Math.Round(storageTimePerFile_, 8))
             {
                 CloseLogFile();
             }
