@@ -75,11 +75,12 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
 		/// </summary>
 		public void WaitForStop()
 		{
-			if (loggingThread_ != null)
+			var thread = loggingThread_;
+			if (thread != null)
 			{
 				// This waits on the continuation, not only on RunLogging, so by the time it
 				// returns the final file has been closed and the handlers removed.
-				loggingThread_.Wait();
+				thread.Wait();
 			}
 			loggingThread_ = null;
 		}
@@ -186,9 +187,9 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
 					{
 						do
 						{
-                            // A sample is written only when both queues hold data, so in the
-                            // main-only case, where nothing is queued on the IO queue, this loop
-                            // writes nothing.
+                            // A sample is written only when both queues hold data; the task
+                            // raises the IO event before the main event for every sample, so the
+                            // IO queue is fed in the main-only case too.
                             while (0 < loggingDataQueue_.DataCount && 0 < loggingIODataQueue_.DataCount)
                             {
                                 // Dequeue recycles the slot, so the producer waits until the sample is written.

@@ -90,10 +90,11 @@ namespace ZalroRo.Service.OscTest.Implementation
         {
             // Wait observes the continuation, which clears loggingThread_ itself; the local null
             // check guards a second call.
-            if (null != loggingThread_)
+            var thread = loggingThread_;
+            if (null != thread)
             {
                 // スレッドが終わるまで待つ
-                loggingThread_.Wait();
+                thread.Wait();
             }
             //後片付け
             loggingThread_ = null;
