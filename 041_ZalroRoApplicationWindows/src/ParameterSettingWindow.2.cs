@@ -598,7 +598,7 @@ namespace ZalroRo.Application.Windows
                     }
                     else
                     {
-                        unitOutputCapacity = capacity.ToString("F3");
+                        unitOutputCapacity = capacity.ToString("F3", System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
                 else

@@ -2,6 +2,7 @@ using ZalroRo.Application.Xml;
 using ZalroRo.Cryptography;
 using ZalroRo.Service.DeviceConnection;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -572,7 +573,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
                 float capacity = 0.0f;
                 // An unparsable or empty caption leaves capacity at 0, so Capacity becomes 0 while
                 // the caption text is still kept as given.
-                float.TryParse(value, out capacity);
+                float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out capacity);
                 // CAPACITY_COEF scales the caption to an integer, e.g. "0.75" becomes 750 and
                 // "1.5" becomes 1500; Math.Round keeps values such as 0.7499 from truncating to
                 // 749.

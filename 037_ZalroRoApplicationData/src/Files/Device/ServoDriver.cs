@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Serialization;
 
 namespace ZalroRo.Application.Data.Files.Device
@@ -311,9 +312,9 @@ namespace ZalroRo.Application.Data.Files.Device
 
             double capacityTemp = 0;
 
-            // double.TryParse uses the current culture, so whether "1.5" or "1,5" parses depends
-            // on the machine's regional settings.
-            if (double.TryParse(this.Capacity, out capacityTemp))
+            // The capacity is read with the invariant culture, so "1.5" parses the same on every
+            // machine.
+            if (double.TryParse(this.Capacity, NumberStyles.Float, CultureInfo.InvariantCulture, out capacityTemp))
             {
                 // Scaling by 1000 before rounding turns a fractional capacity into an integer key,
                 // so "0.75" becomes 750. Math.Round rounds exact midpoints to the even neighbour.
