@@ -133,9 +133,8 @@ namespace ZalroRo.Service.Common
             // instances.
             serviceDictionary_.Remove(connectingDevice);
 
-            // Clears the shared instance after any single device is uninitialized, even when other
-            // devices still hold cached services.
-            if (ServiceFactory.instance_ == this)
+            // Clears the shared instance once no device holds cached services.
+            if (ServiceFactory.instance_ == this && serviceDictionary_.Count == 0)
             {
                 ServiceFactory.instance_ = null;
             }

@@ -142,9 +142,9 @@ namespace ZalroRo.Service.Vph
 
 			serviceDictionary_.Remove(connectingDevice);
 
-			// Releasing any one device also clears the shared factory instance, so Initialize must
+			// Releasing the last device also clears the shared factory instance, so Initialize must
 			// run again before the factory can be reused.
-			if (instance_ == this)
+			if (instance_ == this && serviceDictionary_.Count == 0)
 			{
 				instance_ = null;
 			}
