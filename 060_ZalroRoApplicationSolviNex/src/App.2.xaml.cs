@@ -686,7 +686,7 @@ namespace ZalroRo.Application.SolviNex
                 // Any conversion failure falls back to the default value, not only a missing
                 // attribute. A non-numeric "min_value" for an int parameter therefore gives
                 // defaultValue, and so does an empty string from a split list such as "1||3".
-                return (T)converter.ConvertFromString(text);
+                return (T)converter.ConvertFromInvariantString(text);
             }
             catch
             {

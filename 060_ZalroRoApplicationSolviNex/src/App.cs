@@ -248,7 +248,7 @@ namespace ZalroRo.Application.SolviNex
                 // Any failure is swallowed and becomes defaultValue, including text the converter
                 // rejects or a type without a string converter. Malformed values in the XML
                 // therefore never raise here.
-                return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromString(text);
+                return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text);
             }
             catch {/*if error occurs, return default value*/ }
 

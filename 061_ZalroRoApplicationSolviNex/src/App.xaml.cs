@@ -211,7 +211,7 @@ namespace ZalroRo.Application.SolviNex
                 // Any text the converter for T cannot parse, including an empty item between two
                 // separators, falls back to defaultValue. So a bad attribute is indistinguishable
                 // from a missing one.
-                return (T)converter.ConvertFromString(text);
+                return (T)converter.ConvertFromInvariantString(text);
             }
             catch
             {
