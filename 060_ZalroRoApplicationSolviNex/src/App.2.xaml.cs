@@ -43,6 +43,11 @@ namespace ZalroRo.Application.SolviNex
         private bool hasDispatcherUnhandledException_;
 
         /// <summary>
+        /// 起動時の初期化処理で Shutdown を呼んだかどうか
+        /// </summary>
+        private bool hasStartupShutdown_;
+
+        /// <summary>
         /// XMLドキュメントキャッシュ
         /// </summary>
         private Dictionary<string, XmlDocument> deviceParamXmlDocs_ = new Dictionary<string, XmlDocument>();
@@ -131,12 +136,14 @@ namespace ZalroRo.Application.SolviNex
                 MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Error);
                 // Shutdown does not return from this method, so VphControl.CreateInstance below
                 // still runs after a failed service initialization.
+                hasStartupShutdown_ = true;
                 Shutdown();
             }
             catch (Exception ex)
             {
                 string title = LanguageXmlSettings.getValue("commonDialogTitle");
                 MessageBox.Show(ex.Message, title, MessageBoxButton.OK, MessageBoxImage.Error);
+                hasStartupShutdown_ = true;
                 Shutdown();
             }
             VphControl.CreateInstance();
@@ -230,10 +237,17 @@ namespace ZalroRo.Application.SolviNex
             GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.AbsDataCheckValid, absDataCheckValid);
 
             // The extension manager initializes before the services, and both may call Shutdown.
-            // Shutdown does not stop this method, so execution continues to the messages and the
-            // splash below.
+            // Shutdown does not stop this method, so the flag they set ends the start here.
             InitializeExtensionManager();
+            if (hasStartupShutdown_)
+            {
+                return;
+            }
             InitService();
+            if (hasStartupShutdown_)
+            {
+                return;
+            }
 
             string culture = Settings.GetValue("CurrentCulture") as string;
             string switchMessageKey = LanguageResource.Instance.CurrentLanguage.SwitchLanguageMessageKey;
@@ -406,12 +420,14 @@ namespace ZalroRo.Application.SolviNex
                 if (ex.MessageKey == "commonOpenFileErrorWithFilePath")
                 {
                     MessageBox.Show(ex.Message, title, MessageBoxButton.OK, MessageBoxImage.Error);
+                    hasStartupShutdown_ = true;
                     Shutdown();
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, title, MessageBoxButton.OK, MessageBoxImage.Error);
+                hasStartupShutdown_ = true;
                 Shutdown();
             }
         }

@@ -38,6 +38,11 @@ namespace ZalroRo.Application.SolviNex
         private bool hasDispatcherUnhandledException_;
 
         /// <summary>
+        /// 起動時の初期化処理で Shutdown を呼んだかどうか
+        /// </summary>
+        private bool hasStartupShutdown_;
+
+        /// <summary>
         /// 初期化
         /// </summary>
         public App()
@@ -125,12 +130,14 @@ namespace ZalroRo.Application.SolviNex
                 string message = string.Format(LanguageXmlSettings.getValue(serviceException.MessageKey), serviceException.MessageArgs);
                 string titleText = LanguageXmlSettings.getValue("commonDialogTitle");
                 MessageBox.Show(message, titleText, MessageBoxButton.OK, MessageBoxImage.Error);
+                hasStartupShutdown_ = true;
                 Shutdown();
             }
             catch (Exception ex)
             {
                 string titleText = LanguageXmlSettings.getValue("commonDialogTitle");
                 MessageBox.Show(ex.Message, titleText, MessageBoxButton.OK, MessageBoxImage.Error);
+                hasStartupShutdown_ = true;
                 Shutdown();
             }
             VphControl.CreateInstance();
@@ -266,8 +273,16 @@ namespace ZalroRo.Application.SolviNex
             }
             // 拡張子
             InitializeExtensionManager();
+            if (hasStartupShutdown_)
+            {
+                return;
+            }
             // サービス初期化
             InitService();
+            if (hasStartupShutdown_)
+            {
+                return;
+            }
 
             // 言語切替メッセージの判断
             string CultureStr = Settings.GetValue("CurrentCulture") as string;
@@ -461,12 +476,14 @@ namespace ZalroRo.Application.SolviNex
                 if (zalroRoException.MessageKey == "commonOpenFileErrorWithFilePath")
                 {
                     MessageBox.Show(zalroRoException.Message, titleText, MessageBoxButton.OK, MessageBoxImage.Error);
+                    hasStartupShutdown_ = true;
                     Shutdown();
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, titleText, MessageBoxButton.OK, MessageBoxImage.Error);
+                hasStartupShutdown_ = true;
                 Shutdown();
             }
         }

@@ -38,6 +38,9 @@ namespace ZalroRo.Application.SolviNex
         // Dispatcher.UnhandledExceptionイベントが発生したかどうかを示すフラグ
         private bool hasDispatcherUnhandledException_;
 
+        // 起動時の初期化処理で Shutdown を呼んだかどうかを示すフラグ
+        private bool hasStartupShutdown_;
+
         /// <summary>
         /// ファイル名からSTDファイルパスを取得する。
         /// </summary>
@@ -487,11 +490,13 @@ namespace ZalroRo.Application.SolviNex
                 MessageBox.Show(messageText, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
                 // Shutdown only requests that the application close; execution continues, so
                 // CreateInstance below still runs after a failed initialisation.
+                hasStartupShutdown_ = true;
                 Shutdown();
             }
             catch (System.Exception e)
             {
                 MessageBox.Show(e.Message, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
+                hasStartupShutdown_ = true;
                 Shutdown();
             }
 
@@ -614,9 +619,17 @@ namespace ZalroRo.Application.SolviNex
 
                 // 拡張子マッチリスト取得
                 InitializeExtensionManager();
+                if (hasStartupShutdown_)
+                {
+                    return;
+                }
 
                 // 各管理部初期化
                 InitService();
+                if (hasStartupShutdown_)
+                {
+                    return;
+                }
        
 
                 // 表示言語を設定から取得(起動時には確実に保存している値を使用する)
@@ -834,12 +847,14 @@ namespace ZalroRo.Application.SolviNex
                 if (ne.MessageKey == "commonOpenFileErrorWithFilePath")
                 {
                     MessageBox.Show(ne.Message, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
+                    hasStartupShutdown_ = true;
                     Shutdown();
                 }
             }
             catch (System.Exception e)
             {
                 MessageBox.Show(e.Message, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
+                hasStartupShutdown_ = true;
                 Shutdown();
             }
         }
