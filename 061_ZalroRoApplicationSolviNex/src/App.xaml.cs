@@ -149,7 +149,7 @@ namespace ZalroRo.Application.SolviNex
             };
 
             // 候補値の配列の大きさと名称の配列の大きさを合わせる
-            for (int i = 0; i < (param.CandidateValue.Count - param.CandidateCaption.Count); i++ )
+            while (param.CandidateCaption.Count < param.CandidateValue.Count)
             {
                 param.CandidateCaption.Add(string.Empty);
             }
@@ -675,9 +675,10 @@ namespace ZalroRo.Application.SolviNex
             }
             catch (Exception ex)
             {
-                // Startup errors are only logged; no window is opened and the application does not
-                // shut down here.
+                // Startup errors are logged and shown, and the application shuts down here.
                 SaveLog.AddLogInfo("Application_Startup", "", "",ex.Message);
+                MessageBox.Show(ex.Message, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
+                this.Shutdown();
             }
         }
 
