@@ -1280,9 +1280,8 @@ namespace ZalroRo.DataEditingSoftware.Views
         {
             int dp = 0;
             value *= 1.1;
-            // The loop only ends for a positive value, so the peak passed in must be greater than
-            // zero.
-            while (value < 1)
+            // A peak of zero or below skips this scaling loop.
+            while (value > 0 && value < 1)
             {
                 if (value < 1)
                 {
@@ -1522,7 +1521,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
                     ZalroRo.Application.Data.ParameterSettingDataSet paramDs;
                     WizardViewModel vm = this.DataContext as WizardViewModel;
-                    if (vm.startAdjustflag)
+                    if (romflag)
                     {
                         paramDs = paramsWin.GetDataSet() as ZalroRo.Application.Data.ParameterSettingDataSet;
                         vm.StartAdjustdataSet = paramDs;
