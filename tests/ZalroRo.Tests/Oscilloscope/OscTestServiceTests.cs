@@ -56,5 +56,32 @@ namespace ZalroRo.Tests.Oscilloscope
                 Assert.Equal("5", read.OscData.DeviceStatusList.Single().Data);
             });
         }
+
+        [Fact]
+        public void LogFilesSplitAfterTheFullStorageTime()
+        {
+            string dir = OscilloscopeServiceTests.NewDir();
+            var oscData = new IOData.OscTestData
+            {
+                Condition = new IOData.MeasurementCondition { DataResolution = 500 },
+                Channels = new List<IOData.Channel> { new IOData.Channel { No = 1, IsValid = true } },
+                MeasurementResult = new IOData.MeasurementResult { DataResolution = 500 },
+            };
+            using (var writer = new MeasurementDataWriter(oscData, dir, "test", ".osc", 1000))
+            {
+                for (int n = 0; n < 4000; n++)
+                {
+                    writer.WriteData(new short[] { (short)n, 0, 0, 0 });
+                }
+            }
+
+            var service = new OscTestService();
+            var first = service.ReadOscilloDataFile(Path.Combine(dir, "test_0001.osc"));
+            var second = service.ReadOscilloDataFile(Path.Combine(dir, "test_0002.osc"));
+            Assert.Equal(2000, first.MeasurementDataList.Count);    // 0.5 per sample, 1000 per file
+            Assert.Equal(1000, second.StartTime);
+            Assert.Equal(2000, second.MeasurementDataList[0].ChannelDataList[0]);
+            Assert.False(File.Exists(Path.Combine(dir, "test_0003.osc")));
+        }
     }
 }

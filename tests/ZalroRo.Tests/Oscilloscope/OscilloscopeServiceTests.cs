@@ -141,6 +141,27 @@ namespace ZalroRo.Tests.Oscilloscope
         }
 
         [Fact]
+        public void LogFilesSplitAfterTheFullStorageTime()
+        {
+            string dir = NewDir();
+            using (var writer = new MeasurementDataWriter(NewOscData(500, false), dir, "run", ".xml", 1000))
+            {
+                for (int n = 0; n < 4000; n++)
+                {
+                    writer.WriteData(new short[] { (short)n, 0, 0, 0 });
+                }
+            }
+
+            var service = new OscilloscopeService();
+            InputOscilloData first = service.ReadOscilloDataFile(Path.Combine(dir, "run_0001.xml"));
+            InputOscilloData second = service.ReadOscilloDataFile(Path.Combine(dir, "run_0002.xml"));
+            Assert.Equal(2000, first.MeasurementDataList.Count);    // 0.5 per sample, 1000 per file
+            Assert.Equal(1000, second.StartTime);
+            Assert.Equal(2000, second.MeasurementDataList[0].ChannelDataList[0]);
+            Assert.False(File.Exists(Path.Combine(dir, "run_0003.xml")));
+        }
+
+        [Fact]
         public void SavedFileWithIODataOpensAgain()
         {
             var service = new OscilloscopeService();

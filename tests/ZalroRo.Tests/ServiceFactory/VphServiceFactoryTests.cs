@@ -1,6 +1,8 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Serialization;
 using Xunit;
 using ZalroRo.Application.Data;
 using ZalroRo.Application.Data.Files;
@@ -99,6 +101,27 @@ namespace ZalroRo.Tests.ServiceFactory
             Assert.IsType<ZalroRo.Service.UnitSystem.Implementation.ProvideUnitService>(
                 ZalroRo.Service.ServiceFactory.Instance.GetService<IProvideUnitService>(connection));
             ShippedApp.Disconnect(connection);
+        }
+
+        [Fact]
+        public void DriverCapacityReadsTheSameUnderACommaDecimalCulture()
+        {
+            // The shipped device file writes the capacity with a dot ("0.75"); a machine whose culture
+            // uses a comma still reads it as 0.75 kW, the 750 the driver reports at R14000.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                using (var reader = new StreamReader(Path.Combine(ShippedApp.DataDir, "Resources", "CommonData", "settings.xxdvi")))
+                {
+                    var config = (ZalroRo.Service.Vph.DeviceConnection.ServoDriverConfig)new XmlSerializer(typeof(ZalroRo.Service.Vph.DeviceConnection.ServoDriverConfig)).Deserialize(reader);
+                    Assert.Equal(750, config.Drivers.Single().Capacity);
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
