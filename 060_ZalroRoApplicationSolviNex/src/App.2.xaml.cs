@@ -43,11 +43,6 @@ namespace ZalroRo.Application.SolviNex
         private bool hasDispatcherUnhandledException_;
 
         /// <summary>
-        /// 起動時の初期化処理で Shutdown を呼んだかどうか
-        /// </summary>
-        private bool hasStartupShutdown_;
-
-        /// <summary>
         /// XMLドキュメントキャッシュ
         /// </summary>
         private Dictionary<string, XmlDocument> deviceParamXmlDocs_ = new Dictionary<string, XmlDocument>();
@@ -116,12 +111,14 @@ namespace ZalroRo.Application.SolviNex
         /// <summary>
         /// サービスを初期化する。
         /// </summary>
-        private void InitService()
+        /// <returns>true: 正常終了 / false: 異常終了</returns>
+        private bool InitService()
         {
             // The returned path is not used here. The call only runs whatever the getter does with
             // this version.
             string version = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.DataVersion) as string;
             GlobalVariableSet.getMergedSTDRelativePath(version);
+            bool result = true;
             try
             {
                 vph.VphServiceInitInfo initInfo = new vph.VphServiceInitInfo();
@@ -136,17 +133,18 @@ namespace ZalroRo.Application.SolviNex
                 MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Error);
                 // Shutdown does not return from this method, so VphControl.CreateInstance below
                 // still runs after a failed service initialization.
-                hasStartupShutdown_ = true;
+                result = false;
                 Shutdown();
             }
             catch (Exception ex)
             {
                 string title = LanguageXmlSettings.getValue("commonDialogTitle");
                 MessageBox.Show(ex.Message, title, MessageBoxButton.OK, MessageBoxImage.Error);
-                hasStartupShutdown_ = true;
+                result = false;
                 Shutdown();
             }
             VphControl.CreateInstance();
+            return result;
         }
 
         /// <summary>
@@ -237,14 +235,12 @@ namespace ZalroRo.Application.SolviNex
             GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.AbsDataCheckValid, absDataCheckValid);
 
             // The extension manager initializes before the services, and both may call Shutdown.
-            // Shutdown does not stop this method, so the flag they set ends the start here.
-            InitializeExtensionManager();
-            if (hasStartupShutdown_)
+            // Shutdown does not stop this method, so a false result ends the start here.
+            if (!InitializeExtensionManager())
             {
                 return;
             }
-            InitService();
-            if (hasStartupShutdown_)
+            if (!InitService())
             {
                 return;
             }
@@ -406,7 +402,8 @@ namespace ZalroRo.Application.SolviNex
         /// <summary>
         /// 拡張子定義を初期化する。
         /// </summary>
-        private void InitializeExtensionManager()
+        /// <returns>true: 正常終了 / false: 異常終了</returns>
+        private bool InitializeExtensionManager()
         {
             string title = LanguageXmlSettings.getValue("commonDialogTitle");
             try
@@ -420,16 +417,17 @@ namespace ZalroRo.Application.SolviNex
                 if (ex.MessageKey == "commonOpenFileErrorWithFilePath")
                 {
                     MessageBox.Show(ex.Message, title, MessageBoxButton.OK, MessageBoxImage.Error);
-                    hasStartupShutdown_ = true;
                     Shutdown();
+                    return false;
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, title, MessageBoxButton.OK, MessageBoxImage.Error);
-                hasStartupShutdown_ = true;
                 Shutdown();
+                return false;
             }
+            return true;
         }
 
         /// <summary>

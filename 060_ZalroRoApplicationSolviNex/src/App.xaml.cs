@@ -38,11 +38,6 @@ namespace ZalroRo.Application.SolviNex
         private bool hasDispatcherUnhandledException_;
 
         /// <summary>
-        /// 起動時の初期化処理で Shutdown を呼んだかどうか
-        /// </summary>
-        private bool hasStartupShutdown_;
-
-        /// <summary>
         /// 初期化
         /// </summary>
         public App()
@@ -109,9 +104,11 @@ namespace ZalroRo.Application.SolviNex
         /// <summary>
         /// Initializes the device service.
         /// </summary>
-        private void InitService()
+        /// <returns>true: 正常終了 / false: 異常終了</returns>
+        private bool InitService()
         {
             GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.StandardDataVersion) as string);
+            bool result = true;
             // Initialize Device Service
             try
             {
@@ -130,17 +127,18 @@ namespace ZalroRo.Application.SolviNex
                 string message = string.Format(LanguageXmlSettings.getValue(serviceException.MessageKey), serviceException.MessageArgs);
                 string titleText = LanguageXmlSettings.getValue("commonDialogTitle");
                 MessageBox.Show(message, titleText, MessageBoxButton.OK, MessageBoxImage.Error);
-                hasStartupShutdown_ = true;
+                result = false;
                 Shutdown();
             }
             catch (Exception ex)
             {
                 string titleText = LanguageXmlSettings.getValue("commonDialogTitle");
                 MessageBox.Show(ex.Message, titleText, MessageBoxButton.OK, MessageBoxImage.Error);
-                hasStartupShutdown_ = true;
+                result = false;
                 Shutdown();
             }
             VphControl.CreateInstance();
+            return result;
         }
         #endregion === private method ============================================================================
 
@@ -272,14 +270,12 @@ namespace ZalroRo.Application.SolviNex
                 GlobalVariableSet.Instance.SetValue(GlobalVariableSet.GlobalKeys.AbsDataCheckIsValid, 1);
             }
             // 拡張子
-            InitializeExtensionManager();
-            if (hasStartupShutdown_)
+            if (!InitializeExtensionManager())
             {
                 return;
             }
             // サービス初期化
-            InitService();
-            if (hasStartupShutdown_)
+            if (!InitService())
             {
                 return;
             }
@@ -461,7 +457,8 @@ namespace ZalroRo.Application.SolviNex
         /// <summary>
         /// 拡張子定義ファイルを初期化する。
         /// </summary>
-        private void InitializeExtensionManager()
+        /// <returns>true: 正常終了 / false: 異常終了</returns>
+        private bool InitializeExtensionManager()
         {
             string titleText = LanguageXmlSettings.getValue("commonDialogTitle");
             try
@@ -476,16 +473,17 @@ namespace ZalroRo.Application.SolviNex
                 if (zalroRoException.MessageKey == "commonOpenFileErrorWithFilePath")
                 {
                     MessageBox.Show(zalroRoException.Message, titleText, MessageBoxButton.OK, MessageBoxImage.Error);
-                    hasStartupShutdown_ = true;
                     Shutdown();
+                    return false;
                 }
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, titleText, MessageBoxButton.OK, MessageBoxImage.Error);
-                hasStartupShutdown_ = true;
                 Shutdown();
+                return false;
             }
+            return true;
         }
 
         /// <summary>

@@ -38,9 +38,6 @@ namespace ZalroRo.Application.SolviNex
         // Dispatcher.UnhandledExceptionイベントが発生したかどうかを示すフラグ
         private bool hasDispatcherUnhandledException_;
 
-        // 起動時の初期化処理で Shutdown を呼んだかどうかを示すフラグ
-        private bool hasStartupShutdown_;
-
         /// <summary>
         /// ファイル名からSTDファイルパスを取得する。
         /// </summary>
@@ -467,13 +464,14 @@ namespace ZalroRo.Application.SolviNex
             global.SetValue(GlobalVariableSet.GlobalKeys.RETRY_BUSINESSKEY, "none");
         }
 
-        private void InitService()
+        private bool InitService()
         {
             // InitService must run after TARGET_XML_VERSION has been set during startup, because
             // that is where the version is read from.
             string version = GlobalVariableSet.Instance.GetValue(GlobalVariableSet.GlobalKeys.TARGET_XML_VERSION) as string;
             string info_path = GlobalVariableSet.getMergedSTDRelativePath(version);
 
+            bool result = true;
             try
             {
                 // 初期化情報
@@ -490,17 +488,18 @@ namespace ZalroRo.Application.SolviNex
                 MessageBox.Show(messageText, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
                 // Shutdown only requests that the application close; execution continues, so
                 // CreateInstance below still runs after a failed initialisation.
-                hasStartupShutdown_ = true;
+                result = false;
                 Shutdown();
             }
             catch (System.Exception e)
             {
                 MessageBox.Show(e.Message, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
-                hasStartupShutdown_ = true;
+                result = false;
                 Shutdown();
             }
 
             CommonControl.CreateInstance();
+            return result;
         }
 
         // アプリケーション起動時
@@ -618,15 +617,13 @@ namespace ZalroRo.Application.SolviNex
                 }
 
                 // 拡張子マッチリスト取得
-                InitializeExtensionManager();
-                if (hasStartupShutdown_)
+                if (!InitializeExtensionManager())
                 {
                     return;
                 }
 
                 // 各管理部初期化
-                InitService();
-                if (hasStartupShutdown_)
+                if (!InitService())
                 {
                     return;
                 }
@@ -835,7 +832,7 @@ namespace ZalroRo.Application.SolviNex
         /// <summary>
         /// 拡張子マネージャを初期化し設定に反映する。
         /// </summary>
-        private void InitializeExtensionManager()
+        private bool InitializeExtensionManager()
         {
             try
             {
@@ -848,16 +845,17 @@ namespace ZalroRo.Application.SolviNex
                 if (ne.MessageKey == "commonOpenFileErrorWithFilePath")
                 {
                     MessageBox.Show(ne.Message, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
-                    hasStartupShutdown_ = true;
                     Shutdown();
+                    return false;
                 }
             }
             catch (System.Exception e)
             {
                 MessageBox.Show(e.Message, LanguageXmlSettings.SOFTWARE_NAME, MessageBoxButton.OK, MessageBoxImage.Error);
-                hasStartupShutdown_ = true;
                 Shutdown();
+                return false;
             }
+            return true;
         }
 
         #endregion
