@@ -296,7 +296,7 @@ namespace ZalroRo.Common.Usb
             for (int i = 0; i < nbyte; i++)
             {
                 data <<= 8;
-                data |= (byte)buf[i_wix];
+                data |= buf[i_wix];
                 i_wix++;
             }
 
