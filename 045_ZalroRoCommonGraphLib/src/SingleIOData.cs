@@ -210,7 +210,7 @@ namespace ZalroRo.Common.Graph.Lib
 				// Aligns the second point to a multiple of the thinning interval, so thinning
 				// picks the same samples as the view scrolls. Example: iViewSt 7 and interval 5
 				// give 10.
-				int befSecIndex = (int)(iViewSt / thinOutItv + 1) * thinOutItv;
+				int befSecIndex = (iViewSt / thinOutItv + 1) * thinOutItv;
 				if (trimDeleteCount > 0)
 				{
 					// 切り捨てを行った場合、2点目のデータは切り捨てたデータ数に依存する
