@@ -2019,7 +2019,7 @@ namespace ZalroRo.Application.Usb
                 {
                     // Splits the long into a high word at deviceNo and a low word at deviceNo + 1,
                     // the same layout the long read rebuilds from.
-                    dataRom[deviceNo + i * 2] = (UInt32)((uint)longData[i] >> 16);
+                    dataRom[deviceNo + i * 2] = (uint)longData[i] >> 16;
                     dataRom[deviceNo + i * 2 + 1] = (UInt32)(longData[i] & 0xFFFF);
                 }
             }
@@ -4312,13 +4312,13 @@ namespace ZalroRo.Application.Usb
                 // that is 12 A, and 502 gives 50 * 10^2 = 5000 mA, that is 5 A.
                 int cap = ReadWordData(vc2CapacityDeviceType, vc2CapacityDeviceNo, accModeCheck);
                 int p = cap % 10;
-                powerSupplyCapacity = (int)Math.Round((double)(((cap % 1000) / 10) * Math.Pow(10, p)));
+                powerSupplyCapacity = (int)Math.Round(((cap % 1000) / 10) * Math.Pow(10, p));
             }
             else if (series == SeriesTypes.SeriesVPS)
             {
                 int cap = ReadWordData(vpsCapacityDeviceType, vpsCapacityDeviceNo, accModeCheck);
                 int p = cap % 10;
-                powerSupplyCapacity = (int)Math.Round((double)(((cap % 1000) / 10) * Math.Pow(10, p)));
+                powerSupplyCapacity = (int)Math.Round(((cap % 1000) / 10) * Math.Pow(10, p));
             }
             else if (series == SeriesTypes.SeriesVPH)
             {
