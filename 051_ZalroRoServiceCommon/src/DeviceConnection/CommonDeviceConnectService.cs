@@ -1220,9 +1220,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
 
             var taskScheduler = new ZalroRo.DeviceControlTask.TaskScheduler(deviceConnection);
             taskScheduler.Start();
-            var connection = new ConnectingDevice(deviceConnection, taskScheduler, setting);
-
-            return connection;
+            return new ConnectingDevice(deviceConnection, taskScheduler, setting);
         }
 
         /// <summary>
