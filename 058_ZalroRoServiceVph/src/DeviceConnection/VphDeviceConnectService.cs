@@ -2549,8 +2549,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             // The package file name is the encrypted model ID, not the plain ID.
             string cryptedId = ModelIdCryptor.Encrypt(modelId);
 
-            string path = Path.Combine(GetApplicationDirectioryPath(), "Resources", "ModelData", cryptedId);
-            return path;
+            return Path.Combine(GetApplicationDirectioryPath(), "Resources", "ModelData", cryptedId);
         }
 
         /// <summary>
