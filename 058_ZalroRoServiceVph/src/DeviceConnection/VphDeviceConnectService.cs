@@ -2532,10 +2532,10 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             string resourcesDirPath = Path.Combine(extractDirPath, "Resources");
 
             string manageXmlFilePath = Path.Combine(resourcesDirPath, "Manage.xml");
-            XmlDocument xmlDocTemp1 = new XmlDocument();
+            XmlDocument manageXmlDocument = new XmlDocument();
             // Loading Manage.xml only checks that the extracted package contains a parsable
             // management file. It throws otherwise.
-            xmlDocTemp1.Load(manageXmlFilePath);
+            manageXmlDocument.Load(manageXmlFilePath);
             return resourcesDirPath;
         }
 
