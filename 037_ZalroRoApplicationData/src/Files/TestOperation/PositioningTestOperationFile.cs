@@ -212,19 +212,19 @@ namespace ZalroRo.Application.Data.Files.TestOperation
             SelectInfo.tooltip = tooltipValue;
 
             //リストを作る
-            string[] temp1 = candidate.Split('|');
+            string[] tempCandidates = candidate.Split('|');
             SelectInfo.candidate_list = new List<string>();
 
-            foreach (string s in temp1)
+            foreach (string s in tempCandidates)
             {
                 SelectInfo.candidate_list.Add(s);
             }
 
             //値リストを作る
-            string[] temp2 = candidateValue.Split('|');
+            string[] tempCandidateValues = candidateValue.Split('|');
             SelectInfo.candidate_value_list = new List<int>();
 
-            foreach (string s in temp2)
+            foreach (string s in tempCandidateValues)
             {
                 int number = 0;
                 if (int.TryParse(s, out number))
@@ -1016,19 +1016,19 @@ namespace ZalroRo.Application.Data.Files.TestOperation
             deviceInfo.device_number = tempDeviceNumber;
 
             //リストを作る
-            string[] temp1 = candidate.Split('|');
+            string[] tempCandidates = candidate.Split('|');
             deviceInfo.candidate_list = new List<string>();
 
-            foreach (string s in temp1)
+            foreach (string s in tempCandidates)
             {
                 deviceInfo.candidate_list.Add(s);
             }
 
             //値リストを作る
-            string[] temp2 = candidateValue.Split('|');
+            string[] tempCandidateValues = candidateValue.Split('|');
             deviceInfo.candidate_value_list = new List<int>();
 
-            foreach (string s in temp2)
+            foreach (string s in tempCandidateValues)
             {
                 // Empty pieces are skipped here, so a trailing '|' or an empty candidate value
                 // list gives no error, unlike the select struct.
