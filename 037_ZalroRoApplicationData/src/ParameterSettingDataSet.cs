@@ -1352,18 +1352,18 @@ namespace ZalroRo.Application.Data
             /// </summary>
             public StringManipulations.CandidateResults GetCandidateCaptionWithSignalLogic(int value, out string caption, string defaultCaption = null, int defaultIndex = -1)
             {
-                string retVal = string.Empty;
+                string suffix = string.Empty;
                 if (this.SignalLogicBoundary <= value)
                 {
                     value -= this.SignalLogicBoundary;
-                    retVal = "*";
+                    suffix = "*";
                 }
 
-                StringManipulations.CandidateResults tmp =
+                StringManipulations.CandidateResults result =
                 GetCandidateCaption(value, out caption, defaultCaption, defaultIndex);
 
-                caption += retVal;
-                return tmp;
+                caption += suffix;
+                return result;
             }
 
             public string GetCaptionWithNegativeLogic(string caption)
@@ -1384,16 +1384,16 @@ namespace ZalroRo.Application.Data
 
                 if (this.StartPos == this.EndPos)
                 {
-                    string tmp = ZalroRo.Application.Xml.LanguageXmlSettings.getValue("parameterSettingDigitRangeSingle");
+                    string format = ZalroRo.Application.Xml.LanguageXmlSettings.getValue("parameterSettingDigitRangeSingle");
                     string startPos = ZalroRo.Application.Xml.LanguageXmlSettings.GetOrdinalNumber(this.StartPos);
-                    retVal = String.Format(tmp, startPos);
+                    retVal = String.Format(format, startPos);
                 }
                 else
                 {
-                    string tmp = ZalroRo.Application.Xml.LanguageXmlSettings.getValue("parameterSettingDigitRangeMultiple");
+                    string format = ZalroRo.Application.Xml.LanguageXmlSettings.getValue("parameterSettingDigitRangeMultiple");
                     string startPos = ZalroRo.Application.Xml.LanguageXmlSettings.GetOrdinalNumber(this.StartPos);
                     string endPos = ZalroRo.Application.Xml.LanguageXmlSettings.GetOrdinalNumber(this.EndPos);
-                    retVal = String.Format(tmp, endPos, startPos);
+                    retVal = String.Format(format, endPos, startPos);
                 }
 
                 return retVal;
