@@ -354,13 +354,13 @@ namespace ZalroRo.Application.Controls
             bool isOpen = this.MultiInputComboBox.IsDropDownOpen;
             // Key states are read at the moment focus arrives, so the list opens only when focus
             // came by F2, Tab or Return while the key is still down, not by a mouse click.
-            KeyStates ks1 = System.Windows.Input.Keyboard.GetKeyStates(Key.F2);
-            KeyStates ks2 = System.Windows.Input.Keyboard.GetKeyStates(Key.Tab);
-            KeyStates ks3 = System.Windows.Input.Keyboard.GetKeyStates(Key.Return);
+            KeyStates f2State = System.Windows.Input.Keyboard.GetKeyStates(Key.F2);
+            KeyStates tabState = System.Windows.Input.Keyboard.GetKeyStates(Key.Tab);
+            KeyStates returnState = System.Windows.Input.Keyboard.GetKeyStates(Key.Return);
             //F2、Tab、Returnキーが押されているときはコンボボックスを開く
-            if (((ks1 & KeyStates.Down) == KeyStates.Down) ||
-                ((ks2 & KeyStates.Down) == KeyStates.Down) ||
-                ((ks3 & KeyStates.Down) == KeyStates.Down))
+            if (((f2State & KeyStates.Down) == KeyStates.Down) ||
+                ((tabState & KeyStates.Down) == KeyStates.Down) ||
+                ((returnState & KeyStates.Down) == KeyStates.Down))
             {
                 this.MultiInputComboBox.IsDropDownOpen = true;
             }
