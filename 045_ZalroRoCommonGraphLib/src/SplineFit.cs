@@ -413,7 +413,7 @@ namespace ZalroRo.Common.Graph.Lib
             else
             {
                 // 直線区間がある場合は、直線区間とスプライン区間に分けてスプライン計算を行う
-                return CalSplineEx2(pointList, isLineList, out coef);
+                return CalSplineWithLineSections(pointList, isLineList, out coef);
             }
         }
 
@@ -423,7 +423,7 @@ namespace ZalroRo.Common.Graph.Lib
         /// segments, so the slope stays continuous where a line meets a curve. The ends of the data
         /// are treated as wrapping around.
         /// </summary>
-        private static bool CalSplineEx2(List<Point> pointList,List<bool> isLineList, out double[,] coef)
+        private static bool CalSplineWithLineSections(List<Point> pointList,List<bool> isLineList, out double[,] coef)
         {
             List<Point> W = pointList;
             int NN = W.Count;
