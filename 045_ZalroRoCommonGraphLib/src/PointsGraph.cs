@@ -272,7 +272,7 @@ namespace ZalroRo.Common.Graph.Lib
             return pointList;
         }
 
-        public List<Point> GetPoints0(ViewMap viewMap, bool thinOut)
+        public List<Point> GetAllPoints(ViewMap viewMap, bool thinOut)
         {
             return viewMap.DivicePointList(pointList);
         }
