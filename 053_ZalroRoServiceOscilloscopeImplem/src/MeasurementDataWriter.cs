@@ -180,7 +180,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
         /// <summary>
         /// ログ書込み(IOデータ有り)
         /// </summary>
-        public void WriteData( short[] data, short[] data2 )
+        public void WriteData( short[] data, short[] ioData )
         {
             if (logFileWriter_ == null)
             {
@@ -196,14 +196,14 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
                                                      data[1],
                                                      data[2],
                                                      data[3],
-                                                     data2[0],
-                                                     data2[1],
-                                                     data2[2],
-                                                     data2[3],
-                                                     data2[4],
-                                                     data2[5],
-                                                     data2[6],
-                                                     data2[7] ) );
+                                                     ioData[0],
+                                                     ioData[1],
+                                                     ioData[2],
+                                                     ioData[3],
+                                                     ioData[4],
+                                                     ioData[5],
+                                                     ioData[6],
+                                                     ioData[7] ) );
             dataCount_++;
 
             // 小数点以下誤差発生するのですべて四捨五入してから判定
@@ -320,10 +320,10 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
             {
                 for (int i = 0; i < measurementDataList.Count; i++)
                 {
-                    short[] data_1 = measurementDataList[i].ChannelDataList;
-                    short[] data_2 = measurementIODataList[i].ChannelDataList;
+                    short[] channelData = measurementDataList[i].ChannelDataList;
+                    short[] ioData = measurementIODataList[i].ChannelDataList;
                     double time = CalculateTime( outOscData.StartTime, dataResolution, i );
-                    writer.WriteLine( MakeMeasurementData( time, data_1, data_2 ) );
+                    writer.WriteLine( MakeMeasurementData( time, channelData, ioData ) );
                     progressValue = ( ( (double)i ) / measurementDataList.Count ) * 100;
                 }
             }
@@ -526,13 +526,13 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
             {
                 for (int i = measurementDataList.Count - 1; 0 <= i; i--)
                 {
-                    short[] data_1 = measurementDataList[i].ChannelDataList;
-                    short[] data_2 = measurementIODataList[i].ChannelDataList;
+                    short[] channelData = measurementDataList[i].ChannelDataList;
+                    short[] ioData = measurementIODataList[i].ChannelDataList;
                     double time = CalculateTime( outOscData.StartTime, dataResolution, i );
 
                     // １回の処理で全chのデータを出力
-                    writer.WriteRecords( new object[] { "DAT", time, conveterList[0]( data_1[0] ), conveterList[1]( data_1[1] ), conveterList[2]( data_1[2] ), conveterList[3]( data_1[3] )
-                                                              , data_2[0], data_2[1], data_2[2], data_2[3], data_2[4], data_2[5], data_2[6], data_2[7]});
+                    writer.WriteRecords( new object[] { "DAT", time, conveterList[0]( channelData[0] ), conveterList[1]( channelData[1] ), conveterList[2]( channelData[2] ), conveterList[3]( channelData[3] )
+                                                              , ioData[0], ioData[1], ioData[2], ioData[3], ioData[4], ioData[5], ioData[6], ioData[7]});
                     progressValue = 100 - ( ( (double)i ) / measurementDataList.Count ) * 100;
                 }
             }
