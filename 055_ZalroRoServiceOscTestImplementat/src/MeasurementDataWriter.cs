@@ -135,13 +135,13 @@ namespace ZalroRo.Service.OscTest.Implementation
 
         /// <summary>計測データをファイルに保存する。</summary>
         /// <param name="data">計測データ</param>
-        /// <param name="data2">項番(8バイト分)</param>
-        public void WriteData(short[] data, short[] data2)
+        /// <param name="ioData">項番(8バイト分)</param>
+        public void WriteData(short[] data, short[] ioData)
         {
             // 未オープンなら開く
             if (null == logFileWriter_)
             {
-                // Same timing and file-rollover rules as the four-channel overload; data2 must
+                // Same timing and file-rollover rules as the four-channel overload; ioData must
                 // hold at least eight values.
                 OpenLogFile();
             }
@@ -155,8 +155,8 @@ namespace ZalroRo.Service.OscTest.Implementation
 
             // 1行書く
             logFileWriter_.WriteLine(
-            string.Format(ITEM_IO_TAG_FORMAT, time, data[0], data[1], data[2], data[3], data2[0], data2[1], data2[2],
-                data2[3], data2[4], data2[5], data2[6], data2[7]));
+            string.Format(ITEM_IO_TAG_FORMAT, time, data[0], data[1], data[2], data[3], ioData[0], ioData[1], ioData[2],
+                ioData[3], ioData[4], ioData[5], ioData[6], ioData[7]));
             dataCount_++;
             
             // 1つのファイルに保存する指定時間が経過したら閉じる
@@ -429,22 +429,22 @@ namespace ZalroRo.Service.OscTest.Implementation
             foreach (var ch in oscData.Channels)
             {
                 var measuringTargetItemNo = ch.MeasuringTargetItemNo;
-                var data1 = ch.MaxDeviceValue.ToString();
-                var data2 = string.Empty;
-                var data3 = string.Empty;
+                var maxDeviceValue = ch.MaxDeviceValue.ToString();
+                var offset = string.Empty;
+                var deviceAddress = string.Empty;
                 var name = ch.Caption;
                 if (ch.HasDeviceType)
                 {
                     // Device-type channels add the address; signal channels clear the max value
                     // and show offset with a percent sign instead.
-                    data3 = ch.DeviceAddress;
+                    deviceAddress = ch.DeviceAddress;
                 }
                 else if (ch.IsSignal)
                 {
-                    data1 = string.Empty;
-                    data2 = ch.Offset.ToString() + LanguageXmlSettings.getValue("commonPercent");
+                    maxDeviceValue = string.Empty;
+                    offset = ch.Offset.ToString() + LanguageXmlSettings.getValue("commonPercent");
                 }
-                writer.WriteRecord(CSV_HEADER_DEF, measuringTargetItemNo, data1, data2, data3, name);
+                writer.WriteRecord(CSV_HEADER_DEF, measuringTargetItemNo, maxDeviceValue, offset, deviceAddress, name);
             }
         }
 
