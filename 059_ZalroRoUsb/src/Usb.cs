@@ -96,11 +96,11 @@ namespace ZalroRo.Usb {
 		/// <param name="deviceAddress">デバイスアドレス（DX123等）</param>
 		/// <returns>デバイスメモリに存在する１ワードのデータを返す</returns>
 		public short ReadWordData(string deviceAddress) {
-			var dummy = new short[1];
+			var buffer = new short[1];
 			// Goes through the array overload with a one-element buffer, so the same address
 			// check, narrowing and exception wrapping apply.
-			ReadWordData(deviceAddress, 1, dummy);
-			return dummy[0];
+			ReadWordData(deviceAddress, 1, buffer);
+			return buffer[0];
 		}
 
 		/// <summary>
@@ -165,11 +165,11 @@ namespace ZalroRo.Usb {
 		/// <param name="deviceAddress">デバイスアドレス（DXD123等）</param>
 		/// <returns>デバイスメモリに存在する１ロングのデータ(4バイト)を返す</returns>
 		public int ReadLongData(string deviceAddress) {
-			var dummy = new Int32[1];
+			var buffer = new Int32[1];
 			// Goes through the array overload with a one-element buffer, so the same address check
 			// and exception wrapping apply.
-			ReadLongData(deviceAddress, 1, dummy);
-			return dummy[0];
+			ReadLongData(deviceAddress, 1, buffer);
+			return buffer[0];
 		}
 
 		/// <summary>
