@@ -1205,15 +1205,15 @@ namespace ZalroRo.Service.Vph.DeviceConnection
                     // Removing the digits leaves the pattern characters. An entry made only of
                     // digits becomes empty, so it is skipped in wildcard mode; exact mode covers
                     // it.
-                    string  num1 = Regex.Replace(lstSjNo[i], @"[0-9]", string.Empty);
+                    string  nonDigits = Regex.Replace(lstSjNo[i], @"[0-9]", string.Empty);
 
-                    if (num1.Length > 0)
+                    if (nonDigits.Length > 0)
                     {
-                        string  num2    = Regex.Replace(lstSjNo[i], @"[^0-9]", string.Empty);
+                        string  digits    = Regex.Replace(lstSjNo[i], @"[^0-9]", string.Empty);
 
                         // Only a single "*" counts as a wildcard. Entries such as "A*12" or "**12"
                         // leave more than "*" behind and never match here.
-                        if (num1 == "*")
+                        if (nonDigits == "*")
                         {
                             for (j = 0; j < lstUnitSjNo.Length; j++)
                             {
@@ -1221,7 +1221,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
                                 // sequences of both sides are compared. "*12" and "1*2" both match
                                 // unit "12". A unit entry with no digits matches a "*" entry that
                                 // has no digits.
-                                if (Regex.Replace(lstUnitSjNo[j], @"[^0-9]", string.Empty) == num2)
+                                if (Regex.Replace(lstUnitSjNo[j], @"[^0-9]", string.Empty) == digits)
                                 {
                                     return true;
                                 }
