@@ -28,9 +28,9 @@ namespace ZalroRo.GraphDataConverter.FrequencyResponce
 		/// </summary>
 		public static FrequencyResponceDataConverter CreateInstance(FftWindowTypes fftWindowType, Int32 graphDataLength)
 		{
-			FrequencyResponceDataConverter _Object = new FrequencyResponceDataConverter();
-			_Object.Initialize(fftWindowType, graphDataLength);
-			return _Object;
+			FrequencyResponceDataConverter converter = new FrequencyResponceDataConverter();
+			converter.Initialize(fftWindowType, graphDataLength);
+			return converter;
 		} 
 		private void finalize_managed()
 		{
@@ -41,11 +41,11 @@ namespace ZalroRo.GraphDataConverter.FrequencyResponce
 
 		}
 		[HandleProcessCorruptedStateExceptions()]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// True when called from Dispose(). On the finalizer path only native memory is freed,
 			// because managed fields may already be collected.
-			if (A_0)
+			if (disposing)
 			{
 				finalize_managed();
 			}
