@@ -26,9 +26,9 @@ namespace ZalroRo.GraphDataConverter.FrequencySpectrum
 		/// </summary>
 		public static FrequencySpectrumDataConverter CreateInstance(FftWindowTypes fftWindowType, Int32 graphDataLength, Double ratedValue)
 		{
-			FrequencySpectrumDataConverter _Object = new FrequencySpectrumDataConverter();
-			_Object.Initialize(fftWindowType, graphDataLength, ratedValue);
-			return _Object;
+			FrequencySpectrumDataConverter converter = new FrequencySpectrumDataConverter();
+			converter.Initialize(fftWindowType, graphDataLength, ratedValue);
+			return converter;
 		} 
 		private void finalize_managed()
 		{
@@ -39,11 +39,11 @@ namespace ZalroRo.GraphDataConverter.FrequencySpectrum
 
 		}
 		[HandleProcessCorruptedStateExceptions()]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// The finalizer path frees only native memory. Managed fields are dropped only when
 			// called from Dispose().
-			if (A_0)
+			if (disposing)
 			{
 				finalize_managed();
 			}
