@@ -79,12 +79,12 @@ namespace ZalroRo.Service.DeviceAccess
                     SendData( deviceConnection, deviceAddress_, value_ );
                     break;
                 default:
-                    return 0;
+                    return TASK_INTERVAL_DEFAULT;
             }
 
             // After one read or write this returns -1, the same value OnConnectionError returns;
             // WaitForStop in Recieve and Send waits for the stop that follows.
-            return -1;
+            return TASK_END;
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace ZalroRo.Service.DeviceAccess
             // rethrow it on its own thread.
             base.OnConnectionError( e, ref isErrorReported );
             exception_ = e;
-            return -1;
+            return TASK_END;
         }
 
         /// <summary>
