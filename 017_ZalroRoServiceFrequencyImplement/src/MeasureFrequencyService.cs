@@ -150,7 +150,7 @@ namespace ZalroRo.Service.Frequency.Implementation
             if (recievedValues_.Count == notchFilters_.Count)
             {
                 // 受信完了したら受信要求しない
-                ret = -1;
+                ret = TASK_END;
             }
 
             return ret;
