@@ -63,7 +63,7 @@ namespace ZalroRo.Service
             Logger.Debug(LOG_EVENT_ID, "    OnTaskExecute/Device restart end");
             // Wakes Wait only after OnRestart returns without throwing.
             restartRequest_.Set();
-            return -1;
+            return TASK_END;
         }
 
         protected override int OnConnectionError(ConnectionException e, ref bool isErrorReported)
@@ -73,7 +73,7 @@ namespace ZalroRo.Service
             restartException_ = new RestartException(RestartErrorStatus.RestartError, e, e.MessageKey, e.MessageArgs);
             isErrorReported = true;
             restartRequest_.Set();
-            return -1;
+            return TASK_END;
         }
 
         /// <summary>
