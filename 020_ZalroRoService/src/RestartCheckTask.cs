@@ -70,7 +70,7 @@ namespace ZalroRo.Service
             {
                 // 初回タスク実行時は何もせずにskip
                 isFirstExecute_ = false;
-                return 0;
+                return TASK_INTERVAL_DEFAULT;
             }
 
             Logger.Debug(LOG_EVENT_ID, "    OnTaskExecute/Device restart check start");
@@ -79,7 +79,7 @@ namespace ZalroRo.Service
             Logger.Debug(LOG_EVENT_ID, "    OnTaskExecute/Device restart check end");
             // Returning -1 after one check appears to end the task, since only one result is
             // recorded.
-            return -1;
+            return TASK_END;
         }
 
         protected override int OnConnectionError(ConnectionException e, ref bool isErrorReported)
@@ -87,7 +87,7 @@ namespace ZalroRo.Service
             // Connection errors are marked as reported and swallowed, so Status stays at its last
             // value, Restarting if no read ran.
             isErrorReported = true;
-            return 0;
+            return TASK_INTERVAL_DEFAULT;
         }
 
         /// <summary>
