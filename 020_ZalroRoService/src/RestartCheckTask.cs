@@ -105,7 +105,7 @@ namespace ZalroRo.Service
             {
                 case DeviceValue.DeviceValueTypes.WORD:
                     // A word is widened to int, so a negative short compares as a negative int.
-                    readData = (int)connection.ReadWordData(address);
+                    readData = connection.ReadWordData(address);
                     break;
                 case DeviceValue.DeviceValueTypes.Long:
                     readData = connection.ReadLongData(address);
