@@ -200,7 +200,7 @@ namespace ZalroRo.DeviceControlTask
         /// <returns>次の実行までの時間。</returns>
         public virtual int OnTaskExecute(DeviceConnection deviceConnection)
         {
-            return 0;
+            return TASK_INTERVAL_DEFAULT;
         }
 
         /// <summary>
