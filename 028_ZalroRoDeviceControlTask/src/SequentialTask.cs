@@ -41,7 +41,7 @@ namespace ZalroRo.DeviceControlTask
         public override int OnTaskExecute(DeviceConnection deviceConnection)
         {
             Recieve(deviceConnection);
-            return 0;
+            return TASK_INTERVAL_DEFAULT;
         }
 
         /// <summary>
