@@ -97,16 +97,16 @@ namespace ZalroRo.Service.Frequency.Implementation
 
                 foreach (var filterParameter in parameters)
                 {
-                    int max = default(int);
+                    int convertedValue = default(int);
                     // Each of the three parameters is set from the same raw value read from the
-                    // filter's address; max receives the converted value used for the error report
-                    // when setting fails.
-                    if (filterParameter.TrySetValue(recievedValue, out max))
+                    // filter's address; convertedValue receives the converted value, used for the error
+                    // report when setting fails.
+                    if (filterParameter.TrySetValue(recievedValue, out convertedValue))
                     {
                         continue;
                     }
 
-                    settingErrorDetailsList.Add(new Tuple<NotchFilter, NotchFilterParameter, int>(notchFilter, filterParameter, max));
+                    settingErrorDetailsList.Add(new Tuple<NotchFilter, NotchFilterParameter, int>(notchFilter, filterParameter, convertedValue));
                 }
             }
 
