@@ -626,7 +626,7 @@ namespace ZalroRo.Application.Merge
                     // Progress runs from 10 to 30 in this loop. The division is done on integers:
                     // with 3 tables, 20 / 3 = 6, so the steps are 16, 22, 28; with more than 20
                     // tables the step is 0.
-                    progress.Value = 10 + (int)((20 / this.ManageTableList.Count) * (i + 1));
+                    progress.Value = 10 + (20 / this.ManageTableList.Count) * (i + 1);
                 }
 
                 FileSystemAccessRule rule;
@@ -737,7 +737,7 @@ namespace ZalroRo.Application.Merge
 
                     // Progress runs from 30 to 70 here, using the same integer division: with 3
                     // entries, 40 / 3 = 13, giving 43, 56, 69.
-                    progress.Value = 30 + (int)((40 / overwriteAndDeleteVersions.Count) * (i + 1));
+                    progress.Value = 30 + (40 / overwriteAndDeleteVersions.Count) * (i + 1);
                 }
 
                 // 共通リソースフォルダ上書き
