@@ -27,7 +27,7 @@ namespace ZalroRo.Application.DeviceControls
         /// <summary>
         /// END_OF_FILE
         /// </summary>
-        private const byte END_OF_FILE = (byte)0x1A;
+        private const byte END_OF_FILE = 0x1A;
 
         #endregion 定数
 
