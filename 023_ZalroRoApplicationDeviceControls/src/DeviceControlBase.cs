@@ -409,15 +409,15 @@ namespace ZalroRo.Application.DeviceControls
 
             // The encoder uses an exception fallback, so a string that cannot be encoded throws.
             // SaveDataName turns that into its write error.
-            byte[] onkoToShow = encode.GetBytes(dataName);
+            byte[] encodedBytes = encode.GetBytes(dataName);
 
             // エンコードした備考 の最後にEOFを設定
-            if (onkoToShow.Length < maxByte)
+            if (encodedBytes.Length < maxByte)
             {
-                onkoToShow = new List<byte>(onkoToShow) { END_OF_FILE }.ToArray();
+                encodedBytes = new List<byte>(encodedBytes) { END_OF_FILE }.ToArray();
             }
 
-            return onkoToShow;
+            return encodedBytes;
         }
 
         /// <summary>
