@@ -222,7 +222,7 @@ namespace ZalroRo.Application.DeviceControls
                 {
                     // The block is written in chunks of at most 56 bytes. For example, a maximum
                     // of 128 bytes goes out as 56, 56 and 16.
-                    int writeByteLength = Math.Min(56, dataNameMaxByte - writeDataCounter);
+                    int writeByteLength = Math.Min(Usb.COMMUNICATE_AT_ONCE_MAX_BYTE, dataNameMaxByte - writeDataCounter);
 
                     byte[] overWriteData = new byte[writeByteLength];
 
@@ -438,7 +438,7 @@ namespace ZalroRo.Application.DeviceControls
             {
                 // The chunk size and device stepping must match SaveDataName, or reads would drift
                 // from where the bytes were written.
-                int readByteLength = Math.Min(56, dataNameMaxByte - readDataCounter);
+                int readByteLength = Math.Min(Usb.COMMUNICATE_AT_ONCE_MAX_BYTE, dataNameMaxByte - readDataCounter);
                 var readData = this.Usb.ReadByteData(
                     deviceType,
                     deviceNo,
