@@ -823,10 +823,8 @@ namespace ZalroRo.Application.DeviceControls
             MagneticPoleSensor mpsDataFromDevice 
                 = GetMagneticPoleSensorDataFromDevice();
 
-            Device device = new Device(sjNo, isSetSjFromMotorConfig, driverDataFromDevice, 
+            return new Device(sjNo, isSetSjFromMotorConfig, driverDataFromDevice, 
                                     motorDataFromDevice, encoderDataFromDevice, encoder2DataFromDevice, mpsDataFromDevice);
-
-            return device;
         }
 
         #region HULFT8デバイスアクセス許可対応
