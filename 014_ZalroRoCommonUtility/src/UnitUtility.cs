@@ -267,9 +267,7 @@ namespace ZalroRo.Common.Utility
         public static double GetRoundedValue(int value, int placesOfDecimals)
         {
             double rounder = Math.Pow(10, -placesOfDecimals);
-            double roundedValue = value * rounder;
-
-            return roundedValue;
+            return value * rounder;
         }
 
         /// <summary>
