@@ -27,10 +27,10 @@ namespace ZalroRo.Common.Utility
 
         public static double ToDoubleValue(string str, double init)
         {
-            double maxV = 0;
-            if (double.TryParse(str, out maxV) == true)
+            double result = 0;
+            if (double.TryParse(str, out result) == true)
             {
-                return maxV;
+                return result;
             }
             return init;
         }
@@ -43,10 +43,10 @@ namespace ZalroRo.Common.Utility
         /// <returns>変換した結果</returns>
         public static int ToIntValue(string str, int init)
         {
-            int maxV = 0;
-            if (int.TryParse(str, out maxV) == true)
+            int result = 0;
+            if (int.TryParse(str, out result) == true)
             {
-                return maxV;
+                return result;
             }
             return init;
         }
