@@ -27,7 +27,7 @@ namespace ZalroRo.Common.Windows
                 // caller blocks until the bar has been updated. The getter reads the control
                 // directly and is usable only on the UI thread.
                 this.Dispatcher.Invoke(this.updatePbDelegate, System.Windows.Threading.DispatcherPriority.Background,
-                    ProgressBar.ValueProperty, Convert.ToDouble(value));
+                    ProgressBar.ValueProperty, value);
             }
         }
 
@@ -40,7 +40,7 @@ namespace ZalroRo.Common.Windows
             set
             {
                 this.Dispatcher.Invoke(this.updatePmDelegate, System.Windows.Threading.DispatcherPriority.Background,
-                  TextBlock.TextProperty, Convert.ToString(value));
+                  TextBlock.TextProperty, value);
             }
         }
 
