@@ -6,7 +6,7 @@ namespace ZalroRo.GraphDataConverter
 	{
 		/// <summary>
 		/// data must point to at least dataLength doubles that stay fixed in memory until the
-		/// native routine returns.
+		/// transform returns.
 		/// </summary>
 		public static unsafe int ExecuteFft(FftWindowTypes fftWindowType, double* data, int dataLength)
 		{
