@@ -553,9 +553,9 @@ namespace ZalroRo.DataEditingSoftware.Views
                 ch[2].Series.Clear();
                 Series targetseries = new Series();
                 Series timeseries = new Series();
-                Series a1 = new Series();
-                Series aa1 = new Series();
-                Series b1 = new Series();
+                Series chatseries = new Series();
+                Series ntrqseries = new Series();
+                Series ptrqseries = new Series();
                 int i;
                 int chat;
                 double x, y;
@@ -583,13 +583,13 @@ namespace ZalroRo.DataEditingSoftware.Views
                             mintime = x;
                         }
                         chat = int.Parse(nd.PosDataList[i].chat);
-                        a1.Points.AddXY(i, chat);
+                        chatseries.Points.AddXY(i, chat);
                         if (maxchat < chat)
                         {
                             maxchat = chat;
                         }
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ptrq));
-                        b1.Points.AddXY(i, x);
+                        ptrqseries.Points.AddXY(i, x);
                         if (maxptrq < x)
                         {
                             maxptrq = x;
@@ -599,7 +599,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                             minptrq = x;
                         }
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ntrq));
-                        aa1.Points.AddXY(i, x);
+                        ntrqseries.Points.AddXY(i, x);
                         if (maxptrq < x)
                         {
                             maxptrq = x;
@@ -618,11 +618,11 @@ namespace ZalroRo.DataEditingSoftware.Views
                         x = double.Parse(nd.PosDataList[i].time);
                         timeseries.Points.AddXY(i, x);
                         chat = int.Parse(nd.PosDataList[i].chat);
-                        a1.Points.AddXY(i, chat);
+                        chatseries.Points.AddXY(i, chat);
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ptrq));
-                        b1.Points.AddXY(i, x);
+                        ptrqseries.Points.AddXY(i, x);
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ntrq));
-                        aa1.Points.AddXY(i, x);
+                        ntrqseries.Points.AddXY(i, x);
                     }
                     for (; i < count; i++)
                     {
@@ -637,13 +637,13 @@ namespace ZalroRo.DataEditingSoftware.Views
                             mintime = x;
                         }
                         chat = int.Parse(nd.PosDataList[i].chat);
-                        a1.Points.AddXY(i, chat);
+                        chatseries.Points.AddXY(i, chat);
                         if (maxchat < chat)
                         {
                             maxchat = chat;
                         }
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ptrq));
-                        b1.Points.AddXY(i, x);
+                        ptrqseries.Points.AddXY(i, x);
                         if (maxptrq < x)
                         {
                             maxptrq = x;
@@ -653,7 +653,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                             minptrq = x;
                         }
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ntrq));
-                        aa1.Points.AddXY(i, x);
+                        ntrqseries.Points.AddXY(i, x);
                         if (maxptrq < x)
                         {
                             maxptrq = x;
@@ -675,11 +675,11 @@ namespace ZalroRo.DataEditingSoftware.Views
                         x = double.Parse(nd.PosDataList[i].time);
                         timeseries.Points.AddXY(count - 11 + j, x);
                         chat = int.Parse(nd.PosDataList[i].chat);
-                        a1.Points.AddXY(count - 11 + j, chat);
+                        chatseries.Points.AddXY(count - 11 + j, chat);
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ptrq));
-                        b1.Points.AddXY(count - 11 + j, x);
+                        ptrqseries.Points.AddXY(count - 11 + j, x);
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ntrq));
-                        aa1.Points.AddXY(count - 11 + j, x);
+                        ntrqseries.Points.AddXY(count - 11 + j, x);
                         i++;
                         j++;
                     }
@@ -696,13 +696,13 @@ namespace ZalroRo.DataEditingSoftware.Views
                             mintime = x;
                         }
                         chat = int.Parse(nd.PosDataList[i].chat);
-                        a1.Points.AddXY(count - 11 + j, chat);
+                        chatseries.Points.AddXY(count - 11 + j, chat);
                         if (maxchat < chat)
                         {
                             maxchat = chat;
                         }
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ptrq));
-                        b1.Points.AddXY(count - 11 + j, x);
+                        ptrqseries.Points.AddXY(count - 11 + j, x);
                         if (maxptrq < x)
                         {
                             maxptrq = x;
@@ -712,7 +712,7 @@ namespace ZalroRo.DataEditingSoftware.Views
                             minptrq = x;
                         }
                         x = Math.Abs(double.Parse(nd.PosDataList[i].ntrq));
-                        aa1.Points.AddXY(count - 11 + j, x);
+                        ntrqseries.Points.AddXY(count - 11 + j, x);
                         if (maxptrq < x)
                         {
                             maxptrq = x;
@@ -725,14 +725,14 @@ namespace ZalroRo.DataEditingSoftware.Views
                         j++;
                     }
                 }
-                if (a1.Points.Count() != 0)
+                if (chatseries.Points.Count() != 0)
                 {
-                    a1.Points.RemoveAt(a1.Points.Count() - 1);
+                    chatseries.Points.RemoveAt(chatseries.Points.Count() - 1);
                 }
                 ch[0].Series.Add(timeseries);
-                ch[1].Series.Add(a1);
-                ch[2].Series.Add(b1);
-                ch[2].Series.Add(aa1);
+                ch[1].Series.Add(chatseries);
+                ch[2].Series.Add(ptrqseries);
+                ch[2].Series.Add(ntrqseries);
                 // The target positioning time from the text box decides the rounding. At 0.1 s and
                 // above, limits round to 0.1. Below that, they round to 0.01.
                 double seiteiii = Double.Parse(nd.movetimeTextBox);
