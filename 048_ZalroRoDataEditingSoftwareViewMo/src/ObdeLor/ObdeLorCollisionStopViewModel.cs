@@ -1489,8 +1489,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 }
                 double pmin = dic.Values.Min();
                 // If two sums are equal, the first key stored wins.
-                KeyValuePair<int, double> kkkk = dic.FirstOrDefault(c => c.Value == pmin);
-                min = kkkk.Key;
+                KeyValuePair<int, double> minEntry = dic.FirstOrDefault(c => c.Value == pmin);
+                min = minEntry.Key;
                 // Medium pass: ±100 around the best key in steps of 10. Keys already in the
                 // dictionary are not computed again.
                 for (int i = 0; i < 21; i++)
@@ -1507,8 +1507,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     }
                 }
                 pmin = dic.Values.Min();
-                kkkk = dic.FirstOrDefault(c => c.Value == pmin);
-                min = kkkk.Key;
+                minEntry = dic.FirstOrDefault(c => c.Value == pmin);
+                min = minEntry.Key;
                 // Fine pass: ±10 around the best key in steps of 1, so the result is a whole key,
                 // giving one decimal place of the percentage.
                 for (int i = 0; i <= 20; i++)
@@ -1525,8 +1525,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     }
                 }
                 pmin = dic.Values.Min();
-                kkkk = dic.FirstOrDefault(c => c.Value == pmin);
-                min = kkkk.Key;
+                minEntry = dic.FirstOrDefault(c => c.Value == pmin);
+                min = minEntry.Key;
             }
             // With no inertia set, the search is skipped and the correction stays at 0.0.
             TorqueCorrection = ((double)min / 10).ToString(F1);
