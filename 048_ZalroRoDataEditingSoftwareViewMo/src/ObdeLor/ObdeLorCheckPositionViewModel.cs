@@ -1677,21 +1677,21 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 CheckPositionList.Clear();
                 for (int i = 0; i < num; i++)
                 {
-                    CheckPositiondataset tmp = new CheckPositiondataset();
-                    tmp.name = (i + 1).ToString("D3");
-                    tmp.values[0] = "---";
-                    tmp.values[1] = "---";
-                    tmp.values[2] = "---";
-                    tmp.values[3] = "---";
-                    CheckPositionList_.Add(tmp);
+                    CheckPositiondataset row = new CheckPositiondataset();
+                    row.name = (i + 1).ToString("D3");
+                    row.values[0] = "---";
+                    row.values[1] = "---";
+                    row.values[2] = "---";
+                    row.values[3] = "---";
+                    CheckPositionList_.Add(row);
                 }
-                CheckPositiondataset tmp2 = new CheckPositiondataset();
-                tmp2.name = "Ave.";
-                tmp2.values[0] = "---";
-                tmp2.values[1] = "---";
-                tmp2.values[2] = "---";
-                tmp2.values[3] = "---";
-                CheckPositionList_.Add(tmp2);
+                CheckPositiondataset averageRow = new CheckPositiondataset();
+                averageRow.name = "Ave.";
+                averageRow.values[0] = "---";
+                averageRow.values[1] = "---";
+                averageRow.values[2] = "---";
+                averageRow.values[3] = "---";
+                CheckPositionList_.Add(averageRow);
 
                 for (int i = 0; i < num; i++)
                 {
@@ -1761,23 +1761,23 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 CheckPositionList.Clear();
                 for (int i = 0; i < num; i++)
                 {
-                    CheckPositiondataset tmp = new CheckPositiondataset();
-                    tmp.name = (i + 1).ToString("D3");
-                    tmp.values[0] = "---";
-                    tmp.values[1] = "---";
-                    tmp.values[2] = "---";
-                    tmp.values[3] = "---";
-                    tmp.values[4] = "---";
-                    CheckPositionList_.Add(tmp);
+                    CheckPositiondataset row = new CheckPositiondataset();
+                    row.name = (i + 1).ToString("D3");
+                    row.values[0] = "---";
+                    row.values[1] = "---";
+                    row.values[2] = "---";
+                    row.values[3] = "---";
+                    row.values[4] = "---";
+                    CheckPositionList_.Add(row);
                 }
-                CheckPositiondataset tmp2 = new CheckPositiondataset();
-                tmp2.name = "Ave.";
-                tmp2.values[0] = "---";
-                tmp2.values[1] = "---";
-                tmp2.values[2] = "---";
-                tmp2.values[3] = "---";
-                tmp2.values[4] = "---";
-                CheckPositionList_.Add(tmp2);
+                CheckPositiondataset averageRow = new CheckPositiondataset();
+                averageRow.name = "Ave.";
+                averageRow.values[0] = "---";
+                averageRow.values[1] = "---";
+                averageRow.values[2] = "---";
+                averageRow.values[3] = "---";
+                averageRow.values[4] = "---";
+                CheckPositionList_.Add(averageRow);
 
                 double[] avetime = new double[num];
                 double[] avemax = new double[num];
@@ -1864,13 +1864,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 CheckPositionList.Clear();
                 for (int i = 0; i < num; i++)
                 {
-                    CheckPositiondataset tmp = new CheckPositiondataset();
-                    tmp.name = (i + 1).ToString("D3");
-                    tmp.values[0] = "---";
-                    tmp.values[1] = "---";
-                    tmp.values[2] = "---";
-                    tmp.values[3] = "---";
-                    CheckPositionList_.Add(tmp);
+                    CheckPositiondataset row = new CheckPositiondataset();
+                    row.name = (i + 1).ToString("D3");
+                    row.values[0] = "---";
+                    row.values[1] = "---";
+                    row.values[2] = "---";
+                    row.values[3] = "---";
+                    CheckPositionList_.Add(row);
                 }
 
                 double[] maxtimemax = new double[num];
@@ -2965,7 +2965,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <returns></returns>
         private bool SetData()
         {
-            List<double> tmp = new List<double>();
+            List<double> row = new List<double>();
             if (AllDatalist.Count != 0)
             {
                 try
@@ -3023,12 +3023,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             // Settle time of the cycle is the sample count from start to end inclusive, times
             // DataResolution, times 0.001. For example, startindex 100, endindex 139 and
             // DataResolution 250 give 40 × 250 × 0.001 = 10.0.
-            tmp.Add((((endindex - startindex + 1) * condition_.Measurement.DataResolution.Value) * 0.001));//msecになふ。
-            CheckPositionList_[currentIndex].values[0] = tmp[0].ToString(FORMAT_F4);
-            tmp.Add(trqmin);
-            tmp.Add(trqmax);
+            row.Add((((endindex - startindex + 1) * condition_.Measurement.DataResolution.Value) * 0.001));//msecになふ。
+            CheckPositionList_[currentIndex].values[0] = row[0].ToString(FORMAT_F4);
+            row.Add(trqmin);
+            row.Add(trqmax);
             CheckPositionList_[currentIndex].values[2] = (trqmin.ToString(FORMAT_F1) + MARKSWUNGDASH + trqmax.ToString(FORMAT_F1));
-            AllDatalist.Add(tmp);
+            AllDatalist.Add(row);
             // Torque extremes restart from the opposite sentinels, so the first sample of the next
             // cycle always replaces both.
             trqmax = double.MinValue;
@@ -3186,15 +3186,15 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             AllDatalist.Clear();
             for (int i = 0; i < nodeList.Count; i++)
             {
-                List<double> tmp = new List<double>();
+                List<double> row = new List<double>();
                 // Attributes are read by position in the order the writer emits them (time, ware,
                 // min, max, load) and reordered to the row layout [time, min, max, ware, load].
-                tmp.Add(double.Parse(nodeList.Item(i).Attributes[0].Value));
-                tmp.Add(double.Parse(nodeList.Item(i).Attributes[2].Value));
-                tmp.Add(double.Parse(nodeList.Item(i).Attributes[3].Value));
-                tmp.Add(double.Parse(nodeList.Item(i).Attributes[1].Value));
-                tmp.Add(double.Parse(nodeList.Item(i).Attributes[4].Value));
-                AllDatalist.Add(tmp);
+                row.Add(double.Parse(nodeList.Item(i).Attributes[0].Value));
+                row.Add(double.Parse(nodeList.Item(i).Attributes[2].Value));
+                row.Add(double.Parse(nodeList.Item(i).Attributes[3].Value));
+                row.Add(double.Parse(nodeList.Item(i).Attributes[1].Value));
+                row.Add(double.Parse(nodeList.Item(i).Attributes[4].Value));
+                AllDatalist.Add(row);
             }
             CheckPositionList.Clear();
             // Placeholder rows match CheckNum from the file, and cyclecount is set before the draw
@@ -3202,13 +3202,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             int count = int.Parse(CheckNum);
             for (int i = 0; i < count; i++)
             {
-                CheckPositiondataset tmp = new CheckPositiondataset();
-                tmp.name = (i + 1).ToString("D3");
-                tmp.values[0] = "---";
-                tmp.values[1] = "---";
-                tmp.values[2] = "---";
-                tmp.values[3] = "---";
-                CheckPositionList.Add(tmp);
+                CheckPositiondataset row = new CheckPositiondataset();
+                row.name = (i + 1).ToString("D3");
+                row.values[0] = "---";
+                row.values[1] = "---";
+                row.values[2] = "---";
+                row.values[3] = "---";
+                CheckPositionList.Add(row);
             }
             cyclecount = int.Parse(CheckNum);
 
@@ -3730,13 +3730,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             cyclecount = int.Parse(CheckNum);
             for (int i = 0; i < cyclecount; i++)
             {
-                CheckPositiondataset tmp = new CheckPositiondataset();
-                tmp.name = (i + 1).ToString("D3");
-                tmp.values[0] = "---";
-                tmp.values[1] = "---";
-                tmp.values[2] = "---";
-                tmp.values[3] = "---";
-                CheckPositionList.Add(tmp);
+                CheckPositiondataset row = new CheckPositiondataset();
+                row.name = (i + 1).ToString("D3");
+                row.values[0] = "---";
+                row.values[1] = "---";
+                row.values[2] = "---";
+                row.values[3] = "---";
+                CheckPositionList.Add(row);
             }
 
             // Stopflag is set before the task starts so a status tick during start-up already sees
