@@ -2735,7 +2735,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             double data;
             double max;
             double min = double.MaxValue;
-            double tmp = double.MinValue;
+            double highest = double.MinValue;
 
             int i = TotalCount - currentCount;
             double[] torqueData = new double[currentCount];
@@ -2752,9 +2752,9 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                     {
                         min = data;
                     }
-                    if (data > tmp)
+                    if (data > highest)
                     {
-                        tmp = data;
+                        highest = data;
                     }
                     torqueData[arraycount] = data;
                     arraycount++;
@@ -2768,15 +2768,15 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             // 20/4 = 5.
             if (min > 0)
             {
-                limit = (min + tmp) / 2;
+                limit = (min + highest) / 2;
             }
-            else if (tmp < 0)
+            else if (highest < 0)
             {
-                limit = -(min + tmp) / 2;
+                limit = -(min + highest) / 2;
             }
             else
             {
-                limit = (Math.Abs(min) + tmp) / 4;
+                limit = (Math.Abs(min) + highest) / 4;
             }
             vm.OscTestlog = DateTime.Now.ToString() + "\ti: " + i.ToString();
             vm.OscTestlog = DateTime.Now.ToString() + "\tjudge: " + limit.ToString();
@@ -3002,7 +3002,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             double data;
             double max;
             double min = double.MaxValue;
-            double tmp = double.MinValue;
+            double highest = double.MinValue;
 
             int i = TotalCount - currentCount;
             double[] torqueData = new double[currentCount];
@@ -3016,9 +3016,9 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                     {
                         min = data;
                     }
-                    if (data > tmp)
+                    if (data > highest)
                     {
-                        tmp = data;
+                        highest = data;
                     }
                     torqueData[arraycount] = data;
                     arraycount++;
@@ -3030,15 +3030,15 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             double limit;
             if (min > 0)
             {
-                limit = (min + tmp) / 2;
+                limit = (min + highest) / 2;
             }
-            else if (tmp < 0)
+            else if (highest < 0)
             {
-                limit = -(min + tmp) / 2;
+                limit = -(min + highest) / 2;
             }
             else
             {
-                limit = (Math.Abs(min) + tmp) / 4;
+                limit = (Math.Abs(min) + highest) / 4;
             }
 
             // A swing below AllowWidth counts as no resonance, and the method returns true.
@@ -3222,7 +3222,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             double data;
             double max;
             double min = double.MaxValue;
-            double tmp = double.MinValue;
+            double highest = double.MinValue;
 
             int i = 0;
             double[] torqueData = new double[currentCount];
@@ -3236,9 +3236,9 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                     {
                         min = data;
                     }
-                    if (data > tmp)
+                    if (data > highest)
                     {
-                        tmp = data;
+                        highest = data;
                     }
                     torqueData[arraycount] = data;
                     arraycount++;
@@ -3249,15 +3249,15 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             double limit;
             if (min > 0)
             {
-                limit = (min + tmp) / 2;
+                limit = (min + highest) / 2;
             }
-            else if (tmp < 0)
+            else if (highest < 0)
             {
-                limit = -(min + tmp) / 2;
+                limit = -(min + highest) / 2;
             }
             else
             {
-                limit = (Math.Abs(min) + tmp) / 4;
+                limit = (Math.Abs(min) + highest) / 4;
             }
 
 
@@ -3420,7 +3420,7 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             double data;
             double max;
             double min = double.MaxValue;
-            double tmp = double.MinValue;
+            double highest = double.MinValue;
 
             int i = 0;
             for (; i < currentCount; i++)
@@ -3432,9 +3432,9 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
                     {
                         min = data;
                     }
-                    if (data > tmp)
+                    if (data > highest)
                     {
-                        tmp = data;
+                        highest = data;
                     }
                 }
             }
@@ -3443,15 +3443,15 @@ namespace ZalroRo.DataEditingSoftware.Views.OscTest
             double limit;
             if (min > 0)
             {
-                limit = (min + tmp) / 2;
+                limit = (min + highest) / 2;
             }
-            else if (tmp < 0)
+            else if (highest < 0)
             {
-                limit = -(min + tmp) / 2;
+                limit = -(min + highest) / 2;
             }
             else
             {
-                limit = (Math.Abs(min) + tmp) / 4;
+                limit = (Math.Abs(min) + highest) / 4;
             }
 
             vm.OscTestlog = DateTime.Now.ToString() + "\tjudge:" + limit.ToString();
