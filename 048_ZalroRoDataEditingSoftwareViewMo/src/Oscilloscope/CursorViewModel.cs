@@ -83,12 +83,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             // be true only while all cursors are valid. With no cursors, the requested value is
             // kept unchanged.
             set {
-                bool tmp = value;
+                bool synchronized = value;
                 foreach (CursorViewItemList cursorListMember in CursorList) {
                     // すべてのカーソルの有効フラグをツールバーの同期ボタンの状態で上書きします。
-                    tmp &= cursorListMember.IsValid;
+                    synchronized &= cursorListMember.IsValid;
                 }
-                isSynchronized_ = tmp;
+                isSynchronized_ = synchronized;
                 RaisePropertyChanged(() => IsSynchronized);
             }
         }
