@@ -299,7 +299,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             }
             try
             {
-                List<posdata> temp = new List<posdata>();
+                List<posdata> records = new List<posdata>();
                 using (StreamReader sr = new StreamReader(path))
                 {
                     // The first line is skipped as a header.
@@ -324,15 +324,15 @@ namespace ZalroRo.DataEditingSoftware.Views
                             // separator on every machine.
                             pos.Sint = double.Parse(buf[6], System.Globalization.CultureInfo.InvariantCulture);
                             pos.Pgin = double.Parse(buf[7], System.Globalization.CultureInfo.InvariantCulture);
-                            temp.Add(pos);
+                            records.Add(pos);
                         }
                     }
                     // A file with no valid records is treated like a failed read.
-                    if (0 == temp.Count)
+                    if (0 == records.Count)
                     {
                         return null;
                     }
-                    return temp;
+                    return records;
                 }
             }
             catch
