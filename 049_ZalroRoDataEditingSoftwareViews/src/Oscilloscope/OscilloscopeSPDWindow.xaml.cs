@@ -214,7 +214,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             int c = (int)Math.Pow(2, samp);
             int j=0;
             int k = 0;
-            List<double> temp = new List<double>();
+            List<double> averages = new List<double>();
             // Trailing samples that do not fill a whole block are dropped. If datalength is
             // smaller than c, k stays 0 and ave becomes NaN.
             for (int i = 0; i < datalength; i++)
@@ -235,7 +235,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
                         min = d;
                     }
                     ave += d;
-                    temp.Add(d);
+                    averages.Add(d);
                     k += 1;
                 }
             }
@@ -271,7 +271,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
                     // X is elapsed time in seconds. Each point stands for c samples of res seconds
                     // each.
                     d = l * res * c;
-                    ss.Points.AddXY(d, (temp[l] - ave) / ave * plusminus);
+                    ss.Points.AddXY(d, (averages[l] - ave) / ave * plusminus);
                 }
 
             }
@@ -285,7 +285,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
                 for (int l = 0; l < k; l++)
                 {
                     d = l * res * c;
-                    ss.Points.AddXY(d, temp[l]);
+                    ss.Points.AddXY(d, averages[l]);
                 }
 
             }
