@@ -1493,12 +1493,12 @@ namespace ZalroRo.DataEditingSoftware.Views
             commandUnit = "1.0";
             const string ITEM_POSITION_SETTING_UNIT = "P161";
             const string ITEM_POSITION_COMMAND_UNIT = "P161";
-            ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem item1 = paramDs.GetDataGridItem(ITEM_POSITION_SETTING_UNIT, 2, 2);
-            ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem item2 = paramDs.GetDataGridItem(ITEM_POSITION_COMMAND_UNIT, 3, 3);
-            if (item1 != null && item2 != null)
+            ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem settingUnitItem = paramDs.GetDataGridItem(ITEM_POSITION_SETTING_UNIT, 2, 2);
+            ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem commandUnitItem = paramDs.GetDataGridItem(ITEM_POSITION_COMMAND_UNIT, 3, 3);
+            if (settingUnitItem != null && commandUnitItem != null)
             {
-                settingUnit = item1.Value;
-                commandUnit = item2.Value;
+                settingUnit = settingUnitItem.Value;
+                commandUnit = commandUnitItem.Value;
             }
         }
 
