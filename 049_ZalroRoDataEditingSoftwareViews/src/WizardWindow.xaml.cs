@@ -1796,11 +1796,11 @@ namespace ZalroRo.DataEditingSoftware.Views
         private string GetCoiceItem(ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem item, int value, Dictionary<ZalroRo.Application.Data.ParameterSettingDataSet.DataGridItem, string> errorItemDic)
         {
             string result = "";
-            string temp = string.Empty;
+            string caption = string.Empty;
             // キーが見つからない場合は、エラーを表示する。
-            if (item.GetCandidateCaption(value, out temp, null, -1) == StringManipulations.CandidateResults.Success)
+            if (item.GetCandidateCaption(value, out caption, null, -1) == StringManipulations.CandidateResults.Success)
             {
-                result = temp;
+                result = caption;
             }
             else
             {
