@@ -675,185 +675,185 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             Path Z1;
             Point p1, p2, p0;
 
-            double h1 = diameterMotor;
+            double diameter = diameterMotor;
             // モータ外径
             y = new Ellipse();
             y.Stroke = Brushes.Black;
             y.Fill = Brushes.WhiteSmoke;
-            y.Width = h1;
-            y.Height = h1;
-            Canvas.SetLeft(y, drawCenter - (h1 / 2));
-            Canvas.SetTop(y, drawCenter - (h1 / 2));
+            y.Width = diameter;
+            y.Height = diameter;
+            Canvas.SetLeft(y, drawCenter - (diameter / 2));
+            Canvas.SetTop(y, drawCenter - (diameter / 2));
             myCanvas.Children.Add(y);
 
-            h1 = diameterMove;
+            diameter = diameterMove;
             // 可動体の大きさ
             y = new Ellipse();
             y.Stroke = Brushes.Black;
             y.Fill = Brushes.Gainsboro;
-            y.Width = h1;
-            y.Height = h1;
-            Canvas.SetLeft(y, drawCenter - (h1 / 2));
-            Canvas.SetTop(y, drawCenter - (h1 / 2));
+            y.Width = diameter;
+            y.Height = diameter;
+            Canvas.SetLeft(y, drawCenter - (diameter / 2));
+            Canvas.SetTop(y, drawCenter - (diameter / 2));
             myCanvas.Children.Add(y);
-            h1 = diameterInlay;
+            diameter = diameterInlay;
             // 可動体の内寸 灰色丸
             y = new Ellipse();
             y.Stroke = Brushes.Gray;
-            y.Width = h1;
-            y.Height = h1;
-            Canvas.SetLeft(y, drawCenter - (h1 / 2));
-            Canvas.SetTop(y, drawCenter - (h1 / 2));
+            y.Width = diameter;
+            y.Height = diameter;
+            Canvas.SetLeft(y, drawCenter - (diameter / 2));
+            Canvas.SetTop(y, drawCenter - (diameter / 2));
             myCanvas.Children.Add(y);
-            h1 = diameterHollow;
+            diameter = diameterHollow;
             // 中径 黒丸抜き
             y = new Ellipse();
             y.Stroke = Brushes.Black;
             y.Fill = Brushes.White;
-            y.Width = h1;
-            y.Height = h1;
-            Canvas.SetLeft(y, drawCenter - (h1 / 2));
-            Canvas.SetTop(y, drawCenter - (h1 / 2));
+            y.Width = diameter;
+            y.Height = diameter;
+            Canvas.SetLeft(y, drawCenter - (diameter / 2));
+            Canvas.SetTop(y, drawCenter - (diameter / 2));
             myCanvas.Children.Add(y);
 
             // Screw heads are drawn only when the housing is clearly wider than the rotor, which
-            // is the opposite of the compact case handled in RedrawInertia. h2 keeps the cross
+            // is the opposite of the compact case handled in RedrawInertia. crossStroke keeps the cross
             // lines' stroke scaled with the drawing.
             if(outer > (dia * 1.2)) {
-                double h2 = 1 / hosei;
+                double crossStroke = 1 / hosei;
 
-                h1 = diameterScrew;
+                diameter = diameterScrew;
                 // 左上ねじ 灰丸背景
                 y = new Ellipse();
                 y.Stroke = Brushes.Black;
                 y.Fill = Brushes.WhiteSmoke;
-                y.Width = h1;
-                y.Height = h1;
-                Canvas.SetLeft(y, drawCenter - offsetScrew - h1 / 2);
-                Canvas.SetTop(y, drawCenter - offsetScrew - h1 / 2);
+                y.Width = diameter;
+                y.Height = diameter;
+                Canvas.SetLeft(y, drawCenter - offsetScrew - diameter / 2);
+                Canvas.SetTop(y, drawCenter - offsetScrew - diameter / 2);
                 myCanvas.Children.Add(y);
                 // 左上ねじ ライン
-                double h3 = diameterScrewCross;
+                double crossSize = diameterScrewCross;
                 Z1 = new Path();
-                p1 = new Point(drawCenter - offsetScrew - h3 / 2, drawCenter - offsetScrew - h3 / 2);
-                p2 = new Point(drawCenter - offsetScrew + h3 / 2, drawCenter - offsetScrew + h3 / 2);
+                p1 = new Point(drawCenter - offsetScrew - crossSize / 2, drawCenter - offsetScrew - crossSize / 2);
+                p2 = new Point(drawCenter - offsetScrew + crossSize / 2, drawCenter - offsetScrew + crossSize / 2);
                 Z1.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
                 Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = h2;
+                Z1.StrokeThickness = crossStroke;
                 myCanvas.Children.Add(Z1);
                 Z1 = new Path();
-                p1 = new Point(drawCenter - offsetScrew - h3 / 2, drawCenter - offsetScrew + h3 / 2);
-                p2 = new Point(drawCenter - offsetScrew + h3 / 2, drawCenter - offsetScrew - h3 / 2);
+                p1 = new Point(drawCenter - offsetScrew - crossSize / 2, drawCenter - offsetScrew + crossSize / 2);
+                p2 = new Point(drawCenter - offsetScrew + crossSize / 2, drawCenter - offsetScrew - crossSize / 2);
                 Z1.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
                 Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = h2;
+                Z1.StrokeThickness = crossStroke;
                 myCanvas.Children.Add(Z1);
 
                 // 右上ねじ 灰丸背景
                 y = new Ellipse();
                 y.Stroke = Brushes.Black;
                 y.Fill = Brushes.WhiteSmoke;
-                y.Width = h1;
-                y.Height = h1;
-                Canvas.SetLeft(y, drawCenter + offsetScrew - h1 / 2);
-                Canvas.SetTop(y, drawCenter - offsetScrew - h1 / 2);
+                y.Width = diameter;
+                y.Height = diameter;
+                Canvas.SetLeft(y, drawCenter + offsetScrew - diameter / 2);
+                Canvas.SetTop(y, drawCenter - offsetScrew - diameter / 2);
                 myCanvas.Children.Add(y);
                 // 右上ねじ ライン
                 Z1 = new Path();
-                p1 = new Point(drawCenter + offsetScrew - h3 / 2, drawCenter - offsetScrew - h3 / 2);
-                p2 = new Point(drawCenter + offsetScrew + h3 / 2, drawCenter - offsetScrew + h3 / 2);
+                p1 = new Point(drawCenter + offsetScrew - crossSize / 2, drawCenter - offsetScrew - crossSize / 2);
+                p2 = new Point(drawCenter + offsetScrew + crossSize / 2, drawCenter - offsetScrew + crossSize / 2);
                 Z1.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
                 Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = h2;
+                Z1.StrokeThickness = crossStroke;
                 myCanvas.Children.Add(Z1);
                 Z1 = new Path();
-                p1 = new Point(drawCenter + offsetScrew - h3 / 2, drawCenter - offsetScrew + h3 / 2);
-                p2 = new Point(drawCenter + offsetScrew + h3 / 2, drawCenter - offsetScrew - h3 / 2);
+                p1 = new Point(drawCenter + offsetScrew - crossSize / 2, drawCenter - offsetScrew + crossSize / 2);
+                p2 = new Point(drawCenter + offsetScrew + crossSize / 2, drawCenter - offsetScrew - crossSize / 2);
                 Z1.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
                 Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = h2;
+                Z1.StrokeThickness = crossStroke;
                 myCanvas.Children.Add(Z1);
 
                 // 左下ねじ 灰丸背景
                 y = new Ellipse();
                 y.Stroke = Brushes.Black;
                 y.Fill = Brushes.WhiteSmoke;
-                y.Width = h1;
-                y.Height = h1;
-                Canvas.SetLeft(y, drawCenter - offsetScrew - h1 / 2);
-                Canvas.SetTop(y, drawCenter + offsetScrew - h1 / 2);
+                y.Width = diameter;
+                y.Height = diameter;
+                Canvas.SetLeft(y, drawCenter - offsetScrew - diameter / 2);
+                Canvas.SetTop(y, drawCenter + offsetScrew - diameter / 2);
                 myCanvas.Children.Add(y);
                 // 左下ねじ ライン
                 Z1 = new Path();
-                p1 = new Point(drawCenter - offsetScrew - h3 / 2, drawCenter + offsetScrew - h3 / 2);
-                p2 = new Point(drawCenter - offsetScrew + h3 / 2, drawCenter + offsetScrew + h3 / 2);
+                p1 = new Point(drawCenter - offsetScrew - crossSize / 2, drawCenter + offsetScrew - crossSize / 2);
+                p2 = new Point(drawCenter - offsetScrew + crossSize / 2, drawCenter + offsetScrew + crossSize / 2);
                 Z1.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
                 Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = h2;
+                Z1.StrokeThickness = crossStroke;
                 myCanvas.Children.Add(Z1);
                 Z1 = new Path();
-                p1 = new Point(drawCenter - offsetScrew - h3 / 2, drawCenter + offsetScrew + h3 / 2);
-                p2 = new Point(drawCenter - offsetScrew + h3 / 2, drawCenter + offsetScrew - h3 / 2);
+                p1 = new Point(drawCenter - offsetScrew - crossSize / 2, drawCenter + offsetScrew + crossSize / 2);
+                p2 = new Point(drawCenter - offsetScrew + crossSize / 2, drawCenter + offsetScrew - crossSize / 2);
                 Z1.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
                 Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = h2;
+                Z1.StrokeThickness = crossStroke;
                 myCanvas.Children.Add(Z1);
 
                 // 右下ねじ 灰丸背景
                 y = new Ellipse();
                 y.Stroke = Brushes.Black;
                 y.Fill = Brushes.WhiteSmoke;
-                y.Width = h1;
-                y.Height = h1;
-                Canvas.SetLeft(y, drawCenter + offsetScrew - h1 / 2);
-                Canvas.SetTop(y, drawCenter + offsetScrew - h1 / 2);
+                y.Width = diameter;
+                y.Height = diameter;
+                Canvas.SetLeft(y, drawCenter + offsetScrew - diameter / 2);
+                Canvas.SetTop(y, drawCenter + offsetScrew - diameter / 2);
                 myCanvas.Children.Add(y);
                 // 右下ねじ ライン
                 Z1 = new Path();
-                p1 = new Point(drawCenter + offsetScrew - h3 / 2, drawCenter + offsetScrew - h3 / 2);
-                p2 = new Point(drawCenter + offsetScrew + h3 / 2, drawCenter + offsetScrew + h3 / 2);
+                p1 = new Point(drawCenter + offsetScrew - crossSize / 2, drawCenter + offsetScrew - crossSize / 2);
+                p2 = new Point(drawCenter + offsetScrew + crossSize / 2, drawCenter + offsetScrew + crossSize / 2);
                 Z1.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
                 Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = h2;
+                Z1.StrokeThickness = crossStroke;
                 myCanvas.Children.Add(Z1);
                 Z1 = new Path();
-                p1 = new Point(drawCenter + offsetScrew - h3 / 2, drawCenter + offsetScrew + h3 / 2);
-                p2 = new Point(drawCenter + offsetScrew + h3 / 2, drawCenter + offsetScrew - h3 / 2);
+                p1 = new Point(drawCenter + offsetScrew - crossSize / 2, drawCenter + offsetScrew + crossSize / 2);
+                p2 = new Point(drawCenter + offsetScrew + crossSize / 2, drawCenter + offsetScrew - crossSize / 2);
                 Z1.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
                 Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = h2;
+                Z1.StrokeThickness = crossStroke;
                 myCanvas.Children.Add(Z1);
             }
 
