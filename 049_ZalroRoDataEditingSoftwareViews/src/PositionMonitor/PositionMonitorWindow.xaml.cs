@@ -396,7 +396,7 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             changemotor();
 
             //位置ベクトルレングスの計算
-            double h1 = 1;
+            double sizeFactor = 1;
             switch (itype.SelectedIndex) {
                 case 1:
                     // Hollow disc: the outer diameter comes from J = ρ·t·π(D⁴ − d⁴)/32. Thickness
@@ -404,10 +404,10 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                     leng = Math.Pow(((32 * inert) / (matesoyu * double.Parse(Thickness.SelectedValue.ToString()) * 0.001 * Math.PI)) + Math.Pow(hollow * 0.001, 4) , 0.25);
                     break;
                 case 2:
-                    // Square plate: the side comes from J = ρ·t·a⁴/6. h1 = √2 lets the diagonal
+                    // Square plate: the side comes from J = ρ·t·a⁴/6. sizeFactor = √2 lets the diagonal
                     // rather than the side be compared against the motor outline.
                     leng = Math.Pow((6 * inert) / ((matesoyu * double.Parse(Thickness.SelectedValue.ToString())) * 0.001), 0.25);
-                    h1 = Math.Sqrt(2);
+                    sizeFactor = Math.Sqrt(2);
                     break;
                 default:
                     // Solid disc: the diameter in m comes from J = ρ·t·π·D⁴/32. For example, J =
@@ -419,8 +419,8 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             // example becomes 49.2.
             leng = leng * 1000 / 2;
             // 外寸が描画サイズより小さければ描画サイズ基準で計算
-            if ((leng * 2 * h1) > outer) {
-                hosei = (leng * 2 * h1) / basediameterMotor;
+            if ((leng * 2 * sizeFactor) > outer) {
+                hosei = (leng * 2 * sizeFactor) / basediameterMotor;
             } else {
                 hosei = (outer) / basediameterMotor;
             }
