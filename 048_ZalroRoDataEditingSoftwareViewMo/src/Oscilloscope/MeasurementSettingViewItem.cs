@@ -238,9 +238,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
                 // Entry i gets minDataCycle times 2 to the power i, divided by 1000 and rounded to
                 // three places; for example 250 gives 0.25, 0.5, 1.0 for i = 0, 1, 2.
                 var resolution = Math.Round(minDataCycle * Math.Pow(2.0, (double)i) / 1000, 3);
-                var caption = DataResolutionViewItem.ConvertToCaption((double)resolution);
+                var caption = DataResolutionViewItem.ConvertToCaption(resolution);
                 DataResolutionList[i].Caption = caption;
-                DataResolutionList[i].Value = (double)resolution;
+                DataResolutionList[i].Value = resolution;
             }
 
             RaisePropertyChanged(() => DataResolutionList);
@@ -336,7 +336,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             var measurementTime_New = MeasurementTimeList.Find(m => m.Value == mtime);
             if (measurementTime_New == null)
             {
-                measurementTime_New = new MeasurementTimeViewItem(mtime.ToString(), (double)mtime);
+                measurementTime_New = new MeasurementTimeViewItem(mtime.ToString(), mtime);
             }
             MeasurementTimeList.Clear();
             MeasurementTimeList.Add(measurementTime_New);
@@ -364,7 +364,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             var Resolution = condition.DataResolution;
             // Resolution is matched by its formatted caption rather than by the raw double, which
             // avoids exact floating-point comparison of values rounded differently.
-            string caption = DataResolutionViewItem.ConvertToCaption((double)Resolution);
+            string caption = DataResolutionViewItem.ConvertToCaption(Resolution);
             var reso = DataResolutionList.Find(r => r.Caption == caption);
             if (reso != null)
             {
@@ -379,7 +379,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             double time = condition.MeasurementTime;
             // Measurement time is compared as an exact double, so the file value has to equal a
             // listed value exactly to be accepted.
-            MeasurementTimeViewItem measurementTime = MeasurementTimeList.Find(m => m.Value == (double)time);
+            MeasurementTimeViewItem measurementTime = MeasurementTimeList.Find(m => m.Value == time);
             if (measurementTime != null)
             {
                 // Unlike the MeasurementTime setter, this path does not update the trigger delay
