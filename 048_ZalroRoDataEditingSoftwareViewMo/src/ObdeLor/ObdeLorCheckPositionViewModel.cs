@@ -4031,7 +4031,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             if (statusProvider_ == null)
             { return; }
             // ステータスを推測
-            var unit = (int)e.UnitValue;
+            var unit = e.UnitValue;
 
             // 各ステータス情報を生成する
             statusInfoList_ = statusProvider_.CreateStatusInfo(unit, e.StatusSupportFlag, e.StatusInfoList);
