@@ -257,7 +257,7 @@ namespace ZalroRo.DataEditingSoftware.Views
 
             for (int i = 1; i <= endPos; i++)
             {
-                curValue = (int)(orgValue % 10);
+                curValue = orgValue % 10;
                 orgValue = orgValue / 10;
 
                 if ((startPos <= i) && (i <= endPos))
@@ -333,7 +333,7 @@ namespace ZalroRo.DataEditingSoftware.Views
             }
             // 小数点第二位以降の様子を見て
             // 切り上げる
-            dcecheck = (int)(intVal - (int)retRoundupVal + addVal);
+            dcecheck = (int)(intVal - retRoundupVal + addVal);
             if (dcecheck > 0)
             {
                 return retRoundupVal + 1;
