@@ -277,12 +277,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             for (int i = 0; i < datasize; i++)
             {
                 int rownum = 1;
-                predictiveHistoryList[rownum++].values[i] = usb.ReadLongData(Usb.DeviceTypes.Remote, addr + 2, Usb.AccessModeCheck.Normal).ToString();   //総モータ使用量
+                predictiveHistoryList[rownum++].values[i] = usb.ReadLongData(Usb.DeviceTypes.Remote, addr + settime, Usb.AccessModeCheck.Normal).ToString();   //総モータ使用量
 
                 //各固有値
-                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + 16, AccessModeCheck.Normal);   //Urms
-                databuff += usb.ReadLongData(DeviceTypes.Remote, addr + 18, AccessModeCheck.Normal);   //Vrms
-                databuff += usb.ReadLongData(DeviceTypes.Remote, addr + 20, AccessModeCheck.Normal);   //Wrms
+                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + setUred, AccessModeCheck.Normal);   //Urms
+                databuff += usb.ReadLongData(DeviceTypes.Remote, addr + setVred, AccessModeCheck.Normal);   //Vrms
+                databuff += usb.ReadLongData(DeviceTypes.Remote, addr + setWred, AccessModeCheck.Normal);   //Wrms
                 // A zero sum shows 0.0. It is not used as the baseline.
                 if (databuff == 0)
                 {
@@ -303,9 +303,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                         predictiveHistoryList[rownum++].values[i] = ((((double)databuff / 3.0) / unvibR) * 100.0).ToString("f1");
                     }
                 }
-                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + 22, AccessModeCheck.Normal);   //Urms
-                databuff += usb.ReadLongData(DeviceTypes.Remote, addr + 24, AccessModeCheck.Normal);   //Vrms
-                databuff += usb.ReadLongData(DeviceTypes.Remote, addr + 26, AccessModeCheck.Normal);   //Wrms
+                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + setUind, AccessModeCheck.Normal);   //Urms
+                databuff += usb.ReadLongData(DeviceTypes.Remote, addr + setVind, AccessModeCheck.Normal);   //Vrms
+                databuff += usb.ReadLongData(DeviceTypes.Remote, addr + setWind, AccessModeCheck.Normal);   //Wrms
                 if (databuff == 0)
                 {
                     predictiveHistoryList[rownum++].values[i] = 0.ToString("f1");
@@ -323,42 +323,42 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                         predictiveHistoryList[rownum++].values[i] = ((((double)databuff / 3.0) / unvibI) * 100.0).ToString("f1");
                     }
                 }
-                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + 28, AccessModeCheck.Normal);
+                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + setdirS, AccessModeCheck.Normal);
                 // Integer division gives a decimal exponent. For example, 300000 becomes 3, and
                 // the scale becomes 0.1^3 = 0.001 for inertia and viscosity.
                 conv = databuff / 100000;
                 conv = System.Math.Pow(0.1, conv);
-                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + 4, AccessModeCheck.Normal) * conv).ToString();                //イナーシャ
-                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + 6, AccessModeCheck.Normal) * conv).ToString();                //粘性
+                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + setinrt, AccessModeCheck.Normal) * conv).ToString();                //イナーシャ
+                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + setvisc, AccessModeCheck.Normal) * conv).ToString();                //粘性
                 // Only the low four decimal digits are shown, so 12345 shows as 2345.
-                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + 8, AccessModeCheck.Normal) % 10000).ToString();    //ノッチ１
+                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + setnch1, AccessModeCheck.Normal) % 10000).ToString();    //ノッチ１
 
-                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + 10, AccessModeCheck.Normal) % 10000).ToString();    //ノッチ２
-                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + 12, AccessModeCheck.Normal) % 10000).ToString();      //ノッチ３
-                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + 14, AccessModeCheck.Normal) % 10000).ToString();      //ノッチ４
+                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + setnch2, AccessModeCheck.Normal) % 10000).ToString();    //ノッチ２
+                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + setnch3, AccessModeCheck.Normal) % 10000).ToString();      //ノッチ３
+                predictiveHistoryList[rownum++].values[i] = (usb.ReadLongData(DeviceTypes.Remote, addr + setnch4, AccessModeCheck.Normal) % 10000).ToString();      //ノッチ４
 
 
-                predictiveHistoryList[rownum++].values[i] = usb.ReadLongData(DeviceTypes.Remote, addr + 30, AccessModeCheck.Normal).ToString();     //位置決め量
-                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + 32, AccessModeCheck.Normal);
+                predictiveHistoryList[rownum++].values[i] = usb.ReadLongData(DeviceTypes.Remote, addr + setmove, AccessModeCheck.Normal).ToString();     //位置決め量
+                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + setTStm, AccessModeCheck.Normal);
                 // One word carries two millisecond values: target time in the bits above 14 and
                 // settling time in the low 14 bits. (1500<<14)|250 shows as 1.500 and 0.250.
                 predictiveHistoryList[rownum++].values[i] = ((databuff >> 14) * 0.001).ToString("f3");    //目標時間
 
                 predictiveHistoryList[rownum++].values[i] = ((databuff & 0x3FFF) * 0.001).ToString("f3");              //整定時間
-                predictiveHistoryList[rownum++].values[i] = ((double)usb.ReadLongData(DeviceTypes.Remote, addr + 34, AccessModeCheck.Normal) * 0.001).ToString("f3");    //停止時間
+                predictiveHistoryList[rownum++].values[i] = ((double)usb.ReadLongData(DeviceTypes.Remote, addr + setstop, AccessModeCheck.Normal) * 0.001).ToString("f3");    //停止時間
 
-                predictiveHistoryList[rownum++].values[i] = usb.ReadLongData(DeviceTypes.Remote, addr + 36, AccessModeCheck.Normal).ToString(); //位置決め速度
+                predictiveHistoryList[rownum++].values[i] = usb.ReadLongData(DeviceTypes.Remote, addr + setmspd, AccessModeCheck.Normal).ToString(); //位置決め速度
                 // The upper bits hold positioning time in units of 0.0001. The low 14 bits hold
                 // the chattering count, read after the range to keep row order.
-                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + 40, AccessModeCheck.Normal);
+                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + setrslt, AccessModeCheck.Normal);
 
                 predictiveHistoryList[rownum++].values[i] = ((databuff >> 14) * 0.0001).ToString("f4");    //位置決め時間
                 // Read out of address order because row 16 comes before the chattering count in
                 // Names.
-                predictiveHistoryList[rownum++].values[i] = usb.ReadLongData(DeviceTypes.Remote, addr +38, AccessModeCheck.Normal).ToString();    //音響幅
+                predictiveHistoryList[rownum++].values[i] = usb.ReadLongData(DeviceTypes.Remote, addr + setinps, AccessModeCheck.Normal).ToString();    //音響幅
 
                 predictiveHistoryList[rownum++].values[i] = (databuff & 0x3FFF).ToString();        //チャタリング回数
-                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + 42, AccessModeCheck.Normal);
+                databuff = usb.ReadLongData(DeviceTypes.Remote, addr + settmp1, AccessModeCheck.Normal);
                 // The low three decimal digits are the 1-second sensor value and the rest the
                 // second value. 45067 gives 67 and 45.
                 predictiveHistoryList[rownum++].values[i] = (databuff % 1000).ToString();    //１秒後モータ過熱センサ値
