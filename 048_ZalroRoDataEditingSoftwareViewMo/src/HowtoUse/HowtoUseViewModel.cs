@@ -238,7 +238,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.HowtoUse
 
             SelectWidth = new double[5];
             SelectColor = new Brush[5];
-            for (int i = 0; i <= 4; i++)
+            for (int i = 0; i <= maxindex; i++)
             {
                 SelectWidth[i] = defwidth;
                 SelectColor[i] = defcolor;
@@ -362,7 +362,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.HowtoUse
         {
             try
             {
-                for (int i = 0; i <= 4; i++)
+                for (int i = 0; i <= maxindex; i++)
                 {
                     SelectWidth[i] = defwidth;
                     SelectColor[i] = defcolor;
