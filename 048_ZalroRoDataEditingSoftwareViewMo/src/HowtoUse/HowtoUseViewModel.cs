@@ -407,7 +407,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.HowtoUse
             CommandExecBase.CmdType = (int)ZalroRo.Common.Command.Const.ConstCmdInfo.ApiType.set_collect_agree_info;
             CommandExecBase.CmdStep = (int)ZalroRo.Common.Command.Const.ConstCmdInfo.CmdStep.step1;
 
-            // artery data transmission agreement information project file data write. #4098additional
+            // artery data transmission agreement information project file data write.
             await cmdConnect.SetDataCollectAgreeInfoCmdProc(DataCollectCheck);
         }
     }  
