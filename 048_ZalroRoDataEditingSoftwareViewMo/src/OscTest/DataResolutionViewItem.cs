@@ -81,8 +81,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
         public DataResolutionViewItem Copy()
         {
-            var copyObj = new DataResolutionViewItem(Caption, Value, DeviceValue);
-            return copyObj;
+            return new DataResolutionViewItem(Caption, Value, DeviceValue);
         }
 
         /// <summary>
