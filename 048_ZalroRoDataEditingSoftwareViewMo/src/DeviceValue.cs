@@ -281,8 +281,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
             if (precision <= 0) { return 0; }
 
             // 0.01なら-log10で2になる.
-            int digit = (int)Math.Round(-Math.Log10(precision));
-            return digit;
+            return (int)Math.Round(-Math.Log10(precision));
         }
     }
 }
