@@ -908,8 +908,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 // Scales a raw sample to display units by proportion: the full scale
                 // NORMALIZATION_VALUE (32767) maps to the current maximum. With a maximum of
                 // 3000.0, a sample of 16384 gives about 1500.05 and -32767 gives -3000.0.
-                double graphValue = deviceValue * displayMaxValue / NORMALIZATION_VALUE;
-                return graphValue;
+                return deviceValue * displayMaxValue / NORMALIZATION_VALUE;
             }
             else if (this.IsSignalLogicInversion == false)
             {
