@@ -1918,8 +1918,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             string serialNo = global.GetStringValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey);
 
             string oscName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, productCode, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.GUI_Oscilloscope, serialNo);
-            string oscPath = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), oscName);
-            return oscPath;
+            return Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), oscName);
         }
 
         /// <summary>
