@@ -669,52 +669,52 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
         }
 
         private void MotorShow() {
-            Ellipse y;
-            Rectangle zz;
-            Polygon zx;
-            Path Z1;
+            Ellipse circle;
+            Rectangle block;
+            Polygon triangle;
+            Path path;
             Point p1, p2, p0;
 
             double diameter = diameterMotor;
             // モータ外径
-            y = new Ellipse();
-            y.Stroke = Brushes.Black;
-            y.Fill = Brushes.WhiteSmoke;
-            y.Width = diameter;
-            y.Height = diameter;
-            Canvas.SetLeft(y, drawCenter - (diameter / 2));
-            Canvas.SetTop(y, drawCenter - (diameter / 2));
-            myCanvas.Children.Add(y);
+            circle = new Ellipse();
+            circle.Stroke = Brushes.Black;
+            circle.Fill = Brushes.WhiteSmoke;
+            circle.Width = diameter;
+            circle.Height = diameter;
+            Canvas.SetLeft(circle, drawCenter - (diameter / 2));
+            Canvas.SetTop(circle, drawCenter - (diameter / 2));
+            myCanvas.Children.Add(circle);
 
             diameter = diameterMove;
             // 可動体の大きさ
-            y = new Ellipse();
-            y.Stroke = Brushes.Black;
-            y.Fill = Brushes.Gainsboro;
-            y.Width = diameter;
-            y.Height = diameter;
-            Canvas.SetLeft(y, drawCenter - (diameter / 2));
-            Canvas.SetTop(y, drawCenter - (diameter / 2));
-            myCanvas.Children.Add(y);
+            circle = new Ellipse();
+            circle.Stroke = Brushes.Black;
+            circle.Fill = Brushes.Gainsboro;
+            circle.Width = diameter;
+            circle.Height = diameter;
+            Canvas.SetLeft(circle, drawCenter - (diameter / 2));
+            Canvas.SetTop(circle, drawCenter - (diameter / 2));
+            myCanvas.Children.Add(circle);
             diameter = diameterInlay;
             // 可動体の内寸 灰色丸
-            y = new Ellipse();
-            y.Stroke = Brushes.Gray;
-            y.Width = diameter;
-            y.Height = diameter;
-            Canvas.SetLeft(y, drawCenter - (diameter / 2));
-            Canvas.SetTop(y, drawCenter - (diameter / 2));
-            myCanvas.Children.Add(y);
+            circle = new Ellipse();
+            circle.Stroke = Brushes.Gray;
+            circle.Width = diameter;
+            circle.Height = diameter;
+            Canvas.SetLeft(circle, drawCenter - (diameter / 2));
+            Canvas.SetTop(circle, drawCenter - (diameter / 2));
+            myCanvas.Children.Add(circle);
             diameter = diameterHollow;
             // 中径 黒丸抜き
-            y = new Ellipse();
-            y.Stroke = Brushes.Black;
-            y.Fill = Brushes.White;
-            y.Width = diameter;
-            y.Height = diameter;
-            Canvas.SetLeft(y, drawCenter - (diameter / 2));
-            Canvas.SetTop(y, drawCenter - (diameter / 2));
-            myCanvas.Children.Add(y);
+            circle = new Ellipse();
+            circle.Stroke = Brushes.Black;
+            circle.Fill = Brushes.White;
+            circle.Width = diameter;
+            circle.Height = diameter;
+            Canvas.SetLeft(circle, drawCenter - (diameter / 2));
+            Canvas.SetTop(circle, drawCenter - (diameter / 2));
+            myCanvas.Children.Add(circle);
 
             // Screw heads are drawn only when the housing is clearly wider than the rotor, which
             // is the opposite of the compact case handled in RedrawInertia. crossStroke keeps the cross
@@ -724,161 +724,161 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
 
                 diameter = diameterScrew;
                 // 左上ねじ 灰丸背景
-                y = new Ellipse();
-                y.Stroke = Brushes.Black;
-                y.Fill = Brushes.WhiteSmoke;
-                y.Width = diameter;
-                y.Height = diameter;
-                Canvas.SetLeft(y, drawCenter - offsetScrew - diameter / 2);
-                Canvas.SetTop(y, drawCenter - offsetScrew - diameter / 2);
-                myCanvas.Children.Add(y);
+                circle = new Ellipse();
+                circle.Stroke = Brushes.Black;
+                circle.Fill = Brushes.WhiteSmoke;
+                circle.Width = diameter;
+                circle.Height = diameter;
+                Canvas.SetLeft(circle, drawCenter - offsetScrew - diameter / 2);
+                Canvas.SetTop(circle, drawCenter - offsetScrew - diameter / 2);
+                myCanvas.Children.Add(circle);
                 // 左上ねじ ライン
                 double crossSize = diameterScrewCross;
-                Z1 = new Path();
+                path = new Path();
                 p1 = new Point(drawCenter - offsetScrew - crossSize / 2, drawCenter - offsetScrew - crossSize / 2);
                 p2 = new Point(drawCenter - offsetScrew + crossSize / 2, drawCenter - offsetScrew + crossSize / 2);
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
-                Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = crossStroke;
-                myCanvas.Children.Add(Z1);
-                Z1 = new Path();
+                path.Stroke = Brushes.Gray;
+                path.StrokeThickness = crossStroke;
+                myCanvas.Children.Add(path);
+                path = new Path();
                 p1 = new Point(drawCenter - offsetScrew - crossSize / 2, drawCenter - offsetScrew + crossSize / 2);
                 p2 = new Point(drawCenter - offsetScrew + crossSize / 2, drawCenter - offsetScrew - crossSize / 2);
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
-                Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = crossStroke;
-                myCanvas.Children.Add(Z1);
+                path.Stroke = Brushes.Gray;
+                path.StrokeThickness = crossStroke;
+                myCanvas.Children.Add(path);
 
                 // 右上ねじ 灰丸背景
-                y = new Ellipse();
-                y.Stroke = Brushes.Black;
-                y.Fill = Brushes.WhiteSmoke;
-                y.Width = diameter;
-                y.Height = diameter;
-                Canvas.SetLeft(y, drawCenter + offsetScrew - diameter / 2);
-                Canvas.SetTop(y, drawCenter - offsetScrew - diameter / 2);
-                myCanvas.Children.Add(y);
+                circle = new Ellipse();
+                circle.Stroke = Brushes.Black;
+                circle.Fill = Brushes.WhiteSmoke;
+                circle.Width = diameter;
+                circle.Height = diameter;
+                Canvas.SetLeft(circle, drawCenter + offsetScrew - diameter / 2);
+                Canvas.SetTop(circle, drawCenter - offsetScrew - diameter / 2);
+                myCanvas.Children.Add(circle);
                 // 右上ねじ ライン
-                Z1 = new Path();
+                path = new Path();
                 p1 = new Point(drawCenter + offsetScrew - crossSize / 2, drawCenter - offsetScrew - crossSize / 2);
                 p2 = new Point(drawCenter + offsetScrew + crossSize / 2, drawCenter - offsetScrew + crossSize / 2);
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
-                Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = crossStroke;
-                myCanvas.Children.Add(Z1);
-                Z1 = new Path();
+                path.Stroke = Brushes.Gray;
+                path.StrokeThickness = crossStroke;
+                myCanvas.Children.Add(path);
+                path = new Path();
                 p1 = new Point(drawCenter + offsetScrew - crossSize / 2, drawCenter - offsetScrew + crossSize / 2);
                 p2 = new Point(drawCenter + offsetScrew + crossSize / 2, drawCenter - offsetScrew - crossSize / 2);
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
-                Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = crossStroke;
-                myCanvas.Children.Add(Z1);
+                path.Stroke = Brushes.Gray;
+                path.StrokeThickness = crossStroke;
+                myCanvas.Children.Add(path);
 
                 // 左下ねじ 灰丸背景
-                y = new Ellipse();
-                y.Stroke = Brushes.Black;
-                y.Fill = Brushes.WhiteSmoke;
-                y.Width = diameter;
-                y.Height = diameter;
-                Canvas.SetLeft(y, drawCenter - offsetScrew - diameter / 2);
-                Canvas.SetTop(y, drawCenter + offsetScrew - diameter / 2);
-                myCanvas.Children.Add(y);
+                circle = new Ellipse();
+                circle.Stroke = Brushes.Black;
+                circle.Fill = Brushes.WhiteSmoke;
+                circle.Width = diameter;
+                circle.Height = diameter;
+                Canvas.SetLeft(circle, drawCenter - offsetScrew - diameter / 2);
+                Canvas.SetTop(circle, drawCenter + offsetScrew - diameter / 2);
+                myCanvas.Children.Add(circle);
                 // 左下ねじ ライン
-                Z1 = new Path();
+                path = new Path();
                 p1 = new Point(drawCenter - offsetScrew - crossSize / 2, drawCenter + offsetScrew - crossSize / 2);
                 p2 = new Point(drawCenter - offsetScrew + crossSize / 2, drawCenter + offsetScrew + crossSize / 2);
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
-                Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = crossStroke;
-                myCanvas.Children.Add(Z1);
-                Z1 = new Path();
+                path.Stroke = Brushes.Gray;
+                path.StrokeThickness = crossStroke;
+                myCanvas.Children.Add(path);
+                path = new Path();
                 p1 = new Point(drawCenter - offsetScrew - crossSize / 2, drawCenter + offsetScrew + crossSize / 2);
                 p2 = new Point(drawCenter - offsetScrew + crossSize / 2, drawCenter + offsetScrew - crossSize / 2);
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
-                Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = crossStroke;
-                myCanvas.Children.Add(Z1);
+                path.Stroke = Brushes.Gray;
+                path.StrokeThickness = crossStroke;
+                myCanvas.Children.Add(path);
 
                 // 右下ねじ 灰丸背景
-                y = new Ellipse();
-                y.Stroke = Brushes.Black;
-                y.Fill = Brushes.WhiteSmoke;
-                y.Width = diameter;
-                y.Height = diameter;
-                Canvas.SetLeft(y, drawCenter + offsetScrew - diameter / 2);
-                Canvas.SetTop(y, drawCenter + offsetScrew - diameter / 2);
-                myCanvas.Children.Add(y);
+                circle = new Ellipse();
+                circle.Stroke = Brushes.Black;
+                circle.Fill = Brushes.WhiteSmoke;
+                circle.Width = diameter;
+                circle.Height = diameter;
+                Canvas.SetLeft(circle, drawCenter + offsetScrew - diameter / 2);
+                Canvas.SetTop(circle, drawCenter + offsetScrew - diameter / 2);
+                myCanvas.Children.Add(circle);
                 // 右下ねじ ライン
-                Z1 = new Path();
+                path = new Path();
                 p1 = new Point(drawCenter + offsetScrew - crossSize / 2, drawCenter + offsetScrew - crossSize / 2);
                 p2 = new Point(drawCenter + offsetScrew + crossSize / 2, drawCenter + offsetScrew + crossSize / 2);
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
-                Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = crossStroke;
-                myCanvas.Children.Add(Z1);
-                Z1 = new Path();
+                path.Stroke = Brushes.Gray;
+                path.StrokeThickness = crossStroke;
+                myCanvas.Children.Add(path);
+                path = new Path();
                 p1 = new Point(drawCenter + offsetScrew - crossSize / 2, drawCenter + offsetScrew + crossSize / 2);
                 p2 = new Point(drawCenter + offsetScrew + crossSize / 2, drawCenter + offsetScrew - crossSize / 2);
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(p1, new List<PathSegment> {
                         new LineSegment(p2, true),
                     }, true),
                 });
-                Z1.Stroke = Brushes.Gray;
-                Z1.StrokeThickness = crossStroke;
-                myCanvas.Children.Add(Z1);
+                path.Stroke = Brushes.Gray;
+                path.StrokeThickness = crossStroke;
+                myCanvas.Children.Add(path);
             }
 
             // 位置マグネット ブロック用
-            zz = new Rectangle();
-            zz.Stroke = Brushes.Red;
-            zz.Fill = Brushes.Red;
-            zz.Width = markerBackWidth;
-            zz.Height = markerBackHeight;
-            Canvas.SetLeft(zz, drawCenter - (zz.Width / 2));
-            Canvas.SetTop(zz, drawCenter + markerBackOffset);
-            myCanvas.Children.Add(zz);
+            block = new Rectangle();
+            block.Stroke = Brushes.Red;
+            block.Fill = Brushes.Red;
+            block.Width = markerBackWidth;
+            block.Height = markerBackHeight;
+            Canvas.SetLeft(block, drawCenter - (block.Width / 2));
+            Canvas.SetTop(block, drawCenter + markerBackOffset);
+            myCanvas.Children.Add(block);
 
             // 位置マグネット 三角形用
-            zx = new Polygon();
-            zx.Stroke = Brushes.Silver;
-            zx.Fill = Brushes.Silver;
+            triangle = new Polygon();
+            triangle.Stroke = Brushes.Silver;
+            triangle.Fill = Brushes.Silver;
             p1 = new Point(drawCenter, (drawCenter + markerBackOffset));
             p2 = new Point(drawCenter + markerWidth / 2, (drawCenter + markerBackOffset) + markerHeight);
             p0 = new Point(drawCenter - markerWidth / 2, (drawCenter + markerBackOffset) + markerHeight);
-            zx.Points = new PointCollection { p1, p2, p0 };
-            myCanvas.Children.Add(zx);
+            triangle.Points = new PointCollection { p1, p2, p0 };
+            myCanvas.Children.Add(triangle);
 
             // 右回転方向を表す三角形
-            Z1 = new Path();
+            path = new Path();
             p1 = new Point(drawCenter + (arrowOuterRadius * Math.Cos(arrowoffset1)), drawCenter + (arrowOuterRadius * Math.Sin(arrowoffset1)));
             p2 = new Point(
                 (drawCenter + (arrowOuterRadius * Math.Cos(arrowAngle + arrowoffset1))),
@@ -889,7 +889,7 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             Point p5 = new Point(
                 drawCenter + ((arrowOuterRadius + arrowInnerRadius) / 2 * Math.Cos(arrowAngle + arrowoffset2)), drawCenter + ((arrowOuterRadius + arrowInnerRadius) / 2 * Math.Sin(arrowAngle + arrowoffset2)));
             Point p6 = new Point(p3.X + (p3.X - p2.X) * arrowWidth, p3.Y + (p3.Y - p2.Y) * arrowWidth);
-            Z1.Data = new PathGeometry(new List<PathFigure> {
+            path.Data = new PathGeometry(new List<PathFigure> {
                 new PathFigure(p1, new List<PathSegment> {
                     new ArcSegment(p2, new Size(arrowOuterRadius, arrowOuterRadius), arrowAngle, arrowAngle > Math.PI, SweepDirection.Clockwise, true),
                     new LineSegment(p4, true),
@@ -900,14 +900,14 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                     new LineSegment(p1, true),
                 }, true),
             });
-            Z1.Fill = Brushes.Gold;
+            path.Fill = Brushes.Gold;
             // Both direction arrows are built but hidden. They still take up slots in the canvas
             // child list.
-            Z1.Visibility = Visibility.Hidden;
-            myCanvas.Children.Add(Z1);
+            path.Visibility = Visibility.Hidden;
+            myCanvas.Children.Add(path);
 
             // 左回転方向を表す三角形
-            Z1 = new Path();
+            path = new Path();
             // Mirroring each x about the center gives the left-turn arrow, and the arc sweeps are
             // swapped to match.
             p1 = new Point((drawCenter * 2) - p1.X, p1.Y);
@@ -917,7 +917,7 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             p4 = new Point((drawCenter * 2) - p4.X, p4.Y);
             p5 = new Point((drawCenter * 2) - p5.X, p5.Y);
             p6 = new Point((drawCenter * 2) - p6.X, p6.Y);
-            Z1.Data = new PathGeometry(new List<PathFigure> {
+            path.Data = new PathGeometry(new List<PathFigure> {
                 new PathFigure(p1, new List<PathSegment> {
                     new ArcSegment(p2, new Size(arrowOuterRadius, arrowOuterRadius), arrowAngle, arrowAngle > Math.PI, SweepDirection.Counterclockwise, true),
                     new LineSegment(p4, true),
@@ -928,9 +928,9 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                     new LineSegment(p1, true),
                 }, true),
             });
-            Z1.Fill = Brushes.Gold;
-            Z1.Visibility = Visibility.Hidden;
-            myCanvas.Children.Add(Z1);
+            path.Fill = Brushes.Gold;
+            path.Visibility = Visibility.Hidden;
+            myCanvas.Children.Add(path);
         }
 
         private void AddPosition(int Current, int OneRotationRange) {
