@@ -958,12 +958,12 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
         }
 
         private void CreatePosition(int Current, int OneRotationRange) {
-            Path Z1 = new Path();
+            Path path = new Path();
             Point pt0 = new Point(drawCenter + (posOuterRadius * Math.Cos(posoffset)), drawCenter + (posOuterRadius * Math.Sin(posoffset)));
             Point pt1 = new Point(drawCenter + (posOuterRadius * Math.Cos(posAngle + posoffset)), drawCenter + (posOuterRadius * Math.Sin(posAngle + posoffset)));
             Point pt4 = new Point(drawCenter + (posInnerRadius * Math.Cos(posoffset)), drawCenter + (posInnerRadius * Math.Sin(posoffset)));
             Point pt3 = new Point(drawCenter + (posInnerRadius * Math.Cos(posAngle + posoffset)), drawCenter + (posInnerRadius * Math.Sin(posAngle + posoffset)));
-            Z1.Data = new PathGeometry(new List<PathFigure> {
+            path.Data = new PathGeometry(new List<PathFigure> {
                 new PathFigure(pt0, new List<PathSegment> {
                     new ArcSegment(pt1, new Size(posOuterRadius, posOuterRadius), posAngle, posAngle > Math.PI, SweepDirection.Clockwise, true),
                     new LineSegment(pt3, true),
@@ -971,10 +971,10 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                     new LineSegment(pt0, true),
                 }, true),
             });
-            Z1.Fill = Brushes.Red;
-            Z1.StrokeThickness = 1;
-            Z1.Stroke = Brushes.Red;
-            currentarc = new ArcInfo(Z1);
+            path.Fill = Brushes.Red;
+            path.StrokeThickness = 1;
+            path.Stroke = Brushes.Red;
+            currentarc = new ArcInfo(path);
             currentarc.OneRotationRange = OneRotationRange;
             currentarc.Pos = Current;
             // The marker is built at the current count, so the first draw shows the correct angle
@@ -996,7 +996,7 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                 leng = 0;
             }
             for(int i = 0; i < 4; i++) {
-                Path Z1 = new Path();
+                Path path = new Path();
                 Point pt0, pt1;
                 SolidColorBrush probecolor;
                 switch (i) {
@@ -1021,15 +1021,15 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                         probecolor = new SolidColorBrush(Colors.Blue);
                         break;
                 }
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                     new PathFigure(pt0, new List<PathSegment> {
                         new ArcSegment(pt1, new Size(5, 5), 360, true, SweepDirection.Counterclockwise, true),
                         new ArcSegment(pt0, new Size(5, 5), 360, true, SweepDirection.Counterclockwise, true),
                     }, true),
                 });
-                Z1.Fill = probecolor;
-                Z1.Stroke = Brushes.White;
-                currentprobe[i] = new ArcInfo(Z1);
+                path.Fill = probecolor;
+                path.Stroke = Brushes.White;
+                currentprobe[i] = new ArcInfo(path);
                 currentprobe[i].OneRotationRange = OneRotationRange;
                 currentprobe[i].Pos = Current;
                 RotateTransform rotate = new RotateTransform(currentprobe[i].Pos, drawCenter, drawCenter);
@@ -1042,12 +1042,12 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             if (hosei == 0) {
                 leng = 0;
             }
-            Path Z1 = new Path();
+            Path path = new Path();
             Point pt0 = new Point(drawCenter + leng, drawCenter + leng);
             Point pt1 = new Point(drawCenter + leng, drawCenter - leng);
             Point pt2 = new Point(drawCenter - leng, drawCenter - leng);
             Point pt3 = new Point(drawCenter - leng, drawCenter + leng);
-            Z1.Data = new PathGeometry(new List<PathFigure> {
+            path.Data = new PathGeometry(new List<PathFigure> {
                 new PathFigure(pt0, new List<PathSegment> {
                     new LineSegment(pt1, true),
                     new LineSegment(pt2, true),
@@ -1057,8 +1057,8 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             });
             SolidColorBrush sc = new SolidColorBrush(Colors.Aqua);
             sc.Opacity = 0.25;
-            Z1.Fill = sc;
-            currentrec = new ArcInfo(Z1);
+            path.Fill = sc;
+            currentrec = new ArcInfo(path);
             currentrec.OneRotationRange = OneRotationRange;
             currentrec.Pos = Current;
             RotateTransform rotate = new RotateTransform(currentrec.Pos, drawCenter, drawCenter);
@@ -1069,10 +1069,10 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             if (hosei == 0) {
                 leng = 0;
             }
-            Path Z1 = new Path();
+            Path path = new Path();
             Point pt1 = new Point(drawCenter, drawCenter + leng);
             Point pt2 = new Point(drawCenter, drawCenter - leng);
-            Z1.Data = new PathGeometry(new List<PathFigure> {
+            path.Data = new PathGeometry(new List<PathFigure> {
                 new PathFigure(pt1, new List<PathSegment> {
                     new ArcSegment(pt2, new Size(leng, leng), 360, true, SweepDirection.Counterclockwise, true),
                     new ArcSegment(pt1, new Size(leng, leng), 360, true, SweepDirection.Counterclockwise, true),
@@ -1080,8 +1080,8 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             });
             SolidColorBrush sc = new SolidColorBrush(Colors.Aqua);
             sc.Opacity = 0.25;
-            Z1.Fill = sc;
-            currentrec = new ArcInfo(Z1);
+            path.Fill = sc;
+            currentrec = new ArcInfo(path);
             currentrec.OneRotationRange = OneRotationRange;
             currentrec.Pos = Current;
             RotateTransform rotate = new RotateTransform(currentrec.Pos, drawCenter, drawCenter);
@@ -1089,11 +1089,11 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
         }
 
         private void CreateDoubleCycle(int Current, int OneRotationRange) {
-            Path Z1 = new Path();
+            Path path = new Path();
             // A too-small hollow load is drawn as an empty geometry, which keeps currentrec
             // non-null for UpDateMotorDraw.
             if(hosei == 0) {
-                Z1.Data = new PathGeometry();
+                path.Data = new PathGeometry();
             } else {
                 Point pt1 = new Point(drawCenter, drawCenter + leng);
                 Point pt2 = new Point(drawCenter, drawCenter - leng);
@@ -1101,7 +1101,7 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                 // even-odd fill leaves the hole unfilled.
                 Point pt3 = new Point(drawCenter, drawCenter + (diameterHollow / 2));
                 Point pt4 = new Point(drawCenter, drawCenter - (diameterHollow / 2));
-                Z1.Data = new PathGeometry(new List<PathFigure> {
+                path.Data = new PathGeometry(new List<PathFigure> {
                 new PathFigure(pt1, new List<PathSegment> {
                     new ArcSegment(pt2, new Size(leng, leng), 360, true, SweepDirection.Counterclockwise, true),
                     new ArcSegment(pt1, new Size(leng, leng), 360, true, SweepDirection.Counterclockwise, true),
@@ -1113,8 +1113,8 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             }
             SolidColorBrush sc = new SolidColorBrush(Colors.Aqua);
             sc.Opacity = 0.25;
-            Z1.Fill = sc;
-            currentrec = new ArcInfo(Z1);
+            path.Fill = sc;
+            currentrec = new ArcInfo(path);
             currentrec.OneRotationRange = OneRotationRange;
             currentrec.Pos = Current;
             RotateTransform rotate = new RotateTransform(currentrec.Pos, drawCenter, drawCenter);
