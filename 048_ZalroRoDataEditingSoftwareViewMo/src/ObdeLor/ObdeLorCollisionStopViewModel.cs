@@ -1112,7 +1112,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             plusmax = (double)value[0] / 10;
             minusmax = (double)value[1] / 10;
             // 往復回数
-            MoveCount = "0";
+            MoveCount = MoveCountDEF;
             // スライダーの目盛り
             SliderTicks = new DoubleCollection(Enumerable.Range(0, 30).Select(i => (double)i));
 
@@ -1586,7 +1586,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             int mymy = 0;
             for (int i = 0; i < ans.Count; i++)
             {
-                list.Add(ans[i][0].ToString("f2"));
+                list.Add(ans[i][0].ToString(F2));
                 if ((ans[i][1] + ans[i][2])/2 > 10)
                 {
                     mymy = i;
