@@ -1509,12 +1509,12 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             // The tick format depends on where the decimal point appears in the text of hSpan.
             // Exactly one integer digit gives Integer1. Several digits, or no point at all
             // (IndexOf returns -1), give Float.
-            int index9 = hSpan.ToString().IndexOf('.');
-            if (1 < index9)
+            int pointIndex = hSpan.ToString().IndexOf('.');
+            if (1 < pointIndex)
             {
                 scale.TickStringType = Scale.TickStringTypes.Float;
             }
-            else if (index9 == 1)
+            else if (pointIndex == 1)
             {
                 scale.TickStringType = Scale.TickStringTypes.Integer1;
             }
