@@ -511,48 +511,48 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
             // separated by hyphens. These select the outer, rotor, inlay and hollow diameters in
             // mm. A number that fails to parse counts as 0, and a missing second hyphen lands in
             // the catch with the default sizes.
-            string md2 = md.Substring(0, 2);
+            string family = md.Substring(0, 2);
             md = md.Substring(2);
 
             try{
-                double md3 = 0;
-                double md4 = 0;
-                double.TryParse(md.Substring(0, md.IndexOf("-")), out md3);
+                double firstNumber = 0;
+                double secondNumber = 0;
+                double.TryParse(md.Substring(0, md.IndexOf("-")), out firstNumber);
                 md = md.Substring(md.IndexOf("-") + 1);
-                double.TryParse(md.Substring(0, md.IndexOf("-")), out md4);
-                if (md2 == "ND") {
-                    if(md3 < 110) {
+                double.TryParse(md.Substring(0, md.IndexOf("-")), out secondNumber);
+                if (family == "ND") {
+                    if(firstNumber < 110) {
                         outer = 80;
                         dia = 32;
                         inro = 30;
                         hollow = 15;
-                    } else if(md3 < 140) {
+                    } else if(firstNumber < 140) {
                         outer = 112;
                         dia = 58.3;
                         inro = 50;
                         hollow = 19;
-                    } else if(md3 < 160) {
+                    } else if(firstNumber < 160) {
                         outer = 145;
                         dia = 70;
                         inro = 60;
                         hollow = 19;
-                    } else if(md3 < 250) {
+                    } else if(firstNumber < 250) {
                         outer = 180;
-                        if(md4 < 50) {
+                        if(secondNumber < 50) {
                             dia = 103;
                             inro = 90;
                             hollow = 45;
                         } else {
                             dia = 100;
                             inro = 96;
-                            if(md4 < 70) {
+                            if(secondNumber < 70) {
                                 hollow = 30;
                             } else {
                                 hollow = 35;
                             }
                         }
-                    } else if(md3 < 400) {
-                        if(md4 < 50) {
+                    } else if(firstNumber < 400) {
+                        if(secondNumber < 50) {
                             outer = 258;
                             dia = 175;
                             inro = 170;
@@ -569,22 +569,22 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                         inro = 260;
                         hollow = 65;
                     }
-                } else if (md2 == "DD") {
-                    if(md3 < 180) {
+                } else if (family == "DD") {
+                    if(firstNumber < 180) {
                         outer = 160;
                         dia = 127.6;
                         inro = 108;
-                        if(md4 == 105) {
+                        if(secondNumber == 105) {
                             hollow = 60;
                         } else {
                             hollow = 25;
                         }
-                    } else if(md3 < 400) {
+                    } else if(firstNumber < 400) {
                         outer = 265;
                         dia = 165;
                         inro = 162;
                         hollow = 65;
-                    } else if(md3 < 630) {
+                    } else if(firstNumber < 630) {
                         outer = 420;
                         dia = 265;
                         inro = 260;
@@ -595,8 +595,8 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                         inro = 450;
                         hollow = 150;
                     }
-                } else if (md2 == "HD") {
-                    if(md3 < 160) {
+                } else if (family == "HD") {
+                    if(firstNumber < 160) {
                         outer = 140;
                         dia = 70;
                         inro = 68;
@@ -607,24 +607,24 @@ namespace ZalroRo.DataEditingSoftware.Views.PositionMonitor {
                         inro = 98;
                         hollow = 35;
                     }
-                } else if (md2 == "FD") {
-                    if(md3 < 250) {
+                } else if (family == "FD") {
+                    if(firstNumber < 250) {
                         outer = 188;
                         dia = 100;
                         inro = 98;
                         hollow = 52;
-                    } else if(md3 < 400) {
+                    } else if(firstNumber < 400) {
                         outer = 260;
                         dia = 163;
                         inro = 162;
                         hollow = 80;
                     } else {
                         hollow = 150;
-                        if(md4 == 103) {
+                        if(secondNumber == 103) {
                             outer = 408;
                             dia = 404;
                             inro = 400;
-                        } else if(md4 == 178) {
+                        } else if(secondNumber == 178) {
                             outer = 420;
                             dia = 416;
                             inro = 400;
