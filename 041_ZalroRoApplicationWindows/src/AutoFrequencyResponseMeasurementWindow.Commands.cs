@@ -290,7 +290,7 @@ namespace ZalroRo.Application.Windows
                     if (true == usb.IsOpen)
                     {
                         // stopMesurering is only sent while the connection is open.
-                        stopMesurering();  // Bug# 17448
+                        stopMesurering();
                     }
                     this.usbUnLock();
                 }
@@ -779,7 +779,7 @@ namespace ZalroRo.Application.Windows
                 // 安全ステータスフラグを更新する。
                 GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
-                // スコープ要求フラグクリア(BUG#16479対応)
+                // スコープ要求フラグクリア
                 usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, (int)0);
             }
         }
@@ -991,7 +991,7 @@ namespace ZalroRo.Application.Windows
                 // 安全ステータスフラグを更新する。
                 GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
-                // スコープ要求フラグクリア(BUG#16479対応)
+                // スコープ要求フラグクリア
                 usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, (int)0);
             }
         }
