@@ -449,7 +449,6 @@ namespace ZalroRo.Application.Windows
                 }
                 #endregion
 
-                // ALC10326-0008
                 FrequencyResponse frequency = FrequencyResponseReader.LoadSettingsFile(SETTING_FILE);
                 notchFilter_ = frequency.NotchFilters;
                 // ノッチフィルタ
@@ -837,7 +836,7 @@ namespace ZalroRo.Application.Windows
             ds.LineType = (FrequencyResponseMeasurementDataSet.LineTypes)DISPLAY_SETTING.thickness_InitContentNo;
             ds.GraphType = FrequencyResponseMeasurementDataSet.GraphTypes.GraphAmplitudePhase;
 
-            // Graph Setting ALC10313対応
+            // Graph Setting
             ds.FftWindowType = (FftWindowTypes)GRAPH_SETTING.frameSwitch_ContentValue;
 
             // Measurement Condition
