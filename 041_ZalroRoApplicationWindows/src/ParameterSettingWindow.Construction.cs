@@ -269,7 +269,6 @@ namespace ZalroRo.Application.Windows
         /// 内部データのファイル拡張子
         /// </summary>
         private String dataFileSuffix = "";
-        // 201810 コントローラの仕様追加対応以下追加
         private String errParameterNo = "";
         private List<String> errParameterNoList = new List<string>();
 
@@ -285,7 +284,7 @@ namespace ZalroRo.Application.Windows
 
         // nullが入ってきてしまったときを考慮し、allファイル指定時とそうでない場合の値を変更する
         private ResourceUtility.FileType currentFileTypeGUI = ResourceUtility.FileType.GUI_EditParameter;
-        //拡張子チェック用19.12.17
+        //拡張子チェック用
         private string extCheckModelType = "";
         private string extCheckFunction = "";
         private List<ResourceUtility.FileType> extCheckFileTypes = new List<ResourceUtility.FileType>();
@@ -432,7 +431,7 @@ namespace ZalroRo.Application.Windows
                 // can stay empty, since every open entry is gated on !conversionFlag.
                 openFileFilter = openFileFilter + "|" + ALL_FILE_FILTER + "(*.*)|*.*";
             }
-            // 追加20210303詳細説明書
+            // 詳細説明書
             string CurrentDataVersion = GlobalVariableSet.getDataVersion();
             // The "DataVersion" token in the relative path is replaced with the current data
             // version. When none is set, "A000_000" is used, so the path never keeps the literal

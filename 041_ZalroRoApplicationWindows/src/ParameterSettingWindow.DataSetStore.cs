@@ -476,7 +476,7 @@ namespace ZalroRo.Application.Windows
 
                 // 「多数項目」列の値が許容範囲外のときのイベントを設定
                 item.InputOutOfValue += multiEdit_InputOutOfValueChangedHandler;
-                //　推進不具合5qの必要な対応　bug No.11036
+                // 「多数項目」列に不正な値が入力されたときのイベントを設定
                 item.InputInaccurateValue += multiEdit_InputInaccurateValueHandler;
 
                 // DataGridの行(DataGridItem)を追加
@@ -1039,7 +1039,7 @@ namespace ZalroRo.Application.Windows
 
                 // 「多数項目」列の値が許容範囲外のときのイベントを設定
                 item.InputOutOfValue += multiEdit_InputOutOfValueChangedHandler;
-                //　推進不具合5qの必要な対応　bug No.11036
+                // 「多数項目」列に不正な値が入力されたときのイベントを設定
                 item.InputInaccurateValue += multiEdit_InputInaccurateValueHandler;
 
                 // Formats the values after the handlers are attached and before the row enters the
