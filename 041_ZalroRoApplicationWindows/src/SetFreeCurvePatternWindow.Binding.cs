@@ -782,7 +782,7 @@ namespace ZalroRo.Application.Windows
 
             var progress = new ProgressReportWindow(this, Visibility.Collapsed);
             progress.Show();
-            //-----------コンポーネント数調整---------20220316、20220324仕様変更対応
+            //-----------コンポーネント数調整---------
             interpolationForWrite();
 
             //abs
@@ -884,7 +884,6 @@ namespace ZalroRo.Application.Windows
 
         /// <summary>
         /// 送信のために、データを補間する
-        /// 20220316、20220323任意の補間方式による仕様変更対応
         /// </summary>
         private void interpolationForWrite()
         {

@@ -111,7 +111,6 @@ namespace ZalroRo.Application.Windows
             }
             progress.Value = 90;
 
-            // SF526D-2で仕様変更 "SF526Dの仕様変更について.docx" 参照
             // Flush Write要求データを送信する
             try
             {
