@@ -780,7 +780,7 @@ namespace ZalroRo.Application.Windows
                 GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                 // スコープ要求フラグクリア
-                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, (int)0);
+                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, 0);
             }
         }
 
@@ -992,7 +992,7 @@ namespace ZalroRo.Application.Windows
                 GlobalVariableSet.SetSafetyStatus(GlobalVariableSet.WindowType.AutoFrequencyResponseMeasurementWindow, true);
 
                 // スコープ要求フラグクリア
-                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, (int)0);
+                usb.WriteWordData(Usb.Usb.DeviceTypes.DeviceD, 901, 0);
             }
         }
 
