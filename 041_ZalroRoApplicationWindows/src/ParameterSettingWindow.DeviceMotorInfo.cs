@@ -645,7 +645,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 // スケール分解能
-                int intScaleRes = (int)ReadDeviceData(infoR0124L.access_type, infoR0124L.device_type, infoR0124L.device_address);
+                int intScaleRes = ReadDeviceData(infoR0124L.access_type, infoR0124L.device_type, infoR0124L.device_address);
                 if (CheckDeviceValue(intScaleRes, infoR0124L.min_value, infoR0124L.max_value))
                 {
                     // The raw integer is in units of 0.00001, so 12345 becomes 0.12345. The range
@@ -658,7 +658,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 // スケールピッチ
-                int intScalePitch = (int)ReadDeviceData(infoR0126L.access_type, infoR0126L.device_type, infoR0126L.device_address);
+                int intScalePitch = ReadDeviceData(infoR0126L.access_type, infoR0126L.device_type, infoR0126L.device_address);
                 if (CheckDeviceValue(intScalePitch, infoR0126L.min_value, infoR0126L.max_value))
                 {
                     // Same 0.00001 scaling as the scale resolution: 250000 becomes 2.5.
@@ -681,7 +681,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 // スケール取付径
-                int intScaleSetRadius = (int)ReadDeviceData(infoR0130L.access_type, infoR0130L.device_type, infoR0130L.device_address);
+                int intScaleSetRadius = ReadDeviceData(infoR0130L.access_type, infoR0130L.device_type, infoR0130L.device_address);
                 if (CheckDeviceValue(intScaleSetRadius, infoR0130L.min_value, infoR0130L.max_value))
                 {
                     // The raw value is in units of 0.001, so 1500 becomes 1.5.
@@ -704,7 +704,7 @@ namespace ZalroRo.Application.Windows
                 }
 
                 // モーター最大速度
-                int intMotorMaxSpeed = (int)ReadDeviceData(infoR0134L.access_type, infoR0134L.device_type, infoR0134L.device_address);
+                int intMotorMaxSpeed = ReadDeviceData(infoR0134L.access_type, infoR0134L.device_type, infoR0134L.device_address);
                 if (CheckDeviceValue(intMotorMaxSpeed, infoR0134L.min_value, infoR0134L.max_value))
                 {
                     // The raw value is in units of 0.001, so 3000 becomes 3.0.
