@@ -630,7 +630,7 @@ namespace ZalroRo.Application.Windows
         public object GetGlobalKeyValue(GlobalVariableSet.GlobalKeys key)
         {
             //no value　は False
-            object value = (bool)false;
+            object value = false;
 
             GlobalVariableSet global = GlobalVariableSet.Instance;
 
