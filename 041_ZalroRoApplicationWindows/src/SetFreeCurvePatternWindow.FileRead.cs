@@ -107,56 +107,56 @@ namespace ZalroRo.Application.Windows
             }
             // Limits from the settings file are scaled by CommandUnit before they are stored, so
             // CommandUnit must already be set when this runs.
-            ds.MaxPosition = (double)doPositionUpper * (double)ds.CommandUnit;
+            ds.MaxPosition = doPositionUpper * ds.CommandUnit;
 
             if (!double.TryParse(LanguageXmlSettings.getTranslatedValue(slaveNode.Attributes[XML_ATTRBT_DISPLACE_MAXLOWER]),
                 out doPositionLower))
             {
                 throw new Exception();
             }
-            ds.MinPosition = (double)doPositionLower * (double)ds.CommandUnit;
+            ds.MinPosition = doPositionLower * ds.CommandUnit;
 
             if (!double.TryParse(LanguageXmlSettings.getTranslatedValue(slaveNode.Attributes[XML_ATTRBT_SPEED_MAXUPPER]),
                 out doVelocityUpper))
             {
                 throw new Exception();
             }
-            ds.MaxVelocity = (double)doVelocityUpper * (double)ds.CommandUnit;
+            ds.MaxVelocity = doVelocityUpper * ds.CommandUnit;
 
             if (!double.TryParse(LanguageXmlSettings.getTranslatedValue(slaveNode.Attributes[XML_ATTRBT_SPEED_MAXLOWER]),
                 out doVelocityLower))
             {
                 throw new Exception();
             }
-            ds.MinVelocity = (double)doVelocityLower * (double)ds.CommandUnit;
+            ds.MinVelocity = doVelocityLower * ds.CommandUnit;
 
             if (!double.TryParse(LanguageXmlSettings.getTranslatedValue(slaveNode.Attributes[XML_ATTRBT_ACCL_MAXUPPER]),
                 out doAccelerationUpper))
             {
                 throw new Exception();
             }
-            ds.MaxAcceleration = (double)doAccelerationUpper * (double)ds.CommandUnit;
+            ds.MaxAcceleration = doAccelerationUpper * ds.CommandUnit;
 
             if (!double.TryParse(LanguageXmlSettings.getTranslatedValue(slaveNode.Attributes[XML_ATTRBT_ACCL_MAXLOWER]),
                 out doAccelerationLower))
             {
                 throw new Exception();
             }
-            ds.MinAcceleration = (double)doAccelerationLower * (double)ds.CommandUnit;
+            ds.MinAcceleration = doAccelerationLower * ds.CommandUnit;
 
             if (!double.TryParse(LanguageXmlSettings.getTranslatedValue(slaveNode.Attributes[XML_ATTRBT_THROB_MAXUPPER]),
                 out doThrobUpper))
             {
                 throw new Exception();
             }
-            ds.MaxJerk = (double)doThrobUpper * (double)ds.CommandUnit;
+            ds.MaxJerk = doThrobUpper * ds.CommandUnit;
 
             if (!double.TryParse(LanguageXmlSettings.getTranslatedValue(slaveNode.Attributes[XML_ATTRBT_THROB_MAXLOWER]),
                 out doThrobLower))
             {
                 throw new Exception();
             }
-            ds.MinJerk = (double)doThrobLower * (double)ds.CommandUnit;
+            ds.MinJerk = doThrobLower * ds.CommandUnit;
         }
 
         /// <summary>XMLのGraphColorノードの値から初期値をセットします。</summary>
