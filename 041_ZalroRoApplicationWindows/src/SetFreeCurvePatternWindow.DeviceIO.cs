@@ -211,7 +211,7 @@ namespace ZalroRo.Application.Windows
                 {
                     outTmp |= 0x40000000;
                 }
-                data[i * 2 + 0] = (int)ds.DeviceDataArray[masterindex].Pos;
+                data[i * 2 + 0] = ds.DeviceDataArray[masterindex].Pos;
                 data[i * 2 + 1] = (int)outTmp;
             }
             try
@@ -679,8 +679,8 @@ namespace ZalroRo.Application.Windows
                 // Out keeps the raw word, flag bits included. PosValid and OutValid are decoded
                 // from bits 31 and 30, the reverse of writeBlock.
                 ds.DeviceDataArray[masterindex] = new SetFreeCurvePatternDataSet.DeviceData();
-                ds.DeviceDataArray[masterindex].Pos = (int)data[i * 2 + 0];
-                ds.DeviceDataArray[masterindex].Out = (int)data[i * 2 + 1];
+                ds.DeviceDataArray[masterindex].Pos = data[i * 2 + 0];
+                ds.DeviceDataArray[masterindex].Out = data[i * 2 + 1];
 
                 uint outTmp = (uint)data[i * 2 + 1];
                 ds.DeviceDataArray[masterindex].PosValid = ((outTmp & 0x80000000) != 0) ? true : false;
@@ -1129,10 +1129,10 @@ namespace ZalroRo.Application.Windows
             switch (encoderTypeList.DeviceSize)
             {
                 case ConfigDataBase.DeviceSizes.Word:
-                    getDeviceValue = (int)usb.ReadWordData(deviceType, deviceAddressIndex, Usb.Usb.AccessModeCheck.CheckOff);
+                    getDeviceValue = usb.ReadWordData(deviceType, deviceAddressIndex, Usb.Usb.AccessModeCheck.CheckOff);
                     break;
                 case ConfigDataBase.DeviceSizes.Long:
-                    getDeviceValue = (int)usb.ReadLongData(deviceType, deviceAddressIndex, Usb.Usb.AccessModeCheck.CheckOff);
+                    getDeviceValue = usb.ReadLongData(deviceType, deviceAddressIndex, Usb.Usb.AccessModeCheck.CheckOff);
                     break;
             }
 
