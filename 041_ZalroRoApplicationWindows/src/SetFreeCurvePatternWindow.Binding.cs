@@ -454,8 +454,8 @@ namespace ZalroRo.Application.Windows
             // マーカの標準ストローク
             ds.MarkerStandardStroke = ABS_INFO0.standardStroke_initialValue;
             ds.MarkerStandardStrokeUnit = LanguageXmlSettings.getTranslatedValue(ABS_DATA_CAHRCTOR[2].unit);
-            ds.MarkerStandardStrokeMin = (int)(ABS_INFO0.standardStroke_min_value);
-            ds.MarkerStandardStrokeMax = (int)(ABS_INFO0.standardStroke_max_value);
+            ds.MarkerStandardStrokeMin = ABS_INFO0.standardStroke_min_value;
+            ds.MarkerStandardStrokeMax = ABS_INFO0.standardStroke_max_value;
             ds.MarkerStandardStrokeText = LanguageXmlSettings.getTranslatedValue(ABS_DATA_CAHRCTOR[2].Explanation);
             // ロータリの補正値
             ds.CorrectRange = ABS_INFO0.correctionRange_initialValue * ABS_INFO0.correctionRange_precision;
