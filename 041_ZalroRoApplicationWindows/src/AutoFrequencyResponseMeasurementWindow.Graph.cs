@@ -79,7 +79,7 @@ namespace ZalroRo.Application.Windows
                     {
                         progress.Report(String.Format("FftDataReceive()\t受信データ数 = {0}/{1}\tLoop回数 = {2}\tDelay回数 = {3}\t自己診断ステータス = {4}\tFFTステータス = {5}", numberOfReceived, numberOfdata, count, delayCount, selfDiagStatus, ret));
 
-                        result = 4;
+                        result = BUFFA_OVER;
                         return result;
                     }
                     else if ((ret & 32) != 0)
@@ -94,7 +94,7 @@ namespace ZalroRo.Application.Windows
                         {
                             progress.Report(String.Format("FftDataReceive()\t受信データ数 = {0}/{1}\tLoop回数 = {2}\tDelay回数 = {3}\t自己診断ステータス = {4}\tFFTステータス = {5}", numberOfReceived, numberOfdata, count, delayCount, selfDiagStatus, ret));
 
-                            result = 5;
+                            result = TIME_OUT;
                             return result;
                         }
                         delayCount++;
@@ -221,7 +221,7 @@ namespace ZalroRo.Application.Windows
 
             // fftStatus 4 or 5 returns after the count is raised and stopMesurering has run, but
             // before any data is stored or drawn.
-            if (fftStatus == 4 || fftStatus == 5)
+            if (fftStatus == BUFFA_OVER || fftStatus == TIME_OUT)
             {
                 return;
             }
