@@ -247,7 +247,7 @@ namespace ZalroRo.Application.Windows
         //LOG仕様対応
         private DataEditSoftLog desLog = DataEditSoftLog.Instance;
         //変更した状態になっているかのステータス
-        private int reflectionStatus = 9;
+        private int reflectionStatus = OTHER;
 
         private String filePath = "";
 

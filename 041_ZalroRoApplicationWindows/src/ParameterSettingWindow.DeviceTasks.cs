@@ -144,7 +144,7 @@ namespace ZalroRo.Application.Windows
                     string candidate = string.Empty;
                     item.GetCandidateCaption(1, out candidate);
                     item.Value = candidate;
-                    reflectionStatus = 0;
+                    reflectionStatus = RESTART_SIGNAL;
                     break;
                 }
             }
@@ -576,13 +576,13 @@ namespace ZalroRo.Application.Windows
                 {
                     // reflectionStatus 1 means reset, 0 means restart, and any other value skips
                     // reflection. The finally block sets it to 9, so each value acts only once.
-                    if (1 == reflectionStatus)
+                    if (RESET_SIGNAL == reflectionStatus)
                     {
                         // The flag is set before the availability check and the confirmation, so
                         // it stays set even when either of them returns early.
                         usb.SetResetFlag();
                     }
-                    else if (0 == reflectionStatus)
+                    else if (RESTART_SIGNAL == reflectionStatus)
                     {
                         usb.SetRestartFlag();
                     }
@@ -620,11 +620,11 @@ namespace ZalroRo.Application.Windows
                 }
                 else
                 {
-                    if (1 == reflectionStatus)
+                    if (RESET_SIGNAL == reflectionStatus)
                     {
                         SendRSTSignal();
                     }
-                    else if (0 == reflectionStatus)
+                    else if (RESTART_SIGNAL == reflectionStatus)
                     {
                         ExecuteRestart();
                     }
@@ -634,7 +634,7 @@ namespace ZalroRo.Application.Windows
             {
                 // 9 falls outside both branches above, so a later call does nothing until a new
                 // status is set.
-                reflectionStatus = 9;
+                reflectionStatus = OTHER;
             }
         }
 
@@ -714,7 +714,7 @@ namespace ZalroRo.Application.Windows
             {
                 // 本文
                 string text = UNAVAILABLE_CANT_RESTART_MESSAGE;
-                if (1 == reflect)
+                if (RESET_SIGNAL == reflect)
                 {
                     text = UNAVAILABLE_CANT_RESET_MESSAGE;
                 }
@@ -734,7 +734,7 @@ namespace ZalroRo.Application.Windows
             {
                 // 本文
                 string text = COMMUNICATING_CANT_RESTART_MESSAGE;
-                if (1 == reflect)
+                if (RESET_SIGNAL == reflect)
                 {
                     text = COMMUNICATING_CANT_RESET_MESSAGE;
                 }
@@ -751,7 +751,7 @@ namespace ZalroRo.Application.Windows
         private string GetParameterReflectionMessage(int reflection)
         {
             string text = string.Empty;
-            if (reflection == 1)
+            if (reflection == RESET_SIGNAL)
             {
                 text = RST_PARAMETER_CHANGED_MESSAGE;
             }
