@@ -128,7 +128,7 @@ namespace ZalroRo.Application.Windows
 					// rejects the file.
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < -1 || 1 < intBuf)
+						if (intBuf < LINE_TYPE_MIN || LINE_TYPE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -145,7 +145,7 @@ namespace ZalroRo.Application.Windows
 					buf = LanguageXmlSettings.getTranslatedValue(graphSetting_readGraph.Attributes["line_type"]);
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < -1 || 1 < intBuf)
+						if (intBuf < LINE_TYPE_MIN || LINE_TYPE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -162,7 +162,7 @@ namespace ZalroRo.Application.Windows
 					buf = LanguageXmlSettings.getTranslatedValue(graphSetting_splineGraphs.Attributes["interpolation_line_type"]); 
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < -1 || 1 < intBuf)
+						if (intBuf < LINE_TYPE_MIN || LINE_TYPE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -179,7 +179,7 @@ namespace ZalroRo.Application.Windows
 					buf = LanguageXmlSettings.getTranslatedValue(graphSetting_splineGraphs.Attributes["velocity_line_type"]);
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < -1 || 1 < intBuf)
+						if (intBuf < LINE_TYPE_MIN || LINE_TYPE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -196,7 +196,7 @@ namespace ZalroRo.Application.Windows
 					buf = LanguageXmlSettings.getTranslatedValue(graphSetting_splineGraphs.Attributes["acceleration_line_type"]);
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < -1 || 1 < intBuf)
+						if (intBuf < LINE_TYPE_MIN || LINE_TYPE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -213,7 +213,7 @@ namespace ZalroRo.Application.Windows
 					buf = LanguageXmlSettings.getTranslatedValue(graphSetting_splineGraphs.Attributes["jerk_line_type"]);
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < -1 || 1 < intBuf)
+						if (intBuf < LINE_TYPE_MIN || LINE_TYPE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -263,7 +263,7 @@ namespace ZalroRo.Application.Windows
 					// Time per cycle is a double in 0..TIME_PER_CYCLE_MAX, and 0 is allowed.
 					if (double.TryParse(buf, out doubleBuf))
 					{
-						if (doubleBuf < 0d || TIME_PER_CYCLE_MAX < doubleBuf)
+						if (doubleBuf < TIME_PER_CYCLE_MIN || TIME_PER_CYCLE_MAX < doubleBuf)
 						{
 							isError = true;
 							break;
@@ -304,7 +304,7 @@ namespace ZalroRo.Application.Windows
 					// positions below allow 0.
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < 1 || 99999999 < intBuf)
+						if (intBuf < MASTER_VALUE_MIN || MASTER_VALUE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -331,7 +331,7 @@ namespace ZalroRo.Application.Windows
 
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < 1 || 99999999 < intBuf)
+						if (intBuf < MASTER_VALUE_MIN || MASTER_VALUE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -357,7 +357,7 @@ namespace ZalroRo.Application.Windows
 					
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < 1 || 99999999 < intBuf)
+						if (intBuf < MASTER_VALUE_MIN || MASTER_VALUE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -382,7 +382,7 @@ namespace ZalroRo.Application.Windows
 
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < 0 || 99999999 < intBuf)
+						if (intBuf < MASTER_STANDARD_VALUE_MIN || MASTER_VALUE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -407,7 +407,7 @@ namespace ZalroRo.Application.Windows
 
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < 0 || 99999999 < intBuf)
+						if (intBuf < MASTER_STANDARD_VALUE_MIN || MASTER_VALUE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -432,7 +432,7 @@ namespace ZalroRo.Application.Windows
 
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < 0 || 99999999 < intBuf)
+						if (intBuf < MASTER_STANDARD_VALUE_MIN || MASTER_VALUE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -885,7 +885,7 @@ namespace ZalroRo.Application.Windows
 					if (int.TryParse(buf, out intBuf))
 					{
 						// The pattern number must be between 1 and PATTERN_NO_MAX.
-						if (intBuf < 1 || PATTERN_NO_MAX < intBuf)
+						if (intBuf < PATTERN_NO_MIN || PATTERN_NO_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -908,7 +908,7 @@ namespace ZalroRo.Application.Windows
 						{
 							// Each font size must be between 8 and FONT_SIZE_MAX. One bad entry
 							// rejects the whole list.
-							if (value < 8 || FONT_SIZE_MAX < value)
+							if (value < FONT_SIZE_MIN || FONT_SIZE_MAX < value)
 							{
 								isError = true;
 								break;
@@ -946,7 +946,7 @@ namespace ZalroRo.Application.Windows
 					buf = LanguageXmlSettings.getTranslatedValue(absInfo0_resolution.Attributes["initial_value"]);
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < -99999999 || 99999999 < intBuf)
+						if (intBuf < SETTING_RESOLUTION_MIN || SETTING_RESOLUTION_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -963,7 +963,7 @@ namespace ZalroRo.Application.Windows
 					if (int.TryParse(buf, out intBuf))
 					{
 						// The upper bound here is STANDARD_STROKE_MAX rather than 99999999.
-						if (intBuf < -99999999 || STANDARD_STROKE_MAX < intBuf)
+						if (intBuf < STANDARD_STROKE_MIN || STANDARD_STROKE_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -993,7 +993,7 @@ namespace ZalroRo.Application.Windows
 					buf = LanguageXmlSettings.getTranslatedValue(absInfo0_correctionRange.Attributes["initial_value"]);
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < 1 || int.MaxValue < intBuf)
+						if (intBuf < CORRECT_RANGE_MIN || int.MaxValue < intBuf)
 						{
 							isError = true;
 							break;
@@ -1021,7 +1021,7 @@ namespace ZalroRo.Application.Windows
 					buf = LanguageXmlSettings.getTranslatedValue(absInfo0_lSencerResolution.Attributes["initial_value"]);
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < -99999999 || 99999999 < intBuf)
+						if (intBuf < LINER_SENCER_RESOLUTION_MIN || LINER_SENCER_RESOLUTION_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -1051,7 +1051,7 @@ namespace ZalroRo.Application.Windows
 					buf = LanguageXmlSettings.getTranslatedValue(absInfo0_ipuMagnification.Attributes["initial_value"]);
 					if (int.TryParse(buf, out intBuf))
 					{
-						if (intBuf < 0 || 99999999 < intBuf)
+						if (intBuf < IPU_MAGNIFICATION_MIN || IPU_MAGNIFICATION_MAX < intBuf)
 						{
 							isError = true;
 							break;
@@ -1198,7 +1198,7 @@ namespace ZalroRo.Application.Windows
 				// again, so 2.0 is used instead.
 				if (isLoadedValue = double.TryParse(buf, out doubleBuf))
 				{
-					if (doubleBuf < 1d || THICKNESS_MAX < doubleBuf)
+					if (doubleBuf < THICKNESS_MIN || THICKNESS_MAX < doubleBuf)
 					{
 						isError = true;
 						isLoadedValue = false;
@@ -1676,7 +1676,7 @@ namespace ZalroRo.Application.Windows
 				// The default standard-stroke range is 0..STANDARD_STROKE_MAX.
 				if (isLoadedValue = int.TryParse(buf, out intBuf))
 				{
-					if (intBuf < -99999999 || STANDARD_STROKE_MAX < intBuf)
+					if (intBuf < STANDARD_STROKE_MIN || STANDARD_STROKE_MAX < intBuf)
 					{
 						isError = true;
 						isLoadedValue = false;
@@ -1705,7 +1705,7 @@ namespace ZalroRo.Application.Windows
 
 				if (isLoadedValue = int.TryParse(buf, out intBuf))
 				{
-					if (intBuf < -99999999 || STANDARD_STROKE_MAX < intBuf)
+					if (intBuf < STANDARD_STROKE_MIN || STANDARD_STROKE_MAX < intBuf)
 					{
 						isError = true;
 						isLoadedValue = false;
@@ -1770,7 +1770,7 @@ namespace ZalroRo.Application.Windows
 				// The correction range limits must be at least 1. The default range is 1..360000.
 				if (isLoadedValue = int.TryParse(buf, out intBuf))
 				{
-					if (intBuf < 1 || int.MaxValue < intBuf)
+					if (intBuf < CORRECT_RANGE_MIN || int.MaxValue < intBuf)
 					{
 						isError = true;
 						isLoadedValue = false;
@@ -1799,7 +1799,7 @@ namespace ZalroRo.Application.Windows
 
 				if (isLoadedValue = int.TryParse(buf, out intBuf))
 				{
-					if (intBuf < 1 || int.MaxValue < intBuf)
+					if (intBuf < CORRECT_RANGE_MIN || int.MaxValue < intBuf)
 					{
 						isError = true;
 						isLoadedValue = false;
@@ -1897,7 +1897,7 @@ namespace ZalroRo.Application.Windows
 
 				if (isLoadedValue = int.TryParse(buf, out intBuf))
 				{
-					if (intBuf < -99999999 || 99999999 < intBuf)
+					if (intBuf < LINER_SENCER_RESOLUTION_MIN || LINER_SENCER_RESOLUTION_MAX < intBuf)
 					{
 						isError = true;
 						isLoadedValue = false;
@@ -1926,7 +1926,7 @@ namespace ZalroRo.Application.Windows
 
 				if (isLoadedValue = int.TryParse(buf, out intBuf))
 				{
-					if (intBuf < -99999999 || 99999999 < intBuf)
+					if (intBuf < LINER_SENCER_RESOLUTION_MIN || LINER_SENCER_RESOLUTION_MAX < intBuf)
 					{
 						isError = true;
 						isLoadedValue = false;
@@ -1960,7 +1960,7 @@ namespace ZalroRo.Application.Windows
 				// -99999999. The defaults are 0..99999999.
 				if (isLoadedValue = int.TryParse(buf, out intBuf))
 				{
-					if (intBuf < 0 || 99999999 < intBuf)
+					if (intBuf < IPU_MAGNIFICATION_MIN || IPU_MAGNIFICATION_MAX < intBuf)
 					{
 						isError = true;
 						isLoadedValue = false;
