@@ -986,7 +986,7 @@ namespace ZalroRo.Application.Windows
                 LoadParameterNameFromDevice();
 
                 // モータ未設定かどうか
-                if (usb.GetMotorNo(Usb.Usb.AccessModeCheck.FlagOff) == 0)
+                if (usb.GetMotorNo(Usb.Usb.AccessModeCheck.FlagOff) == UNSETUP_MOTOR)
                 {
                     unsetupMotorFlg_ = true;
                     this.ShowTaskModalMessage(RECEIVE_UNSETUP_MOTOR_MESSAGE, DIALOG_TITLE, (uint)MessageBoxImage.Warning);
