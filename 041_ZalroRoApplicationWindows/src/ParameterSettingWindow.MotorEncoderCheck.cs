@@ -277,11 +277,11 @@ namespace ZalroRo.Application.Windows
                         if ((current.DataGridItemList[targetIndex].StartPos == compareParamData[compareIndex].StartPos) &&
                            (current.DataGridItemList[targetIndex].EndPos == compareParamData[compareIndex].EndPos))
                         {
-                            int a = (int)current.DataGridItemList[targetIndex].OrgValue;
-                            int b = (int)compareParamData[compareIndex].OrgValue;
+                            int currentOrgValue = (int)current.DataGridItemList[targetIndex].OrgValue;
+                            int compareOrgValue = (int)compareParamData[compareIndex].OrgValue;
 
                             // 4.機器番号一致のとき→OrgValue(初期設定値)を比較
-                            if (a != b)
+                            if (currentOrgValue != compareOrgValue)
                             {
                                 // 電源再投入が必要な場合
                                 if (current.DataGridItemList[targetIndex].Reflection == 1 && this.reflectionStatus != 0)
