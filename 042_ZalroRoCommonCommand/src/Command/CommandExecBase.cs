@@ -194,8 +194,7 @@ namespace ZalroRo.Common.Command.Command
             arg = "\"" + arg + "\"";
             // Encoding to UTF-8 and decoding again gives back the same text for valid strings;
             // unpaired surrogates become replacement characters.
-            var Arguments = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(arg));
-            cmdData.Arguments = Arguments;
+            cmdData.Arguments = Encoding.UTF8.GetString(Encoding.UTF8.GetBytes(arg));
             SetCmdDataArguments(dicCmd);
 
             // A missing helper file is only logged; no message is shown and CmdExecFinished is not
