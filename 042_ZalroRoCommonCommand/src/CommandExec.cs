@@ -395,7 +395,7 @@ namespace ZalroRo.Common.Command
                     // The named mutex is system-wide, so a second request from any process using
                     // the same name finds createdNew false and is refused instead of running
                     // alongside the first.
-                    using (Mutex semaphore = new Mutex(true, CmdMutex, out createdNew))
+                    using (Mutex mutex = new Mutex(true, CmdMutex, out createdNew))
                     {
 
                         // When the mutex already exists the request still raises CmdFinished, so
