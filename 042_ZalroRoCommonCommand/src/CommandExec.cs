@@ -291,7 +291,7 @@ namespace ZalroRo.Common.Command
 
             // CmdStep must be 1 to 5; the Proc methods have already moved it from 1 to 2 by the
             // time this check runs.
-            if (CmdStep <= 0 || CmdStep >= 6)
+            if (CmdStep <= (int)Const.ConstCmdInfo.CmdStep.begin || CmdStep >= (int)Const.ConstCmdInfo.CmdStep.end)
                 return;
 
             //初期化
