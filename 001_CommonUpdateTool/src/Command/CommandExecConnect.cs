@@ -113,11 +113,11 @@ namespace CommonUpdateTool.Command
                     // the file name on disk.
                     UtilityUpdate.DownloadFileName = GetSplitString(fileKeyInfo!, spliterPipe, 0);
                     filePath = Path.Combine(folderPath, UtilityUpdate.DownloadFileName);
-                    // If extraction fails, this jumps to step 6 and re-enters the method so the
+                    // If extraction fails, this jumps to the error step and re-enters the method so the
                     // failure is logged and shown in one place.
                     if (!UtilityGeneral.DecompressZipToFile(filePath, folderPath, ""))
                     {
-                        CmdStep = 6;
+                        CmdStep = (int)ConstCmdInfo.CmdStep.error;
                         await this.GetUpdateToolCmdProc();
                         break;
                     }
@@ -138,16 +138,16 @@ namespace CommonUpdateTool.Command
                     // download.
                     if (!cmdData.Result)
                     {
-                        CmdStep = 6;
+                        CmdStep = (int)ConstCmdInfo.CmdStep.error;
                         await this.GetUpdateToolCmdProc();
                         break;
                     }
                     _ = MessageBox.Show(UtilityResources.GetStringsValue("Msg_GetUpdateTool_Succeed"), ConstCommon.AppName, MessageBoxButtons.OK);
                     break;
 
-                // Step 6 is the shared failure exit. filePath is empty here when entered by
+                // The error step is the shared failure exit. filePath is empty here when entered by
                 // recursion, because each call rebuilds its locals.
-                case 6:
+                case (int)ConstCmdInfo.CmdStep.error:
                     SaveLog.AddLogInfo("GetUpdateToolCmdProc", filePath, UtilityUpdate.DownloadFileName, "");
                     _ = MessageBox.Show(UtilityResources.GetStringsValue("Msg_GetUpdateTool_Fail"), ConstCommon.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     break;
