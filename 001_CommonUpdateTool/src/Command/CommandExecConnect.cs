@@ -533,7 +533,6 @@ namespace CommonUpdateTool.Command
                     closeProg = false;
                     break;
                 case UtilityConst.CmdTypeGetData:
-                    string data = CommandExecBase.DataType;
                     if (CommandExecBase.DataType == UtilityUpdate.UpdateList.setup_latest.ToString())
                     {
                         closeProg = false;
@@ -584,7 +583,6 @@ namespace CommonUpdateTool.Command
             }
             else
             {
-                _ = !string.IsNullOrEmpty(cmdData.Error);
                 await FailCommandProc();
             }
         }
@@ -611,7 +609,6 @@ namespace CommonUpdateTool.Command
                     await GetUpdateDetailsCmdProc();
                     break;
                 case UtilityConst.CmdTypeGetData:
-                    string data = CommandExecBase.DataType;
                     if (CommandExecBase.DataType == UtilityUpdate.UpdateList.update_tool.ToString())
                     {
                         await GetUpdateToolCmdProc();
@@ -630,7 +627,6 @@ namespace CommonUpdateTool.Command
                     }
                     break;
                 case UtilityConst.CmdTypeSetLog:
-                    string setType = CommandExecBase.DataType;
                     if (CommandExecBase.DataType == UtilityConst.ArgTypeLogData)
                     {
                         // ログファイル削除
@@ -700,7 +696,6 @@ namespace CommonUpdateTool.Command
                             msg = string.Format(UtilityResources.GetStringsValue("Msg_Download_ID_Limit"), removeCode);
                             break;
                         default:
-                            _ = CommandExecBase.DataType;
                             if (CommandExecBase.DataType == UtilityUpdate.UpdateList.resources.ToString())
                             {
                                 // A resources download that fails for a reason other than the ID
@@ -717,7 +712,6 @@ namespace CommonUpdateTool.Command
                     }
                     break;
                 case UtilityConst.CmdTypeSetLog:
-                    _ = CommandExecBase.DataType;
                     // A failed log upload is silent, and the log files are left in place.
                     if (CommandExecBase.DataType == UtilityConst.ArgTypeLogData)
                     {
