@@ -258,7 +258,7 @@ namespace CommonUpdateTool
 			// ヘルプから「更新の確認」の場合は[リストの取得]で対応
 			if (!string.IsNullOrEmpty("YOUR_HELP_API_KEY") && api == "show_update_list")
 			{
-				CommandExecBase.CmdType = 1;
+				CommandExecBase.CmdType = (int)ConstCmdInfo.ApiType.check_appid;
 				CommandExecBase.CmdStep = 1;
 				checkAppID = cmdExecCCT.CheckAppIDCmdProc();
 			}
@@ -602,11 +602,11 @@ namespace CommonUpdateTool
 				await UpdateExecBeginProc(UtilityResources.GetStringsValue("Msg_CheckUpdateTool_Progress"), true, false, "");
 				if (autoUpdate)
 				{
-					CommandExecBase.CmdType = 2;
+					CommandExecBase.CmdType = UtilityConst.CmdTypeCheckUpdateTool;
 				}
 				else
 				{
-					CommandExecBase.CmdType = 3;
+					CommandExecBase.CmdType = UtilityConst.CmdTypeGetUpdateToolInfo;
 				}
 				CommandExecBase.CmdStep = 1;
 				await cmdExecCCT.CheckUpdateToolCmdProc();
@@ -628,11 +628,11 @@ namespace CommonUpdateTool
 				// CmdType 2 marks the automatic check at startup and 3 the menu check; only the
 				// manual check reports that no newer version exists.
 				int cmdType = CommandExecBase.CmdType;
-				if (cmdType == 2)
+				if (cmdType == UtilityConst.CmdTypeCheckUpdateTool)
 				{
 					// do nothing
 				}
-				else if (cmdType == 3)
+				else if (cmdType == UtilityConst.CmdTypeGetUpdateToolInfo)
 				{
 					msgTextNotAvailable = UtilityResources.GetStringsValue("Msg_CheckUpdateTool_NotExist");
 				}
@@ -671,7 +671,7 @@ namespace CommonUpdateTool
 				UtilityGeneral.DeleteFilesAndDirectory(UtilityResources.GetTmpDownloadFolderPath());
 				UtilityGeneral.DeleteFilesAndDirectory(UtilityResources.GetBatchExecFolderPath());
 
-				CommandExecBase.CmdType = 8;
+				CommandExecBase.CmdType = UtilityConst.CmdTypeGetData;
 				CommandExecBase.CmdStep = 1;
 				// DataType and CmdType tell the shared command code that this download is the
 				// update tool.
@@ -701,7 +701,7 @@ namespace CommonUpdateTool
 				// warning and ends the process.
 				if (api == "check_update_list")
 				{
-					CommandExecBase.CmdType = 5;
+					CommandExecBase.CmdType = UtilityConst.CmdTypeCheckUpdateList;
 					CommandExecBase.CmdStep = 1;
 					await cmdExecCCT.CheckUpdateListCmdProc();
 				}
@@ -712,7 +712,7 @@ namespace CommonUpdateTool
 				else if (api == "get_update_list")
 				{
 					await UpdateExecBeginProc(UtilityResources.GetStringsValue("Msg_GetList_Progress"), true, false, "");
-					CommandExecBase.CmdType = 6;
+					CommandExecBase.CmdType = UtilityConst.CmdTypeGetList;
 					CommandExecBase.CmdStep = 1;
 					await cmdExecCCT.GetUpdateListCmdProc();
 					ShowUpdateListProc();
@@ -756,7 +756,7 @@ namespace CommonUpdateTool
 			// 更新実行処理
 			CommandExecBase.DataCount = 0;
 			CommandExecBase.FailList = "";
-			CommandExecBase.CmdType = 8;
+			CommandExecBase.CmdType = UtilityConst.CmdTypeGetData;
 			CommandExecBase.CmdStep = 1;
 			CommandExecUpdate.UpdateEnabled = false;
 
@@ -779,7 +779,7 @@ namespace CommonUpdateTool
 					}
 
 					ShowProgress(UtilityResources.GetStringsValue("Msg_RunSetup_Begin"), false, false, UtilityResources.GetStringsValue("Func_Close"));
-					CommandExecBase.CmdType = 10;
+					CommandExecBase.CmdType = (int)ConstCmdInfo.ApiType.run_setup;
 					CommandExecBase.CmdStep = 1;
 					await cmdExecUpdate.RunSetupCmdProc();
 				}
@@ -832,7 +832,7 @@ namespace CommonUpdateTool
 		public async Task UpdateExecEndProc()
 		{
 			// CmdType 9 with DataType "LogData" selects the log step carried out by SetLogCmdProc.
-			CommandExecBase.CmdType = 9;
+			CommandExecBase.CmdType = UtilityConst.CmdTypeSetLog;
 			CommandExecBase.CmdStep = 1;
 			CommandExecBase.DataType = "LogData";
 			await UpdateExecBeginProc(UtilityResources.GetStringsValue("Msg_Update_Progress"), false, false, "");
@@ -930,7 +930,7 @@ namespace CommonUpdateTool
 				UpdateDetailsForm.InitUpdateDetails();
 				CommandExecBase.DataCount = 0;
 				CommandExecBase.FailList = "";
-				CommandExecBase.CmdType = 7;
+				CommandExecBase.CmdType = UtilityConst.CmdTypeGetDetails;
 				CommandExecBase.CmdStep = 1;
 
 
