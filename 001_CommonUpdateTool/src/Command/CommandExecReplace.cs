@@ -51,7 +51,7 @@ namespace CommonUpdateTool.Command
             var error_msg = "Update failed. Please check your security settings and try again.";
             string args = EscapeBatchArgument(MainForm.OriginalArg);
 
-            string batchContent = $@"
+            return $@"
 @echo off
 
 rem ログファイルへの保存設定（これをしないと実行が途中で止まってしまう）
@@ -93,8 +93,6 @@ if %ERRORLEVEL% neq 0 (
     echo start succeed >> %LOGFILE% 2>&1
 )
             ";
-
-            return batchContent;
         }
 
         /// <summary>
