@@ -200,7 +200,6 @@ namespace CommonUpdateTool.Utility
                 {
                     return value;
                 }
-                XmlDocument doc = new XmlDocument();
                 XmlNode node = UtilityGeneral.LoadXmlDocument(filePath, "XML_DOCUMENT_KEY_PLACEHOLDER").SelectSingleNode("data/data_info");
                 if (node != null)
                 {
@@ -227,7 +226,6 @@ namespace CommonUpdateTool.Utility
                 {
                     return value;
                 }
-                XmlDocument doc = new XmlDocument();
                 // Motor data uses a "settings" root, unlike the "data" root of help files.
                 XmlNode node = UtilityGeneral.LoadXmlDocument(filePath, "XML_DOCUMENT_KEY_PLACEHOLDER").SelectSingleNode("settings/data_info");
                 if (node != null)
