@@ -801,8 +801,8 @@ namespace CommonUpdateTool.Utility
 
             if (dataGridView.Columns.Contains(UpdateList_Selection))
             {
-                Type dateType = dataGridView.Columns[UpdateList_Selection].ValueType;
-                if (dateType == typeof(string))
+                Type valueType = dataGridView.Columns[UpdateList_Selection].ValueType;
+                if (valueType == typeof(string))
                 {
                     if (dataGridView.SelectedRows.Count <= 0)
                     {
@@ -810,7 +810,7 @@ namespace CommonUpdateTool.Utility
                         return false;
                     }
                 }
-                else if (dateType == typeof(bool))
+                else if (valueType == typeof(bool))
                 {
                     if (!UtilityGeneral.IsCheckBoxCheckedDataGridView(dataGridView, UpdateList_Selection))
                     {
