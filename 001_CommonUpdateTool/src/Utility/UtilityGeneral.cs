@@ -272,8 +272,8 @@ namespace CommonUpdateTool.Utility
 			{
 				if (!string.IsNullOrEmpty(orgData))
 				{
-					string[] splitData2 = orgData.Split(splitData);
-					resultFlg = splitData2.Contains(searchData);
+					string[] splitStr = orgData.Split(splitData);
+					resultFlg = splitStr.Contains(searchData);
 				}
 			}
 			catch (Exception e)
@@ -729,13 +729,13 @@ namespace CommonUpdateTool.Utility
 							string extractPath = GetEntryPathInDirectory(unpackDir, entry.Name);
 							string extractDir = Path.GetDirectoryName(extractPath);
 							Directory.CreateDirectory(extractDir);
-							using (var streamWriter = new FileStream(extractPath, FileMode.Create, FileAccess.Write))
+							using (var extractStream = new FileStream(extractPath, FileMode.Create, FileAccess.Write))
 							{
 								byte[] buffer = new byte[MaxResBufferSize];
 								int len;
 								while ((len = zis.Read(buffer, 0, buffer.Length)) > 0)
 								{
-									streamWriter.Write(buffer, 0, len);
+									extractStream.Write(buffer, 0, len);
 								}
 							}
 						}
