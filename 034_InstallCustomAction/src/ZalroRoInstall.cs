@@ -251,14 +251,14 @@ namespace InstallCustomAction
                             // FileMode.Create overwrites any existing file. A zip that has no
                             // directory entries still works, because CreateDirectory above makes
                             // the parent folders.
-                            using (var read = new FileStream(savePath, FileMode.Create, FileAccess.Write))
+                            using (var output = new FileStream(savePath, FileMode.Create, FileAccess.Write))
                             {
                                 byte[] block = new byte[2048];
                                 int len;
 
                                 while ((len = zipFile.Read(block, 0, block.Length)) > 0)
                                 {
-                                    read.Write(block, 0, len);
+                                    output.Write(block, 0, len);
                                 }
                             }
                         }
