@@ -43,14 +43,14 @@ namespace ConvertTool_VPHtoVPV
             {
                 for (int i = 0; i < FunctionCall.VPVcount; i++)
                 {
-                    if (GetParameterNo == FunctionCall.parameterDataTableVPV.Rows[i][0].ToString())
+                    if (GetParameterNo == FunctionCall.parameterDataTableVPV.Rows[i][(int)FunctionCall.ParaDataVPV.para_No].ToString())
                     {
                         if (GetStart_Pos == "0")
                         {
                             num = i;
                             break;
                         }
-                        else if (GetStart_Pos == FunctionCall.parameterDataTableVPV.Rows[i][1].ToString())
+                        else if (GetStart_Pos == FunctionCall.parameterDataTableVPV.Rows[i][(int)FunctionCall.ParaDataVPV.start_Pos_No].ToString())
                         {
                             num = i;
                             break;
@@ -98,7 +98,7 @@ namespace ConvertTool_VPHtoVPV
                     // Inclusive range check against columns 3 (min) and 4 (max). double.Parse sits
                     // outside any try here, so a non-numeric value or bound throws out of this
                     // method.
-                    if ((double.Parse(FunctionCall.parameterDataTableVPV.Rows[num2][3].ToString()) <= double.Parse(FunctionCall.A_ConversionDatas[i].value)) && (double.Parse(FunctionCall.A_ConversionDatas[i].value) <= double.Parse(FunctionCall.parameterDataTableVPV.Rows[num2][4].ToString())))
+                    if ((double.Parse(FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.mimvalue_No].ToString()) <= double.Parse(FunctionCall.A_ConversionDatas[i].value)) && (double.Parse(FunctionCall.A_ConversionDatas[i].value) <= double.Parse(FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.maxvalue_No].ToString())))
                     {
                         // num2 indexes the template's parameter table too, so both tables must
                         // list parameters in the same row order.
@@ -111,9 +111,9 @@ namespace ConvertTool_VPHtoVPV
                         }
                         // Padding runs only when the precisions differ and the source precision is
                         // non-empty. The padded value overwrites the one just stored.
-                        if ((((FunctionCall.A_ConversionDatas[i].precision != FunctionCall.parameterDataTableVPV.Rows[num2][10].ToString()) && (FunctionCall.A_ConversionDatas[i].ref_precision != "P160")) && (FunctionCall.A_ConversionDatas[i].ref_precision != "P161")) && !string.IsNullOrEmpty(FunctionCall.A_ConversionDatas[i].precision))
+                        if ((((FunctionCall.A_ConversionDatas[i].precision != FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.precision].ToString()) && (FunctionCall.A_ConversionDatas[i].ref_precision != "P160")) && (FunctionCall.A_ConversionDatas[i].ref_precision != "P161")) && !string.IsNullOrEmpty(FunctionCall.A_ConversionDatas[i].precision))
                         {
-                            FunctionCall.A_ConversionDatas[i].value = this.ChangePrecision(FunctionCall.A_ConversionDatas[i].precision, FunctionCall.parameterDataTableVPV.Rows[num2][10].ToString(), FunctionCall.A_ConversionDatas[i].value);
+                            FunctionCall.A_ConversionDatas[i].value = this.ChangePrecision(FunctionCall.A_ConversionDatas[i].precision, FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.precision].ToString(), FunctionCall.A_ConversionDatas[i].value);
                             mDataSet.Tables["parameter"].Rows[num2]["value"] = FunctionCall.A_ConversionDatas[i].value;
                         }
                     }
@@ -122,7 +122,7 @@ namespace ConvertTool_VPHtoVPV
                         // Keeps the rejected value as the B entry's candidate before the A entry
                         // is reset to the column 5 default.
                         FunctionCall.B_ConversionDatas[i].candidate = FunctionCall.A_ConversionDatas[i].value;
-                        FunctionCall.A_ConversionDatas[i].value = FunctionCall.parameterDataTableVPV.Rows[num2][5].ToString();
+                        FunctionCall.A_ConversionDatas[i].value = FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.init_value].ToString();
                         FunctionCall.A_ConversionDatas[i].flag = 2;
                         FunctionCall.A_ConversionDatas[i].candidate_value = FunctionCall.VPV_CandidateValue(FunctionCall.A_ConversionDatas[i].parameter_no, FunctionCall.A_ConversionDatas[i].value, FunctionCall.A_ConversionDatas[i].start_pos);
                         flag = true;
@@ -145,7 +145,7 @@ namespace ConvertTool_VPHtoVPV
                 // A failed parse leaves num3 at 0, which falls outside 450–600, so that row is
                 // skipped.
                 int.TryParse(mDataSet.Tables["parameter"].Rows[i]["parameter_no"].ToString().Replace("P", ""), out var num3);
-                if (((450 <= num3) && (num3 <= 600)) && (FunctionCall.parameterDataTableVPV.Rows[i][9].ToString() != ""))
+                if (((450 <= num3) && (num3 <= 600)) && (FunctionCall.parameterDataTableVPV.Rows[i][(int)FunctionCall.ParaDataVPV.ref_precision].ToString() != ""))
                 {
                     mDataSet.Tables["parameter"].Rows[i]["precision"] = FunctionCall.Precision(i);
                 }
