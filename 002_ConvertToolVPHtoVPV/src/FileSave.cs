@@ -92,29 +92,29 @@ namespace ConvertTool_VPHtoVPV
             // at least count entries.
             for (int i = 0; i < FunctionCall.count; i++)
             {
-                int num2 = proc_SendInt(FunctionCall.A_ConversionDatas[i].parameter_no, FunctionCall.A_ConversionDatas[i].start_pos);
-                if ((num2 != -1) && (FunctionCall.A_ConversionDatas[i].value != null))
+                int vpvIndex = proc_SendInt(FunctionCall.A_ConversionDatas[i].parameter_no, FunctionCall.A_ConversionDatas[i].start_pos);
+                if ((vpvIndex != -1) && (FunctionCall.A_ConversionDatas[i].value != null))
                 {
                     // Inclusive range check against columns 3 (min) and 4 (max). double.Parse sits
                     // outside any try here, so a non-numeric value or bound throws out of this
                     // method.
-                    if ((double.Parse(FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.mimvalue_No].ToString()) <= double.Parse(FunctionCall.A_ConversionDatas[i].value)) && (double.Parse(FunctionCall.A_ConversionDatas[i].value) <= double.Parse(FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.maxvalue_No].ToString())))
+                    if ((double.Parse(FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.mimvalue_No].ToString()) <= double.Parse(FunctionCall.A_ConversionDatas[i].value)) && (double.Parse(FunctionCall.A_ConversionDatas[i].value) <= double.Parse(FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.maxvalue_No].ToString())))
                     {
-                        // num2 indexes the template's parameter table too, so both tables must
+                        // vpvIndex indexes the template's parameter table too, so both tables must
                         // list parameters in the same row order.
-                        mDataSet.Tables["parameter"].Rows[num2]["value"] = FunctionCall.A_ConversionDatas[i].value;
+                        mDataSet.Tables["parameter"].Rows[vpvIndex]["value"] = FunctionCall.A_ConversionDatas[i].value;
                         // For P160/P161 references the source precision is copied as-is. The
                         // condition below excludes them, so their value is not padded.
                         if (FunctionCall.A_ConversionDatas[i].ref_precision == "P160" || FunctionCall.A_ConversionDatas[i].ref_precision == "P161")
                         {
-                            mDataSet.Tables["parameter"].Rows[num2]["precision"] = FunctionCall.A_ConversionDatas[i].precision;
+                            mDataSet.Tables["parameter"].Rows[vpvIndex]["precision"] = FunctionCall.A_ConversionDatas[i].precision;
                         }
                         // Padding runs only when the precisions differ and the source precision is
                         // non-empty. The padded value overwrites the one just stored.
-                        if ((((FunctionCall.A_ConversionDatas[i].precision != FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.precision].ToString()) && (FunctionCall.A_ConversionDatas[i].ref_precision != "P160")) && (FunctionCall.A_ConversionDatas[i].ref_precision != "P161")) && !string.IsNullOrEmpty(FunctionCall.A_ConversionDatas[i].precision))
+                        if ((((FunctionCall.A_ConversionDatas[i].precision != FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.precision].ToString()) && (FunctionCall.A_ConversionDatas[i].ref_precision != "P160")) && (FunctionCall.A_ConversionDatas[i].ref_precision != "P161")) && !string.IsNullOrEmpty(FunctionCall.A_ConversionDatas[i].precision))
                         {
-                            FunctionCall.A_ConversionDatas[i].value = this.ChangePrecision(FunctionCall.A_ConversionDatas[i].precision, FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.precision].ToString(), FunctionCall.A_ConversionDatas[i].value);
-                            mDataSet.Tables["parameter"].Rows[num2]["value"] = FunctionCall.A_ConversionDatas[i].value;
+                            FunctionCall.A_ConversionDatas[i].value = this.ChangePrecision(FunctionCall.A_ConversionDatas[i].precision, FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.precision].ToString(), FunctionCall.A_ConversionDatas[i].value);
+                            mDataSet.Tables["parameter"].Rows[vpvIndex]["value"] = FunctionCall.A_ConversionDatas[i].value;
                         }
                     }
                     else
@@ -122,7 +122,7 @@ namespace ConvertTool_VPHtoVPV
                         // Keeps the rejected value as the B entry's candidate before the A entry
                         // is reset to the column 5 default.
                         FunctionCall.B_ConversionDatas[i].candidate = FunctionCall.A_ConversionDatas[i].value;
-                        FunctionCall.A_ConversionDatas[i].value = FunctionCall.parameterDataTableVPV.Rows[num2][(int)FunctionCall.ParaDataVPV.init_value].ToString();
+                        FunctionCall.A_ConversionDatas[i].value = FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.init_value].ToString();
                         FunctionCall.A_ConversionDatas[i].flag = 2;
                         FunctionCall.A_ConversionDatas[i].candidate_value = FunctionCall.VPV_CandidateValue(FunctionCall.A_ConversionDatas[i].parameter_no, FunctionCall.A_ConversionDatas[i].value, FunctionCall.A_ConversionDatas[i].start_pos);
                         flag = true;
@@ -142,10 +142,10 @@ namespace ConvertTool_VPHtoVPV
             }
             for (int i = 0; i < FunctionCall.VPVcount; i++)
             {
-                // A failed parse leaves num3 at 0, which falls outside 450–600, so that row is
+                // A failed parse leaves paraNumber at 0, which falls outside 450–600, so that row is
                 // skipped.
-                int.TryParse(mDataSet.Tables["parameter"].Rows[i]["parameter_no"].ToString().Replace("P", ""), out var num3);
-                if (((450 <= num3) && (num3 <= 600)) && (FunctionCall.parameterDataTableVPV.Rows[i][(int)FunctionCall.ParaDataVPV.ref_precision].ToString() != ""))
+                int.TryParse(mDataSet.Tables["parameter"].Rows[i]["parameter_no"].ToString().Replace("P", ""), out var paraNumber);
+                if (((450 <= paraNumber) && (paraNumber <= 600)) && (FunctionCall.parameterDataTableVPV.Rows[i][(int)FunctionCall.ParaDataVPV.ref_precision].ToString() != ""))
                 {
                     mDataSet.Tables["parameter"].Rows[i]["precision"] = FunctionCall.Precision(i);
                 }
