@@ -107,11 +107,11 @@ namespace ConvertTool_VPHtoVPV
             if (currentRow == 9999) P470Button.Enabled = false;
             else
             {
-                all = "[" + Rule7_Para[0].parameter_no + "：" + FunctionCall.parameterDataTable.Rows[currentRow][6].ToString() + "]";
+                all = "[" + Rule7_Para[0].parameter_no + "：" + FunctionCall.parameterDataTable.Rows[currentRow][(int)FunctionCall.ParaData.name].ToString() + "]";
                 // The unit comes from the first parameter's row only. It is reused for the second
                 // button, the initial-value button and the result label.
-                Unit = "[" + FunctionCall.parameterDataTable.Rows[currentRow][1].ToString() + "]";
-                InitValue = FunctionCall.parameterDataTable.Rows[currentRow][7].ToString();
+                Unit = "[" + FunctionCall.parameterDataTable.Rows[currentRow][(int)FunctionCall.ParaData.unit].ToString() + "]";
+                InitValue = FunctionCall.parameterDataTable.Rows[currentRow][(int)FunctionCall.ParaData.init_value].ToString();
                 P470Button.Text = all + "\r\n" + P180Value(Rule7_Para[0].parameter_no, Rule7_Para[0].start_pos);
                 // Stored values that render as "IX..." can't be picked, and no unit is appended to
                 // them.
@@ -128,7 +128,7 @@ namespace ConvertTool_VPHtoVPV
             if (currentRow == 9999) P522Button.Enabled = false;
             else
             {
-                all = "[" + Rule7_Para[1].parameter_no + "：" + FunctionCall.parameterDataTable.Rows[currentRow][6].ToString() + "]";
+                all = "[" + Rule7_Para[1].parameter_no + "：" + FunctionCall.parameterDataTable.Rows[currentRow][(int)FunctionCall.ParaData.name].ToString() + "]";
                 P522Button.Text = all + "\r\n" + P180Value(Rule7_Para[1].parameter_no, Rule7_Para[1].start_pos);
                 if (P180Value(Rule7_Para[1].parameter_no, Rule7_Para[1].start_pos).Contains("IX")) P522Button.Enabled = false;
                 else
@@ -155,8 +155,8 @@ namespace ConvertTool_VPHtoVPV
         {
             for (int i = 0; i < FunctionCall.parameterDataTable.Rows.Count; i++)
             {
-                if (GetPara == FunctionCall.parameterDataTable.Rows[i][0].ToString()
-                          && GetPos == FunctionCall.parameterDataTable.Rows[i][10].ToString())
+                if (GetPara == FunctionCall.parameterDataTable.Rows[i][(int)FunctionCall.ParaData.para_No].ToString()
+                          && GetPos == FunctionCall.parameterDataTable.Rows[i][(int)FunctionCall.ParaData.start_Pos_No].ToString())
                 {
                     return i;
                 }
@@ -176,14 +176,14 @@ namespace ConvertTool_VPHtoVPV
             string tmp;
             
             currentNo = VPHCount(GetPara, GetPos);
-            if (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][5].ToString()) < 0)
+            if (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString()) < 0)
             {
                 tmp = "IX";
 
-                if (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][5].ToString()) > -1) tmp += "0";
-                tmp += (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][5].ToString()) * -10).ToString();
+                if (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString()) > -1) tmp += "0";
+                tmp += (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString()) * -10).ToString();
             }
-            else tmp = FunctionCall.parameterDataTable.Rows[currentNo][5].ToString();
+            else tmp = FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString();
             return tmp;
         }
         private void P470Button_Click(object sender, EventArgs e)
