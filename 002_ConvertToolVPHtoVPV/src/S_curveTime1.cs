@@ -173,18 +173,18 @@ namespace ConvertTool_VPHtoVPV
         public string P180Value(string GetPara, string GetPos)
         {
             int currentNo;
-            string tmp;
+            string valueText;
             
             currentNo = VPHCount(GetPara, GetPos);
             if (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString()) < 0)
             {
-                tmp = "IX";
+                valueText = "IX";
 
-                if (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString()) > -1) tmp += "0";
-                tmp += (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString()) * -10).ToString();
+                if (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString()) > -1) valueText += "0";
+                valueText += (double.Parse(FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString()) * -10).ToString();
             }
-            else tmp = FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString();
-            return tmp;
+            else valueText = FunctionCall.parameterDataTable.Rows[currentNo][(int)FunctionCall.ParaData.value].ToString();
+            return valueText;
         }
         private void P470Button_Click(object sender, EventArgs e)
         {
