@@ -312,7 +312,7 @@ namespace ConvertTool_VPHtoVPV
                                     // i2 is used as a row index into parameterDataTableVPV, and
                                     // its column 5 is compared as a number. A null or non-numeric
                                     // value cannot be compared, so its row is kept.
-                                    if (!double.TryParse(value, out double valueNum) || !double.TryParse(FunctionCall.parameterDataTableVPV.Rows[i2][5].ToString(), out double vpvNum) || valueNum != vpvNum)
+                                    if (!double.TryParse(value, out double valueNum) || !double.TryParse(FunctionCall.parameterDataTableVPV.Rows[i2][(int)FunctionCall.ParaDataVPV.init_value].ToString(), out double vpvNum) || valueNum != vpvNum)
                                     {
                                         if (FunctionCall.A_ConversionDatas[i].candidate_value != null)
                                         {
