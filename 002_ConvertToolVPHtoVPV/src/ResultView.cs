@@ -308,11 +308,11 @@ namespace ConvertTool_VPHtoVPV
                                 else if (flag == 4) // 個別変更のみ
                                 {
                                     // VPV固有値がVPHの値と等しいとき、行を削除
-                                    int i2 = functionCall.VPV_Count(parameter_no, start_pos);
-                                    // i2 is used as a row index into parameterDataTableVPV, and
+                                    int vpvIndex = functionCall.VPV_Count(parameter_no, start_pos);
+                                    // vpvIndex is used as a row index into parameterDataTableVPV, and
                                     // its column 5 is compared as a number. A null or non-numeric
                                     // value cannot be compared, so its row is kept.
-                                    if (!double.TryParse(value, out double valueNum) || !double.TryParse(FunctionCall.parameterDataTableVPV.Rows[i2][(int)FunctionCall.ParaDataVPV.init_value].ToString(), out double vpvNum) || valueNum != vpvNum)
+                                    if (!double.TryParse(value, out double valueNum) || !double.TryParse(FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.init_value].ToString(), out double vpvNum) || valueNum != vpvNum)
                                     {
                                         if (FunctionCall.A_ConversionDatas[i].candidate_value != null)
                                         {
@@ -417,16 +417,16 @@ namespace ConvertTool_VPHtoVPV
         private void IOnegative(string GetPara, string GetValue, int ColumnID, int RowCount)
         {
             // 対象パラメータの値が49を超えるとき
-            if (int.TryParse(GetPara.Replace("P", ""), out int jadge1))
+            if (int.TryParse(GetPara.Replace("P", ""), out int paraNumber))
             {
                 // Only P670 to P677 can get the mark. Every "P" is stripped before parsing, so
                 // "P672" becomes 672.
-                if (670 <= jadge1 && jadge1 <= 677)
+                if (670 <= paraNumber && paraNumber <= 677)
                 {
-                    if (int.TryParse(GetValue, out int jadge2))
+                    if (int.TryParse(GetValue, out int intValue))
                     {
                         // Only integer values count. "50" gets "*", while "49" and "50.5" do not.
-                        if (jadge2 > 49)
+                        if (intValue > 49)
                         {
                             // アスタリスクを付ける
                             DataResultGridView.Rows[RowCount].Cells[ColumnID].Value += "*";
