@@ -627,9 +627,9 @@ namespace ConvertTool_VPHtoVPV
             for (int i = 0; i < 256; i++)
             {
                 //アドレスと対象コマンド取得
-                resultadd = ProgramOperation.ProgramDataTable1.Rows[i][1].ToString();
-                resultcmd = ProgramOperation.ProgramDataTable1.Rows[i][0].ToString();
-                resultcomment = ProgramOperation.ProgramDataTable1.Rows[i][2].ToString();
+                resultadd = ProgramOperation.ProgramDataTable1.Rows[i][(int)ProgramOperation.CMDData.address].ToString();
+                resultcmd = ProgramOperation.ProgramDataTable1.Rows[i][(int)ProgramOperation.CMDData.name].ToString();
+                resultcomment = ProgramOperation.ProgramDataTable1.Rows[i][(int)ProgramOperation.CMDData.explanation].ToString();
                 //アドレス貼り付け
                 VPHPro_GridView.Rows[i].Cells[0].Value = resultadd;
                 //対象コマンド貼り付け
@@ -655,12 +655,12 @@ namespace ConvertTool_VPHtoVPV
                     for (int second_row = 0; second_row < 8; second_row++)
                     {
                         //DataTableのがprec0からスタート
-                        ParameterNo2 = ProgramOperation.ProgramDataTable2.Rows[count][0].ToString();
+                        ParameterNo2 = ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.name].ToString();
                         // The entry at count is read on every pass, but only the branches that use
                         // a field advance count. A pass with no field leaves the same entry for
                         // the next pass.
-                        Value2 = ProgramOperation.ProgramDataTable2.Rows[count][1].ToString();
-                        StartPos2 = ProgramOperation.ProgramDataTable2.Rows[count][2].ToString();
+                        Value2 = ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.value].ToString();
+                        StartPos2 = ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.value_type].ToString();
                         //pos
                         if (resultcmd == "POS")
                         {
@@ -689,7 +689,7 @@ namespace ConvertTool_VPHtoVPV
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
                                 }
-                                else if (ProgramOperation.ProgramDataTable2.Rows[count][1].ToString() == "0")
+                                else if (ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.value].ToString() == "0")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = list_unit(Value2, ProSelectPrecision);
 
@@ -709,7 +709,7 @@ namespace ConvertTool_VPHtoVPV
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
                                 }
-                                else if (ProgramOperation.ProgramDataTable2.Rows[count][1].ToString() != "")
+                                else if (ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.value].ToString() != "")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = list_decimal(Value2);
                                     ColorChange(i, 0, 0);
@@ -793,7 +793,7 @@ namespace ConvertTool_VPHtoVPV
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
                                 }
-                                else if (ProgramOperation.ProgramDataTable2.Rows[count][1].ToString() != "")
+                                else if (ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.value].ToString() != "")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = list_decimal(Value2);
                                     ColorChange(i, 0, 0);
@@ -872,7 +872,7 @@ namespace ConvertTool_VPHtoVPV
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
                                 }
-                                else if (ProgramOperation.ProgramDataTable2.Rows[count][1].ToString() != "")
+                                else if (ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.value].ToString() != "")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = list_decimal(Value2);
                                     ColorChange(i, 0, 0);
@@ -2074,7 +2074,7 @@ namespace ConvertTool_VPHtoVPV
                     // VPV_Count gives the row of this parameter and start position in
                     // parameterDataTableVPV. Columns 2, 5 and 8 of that row supply the unit, the
                     // initial value and the hidden entry.
-                    candidate4 = FunctionCall.parameterDataTableVPV.Rows[getCandidate][2].ToString();
+                    candidate4 = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.unit].ToString();
                     // After every "_@_" is removed, the rest is used as a language key and indexed
                     // by the VPV unit selection.
                     if (candidate4.Contains("@"))
@@ -2086,8 +2086,8 @@ namespace ConvertTool_VPHtoVPV
                     // from the table's initial value. Both use the same parameter number and start
                     // position.
                     FunctionCall.A_ConversionDatas[count].candidate_value = FunctionCall.VPV_CandidateValue(candidate1, candidate3, candidate2);
-                    FunctionCall.A_ConversionDatas[count].hidden = FunctionCall.parameterDataTableVPV.Rows[getCandidate][8].ToString();
-                    FunctionCall.A_ConversionDatas[count].VPVinit = FunctionCall.parameterDataTableVPV.Rows[getCandidate][5].ToString();
+                    FunctionCall.A_ConversionDatas[count].hidden = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.hidden].ToString();
+                    FunctionCall.A_ConversionDatas[count].VPVinit = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.init_value].ToString();
                     FunctionCall.A_ConversionDatas[count].candidate_value_init = FunctionCall.VPV_CandidateValue(candidate1, FunctionCall.A_ConversionDatas[count].VPVinit, candidate2);
                     FunctionCall.A_ConversionDatas[count].flag = 3;
                     count = count + 1;
@@ -2175,15 +2175,15 @@ namespace ConvertTool_VPHtoVPV
                     candidate2 = FunctionCall.A_ConversionDatas[count].start_pos;
                     candidate3 = FunctionCall.A_ConversionDatas[count].value;
                     getCandidate = FunctionCall.VPV_Count(candidate1, candidate2);
-                    candidate4 = FunctionCall.parameterDataTableVPV.Rows[getCandidate][2].ToString();
+                    candidate4 = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.unit].ToString();
                     if (candidate4.Contains("@"))
                     {
                         candidate4 = GetVPVUnit(FunctionCall.VPVUnit, candidate4.Replace("_@_", ""));
                     }
                     FunctionCall.A_ConversionDatas[count].unit = candidate4;
                     FunctionCall.A_ConversionDatas[count].candidate_value = FunctionCall.VPV_CandidateValue(candidate1, candidate3, candidate2);
-                    FunctionCall.A_ConversionDatas[count].hidden = FunctionCall.parameterDataTableVPV.Rows[getCandidate][8].ToString();
-                    FunctionCall.A_ConversionDatas[count].VPVinit = FunctionCall.parameterDataTableVPV.Rows[getCandidate][5].ToString();
+                    FunctionCall.A_ConversionDatas[count].hidden = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.hidden].ToString();
+                    FunctionCall.A_ConversionDatas[count].VPVinit = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.init_value].ToString();
                     FunctionCall.A_ConversionDatas[count].candidate_value_init = FunctionCall.VPV_CandidateValue(candidate1, FunctionCall.A_ConversionDatas[count].VPVinit, candidate2);
                     FunctionCall.A_ConversionDatas[count].flag = 3;
 
