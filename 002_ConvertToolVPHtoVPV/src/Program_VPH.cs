@@ -1972,11 +1972,11 @@ namespace ConvertTool_VPHtoVPV
             // conversions are kept. A_ConversionDatas needs room for up to 125 more entries: 5 for
             // the home row and 6 for each of the 20 program rows.
             int count = FunctionCall.count;
-            string candidate1 = "";
-            string candidate2 = "";
-            string candidate3 = "";
-            string candidate4 = "";
-            int getCandidate = 0;
+            string paraNo = "";
+            string startPos = "";
+            string paraValue = "";
+            string paraUnit = "";
+            int vpvIndex = 0;
             int copyhome = 477;
             int copyprogram;
 
@@ -2067,28 +2067,28 @@ namespace ConvertTool_VPHtoVPV
                         copyhome++;
                     }
 
-                    candidate1 = FunctionCall.A_ConversionDatas[count].parameter_no;
-                    candidate2 = FunctionCall.A_ConversionDatas[count].start_pos;
-                    candidate3 = FunctionCall.A_ConversionDatas[count].value;
-                    getCandidate = FunctionCall.VPV_Count(candidate1, candidate2);
+                    paraNo = FunctionCall.A_ConversionDatas[count].parameter_no;
+                    startPos = FunctionCall.A_ConversionDatas[count].start_pos;
+                    paraValue = FunctionCall.A_ConversionDatas[count].value;
+                    vpvIndex = FunctionCall.VPV_Count(paraNo, startPos);
                     // VPV_Count gives the row of this parameter and start position in
                     // parameterDataTableVPV. Columns 2, 5 and 8 of that row supply the unit, the
                     // initial value and the hidden entry.
-                    candidate4 = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.unit].ToString();
+                    paraUnit = FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.unit].ToString();
                     // After every "_@_" is removed, the rest is used as a language key and indexed
                     // by the VPV unit selection.
-                    if (candidate4.Contains("@"))
+                    if (paraUnit.Contains("@"))
                     {
-                        candidate4 = GetVPVUnit(FunctionCall.VPVUnit, candidate4.Replace("_@_", ""));
+                        paraUnit = GetVPVUnit(FunctionCall.VPVUnit, paraUnit.Replace("_@_", ""));
                     }
-                    FunctionCall.A_ConversionDatas[count].unit = candidate4;
+                    FunctionCall.A_ConversionDatas[count].unit = paraUnit;
                     // candidate_value is derived from the stored value and candidate_value_init
                     // from the table's initial value. Both use the same parameter number and start
                     // position.
-                    FunctionCall.A_ConversionDatas[count].candidate_value = FunctionCall.VPV_CandidateValue(candidate1, candidate3, candidate2);
-                    FunctionCall.A_ConversionDatas[count].hidden = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.hidden].ToString();
-                    FunctionCall.A_ConversionDatas[count].VPVinit = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.init_value].ToString();
-                    FunctionCall.A_ConversionDatas[count].candidate_value_init = FunctionCall.VPV_CandidateValue(candidate1, FunctionCall.A_ConversionDatas[count].VPVinit, candidate2);
+                    FunctionCall.A_ConversionDatas[count].candidate_value = FunctionCall.VPV_CandidateValue(paraNo, paraValue, startPos);
+                    FunctionCall.A_ConversionDatas[count].hidden = FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.hidden].ToString();
+                    FunctionCall.A_ConversionDatas[count].VPVinit = FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.init_value].ToString();
+                    FunctionCall.A_ConversionDatas[count].candidate_value_init = FunctionCall.VPV_CandidateValue(paraNo, FunctionCall.A_ConversionDatas[count].VPVinit, startPos);
                     FunctionCall.A_ConversionDatas[count].flag = 3;
                     count = count + 1;
                 }
@@ -2171,20 +2171,20 @@ namespace ConvertTool_VPHtoVPV
                         FunctionCall.B_ConversionDatas[count].value = VPVPro_GridView.Rows[row].Cells[column].Value.ToString();
                         copyprogram++;
                     }
-                    candidate1 = FunctionCall.A_ConversionDatas[count].parameter_no;
-                    candidate2 = FunctionCall.A_ConversionDatas[count].start_pos;
-                    candidate3 = FunctionCall.A_ConversionDatas[count].value;
-                    getCandidate = FunctionCall.VPV_Count(candidate1, candidate2);
-                    candidate4 = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.unit].ToString();
-                    if (candidate4.Contains("@"))
+                    paraNo = FunctionCall.A_ConversionDatas[count].parameter_no;
+                    startPos = FunctionCall.A_ConversionDatas[count].start_pos;
+                    paraValue = FunctionCall.A_ConversionDatas[count].value;
+                    vpvIndex = FunctionCall.VPV_Count(paraNo, startPos);
+                    paraUnit = FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.unit].ToString();
+                    if (paraUnit.Contains("@"))
                     {
-                        candidate4 = GetVPVUnit(FunctionCall.VPVUnit, candidate4.Replace("_@_", ""));
+                        paraUnit = GetVPVUnit(FunctionCall.VPVUnit, paraUnit.Replace("_@_", ""));
                     }
-                    FunctionCall.A_ConversionDatas[count].unit = candidate4;
-                    FunctionCall.A_ConversionDatas[count].candidate_value = FunctionCall.VPV_CandidateValue(candidate1, candidate3, candidate2);
-                    FunctionCall.A_ConversionDatas[count].hidden = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.hidden].ToString();
-                    FunctionCall.A_ConversionDatas[count].VPVinit = FunctionCall.parameterDataTableVPV.Rows[getCandidate][(int)FunctionCall.ParaDataVPV.init_value].ToString();
-                    FunctionCall.A_ConversionDatas[count].candidate_value_init = FunctionCall.VPV_CandidateValue(candidate1, FunctionCall.A_ConversionDatas[count].VPVinit, candidate2);
+                    FunctionCall.A_ConversionDatas[count].unit = paraUnit;
+                    FunctionCall.A_ConversionDatas[count].candidate_value = FunctionCall.VPV_CandidateValue(paraNo, paraValue, startPos);
+                    FunctionCall.A_ConversionDatas[count].hidden = FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.hidden].ToString();
+                    FunctionCall.A_ConversionDatas[count].VPVinit = FunctionCall.parameterDataTableVPV.Rows[vpvIndex][(int)FunctionCall.ParaDataVPV.init_value].ToString();
+                    FunctionCall.A_ConversionDatas[count].candidate_value_init = FunctionCall.VPV_CandidateValue(paraNo, FunctionCall.A_ConversionDatas[count].VPVinit, startPos);
                     FunctionCall.A_ConversionDatas[count].flag = 3;
 
                     count = count + 1;
