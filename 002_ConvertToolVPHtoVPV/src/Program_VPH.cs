@@ -606,7 +606,7 @@ namespace ConvertTool_VPHtoVPV
             // exactly that order, or every later row reads the wrong values.
             int count = 0;
             string ParameterNo2 = "";
-            string StartPos2 = "";
+            string ValueType2 = "";
             string Value2 = "";
 
             #region 変換元情報表示
@@ -660,7 +660,7 @@ namespace ConvertTool_VPHtoVPV
                         // a field advance count. A pass with no field leaves the same entry for
                         // the next pass.
                         Value2 = ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.value].ToString();
-                        StartPos2 = ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.value_type].ToString();
+                        ValueType2 = ProgramOperation.ProgramDataTable2.Rows[count][(int)ProgramOperation.argData.value_type].ToString();
                         //pos
                         if (resultcmd == "POS")
                         {
@@ -670,7 +670,7 @@ namespace ConvertTool_VPHtoVPV
                                 // An indirect entry is shown as its IX number and grays the row. A
                                 // row holding an IX value is refused at drop time by
                                 // ConversionJudge.
-                                if (StartPos2 == "indirect")
+                                if (ValueType2 == "indirect")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
@@ -684,7 +684,7 @@ namespace ConvertTool_VPHtoVPV
                             //POS-TRG
                             else if (second_row == 2)
                             {
-                                if (StartPos2 == "indirect")
+                                if (ValueType2 == "indirect")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
@@ -704,7 +704,7 @@ namespace ConvertTool_VPHtoVPV
                             //POS-OUT(bin)
                             else if (second_row == 3)
                             {
-                                if (StartPos2 == "indirect")
+                                if (ValueType2 == "indirect")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
@@ -774,7 +774,7 @@ namespace ConvertTool_VPHtoVPV
                             //HOME-F
                             else if (second_row == 1)
                             {
-                                if (StartPos2 == "indirect")
+                                if (ValueType2 == "indirect")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
@@ -788,7 +788,7 @@ namespace ConvertTool_VPHtoVPV
                             //HOME-OUT(bin)
                             else if (second_row == 3)
                             {
-                                if (StartPos2 == "indirect")
+                                if (ValueType2 == "indirect")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
@@ -853,7 +853,7 @@ namespace ConvertTool_VPHtoVPV
                             //INDX-POS,INDX-F
                             if (second_row == 0 || second_row == 1)
                             {
-                                if (StartPos2 == "indirect")
+                                if (ValueType2 == "indirect")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
@@ -867,7 +867,7 @@ namespace ConvertTool_VPHtoVPV
                             //INDX-OUT(bin)
                             else if (second_row == 3)
                             {
-                                if (StartPos2 == "indirect")
+                                if (ValueType2 == "indirect")
                                 {
                                     VPHPro_GridView.Rows[i].Cells[second_row + 2].Value = indirect(Value2);
                                     ColorChange(i, 0, 0);
