@@ -45,14 +45,14 @@ namespace ConvertTool_VPHtoVPV
         private string[] ProXmlAttrStr2 = { "name", "value", "value_type" };
         // VPHプログラムファイルの拡張子タイプ
         public static string[] VPHProgramFileExtensionType = { };
-        //XElementを使わなくする為の下準備
+        //ProgramDataTable1の列位置（ProXmlAttrStr1の順）
         public enum CMDData
         {
             name,
             address,
             explanation
         }
-        //XElementを使わなくする為の下準備
+        //ProgramDataTable2の列位置（ProXmlAttrStr2の順）
         public enum argData
         {
             name,
@@ -301,7 +301,7 @@ namespace ConvertTool_VPHtoVPV
             }
             for (int Rows = 0; Rows < 256; Rows++)
             {
-                cmdCheck = ProgramDataTable1.Rows[Rows][0].ToString();
+                cmdCheck = ProgramDataTable1.Rows[Rows][(int)CMDData.name].ToString();
                 //指定外の指令か
                 if (cmdCheck != "NOP" && cmdCheck != "POS" && cmdCheck != "INDX" && cmdCheck != "HOME")
                 {
@@ -325,7 +325,7 @@ namespace ConvertTool_VPHtoVPV
                     {
                         double getVal;
                         // Unparsable text becomes 0 and passes every range that includes 0.
-                        double.TryParse(ProgramDataTable2.Rows[argCount][1].ToString(), out getVal);
+                        double.TryParse(ProgramDataTable2.Rows[argCount][(int)argData.value].ToString(), out getVal);
                         ErrorFlag = false;
                         //-2147483648=2147483647
                         //0=300000000 
@@ -381,13 +381,13 @@ namespace ConvertTool_VPHtoVPV
                             // argument name appended after "、".
                             if (ErrorRangeStr[ErrorCount] != null)
                             {
-                                ErrorRangeStr[ErrorCount] += "、" + ProgramDataTable2.Rows[argCount - 1][0].ToString();
+                                ErrorRangeStr[ErrorCount] += "、" + ProgramDataTable2.Rows[argCount - 1][(int)argData.name].ToString();
                             }
                             else
                             {
                                 // The first bad argument starts the entry, for example
                                 // "[5]:speed".
-                                ErrorRangeStr[ErrorCount] = "[" + Rows.ToString() + "]:" + ProgramDataTable2.Rows[argCount - 1][0].ToString();
+                                ErrorRangeStr[ErrorCount] = "[" + Rows.ToString() + "]:" + ProgramDataTable2.Rows[argCount - 1][(int)argData.name].ToString();
                             }
                         }
                     }
@@ -397,7 +397,7 @@ namespace ConvertTool_VPHtoVPV
                     for (int Col = 0; Col < 8; Col++)
                     {
                         double getVal;
-                        double.TryParse(ProgramDataTable2.Rows[argCount][1].ToString(), out getVal);
+                        double.TryParse(ProgramDataTable2.Rows[argCount][(int)argData.value].ToString(), out getVal);
                         ErrorFlag = false;
                         //0=1; 0=300000000; 0=6; 0=7;
                         if (Col == 0)
@@ -444,11 +444,11 @@ namespace ConvertTool_VPHtoVPV
                         {
                             if (ErrorRangeStr[ErrorCount] != null)
                             {
-                                ErrorRangeStr[ErrorCount] += "、" + ProgramDataTable2.Rows[argCount - 1][0].ToString();
+                                ErrorRangeStr[ErrorCount] += "、" + ProgramDataTable2.Rows[argCount - 1][(int)argData.name].ToString();
                             }
                             else
                             {
-                                ErrorRangeStr[ErrorCount] = "[" + Rows.ToString() + "]:" + ProgramDataTable2.Rows[argCount - 1][0].ToString();
+                                ErrorRangeStr[ErrorCount] = "[" + Rows.ToString() + "]:" + ProgramDataTable2.Rows[argCount - 1][(int)argData.name].ToString();
                             }
                         }
                     }
@@ -460,7 +460,7 @@ namespace ConvertTool_VPHtoVPV
                     for (int Col = 0; Col < 8; Col++)
                     {
                         double getVal;
-                        double.TryParse(ProgramDataTable2.Rows[argCount][1].ToString(), out getVal);
+                        double.TryParse(ProgramDataTable2.Rows[argCount][(int)argData.value].ToString(), out getVal);
                         ErrorFlag = false;
                         if (Col == 0)
                         {
@@ -506,11 +506,11 @@ namespace ConvertTool_VPHtoVPV
                         {
                             if (ErrorRangeStr[ErrorCount] != null)
                             {
-                                ErrorRangeStr[ErrorCount] += "、" + ProgramDataTable2.Rows[argCount - 1][0].ToString();
+                                ErrorRangeStr[ErrorCount] += "、" + ProgramDataTable2.Rows[argCount - 1][(int)argData.name].ToString();
                             }
                             else
                             {
-                                ErrorRangeStr[ErrorCount] = "[" + Rows.ToString() + "]:" + ProgramDataTable2.Rows[argCount - 1][0].ToString();
+                                ErrorRangeStr[ErrorCount] = "[" + Rows.ToString() + "]:" + ProgramDataTable2.Rows[argCount - 1][(int)argData.name].ToString();
                             }
                         }
                     }
