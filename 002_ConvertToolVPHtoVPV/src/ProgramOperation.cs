@@ -333,7 +333,7 @@ namespace ConvertTool_VPHtoVPV
                         //0=7
                         if (Col == 0)
                         {
-                            if (getVal < -2147483648 || 2147483647 < getVal)
+                            if (getVal < PositionMin || PositionMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -341,7 +341,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                         else if (Col == 1)
                         {
-                            if (getVal < 0 || 300000000 < getVal)
+                            if (getVal < MinZero || SpeedMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -357,7 +357,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                         else if (Col == 5)
                         {
-                            if (getVal < 0 || 1 < getVal)
+                            if (getVal < MinZero || 1 < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -365,7 +365,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                         else if (Col == 6)
                         {
-                            if (getVal < 0 || 7 < getVal)
+                            if (getVal < MinZero || SELMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -402,7 +402,7 @@ namespace ConvertTool_VPHtoVPV
                         //0=1; 0=300000000; 0=6; 0=7;
                         if (Col == 0)
                         {
-                            if (getVal < 0 || 1 < getVal)
+                            if (getVal < MinZero || 1 < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -410,7 +410,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                         else if (Col == 1)
                         {
-                            if (getVal < 0 || 300000000 < getVal)
+                            if (getVal < MinZero || SpeedMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -422,7 +422,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                         else if (Col == 4)
                         {
-                            if (getVal < 0 || 6 < getVal)
+                            if (getVal < MinZero || TYPEMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -430,7 +430,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                         else if (Col == 6)
                         {
-                            if (getVal < 0 || 7 < getVal)
+                            if (getVal < MinZero || SELMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -464,7 +464,7 @@ namespace ConvertTool_VPHtoVPV
                         ErrorFlag = false;
                         if (Col == 0)
                         {
-                            if (getVal < 0 || 2147483647 < getVal)
+                            if (getVal < MinZero || PositionMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -472,7 +472,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                         else if (Col == 1)
                         {
-                            if (getVal < 0 || 300000000 < getVal)
+                            if (getVal < MinZero || SpeedMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -484,7 +484,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                         else if (Col == 4)
                         {
-                            if (getVal < 0 || 2 < getVal)
+                            if (getVal < MinZero || INDXDIRMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
@@ -492,7 +492,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                         else if (Col == 6)
                         {
-                            if (getVal < 0 || 7 < getVal)
+                            if (getVal < MinZero || SELMax < getVal)
                             {
                                 ErrorFlag = true;
                             }
