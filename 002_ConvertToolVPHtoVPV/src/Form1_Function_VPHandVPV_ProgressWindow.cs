@@ -71,7 +71,7 @@ namespace ConvertTool_VPHtoVPV
             //アイコン画像を設定
             Bitmap bitMap = GetIcon(false)?.ToBitmap();
             // GetIcon(false) requests the large stock help icon for the image area.
-            this.ImageLabel.Image = (Image)bitMap;
+            this.ImageLabel.Image = bitMap;
         }
 
         public static Icon GetIcon(bool smallSize)
@@ -251,7 +251,7 @@ namespace ConvertTool_VPHtoVPV
             CancelText.Text = FunctionCall.GetLanguage("Convert_ProgramClose2");    //テキスト
             //アイコン画像を設定
             Bitmap bitMap = GetIcon(false)?.ToBitmap();
-            this.ImageLabel.Image = (Image)bitMap;
+            this.ImageLabel.Image = bitMap;
         }
 
         /// <summary>
