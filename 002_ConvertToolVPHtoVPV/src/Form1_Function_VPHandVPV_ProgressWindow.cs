@@ -31,7 +31,7 @@ namespace ConvertTool_VPHtoVPV
             public IntPtr hIcon;
             public int iSysIconIndex;
             public int iIcon;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
             public string szPath;
         };
 
@@ -216,7 +216,7 @@ namespace ConvertTool_VPHtoVPV
             public IntPtr hIcon;
             public int iSysIconIndex;
             public int iIcon;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_PATH)]
             public string szPath;
         };
 
