@@ -10,7 +10,7 @@ namespace ConvertTool_VPHtoVPV
     {
         public static void ShowHelp(int Language,string KeyWord)
         {
-            string dllpath = "";
+            string helpFilePath = "";
             string strExePath = System.IO.Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
             string checkString = "Lannoza ConvertTool_VPHtoVPV ";
             string directoryPath = System.IO.Path.Combine(strExePath, "Resources", "CommonData");
@@ -51,10 +51,10 @@ namespace ConvertTool_VPHtoVPV
                 {
                     if (checkString == System.IO.Path.GetFileName(Path))
                     {
-                        dllpath = Path;
+                        helpFilePath = Path;
                         // Only the first exact match is opened, and the method returns at once so
                         // the error dialog is not shown.
-                        System.Windows.Forms.Help.ShowHelp(new Control(), dllpath, HelpNavigator.KeywordIndex, KeyWord);
+                        System.Windows.Forms.Help.ShowHelp(new Control(), helpFilePath, HelpNavigator.KeywordIndex, KeyWord);
                         return;
                     }
                 }
