@@ -1281,7 +1281,7 @@ namespace ConvertTool_VPHtoVPV
                         }
                     }
                 }
-                else if (VPHPro_GridView.Rows[rowIndex].Cells[i].Value.ToString().ToString().Contains("IX"))
+                else if (VPHPro_GridView.Rows[rowIndex].Cells[i].Value.ToString().Contains("IX"))
                 {
                     IXflag = 1;
                 }
