@@ -261,10 +261,10 @@ namespace ConvertTool_VPHtoVPV
 
             completion.Text = FunctionCall.GetLanguage("selectDeviceDecisionButtonTxt");
             //完了ボタンの位置を調整(AnchorでFormのサイズが変わっても調整する)
-            completion.Anchor = ((AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Right));
+            completion.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             cancelButton.Text = FunctionCall.GetLanguage("Convert_ProgramVPH2");
             //変換中止ボタンの位置を調整(AnchorでFormのサイズが変わっても調整する)
-            cancelButton.Anchor = ((AnchorStyles)(AnchorStyles.Bottom | AnchorStyles.Right));
+            cancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 
             VPHLabel.Text = FunctionCall.GetLanguage("Convert_ProgramVPH4");
             VPVLavel.Text = FunctionCall.GetLanguage("Convert_ProgramVPH5");
@@ -325,8 +325,7 @@ namespace ConvertTool_VPHtoVPV
             //フォント設定
             VPHPro_GridView.Font = new System.Drawing.Font("ＭＳ Ｐゴシック", 9);
             //常駐位置設定
-            VPHPro_GridView.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left)
-                                                        | AnchorStyles.Right));
+            VPHPro_GridView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             // Columns and rows are rebuilt from scratch, so calling this again discards everything
             // shown.
             VPHPro_GridView.Columns.Clear();
@@ -400,7 +399,7 @@ namespace ConvertTool_VPHtoVPV
             //フォント設定
             VPVPro_GridView.Font = new System.Drawing.Font("ＭＳ Ｐゴシック", 9);
             //VPVヘッダの常駐位置
-            VPVPro_GridView.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Right)));
+            VPVPro_GridView.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             // Rebuilt from scratch like the VPH grid, which discards any dropped rows.
             VPVPro_GridView.Columns.Clear();
             VPVPro_GridView.Rows.Clear();
@@ -458,7 +457,7 @@ namespace ConvertTool_VPHtoVPV
         private void VPVHomelist_Init()
         {
             VPVHome_GridView.Font = new System.Drawing.Font("ＭＳ Ｐゴシック", 9);
-            VPVHome_GridView.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Right)));
+            VPVHome_GridView.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             VPVHome_GridView.Columns.Clear();
             VPVHome_GridView.Rows.Clear();
             //行の高さ変更不可
