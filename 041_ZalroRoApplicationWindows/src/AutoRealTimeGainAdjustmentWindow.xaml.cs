@@ -1626,13 +1626,13 @@ namespace ZalroRo.Application.Windows
         {
             ComboBox comboBox = null;
 
-            if (stepIndex == (int)STEP_2_INDEX)
+            if (stepIndex == STEP_2_INDEX)
             {
-                if (rowIndex == (int)ROW_5_INDEX)
+                if (rowIndex == ROW_5_INDEX)
                 {
                     comboBox = this.combobox2_5;
                 }
-                else if (rowIndex == (int)ROW_6_INDEX)
+                else if (rowIndex == ROW_6_INDEX)
                 {
                     comboBox = this.combobox2_6;
                 }
@@ -1770,7 +1770,7 @@ namespace ZalroRo.Application.Windows
             var gainSwitchValueNo = this.adjGainListComboBox.SelectedIndex;
 
             // ATLvパラメータタブを選択している場合
-            if (index == (int)ATLV_TAB_INDEX)
+            if (index == ATLV_TAB_INDEX)
             {
                 autoTuningLevelSettingButton.IsEnabled = CheckAutoTuningAlreadyExecuted(gainSwitchValueNo, false, true);
                 this.SetATLvItemDeviceValues(gainSwitchValueNo);
@@ -3303,7 +3303,7 @@ namespace ZalroRo.Application.Windows
                 RealTimeServoStep step3 = stepList[STEP_3_INDEX];
 
                 // Rows 1–6 of Step1 are copied into Step3 in RAM and in the data set.
-                for(int row = (int)ROW_1_INDEX; row <= (int)ROW_6_INDEX; row++)
+                for(int row = ROW_1_INDEX; row <= ROW_6_INDEX; row++)
                 {
                     // 同期させる項目の数だけ、同期ロジックを実行
                     this.SynchronizeStep1With3(stepList, row);
@@ -3349,8 +3349,8 @@ namespace ZalroRo.Application.Windows
         /// <param name="row">反映する配列の行</param>
         private void SynchronizeStep1With3(List<RealTimeServoStep> stepList, int row)
         {
-            RealTimeGainItem src = stepList[(int)STEP_1_INDEX].ItemList[row];
-            RealTimeGainItem trg = stepList[(int)STEP_3_INDEX].ItemList[row];
+            RealTimeGainItem src = stepList[STEP_1_INDEX].ItemList[row];
+            RealTimeGainItem trg = stepList[STEP_3_INDEX].ItemList[row];
 
             // デバイスのRAMにStep1の値を設定
             this.SynchronizeRAM(src, trg);
