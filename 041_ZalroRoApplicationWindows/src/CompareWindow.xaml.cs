@@ -582,7 +582,7 @@ namespace ZalroRo.Application.Windows
                     // assignment raises InputOutOfValue, errParameterNo is set and the row below
                     // is marked as a target error with its raw count in parentheses.
                     compareItems[i].InputOutOfValue += OutOfValueChangedHandler;
-                    string deviceValue = ((ParameterSettingDataSet.DataGridItem)compareDataSet.ParamDataGridItemList[i]).InitValue;
+                    string deviceValue = compareDataSet.ParamDataGridItemList[i].InitValue;
 
                     // 候補がないとき
                     if (string.IsNullOrEmpty(compareItems[i].Candidate))
@@ -700,27 +700,27 @@ namespace ZalroRo.Application.Windows
                 for (int i = 0; i < compareDataSet.IndirectDataGridItemList.Count; i++)
                 {
                     compareItems[i].InputOutOfValue += OutOfValueChangedHandler;
-                    string deviceValue = ((IndirectDataSettingDataSet.DataGridItem)compareDataSet.IndirectDataGridItemList[i]).InitValue;
+                    string deviceValue = compareDataSet.IndirectDataGridItemList[i].InitValue;
 
                     compareItems[i].CompareValue = deviceValue;
 
                     #region 範囲チェックの初期化
-                    ((IndirectDataSettingDataSet.DataGridItem)compareItems[i]).Value = deviceValue;
+                    compareItems[i].Value = deviceValue;
                     compareItems[i].ErrorFontCollor = Brushes.Black;
                     #endregion
 
                     //範囲外エラーのHandlerが呼ばれた
                     if (!string.IsNullOrEmpty(errParameterNo))
                     {
-                        ((IndirectDataSettingDataSet.DataGridItem)compareItems[i]).IsInputDataCheck = false;
+                        compareItems[i].IsInputDataCheck = false;
                         //範囲外エラー
                         double orgValue = double.Parse(compareDataSet.IndirectDataGridItemList[i].InitValue);
                         double precision = double.Parse(compareDataSet.IndirectDataGridItemList[i].Precision);
                         double val = Math.Round((orgValue / precision));
-                        ((IndirectDataSettingDataSet.DataGridItem)compareItems[i]).Value = "(" + val.ToString() + ")";
+                        compareItems[i].Value = "(" + val.ToString() + ")";
                         compareItems[i].ErrorFontCollor = Brushes.Red;
                         errParameterNo = "";
-                        ((IndirectDataSettingDataSet.DataGridItem)compareItems[i]).IsInputDataCheck = true;
+                        compareItems[i].IsInputDataCheck = true;
                     }
                     compareItems[i].InputOutOfValue -= OutOfValueChangedHandler;
                 }
@@ -916,9 +916,9 @@ namespace ZalroRo.Application.Windows
                             {
                                 string strTmpVal = string.Format("({0})", value);
                                 compareItem.CompareValue = strTmpVal;
-                                ((IndirectDataSettingDataSet.DataGridItem)compareItem).IsInputDataCheck = false;
-                                ((IndirectDataSettingDataSet.DataGridItem)compareItem).Value = strTmpVal;
-                                ((IndirectDataSettingDataSet.DataGridItem)compareItem).IsInputDataCheck = true;
+                                compareItem.IsInputDataCheck = false;
+                                compareItem.Value = strTmpVal;
+                                compareItem.IsInputDataCheck = true;
                                 compareItem.ErrorFontCollor = Brushes.Red;
                                 compareItem.ErrorFontSize = 10;
                                 errParameterNo = "";
@@ -1737,8 +1737,8 @@ namespace ZalroRo.Application.Windows
 
                         for (int i = 0; i < ret.ProgramDataGridItemList.Count; i++)
                         {
-                            string cmd = ((ProgramSettingDataSet.CommandDataGridItem)ret.ProgramDataGridItemList[i]).Name;
-                            string explanation = ((ProgramSettingDataSet.CommandDataGridItem)ret.ProgramDataGridItemList[i]).Explanation;
+                            string cmd = ret.ProgramDataGridItemList[i].Name;
+                            string explanation = ret.ProgramDataGridItemList[i].Explanation;
 
                             List<string> valueList = new List<string>();
                             valueList = ConvertCmpValueToCompareOrgValue(ret.ProgramDataGridItemList[i],
@@ -1802,7 +1802,7 @@ namespace ZalroRo.Application.Windows
                     catch { }
 
                     //対象XMLノード群を取得する。
-                    parameterNodes = (XmlNodeList)xmlDoc.GetElementsByTagName("parameter");
+                    parameterNodes = xmlDoc.GetElementsByTagName("parameter");
 
                     ParameterSettingWindow Psw = new ParameterSettingWindow(connection_, false, false, false, false, false);
                     Psw.SetFile(comparedFilePath);
@@ -1962,12 +1962,12 @@ namespace ZalroRo.Application.Windows
                             }
                             else
                             {
-                                ((IndirectDataSettingDataSet.DataGridItem)cItem).IsInputDataCheck = false;
-                                ((IndirectDataSettingDataSet.DataGridItem)cItem).Value = "(" + val.ToString() + ")";
+                                cItem.IsInputDataCheck = false;
+                                cItem.Value = "(" + val.ToString() + ")";
                                 cItem.CompareValue = item.Value;
                                 cItem.ErrorFontCollor = Brushes.Red;
                                 errParameterNo = "";
-                                ((IndirectDataSettingDataSet.DataGridItem)cItem).IsInputDataCheck = true;
+                                cItem.IsInputDataCheck = true;
                             }
                             cItem.Comment = item.Comment;
 
@@ -2263,13 +2263,13 @@ namespace ZalroRo.Application.Windows
 
                     for (int n = retry; n < targetDataList.Count; n++)
                     {
-                        int srcAdd = ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).CommandAddress;
-                        int trgAdd = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).CommandAddress;
+                        int srcAdd = comAry[i].CommandAddress;
+                        int trgAdd = targetDataList[n].CommandAddress;
 
                         if (srcAdd == trgAdd)
                         {
                             //コマンド名
-                            if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Name.Equals(targetDataList[n].CompareCommand))
+                            if (!comAry[i].Name.Equals(targetDataList[n].CompareCommand))
                             {
                                 ret.Add(comAry[i]);
                                 string trgCommand = targetDataList[n].CompareCommand;
@@ -2285,24 +2285,24 @@ namespace ZalroRo.Application.Windows
                             double[] trgArg = new double[9];
                             //数値比較のため変換を行なう
                             #region Arg0
-                            if(double.TryParse(((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg0.Value, out srcArg[0])
+                            if(double.TryParse(comAry[i].Arg0.Value, out srcArg[0])
                                 && double.TryParse(targetDataList[n].CompareArg0, out trgArg[0]))
                             {
                                 if (srcArg[0] != trgArg[0] && !isComDifference)
                                 {
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg0.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg0.FontCollor;
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg0.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg0.FontSize;
+                                    comAry[i].Arg0.FontCollor = targetDataList[n].Arg0.FontCollor;
+                                    comAry[i].Arg0.FontSize = targetDataList[n].Arg0.FontSize;
 
                                     ret.Add(comAry[i]);
 
                                     isComDifference = true;
                                 }
                             }
-                            else if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg0.Value.Equals(targetDataList[n].CompareArg0)
+                            else if (!comAry[i].Arg0.Value.Equals(targetDataList[n].CompareArg0)
                                 && !isComDifference)
                             {
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg0.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg0.FontCollor;
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg0.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg0.FontSize;
+                                comAry[i].Arg0.FontCollor = targetDataList[n].Arg0.FontCollor;
+                                comAry[i].Arg0.FontSize = targetDataList[n].Arg0.FontSize;
 
                                 ret.Add(comAry[i]);
 
@@ -2311,24 +2311,24 @@ namespace ZalroRo.Application.Windows
                             #endregion Arg0
 
                             #region Arg1
-                            if (double.TryParse(((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg1.Value, out srcArg[1])
+                            if (double.TryParse(comAry[i].Arg1.Value, out srcArg[1])
                                 && double.TryParse(targetDataList[n].CompareArg1, out trgArg[1]))
                             {
                                 if (srcArg[1] != trgArg[1] && !isComDifference)
                                 {
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg1.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg1.FontCollor;
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg1.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg1.FontSize;
+                                    comAry[i].Arg1.FontCollor = targetDataList[n].Arg1.FontCollor;
+                                    comAry[i].Arg1.FontSize = targetDataList[n].Arg1.FontSize;
 
                                     ret.Add(comAry[i]);
 
                                     isComDifference = true;
                                 }
                             }
-                            else if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg1.Value.Equals(targetDataList[n].CompareArg1)
+                            else if (!comAry[i].Arg1.Value.Equals(targetDataList[n].CompareArg1)
                                 && !isComDifference)
                             {
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg1.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg1.FontCollor;
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg1.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg1.FontSize;
+                                comAry[i].Arg1.FontCollor = targetDataList[n].Arg1.FontCollor;
+                                comAry[i].Arg1.FontSize = targetDataList[n].Arg1.FontSize;
 
                                 ret.Add(comAry[i]);
 
@@ -2337,24 +2337,24 @@ namespace ZalroRo.Application.Windows
                             #endregion Arg1
 
                             #region Arg2
-                            if (double.TryParse(((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg2.Value, out srcArg[2])
+                            if (double.TryParse(comAry[i].Arg2.Value, out srcArg[2])
                                 && double.TryParse(targetDataList[n].CompareArg2, out trgArg[2]))
                             {
                                 if (srcArg[2] != trgArg[2] && !isComDifference)
                                 {
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg2.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg2.FontCollor;
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg2.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg2.FontSize;
+                                    comAry[i].Arg2.FontCollor = targetDataList[n].Arg2.FontCollor;
+                                    comAry[i].Arg2.FontSize = targetDataList[n].Arg2.FontSize;
 
                                     ret.Add(comAry[i]);
 
                                     isComDifference = true;
                                 }
                             }
-                            else if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg2.Value.Equals(targetDataList[n].CompareArg2)
+                            else if (!comAry[i].Arg2.Value.Equals(targetDataList[n].CompareArg2)
                                 && !isComDifference)
                             {
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg2.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg2.FontCollor;
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg2.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg2.FontSize;
+                                comAry[i].Arg2.FontCollor = targetDataList[n].Arg2.FontCollor;
+                                comAry[i].Arg2.FontSize = targetDataList[n].Arg2.FontSize;
 
                                 ret.Add(comAry[i]);
 
@@ -2363,24 +2363,24 @@ namespace ZalroRo.Application.Windows
                             #endregion Arg2
 
                             #region Arg3
-                            if (double.TryParse(((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg3.Value, out srcArg[3])
+                            if (double.TryParse(comAry[i].Arg3.Value, out srcArg[3])
                                 && double.TryParse(targetDataList[n].CompareArg3, out trgArg[3]))
                             {
                                 if (srcArg[3] != trgArg[3] && !isComDifference)
                                 {
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg3.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg3.FontCollor;
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg3.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg3.FontSize;
+                                    comAry[i].Arg3.FontCollor = targetDataList[n].Arg3.FontCollor;
+                                    comAry[i].Arg3.FontSize = targetDataList[n].Arg3.FontSize;
 
                                     ret.Add(comAry[i]);
 
                                     isComDifference = true;
                                 }
                             }
-                            else if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg3.Value.Equals(targetDataList[n].CompareArg3)
+                            else if (!comAry[i].Arg3.Value.Equals(targetDataList[n].CompareArg3)
                                 && !isComDifference)
                             {
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg3.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg3.FontCollor;
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg3.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg3.FontSize;
+                                comAry[i].Arg3.FontCollor = targetDataList[n].Arg3.FontCollor;
+                                comAry[i].Arg3.FontSize = targetDataList[n].Arg3.FontSize;
 
                                 ret.Add(comAry[i]);
 
@@ -2389,24 +2389,24 @@ namespace ZalroRo.Application.Windows
                             #endregion Arg3
 
                             #region Arg4
-                            if (double.TryParse(((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg4.Value, out srcArg[4])
+                            if (double.TryParse(comAry[i].Arg4.Value, out srcArg[4])
                                 && double.TryParse(targetDataList[n].CompareArg4, out trgArg[4]))
                             {
                                 if (srcArg[4] != trgArg[4] && !isComDifference)
                                 {
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg4.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg4.FontCollor;
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg4.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg4.FontSize;
+                                    comAry[i].Arg4.FontCollor = targetDataList[n].Arg4.FontCollor;
+                                    comAry[i].Arg4.FontSize = targetDataList[n].Arg4.FontSize;
 
                                     ret.Add(comAry[i]);
 
                                     isComDifference = true;
                                 }
                             }
-                            else if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg4.Value.Equals(targetDataList[n].CompareArg4)
+                            else if (!comAry[i].Arg4.Value.Equals(targetDataList[n].CompareArg4)
                                 && !isComDifference)
                             {
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg4.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg4.FontCollor;
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg4.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg4.FontSize;
+                                comAry[i].Arg4.FontCollor = targetDataList[n].Arg4.FontCollor;
+                                comAry[i].Arg4.FontSize = targetDataList[n].Arg4.FontSize;
 
                                 ret.Add(comAry[i]);
 
@@ -2415,24 +2415,24 @@ namespace ZalroRo.Application.Windows
                             #endregion Arg4
 
                             #region Arg5
-                            if (double.TryParse(((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg5.Value, out srcArg[5])
+                            if (double.TryParse(comAry[i].Arg5.Value, out srcArg[5])
                                 && double.TryParse(targetDataList[n].CompareArg5, out trgArg[5]))
                             {
                                 if (srcArg[5] != trgArg[5] && !isComDifference)
                                 {
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg5.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg5.FontCollor;
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg5.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg5.FontSize;
+                                    comAry[i].Arg5.FontCollor = targetDataList[n].Arg5.FontCollor;
+                                    comAry[i].Arg5.FontSize = targetDataList[n].Arg5.FontSize;
 
                                     ret.Add(comAry[i]);
 
                                     isComDifference = true;
                                 }
                             }
-                            else if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg5.Value.Equals(targetDataList[n].CompareArg5)
+                            else if (!comAry[i].Arg5.Value.Equals(targetDataList[n].CompareArg5)
                                 && !isComDifference)
                             {
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg5.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg5.FontCollor;
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg5.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg5.FontSize;
+                                comAry[i].Arg5.FontCollor = targetDataList[n].Arg5.FontCollor;
+                                comAry[i].Arg5.FontSize = targetDataList[n].Arg5.FontSize;
 
                                 ret.Add(comAry[i]);
 
@@ -2441,24 +2441,24 @@ namespace ZalroRo.Application.Windows
                             #endregion Arg5
 
                             #region Arg6
-                            if (double.TryParse(((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg6.Value, out srcArg[6])
+                            if (double.TryParse(comAry[i].Arg6.Value, out srcArg[6])
                                 && double.TryParse(targetDataList[n].CompareArg6, out trgArg[6]))
                             {
                                 if (srcArg[6] != trgArg[6] && !isComDifference)
                                 {
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg6.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg6.FontCollor;
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg6.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg6.FontSize;
+                                    comAry[i].Arg6.FontCollor = targetDataList[n].Arg6.FontCollor;
+                                    comAry[i].Arg6.FontSize = targetDataList[n].Arg6.FontSize;
 
                                     ret.Add(comAry[i]);
 
                                     isComDifference = true;
                                 }
                             }
-                            else if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg6.Value.Equals(targetDataList[n].CompareArg6)
+                            else if (!comAry[i].Arg6.Value.Equals(targetDataList[n].CompareArg6)
                                 && !isComDifference)
                             {
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg6.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg6.FontCollor;
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg6.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg6.FontSize;
+                                comAry[i].Arg6.FontCollor = targetDataList[n].Arg6.FontCollor;
+                                comAry[i].Arg6.FontSize = targetDataList[n].Arg6.FontSize;
 
                                 ret.Add(comAry[i]);
 
@@ -2467,24 +2467,24 @@ namespace ZalroRo.Application.Windows
                             #endregion Arg6
 
                             #region Arg7
-                            if (double.TryParse(((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg7.Value, out srcArg[7])
+                            if (double.TryParse(comAry[i].Arg7.Value, out srcArg[7])
                                 && double.TryParse(targetDataList[n].CompareArg7, out trgArg[7]))
                             {
                                 if (srcArg[7] != trgArg[7] && !isComDifference)
                                 {
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg7.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg7.FontCollor;
-                                    ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg7.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg7.FontSize;
+                                    comAry[i].Arg7.FontCollor = targetDataList[n].Arg7.FontCollor;
+                                    comAry[i].Arg7.FontSize = targetDataList[n].Arg7.FontSize;
 
                                     ret.Add(comAry[i]);
 
                                     isComDifference = true;
                                 }
                             }
-                            else if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg7.Value.Equals(targetDataList[n].CompareArg7)
+                            else if (!comAry[i].Arg7.Value.Equals(targetDataList[n].CompareArg7)
                                 && !isComDifference)
                             {
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg7.FontCollor = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg7.FontCollor;
-                                ((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Arg7.FontSize = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg7.FontSize;
+                                comAry[i].Arg7.FontCollor = targetDataList[n].Arg7.FontCollor;
+                                comAry[i].Arg7.FontSize = targetDataList[n].Arg7.FontSize;
 
                                 ret.Add(comAry[i]);
 
@@ -2514,56 +2514,56 @@ namespace ZalroRo.Application.Windows
                                         case 0:
                                             ret[ret.Count - 1].CompareArg0 = str;
                                             ret[ret.Count - 1].HeaderArg0 = header;
-                                            ret[ret.Count - 1].ErrorFontCollorArg0 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg0.FontCollor;
-                                            ret[ret.Count - 1].ErrorFontSizeArg0 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg0.FontSize;
+                                            ret[ret.Count - 1].ErrorFontCollorArg0 = targetDataList[n].Arg0.FontCollor;
+                                            ret[ret.Count - 1].ErrorFontSizeArg0 = targetDataList[n].Arg0.FontSize;
                                             break;
                                         case 1:
                                             ret[ret.Count - 1].CompareArg1 = str;
                                             ret[ret.Count - 1].HeaderArg1 = header;
-                                            ret[ret.Count - 1].ErrorFontCollorArg1 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg1.FontCollor;
-                                            ret[ret.Count - 1].ErrorFontSizeArg1 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg1.FontSize;
+                                            ret[ret.Count - 1].ErrorFontCollorArg1 = targetDataList[n].Arg1.FontCollor;
+                                            ret[ret.Count - 1].ErrorFontSizeArg1 = targetDataList[n].Arg1.FontSize;
                                             break;
                                         case 2:
                                             ret[ret.Count - 1].CompareArg2 = str;
                                             ret[ret.Count - 1].HeaderArg2 = header;
-                                            ret[ret.Count - 1].ErrorFontCollorArg2 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg2.FontCollor;
-                                            ret[ret.Count - 1].ErrorFontSizeArg2 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg2.FontSize;
+                                            ret[ret.Count - 1].ErrorFontCollorArg2 = targetDataList[n].Arg2.FontCollor;
+                                            ret[ret.Count - 1].ErrorFontSizeArg2 = targetDataList[n].Arg2.FontSize;
                                             break;
                                         case 3:
                                             ret[ret.Count - 1].CompareArg3 = str;
                                             ret[ret.Count - 1].HeaderArg3 = header;
-                                            ret[ret.Count - 1].ErrorFontCollorArg3 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg3.FontCollor;
-                                            ret[ret.Count - 1].ErrorFontSizeArg3 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg3.FontSize;
+                                            ret[ret.Count - 1].ErrorFontCollorArg3 = targetDataList[n].Arg3.FontCollor;
+                                            ret[ret.Count - 1].ErrorFontSizeArg3 = targetDataList[n].Arg3.FontSize;
                                             break;
                                         case 4:
                                             ret[ret.Count - 1].CompareArg4 = str;
                                             ret[ret.Count - 1].HeaderArg4 = header;
-                                            ret[ret.Count - 1].ErrorFontCollorArg4 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg4.FontCollor;
-                                            ret[ret.Count - 1].ErrorFontSizeArg4 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg4.FontSize;
+                                            ret[ret.Count - 1].ErrorFontCollorArg4 = targetDataList[n].Arg4.FontCollor;
+                                            ret[ret.Count - 1].ErrorFontSizeArg4 = targetDataList[n].Arg4.FontSize;
                                             break;
                                         case 5:
                                             ret[ret.Count - 1].CompareArg5 = str;
                                             ret[ret.Count - 1].HeaderArg5 = header;
-                                            ret[ret.Count - 1].ErrorFontCollorArg5 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg5.FontCollor;
-                                            ret[ret.Count - 1].ErrorFontSizeArg5 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg5.FontSize;
+                                            ret[ret.Count - 1].ErrorFontCollorArg5 = targetDataList[n].Arg5.FontCollor;
+                                            ret[ret.Count - 1].ErrorFontSizeArg5 = targetDataList[n].Arg5.FontSize;
                                             break;
                                         case 6:
                                             ret[ret.Count - 1].CompareArg6 = str;
                                             ret[ret.Count - 1].HeaderArg6 = header;
-                                            ret[ret.Count - 1].ErrorFontCollorArg6 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg6.FontCollor;
-                                            ret[ret.Count - 1].ErrorFontSizeArg6 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg6.FontSize;
+                                            ret[ret.Count - 1].ErrorFontCollorArg6 = targetDataList[n].Arg6.FontCollor;
+                                            ret[ret.Count - 1].ErrorFontSizeArg6 = targetDataList[n].Arg6.FontSize;
                                             break;
                                         case 7:
                                             ret[ret.Count - 1].CompareArg7 = str;
                                             ret[ret.Count - 1].HeaderArg7 = header;
-                                            ret[ret.Count - 1].ErrorFontCollorArg7 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg7.FontCollor;
-                                            ret[ret.Count - 1].ErrorFontSizeArg7 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg7.FontSize;
+                                            ret[ret.Count - 1].ErrorFontCollorArg7 = targetDataList[n].Arg7.FontCollor;
+                                            ret[ret.Count - 1].ErrorFontSizeArg7 = targetDataList[n].Arg7.FontSize;
                                             break;
                                         case 8:
                                             ret[ret.Count - 1].CompareArg8 = str;
                                             ret[ret.Count - 1].HeaderArg8 = header;
-                                            ret[ret.Count - 1].ErrorFontCollorArg8 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg8.FontCollor;
-                                            ret[ret.Count - 1].ErrorFontSizeArg8 = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg8.FontSize;
+                                            ret[ret.Count - 1].ErrorFontCollorArg8 = targetDataList[n].Arg8.FontCollor;
+                                            ret[ret.Count - 1].ErrorFontSizeArg8 = targetDataList[n].Arg8.FontSize;
                                             break;
                                         default:
                                             break;
@@ -2604,50 +2604,50 @@ namespace ZalroRo.Application.Windows
                             // fields keep the target values.
                             ret.Add(targetDataList[n]);
 
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Name = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Arg0.Value = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Arg1.Value = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Arg2.Value = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Arg3.Value = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Arg4.Value = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Arg5.Value = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Arg6.Value = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Arg7.Value = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Arg8.Value = BLANK;
-                            ((ProgramSettingDataSet.CommandDataGridItem)ret[ret.Count - 1]).Explanation = BLANK;
+                            ret[ret.Count - 1].Name = BLANK;
+                            ret[ret.Count - 1].Arg0.Value = BLANK;
+                            ret[ret.Count - 1].Arg1.Value = BLANK;
+                            ret[ret.Count - 1].Arg2.Value = BLANK;
+                            ret[ret.Count - 1].Arg3.Value = BLANK;
+                            ret[ret.Count - 1].Arg4.Value = BLANK;
+                            ret[ret.Count - 1].Arg5.Value = BLANK;
+                            ret[ret.Count - 1].Arg6.Value = BLANK;
+                            ret[ret.Count - 1].Arg7.Value = BLANK;
+                            ret[ret.Count - 1].Arg8.Value = BLANK;
+                            ret[ret.Count - 1].Explanation = BLANK;
 
                             // The target Compare values and fonts are read into locals before
                             // assigning them back to the same item, because the item in ret is the
                             // same object as targetDataList[n].
                             string cmd = targetDataList[n].CompareCommand;
                             string arg0 = targetDataList[n].CompareArg0;
-                            Brush arg0FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg0.FontCollor;
-                            double arg0Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg0.FontSize;
+                            Brush arg0FontCol = targetDataList[n].Arg0.FontCollor;
+                            double arg0Size = targetDataList[n].Arg0.FontSize;
                             string arg1 = targetDataList[n].CompareArg1;
-                            Brush arg1FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg1.FontCollor;
-                            double arg1Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg1.FontSize;
+                            Brush arg1FontCol = targetDataList[n].Arg1.FontCollor;
+                            double arg1Size = targetDataList[n].Arg1.FontSize;
                             string arg2 = targetDataList[n].CompareArg2;
-                            Brush arg2FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg2.FontCollor;
-                            double arg2Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg2.FontSize;
+                            Brush arg2FontCol = targetDataList[n].Arg2.FontCollor;
+                            double arg2Size = targetDataList[n].Arg2.FontSize;
                             string arg3 = targetDataList[n].CompareArg3;
-                            Brush arg3FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg3.FontCollor;
-                            double arg3Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg3.FontSize;
+                            Brush arg3FontCol = targetDataList[n].Arg3.FontCollor;
+                            double arg3Size = targetDataList[n].Arg3.FontSize;
                             string arg4 = targetDataList[n].CompareArg4;
-                            Brush arg4FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg4.FontCollor;
-                            double arg4Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg4.FontSize;
+                            Brush arg4FontCol = targetDataList[n].Arg4.FontCollor;
+                            double arg4Size = targetDataList[n].Arg4.FontSize;
                             string arg5 = targetDataList[n].CompareArg5;
-                            Brush arg5FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg5.FontCollor;
-                            double arg5Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg5.FontSize;
+                            Brush arg5FontCol = targetDataList[n].Arg5.FontCollor;
+                            double arg5Size = targetDataList[n].Arg5.FontSize;
                             string arg6 = targetDataList[n].CompareArg6;
-                            Brush arg6FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg6.FontCollor;
-                            double arg6Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg6.FontSize;
+                            Brush arg6FontCol = targetDataList[n].Arg6.FontCollor;
+                            double arg6Size = targetDataList[n].Arg6.FontSize;
                             string arg7 = targetDataList[n].CompareArg7;
-                            Brush arg7FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg7.FontCollor;
-                            double arg7Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg7.FontSize;
+                            Brush arg7FontCol = targetDataList[n].Arg7.FontCollor;
+                            double arg7Size = targetDataList[n].Arg7.FontSize;
 
                             string arg8 = targetDataList[n].CompareArg8;
-                            Brush arg8FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg8.FontCollor;
-                            double arg8Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[n]).Arg8.FontSize;
+                            Brush arg8FontCol = targetDataList[n].Arg8.FontCollor;
+                            double arg8Size = targetDataList[n].Arg8.FontSize;
 
                             string commen = targetDataList[n].CompareComment;
 
@@ -2696,7 +2696,7 @@ namespace ZalroRo.Application.Windows
                         {
                             if (i < comAry.Count - 1)
                             {
-                                if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i + 1]).Name.Equals(PROGRAM_COMMAND_NOP))
+                                if (!comAry[i + 1].Name.Equals(PROGRAM_COMMAND_NOP))
                                 {
                                     ret.Add(comAry[i + 1]);
 
@@ -2716,7 +2716,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else if (i < comAry.Count && !isComDifference)
                         {
-                            if (!((ProgramSettingDataSet.CommandDataGridItem)comAry[i]).Name.Equals(PROGRAM_COMMAND_NOP))
+                            if (!comAry[i].Name.Equals(PROGRAM_COMMAND_NOP))
                             {
                                 ret.Add(comAry[i]);
 
@@ -2738,14 +2738,14 @@ namespace ZalroRo.Application.Windows
                     {
                         for (int k = retry; k < targetDataList.Count; k++)
                         {
-                            int trgAdd = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[k]).CommandAddress;
+                            int trgAdd = targetDataList[k].CommandAddress;
                             string trgCommand = targetDataList[k].CompareCommand;
                             string trgArg0 = targetDataList[k].CompareArg0;
-                            Brush trgArg0FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[k]).Arg0.FontCollor;
-                            double trgArg0Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[k]).Arg0.FontSize;
+                            Brush trgArg0FontCol = targetDataList[k].Arg0.FontCollor;
+                            double trgArg0Size = targetDataList[k].Arg0.FontSize;
                             string trgArg1 = targetDataList[k].CompareArg1;
-                            Brush trgArg1FontCol = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[k]).Arg1.FontCollor;
-                            double trgArg1Size = ((ProgramSettingDataSet.CommandDataGridItem)targetDataList[k]).Arg1.FontSize;
+                            Brush trgArg1FontCol = targetDataList[k].Arg1.FontCollor;
+                            double trgArg1Size = targetDataList[k].Arg1.FontSize;
                             string trgArg2 = targetDataList[k].CompareArg2;
                             string trgArg3 = targetDataList[k].CompareArg3;
                             string trgArg4 = targetDataList[k].CompareArg4;
@@ -2760,18 +2760,18 @@ namespace ZalroRo.Application.Windows
                             {
                                 CompareDataSet.ProgramDataGridItem cItem = new CompareDataSet.ProgramDataGridItem();
 
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).CommandAddress = trgAdd;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Name = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Arg0.Value = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Arg1.Value = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Arg2.Value = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Arg3.Value = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Arg4.Value = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Arg5.Value = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Arg6.Value = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Arg7.Value = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Arg8.Value = BLANK;
-                                ((ProgramSettingDataSet.CommandDataGridItem)cItem).Explanation = BLANK;
+                                cItem.CommandAddress = trgAdd;
+                                cItem.Name = BLANK;
+                                cItem.Arg0.Value = BLANK;
+                                cItem.Arg1.Value = BLANK;
+                                cItem.Arg2.Value = BLANK;
+                                cItem.Arg3.Value = BLANK;
+                                cItem.Arg4.Value = BLANK;
+                                cItem.Arg5.Value = BLANK;
+                                cItem.Arg6.Value = BLANK;
+                                cItem.Arg7.Value = BLANK;
+                                cItem.Arg8.Value = BLANK;
+                                cItem.Explanation = BLANK;
 
                                 cItem.CompareCommand = trgCommand;
                                 cItem.CompareArg0 = trgArg0;
@@ -2888,8 +2888,8 @@ namespace ZalroRo.Application.Windows
                         // With isCompareComment set, a comment mismatch adds the row even when the
                         // values match. When both differ, the same item is added twice.
                         if (isCompareComment && 
-                            ((IndirectDataSettingDataSet.DataGridItem)iDsDgi).Comment != 
-                             ((IndirectDataSettingDataSet.DataGridItem)iDsDgiComp).Comment)
+                            iDsDgi.Comment != 
+                             iDsDgiComp.Comment)
                         {
                             iDsDgi.OriginalValue = orgValue;
                             iDsDgi.CompareValue = compValue;
@@ -3927,7 +3927,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else
                         {
-                            data = (double)val;
+                            data = val;
                         }
                         currItem = trgItemList[firstIndex + i];
                         trgItemList[firstIndex + i].Value = data.ToString();
