@@ -259,7 +259,7 @@ namespace ZalroRo.Application.Windows.Device
                 caption = LanguageXmlSettings.getTranslatedValue(statusViewItem.Caption);
                 // AlarmNoFormatValue picks decimal (0) or hex-dotted (1) output for the alarm
                 // number.
-                this.GetAlarmRecord(deviceData, (int)statusViewItem.AlarmNoFormatValue, out data, out alarmNoCaption, out alarmNo);
+                this.GetAlarmRecord(deviceData, statusViewItem.AlarmNoFormatValue, out data, out alarmNoCaption, out alarmNo);
             }
             return deviceData;
         }
