@@ -314,56 +314,56 @@ namespace ZalroRo.Application.Windows
                     case (int)UsercontrolNames.IXLongDeviceInfomation:
                         dataSet.DeviceType(0, IXLongDeviceInfomation.DeviceType);
                         dataSet.DataType(0, IXLongDeviceInfomation.DataTypeText);
-                        dataSet.DataAddress(0, (int)IXLongDeviceInfomation.DataAddress);
+                        dataSet.DataAddress(0, IXLongDeviceInfomation.DataAddress);
                         dataSet.CardinalNumber(0, IXLongDeviceInfomation.CardinalNumberIndex);
                         dataSet.OrgDeviceData(0, IXLongDeviceInfomation.OrgDeviceData);
                         break;
                     case (int)UsercontrolNames.RLongDeviceInfomation:
                         dataSet.DeviceType(1, RLongDeviceInfomation.DeviceType);
                         dataSet.DataType(1, RLongDeviceInfomation.DataTypeText);
-                        dataSet.DataAddress(1, (int)RLongDeviceInfomation.DataAddress);
+                        dataSet.DataAddress(1, RLongDeviceInfomation.DataAddress);
                         dataSet.CardinalNumber(1, RLongDeviceInfomation.CardinalNumberIndex);
                         dataSet.OrgDeviceData(1, RLongDeviceInfomation.OrgDeviceData);
                         break;
                     case (int)UsercontrolNames.DWordDeviceInfomation:
                         dataSet.DeviceType(2, DWordDeviceInfomation.DeviceType);
                         dataSet.DataType(2, DWordDeviceInfomation.DataTypeText);
-                        dataSet.DataAddress(2, (int)DWordDeviceInfomation.DataAddress);
+                        dataSet.DataAddress(2, DWordDeviceInfomation.DataAddress);
                         dataSet.CardinalNumber(2, DWordDeviceInfomation.CardinalNumberIndex);
                         dataSet.OrgDeviceData(2, DWordDeviceInfomation.OrgDeviceData);
                         break;
                     case (int)UsercontrolNames.DLongDeviceInfomation:
                         dataSet.DeviceType(3, DLongDeviceInfomation.DeviceType);
                         dataSet.DataType(3, DLongDeviceInfomation.DataTypeText);
-                        dataSet.DataAddress(3, (int)DLongDeviceInfomation.DataAddress);
+                        dataSet.DataAddress(3, DLongDeviceInfomation.DataAddress);
                         dataSet.CardinalNumber(3, DLongDeviceInfomation.CardinalNumberIndex);
                         dataSet.OrgDeviceData(3, DLongDeviceInfomation.OrgDeviceData);
                         break;
                     case (int)UsercontrolNames.XBitDeviceInfomation:
                         dataSet.DeviceType(4, XBitDeviceInfomation.DeviceType);
                         dataSet.DataType(4, XBitDeviceInfomation.DataTypeText);
-                        dataSet.DataAddress(4, (int)XBitDeviceInfomation.DataAddress);
+                        dataSet.DataAddress(4, XBitDeviceInfomation.DataAddress);
                         dataSet.CardinalNumber(4, XBitDeviceInfomation.CardinalNumberIndex);
                         dataSet.OrgDeviceData(4, XBitDeviceInfomation.OrgDeviceData);
                         break;
                     case (int)UsercontrolNames.PLongDeviceInfomation:
                         dataSet.DeviceType(5, PLongDeviceInfomation.DeviceType);
                         dataSet.DataType(5, PLongDeviceInfomation.DataTypeText);
-                        dataSet.DataAddress(5, (int)PLongDeviceInfomation.DataAddress);
+                        dataSet.DataAddress(5, PLongDeviceInfomation.DataAddress);
                         dataSet.OrgDeviceData(5, PLongDeviceInfomation.OrgDeviceData);
                         dataSet.CardinalNumber(5, PLongDeviceInfomation.CardinalNumberIndex);
                         break;
                     case (int)UsercontrolNames.WordDeviceInfomation:
                         dataSet.DeviceType(6, WordDeviceInfomation.DeviceType);
                         dataSet.DataType(6, WordDeviceInfomation.DataTypeText);
-                        dataSet.DataAddress(6, (int)WordDeviceInfomation.DataAddress);
+                        dataSet.DataAddress(6, WordDeviceInfomation.DataAddress);
                         dataSet.OrgDeviceData(6, WordDeviceInfomation.OrgDeviceData);
                         dataSet.CardinalNumber(6, WordDeviceInfomation.CardinalNumberIndex);
                         break;
                     case (int)UsercontrolNames.LongDeviceInfomation:
                         dataSet.DeviceType(7, LongDeviceInfomation.DeviceType);
                         dataSet.DataType(7, LongDeviceInfomation.DataTypeText);
-                        dataSet.DataAddress(7, (int)LongDeviceInfomation.DataAddress);
+                        dataSet.DataAddress(7, LongDeviceInfomation.DataAddress);
                         dataSet.OrgDeviceData(7, LongDeviceInfomation.OrgDeviceData);
                         dataSet.CardinalNumber(7, LongDeviceInfomation.CardinalNumberIndex);
                         break;
@@ -672,7 +672,7 @@ namespace ZalroRo.Application.Windows
             var OrgDeviceDataUndo = ((DeviceInformationUserControl)sender).OrgDeviceData;
 
             dataSet.IoResult(indexOfTarget, " ");
-            dataSet.DataAddress(indexOfTarget, (int)DataAddressUndo);
+            dataSet.DataAddress(indexOfTarget, DataAddressUndo);
             dataSet.OrgDeviceData(indexOfTarget, OrgDeviceDataUndo);
 
             
