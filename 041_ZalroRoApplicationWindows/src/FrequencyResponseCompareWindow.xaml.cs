@@ -519,7 +519,7 @@ namespace ZalroRo.Application.Windows
 				ampGraphDataC = new MultiDeltaData();
 				ampGraphDataC.IsLogX = true;
 
-				DataGraph ampCGraph = new DataGraph((IPolyLineData)ampGraphDataC);
+				DataGraph ampCGraph = new DataGraph(ampGraphDataC);
 				amplitudePanel[0].Add(ampCGraph);
 				amplitudePanel[0][1].Attribute.Color = Colors.Green;
 				amplitudePanel[0][1].Attribute.Thickness = 1;
@@ -537,7 +537,7 @@ namespace ZalroRo.Application.Windows
 				phGraphDataC = new MultiDeltaData();
 				phGraphDataC.IsLogX = true;
 
-				DataGraph phCGraph = new DataGraph((IPolyLineData)phGraphDataC);
+				DataGraph phCGraph = new DataGraph(phGraphDataC);
 				phasePanel[0].Add(phCGraph);
 				phasePanel[0][1].Attribute.Color = Colors.Green;
 				phasePanel[0][1].Attribute.Thickness = 1;
@@ -1403,7 +1403,7 @@ namespace ZalroRo.Application.Windows
 			graphPanel.Initialize(xScale, yScale);
 			ScrollGroup group = new ScrollGroup(xScale, yScale);
 			graphPanel.Add(group);
-			DataGraph dataGraph = new DataGraph((IPolyLineData)graphData);
+			DataGraph dataGraph = new DataGraph(graphData);
 			graphPanel[0].Add(dataGraph);
 			graphPanel[0][0].Attribute.Color = Colors.Red;
 			graphPanel[0][0].Attribute.Thickness = 1;
