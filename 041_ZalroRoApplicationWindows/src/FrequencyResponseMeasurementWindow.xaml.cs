@@ -646,7 +646,7 @@ namespace ZalroRo.Application.Windows
         {
             // The dataset and the cursor control are created together so that the cursor works on
             // this dataset's CursorData.
-            this.ds = new FrequencyResponseMeasurementDataSet() as FrequencyResponseMeasurementDataSet;
+            this.ds = new FrequencyResponseMeasurementDataSet();
             this.cursor = new GraphCursorControl(ds.CursorData);
             return ds;
         }
