@@ -1565,7 +1565,7 @@ namespace ZalroRo.Application.Windows
 			}
 
 			// カーソル表示位置の初期値(ノッチフィルターの下限周波数)
-			double x = Math.Log10((double)notchFilterVm_.MinFrequency.Model.Value);
+			double x = Math.Log10(notchFilterVm_.MinFrequency.Model.Value);
 			graphPanel.GetCursor(0).Location = new System.Windows.Point(x, 0.0);
 			graphPanel.GetCursor(1).Location = new System.Windows.Point(x, 0.0);
 
@@ -1727,7 +1727,7 @@ namespace ZalroRo.Application.Windows
 
 			// If the old selected index is beyond the new list, this lookup throws
 			// KeyNotFoundException.
-			ds.MaxFrequency = (double)maxFrequencyDictionary[selectedIndex];
+			ds.MaxFrequency = maxFrequencyDictionary[selectedIndex];
 
 			isEditing = false;
 			baseTimes = baseTimesDictionary[selectedIndex];
@@ -2898,7 +2898,7 @@ namespace ZalroRo.Application.Windows
 				freqValue /= 10;
 				nDigit++;
 			}
-			xScale.Span = (double)nDigit;
+			xScale.Span = nDigit;
 		}
 
 		/// <summary>FrequencySpectrumDataConverter を破棄します。</summary>
