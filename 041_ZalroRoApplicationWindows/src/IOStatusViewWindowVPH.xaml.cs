@@ -1257,7 +1257,7 @@ namespace ZalroRo.Application.Windows
                                         {
                                             if (string.IsNullOrEmpty(LanguageXmlSettings.getTranslatedValue(childAttritute)))
                                             {
-                                                sigaData.Inversion = (byte)0;
+                                                sigaData.Inversion = 0;
                                             }
                                             else
                                             {
@@ -1269,7 +1269,7 @@ namespace ZalroRo.Application.Windows
                                                     // replaced with 0 and only raise a warning.
                                                     if (tempInt < 0 || tempInt > 1)
                                                     {
-                                                        sigaData.Inversion = (byte)0;
+                                                        sigaData.Inversion = 0;
                                                         errorFlg = true;
                                                     }
                                                     else
@@ -1279,7 +1279,7 @@ namespace ZalroRo.Application.Windows
                                                 }
                                                 else
                                                 {
-                                                    sigaData.Inversion = (byte)0;
+                                                    sigaData.Inversion = 0;
                                                     errorFlg = true;
                                                 }
                                             }
@@ -1324,7 +1324,7 @@ namespace ZalroRo.Application.Windows
                                         {
                                             if (string.IsNullOrEmpty(LanguageXmlSettings.getTranslatedValue(childAttritute)))
                                             {
-                                                sigbData.Inversion = (byte)0;
+                                                sigbData.Inversion = 0;
                                             }
                                             else
                                             {
@@ -1333,7 +1333,7 @@ namespace ZalroRo.Application.Windows
                                                 {
                                                     if (tempInt < 0 || tempInt > 1)
                                                     {
-                                                        sigbData.Inversion = (byte)0;
+                                                        sigbData.Inversion = 0;
                                                         errorFlg = true;
                                                     }
                                                     else
@@ -1343,7 +1343,7 @@ namespace ZalroRo.Application.Windows
                                                 }
                                                 else
                                                 {
-                                                    sigbData.Inversion = (byte)0;
+                                                    sigbData.Inversion = 0;
                                                     errorFlg = true;
                                                 }
                                             }
@@ -1386,7 +1386,7 @@ namespace ZalroRo.Application.Windows
                                         {
                                             if (string.IsNullOrEmpty(LanguageXmlSettings.getTranslatedValue(childAttritute)))
                                             {
-                                                sigpData.Inversion = (byte)0;
+                                                sigpData.Inversion = 0;
                                             }
                                             else
                                             {
@@ -1395,7 +1395,7 @@ namespace ZalroRo.Application.Windows
                                                 {
                                                     if (tempInt < 0 || tempInt > 1)
                                                     {
-                                                        sigpData.Inversion = (byte)0;
+                                                        sigpData.Inversion = 0;
                                                         errorFlg = true;
                                                     }
                                                     else
@@ -1405,7 +1405,7 @@ namespace ZalroRo.Application.Windows
                                                 }
                                                 else
                                                 {
-                                                    sigpData.Inversion = (byte)0;
+                                                    sigpData.Inversion = 0;
                                                     errorFlg = true;
                                                 }
                                             }
@@ -1448,7 +1448,7 @@ namespace ZalroRo.Application.Windows
                                         {
                                             if (string.IsNullOrEmpty(LanguageXmlSettings.getTranslatedValue(childAttritute)))
                                             {
-                                                sigiData.Inversion = (byte)0;
+                                                sigiData.Inversion = 0;
                                             }
                                             else
                                             {
@@ -1457,7 +1457,7 @@ namespace ZalroRo.Application.Windows
                                                 {
                                                     if (tempInt < 0 || tempInt > 1)
                                                     {
-                                                        sigiData.Inversion = (byte)0;
+                                                        sigiData.Inversion = 0;
                                                         errorFlg = true;
                                                     }
                                                     else
@@ -1467,7 +1467,7 @@ namespace ZalroRo.Application.Windows
                                                 }
                                                 else
                                                 {
-                                                    sigiData.Inversion = (byte)0;
+                                                    sigiData.Inversion = 0;
                                                     errorFlg = true;
                                                 }
                                             }
@@ -1511,7 +1511,7 @@ namespace ZalroRo.Application.Windows
                                         {
                                             if (string.IsNullOrEmpty(LanguageXmlSettings.getTranslatedValue(childAttritute)))
                                             {
-                                                sigoData.Inversion = (byte)0;
+                                                sigoData.Inversion = 0;
                                             }
                                             else
                                             {
@@ -1520,7 +1520,7 @@ namespace ZalroRo.Application.Windows
                                                 {
                                                     if (tempInt < 0 || tempInt > 1)
                                                     {
-                                                        sigoData.Inversion = (byte)0;
+                                                        sigoData.Inversion = 0;
                                                         errorFlg = true;
                                                     }
                                                     else
@@ -1530,7 +1530,7 @@ namespace ZalroRo.Application.Windows
                                                 }
                                                 else
                                                 {
-                                                    sigoData.Inversion = (byte)0;
+                                                    sigoData.Inversion = 0;
                                                     errorFlg = true;
                                                 }
                                             }
@@ -1573,7 +1573,7 @@ namespace ZalroRo.Application.Windows
                                         {
                                             if (string.IsNullOrEmpty(LanguageXmlSettings.getTranslatedValue(childAttritute)))
                                             {
-                                                sigcData.Inversion = (byte)0;
+                                                sigcData.Inversion = 0;
                                             }
                                             else
                                             {
@@ -1582,7 +1582,7 @@ namespace ZalroRo.Application.Windows
                                                 {
                                                     if (tempInt < 0 || tempInt > 1)
                                                     {
-                                                        sigcData.Inversion = (byte)0;
+                                                        sigcData.Inversion = 0;
                                                         errorFlg = true;
                                                     }
                                                     else
@@ -1592,7 +1592,7 @@ namespace ZalroRo.Application.Windows
                                                 }
                                                 else
                                                 {
-                                                    sigcData.Inversion = (byte)0;
+                                                    sigcData.Inversion = 0;
                                                     errorFlg = true;
                                                 }
                                             }
