@@ -2935,7 +2935,7 @@ namespace ZalroRo.Application.Windows
 
                 Usb.Usb.SplitDeviceCode(indDs.DataGridItemList[index].DeviceNo, out type, out num);
                 this.usb.ReadLongData(type, num, count, dataIn, Usb.Usb.AccessModeCheck.None);
-                prog.Value += inc * (double)count;
+                prog.Value += inc * count;
                 // index always advances by the full block size. On the last, shorter block this
                 // overshoots and ends the loop; only count entries are kept.
                 index += USB_MAX_GET_COUNT;
@@ -2972,7 +2972,7 @@ namespace ZalroRo.Application.Windows
 
             this.usb.ReadWordData(type, num, UNIT_DATAS_COUNT, dataIn, Usb.Usb.AccessModeCheck.None);
 
-            prog.Value += inc * (double)UNIT_DATAS_COUNT;
+            prog.Value += inc * UNIT_DATAS_COUNT;
 
             for (int j = 0; j < dataIn.Length; j++)
             {
@@ -3153,7 +3153,7 @@ namespace ZalroRo.Application.Windows
 
                 this.usb.WriteLongData(type, num, count, dataOut);
                 index += count;
-                prog.Value += inc * (double)count;
+                prog.Value += inc * count;
             }
 
             // All unit words go in one block of UNIT_DATAS_COUNT (13) words at the first row's
@@ -3164,7 +3164,7 @@ namespace ZalroRo.Application.Windows
 
             this.usb.WriteWordData(type, addressNum, UNIT_DATAS_COUNT, units.ToArray());
 
-            prog.Value += inc * (double)UNIT_DATAS_COUNT;
+            prog.Value += inc * UNIT_DATAS_COUNT;
         }
 
         private string GetTargetValue(List<string> targetList, int index)
@@ -3372,7 +3372,7 @@ namespace ZalroRo.Application.Windows
 
             indDataSet.ClearDataGridItemList();
 
-            string filePath = (string)path;
+            string filePath = path;
             string[] datas;
             string checkDef;
             string No;
