@@ -75,7 +75,7 @@ namespace ZalroRo.Application.Windows.Model
             {
                 // Nodes are parsed with the VPH parameter file format regardless of the connected
                 // unit.
-                paramData = ((ParameterSettingFile)new VPHParameterSettingFile()).ConvertNodeToData(paramNode);
+                paramData = new VPHParameterSettingFile().ConvertNodeToData(paramNode);
             }
 
             return paramData;
