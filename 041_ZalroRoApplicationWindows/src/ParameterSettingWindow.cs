@@ -897,7 +897,7 @@ namespace ZalroRo.Application.Windows {
 
 
             // check plain status
-            var status_key = (GlobalVariableSet.GlobalKeys)GlobalVariableSet.GlobalKeys.ServoStatusKeyBase;
+            var status_key = GlobalVariableSet.GlobalKeys.ServoStatusKeyBase;
             var value = GetGlobalKeyValue(status_key) as string;
 
             //デフォルト値はなしを設定する処理
@@ -1005,8 +1005,8 @@ namespace ZalroRo.Application.Windows {
                 // clicks.
                 this.sendParameterTask_ = this.CreateSendParameterTask();
                 this.sendParameterTask_.LongStatusSend += this.LongStatusSend;
-                ((ITask)this.sendParameterTask_).ConnectionError += this.SendTaskError;
-                ((ITask)this.sendParameterTask_).TaskStopped += this.SendTaskStopped;
+                this.sendParameterTask_.ConnectionError += this.SendTaskError;
+                this.sendParameterTask_.TaskStopped += this.SendTaskStopped;
 
                 // Grid values are converted after the possible correction above, so that change is
                 // included in the data sent.
@@ -1020,7 +1020,7 @@ namespace ZalroRo.Application.Windows {
                 // The owner stays disabled while the progress window is shown. Re-enabling it is
                 // left to the task's completion and error handlers.
                 progress.Owner.IsEnabled = false;
-                ((ITask)this.sendParameterTask_).Start();
+                this.sendParameterTask_.Start();
 
             } else {
                 //通信不可場合、通信状態を初期化する
