@@ -1356,11 +1356,11 @@ namespace ZalroRo.Application.Windows
                         // Digit 3 of this word is the command unit.
                         // ReceiveDeviceCommandSettingUnit reads the same positions, so the
                         // comparison below uses the same encoding.
-                        setValue = (int)GetSpecifiedDigitValue(setValue, 3, 3);
+                        setValue = GetSpecifiedDigitValue(setValue, 3, 3);
                         int speedValue = usb.ReadLongData(ReflectionDevice.device_type, ReflectionDevice.device_number, Usb.AccessModeCheck.NON_CHECK);
                         // Digit 2 of the same word is the setting unit. Digit 1 carries the motor
                         // reverse flag.
-                        speedValue = (int)GetSpecifiedDigitValue(speedValue, 2, 2);
+                        speedValue = GetSpecifiedDigitValue(speedValue, 2, 2);
 
                         bool runningStartNewTimeRangeFlag = usb.GetDeviceVersionFromD976();
 
