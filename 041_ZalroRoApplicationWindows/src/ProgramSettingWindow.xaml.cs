@@ -4271,7 +4271,7 @@ namespace ZalroRo.Application.Windows
 
             // The dirty flag is cleared only when the read was started for another window. A read
             // into this window itself leaves the flag as it was.
-            if ((Window)this != win)
+            if (this != win)
             {
                 ((ProgramSettingDataSet)this.Data).IsDirty = false;
             }
@@ -4493,7 +4493,7 @@ namespace ZalroRo.Application.Windows
             {
                 ProgramSettingDataSet.Argument param = prgDs.DataGridItemList[currentRowNum].Arguments[argCol];
                 ProgramSettingDataSet.SelectableArgument from = getCmd.Arguments[argCol] as ProgramSettingDataSet.SelectableArgument;
-                int value = (int)cmd.ValDT[argCol];
+                int value = cmd.ValDT[argCol];
                 string candidate = string.Empty;
                 string caption = string.Empty;
                 // When no caption matches the device value, normal mode shows the candidate text
