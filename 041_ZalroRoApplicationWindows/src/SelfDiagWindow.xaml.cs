@@ -1295,7 +1295,7 @@ namespace ZalroRo.Application.Windows
                     // into the single bit 2^(n-1) before it is split into lamps. For example, 3
                     // becomes 4 (binary 100) and lights only the third lamp from the right. A
                     // value of 0 gives 0.5, which the cast truncates to 0, so no lamp is lit.
-                    nSignal = (int)Math.Pow((double)2, (nSignal - 1));
+                    nSignal = (int)Math.Pow(2, (nSignal - 1));
                 }
 
                 char[] bits = this.getBit(nSignal, SELF_STRUCT.outputDevSize);
@@ -1348,7 +1348,7 @@ namespace ZalroRo.Application.Windows
                     string sendParams = "";
                     if (SELF_STRUCT.precision == 0)
                     {
-                        sendParams = ((int)nSignal).ToString();
+                        sendParams = nSignal.ToString();
                     }
                     else
                     {
@@ -2077,7 +2077,7 @@ namespace ZalroRo.Application.Windows
             char[] tbyte = new char[8];
             // Negative values produce a 32-character two's-complement string, and only its last 16
             // characters are kept. Index 0 of the result is the most significant of those 16 bits.
-            string bStr = Convert.ToString((Int32)nValue, 2);
+            string bStr = Convert.ToString(nValue, 2);
             string result = "";
             if (bStr.Length >= 16)
             {
