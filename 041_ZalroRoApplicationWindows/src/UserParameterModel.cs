@@ -1530,7 +1530,7 @@ namespace ZalroRo.Application.Windows
 
                     CreateDate = cDate;
 
-                    double dVer = (double)((double)data[7] / (double)100);
+                    double dVer = (double)data[7] / 100;
 
                     VersionText = dVer.ToString(VERSION_FORMAT);
                 }
