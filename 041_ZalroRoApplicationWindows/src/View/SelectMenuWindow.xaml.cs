@@ -176,7 +176,7 @@ namespace ZalroRo.Application.Windows.View
             for (int i = 0; i < args.statusList.Count; i++)
             {
                 string address = args.addressList[i].Address;
-                int status = (int)args.statusList[i];
+                int status = args.statusList[i];
 
                 // Dictionary.Add throws on a repeated address, so each address may arrive only
                 // once per read. ResetReadMembar clears the list between reads.
@@ -299,7 +299,7 @@ namespace ZalroRo.Application.Windows.View
             for (int i = 0; i < args.statusList.Count; i++)
             {
                 string address = args.addressList[i].Address;
-                int status = (int)args.statusList[i];
+                int status = args.statusList[i];
 
                 // Both word and long batches go into recievedDataList, so the progress counts all
                 // requested ranges, including the FB filter word.
@@ -691,11 +691,11 @@ namespace ZalroRo.Application.Windows.View
 
                             // The raw value is scaled by Precision. For example, 250 with
                             // Precision "0.01" becomes 2.5.
-                            converseValue = ((double)(resolutValue)) * doubleValue;
+                            converseValue = resolutValue * doubleValue;
                         }
                         else
                         {
-                            converseValue = ((double)(resolutValue));
+                            converseValue = resolutValue;
                         }
 
                         ParameterSettingWindow.SetDeviceValueToItem(item, converseValue.ToString(),resolutValue,errorItemDic);
@@ -718,7 +718,7 @@ namespace ZalroRo.Application.Windows.View
                         return;
                     }
 
-                    converseValue = ((double)(pair.Value)) * doubleValue;
+                    converseValue = pair.Value * doubleValue;
 
                     ParameterSettingWindow.SetDeviceValueToItem(firstItem, converseValue.ToString(), pair.Value, errorItemDic);
                    
