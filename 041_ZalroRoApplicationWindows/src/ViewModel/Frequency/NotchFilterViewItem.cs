@@ -287,7 +287,7 @@ namespace ZalroRo.Application.Windows.ViewModel.Frequency
                 new ZalroRo.DeviceValue.DeviceAddress(supportDepthFlag_.DeviceAddress),
                 supportDepthFlag_.DeviceDataSize);
 
-            return service.IsSupported(range, (int) supportDepthFlag_.Bit);
+            return service.IsSupported(range, supportDepthFlag_.Bit);
         }
         #endregion
 
