@@ -1146,9 +1146,7 @@ namespace ZalroRo.Application.Windows
             int deviceNo = 0;
             Usb.Usb.SplitDeviceCode(deviceAddress, out deviceType, out deviceNo);
 
-            bool ret = ((targetDeviceType == deviceType) && (targetDeviceNo == deviceNo));
-
-            return ret;
+            return (targetDeviceType == deviceType) && (targetDeviceNo == deviceNo);
         }
 
         /// <summary>
