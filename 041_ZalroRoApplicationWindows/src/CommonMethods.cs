@@ -1053,9 +1053,7 @@ namespace ZalroRo.Application.Windows
         /// <remarks></remarks>
         public static string GetCurrentSettingUnit(string settingUnit, double commandUnit)
         {
-            string result = settingUnit;
-
-            return result;
+            return settingUnit;
         }
 
         /// <summary>
