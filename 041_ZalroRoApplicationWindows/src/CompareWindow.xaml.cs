@@ -1526,8 +1526,7 @@ namespace ZalroRo.Application.Windows
         /// <returns></returns>
         private double ReflectCommandUnit(int val, double cmdUnit)
         {
-            var ret = (val * cmdUnit);
-            return ret;
+            return val * cmdUnit;
         }
 
         /// <summary>
