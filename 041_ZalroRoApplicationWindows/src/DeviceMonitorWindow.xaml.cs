@@ -978,9 +978,7 @@ namespace ZalroRo.Application.Windows
 
         private bool CheckDeviceAddress(object sender)
         {
-            bool valid = false;
-
-            return valid;
+            return false;
         }
 
 
