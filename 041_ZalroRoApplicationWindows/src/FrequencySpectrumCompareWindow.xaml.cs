@@ -1806,9 +1806,7 @@ namespace ZalroRo.Application.Windows {
         /// <returns></returns>
         private Point getDataPoint(MultiDeltaData graphdata, double posX) {
             int j = graphdata.GetIndexFromX(posX);
-            Point point = graphdata[j];
-
-            return point;
+            return graphdata[j];
         }
         
         /// <summary>
