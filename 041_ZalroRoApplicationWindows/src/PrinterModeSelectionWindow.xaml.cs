@@ -135,9 +135,7 @@ namespace ZalroRo.Application.Windows
         {
             // The base window works against this DataSet type; no data is read or written here, so
             // the override only supplies the instance.
-            var dataSet = new PrinterModeSelectionDataSet();
-
-            return dataSet;
+            return new PrinterModeSelectionDataSet();
         }
 
         /// <summary>
