@@ -126,8 +126,7 @@ namespace ZalroRo.Application.Windows
             double margin = 90;
 
             //余白をけずってサイズを作る
-            Size sz = new Size(size.Width - (margin * 2), size.Height - (margin * 2));
-            return sz;
+            return new Size(size.Width - (margin * 2), size.Height - (margin * 2));
         }
         /// <summary>
         /// WindowLoaded
