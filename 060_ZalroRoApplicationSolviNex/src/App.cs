@@ -68,9 +68,7 @@ namespace ZalroRo.Application.SolviNex
 
             // The folder depends on the data version, so the same file name resolves to a
             // different file for each version.
-            string dataPath = Path.Combine(GlobalVariableSet.getMergedSTDRelativePath(version), fileName);
-
-            return dataPath;
+            return Path.Combine(GlobalVariableSet.getMergedSTDRelativePath(version), fileName);
         }
 
         /// <summary>
