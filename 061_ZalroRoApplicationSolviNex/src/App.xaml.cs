@@ -335,8 +335,7 @@ namespace ZalroRo.Application.SolviNex
             get
             {
                 string info_path = GlobalVariableSet.getImageRelativePath();
-                string info_path_abs = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), info_path);
-                return info_path_abs;
+                return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), info_path);
             }
         }
 
