@@ -813,15 +813,15 @@ namespace ZalroRo.Application.Windows
                         candidate_value = new int[data.Length];
                         for (int j = 0; j < data.Length; j++)
                         {
-                            int hoge;
-                            if (!Int32.TryParse(data[j], out hoge))
+                            int parsedValue;
+                            if (!Int32.TryParse(data[j], out parsedValue))
                             {
                                 retCd = false;
                                 break;
                             }
                             else
                             {
-                                candidate_value[j] = hoge;
+                                candidate_value[j] = parsedValue;
                             }
                         }
                     }
