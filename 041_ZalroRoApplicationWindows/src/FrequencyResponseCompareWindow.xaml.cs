@@ -546,11 +546,11 @@ namespace ZalroRo.Application.Windows
 				// This uses the same sample-count and bin-count rules as the loaded file, but with
 				// the base data set's frequency and excitation time. The source curve then gets
 				// its own X step.
-				int hoge;
-				CalcBufferSize(FftResponceSampleCount((int)Math.Round(baseds.MaxFrequency), baseds.AddAmpTime), out hoge);
+				int bufferSize;
+				CalcBufferSize(FftResponceSampleCount((int)Math.Round(baseds.MaxFrequency), baseds.AddAmpTime), out bufferSize);
 				// This is the frequency step per bin. With a maximum of 1000 Hz and 512 bins it is
 				// about 1.953 Hz.
-				double xs = Math.Round(baseds.MaxFrequency) / hoge;
+				double xs = Math.Round(baseds.MaxFrequency) / bufferSize;
 
 				ampGraphData.DeltaX = xs;
 				phGraphData.DeltaX = xs;
