@@ -1599,11 +1599,11 @@ namespace ZalroRo.Application.Windows.Model
             // still passes through and falls into the default branch.
             retStatus = (Statuses)statusValue;
 
-            string temp1 = "";
-            string temp2 = "";
-            string temp3 = "";
+            string alarmCaption = "";
+            string alarmData = "";
+            string alarmNoCaption = "";
             int alarmCode = 0;
-            des_.GetDeviceAlarm("AL", out temp1, out temp2, out temp3, out alarmCode);
+            des_.GetDeviceAlarm("AL", out alarmCaption, out alarmData, out alarmNoCaption, out alarmCode);
 
             int index = -1;
             List<int> statusList = new List<int>();
@@ -1643,7 +1643,7 @@ namespace ZalroRo.Application.Windows.Model
                     //アラーム時は置き換える
                     if (alarmCode != 0)
                     {
-                        status = string.Format(status, temp2);
+                        status = string.Format(status, alarmData);
                     }
                     break;
 
