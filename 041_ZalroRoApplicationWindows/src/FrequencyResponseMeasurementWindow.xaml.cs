@@ -67,7 +67,7 @@ namespace ZalroRo.Application.Windows
         /// <summary>
         /// 300 is the limit on the no-data count.
         /// </summary>
-        const int maxOfNodata = 300; // 全区間性能劣化 Risk#0940824
+        const int maxOfNodata = 300; // 全区間性能劣化
 
         /// <summary>
         /// 完了ボタン状態フラグ（true: OFF  false: ON）
@@ -565,7 +565,7 @@ namespace ZalroRo.Application.Windows
                         }
                     }
                     break;
-                case "VPH": // Risk#0981122
+                case "VPH":
                     this.COMMON_DIALOGTITLE = LanguageXmlSettings.getValue("commonDialogTitle");
                     break;
             }
@@ -813,7 +813,7 @@ namespace ZalroRo.Application.Windows
                     break;
                 // GainNo is handled for both the master and the "2" copy. The notch filter panel
                 // follows the gain only while it is editable.
-                case "GainNo": // Risk#0901181
+                case "GainNo":
                     this.measureGainNoComboBox.SelectedIndex = ds.GainNo;
                     if (!notchFilterVm_.IsReadOnly)
                     {
