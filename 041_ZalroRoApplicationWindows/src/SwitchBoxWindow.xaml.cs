@@ -17,7 +17,7 @@ using ZalroRo.Application.Xml;
 using ZalroRo.Common.Utility;
 using ZalroRo.Common.Xml;
 using ZalroRo.Service;
-using DataFour = ZalroRo.Common.Data;
+using CommonData = ZalroRo.Common.Data;
 
 // UTF-8(BOM付き)で保存
 
@@ -347,7 +347,7 @@ namespace ZalroRo.Application.Windows
         /// インスタンスを作成する
         /// </summary>
         /// <returns>インスタンス</returns>
-        protected override DataFour.DataSet CreateDataSetInstance()
+        protected override CommonData.DataSet CreateDataSetInstance()
         {
             return new SwitchBoxDataSetCommon();
         }
@@ -356,7 +356,7 @@ namespace ZalroRo.Application.Windows
         /// Dataの初期化を行う
         /// </summary>
         /// <param name="data">データ</param>
-        protected override void InitializeDataSet(DataFour.DataSet data)
+        protected override void InitializeDataSet(CommonData.DataSet data)
         {
             (data as SwitchBoxDataSetCommon).InputDataList = this.input_list;
             (data as SwitchBoxDataSetCommon).OutPutMonitorDataList = this.output_monitor_List;
@@ -368,7 +368,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         /// <param name="data">データ</param>
         /// <param name="chgVar">変化した内容</param>
-        protected override void OnDataChanged(DataFour.DataSet data, object chgVar)
+        protected override void OnDataChanged(CommonData.DataSet data, object chgVar)
         {
             if(chgVar == null)
                 return;
@@ -449,7 +449,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         /// <param name="data">使われるデータ</param>
         /// <param name="chgCtrl">変化した内容</param>
-        protected override void OnControlChanged(DataFour.DataSet data, System.Windows.Controls.Control chgCtrl)
+        protected override void OnControlChanged(CommonData.DataSet data, System.Windows.Controls.Control chgCtrl)
         {
             SwitchBoxDataSetCommon ds = data as SwitchBoxDataSetCommon;
 
