@@ -635,7 +635,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitStepParamNoLabel()
         {
-            this.stepParamNoTextBlocks_ = new TextBlock[4, 8];
+            this.stepParamNoTextBlocks_ = new TextBlock[STEP_COUNT, TAB_PARAMETER_COUNT];
             // STEP 1
             this.stepParamNoTextBlocks_[0, (int)SelectTypes_VPH.GAIN0] = this.paramNo1_1;
             this.stepParamNoTextBlocks_[0, (int)SelectTypes_VPH.GAIN1] = this.paramNo1_2;
@@ -679,7 +679,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitStepSeparatorLabel()
         {
-            this.stepSeparatorTextBlocks_ = new TextBlock[4, 8];
+            this.stepSeparatorTextBlocks_ = new TextBlock[STEP_COUNT, TAB_PARAMETER_COUNT];
             // STEP 1
             this.stepSeparatorTextBlocks_[0, (int)SelectTypes_VPH.GAIN0] = this.separator1_1;
             this.stepSeparatorTextBlocks_[0, (int)SelectTypes_VPH.GAIN1] = this.separator1_2;
@@ -723,7 +723,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitStepCaptionLabel()
         {
-            this.stepCaptionTextBlocks_ = new TextBlock[4, 8];
+            this.stepCaptionTextBlocks_ = new TextBlock[STEP_COUNT, TAB_PARAMETER_COUNT];
             // STEP 1
             this.stepCaptionTextBlocks_[0, (int)SelectTypes_VPH.GAIN0] = this.paramName1_1;
             this.stepCaptionTextBlocks_[0, (int)SelectTypes_VPH.GAIN1] = this.paramName1_2;
@@ -767,7 +767,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitStepSpinBox()
         {
-            this.stepSpinBoxs_ = new SpinBoxUserControl[4, 8];
+            this.stepSpinBoxs_ = new SpinBoxUserControl[STEP_COUNT, TAB_PARAMETER_COUNT];
             // STEP 1
             this.stepSpinBoxs_[0, (int)SelectTypes_VPH.GAIN0] = this.userControl1_1;
             this.stepSpinBoxs_[0, (int)SelectTypes_VPH.GAIN1] = this.userControl1_2;
@@ -2317,9 +2317,9 @@ namespace ZalroRo.Application.Windows
                 }
             }
             // [Step1～Step4]
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < STEP_COUNT; i++)
             {
-                for (int j = 0; j < 8; j++)
+                for (int j = 0; j < TAB_PARAMETER_COUNT; j++)
                 {
                     if (false == this.IsFix(this.stepSpinBoxs_[i, j]))
                     {
@@ -3182,28 +3182,28 @@ namespace ZalroRo.Application.Windows
                 case "userControl2_1":
                 case "userControl3_1":
                 case "userControl4_1":
-                    row = 0;
+                    row = ROW_1_INDEX;
                     break;
 
                 case "userControl1_2":
                 case "userControl2_2":
                 case "userControl3_2":
                 case "userControl4_2":
-                    row = 1;
+                    row = ROW_2_INDEX;
                     break;
 
                 case "userControl1_3":
                 case "userControl2_3":
                 case "userControl3_3":
                 case "userControl4_3":
-                    row = 2;
+                    row = ROW_3_INDEX;
                     break;
 
                 case "userControl1_4":
                 case "userControl2_4":
                 case "userControl3_4":
                 case "userControl4_4":
-                    row = 3;
+                    row = ROW_4_INDEX;
                     break;
 
                 case "userControl0_5":
@@ -3211,7 +3211,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl2_5":
                 case "userControl3_5":
                 case "userControl4_5":
-                    row = 4;
+                    row = ROW_5_INDEX;
                     break;
 
                 case "userControl0_6":
@@ -3219,14 +3219,14 @@ namespace ZalroRo.Application.Windows
                 case "userControl2_6":
                 case "userControl3_6":
                 case "userControl4_6":
-                    row = 5;
+                    row = ROW_6_INDEX;
                     break;
 
                 case "userControl1_7":
                 case "userControl2_7":
                 case "userControl3_7":
                 case "userControl4_7":
-                    row = 6;
+                    row = ROW_7_INDEX;
                     break;
 
                 case "userControl0_8":
@@ -3234,7 +3234,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl2_8":
                 case "userControl3_8":
                 case "userControl4_8":
-                    row = 7;
+                    row = ROW_8_INDEX;
                     break;
 
                 default:
