@@ -717,7 +717,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitATLvParamNoLabel()
         {
-            atlvParamNoTextBlocks_ = new TextBlock[8];
+            atlvParamNoTextBlocks_ = new TextBlock[TAB_PARAMETER_COUNT];
             atlvParamNoTextBlocks_[0] = null;
             atlvParamNoTextBlocks_[1] = paramNo0_2;
             atlvParamNoTextBlocks_[2] = paramNo0_3;
@@ -733,7 +733,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitATLvSeparatorLabel()
         {
-            atlvSeparatorTextBlocks_ = new TextBlock[8];
+            atlvSeparatorTextBlocks_ = new TextBlock[TAB_PARAMETER_COUNT];
             atlvSeparatorTextBlocks_[0] = null;
             atlvSeparatorTextBlocks_[1] = separator0_2;
             atlvSeparatorTextBlocks_[2] = separator0_3;
@@ -751,7 +751,7 @@ namespace ZalroRo.Application.Windows
         {
             // Unlike the other ATLv arrays, the caption array has the level row's caption in slot
             // 0.
-            atlvCaptionTextBlocks_ = new TextBlock[8];
+            atlvCaptionTextBlocks_ = new TextBlock[TAB_PARAMETER_COUNT];
             atlvCaptionTextBlocks_[0] = paramName0_1;
             atlvCaptionTextBlocks_[1] = paramName0_2;
             atlvCaptionTextBlocks_[2] = paramName0_3;
@@ -767,7 +767,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitATLvTextBox()
         {
-            atlvTextBoxs_ = new TextBox[8];
+            atlvTextBoxs_ = new TextBox[TAB_PARAMETER_COUNT];
             atlvTextBoxs_[0] = null;
             atlvTextBoxs_[1] = paramTextBox0_2;
             atlvTextBoxs_[2] = paramTextBox0_3;
@@ -783,7 +783,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitATLvUnitLabel()
         {
-            atlvUnitTextBlocks_ = new TextBlock[8];
+            atlvUnitTextBlocks_ = new TextBlock[TAB_PARAMETER_COUNT];
             atlvUnitTextBlocks_[0] = null;
             atlvUnitTextBlocks_[1] = unitTextBlock0_2;
             atlvUnitTextBlocks_[2] = unitTextBlock0_3;
@@ -799,7 +799,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitATLvSpinBox()
         {
-            atlvSpinBoxs_ = new Controls.SpinBoxUserControl[8];
+            atlvSpinBoxs_ = new Controls.SpinBoxUserControl[TAB_PARAMETER_COUNT];
             atlvSpinBoxs_[0] = null;
             atlvSpinBoxs_[1] = null;
             // Spin boxes exist only for ATLv rows 4, 5 and 7. UpdateATLvControl and IsAllFix skip
@@ -832,7 +832,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitStepParamNoLabel()
         {
-            stepParamNoTextBlocks_ = new TextBlock[4, 8];
+            stepParamNoTextBlocks_ = new TextBlock[STEP_COUNT, TAB_PARAMETER_COUNT];
             stepParamNoTextBlocks_[0, 0] = paramNo1_1;
             stepParamNoTextBlocks_[0, 1] = paramNo1_2;
             stepParamNoTextBlocks_[0, 2] = paramNo1_3;
@@ -875,7 +875,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitStepSeparatorLabel()
         {
-            stepSeparatorTextBlocks_ = new TextBlock[4, 8];
+            stepSeparatorTextBlocks_ = new TextBlock[STEP_COUNT, TAB_PARAMETER_COUNT];
             stepSeparatorTextBlocks_[0, 0] = separator1_1;
             stepSeparatorTextBlocks_[0, 1] = separator1_2;
             stepSeparatorTextBlocks_[0, 2] = separator1_3;
@@ -918,7 +918,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitStepCaptionLabel()
         {
-            stepCaptionTextBlocks_ = new TextBlock[4, 8];
+            stepCaptionTextBlocks_ = new TextBlock[STEP_COUNT, TAB_PARAMETER_COUNT];
             stepCaptionTextBlocks_[0, 0] = paramName1_1;
             stepCaptionTextBlocks_[0, 1] = paramName1_2;
             stepCaptionTextBlocks_[0, 2] = paramName1_3;
@@ -961,7 +961,7 @@ namespace ZalroRo.Application.Windows
         /// </summary>
         private void InitStepSpinBox()
         {
-            stepSpinBoxs_ = new Controls.SpinBoxUserControl[4, 8];
+            stepSpinBoxs_ = new Controls.SpinBoxUserControl[STEP_COUNT, TAB_PARAMETER_COUNT];
             stepSpinBoxs_[0, 0] = userControl1_1;
             stepSpinBoxs_[0, 1] = userControl1_2;
             stepSpinBoxs_[0, 2] = userControl1_3;
@@ -1597,8 +1597,8 @@ namespace ZalroRo.Application.Windows
         {
             // 非表示に
             Visibility visibility = Visibility.Hidden;
-            // 8 is the row capacity of the ATLv arrays. SetVisibility ignores the null slots.
-            for (int i = 0; i < 8; i++)
+            // TAB_PARAMETER_COUNT is the row capacity of the ATLv arrays. SetVisibility ignores the null slots.
+            for (int i = 0; i < TAB_PARAMETER_COUNT; i++)
             {
                 SetVisibility(atlvParamNoTextBlocks_[i], visibility);
                 SetVisibility(atlvSeparatorTextBlocks_[i], visibility);
@@ -1616,9 +1616,9 @@ namespace ZalroRo.Application.Windows
         {
             // 非表示に
             Visibility visibility = Visibility.Hidden;
-            for (int stepIndex = 0; stepIndex < 4; stepIndex++)
+            for (int stepIndex = 0; stepIndex < STEP_COUNT; stepIndex++)
             {
-                for (int rowIndex = 0; rowIndex < 8; rowIndex++)
+                for (int rowIndex = 0; rowIndex < TAB_PARAMETER_COUNT; rowIndex++)
                 {
                     SetVisibility(stepParamNoTextBlocks_[stepIndex, rowIndex], visibility);
                     SetVisibility(stepSeparatorTextBlocks_[stepIndex, rowIndex], visibility);
@@ -1965,9 +1965,9 @@ namespace ZalroRo.Application.Windows
         /// <param name="rate">スピンボックスのパラメータ増減量</param>
         private void SetIndecreaseRates(int rate)
         {
-            for (int stepIndex = 0; stepIndex < 4; stepIndex++)
+            for (int stepIndex = 0; stepIndex < STEP_COUNT; stepIndex++)
             {
-                for (int rowIndex = 0; rowIndex < 8; rowIndex++)
+                for (int rowIndex = 0; rowIndex < TAB_PARAMETER_COUNT; rowIndex++)
                 {
                     if (null != stepSpinBoxs_[stepIndex, rowIndex])
                     {
@@ -2459,9 +2459,9 @@ namespace ZalroRo.Application.Windows
             }
 
             // STEP項目
-            for (int stepIndex = 0; stepIndex < 4; stepIndex++)
+            for (int stepIndex = 0; stepIndex < STEP_COUNT; stepIndex++)
             {
-                for (int rowIndex = 0; rowIndex < 8; rowIndex++)
+                for (int rowIndex = 0; rowIndex < TAB_PARAMETER_COUNT; rowIndex++)
                 {
                     if (!IsFix(stepSpinBoxs_[stepIndex, rowIndex]))
                     {
@@ -3189,7 +3189,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl3_1":
                 case "userControl4_1":
                     {
-                        row = 0;
+                        row = ROW_1_INDEX;
                         break;
                     }
                 case "userControl1_2":
@@ -3197,7 +3197,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl3_2":
                 case "userControl4_2":
                     {
-                        row = 1;
+                        row = ROW_2_INDEX;
                         break;
                     }
                 case "userControl1_3":
@@ -3205,7 +3205,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl3_3":
                 case "userControl4_3":
                     {
-                        row = 2;
+                        row = ROW_3_INDEX;
                         break;
                     }
                 case "userControl1_4":
@@ -3213,7 +3213,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl3_4":
                 case "userControl4_4":
                     {
-                        row = 3;
+                        row = ROW_4_INDEX;
                         break;
                     }
                 case "userControl0_5":
@@ -3222,7 +3222,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl3_5":
                 case "userControl4_5":
                     {
-                        row = 4;
+                        row = ROW_5_INDEX;
                         break;
                     }
                 case "userControl0_6":
@@ -3231,7 +3231,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl3_6":
                 case "userControl4_6":
                     {
-                        row = 5;
+                        row = ROW_6_INDEX;
                         break;
                     }
                 case "userControl1_7":
@@ -3239,7 +3239,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl3_7":
                 case "userControl4_7":
                     {
-                        row = 6;
+                        row = ROW_7_INDEX;
                         break;
                     }
                 case "userControl0_8":
@@ -3248,7 +3248,7 @@ namespace ZalroRo.Application.Windows
                 case "userControl3_8":
                 case "userControl4_8":
                     {
-                        row = 7;
+                        row = ROW_8_INDEX;
                         break;
                     }
                 default:
