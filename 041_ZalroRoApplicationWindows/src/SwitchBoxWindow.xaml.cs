@@ -1312,7 +1312,7 @@ namespace ZalroRo.Application.Windows
             // Parameters store RAM device numbers, which are the EEPROM number plus 5000 (see
             // GetParameterItem). Subtracting 5000 here targets the EEPROM copy.
             if(RAMtoROM == true)
-                offset = 5000;
+                offset = EEPROM_TO_RAM_OFFSET;
             for(int i = 0; i < list.Count; i++) {
                 devicelist.Add(list[i].device - offset);
             }
@@ -1375,7 +1375,7 @@ namespace ZalroRo.Application.Windows
             List<int> devicelist = new List<int>();
             List<(int, int)> writelist = new List<(int, int)>();
             if(RAMtoROM == true)
-                offset = 5000;
+                offset = EEPROM_TO_RAM_OFFSET;
             for(int i = 0; i < list.Count; i++) {
                 devicelist.Add(list[i].device - offset);
             }
