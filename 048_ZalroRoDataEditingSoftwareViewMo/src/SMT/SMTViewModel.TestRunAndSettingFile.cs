@@ -39,7 +39,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
         /// </summary>
         private void WatchStop()
         {
-            //測定停止 GL.235 2010/10/17
+            //測定停止
             StopMeasuring();
             // Refreshes timer-driven state once after stopping so the screen reflects the stopped
             // measurement before the controls are re-enabled below.
@@ -47,7 +47,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
 
             //ボタン選択状態
             buttonselect = (int)Select.Stop;
-            //GL.216 2010/10/14
             SettingEnable = true;
             SwitchBoxTabEnabled = true;
             SwitchboxWatchEnable = true;
@@ -179,7 +178,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             #region	SMT
 
             // Display settings stay locked while the run is active.
-            DisPlaySettingEnable = false;	// 2009/11/26  GL.229
+            DisPlaySettingEnable = false;
 
             //確認時ループ回数の設定
             CheckNum = preCheckNum;
@@ -192,11 +191,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             //チェック位置リストの初期化
             ResetCheckPositionList();
 
-            //GL.216 2010/10/15
             //ボタンのロック解除
-            //GL.235 2010/10/17
             Stopflag = SMTViewModel.StopMode.Nothing;
-            //GL.237 2010/10/18
             Stopflag = SMTViewModel.StopMode.Nothing;
             // Outside the first tab the first-cycle flag is raised so the first cycle is treated
             // as a fresh start.
@@ -411,14 +407,14 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             }
 
             // Reached when the user cancels; the locks set during the check are released.
-            SettingEnable = true;	// 2009/11/26  GL.229
+            SettingEnable = true;
             SwitchBoxTabEnabled = true;
             RadioSwitchBoxEnable = true;
             return false;
         }
 
         /// <summary>
-        /// SMTの遅れをなくす　GL.216 2010/10/15
+        /// SMTの遅れをなくす
         /// </summary>
         private void Writetestdata()
         {
@@ -501,14 +497,14 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             // the next press stops sooner.
             if (LeftButton == CYCLE_STOP)
             {
-                //全系統サイクル停止 GL.235 2010/10/17
+                //全系統サイクル停止
                 Stopflag = SMTViewModel.StopMode.CycleStop;
                 CycleStop();
                 LeftButton = DECELERATION_STOP;
             }
             else
             {
-                //減速停止 GL.235 2010/10/17
+                //減速停止
                 Stopflag = SMTViewModel.StopMode.DecelerationStop;
                 DecelerationStop();
             }
@@ -554,7 +550,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             {
                 try
                 {
-                    //GL. 216 2010/10/14
                     ret = usb.ReadWordData(Usb.DeviceTypes.eeprom, SelfModeStatusNum, Usb.AccessModeCheck.UsbOnly);
                 }
                 catch
