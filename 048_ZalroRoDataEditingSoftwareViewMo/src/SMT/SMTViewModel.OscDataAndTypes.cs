@@ -851,7 +851,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             currentIndex++;
             // Rows wrap after CheckNum positions. After CheckCount full loops, the next call
             // treats the row as the last one.
-            if (currentIndex == int.Parse(CheckNum))//..#2122
+            if (currentIndex == int.Parse(CheckNum))
             {
                 currentIndex = 0;
                 loopcount++;
@@ -902,7 +902,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             {
                 if (trqstopflag)
                 {
-                    if (IsRunningFromDevice())//#2991
+                    if (IsRunningFromDevice())
                     {
                         trqstopflag = false;
                         Stopflag = StopMode.ForceStop;
