@@ -133,7 +133,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             ExplainSettingTitleTextBlock = OBDELOR_HCPCHECK;
             ExplainSettingTextBlock = WIZARD_EXPLAIN_HCPCHECK;
         }
-        //####[[Step3-2CheckHome
         private void GotFocusMotionStartPosition()
         {
             ExplainSettingTitleTextBlock = OBDELOR_MOTION_START_POSITION;
@@ -224,7 +223,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         {
             HomeSetDistanceTextBox = CheckLostFocusRangeInt(HomeSetDistanceTextBox, preHomeSetDistanceText, int.MinValue, int.MaxValue);
         }
-        //####]]Step3-2CheckHome
 
         private void GotFocusDirection()
         {
