@@ -681,7 +681,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <summary>
         /// A speed ceiling of 2,000,000,000 keeps values within Int32.MaxValue (2,147,483,647).
         /// </summary>
-        int PermitSpeedMax = (int)(2000000000);
+        int PermitSpeedMax = 2000000000;
 
         /// <summary>
         /// Shares the app-wide global instance and does not create a new one.
