@@ -145,18 +145,18 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 // The GET-side values at 1202, 1208, 1210 and 1216 are read and copied into P601,
                 // P604, P605 and P608. Any USB exception is only logged, so a partial read writes
                 // nothing.
-                ObdeLorAdjustOutList.Add((P601Devicenum, (int)usb.ReadLongData(DeviceTypes.d, 1202, AccessModeCheck.g)));
+                ObdeLorAdjustOutList.Add((P601Devicenum, usb.ReadLongData(DeviceTypes.d, 1202, AccessModeCheck.g)));
                 if (forai)
                 {
-                    ObdeLorAdjustOutList.Add((P604Devicenum, (int)usb.ReadLongData(DeviceTypes.d, 1208, AccessModeCheck.g)));
+                    ObdeLorAdjustOutList.Add((P604Devicenum, usb.ReadLongData(DeviceTypes.d, 1208, AccessModeCheck.g)));
                 }                
                 else                
                 {
                     //1の位を切り捨てた値にする。
-                    ObdeLorAdjustOutList.Add((P604Devicenum, ((int)usb.ReadLongData(DeviceTypes.d, 1208, AccessModeCheck.g) / 10) * 10));
+                    ObdeLorAdjustOutList.Add((P604Devicenum, (usb.ReadLongData(DeviceTypes.d, 1208, AccessModeCheck.g) / 10) * 10));
                 }
-                ObdeLorAdjustOutList.Add((P605Devicenum, (int)usb.ReadLongData(DeviceTypes.d, 1210, AccessModeCheck.g)));
-                ObdeLorAdjustOutList.Add((P608Devicenum, (int)usb.ReadLongData(DeviceTypes.d, 1216, AccessModeCheck.g)));
+                ObdeLorAdjustOutList.Add((P605Devicenum, usb.ReadLongData(DeviceTypes.d, 1210, AccessModeCheck.g)));
+                ObdeLorAdjustOutList.Add((P608Devicenum, usb.ReadLongData(DeviceTypes.d, 1216, AccessModeCheck.g)));
                 WriteLongDatas(DeviceTypes.d, ObdeLorAdjustOutList);
                 NiEATlog = "ObdeLorAdjustParaReturn_Done";
             }
@@ -566,8 +566,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             NiEATlog = "ReceiveOperationParameters_Call";
             // Word m975 is cleared before any parameter is read.
             usb.WriteWordData(DeviceTypes.m, 975, 0);
-            ReadP164 = (int)usb.ReadLongData(DeviceTypes.d, P164Devicenum, MEM);
-            ReadP061 = (int)usb.ReadLongData(DeviceTypes.d, P061Devicenum, MEM);
+            ReadP164 = usb.ReadLongData(DeviceTypes.d, P164Devicenum, MEM);
+            ReadP061 = usb.ReadLongData(DeviceTypes.d, P061Devicenum, MEM);
             // NiEAT画面初回起動で、再起動が必要な場合は再起動フラグを初期化する。
             if (ObdeLorFirstOpen && usb.IsNeedRestart())
             {
@@ -586,14 +586,14 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             {
                 ReadP164P061_ = ReadP164;
             }
-            ReadP162 = (int)usb.ReadLongData(DeviceTypes.d, P162Devicenum, MEM);
+            ReadP162 = usb.ReadLongData(DeviceTypes.d, P162Devicenum, MEM);
             // A zero P162 is read as 1, and so is a zero P163 below, so the ratio ReadP_164BASE
             // never divides by zero and never falls to 0.
             if (ReadP162 == 0)
             {
                 ReadP162 = 1;
             }
-            ReadP163 = (int)usb.ReadLongData(DeviceTypes.d, P163Devicenum, MEM);
+            ReadP163 = usb.ReadLongData(DeviceTypes.d, P163Devicenum, MEM);
             if (ReadP163 == 0)
             {
                 ReadP163 = 1;
@@ -701,8 +701,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             StartdistanceTextBox = readvalue.ToString();
             readvalue = usb.ReadLongData(DeviceTypes.d, P608Devicenum, MEM);
             StartMovementSpeedTextBox = readvalue.ToString();
-            ReadP653 = (int)usb.ReadLongData(DeviceTypes.d, P653Devicenum, MEM);
-            ReadP661 = (int)usb.ReadLongData(DeviceTypes.d, P661Devicenum, MEM);
+            ReadP653 = usb.ReadLongData(DeviceTypes.d, P653Devicenum, MEM);
+            ReadP661 = usb.ReadLongData(DeviceTypes.d, P661Devicenum, MEM);
             // P661はPN2 HOLD、現状PN1では未使用
             if (SelectPN1)
             {
@@ -722,7 +722,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// </summary>
         private void CheckUseHome()
         {
-            ReadP060 = (int)usb.ReadLongData(DeviceTypes.d, P060Devicenum, MEM);
+            ReadP060 = usb.ReadLongData(DeviceTypes.d, P060Devicenum, MEM);
             // If P060 is one of the hwEncNo values, the home parameters are always applied and
             // P170 is never read. Otherwise they are applied only when P170 is not zero.
             if (hwEncNo.Contains(ReadP060))
@@ -730,7 +730,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 ReflectHomeParameters();
                 return;
             }
-            ReadP170 = (int)usb.ReadLongData(DeviceTypes.d, P170Devicenum, MEM);
+            ReadP170 = usb.ReadLongData(DeviceTypes.d, P170Devicenum, MEM);
             if (ReadP170 != 0)
             {
                 ReflectHomeParameters();
@@ -742,25 +742,25 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// </summary>
         public void ReflectHomeParameters()
         {
-            ReadP477 = (int)usb.ReadLongData(DeviceTypes.d, P477Devicenum, MEM);
+            ReadP477 = usb.ReadLongData(DeviceTypes.d, P477Devicenum, MEM);
             HomeTypeIndex = ReadP477;
-            ReadP478 = (int)usb.ReadLongData(DeviceTypes.d, P478Devicenum, MEM);
+            ReadP478 = usb.ReadLongData(DeviceTypes.d, P478Devicenum, MEM);
             // The ones digit of P478 is the home marker. The remainder by ScurveMax, divided by
             // P210default, gives the home direction.
             HomeMarkerIndex = ReadP478 % 10;
             HomeDirectionIndex = (ReadP478 % ScurveMax) / P210default;
-            ReadP479 = (int)usb.ReadLongData(DeviceTypes.d, P479Devicenum, MEM);
+            ReadP479 = usb.ReadLongData(DeviceTypes.d, P479Devicenum, MEM);
             // P479 and P480 are stored in tenths. For example, 25 is shown as "2.5".
             HomeAccTimeTextBox = ((double)ReadP479 / 10d).ToString(F1);
-            ReadP480 = (int)usb.ReadLongData(DeviceTypes.d, P480Devicenum, MEM);
+            ReadP480 = usb.ReadLongData(DeviceTypes.d, P480Devicenum, MEM);
             HomeDecTimeTextBox = ((double)ReadP480 / 10d).ToString(F1);
-            ReadP481 = (int)usb.ReadLongData(DeviceTypes.d, P481Devicenum, MEM);
+            ReadP481 = usb.ReadLongData(DeviceTypes.d, P481Devicenum, MEM);
             HomeSpeedTextBox = ReadP481.ToString();
-            ReadP482 = (int)usb.ReadLongData(DeviceTypes.d, P482Devicenum, MEM);
+            ReadP482 = usb.ReadLongData(DeviceTypes.d, P482Devicenum, MEM);
             HomeCreepSpeedTextBox = ReadP482.ToString();
-            ReadP483 = (int)usb.ReadLongData(DeviceTypes.d, P483Devicenum, MEM);
+            ReadP483 = usb.ReadLongData(DeviceTypes.d, P483Devicenum, MEM);
             HomeConstTextBox = ReadP483.ToString();
-            ReadP484 = (int)usb.ReadLongData(DeviceTypes.d, P484Devicenum, MEM);
+            ReadP484 = usb.ReadLongData(DeviceTypes.d, P484Devicenum, MEM);
             HomeSetDistanceTextBox = ReadP484.ToString();
             ChangeHomeVisible();
         }
@@ -883,7 +883,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     int directionValue = 0;
                     try
                     {
-                        directionValue = (int)usb.ReadLongData(DeviceTypes.d, P068Devicenum, MEM);
+                        directionValue = usb.ReadLongData(DeviceTypes.d, P068Devicenum, MEM);
                         // On VD drives, pulse output is turned off when P068 is 1 or 2. If the
                         // read fails, output stays enabled.
                         if (directionValue == 1 || directionValue == 2)
