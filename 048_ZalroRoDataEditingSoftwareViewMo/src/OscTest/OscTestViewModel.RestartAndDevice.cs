@@ -58,7 +58,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             // Guards the int cast below. This check applies only to direction index 0; for any
             // other direction the start position written is 0, so the cast result is not used
             // there.
-            if ((Math.Abs(startposisa) > (Int64)(Int32)System.Int32.MaxValue) && obdelorData.DirectionIndex == 0)
+            if ((Math.Abs(startposisa) > (Int64)System.Int32.MaxValue) && obdelorData.DirectionIndex == 0)
             {
                 OscTestlog = (DateTime.Now.ToString() + "\t開始位置がオーバフローするような位置\t" + startposisa.ToString());
                 //始点へ既に移動しているように見えているので、強制的に次へ進める
@@ -90,7 +90,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             // A zero pulse count means "not set". It falls back to the encoder pulse count, or to
             // 4194304 when VPHType returns 2. The same fallback is repeated in CalcMotorAccDecS
             // and RecieveOperationParameters.
-            int PulseNumber = (int)usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, P164Devicenum, Usb.AccessModeCheck.WithProtect);
+            int PulseNumber = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, P164Devicenum, Usb.AccessModeCheck.WithProtect);
 
             if (PulseNumber == 0)
             {
@@ -103,11 +103,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                     PulseNumber = 4194304;
                 }
             }
-            numerator = (int)(usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, 5324, Usb.AccessModeCheck.WithProtect));
+            numerator = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, 5324, Usb.AccessModeCheck.WithProtect);
             // A zero numerator or denominator is replaced by 1, so the ratio below never divides
             // by zero.
             if (numerator == 0) { numerator = 1; }
-            denominator = (int)(usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, 5326, Usb.AccessModeCheck.WithProtect));
+            denominator = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, 5326, Usb.AccessModeCheck.WithProtect);
             if (denominator == 0) { denominator = 1; }
 
             // Example: numerator 4 and denominator 1 give a ratio of 0.25.
@@ -167,7 +167,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
             #region 定格回転数考慮判定処理
             //入力値の回転数が定格回転数を超えてないか？判定
-            int PulseNumber = (int)usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, P164Devicenum, Usb.AccessModeCheck.WithProtect);
+            int PulseNumber = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, P164Devicenum, Usb.AccessModeCheck.WithProtect);
 
             if (PulseNumber == 0)
             {
@@ -330,7 +330,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 ATEndstep = 1;
                 // The interference check runs at PulseNumber / 18, but never faster than the speed
                 // saved above. Example: 3600 pulses give 200.
-                ds.Speed = (int)(PulseNumber / 18);
+                ds.Speed = PulseNumber / 18;
                 if (obdelorData.DirectionIndex == 0)
                 {
                     ds.Distance = rambackupMove;
@@ -562,9 +562,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         {
             PositioningTestOperationDataSet ds = this.Data as PositioningTestOperationDataSet;
 
-            EncoderPulse = (int)usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, EncoderPulseDevicenum, Usb.AccessModeCheck.WithProtect);
+            EncoderPulse = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, EncoderPulseDevicenum, Usb.AccessModeCheck.WithProtect);
 
-            int PulseNumber = (int)usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, P164Devicenum, Usb.AccessModeCheck.WithProtect);
+            int PulseNumber = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, P164Devicenum, Usb.AccessModeCheck.WithProtect);
             if (PulseNumber == 0)
             {
                 if (usb.VPHType(Usb.AccessModeCheck.WithProtect) != 2)
@@ -579,9 +579,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
             movecorrection = PulseNumber / 360.0 * ds.CommandUnit;
 
-            numerator = (int)(usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, 5324, Usb.AccessModeCheck.WithProtect));
+            numerator = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, 5324, Usb.AccessModeCheck.WithProtect);
             if (numerator == 0) { numerator = 1; }
-            denominator = (int)(usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, 5326, Usb.AccessModeCheck.WithProtect));
+            denominator = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, 5326, Usb.AccessModeCheck.WithProtect);
             if (denominator == 0) { denominator = 1; }
 
             dividendratio = (double)denominator / (double)numerator;
