@@ -550,13 +550,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                                 else
                                 {
                                     ReadDataList[i].Data = usb.ReadLongData(ReadDataList[i].Type, ReadDataList[i].No);
-                                    for (int j = 0; j < (int)Out_Address.Length; j++)
+                                    for (int j = 0; j < Out_Address.Length; j++)
                                     {
                                         if (ReadDataList[i].Device == Out_Address[j])
                                         {
                                             // Output lamp is on when bit Out_Bit[j] is set in the
                                             // word read for its address.
-                                            if ((ReadDataList[i].Data & (1 << (int)Out_Bit[j])) != 0)
+                                            if ((ReadDataList[i].Data & (1 << Out_Bit[j])) != 0)
                                             {
                                                 Out_color[j] = On_Color;
                                             }
