@@ -901,8 +901,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             // classes. The parameter file is the connected series' and motor class's default list,
             // with the auto function, and sits under the STD path instead.
             var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, ResourceUtility.MODEL_TYPE_ALL, "ALL", ResourceUtility.FileType.GUI_ObdeLorTop, "ALL");
-            var merged = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
-            return merged;
+            return Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
         }
         /// <summary>
         /// 用SettingFile路径生成设定值文件路径
@@ -914,8 +913,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             string driverSeriesKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.DriverSeriesKey);
             string motorClassificationKey = global.GetStringValue(GlobalVariableSet.GlobalKeys.MotorClassificationKey);
             var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Default, driverSeriesKey, ResourceUtility.FUNCTION_AUTO, ResourceUtility.FileType.STD_AutoParameter, motorClassificationKey);
-            var merged = Path.Combine(GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.getDataVersion()), fileName);
-            return merged;
+            return Path.Combine(GlobalVariableSet.getMergedSTDRelativePath(GlobalVariableSet.getDataVersion()), fileName);
         }
         /// <summary>
         /// 用路径生成窗口設定ファイル保存路径
@@ -924,8 +922,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         private static string MakeSettingDataCopyFilePath()
         {
             var fileName = ResourceUtility.GetFileName(ResourceUtility.FileName.Setting, ResourceUtility.MODEL_TYPE_ALL, "ALL", ResourceUtility.FileType.STD_DataCopy, "ALL");
-            var merged = Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
-            return merged;
+            return Path.Combine(GlobalVariableSet.getMergedWindowSettingInformationRelativePath(GlobalVariableSet.getDataVersion()), fileName);
         }
         #endregion
         #region CheckAbsPosCorrection：判断是否绝对位置修正的ABS编码器(INC编码器情况下进行確認)
