@@ -732,7 +732,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                                 OscTestlog = datetime.ToString() + "\t" + "Viscous: " + v.ToString();
 
                                 //イナーシャ補正値書き込み
-                                usb.WriteLongData(Usb.DeviceTypes.RAM, 5462, handle);
+                                usb.WriteLongData(Usb.DeviceTypes.RAM, LoadInertiaDevicenum, handle);
                                 //粘性摩擦補正値書き込み
                                 usb.WriteLongData(Usb.DeviceTypes.RAM, ViscousFrictionDevicenum, v);
                             }
