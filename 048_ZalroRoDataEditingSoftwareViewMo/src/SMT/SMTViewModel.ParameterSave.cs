@@ -59,7 +59,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                         // The feedback filter selection is written as one greater than FBselect,
                         // so a selection of 0 is stored as 1.
                         int FBselect_ = FBselect + 1;
-                        usb.WriteWordData(UsbBase.DeviceTypes.IPD, 7518, FBselect_);
+                        usb.WriteWordData(UsbBase.DeviceTypes.IPD, FBselectNum, FBselect_);
                     }
                     else if (msgResult != MessageBoxResult.No)
                     {
@@ -164,7 +164,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                 }
                 // The feedback filter selection is read separately because it is a word value
                 // outside the long block. It is written into the file later.
-                FBFilterSettingSelection = usb.ReadWordData(UsbBase.DeviceTypes.IPD, 7518, Usb.AccessModeCheck.Monitor);
+                FBFilterSettingSelection = usb.ReadWordData(UsbBase.DeviceTypes.IPD, FBselectNum, Usb.AccessModeCheck.Monitor);
                 foreach (var pair in dicDeviveData)
                 {
                     // The "R" prefix is dropped so the register and the grid item are compared by
