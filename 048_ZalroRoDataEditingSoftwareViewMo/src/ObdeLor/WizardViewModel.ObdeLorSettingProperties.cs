@@ -955,7 +955,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     ref this.CheckNumTextBlock_,
                     ref this.preCheckNumText,
                     1,
-                    360,
+                    CheckNumMAX,
                     F0))
                 {
                     this.RaisePropertyChanged(() => this.CheckNumTextBlock);
