@@ -61,7 +61,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 				int P610_Old = usb.ReadLongData(Usb.DeviceTypes.PGMR, 1220);
 
 				int P179_Old = usb.ReadLongData(Usb.DeviceTypes.PGMR, 358);
-				int P180_Old = usb.ReadLongData(Usb.DeviceTypes.PGMR, CheckNumMAX);
+				int P180_Old = usb.ReadLongData(Usb.DeviceTypes.PGMR, 360);
 
 				if (P604_Old != P604)
 				{
@@ -95,8 +95,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 					NiEATlog = "P610Devicenum" + Tacc.ToString();
 					outflag = true;
 				}
-				// The same S-curve value goes into P179, into P180 (at the address held in
-				// CheckNumMAX), and into P823 on VD units only.
+				// The same S-curve value goes into P179 and P180, and into P823 on VD units only.
 				if (P179_Old != Tscurv)
 				{
 					usb.WriteLongData(Usb.DeviceTypes.PGMR, 358, Tscurv);
@@ -105,7 +104,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 				}
 				if (P180_Old != Tscurv)
 				{
-					usb.WriteLongData(Usb.DeviceTypes.PGMR, CheckNumMAX, Tscurv);
+					usb.WriteLongData(Usb.DeviceTypes.PGMR, 360, Tscurv);
 					NiEATlog = "P180Devicenum" + Tscurv.ToString();
 					outflag = true;
 				}
