@@ -321,7 +321,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 
             // Must match the end mark EncodeDataName appends, so the copy loop stops at the same
             // byte the encoder placed.
-            const byte endMark = (byte)setWind;
+            const byte endMark = 26;
             string maxDev = "R7100";
             // コネクトしている製品のNiEATコメント名を取得
             string dataName = DateTime.Now.ToString(DATE_TIME) + "_Wizard_adjustment_parameter";
@@ -421,7 +421,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <param name="maxByte">最大バイト数</param>
         private byte[] EncodeDataName(string dataName, int maxByte)
         {
-            const byte endMark = (byte)setWind;
+            const byte endMark = 26;
             // EncoderExceptionFallback makes unencodable text throw instead of being replaced.
             // SaveParameterNameToDevice catches that and returns false.
             Encoding encoding = System.Text.Encoding.GetEncoding(
@@ -1100,7 +1100,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 
             string ASpace = new string(' ', 11);
             string Z8 = new string('0', 8);
-            string Z32 = new string('0', setTStm);
+            string Z32 = new string('0', 32);
             try
             {
                 // All five values are read in one block call starting at the first address. The
@@ -1117,11 +1117,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             for (int i = 0; i < deviceAddress.Length; i++)
             {
                 // Labels come from the loop index (C100 to C104), not from the addresses. Each
-                // value is left-padded, then cut to 11 characters for decimal, 8 for the second
-                // radix and 32 for binary.
+                // value is left-padded, then cut to 11 characters for decimal, 8 for
+                // hexadecimal and 32 for binary.
                 str += String.Format("C10{0}:{1}, {2}, {3}", i,
                     Right(ASpace + deviceValue[i].ToString(), 11),
-                    Right(Z8 + Convert.ToString(deviceValue[i], setUred), 8),
+                    Right(Z8 + Convert.ToString(deviceValue[i], 16), 8),
                     Right(Z32 + Convert.ToString(deviceValue[i], 2), 32));
                 if (i < deviceAddress.Length - 1)
                 {
