@@ -122,11 +122,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     if (ObdeLorData.Instance.RLsaveflag)
                     {
                         var nowtime = DateTime.Now;
-                        // Full timestamp: year << 20, month << setUred, day << 11, hour << 6,
+                        // Full timestamp: year << 20, month << 16, day << 11, hour << 6,
                         // minute. Minute uses bits 0-5 and hour starts at bit 6. The date part
                         // sits above bit 11, which is what GetPredictiveSaveDevice compares
                         // against.
-                        int savedate = (nowtime.Year << 20) + (nowtime.Month << setUred) + (nowtime.Day << 11) + (nowtime.Hour << 6) + nowtime.Minute;
+                        int savedate = (nowtime.Year << 20) + (nowtime.Month << 16) + (nowtime.Day << 11) + (nowtime.Hour << 6) + nowtime.Minute;
                         datas.Add((SaveDevice, savedate));
                         datas.Add((SaveDevice + 2, this.usb.ReadLongData(Usb.DeviceTypes.PWM_Ram, TotalTimeDevicenum)));
                         datas.Add((SaveDevice + setUred, this.usb.ReadLongData(Usb.DeviceTypes.PWM_Ram, URDevicenum)));
@@ -170,7 +170,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             try
             {
                 var nowtime = DateTime.Now;
-                int nowdate = (nowtime.Year << 20) + (nowtime.Month << setUred) + (nowtime.Day << 11) + (nowtime.Hour << 6) + nowtime.Minute;
+                int nowdate = (nowtime.Year << 20) + (nowtime.Month << 16) + (nowtime.Day << 11) + (nowtime.Hour << 6) + nowtime.Minute;
                 savedate = this.usb.ReadLongData(Usb.DeviceTypes.Ram, SaveDevice);
                 // The slot is restamped only when it is empty or already holds today's date. A
                 // slot from another day keeps its original stamp.
@@ -196,13 +196,13 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     savedate = this.usb.ReadLongData(Usb.DeviceTypes.Ram, P160Devicenum) % 10 * 100000;
                     // int.Parse throws on empty or non-numeric text. The empty catch below then
                     // drops the whole batch, including entries already queued.
-                    savedate += (nd.DirectionIndex * ScurveMax) + int.Parse(nd.SLevelTextBlock.Replace(".", ""));
+                    savedate += (nd.DirectionIndex * 10000) + int.Parse(nd.SLevelTextBlock.Replace(".", ""));
                     datas.Add((SaveDevice + setdirS, savedate));
                     datas.Add((SaveDevice + 30, int.Parse(nd.distanceTextBox)));
-                    // Move time in the bits above setnch4 and settling time in the low bits, both
-                    // with decimal points removed. Settling time must stay below 1 << setnch4 or
+                    // Move time from bit 14 up and settling time in the low bits, both
+                    // with decimal points removed. Settling time must stay below 1 << 14 or
                     // it overlaps the move time.
-                    savedate = int.Parse(nd.movetimeTextBox.Replace(".", ""))<<setnch4;
+                    savedate = int.Parse(nd.movetimeTextBox.Replace(".", ""))<<14;
                     savedate += int.Parse(nd.settlingtime.Replace(".", ""));
                     datas.Add((SaveDevice + setTStm, savedate));
                     datas.Add((SaveDevice + setstop, int.Parse(nd.stoptimeTextBox.Replace(".", ""))));
@@ -210,10 +210,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     datas.Add((SaveDevice + setinps, int.Parse(nd.DeviationRangeTextBlock)));
                     // Same packing as move/settling: positioning time in the high part, chattering
                     // in the low part.
-                    savedate = int.Parse(nd.PositioningTimeTextBlock.Replace(".", ""))<<setnch4;
+                    savedate = int.Parse(nd.PositioningTimeTextBlock.Replace(".", ""))<<14;
                     savedate += int.Parse(nd.DeviationChatteringTextBlock.Replace(".", ""));
                     datas.Add((SaveDevice + setrslt, savedate));
-                    datas.Add((SaveDevice + settmp1, (this.usb.ReadLongData(Usb.DeviceTypes.PWM_Ram, C030Devicenum) + (this.usb.ReadLongData(Usb.DeviceTypes.PWM_Ram, C031Devicenum) * P210default))));
+                    datas.Add((SaveDevice + settmp1, (this.usb.ReadLongData(Usb.DeviceTypes.PWM_Ram, C030Devicenum) + (this.usb.ReadLongData(Usb.DeviceTypes.PWM_Ram, C031Devicenum) * 1000))));
                 }
 
                 this.WriteLongDatas(Usb.DeviceTypes.Ram, datas);
