@@ -85,7 +85,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                 return;
             }
             //モデルに再起動禁止を設定
-            System.Threading.Thread.Sleep(setTStm);
+            System.Threading.Thread.Sleep(32);
             int checkstop;
             try
             {
@@ -978,7 +978,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             {
                 case VALEU_10:
                 case VALEU_13:
-                case setVred:
+                case 18:
                     return true;
                 default:
                     return false;
