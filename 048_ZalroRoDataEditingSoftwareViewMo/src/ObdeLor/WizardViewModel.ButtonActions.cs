@@ -30,7 +30,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
 			double Totaltime;
 			int RampTime;
 			CalcWaveform(out Totaltime, out RampTime);
-			System.Threading.Thread.Sleep(setTStm);
+			System.Threading.Thread.Sleep(32);
 
 			// P604 packs three fields into one value: seconds scaled by 1,000,000, plus direction
 			// times 10, plus the start position index in the ones digit. For example, 0.5 s,
