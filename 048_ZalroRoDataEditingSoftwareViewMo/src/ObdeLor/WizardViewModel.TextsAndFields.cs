@@ -715,17 +715,17 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             // Holds one visibility value per adjustment page. Twenty slots is a fixed ceiling, so
             // a page index of 20 or more would throw IndexOutOfRangeException.
             AdjustWindowsVisibility = new double[20];
-            // All eight I/O arrays share the length setUred, so one index addresses the same
+            // All eight I/O arrays share the length 16, so one index addresses the same
             // signal's text, number, negative flag and enable flag. Any change to that length has
             // to apply to all eight together.
-            IOinputInitial = new String[setUred];
-            IOinputSignalNum = new int[setUred];
-            IOinputNegative = new bool[setUred];
-            IOinputNegativeEnable = new bool[setUred];
-            IOoutputInitial = new String[setUred];
-            IOoutputSignalNum = new int[setUred];
-            IOoutputNegative = new bool[setUred];
-            IOoutputNegativeEnable = new bool[setUred];
+            IOinputInitial = new String[16];
+            IOinputSignalNum = new int[16];
+            IOinputNegative = new bool[16];
+            IOinputNegativeEnable = new bool[16];
+            IOoutputInitial = new String[16];
+            IOoutputSignalNum = new int[16];
+            IOoutputNegative = new bool[16];
+            IOoutputNegativeEnable = new bool[16];
             //**** 自己診断モードの回数 ****
             usb = ZalroRo.Application.Usb.Usb.GetUsbObjet();
             // Counts up on every construction of this view model, so opening the wizard twice
