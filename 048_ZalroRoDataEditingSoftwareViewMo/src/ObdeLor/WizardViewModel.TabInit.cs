@@ -103,11 +103,11 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             int addi;
             string settingfile;
 
-            // Each of these arrays has room for only setUred entries. The parse loop below fills
+            // Each of these arrays has room for only 16 entries. The parse loop below fills
             // datacopyin without a bound check, so the number of input rows in the file must not
-            // exceed setUred.
-            string[] datacopyin = new string[setUred];
-            string[] datacopyout = new string[setUred];
+            // exceed 16.
+            string[] datacopyin = new string[16];
+            string[] datacopyout = new string[16];
 
             //NICE3000用種類設定CSV名称設定
             settingfile = MakeSettingParameterFilePath();
@@ -194,7 +194,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                         {
                             datacopyout[htmt] = values[15];
                             htmt++;
-                            if (htmt == setUred)
+                            if (htmt == 16)
                             {
                                 break;
                             }
