@@ -336,9 +336,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         /// <param name="list">アドレス・値のリスト</param>
         private void WriteLongDatas(Usb.DeviceTypes type, List<ValueTuple<int, int>> list)
         {
-            // One USB call sends at most setnch4 values. A longer contiguous run is split into
+            // One USB call sends at most 14 values. A longer contiguous run is split into
             // several calls.
-            int[] value = new int[setnch4];
+            int[] value = new int[14];
 
             //昇順ソート
             list.Sort((a, b) => a.Item1.CompareTo(b.Item1));
@@ -867,8 +867,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             for (; cnt >= check; cnt--)
             {
                 sendvalue = IOinputSignalNum[cnt];
-                // Signal numbers above setnch4 are shifted up by one before packing.
-                if (sendvalue > setnch4)
+                // Signal numbers above 14 are shifted up by one before packing.
+                if (sendvalue > 14)
                 {
                     sendvalue++;
                 }
@@ -889,7 +889,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             return result;
         }
         /// <summary>
-        /// Same packing as MakeIOinput, but without the shift for numbers above setnch4.
+        /// Same packing as MakeIOinput, but without the shift for numbers above 14.
         /// </summary>
         private int MakeIOoutput(int cnt, int check)
         {
