@@ -175,7 +175,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             //取得した実測RL値をnd._SetRslt1に取り込む
             try
             {
-                nd.StartPosTextBlock = usb.ReadLongData(Usb.DeviceTypes.Common, setrslt).ToString(); //ウィザード開始位置を記録する
+                nd.StartPosTextBlock = usb.ReadLongData(Usb.DeviceTypes.Common, 40).ToString(); //ウィザード開始位置を記録する
                 nd.AccumEncoderPulse = usb.ReadLongData(Usb.DeviceTypes.Common, 46);
             }
             catch
