@@ -745,10 +745,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             ReadP477 = usb.ReadLongData(DeviceTypes.d, P477Devicenum, MEM);
             HomeTypeIndex = ReadP477;
             ReadP478 = usb.ReadLongData(DeviceTypes.d, P478Devicenum, MEM);
-            // The ones digit of P478 is the home marker. The remainder by ScurveMax, divided by
-            // P210default, gives the home direction.
+            // The ones digit of P478 is the home marker. The remainder by 10000, divided by
+            // 1000, gives the home direction.
             HomeMarkerIndex = ReadP478 % 10;
-            HomeDirectionIndex = (ReadP478 % ScurveMax) / P210default;
+            HomeDirectionIndex = (ReadP478 % 10000) / 1000;
             ReadP479 = usb.ReadLongData(DeviceTypes.d, P479Devicenum, MEM);
             // P479 and P480 are stored in tenths. For example, 25 is shown as "2.5".
             HomeAccTimeTextBox = ((double)ReadP479 / 10d).ToString(F1);
