@@ -1028,10 +1028,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             // that part of the register is carried over.
             pulsedirec += 100 * GetSpecifiedDigitValue(ReadP140, 3, 3);
 
-            // For the VD switch type, P210default is also added into the value.
+            // For the VD switch type, 1000 is also added into the value.
             if (SwitchType == switchtype.VD)
             {
-                pulsedirec += P210default;
+                pulsedirec += 1000;
             }
             //P141
             int pulseouttype1 = int.Parse(PulseOutNumerator);
@@ -1197,7 +1197,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             //P477
             int homemovetype = HomeTypeIndex;
             //P478
-            int homemovedirec = (HomeDirectionIndex * P210default) + HomeMarkerIndex;
+            int homemovedirec = (HomeDirectionIndex * 1000) + HomeMarkerIndex;
             //P479
             int homemoveacce = (int)(double.Parse(HomeAccTimeTextBox) * 10);
             //P480
