@@ -121,7 +121,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     // speed fields. The two start fields keep their previous text.
                     double deviceP017Value = usb.ReadLongData(Usb.DeviceTypes.System, P017Devicenum);
                     //0.01mm/s*10000= 1mm/s /1000, max32768
-                    double K = ((deviceP017Value / P210default) / REDUCTION_RATIO) * ReadP163 / ReadP162;
+                    double K = ((deviceP017Value / 1000) / REDUCTION_RATIO) * ReadP163 / ReadP162;
 
                     //[mm]
                     if (double.TryParse(StartdistanceTextBox, out cal))
