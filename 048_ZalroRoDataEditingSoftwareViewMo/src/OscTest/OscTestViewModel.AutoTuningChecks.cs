@@ -226,15 +226,15 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
             OscTestlog = DateTime.Now.ToString() + "\t" + "TargetGain: " + targetgain.ToString();
 
-            // The loop assumes each write of 121 lowers the gain by SAFETY_MARGIN and never reads
+            // The loop assumes each write of 121 lowers the gain by 10 and never reads
             // the gain back, so the final logged value is computed, not measured.
             while (targetgain < SpeedGain)
             {
-                SpeedGain -= SAFETY_MARGIN;
+                SpeedGain -= 10;
                 WriteDeviceValue(Usb.DeviceTypes.SFR, TuningLvDevicenum, DeviceValueTypes.WORD, 121);
 
-                // SAFETY_MARGIN also serves as the delay in milliseconds between steps.
-                Thread.Sleep(SAFETY_MARGIN);
+                // Waits 10 ms between steps.
+                Thread.Sleep(10);
             }
 
             OscTestlog = DateTime.Now.ToString() + "\t" + "SpeedGain: " + SpeedGain.ToString();
@@ -385,7 +385,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             var PosTestdata = Data as PositioningTestOperationDataSet;
 
             //動作時間
-            int time = PosTestdata.StopTime * 1000 + DirectionIndex * SAFETY_MARGIN + 2;
+            int time = PosTestdata.StopTime * 1000 + DirectionIndex * 10 + 2;
             usb.WriteLongData(Usb.DeviceTypes.RAM, StoppingTimeDevicenum, time);
 
             //START位置設定
@@ -434,7 +434,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             //機械テスト動作開始
             usb.WriteWordData(Usb.DeviceTypes.SFR, 0x3BC, 1);
             // Gives the device time to accept the test start before its run status is read back.
-            Thread.Sleep(SAFETY_MARGIN);
+            Thread.Sleep(10);
 
             // A status other than 1 means the test did not start; the wizard status is set and no
             // run command is sent.
