@@ -151,9 +151,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 || ObdeLorData.Instance.DirectionIndex == 2)
             {
                 posiNewMove *= -1;
-                // The stop time here depends on DirectionIndex and SAFETY_MARGIN, so it differs
+                // The stop time here depends on DirectionIndex, so it differs
                 // from the forward case.
-                curmove = 999999000 + DirectionIndex * SAFETY_MARGIN + 2;
+                curmove = 999999000 + DirectionIndex * 10 + 2;
 
                 // 停止時間
                 usb.WriteLongData(Usb.DeviceTypes.U32, StoppingTimeDevicenum, curmove);
@@ -190,9 +190,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             usb.WriteWordData(Usb.DeviceTypes.U16, 956, 1);
 
 
-            // SAFETY_MARGIN is used as a delay in milliseconds, giving the drive time to take the
-            // mode command before the ready state is read.
-            Thread.Sleep(SAFETY_MARGIN);
+            // A 10 ms delay gives the drive time to take the mode command before the ready state
+            // is read.
+            Thread.Sleep(10);
 
             int devicevalue;
             devicevalue = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.U16, 900, Usb.AccessModeCheck.Disable);
