@@ -38,14 +38,14 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         private bool StartPostionTest(PositioningTestOperationDataSet cd)
         {
 
-            // Only the remainder of the read value modulo SAFETY_MARGIN is kept, so series is
-            // always below SAFETY_MARGIN for a non-negative reading.
-            series = usb.ReadLongData(Usb.DeviceTypes.MotorDev, 14400, Usb.AccessModeCheck.CheckChange) % SAFETY_MARGIN;
+            // Only the remainder of the read value modulo 10 is kept, so series is
+            // always below 10 for a non-negative reading.
+            series = usb.ReadLongData(Usb.DeviceTypes.MotorDev, 14400, Usb.AccessModeCheck.CheckChange) % 10;
 
-            int Stoptime = cd.StopTime * 1000 + DirectionIndex * SAFETY_MARGIN;
+            int Stoptime = cd.StopTime * 1000 + DirectionIndex * 10;
             // The stop time is StopTime seconds in milliseconds plus a direction offset. For
-            // example, StopTime 2 and DirectionIndex 1 give 2000 + SAFETY_MARGIN + 2.
-            Stoptime = cd.StopTime * 1000 + DirectionIndex * SAFETY_MARGIN + 2;
+            // example, StopTime 2 and DirectionIndex 1 give 2000 + 10 + 2.
+            Stoptime = cd.StopTime * 1000 + DirectionIndex * 10 + 2;
             usb.WriteLongData(Usb.DeviceTypes.MotorDev, StoppingTimeDevicenum, Stoptime);
 
             EncoderPulse = usb.ReadLongData(Usb.DeviceTypes.MotorDev, EncoderPulseDevicenum, Usb.AccessModeCheck.CheckChange);//エンコーダ値
@@ -168,10 +168,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
 
             // Measurement starts before the motion parameters are written. The sleep below lets at
-            // least SAFETY_MARGIN milliseconds pass before the writes.
+            // least 10 milliseconds pass before the writes.
             measuringTask_.Start();
 
-            Thread.Sleep(SAFETY_MARGIN);
+            Thread.Sleep(10);
 
             usb.WriteLongData(Usb.DeviceTypes.MotorDev, PositioningSpeedDevicenum, cd.Speed);
             usb.WriteLongData(Usb.DeviceTypes.MotorDev, AccTimeDevicenum, cd.AccelerationTime);
@@ -196,7 +196,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
             usb.WriteWordData(Usb.DeviceTypes.CommonDev, 956, 1);
 
-            Thread.Sleep(SAFETY_MARGIN);
+            Thread.Sleep(10);
             myEatData.OscSaved = false;
             // Only when 900 reads 1, 901 is written twice in a fixed order, first 0 and then 5.
             if (usb.ReadWordData(Usb.DeviceTypes.CommonDev, 900, Usb.AccessModeCheck.CheckChange) == 1)
@@ -221,7 +221,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         {
             // This variant runs a short resonance check move rather than moving to the recorded
             // start position.
-            series = usb.ReadLongData(Usb.DeviceTypes.MotorDev, 14400, Usb.AccessModeCheck.CheckChange) % SAFETY_MARGIN;
+            series = usb.ReadLongData(Usb.DeviceTypes.MotorDev, 14400, Usb.AccessModeCheck.CheckChange) % 10;
 
             EncoderPulse = usb.ReadLongData(Usb.DeviceTypes.MotorDev, EncoderPulseDevicenum, Usb.AccessModeCheck.CheckChange);//エンコーダ値
 
@@ -276,7 +276,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
 
             measuringTask_.Start();
-            Thread.Sleep(SAFETY_MARGIN);
+            Thread.Sleep(10);
 
             usb.WriteWordData(Usb.DeviceTypes.CommonDev, 21070, Int32.Parse(myEatData.CompleteCheckTimeText));
             usb.WriteWordData(Usb.DeviceTypes.CommonDev, 21071, Int32.Parse(myEatData.TimeOutText));
@@ -324,7 +324,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 // with a negated sign.
                 test_amount *= -1;
                 // The reversing stop time adds the same direction offset used by the normal run.
-                movestart = 999999000 + DirectionIndex * SAFETY_MARGIN + 2;
+                movestart = 999999000 + DirectionIndex * 10 + 2;
                 usb.WriteLongData(Usb.DeviceTypes.MotorDev, StoppingTimeDevicenum, movestart);
                 usb.WriteLongData(Usb.DeviceTypes.MotorDev, StartPosDevicenum, test_amount);
                 usb.WriteLongData(Usb.DeviceTypes.MotorDev, StartPosSpeedDevicenum, 99999999);
@@ -349,7 +349,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 usb.StartSelfDiagnosisMode("D900", -1);
                 usb.WriteWordData(Usb.DeviceTypes.CommonDev, 956, 1);
 
-                Thread.Sleep(SAFETY_MARGIN);
+                Thread.Sleep(10);
                 myEatData.OscSaved = false;
                 if (usb.ReadWordData(Usb.DeviceTypes.CommonDev, 900, Usb.AccessModeCheck.CheckChange) == 1)
                 {
@@ -383,7 +383,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             PositioningTestOperationDataSet cd = Data as PositioningTestOperationDataSet;
 
             // This stop time uses the same formula as StartPostionTest.
-            int stoptime = cd.StopTime * 1000 + DirectionIndex * SAFETY_MARGIN + 2;
+            int stoptime = cd.StopTime * 1000 + DirectionIndex * 10 + 2;
             usb.WriteLongData(Usb.DeviceTypes.MotorDev, StoppingTimeDevicenum, stoptime);
 
             // CreateInstance is not called here, so ObdeLorData.Instance must already exist.
@@ -483,7 +483,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             usb.StartSelfDiagnosisMode("D900", -1);
 
             usb.WriteWordData(Usb.DeviceTypes.CommonDev, 956, 1);
-            Thread.Sleep(SAFETY_MARGIN);
+            Thread.Sleep(10);
             myEatData.OscSaved = false;
             // 901 is written twice in the same fixed order, 0 and then 5, only when 900 reads 1.
             if (usb.ReadWordData(Usb.DeviceTypes.CommonDev, 900, Usb.AccessModeCheck.CheckChange) == 1)
