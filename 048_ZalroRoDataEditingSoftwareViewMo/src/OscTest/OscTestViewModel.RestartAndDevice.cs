@@ -229,7 +229,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             // Permitted torque is the rated torque times MotorMaxCurrent taken as a percentage.
             double PermitRatedTorh = RatedTorh * MotorMaxCurrent / 100;
 
-            double Maxtorque = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, SEL0TorqueLimitDevicenum, Usb.AccessModeCheck.WithProtect) / SAFETY_MARGIN;
+            double Maxtorque = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, SEL0TorqueLimitDevicenum, Usb.AccessModeCheck.WithProtect) / 10;
             // MotorMaxCurrent is clamped first by the SEL0 torque limit divided by the margin.
             // MotorMinCurrent takes the value after this first clamp only.
             if (MotorMaxCurrent > Maxtorque)
@@ -240,7 +240,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             MotorMinCurrent = MotorMaxCurrent;
 
 
-            Maxtorque = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, MaxTorqueDevicenum, Usb.AccessModeCheck.WithProtect) / SAFETY_MARGIN;
+            Maxtorque = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, MaxTorqueDevicenum, Usb.AccessModeCheck.WithProtect) / 10;
             if (MotorMaxCurrent > Maxtorque)
             {
                 MotorMaxCurrent = Maxtorque;
@@ -249,7 +249,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
             // The minimum clamp uses the min torque device, independent of the max torque clamp
             // above it.
-            double MinTorque = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, MinTorqueDevicenum, Usb.AccessModeCheck.WithProtect) / SAFETY_MARGIN;
+            double MinTorque = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, MinTorqueDevicenum, Usb.AccessModeCheck.WithProtect) / 10;
             if (MotorMinCurrent > MinTorque)
             {
                 MotorMinCurrent = MinTorque;
@@ -348,8 +348,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 ds.SShapeAccelDecelTime = 1000 * 10;
                 // Encodes the stop time. 2000000 reads back as 2 s through the /1000/1000 in
                 // RecieveOperationParameters, and the direction index is recovered there by % 100
-                // / SAFETY_MARGIN.
-                int stoptime = 2000000 + (DirectionIndex * SAFETY_MARGIN) + 2;
+                // / 10.
+                int stoptime = 2000000 + (DirectionIndex * 10) + 2;
                 usb.WriteLongData(Usb.DeviceTypes.LONG_DEVICE, StoppingTimeDevicenum, stoptime);
                 this.OscTestlog = (DateTime.Now.ToString() + "\t機械干渉確認をする");
                 this.OscTestlog = (DateTime.Now.ToString() + "\tR6208 " + stoptime.ToString());
@@ -613,9 +613,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
             rambackup = usb.ReadLongData(Usb.DeviceTypes.LONG_DEVICE, 1208, Usb.AccessModeCheck.WithProtect);
 
-            // The last two digits divided by SAFETY_MARGIN give the direction index; the value in
+            // The last two digits divided by 10 give the direction index; the value in
             // millionths gives the stop time in seconds.
-            int cal = (int)(rambackup % 100) / SAFETY_MARGIN;
+            int cal = (int)(rambackup % 100) / 10;
             DirectionIndex = cal;
             rambackup = rambackup / 1000 / 1000;
             stoptimeTextBox = rambackup.ToString();
