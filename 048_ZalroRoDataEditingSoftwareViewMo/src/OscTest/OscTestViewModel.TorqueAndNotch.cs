@@ -370,7 +370,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
 
         /// <summary>
         /// Acts only when the stopping-time text parses to 1 or less. For example, DirectionIndex 2
-        /// with SAFETY_MARGIN 10 writes 1000000 + 20 + 2 = 1000022.
+        /// writes 1000000 + 20 + 2 = 1000022.
         /// </summary>
         private void UpdateStopTimeForAdjust()
         {
@@ -378,7 +378,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             if (double.TryParse(stoptimeTextBox, out tempstoptime) && tempstoptime <= 1)
             {
                 int temp = 1000000;
-                temp +=DirectionIndex*SAFETY_MARGIN;
+                temp +=DirectionIndex*10;
                 temp += 2;
                 usb.WriteLongData(Usb.DeviceTypes.Position, StoppingTimeDevicenum, temp);
             }
@@ -443,7 +443,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         }
         /// <summary>
         /// Scales a time by the square root of target / measured. With negativeFallback, a negative
-        /// result, from a NaN or an overflow of the cast, falls back to SAFETY_MARGIN. Truncation
+        /// result, from a NaN or an overflow of the cast, falls back to 10. Truncation
         /// can leave the time unchanged, so adding 3 makes sure each call moves it and the loop
         /// cannot repeat the same run. maxTime is the upper bound.
         /// </summary>
@@ -452,7 +452,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             int scaled = (int)(time * Math.Sqrt(target / measured));
             if (negativeFallback && scaled < 0)
             {
-                scaled = SAFETY_MARGIN;
+                scaled = 10;
             }
             if (scaled == time)
             {
@@ -925,7 +925,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 usb.WriteLongData(Usb.DeviceTypes.Position, LowSpeedIntegralDevicenum, Lowspeedintegral);
                 usb.WriteLongData(Usb.DeviceTypes.Position, LowPositionGainDevicenum, Lowposgain);
                 // Gives the drive time to take the new gains before the next run.
-                Thread.Sleep(SAFETY_MARGIN);
+                Thread.Sleep(10);
                 return true;
             }
             ForceStopandDataclear();
@@ -941,7 +941,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         /// <summary>
         /// Sets the torque limit from a peak at peak*10 + 120, e.g. 15.3 gives 273. A negative
         /// result is clamped to 0, and a positive result is capped at the motor maximum. The device
-        /// is given that value times SAFETY_MARGIN. The return value is peak + 10, or the cap - 0.1
+        /// is given that value times 10. The return value is peak + 10, or the cap - 0.1
         /// when both are capped.
         /// </summary>
         public double ChangeMaxTorque(double peakTorque)
@@ -966,7 +966,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                     }
                 }
             }
-            usb.WriteLongData(Usb.DeviceTypes.Position, MaxTorqueDevicenum, temp1 * SAFETY_MARGIN);
+            usb.WriteLongData(Usb.DeviceTypes.Position, MaxTorqueDevicenum, temp1 * 10);
             OscTestlog = DateTime.Now.ToString() + "\tChangeMaxTorqueTemp" + temp1.ToString();
             // When the direction index is not 0, the backed-up positioning amount is written back
             // together with the new limit.
