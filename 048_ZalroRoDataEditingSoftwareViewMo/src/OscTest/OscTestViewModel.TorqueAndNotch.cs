@@ -888,8 +888,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         public bool LowGainSetting(int i)
         {
             //ゲイン時定数補正値
-            double temp1 = 0.7;
-            double temp2 = 2.5;
+            double gainFactor = 0.7;
+            double integralFactor = 2.5;
             if (i < 5)
             {
                 if (i == 0)
@@ -897,14 +897,14 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                     //ここの設定の範囲か偏差範囲が小さめだったら、
                     //同じ速度でどっかから出入りを繰り返して空回りする可能性。
                     //とりあえず範囲をちょい狭くしますか。
-                    int temp3 = usb.ReadLongData(Usb.DeviceTypes.Position, DeviationRange1Devicenum, Usb.AccessModeCheck.Raw);
+                    int deviationRange = usb.ReadLongData(Usb.DeviceTypes.Position, DeviationRange1Devicenum, Usb.AccessModeCheck.Raw);
                     // On the first attempt only, a small deviation range under 11 narrows the
                     // gain-change value to ceil(80%), e.g. 10 gives 8 and 7 gives 6.
-                    if (temp3 < 11)
+                    if (deviationRange < 11)
                     {
-                        int temp4 = (int)Math.Ceiling(temp3 * 0.8);
-                        usb.WriteLongData(Usb.DeviceTypes.Position, LowGainChangeDevicenum, temp4);
-                        OscTestlog = DateTime.Now.ToString() + "\tLowGainChange" + temp4.ToString();
+                        int lowGainChange = (int)Math.Ceiling(deviationRange * 0.8);
+                        usb.WriteLongData(Usb.DeviceTypes.Position, LowGainChangeDevicenum, lowGainChange);
+                        OscTestlog = DateTime.Now.ToString() + "\tLowGainChange" + lowGainChange.ToString();
                     }
                 }
                 int Lowspeedgain = usb.ReadLongData(Usb.DeviceTypes.Position, LowSpeedGainDevicenum, Usb.AccessModeCheck.Raw);
@@ -914,9 +914,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
                 OscTestlog = DateTime.Now.ToString() + "\tLowspeedgain" + i.ToString() + " " + Lowspeedgain.ToString();
                 OscTestlog = DateTime.Now.ToString() + "\tLowspeedintegral" + i.ToString() + " " + Lowspeedintegral.ToString();
                 OscTestlog = DateTime.Now.ToString() + "\tLowposgain" + i.ToString() + " " + Lowposgain.ToString();
-                Lowspeedgain = (int)(Lowspeedgain * temp1);
-                Lowspeedintegral = (int)(Lowspeedintegral * temp2);
-                Lowposgain = (int)(Lowposgain * temp1);
+                Lowspeedgain = (int)(Lowspeedgain * gainFactor);
+                Lowspeedintegral = (int)(Lowspeedintegral * integralFactor);
+                Lowposgain = (int)(Lowposgain * gainFactor);
                 OscTestlog = DateTime.Now.ToString() + "\tUpdate Lowspeedgain" + Lowspeedgain.ToString();
                 OscTestlog = DateTime.Now.ToString() + "\tUpdate Lowspeedintegral" + Lowspeedintegral.ToString();
                 OscTestlog = DateTime.Now.ToString() + "\tUpdate Lowposgain" + Lowposgain.ToString();
@@ -946,35 +946,35 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         /// </summary>
         public double ChangeMaxTorque(double peakTorque)
         {
-            int temp1 = (int)(peakTorque *10) + 120;
-            double temp2 = peakTorque + 10;
+            int torqueLimit = (int)(peakTorque *10) + 120;
+            double checkTorque = peakTorque + 10;
             if (peakTorque < 0)
             {
-                if (temp1<=0)
+                if (torqueLimit<=0)
                 {
-                    temp1 = 0;
+                    torqueLimit = 0;
                 }
             }
             else
             {
-                if (temp1 > MotorMaxCurrent)
+                if (torqueLimit > MotorMaxCurrent)
                 {
-                    temp1 = (int)MotorMaxCurrent;
-                    if (temp2 > MotorMaxCurrent)
+                    torqueLimit = (int)MotorMaxCurrent;
+                    if (checkTorque > MotorMaxCurrent)
                     {
-                        temp2 = temp1- 0.1;
+                        checkTorque = torqueLimit- 0.1;
                     }
                 }
             }
-            usb.WriteLongData(Usb.DeviceTypes.Position, MaxTorqueDevicenum, temp1 * 10);
-            OscTestlog = DateTime.Now.ToString() + "\tChangeMaxTorqueTemp" + temp1.ToString();
+            usb.WriteLongData(Usb.DeviceTypes.Position, MaxTorqueDevicenum, torqueLimit * 10);
+            OscTestlog = DateTime.Now.ToString() + "\tChangeMaxTorqueTemp" + torqueLimit.ToString();
             // When the direction index is not 0, the backed-up positioning amount is written back
             // together with the new limit.
             if (ObdeLorData.Instance.DirectionIndex != 0)
             {
                 usb.WriteLongData(Usb.DeviceTypes.Position, PositioningAmountDevicenum, rambackupMove);
             }
-            return temp2;
+            return checkTorque;
         }
     }
 }
