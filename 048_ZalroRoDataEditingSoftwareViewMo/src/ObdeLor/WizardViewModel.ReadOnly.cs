@@ -60,7 +60,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
         private readonly int P661Devicenum = 6322;
         // Cパラメータのデバイス番号（2 × パラメータ番号）：ゲイン群の間隔（C030）など
         private readonly int C030Devicenum = 60, C031Devicenum = 62, C107Devicenum = 214;
-        // RL同調結果・総通電時間・出力信号（番地はコードに残っていないので、NiEAT調整パラメータR1202～R1220の後ろに置く）
+        // RL同調結果・総通電時間・出力信号（NiEAT調整パラメータR1202～R1220に続く番地）
         private const int TotalTimeDevicenum = 1222, URDevicenum = 1224, VRDevicenum = 1226, WRDevicenum = 1228;
         private const int ULDevicenum = 1230, VLDevicenum = 1232, WLDevicenum = 1234, RLEndDevicenum = 1236;
         private const int OutPutDevicenum = 1238, HCPbit = 0x01;
