@@ -21,7 +21,7 @@ namespace ZalroRo.Service.Oscilloscope
         /// <summary>
         /// 取得・設定 オシロ計測データ
         /// </summary>
-        public MeasurementIOData RecievedData2
+        public MeasurementIOData RecievedIOData
         {
             // The 8-channel I/O counterpart of RecievedData, filled by the other CopyFrom
             // overload. Either property may stay null.
@@ -54,7 +54,7 @@ namespace ZalroRo.Service.Oscilloscope
         /// <param name="data">コピー元</param>
         public void CopyFrom(MeasurementIOData data)
         {
-            RecievedData2 = data;
+            RecievedIOData = data;
         }
     }
 }

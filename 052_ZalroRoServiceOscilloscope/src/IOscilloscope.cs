@@ -44,7 +44,7 @@ namespace ZalroRo.Service.Oscilloscope
         /// <summary>
         /// データ受信イベント
         /// </summary>
-        event DataRecievedEventHandler DataRecieved2;
+        event DataRecievedEventHandler IODataRecieved;
 
         /// <summary>
         /// 取得 計測データリスト

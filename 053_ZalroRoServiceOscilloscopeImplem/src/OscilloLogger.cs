@@ -55,7 +55,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
 			filePath_ = loggingOscData.FilePath;
 			//コールバック登録
 			osc.DataRecieved += new DataRecievedEventHandler( OnDataRecieved );
-            osc.DataRecieved2 += new DataRecievedEventHandler( OnDataRecieved2 );
+            osc.IODataRecieved += new DataRecievedEventHandler( OnIODataRecieved );
 			osc.TaskStopped += new ZalroRo.DeviceControlTask.TaskStoppedEventHandler( OnMeasuringStopped );
 			osc.OscilloError += new OscilloErrorEventHandler( OnMeasuringError );
 			osc.ConnectionError += new ConnectionErrorEventHandler( OnConnectionError );
@@ -96,9 +96,9 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
 			recievedRequest_.Set();
 		}
 
-        void OnDataRecieved2( object sender, DataRecievedEventArgs e )
+        void OnIODataRecieved( object sender, DataRecievedEventArgs e )
         {
-            lock (lockObject_) loggingIODataQueue_.Enqueue( e.RecievedData2 );
+            lock (lockObject_) loggingIODataQueue_.Enqueue( e.RecievedIOData );
             recievedRequest_.Set();
         }
 
@@ -264,7 +264,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
 			}
 			//コールバック登録解除
 			oscTask_.DataRecieved -= new DataRecievedEventHandler( OnDataRecieved );
-            oscTask_.DataRecieved2 -= new DataRecievedEventHandler( OnDataRecieved2 );
+            oscTask_.IODataRecieved -= new DataRecievedEventHandler( OnIODataRecieved );
 			oscTask_.TaskStopped -= new ZalroRo.DeviceControlTask.TaskStoppedEventHandler( OnMeasuringStopped );
 			oscTask_.OscilloError -= new OscilloErrorEventHandler( OnMeasuringError );
 			oscTask_.ConnectionError -= new ConnectionErrorEventHandler( OnConnectionError );

@@ -147,7 +147,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
         /// <summary>
         /// IOデータも含めて、オシロのデータを受信したときに発生します。
         /// </summary>
-        public event DataRecievedEventHandler DataRecieved2;
+        public event DataRecievedEventHandler IODataRecieved;
 
         /// <summary>
         /// オシロスコープの例外が発生したときに発生します。
@@ -274,11 +274,11 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
         /// IOデータも含めて、データが受信されたことを知らせるイベントを発生します。
         /// </summary>
         /// <param name="e">データ受信イベント引数</param>
-        protected virtual void FireDataRecievedEvent2(DataRecievedEventArgs e)
+        protected virtual void FireIODataRecievedEvent(DataRecievedEventArgs e)
         {
-            if (this.DataRecieved2 != null)
+            if (this.IODataRecieved != null)
             {
-                this.DataRecieved2(this, e);
+                this.IODataRecieved(this, e);
             }
         }
 
@@ -412,7 +412,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
                 this.dataRecievedEventArgs_.CopyFrom(measurementIOData);
                 // The IO event fires before the waveform event for each sample, and Stop is
                 // checked only after the waveform event.
-                this.FireDataRecievedEvent2(this.dataRecievedEventArgs_);
+                this.FireIODataRecievedEvent(this.dataRecievedEventArgs_);
 
                 this.dataRecievedEventArgs_.CopyFrom(measurementData);
                 this.FireDataRecievedEvent(this.dataRecievedEventArgs_);

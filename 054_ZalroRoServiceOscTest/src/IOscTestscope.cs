@@ -168,7 +168,7 @@ namespace ZalroRo.Service.OscTest
         /// <remarks>
         /// Gأ©nأ©rأ© lorsqu`il a reأ§u les donnأ©es.
         /// </remarks>
-        event DataRecievedEventHandler DataRecieved2;
+        event DataRecievedEventHandler IODataRecieved;
 
         /// <summary>
         /// Une erreur s`est produite dans l`oscilloscope.

@@ -41,7 +41,7 @@ namespace ZalroRo.Service.OscTest.Implementation
         /// <summary>
         /// 発生データの受信イベント
         /// </summary>
-        public event DataRecievedEventHandler DataRecieved2 = null;
+        public event DataRecievedEventHandler IODataRecieved = null;
 
         /// <summary>
         /// オシロ異常タスクを通知するイベント
@@ -242,11 +242,11 @@ namespace ZalroRo.Service.OscTest.Implementation
         /// 発生データ受信イベント発行
         /// </summary>
         /// <param name="e"></param>
-        protected virtual void FireDataRecievedEvent2(DataRecievedEventArgs e)
+        protected virtual void FireIODataRecievedEvent(DataRecievedEventArgs e)
         {
-            if (this.DataRecieved2 != null)
+            if (this.IODataRecieved != null)
             {
-                this.DataRecieved2(this, e);
+                this.IODataRecieved(this, e);
             }
         }
 
@@ -383,7 +383,7 @@ namespace ZalroRo.Service.OscTest.Implementation
                 var addeedData = this.recievedIODataQueue_.Enqueue(data);
 
                 dataRecievedEventArgs_.CopyFrom(addeedData);
-                this.FireDataRecievedEvent2(dataRecievedEventArgs_);
+                this.FireIODataRecievedEvent(dataRecievedEventArgs_);
             }
 
             // Stop is read once, after both loops, so a stop request raised by a listener takes

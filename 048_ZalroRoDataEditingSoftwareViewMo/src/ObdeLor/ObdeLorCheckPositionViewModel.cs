@@ -3353,7 +3353,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             var task = Service.ServiceFactory.Instance.GetService<IOscTestService>(Connection).CreateTask(0, 0);
             task.ConnectionError += new ConnectionErrorEventHandler(OnConnectionError);
             task.DataRecieved += new DataRecievedEventHandler(OnDataRecieved);
-            task.DataRecieved2 += new DataRecievedEventHandler(OnDataRecieved2);
+            task.IODataRecieved += new DataRecievedEventHandler(OnIODataRecieved);
             task.OscilloError += new OscilloErrorEventHandler(OnMeasuringError);
             task.TaskStopped += new TaskStoppedEventHandler(OnMeasuringStopped);
 
@@ -3890,10 +3890,10 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             graphDataQueue_.Enqueue(graphData_);
         }
 
-        private void OnDataRecieved2(object sender, DataRecievedEventArgs e)
+        private void OnIODataRecieved(object sender, DataRecievedEventArgs e)
         {
             // 受信データを変換しグラフデータを追加
-            MeasurementIOData recievedData = e.RecievedData2;
+            MeasurementIOData recievedData = e.RecievedIOData;
             ConvertToGraphData(graphIOData_, recievedData);
 
             graphIODataQueue_.Enqueue(graphIOData_);
@@ -3907,7 +3907,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             // 測定タスクの受信イベントからハンドラを削除
             measuringTask_.ConnectionError -= new ConnectionErrorEventHandler(OnConnectionError);
             measuringTask_.DataRecieved -= new DataRecievedEventHandler(OnDataRecieved);
-            measuringTask_.DataRecieved2 -= new DataRecievedEventHandler(OnDataRecieved2);
+            measuringTask_.IODataRecieved -= new DataRecievedEventHandler(OnIODataRecieved);
             measuringTask_.OscilloError -= new OscilloErrorEventHandler(OnMeasuringError);
             measuringTask_.TaskStopped -= new TaskStoppedEventHandler(OnMeasuringStopped);
             try
@@ -3948,7 +3948,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             // 測定タスクの受信イベントからハンドラを削除
             measuringTask_.ConnectionError -= new ConnectionErrorEventHandler(OnConnectionError);
             measuringTask_.DataRecieved -= new DataRecievedEventHandler(OnDataRecieved);
-            measuringTask_.DataRecieved2 -= new DataRecievedEventHandler(OnDataRecieved2);
+            measuringTask_.IODataRecieved -= new DataRecievedEventHandler(OnIODataRecieved);
             measuringTask_.OscilloError -= new OscilloErrorEventHandler(OnMeasuringError);
             measuringTask_.TaskStopped -= new TaskStoppedEventHandler(OnMeasuringStopped);
 

@@ -2302,7 +2302,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             IOscilloscope measuringTask = ServiceFactory.Instance.GetService<IOscilloscopeService>(Connection).CreateTask(0, 0);
             measuringTask.ConnectionError += new ConnectionErrorEventHandler(OnConnectionError);
             measuringTask.DataRecieved += new DataRecievedEventHandler(OnDataRecieved);
-            measuringTask.DataRecieved2 += new DataRecievedEventHandler(OnDataRecieved2);
+            measuringTask.IODataRecieved += new DataRecievedEventHandler(OnIODataRecieved);
             measuringTask.OscilloError += new OscilloErrorEventHandler(OnMeasuringError);
             measuringTask.TaskStopped += new TaskStoppedEventHandler(OnMeasuringStopped);
             IProvideUnitService unitService = ServiceFactory.Instance.GetService<IProvideUnitService>(Connection);
@@ -2608,9 +2608,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             this.graphDataQueue_.Enqueue(this.graphData_);
         }
 
-        private void OnDataRecieved2(object sender, DataRecievedEventArgs e)
+        private void OnIODataRecieved(object sender, DataRecievedEventArgs e)
         {
-            MeasurementIOData receivedData = e.RecievedData2;
+            MeasurementIOData receivedData = e.RecievedIOData;
             ConvertToGraphData(this.graphIOData_, receivedData);
 
             this.graphIODataQueue_.Enqueue(this.graphIOData_);
@@ -2629,7 +2629,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             }
             this.measuringTask_.ConnectionError -= new ConnectionErrorEventHandler(OnConnectionError);
             this.measuringTask_.DataRecieved -= new DataRecievedEventHandler(OnDataRecieved);
-            this.measuringTask_.DataRecieved2 -= new DataRecievedEventHandler(OnDataRecieved2);
+            this.measuringTask_.IODataRecieved -= new DataRecievedEventHandler(OnIODataRecieved);
             this.measuringTask_.OscilloError -= new OscilloErrorEventHandler(OnMeasuringError);
             this.measuringTask_.TaskStopped -= new TaskStoppedEventHandler(OnMeasuringStopped);
             this.measuringTask_ = null;
@@ -2667,7 +2667,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             }
             this.measuringTask_.ConnectionError -= new ConnectionErrorEventHandler(OnConnectionError);
             this.measuringTask_.DataRecieved -= new DataRecievedEventHandler(OnDataRecieved);
-            this.measuringTask_.DataRecieved2 -= new DataRecievedEventHandler(OnDataRecieved2);
+            this.measuringTask_.IODataRecieved -= new DataRecievedEventHandler(OnIODataRecieved);
             this.measuringTask_.OscilloError -= new OscilloErrorEventHandler(OnMeasuringError);
             this.measuringTask_.TaskStopped -= new TaskStoppedEventHandler(OnMeasuringStopped);
             this.measuringTask_ = null;

@@ -239,7 +239,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             IOscilloscope task = (IOscilloscope)ServiceFactory.Instance.GetService<IOscTestService>(Connection).CreateTask(servoAmplifierNo: 0, uNo: 0);
             ((ITask)task).ConnectionError += OnConnectionError;
             task.DataRecieved += OnDataRecieved;
-            task.DataRecieved2 += OnDataRecieved2;
+            task.IODataRecieved += OnIODataRecieved;
             task.OscilloError += OnMeasuringError;
             ((ITask)task).TaskStopped += OnMeasuringStopped;
             task.UnitMemory = ServiceFactory.Instance.GetService<IProvideUnitService>(Connection).CreateUnitMemory();
@@ -293,7 +293,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             OscilloStoppedData stoppedData = measuringTask_.StoppedData;
             ((ITask)measuringTask_).ConnectionError -= OnConnectionError;
             measuringTask_.DataRecieved -= OnDataRecieved;
-            measuringTask_.DataRecieved2 -= OnDataRecieved2;
+            measuringTask_.IODataRecieved -= OnIODataRecieved;
             measuringTask_.OscilloError -= OnMeasuringError;
             ((ITask)measuringTask_).TaskStopped -= OnMeasuringStopped;
             measuredDataList_ = measuringTask_.MeasuredDataList;

@@ -1079,9 +1079,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OnDataRecieved2(object sender, DataRecievedEventArgs e)
+        private void OnIODataRecieved(object sender, DataRecievedEventArgs e)
         {
-            MeasurementIOData recievedData = e.RecievedData2;
+            MeasurementIOData recievedData = e.RecievedIOData;
             ConvertToGraphData(graphIOData_, recievedData);
             if (!Trigger.IsValid)
             {
@@ -1099,7 +1099,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest
             measuringError_ = e.Exception;
             ((ITask)measuringTask_).ConnectionError -= OnConnectionError;
             measuringTask_.DataRecieved -= OnDataRecieved;
-            measuringTask_.DataRecieved2 -= OnDataRecieved2;
+            measuringTask_.IODataRecieved -= OnIODataRecieved;
             measuringTask_.OscilloError -= OnMeasuringError;
             ((ITask)measuringTask_).TaskStopped -= OnMeasuringStopped;
 

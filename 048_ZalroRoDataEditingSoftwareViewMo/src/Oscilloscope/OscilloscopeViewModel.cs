@@ -914,7 +914,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             ((ITask)task).ConnectionError += OnConnectionError;
             ((ITask)task).TaskStopped += OnMeasuringStopped;
             task.DataRecieved += OnDataRecieved;
-            task.DataRecieved2 += OnDataRecieved2;
+            task.IODataRecieved += OnIODataRecieved;
             task.OscilloError += OnMeasuringError;
             task.UnitMemory = ServiceFactory.Instance.GetService<IProvideUnitService>(Connection).CreateUnitMemory();
             // 停止時に読むステータス：設定に無いグループは空のリスト（停止時の変換で対応無しになる）
@@ -1038,15 +1038,15 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             return Trigger.Target.ActualMeasuringTarget.IsTrigger(recievedData.ChannelDataList[ch], prevData.ChannelDataList[ch], Trigger.IsTimingOn, out isPrevValueEqualThreshold);
         }
 
-        private void OnDataRecieved2(object sender, DataRecievedEventArgs e)
+        private void OnIODataRecieved(object sender, DataRecievedEventArgs e)
         {
             if (Trigger.IsValid)
             {
                 // トリガー有り：波形と同じくトリガー区間がそろうまでためる
-                triggerIODataQueue_.Enqueue(e.RecievedData2);
+                triggerIODataQueue_.Enqueue(e.RecievedIOData);
                 return;
             }
-            ConvertToGraphData(graphIOData_, e.RecievedData2);
+            ConvertToGraphData(graphIOData_, e.RecievedIOData);
             graphIODataQueue_.Enqueue(graphIOData_);
         }
 
@@ -1066,7 +1066,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.Oscilloscope
             ((ITask)task).ConnectionError -= OnConnectionError;
             ((ITask)task).TaskStopped -= OnMeasuringStopped;
             task.DataRecieved -= OnDataRecieved;
-            task.DataRecieved2 -= OnDataRecieved2;
+            task.IODataRecieved -= OnIODataRecieved;
             task.OscilloError -= OnMeasuringError;
             measuredDataList_ = task.MeasuredDataList;
             measuredIODataList_ = task.MeasuredIODataList;

@@ -278,7 +278,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             // コールバック設定
             measuringTask.ConnectionError += OnConnectionError;
             measuringTask.DataRecieved += OnDataRecieved;
-            measuringTask.DataRecieved2 += OnDataRecieved2;
+            measuringTask.IODataRecieved += OnIODataRecieved;
             measuringTask.OscilloError += OnMeasuringError;
             measuringTask.TaskStopped += OnMeasuringStopped;
 
@@ -396,9 +396,9 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             // overwritten by the next sample.
             graphDataQueue_.Enqueue(graphData_);
         }
-        private void OnDataRecieved2(object sender, DataRecievedEventArgs e)
+        private void OnIODataRecieved(object sender, DataRecievedEventArgs e)
         {
-            MeasurementIOData measurementIOData = e.RecievedData2;
+            MeasurementIOData measurementIOData = e.RecievedIOData;
             
             ConvertToGraphData(graphIOData_, measurementIOData);
             graphIODataQueue_.Enqueue(graphIOData_);
@@ -416,7 +416,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             // コールバック解除
             measuringTask_.ConnectionError -= OnConnectionError;
             measuringTask_.DataRecieved -= OnDataRecieved;
-            measuringTask_.DataRecieved2 -= OnDataRecieved2;
+            measuringTask_.IODataRecieved -= OnIODataRecieved;
             measuringTask_.OscilloError -= OnMeasuringError;
             measuringTask_.TaskStopped -= OnMeasuringStopped;
 
@@ -478,7 +478,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
             // コールバック解除
             measuringTask_.ConnectionError -= OnConnectionError;
             measuringTask_.DataRecieved -= OnDataRecieved;
-            measuringTask_.DataRecieved2 -= OnDataRecieved2;
+            measuringTask_.IODataRecieved -= OnIODataRecieved;
             measuringTask_.OscilloError -= OnMeasuringError;
             measuringTask_.TaskStopped -= OnMeasuringStopped;
             ReadParams();
