@@ -284,14 +284,14 @@ namespace ZalroRo.Application.Windows
                             if (currentOrgValue != compareOrgValue)
                             {
                                 // 電源再投入が必要な場合
-                                if (current.DataGridItemList[targetIndex].Reflection == 1 && this.reflectionStatus != 0)
+                                if (current.DataGridItemList[targetIndex].Reflection == 1 && this.reflectionStatus != RESTART_SIGNAL)
                                 {
-                                    this.reflectionStatus = 1;
+                                    this.reflectionStatus = RESET_SIGNAL;
                                     Logger.Debug(LOG_EVENT_ID, "ReflectionStatus:{0}/パラメータ番号:{1}", new object[] { this.reflectionStatus, current.DataGridItemList[targetIndex].ParameterNo });
                                 }
                                 else if (current.DataGridItemList[targetIndex].Reflection == 0)
                                 {
-                                    this.reflectionStatus = 0;
+                                    this.reflectionStatus = RESTART_SIGNAL;
                                     Logger.Debug(LOG_EVENT_ID, "ReflectionStatus:{0}/パラメータ番号:{1}", new object[] { this.reflectionStatus, current.DataGridItemList[targetIndex].ParameterNo });
                                 }
 

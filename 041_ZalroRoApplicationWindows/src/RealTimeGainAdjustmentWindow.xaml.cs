@@ -1793,11 +1793,11 @@ namespace ZalroRo.Application.Windows
             // null, which callers skip.
             if (stepIndex == STEP_2_INDEX)
             {
-                if (rowIndex == 4)
+                if (rowIndex == ROW_5_INDEX)
                 {
                     comboBox = combobox2_5;
                 }
-                else if (rowIndex == 5)
+                else if (rowIndex == ROW_6_INDEX)
                 {
                     comboBox = combobox2_6;
                 }
