@@ -206,7 +206,7 @@ namespace ZalroRo.Application.Merge
                     nex,
                     nex.MessageKey,
                     ModelMergeSteps.MergeManagedTable,
-                    ((object[])(nex.MessageArgs))[0]);
+                    nex.MessageArgs[0]);
             }
         }
 
@@ -242,7 +242,7 @@ namespace ZalroRo.Application.Merge
                     nex,
                     nex.MessageKey,
                     ModelMergeSteps.MergeDriverConfig,
-                    ((object[])(nex.MessageArgs))[0]);
+                    nex.MessageArgs[0]);
             }
         }
 
@@ -276,7 +276,7 @@ namespace ZalroRo.Application.Merge
                     nex,
                     nex.MessageKey,
                     ModelMergeSteps.MergeMotorConfig,
-                    ((object[])(nex.MessageArgs))[0]);
+                    nex.MessageArgs[0]);
             }
         }
 
@@ -310,7 +310,7 @@ namespace ZalroRo.Application.Merge
                     nex,
                     nex.MessageKey,
                     ModelMergeSteps.MergeEncoder1Config,
-                    ((object[])(nex.MessageArgs))[0]);
+                    nex.MessageArgs[0]);
             }
         }
 
@@ -344,7 +344,7 @@ namespace ZalroRo.Application.Merge
                     nex,
                     nex.MessageKey,
                     ModelMergeSteps.MergeEncoder2Config,
-                    ((object[])(nex.MessageArgs))[0]);
+                    nex.MessageArgs[0]);
             }
         }
 
@@ -378,7 +378,7 @@ namespace ZalroRo.Application.Merge
                     nex,
                     nex.MessageKey,
                     ModelMergeSteps.MergeMagneticPoleSensorConfig,
-                    ((object[])(nex.MessageArgs))[0]);
+                    nex.MessageArgs[0]);
             }
         }
 
@@ -423,7 +423,7 @@ namespace ZalroRo.Application.Merge
                     nex,
                     nex.MessageKey,
                     ModelMergeSteps.MergeSelectDeviceVisibility,
-                    ((object[])(nex.MessageArgs))[0]);
+                    nex.MessageArgs[0]);
             }
         }
 
@@ -491,7 +491,7 @@ namespace ZalroRo.Application.Merge
                     nex,
                     nex.MessageKey,
                     ModelMergeSteps.MergeWords,
-                    ((object[])(nex.MessageArgs))[0]);
+                    nex.MessageArgs[0]);
             }
         }
 

@@ -84,11 +84,9 @@ namespace ZalroRo.Application.Controls
             {
                 for(int i=0;i< comapreData.IndirectDataGridItemList.Count;i++)
                 {
-                    // The cast throws unless every item is an
-                    // IndirectDataSettingDataSet.DataGridItem.
-                    string val = ((IndirectDataSettingDataSet.DataGridItem)comapreData.IndirectDataGridItemList[i]).Value;
+                    string val = comapreData.IndirectDataGridItemList[i].Value;
                     comapreData.IndirectDataGridItemList[i].OriginalValue = val;
-                    string comparedVal = ((IndirectDataSettingDataSet.DataGridItem)comapreData.IndirectDataGridItemList[i]).InitValue;
+                    string comparedVal = comapreData.IndirectDataGridItemList[i].InitValue;
                     comapreData.IndirectDataGridItemList[i].CompareValue = comparedVal;
                 }
             }

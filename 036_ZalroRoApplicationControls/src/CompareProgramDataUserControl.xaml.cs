@@ -40,22 +40,21 @@ namespace ZalroRo.Application.Controls
             if (isFirst)
             {
                 // On first display each row is compared with itself: its own command, arguments
-                // and comment are copied into the compare side. Every item must be a
-                // CommandDataGridItem or the cast throws. The grid stays unbound here until
+                // and comment are copied into the compare side. The grid stays unbound here until
                 // DataGridReDraw.
                 for (int i = 0; i < compareData.ProgramDataGridItemList.Count; i++)
                 {
-                    string tempCommand = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Name;
-                    string tempArg0 = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Arg0.Value;
-                    string tempArg1 = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Arg1.Value;
-                    string tempArg2 = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Arg2.Value;
-                    string tempArg3 = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Arg3.Value;
-                    string tempArg4 = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Arg4.Value;
-                    string tempArg5 = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Arg5.Value;
-                    string tempArg6 = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Arg6.Value;
-                    string tempArg7 = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Arg7.Value;
-                    string tempArg8 = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Arg8.Value;
-                    string tempComment = ((ProgramSettingDataSet.CommandDataGridItem)compareData.ProgramDataGridItemList[i]).Explanation;
+                    string tempCommand = compareData.ProgramDataGridItemList[i].Name;
+                    string tempArg0 = compareData.ProgramDataGridItemList[i].Arg0.Value;
+                    string tempArg1 = compareData.ProgramDataGridItemList[i].Arg1.Value;
+                    string tempArg2 = compareData.ProgramDataGridItemList[i].Arg2.Value;
+                    string tempArg3 = compareData.ProgramDataGridItemList[i].Arg3.Value;
+                    string tempArg4 = compareData.ProgramDataGridItemList[i].Arg4.Value;
+                    string tempArg5 = compareData.ProgramDataGridItemList[i].Arg5.Value;
+                    string tempArg6 = compareData.ProgramDataGridItemList[i].Arg6.Value;
+                    string tempArg7 = compareData.ProgramDataGridItemList[i].Arg7.Value;
+                    string tempArg8 = compareData.ProgramDataGridItemList[i].Arg8.Value;
+                    string tempComment = compareData.ProgramDataGridItemList[i].Explanation;
                     compareData.ProgramDataGridItemList[i].CompareCommand = tempCommand;
                     compareData.ProgramDataGridItemList[i].CompareArg0 = tempArg0;
                     compareData.ProgramDataGridItemList[i].CompareArg1 = tempArg1;
