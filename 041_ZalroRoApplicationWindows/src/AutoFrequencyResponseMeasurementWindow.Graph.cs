@@ -535,10 +535,10 @@ namespace ZalroRo.Application.Windows
                 // raw min and max with no margin.
                 if (range <= 0.0)
                 {
-                    ((ZalroRo.Common.Graph.Lib.Scale)ampYScale).SetScaleAndScroll(minVal, maxVal, 1.0, amplitudeScrollBar);
+                    ampYScale.SetScaleAndScroll(minVal, maxVal, 1.0, amplitudeScrollBar);
                     return;
                 }
-                ((ZalroRo.Common.Graph.Lib.Scale)ampYScale).SetScaleAndScroll(minVal - INIT_PEAK_RANGE * range, maxVal + INIT_PEAK_RANGE * range, 1.0, amplitudeScrollBar);
+                ampYScale.SetScaleAndScroll(minVal - INIT_PEAK_RANGE * range, maxVal + INIT_PEAK_RANGE * range, 1.0, amplitudeScrollBar);
                 return;
             }
 
@@ -548,7 +548,7 @@ namespace ZalroRo.Application.Windows
                 // Span is 1.1 times the data range, so the scroll ratio is the current visible
                 // span divided by that.
                 double ratio = ampYScaleSpan() / span;
-                ((ZalroRo.Common.Graph.Lib.Scale)ampYScale).SetScaleAndScroll(minVal - INIT_PEAK_RANGE * range, maxVal + INIT_PEAK_RANGE * range, ratio, amplitudeScrollBar);
+                ampYScale.SetScaleAndScroll(minVal - INIT_PEAK_RANGE * range, maxVal + INIT_PEAK_RANGE * range, ratio, amplitudeScrollBar);
                 return;
             }
 
@@ -565,7 +565,7 @@ namespace ZalroRo.Application.Windows
         {
             if (ds.IsAutoPhase)
             {
-                ((ZalroRo.Common.Graph.Lib.Scale)phYScale).SetScaleAndScroll(-180.0, 180.0, 1.0, phaseScrollBar);
+                phYScale.SetScaleAndScroll(-180.0, 180.0, 1.0, phaseScrollBar);
                 return;
             }
 
@@ -573,7 +573,7 @@ namespace ZalroRo.Application.Windows
             // 1.0.
             double ratio = phYScaleSpan() / 360.0;
             ratio *= 4.0;
-            ((ZalroRo.Common.Graph.Lib.Scale)phYScale).SetScaleAndScroll(-180.0, 180.0, ratio, phaseScrollBar);
+            phYScale.SetScaleAndScroll(-180.0, 180.0, ratio, phaseScrollBar);
         }
 
         /// <summary>

@@ -146,7 +146,7 @@ namespace ZalroRo.Application.Windows
                             for (int m = j2; paramItemList[index + i + m + count].StartPos != 0 && paramItemList[index + i + m + count].EndPos != 0; count++)
                             {
                                 int indexPosition = index + i + m + count;
-                                ParameterSettingDataSet.DataGridItem datagridItem = (ParameterSettingDataSet.DataGridItem)paramItemList[indexPosition];
+                                ParameterSettingDataSet.DataGridItem datagridItem = paramItemList[indexPosition];
                                 // Each row gets its own slice of the same decimal string of the
                                 // received word.
                                 int value = StringManipulations.ResolutValue(data, datagridItem.StartPos, datagridItem.EndPos);
@@ -230,7 +230,7 @@ namespace ZalroRo.Application.Windows
                         }
                         else //単体の見える化
                         {
-                            ParameterSettingDataSet.DataGridItem datagridItem = (ParameterSettingDataSet.DataGridItem)paramItemList[index + i + j2];
+                            ParameterSettingDataSet.DataGridItem datagridItem = paramItemList[index + i + j2];
 
                             if (string.IsNullOrEmpty(datagridItem.Candidate))
                             {

@@ -722,7 +722,7 @@ namespace ZalroRo.Application.Windows
             List<string> list = new List<string>();
             foreach (ParameterSettingDataSet.DataGridItem item in parameterSettingDataGrid.SelectedItems)
             {
-                list.Add((item as ParameterSettingDataSet.DataGridItem).Value as String);
+                list.Add(item.Value);
             }
             _gbs.SetValue(GlobalVariableSet.GlobalKeys.paramCopyPaste, list);
         }
@@ -761,7 +761,7 @@ namespace ZalroRo.Application.Windows
                 // Items[i] is a grid row. If the grid view is sorted or filtered, it may differ
                 // from the DataGridItemList order.
                 ParameterSettingDataSet.DataGridItem myItem = parameterSettingDataGrid.Items[i] as ParameterSettingDataSet.DataGridItem;
-                myItem.Value = cdip as string;
+                myItem.Value = cdip;
 
                 if (myItem.SignalType == "SIGA" || myItem.SignalType == "SIGB")
                 {

@@ -853,7 +853,7 @@ namespace ZalroRo.Application.Windows
                 SHDocVw.IWebBrowser2 webBrowser
                     = (SHDocVw.IWebBrowser2)parameterDetailsBrowser.ActiveXInstance;
 
-                object zoomSizeTmp = (object)zoomSize;
+                object zoomSizeTmp = zoomSize;
                 object missing = Type.Missing;
                 webBrowser.ExecWB(
                     OLECMDID.OLECMDID_OPTICAL_ZOOM,

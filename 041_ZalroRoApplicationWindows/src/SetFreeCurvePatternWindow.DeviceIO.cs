@@ -164,7 +164,7 @@ namespace ZalroRo.Application.Windows
                 {
                     // The counter value is mapped onto the bar above 90 %. For example, a counter
                     // of 30 shows 93 %.
-                    progress.Value = 90 + 0.1 * (int)cntFlashWrite;       // 96 ～ 98 ％を割り当て
+                    progress.Value = 90 + 0.1 * cntFlashWrite;       // 96 ～ 98 ％を割り当て
                     usb.DebugLogging("--doWriteDevice Flush Write = " + progress.Value.ToString());
                     prevCntFlashWrite = cntFlashWrite;
                     noProgressCounter = 0;

@@ -1198,8 +1198,8 @@ namespace ZalroRo.Service.Common.DeviceConnection
                 // MessageArgs is read as an object array whose first two entries are boxed ints:
                 // the process id, then the cause id. Any other shape throws here, inside the catch
                 // block, and that exception escapes without the temporary folder being deleted.
-                int processId = (int)(e.MessageArgs as object[])[0];
-                int causeId = (int)(e.MessageArgs as object[])[1];
+                int processId = (int)e.MessageArgs[0];
+                int causeId = (int)e.MessageArgs[1];
 
                 Logger.Error(LOG_EVENT_ID, "Error process:{0}, cause:{1}", processId, causeId);
                 Logger.ErrorException(LOG_EVENT_ID, e);
@@ -2911,7 +2911,7 @@ namespace ZalroRo.Service.Common.DeviceConnection
             }
             catch (TaskPausingException e)
             {
-                throw new RestartException(RestartErrorStatus.PauseAllTaskError, e, e.MessageKey, (object[])e.MessageArgs);
+                throw new RestartException(RestartErrorStatus.PauseAllTaskError, e, e.MessageKey, e.MessageArgs);
             }
 
             taskScheduler.RegisterRestartDeviceTask(restartTask);

@@ -966,8 +966,8 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             {
                 // This expects MessageArgs to be an object array whose first two entries are ints.
                 // Any other shape throws here.
-                int errProcess = (int)((object[])e.MessageArgs)[0];
-                int errCause = (int)((object[])e.MessageArgs)[1];
+                int errProcess = (int)e.MessageArgs[0];
+                int errCause = (int)e.MessageArgs[1];
                 Logger.Error(LOG_EVENT_ID, "Error process:{0}, cause:{1}", errProcess, errCause);
                 Logger.ErrorException(LOG_EVENT_ID, e);
                 DeleteTmpModelData(exractContextDir);
@@ -2631,7 +2631,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             }
             catch (TaskPausingException e)
             {
-                throw new RestartException(RestartErrorStatus.PauseAllTaskError, e, e.MessageKey, (object[])e.MessageArgs);
+                throw new RestartException(RestartErrorStatus.PauseAllTaskError, e, e.MessageKey, e.MessageArgs);
             }
             scheduler.RegisterRestartDeviceTask(restartTask);
             restartTask.Start();

@@ -231,7 +231,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Actions.OscTest
                         // ii starts at the first new sample. Each step below continues from where
                         // the previous step's loop stopped, so a single batch can pass through
                         // several steps.
-                        int ii = (int)(dataCountnow - dataCount);
+                        int ii = dataCountnow - dataCount;
 
                         if (waitdispdata == 0)//負荷分類を行ないPN信号が来るまで待機
                         {
@@ -447,7 +447,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Actions.OscTest
                         Window.logwrite("ストッパーチェックしない");
                         if (Window.StartmoveValue())
                         {
-                            ii = (int)(dataCountnow - dataCount);
+                            ii = dataCountnow - dataCount;
 
                             if (waitdispdata == 0)
                             {
@@ -491,7 +491,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Actions.OscTest
                             return;
                         }
 
-                        ii = (int)(dataCountnow - dataCount);
+                        ii = dataCountnow - dataCount;
 
                         // ii != 0 keeps the ii - 1 read inside the list. When the first high
                         // sample is not an edge, the scan of this batch stops and the edge is
@@ -766,7 +766,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Actions.OscTest
                     case 35:
                         if (Window.StartmoveValue())
                         {
-                            ii = (int)(dataCountnow - dataCount);
+                            ii = dataCountnow - dataCount;
 
                             for (; ii < dataCountnow; ii++)
                             {
@@ -791,7 +791,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Actions.OscTest
                         {
                             if (Window.CheckResonance(dataCount, dataCountnow, true) == -1) return;
                         }
-                        ii = (int)(dataCountnow - dataCount);
+                        ii = dataCountnow - dataCount;
 
                         if (waitdispdata == 0)
                         {
