@@ -215,9 +215,7 @@ namespace ZalroRo.DataEditingSoftware.ViewModels
             // the resolution.
             double roundValue = Math.Round(value, digit);
 
-            string text = roundValue.ToString(string.Format("F{0}", digit));
-
-            return text;
+            return roundValue.ToString(string.Format("F{0}", digit));
         }
 
         public static string ToFormat(double precision)
