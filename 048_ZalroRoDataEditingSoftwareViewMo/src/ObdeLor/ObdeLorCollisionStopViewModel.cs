@@ -1583,19 +1583,19 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
             List<string> list = new List<string>();
             // The default filter is the last cutoff whose mean offset is still above 10. If none
             // is above 10, the first cutoff is used.
-            int mymy = 0;
+            int defaultFilterIndex = 0;
             for (int i = 0; i < ans.Count; i++)
             {
                 list.Add(ans[i][0].ToString(F2));
                 if ((ans[i][1] + ans[i][2])/2 > 10)
                 {
-                    mymy = i;
+                    defaultFilterIndex = i;
                 }
             }
             Filteritem = list.ToArray();
             // Setting FilterIndex fills in the offsets, the slider step and the filter
             // coefficients before the tabs are enabled.
-            FilterIndex = mymy;
+            FilterIndex = defaultFilterIndex;
             Step2Enable = true;
             Step3Enable = true;
             TabIndex = 1;
