@@ -57,8 +57,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.OscTest {
         /// </summary>
         private const int SAFETY_DISC_SPACE = 1024 * 1024 * 10;	//	空き容量安全値は10MB
 
-        private const int SAFETY_MARGIN = 10;
-
         private const bool DEBUG_LOG = true;
         #endregion
 
