@@ -868,10 +868,9 @@ namespace ZalroRo.Application.Windows
 		/// <returns></returns>
 		private double CalcCorrectRange(double start, double end)
 		{
-			// Adds the absolute values of the first and last sorted target positions and scales by
-			// 1000. Example: targets from -5 to 5 give 10000. For a list that lies wholly on one
-			// side of zero this is the sum of both distances from zero, not their difference.
-			return (Math.Abs(start) + Math.Abs(end)) * 1000;
+			// Takes the span between the first and last sorted target positions and scales by
+			// 1000. Example: targets from -5 to 5 give 10000, and targets from 2 to 5 give 3000.
+			return (end - start) * 1000;
 		}
 	}
 }
