@@ -282,9 +282,9 @@ namespace ZalroRo.Application.Windows
                                 }
                                 else if (positionSupportPos < ds.MinPosition)
                                 {
-                                    int iTemp = (int)Math.Ceiling(positionSupportPos);
+                                    int iTemp = (int)Math.Floor(positionSupportPos);
                                     int quotient = iTemp / 10;
-                                    if ((iTemp % 10) > 0)
+                                    if (Math.Abs(iTemp % 10) > 0)
                                     {
                                         quotient--;
                                     }
