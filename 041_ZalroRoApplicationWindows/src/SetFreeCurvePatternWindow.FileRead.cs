@@ -695,11 +695,11 @@ namespace ZalroRo.Application.Windows
                                     {
                                         // Integer division truncates toward zero, so for negatives
                                         // the quotient is already the upper step and the extra
-                                        // decrement moves it down. For example, -123.4 → Ceiling
-                                        // -123 → -123/10 = -12 → remainder -3, Abs > 0, so -13 →
-                                        // -130. Without Math.Abs a negative remainder would never
-                                        // trigger the step.
-                                        int temp = (int)Math.Ceiling(tempValue);
+                                        // decrement moves it down. For example, -123.4 → Floor
+                                        // -124 → -124/10 = -12 → remainder -4, Abs > 0, so -13 →
+                                        // -130, and -120.5 → Floor -121 → -130. Without Math.Abs
+                                        // a negative remainder would never trigger the step.
+                                        int temp = (int)Math.Floor(tempValue);
                                         int temp1 = temp / 10;
                                         if (Math.Abs(temp % 10) > 0)
                                         {
@@ -1025,9 +1025,9 @@ namespace ZalroRo.Application.Windows
                         }
                         else if (tempValue < this.ds.MinPosition)
                         {
-                            // Rounds down to a multiple of 10. For example, -57.2 → -57 → -5 →
-                            // remainder -7, so -6 → -60.
-                            int temp = (int)Math.Ceiling(tempValue);
+                            // Rounds down to a multiple of 10. For example, -57.2 → -58 → -5 →
+                            // remainder -8, so -6 → -60.
+                            int temp = (int)Math.Floor(tempValue);
                             int temp1 = temp / 10;
                             if (Math.Abs(temp % 10) > 0) temp1--;
                             temp1 *= 10;
