@@ -1025,8 +1025,9 @@ namespace ZalroRo.Application.Windows
                 measurementFreqSelectionComboBox.Items.Add(freq);
             }
 
-            // The selected index is not restored on the combo box here. Only the data set's
-            // maximum frequency and baseTimes follow it.
+            // The selected index is restored on the combo box, and the data set's maximum
+            // frequency and baseTimes follow it.
+            measurementFreqSelectionComboBox.SelectedIndex = currentIndex;
             ds.MaxFrequency = maxFrequencyDictionary[currentIndex];
 			ds.SetMaxFrequency(ds.MaxFrequency);
             this.isEditing = false;
