@@ -1025,6 +1025,7 @@ namespace ZalroRo.Application.Windows
             }
             // selectedIndex must still be valid after the list is rebuilt. The list always has
             // five entries, so any earlier index from 0 to 4 stays in range.
+            this.measurementFreqSelectionComboBox.SelectedIndex = selectedIndex;
             ds.MaxFrequency = maxFrequencyDictionary[selectedIndex];
             ds.SetMaxFrequency(ds.MaxFrequency);
             this.isEditing = false;
