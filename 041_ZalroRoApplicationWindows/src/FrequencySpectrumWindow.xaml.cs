@@ -1724,6 +1724,7 @@ namespace ZalroRo.Application.Windows
 				maxFrequencyDictionary.Add(index, fValue);
 				freqSelectionComboBox.Items.Add(fValue);
 			}
+			freqSelectionComboBox.SelectedIndex = selectedIndex;
 
 			// If the old selected index is beyond the new list, this lookup throws
 			// KeyNotFoundException.
