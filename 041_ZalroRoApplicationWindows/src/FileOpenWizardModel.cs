@@ -979,9 +979,7 @@ namespace ZalroRo.Application.Windows
 
                 #region 測長ストローク初期化
 
-                // Interval nodes fill the stroke properties here, and stroke nodes fill the
-                // interval properties in the next block.
-                foreach (XmlNode node in messurementIntervalNodeList)
+                foreach (XmlNode node in messurementStrokeNodeList)
                 {
                     valueTemp2 = "0";
                     valueTemp6 = MEASUREMENT_STROKE_UNIT;
@@ -1065,7 +1063,7 @@ namespace ZalroRo.Application.Windows
 
                 #region 測定間隔初期化
 
-                foreach (XmlNode node in messurementStrokeNodeList)
+                foreach (XmlNode node in messurementIntervalNodeList)
                 {
                     valueTemp2 = "0";
                     valueTemp6 = MEASUREMENT_INTERVAL_UNIT;
