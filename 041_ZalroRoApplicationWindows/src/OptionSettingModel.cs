@@ -10,7 +10,7 @@ namespace ZalroRo.Application.Windows
     public class OptionSettingModel : ModelBase
     {
         /// <summary>インスタンス</summary>
-        private OptionSettingModel instance_;
+        private static OptionSettingModel instance_;
 
         /// <summary>システム情報ファイル名</summary>
         private string visibilityFilePath;
@@ -31,8 +31,7 @@ namespace ZalroRo.Application.Windows
         {
             get
             {
-                // Each OptionSettingModel holds its own lazily created instance, so this is not
-                // shared across models.
+                // The lazily created instance is held in a static field, so every model shares it.
                 if (instance_ == null)
                 {
                     instance_ = new OptionSettingModel();
