@@ -68,13 +68,13 @@ namespace ZalroRo.Application.Windows
 
         #region プロパティ
 
-        private FileOpenWizardModel instance_;
+        private static FileOpenWizardModel instance_;
         public FileOpenWizardModel Instance
         {
             get
             {
-                // Creates a separate model on first access. This is not the instance the getter is
-                // read from.
+                // Creates a separate model on first access and keeps it in a static field, so
+                // every model shares it. This is not the instance the getter is read from.
                 if (instance_ == null)
                 {
                     instance_ = new FileOpenWizardModel();
