@@ -69,13 +69,13 @@ namespace ZalroRo.Application.Windows
         ResourceUtility.Function funcType;
 
         string motorClassificationEng = "";
-        private UserParameterModel instance_;
+        private static UserParameterModel instance_;
 
         string visibilityFilePath;
 
         /// <summary>
-        /// This lazy accessor belongs to each instance and is not a static singleton. Every model
-        /// creates its own separate copy on first access.
+        /// This lazy accessor keeps its instance in a static field, so every model shares the copy
+        /// created on first access.
         /// </summary>
         public UserParameterModel Instance
         {
