@@ -202,19 +202,14 @@ namespace ZalroRo.Application.Windows
                 documentViewer2.FitToWidth();
                 //印刷設定ウィンドウでページ印刷する際に利用する
                 documentViewer2.FixedDoc = fixedDoc;
-                // The viewer receives the sequence before the package is closed a few lines below.
+                // The package stays open while the viewer shows the sequence; Window_Closing
+                // closes it.
                 documentViewer3.Document = xpsDoc2.GetFixedDocumentSequence();
                 documentViewer3.XpsFilePath = this.XspPath;
                 documentViewer3.FitToWidth();
                 ProgressUp();
                 documentViewer1.Visibility = Visibility.Collapsed;
                 separateDocumentTab.Visibility = Visibility.Visible;
-                // Clearing the field stops Window_Closing from closing the package a second time.
-                if (xpsDoc2 != null)
-                {
-                    xpsDoc2.Close();
-                    xpsDoc2 = null;
-                }
                 ProgressUp(100);
                 GC.Collect();
                 ProgressUp(100);
