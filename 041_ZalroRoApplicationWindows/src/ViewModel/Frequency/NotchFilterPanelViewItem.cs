@@ -485,6 +485,7 @@ namespace ZalroRo.Application.Windows.ViewModel.Frequency
                 // Switches the gain before the null check, so slot 4 is written to the newly
                 // selected gain's filter.
                 selectedGain_ = target;
+                RaisePropertyChanged(() => SelectedGain);
             }
 
             if (notchFilters == null)
