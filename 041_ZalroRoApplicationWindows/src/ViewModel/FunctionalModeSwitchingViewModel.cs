@@ -477,10 +477,10 @@ namespace ZalroRo.Application.Windows.ViewModel
                 switch (currentMode)
                 {
                     case Usb.Usb.NetworkModes.MaintenanceMode:
-                        displayMessage = SWITCH_MAINTENANCE_MODE_MESSAGE;
+                        displayMessage = SWITCH_COMMUNICATION_MODE_MESSAGE;
                         break;
                     case Usb.Usb.NetworkModes.CommunicateMode:
-                        displayMessage = SWITCH_COMMUNICATION_MODE_MESSAGE;
+                        displayMessage = SWITCH_MAINTENANCE_MODE_MESSAGE;
                         break;
                 }
 
@@ -605,10 +605,10 @@ namespace ZalroRo.Application.Windows.ViewModel
             switch (currentMode)
             {
                 case Usb.Usb.NetworkModes.MaintenanceMode:
-                    deviceService.SwitchToMaintenanceMode(Connection);
+                    deviceService.SwitchToCommunicationMode(Connection);
                     break;
                 case Usb.Usb.NetworkModes.CommunicateMode:
-                    deviceService.SwitchToCommunicationMode(Connection);
+                    deviceService.SwitchToMaintenanceMode(Connection);
                     break;
                 // NormalMode and any other mode send no command. The caller still closes the
                 // window afterwards.
