@@ -767,8 +767,9 @@ namespace ZalroRo.Application.Windows.ViewModel
             //プロジェクト可視性ファイルのパス設定
             userParameterModelInstance.GetVisibilityFilePath();
             Microsoft.Practices.Prism.Interactivity.InteractionRequest.Confirmation con = new Microsoft.Practices.Prism.Interactivity.InteractionRequest.Confirmation();
-            // In the decline branch, return only leaves the callback. The method itself continues,
-            // so file selection can still run after the window has been asked to close.
+            // In the decline branch, return only leaves the callback; the check of declined after
+            // Raise ends the method, so no file is chosen or read for a closing window.
+            bool declined = false;
             visibilityFileReflectRequest_.Raise(con, n => {
                 if (n.Confirmed)
                 {
@@ -778,9 +779,14 @@ namespace ZalroRo.Application.Windows.ViewModel
                 else
                 {
                     CloseAction();
+                    declined = true;
                     return;
                 }
                 });
+            if (declined)
+            {
+                return;
+            }
 
             //モードファイルの場合は、ファイルを選択
             if (StartMode == START_MODE.FILE_MODE)
