@@ -908,12 +908,13 @@ namespace ZalroRo.Application.Windows.ViewModel
             if (SerialNumberText != con.SerialNumber)
                 return false;
 
-            // Same pattern as the serial number: a rejected date leaves the model date unchanged,
-            // and the getter reformats it as YYYY/MM/DD, so the comparison also fails when the
-            // typed text is a valid date in another layout (for example "2024/1/5" reads back as
-            // "2024/01/05").
+            // A rejected date leaves the model date unchanged and the setter has already shown the
+            // error, so the save stops when the model check rejects the typed text; a valid date in
+            // another layout (for example "2024/1/5") is saved as YYYY/MM/DD.
             DisplayCreateDate = con.CreateDate;
-            if (DisplayCreateDate != con.CreateDate)
+            DateTime createDate;
+            string createDateKey;
+            if (!userParameterModelInstance.CheckCreateDate(con.CreateDate, out createDate, out createDateKey))
                 return false;
 
             // The version is compared numerically rather than as text, so "1.0" and "1.00" count
