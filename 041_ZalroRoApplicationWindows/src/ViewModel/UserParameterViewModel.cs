@@ -902,10 +902,13 @@ namespace ZalroRo.Application.Windows.ViewModel
             getUserParameterRequest_.Raise(con, n => { });
             
             SerialNumberText = con.SerialNumber;
-            // The setter only stores the value when the model check accepts it, so comparing after
-            // assignment is how a rejected serial number is detected; the setter has already shown
-            // the error message, so this just stops the save.
-            if (SerialNumberText != con.SerialNumber)
+            // The setter only stores the value when the model check accepts it and has already
+            // shown the error message otherwise, so the save stops when that check rejects the
+            // typed text; a valid number in a shorter layout (for example "AB123") is saved in its
+            // converted form ("AAB00123").
+            string serialNumber;
+            string serialNumberKey;
+            if (!userParameterModelInstance.CheckSerialNumber(con.SerialNumber, out serialNumber, out serialNumberKey))
                 return false;
 
             // A rejected date leaves the model date unchanged and the setter has already shown the
