@@ -318,16 +318,6 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                         }
                     }
 
-                // 0 is the start page. Every other page hides the yellow start and predictive log
-                // boxes and locks the main drop-down list. Returning to page 0 does not restore
-                // them here; MainSelectInit is responsible for that.
-                if (value != 0)
-                    {
-                    ParadiffiniVisibility = false;
-                    PredictiveLogVisibility = false;
-                    MainDropEnable = false;
-                    }
-
                 // Each page's Init runs before the index is stored. An Init that returns false
                 // means device access failed, so the page change is refused.
                 switch ((tabselect)value)
@@ -456,6 +446,17 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.ObdeLor
                     // An index outside tabselect is stored with no page initialisation.
                     default:
                         break;
+                    }
+
+                // 0 is the start page. Every other page, once its Init has succeeded, hides the
+                // yellow start and predictive log boxes and locks the main drop-down list.
+                // Returning to page 0 does not restore them here; MainSelectInit is responsible
+                // for that.
+                if (value != 0)
+                    {
+                    ParadiffiniVisibility = false;
+                    PredictiveLogVisibility = false;
+                    MainDropEnable = false;
                     }
 
                 // This is reached only when every check and Init above succeeded. Only then do the
