@@ -216,7 +216,7 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             int k = 0;
             List<double> averages = new List<double>();
             // Trailing samples that do not fill a whole block are dropped. If datalength is
-            // smaller than c, k stays 0 and ave becomes NaN.
+            // smaller than c, k stays 0 and nothing is drawn.
             for (int i = 0; i < datalength; i++)
             {
                 sum += data1[i];
@@ -242,12 +242,20 @@ namespace ZalroRo.DataEditingSoftware.Views.Oscilloscope
             // ave is the mean of the block averages, not of the raw samples. Both agree because
             // every block has the same size c.
             ave /= k;
+            // With no whole block, or a zero average in percent mode, there is nothing to scale,
+            // so the chart and the figures are cleared instead of drawn.
+            if (k == 0 || (index == 0 && ave == 0))
+            {
+                ch.Series.Clear();
+                Chart1ave.Text = Chart1max.Text = Chart1min.Text = Chart1var.Text = string.Empty;
+                return;
+            }
             if (index == 0)
             {
 
                 int plusminus = 100;
                 // Percent deviation from the average, for example ave 1000, max 1010, min 985
-                // gives max 1.0 and min -1.5. With a zero average these become infinite or NaN.
+                // gives max 1.0 and min -1.5. A zero average never reaches this point.
                 max = (max - ave) / ave * 100;
                 min = (min - ave) / ave * 100;
                 // A negative max percent only happens when ave is negative. The signs are then
