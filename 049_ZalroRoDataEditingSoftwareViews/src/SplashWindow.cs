@@ -193,8 +193,8 @@ namespace ZalroRo.DataEditingSoftware.Views
             // model.
             switchLangVm.Initialize(null);
             // mode is null when the global key is unset or holds something other than ImportModes.
-            // Both comparisons are then false and both import flags stay false. MotorGui sets both
-            // flags, while MotorModelData sets only RestartImport.
+            // Both comparisons are then false and both import flags stay false. ModelImport
+            // (/MODEL_IMPORT) sets both flags, while Import (/IMPORT) sets only RestartImport.
             var vm = new SelectDeviceMotorViewModel()
             { IsModelDataImportMode = mode == ImportModes.ModelImport, RestartImport = mode == ImportModes.ModelImport || mode == ImportModes.Import, SwitchLangVm = switchLangVm };
             var screen = new SelectDeviceMotorWindow() { DataContext = vm };
