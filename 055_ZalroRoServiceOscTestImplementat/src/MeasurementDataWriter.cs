@@ -514,8 +514,8 @@ namespace ZalroRo.Service.OscTest.Implementation
                 return;
             }
 
-            // Rows are written from last to first, while each time still comes from its own index.
-            for (int idx = dataList.Count - 1; 0 <= idx; --idx)
+            // Rows are written from first to last, so the times rise as in the XML file.
+            for (int idx = 0; idx < dataList.Count; ++idx)
             {
                 var data = dataList[idx].ChannelDataList;
                 double time = CalculateTime(outOscData.StartTime, dataResolution, idx);

@@ -83,5 +83,32 @@ namespace ZalroRo.Tests.Oscilloscope
             Assert.Equal(2000, second.MeasurementDataList[0].ChannelDataList[0]);
             Assert.False(File.Exists(Path.Combine(dir, "test_0003.osc")));
         }
+
+        [Fact]
+        public void CsvSampleRowsRunOldestFirstLikeTheLogFile()
+        {
+            string path = Path.Combine(OscilloscopeServiceTests.NewDir(), "export.csv");
+            var samples = new List<MeasurementData>();
+            for (int n = 0; n < 3; n++)
+            {
+                var d = new MeasurementData();
+                d.ChannelDataList[0] = (short)(10 * n);
+                samples.Add(d);
+            }
+            var output = new ZalroRo.Service.OscTest.OutputOscilloData
+            {
+                OscData = new IOData.OscTestData
+                {
+                    Condition = new IOData.MeasurementCondition { DataResolution = 500 },
+                    Channels = new List<IOData.Channel> { new IOData.Channel { No = 1, IsValid = true } },
+                },
+                MeasurementDataList = samples,
+                FilePath = path,
+                StartTime = 1,
+            };
+            new OscTestService().WriteCsvFile(output, Enumerable.Repeat<DeviceValueToCsvValue>(v => v.ToString(), 4).ToList());
+
+            Assert.Equal(new[] { "DAT,1,0,0,0,0", "DAT,1.5,10,0,0,0", "DAT,2,20,0,0,0" }, File.ReadAllLines(path).Where(l => l.StartsWith("DAT")));
+        }
     }
 }
