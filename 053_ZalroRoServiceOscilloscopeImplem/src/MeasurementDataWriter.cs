@@ -510,21 +510,21 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
 
             if ( measurementIODataList == null )
             {
-                // Rows are written from the last sample to the first, so the CSV lists time in
-                // descending order; progress rises as i falls.
-                for (int i = measurementDataList.Count - 1; 0 <= i; i--)
+                // Rows are written from the first sample to the last, so the CSV lists time in
+                // ascending order as the XML file does; progress reaches 100 on the last row.
+                for (int i = 0; i < measurementDataList.Count; i++)
                 {
                     short[] data = measurementDataList[i].ChannelDataList;
                     double time = CalculateTime( outOscData.StartTime, dataResolution, i );
 
                     // １回の処理で全chのデータを出力
                     writer.WriteRecords( new object[] { "DAT", time, conveterList[0]( data[0] ), conveterList[1]( data[1] ), conveterList[2]( data[2] ), conveterList[3]( data[3] ) } );
-                    progressValue = 100 - (((double)i) / measurementDataList.Count) * 100;
+                    progressValue = (((double)(i + 1)) / measurementDataList.Count) * 100;
                 }
             }
             else
             {
-                for (int i = measurementDataList.Count - 1; 0 <= i; i--)
+                for (int i = 0; i < measurementDataList.Count; i++)
                 {
                     short[] channelData = measurementDataList[i].ChannelDataList;
                     short[] ioData = measurementIODataList[i].ChannelDataList;
@@ -533,7 +533,7 @@ namespace ZalroRo.Service.Oscilloscope.Implementation
                     // １回の処理で全chのデータを出力
                     writer.WriteRecords( new object[] { "DAT", time, conveterList[0]( channelData[0] ), conveterList[1]( channelData[1] ), conveterList[2]( channelData[2] ), conveterList[3]( channelData[3] )
                                                               , ioData[0], ioData[1], ioData[2], ioData[3], ioData[4], ioData[5], ioData[6], ioData[7]});
-                    progressValue = 100 - ( ( (double)i ) / measurementDataList.Count ) * 100;
+                    progressValue = ( ( (double)(i + 1) ) / measurementDataList.Count ) * 100;
                 }
             }
         }

@@ -196,7 +196,7 @@ namespace ZalroRo.Tests.Oscilloscope
         }
 
         [Fact]
-        public void CsvExportConvertsEachChannelAndListsNewestFirst()
+        public void CsvExportConvertsEachChannelAndListsOldestFirst()
         {
             var service = new OscilloscopeService();
             string path = Path.Combine(NewDir(), "export.csv");
@@ -218,7 +218,7 @@ namespace ZalroRo.Tests.Oscilloscope
             string[] lines = File.ReadAllLines(path);
             Assert.Equal("NAME,export", lines[0]);
             Assert.StartsWith("DEF,13,,,", lines[1]);          // channels 1, 3, 4 valid: bits 1 + 4 + 8
-            Assert.Equal(new[] { "DAT,2,-8.0,-79,x-78,77", "DAT,1.5,-9.0,-89,x-88,87", "DAT,1,-10.0,-99,x-98,97" }, lines.Skip(lines.Length - 3));
+            Assert.Equal(new[] { "DAT,1,-10.0,-99,x-98,97", "DAT,1.5,-9.0,-89,x-88,87", "DAT,2,-8.0,-79,x-78,77" }, lines.Skip(lines.Length - 3));
             Assert.Equal(100, progress);
         }
 
