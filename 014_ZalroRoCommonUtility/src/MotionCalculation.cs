@@ -396,13 +396,13 @@ namespace ZalroRo.Common.Utility
             public double t_2;
 
             /// <summary>干渉回避時間(t3)</summary>
-            public readonly double t_3;
+            public double t_3;
 
             /// <summary>加速S時間</summary>
             public double t_4;
 
             /// <summary>位置決め完了時間(t5)</summary>
-            public readonly double t_5;
+            public double t_5;
 
             /// <summary>加速距離</summary>
             public double sa;
