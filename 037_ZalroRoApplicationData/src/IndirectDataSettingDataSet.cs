@@ -752,8 +752,7 @@ namespace ZalroRo.Application.Data
                 }
 
                 // The candidate list is matched exactly, ignoring case or spaces.
-                // InputForbiddenValue fires for every candidate checked before a match, so a match
-                // in third place fires twice and then passes.
+                // InputForbiddenValue fires once, only when no candidate matches.
                 if (!this.Candidate.Equals(""))
                 {
                     // 候補値に値が入っていたら、リストの入力値と一致してるか
@@ -761,6 +760,7 @@ namespace ZalroRo.Application.Data
 
                     List<String> candidates = null;
                     StringManipulations.ToStringValueList(this.Candidate, out candidates, '|');
+                    retValue = false;
                     foreach (string s in candidates)
                     {
                         if (inputValue.Equals(s))
@@ -768,9 +768,11 @@ namespace ZalroRo.Application.Data
                             retValue = true;
                             break;
                         }
+                    }
+                    if (!retValue)
+                    {
                         // 一致していなかったら、入力禁止文字にしている
                         this.FireInputForbiddenValue(inputValue);
-                        retValue = false;
                     }
                 }
                 else
