@@ -1090,8 +1090,9 @@ namespace ZalroRo.Application.Data
             private int CalcValue(double tmpDoubleVal, double commandUnit)
             {
                 // Example: 1.235 with a factor of 0.01 is shifted to 123.5 and rounds to 124. The
-                // loop that scales the factor up to exactly 1 relies on a value like 0.1 reaching
-                // 1.0 exactly in floating point; one that never does keeps looping.
+                // loop scales a factor below 1 by tens until it is at least 1, and the value is
+                // divided by what the factor became (1 for 0.01, 5 for 0.5), so 1.5 with a factor
+                // of 0.5 gives 3.
                 int retValue = 0;
 
                 int src = 0;
@@ -1099,16 +1100,19 @@ namespace ZalroRo.Application.Data
                 int diggit = 0;
                 double comp = 0.1;
 
-                //分解能が1以下なら、分解能を1にして、それを小数点以下何桁文ずらすか
+                //分解能が1以下なら、分解能を1以上にして、それを小数点以下何桁文ずらすか
                 if (commandUnit < 1)
                 {
                     int count = 0;
-                    while (commandUnit != 1)
+                    while (commandUnit < 1)
                     {
                         commandUnit = commandUnit * 10;
                         count++;
                     }
                     diggit = count;
+                    // A factor that is not a power of ten ends above 1 (0.5 becomes 5); the value
+                    // is divided by it.
+                    valueDiggit = valueDiggit / commandUnit;
                 }
                 else
                 {

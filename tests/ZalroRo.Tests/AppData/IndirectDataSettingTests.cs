@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Xunit;
 using ZalroRo.Application.Data;
 
@@ -21,6 +22,25 @@ namespace ZalroRo.Tests.AppData
             item.Value = "5";
             Assert.Equal("2", item.Value);
             Assert.Equal(new[] { "5" }, forbidden);
+        }
+
+        [Theory]
+        [InlineData("0.5", "1.5", 3)]
+        [InlineData("0.25", "1.25", 5)]
+        [InlineData("0.01", "12.34", 1234)]
+        public void TheRawValueIsTheValueDividedByItsPrecision(string precision, string value, int raw)
+        {
+            var item = new IndirectDataSettingDataSet.DataGridItem("deg", "1")
+            {
+                Precision = precision, MinValue = "0", MaxValue = "100",
+            };
+            item.Value = value;
+            Assert.Equal(value, item.Value);
+
+            // Run apart so that a calculation that never ends fails the test instead of stalling the run.
+            Task<int> read = Task.Run(() => item.GetRawValue());
+            Assert.True(read.Wait(10000));
+            Assert.Equal(raw, read.Result);
         }
     }
 }
