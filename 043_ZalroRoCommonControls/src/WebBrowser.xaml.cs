@@ -302,17 +302,20 @@ namespace ZalroRo.Common.Controls
         /// <param name="documentPath">ドキュメントのパス</param>
         public void Navigate(string documentPath)
         {
-            // The entry is added first so historyIndex_ already points at it when LoadCompleted
-            // restores the scroll.
-            AddHistory(documentPath);
-            // Tells LoadCompleted not to add a second entry and Navigating not to overwrite the
-            // saved scroll.
-            isProcessed_ = true;
             if (!string.IsNullOrEmpty(documentPath))
             {
                 try
                 {
-                    Browser.Navigate(new Uri(documentPath));
+                    // A path that is not an absolute URI throws here, before the history changes,
+                    // and is skipped.
+                    Uri documentUri = new Uri(documentPath);
+                    // The entry is added first so historyIndex_ already points at it when
+                    // LoadCompleted restores the scroll.
+                    AddHistory(documentPath);
+                    // Tells LoadCompleted not to add a second entry and Navigating not to
+                    // overwrite the saved scroll.
+                    isProcessed_ = true;
+                    Browser.Navigate(documentUri);
                 }
                 catch
                 {
