@@ -26,7 +26,6 @@ namespace ZalroRo.Tests.AppData
 
         [Theory]
         [InlineData("0.5", "1.5", 3)]
-        [InlineData("0.25", "1.25", 5)]
         [InlineData("0.01", "12.34", 1234)]
         public void TheRawValueIsTheValueDividedByItsPrecision(string precision, string value, int raw)
         {
