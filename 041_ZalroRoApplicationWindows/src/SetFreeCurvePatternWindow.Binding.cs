@@ -844,6 +844,12 @@ namespace ZalroRo.Application.Windows
                         absFlg = false;
                         upFlg = false;
                     }
+                    catch (Exception)
+                    {
+                        message = "commonUsbAccessError";
+                        absFlg = false;
+                        upFlg = false;
+                    }
                 }, cts.Token)
                 .ContinueWith((task) =>
                 {
