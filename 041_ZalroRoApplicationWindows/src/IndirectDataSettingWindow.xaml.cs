@@ -1774,7 +1774,7 @@ namespace ZalroRo.Application.Windows
 
                         this.SetSettingUnit(settingUnit);
                         this.SetCommandUnit(commandUnit);
-                        this.UpdateSettingAndCommandUnit();
+                        this.UpdateSettingAndCommandUnit(false);
 
                         // The read runs only when CheckSendAndReceive allows the current
                         // RunningStatus. RunningStatus is held at "indirect" for the transfer and
@@ -3207,12 +3207,13 @@ namespace ZalroRo.Application.Windows
         /// <summary>
         /// 設定単位、コマンド単位を更新する
         /// </summary>
-        public void UpdateSettingAndCommandUnit()
+        public void UpdateSettingAndCommandUnit(bool convertsValues = true)
         {
             IndirectDataSettingDataSet indDs = this.Data as IndirectDataSettingDataSet;
 
-            // Each call multiplies Value, InitValue, MaxValue and MinValue by a precision again.
-            // It must only run on values still in raw device units, such as right after a load.
+            // Each call with convertsValues true multiplies Value and InitValue by a precision
+            // again, so it must only run on values still in raw device units, such as right after
+            // a load. With false they are kept as shown; a read from the device sets Value itself.
             // MaxValue and MinValue are always rebuilt from the Org values, so they do not
             // compound.
             foreach (var target in indDs.DataGridItemList)
@@ -3246,8 +3247,11 @@ namespace ZalroRo.Application.Windows
                         if (this.GetCommandUnit() != "")
                         {
                             target.Precision = this.GetCommandUnit();
-                            target.Value = this.ConvertInputValue(target.Value, this.GetCommandUnit());
-                            target.InitValue = this.ConvertInputValue(target.InitValue, this.GetCommandUnit());
+                            if (convertsValues)
+                            {
+                                target.Value = this.ConvertInputValue(target.Value, this.GetCommandUnit());
+                                target.InitValue = this.ConvertInputValue(target.InitValue, this.GetCommandUnit());
+                            }
                             target.MaxValue = this.ConvertInputValue(target.OrgMaxValue, this.GetCommandUnit());
                             target.MinValue = this.ConvertInputValue(target.OrgMinValue, this.GetCommandUnit());
                         }
@@ -3257,16 +3261,22 @@ namespace ZalroRo.Application.Windows
                             // not just this row. Later rows and saves then use that value.
                             this.SetCommandUnit("0.01");
                             target.Precision = "0.01";
-                            target.Value = this.ConvertInputValue(target.Value, this.GetCommandUnit());
-                            target.InitValue = this.ConvertInputValue(target.InitValue, this.GetCommandUnit());
+                            if (convertsValues)
+                            {
+                                target.Value = this.ConvertInputValue(target.Value, this.GetCommandUnit());
+                                target.InitValue = this.ConvertInputValue(target.InitValue, this.GetCommandUnit());
+                            }
                             target.MaxValue = this.ConvertInputValue(target.OrgMaxValue, this.GetCommandUnit());
                             target.MinValue = this.ConvertInputValue(target.OrgMinValue, this.GetCommandUnit());
                         }
                     }
                     else
                     {
-                        target.Value = this.ConvertInputValue(target.Value, target.Precision);
-                        target.InitValue = this.ConvertInputValue(target.InitValue, target.Precision);
+                        if (convertsValues)
+                        {
+                            target.Value = this.ConvertInputValue(target.Value, target.Precision);
+                            target.InitValue = this.ConvertInputValue(target.InitValue, target.Precision);
+                        }
                         target.MaxValue = this.ConvertInputValue(target.OrgMaxValue, target.Precision);
                         target.MinValue = this.ConvertInputValue(target.OrgMinValue, target.Precision);
                        
@@ -3275,8 +3285,11 @@ namespace ZalroRo.Application.Windows
                 }
                 else
                 {
-                    target.Value = this.ConvertInputValue(target.Value, target.Precision);
-                    target.InitValue = this.ConvertInputValue(target.InitValue, target.Precision);
+                    if (convertsValues)
+                    {
+                        target.Value = this.ConvertInputValue(target.Value, target.Precision);
+                        target.InitValue = this.ConvertInputValue(target.InitValue, target.Precision);
+                    }
                     target.MaxValue = this.ConvertInputValue(target.OrgMaxValue, target.Precision);
                     target.MinValue = this.ConvertInputValue(target.OrgMinValue, target.Precision);
 

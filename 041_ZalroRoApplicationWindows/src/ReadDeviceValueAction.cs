@@ -183,7 +183,7 @@ namespace ZalroRo.Application.Windows
             indirectDataWindow.SetSettingUnit(stgUnit);
 
             // 各コンポーネントの表示を更新する
-            indirectDataWindow.UpdateSettingAndCommandUnit();
+            indirectDataWindow.UpdateSettingAndCommandUnit(false);
 
             // デバイスから各パラメータ値を取得する
             indirectDataWindow.ReadFromDevice(owner);
