@@ -252,6 +252,17 @@ namespace ZalroRo.Common.Mvvm.View.Actions
                     return;
                 }
             }
+
+            // A closed window cannot be shown again, so once the target window closes the next
+            // call creates a new window of its type.
+            window.Closed += (sender, e) =>
+            {
+                if (TargetWindow == window)
+                {
+                    ShowWindowType ??= window.GetType();
+                    TargetWindow = null;
+                }
+            };
             
             // Precedence runs notification, then property, then true. For example, a null
             // notification value with the property false allows a single instance only.
