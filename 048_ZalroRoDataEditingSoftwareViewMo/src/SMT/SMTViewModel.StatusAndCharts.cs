@@ -76,8 +76,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
                             precision = 1;
                         }
 
-                        // A non-numeric Min, Max, Value or InitValue throws here. The catch below
-                        // then ends the write, so later parameters are not written.
+                        // A non-numeric Min, Max, Value or InitValue throws here. The exception
+                        // passes to the caller, which reports the save as failed.
                         prev_value = double.Parse(paramDs.DataGridItemList[i].MinValue) / precision;
                         minValue = prev_value.ToString();
 
@@ -148,12 +148,12 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT
             catch (ArgumentNullException)
             {
                 //デバイスからのパラメータが取得できていない場合はここに入る
-                return;
+                throw;
             }
             catch
             {
                 //デバイス切断時など
-                return;
+                throw;
             }
         }
 
