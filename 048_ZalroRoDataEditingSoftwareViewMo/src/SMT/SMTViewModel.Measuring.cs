@@ -392,8 +392,8 @@ namespace ZalroRo.DataEditingSoftware.ViewModels.SMT {
                 this.recievedDataSize_++;
             }
 
-            // The same graphData_ instance is refilled and enqueued each time, so its contents are
-            // overwritten by the next sample.
+            // The same graphData_ instance is refilled for each sample; Enqueue copies it into a
+            // queue entry of its own.
             graphDataQueue_.Enqueue(graphData_);
         }
         private void OnIODataRecieved(object sender, DataRecievedEventArgs e)
