@@ -1350,6 +1350,12 @@ namespace ZalroRo.Application.Windows.ViewModel
                     {
                         Model.writeLog(string.Format("イナーシャ値「{0}」をdoubleに変換できなかった", InertiaText));
                         inertia = 0.0;
+                        // ERROR3 gives no inertia; its 0 is cleared in InertiaCheck
+                        if (!err3Flag)
+                        {
+                            errStr = LanguageXmlSettings.getValue("WizardSweepInertiaNotMeasure");
+                            break;
+                        }
                     }
 
                     Model.writeLog(string.Format("イナーシャ値：{0}", InertiaText));
