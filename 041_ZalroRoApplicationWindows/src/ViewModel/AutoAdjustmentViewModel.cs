@@ -1910,15 +1910,22 @@ namespace ZalroRo.Application.Windows.ViewModel
             {
                 //接続した
                 lastUsbState_ = usb.IsOpen;
-                ReceiveParameters();
+                try
+                {
+                    ReceiveParameters();
 
-                int driveStatus = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.MainControl,
-                                                    0x1D5E,
-                                                    ZalroRo.Application.Usb.Usb.AccessModeCheck.Off);
-                if (driveStatus != 0)
-                { FBFilterSettingSelectedIndex = driveStatus - 1; }
-                else
-                { FBFilterSettingSelectedIndex = 1; }
+                    int driveStatus = usb.ReadWordData(ZalroRo.Application.Usb.Usb.DeviceTypes.MainControl,
+                                                        0x1D5E,
+                                                        ZalroRo.Application.Usb.Usb.AccessModeCheck.Off);
+                    if (driveStatus != 0)
+                    { FBFilterSettingSelectedIndex = driveStatus - 1; }
+                    else
+                    { FBFilterSettingSelectedIndex = 1; }
+                }
+                catch (ZalroRo.Application.Usb.UsbException)
+                {
+                    // USB通信出来なくても何もしない
+                }
 
                 return;
             }
