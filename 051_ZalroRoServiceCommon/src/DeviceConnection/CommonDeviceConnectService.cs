@@ -1113,7 +1113,8 @@ namespace ZalroRo.Service.Common.DeviceConnection
 
             MagneticPoleSensor magneticPoleSensor = null;
             int magneticPoleSensorType;
-            if (int.TryParse(settings[19], out magneticPoleSensorType))
+            bool hasMagnetic = int.TryParse(settings[19], out magneticPoleSensorType);
+            if (hasMagnetic)
             {
                 magneticPoleSensor = SearchMagneticPoleSensor(magneticPoleSensorType);
             }
@@ -1127,6 +1128,13 @@ namespace ZalroRo.Service.Common.DeviceConnection
 
             ServoMotorToDeviceSelection(driver, motor, isSpecialMotor,
                 encoder1, encoder2, direction, magneticPoleSensor, selectedDriverMainPower, selection);
+            // Without a sensor type the P068 default is selected, as P066 is for a missing direction.
+            if (!hasMagnetic && encoder1 != null)
+            {
+                IPoleSensor defaultSensor;
+                EnumPoleSensor(driver.DriverSeriesKey, driver.DriverFunctionKey, motor.MotorClassificationKey, motor.MotorKey, encoder1.EncoderKey, null, out defaultSensor);
+                selection.SelectedPoleSensor = defaultSensor;
+            }
 
 
             // These lists are not checked for null here, unlike the other overload.
@@ -2425,8 +2433,9 @@ namespace ZalroRo.Service.Common.DeviceConnection
                     driver.DriverSeriesKey, driver.DriverFunctionKey, motor.MotorClassificationKey, motor.MotorKey, encoderKey, sensor, out selectedSensor);
 
                 // With no matched sensor, this returns before SelectedPoleSensor is set, even
-                // though a P068 default may exist. Callers then detect the missing selection when
-                // the list is non-empty.
+                // though a P068 default may exist. A caller whose sensor type was not found then
+                // detects the missing selection when the list is non-empty; one that had no type
+                // selects the P068 default itself.
                 if (sensor == null)
                 {
                     return;

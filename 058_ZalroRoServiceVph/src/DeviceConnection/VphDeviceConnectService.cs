@@ -878,7 +878,7 @@ namespace ZalroRo.Service.Vph.DeviceConnection
 
             MagneticPoleSensor sensor = null;
             int magneticPoleSensorType;
-            // An unparsable sensor type leaves the sensor null, so the P068 default is used.
+            // An unparsable sensor type leaves the sensor null, and the P068 default is selected below.
             bool hasMagnetic = int.TryParse(settings[19], out magneticPoleSensorType);
             if (hasMagnetic)
             {
@@ -894,6 +894,13 @@ namespace ZalroRo.Service.Vph.DeviceConnection
             }
 
             ServoMotorToDeviceSelection(driver, motor, isSpecialMotor, encoder1, encoder2, encoderInputDirection, sensor, driverMainPower, selection);
+            if (!hasMagnetic && (encoder1 != null))
+            {
+                IPoleSensor defaultSensor;
+                EnumPoleSensor(driver.DriverSeriesKey, driver.DriverFunctionKey, motor.MotorClassificationKey, motor.MotorKey, encoder1.EncoderKey, null, out defaultSensor);
+                selection.SelectedPoleSensor = defaultSensor;
+            }
+
             if (0 < selection.EncoderInputDirectionList.Count && selection.SelectedEncoderInputDirection == null)
             {
                 selection.Result = SelectDeviceResult.Encoder1NotFound;
@@ -2111,8 +2118,9 @@ namespace ZalroRo.Service.Vph.DeviceConnection
                 string encoderKey = encoder1.EncoderKey;
                 selection.PoleSensorList = this.EnumPoleSensor(driver.DriverSeriesKey, driver.DriverFunctionKey, motor.MotorClassificationKey, motor.MotorKey, encoderKey,
                                                                sensor, out selectedPoleSensor);
-                // With no sensor given, SelectedPoleSensor stays unset. The caller then sees a
-                // non-empty list with no selection and reports PoleSensorNotFound.
+                // With no sensor given, SelectedPoleSensor stays unset. A caller whose sensor type
+                // was not found then sees a non-empty list with no selection and reports
+                // PoleSensorNotFound; one that had no type selects the P068 default itself.
                 if (sensor == null)
                 {
                     return;

@@ -176,6 +176,38 @@ namespace ZalroRo.Tests.ServiceFactory
         }
 
         [Fact]
+        public void SoftTypeSelectionWithoutAPoleSensorTakesTheDefaultSensor()
+        {
+            ShippedApp.Run(SoftTypeDefaultSensor);
+        }
+
+        private static void SoftTypeDefaultSensor()
+        {
+            // A dropped parameter file may leave the pole sensor out: the selection then takes the P068
+            // default (0, None) among the shipped DISC motor's sensors, as it takes P066 for a missing direction.
+            IDriverMainPower power = Service.SelectDevice(Service.ReadDeviceMotorSetting(0), false).SelectedDriverMainPower;
+            IMotorModel motor = power.EnumMotorProductClassification().SelectMany(c => c.EnumMotorSeries()).SelectMany(s => s.EnumMotorModel()).Single(m => m.MotorKey == "DISC-01");
+            IEncoderType encoder = motor.EnumEncoderType().Single();
+            var settings = new string[(int)ConnectingMotorValues.ValuesMaxCount];
+            settings[(int)ConnectingMotorValues.DriverSeries] = power.DriverSeriesKey;
+            settings[(int)ConnectingMotorValues.DriverSubSeries] = power.DriverSubSeriesKey;
+            settings[(int)ConnectingMotorValues.DriverFunction] = power.DriverFunctionKey;
+            settings[(int)ConnectingMotorValues.DriverOutputCapacity] = power.OutputCapacityCaption;
+            settings[(int)ConnectingMotorValues.DriverPowerInputVoltage] = power.InputPowerCaption;
+            settings[(int)ConnectingMotorValues.MainPowerType] = power.MainPowerKey;
+            settings[(int)ConnectingMotorValues.MotorNo] = motor.MotorNo.ToString();
+            settings[(int)ConnectingMotorValues.MotorClassification] = motor.MotorClassificationKey;
+            settings[(int)ConnectingMotorValues.MotorSJNo] = motor.SjNo;
+            settings[(int)ConnectingMotorValues.MotorEncoder] = encoder.Type.ToString();
+            settings[(int)ConnectingMotorValues.EncoderResolution] = motor.EnumEncoderResolution(encoder, out _).First().EncoderResolution.ToString();
+            settings[(int)ConnectingMotorValues.PoleSensor] = string.Empty;
+
+            DeviceSelection selection = Service.SelectDevice(settings.ToList(), false);
+            Assert.Equal(SelectDeviceResult.Success, selection.Result);
+            Assert.Equal(0, selection.SelectedPoleSensor.Type);
+        }
+
+        [Fact]
         public void RestartEndsInSuccessAndModeSwitchWritesItsValue()
         {
             ShippedApp.Run(Restart);
