@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -69,23 +70,9 @@ namespace ZalroRo.Tests.ServiceFactory
 
             // Go Back: the selection as SaveUserConfig stores it, at the ConnectingMotorValues indexes
             // where LoadUserConfig puts it, selects the same driver and motor.
-            IDriverMainPower power = selection.SelectedDriverMainPower;
-            var saved = new string[(int)ConnectingMotorValues.ValuesMaxCount];
-            saved[(int)ConnectingMotorValues.DriverSeries] = power.DriverSeriesKey;
-            saved[(int)ConnectingMotorValues.DriverSubSeries] = power.DriverSubSeriesKey;
-            saved[(int)ConnectingMotorValues.DriverFunction] = power.DriverFunctionKey;
-            saved[(int)ConnectingMotorValues.EncoderType] = string.Empty;
-            saved[(int)ConnectingMotorValues.DriverOutputCapacity] = power.OutputCapacityCaption;
-            saved[(int)ConnectingMotorValues.DriverPowerInputVoltage] = power.InputPowerCaption;
-            saved[(int)ConnectingMotorValues.MainPowerType] = power.MainPowerKey;
-            saved[(int)ConnectingMotorValues.MotorNo] = selection.SelectedMotorModel.MotorNo.ToString();
-            saved[(int)ConnectingMotorValues.MotorClassification] = selection.SelectedMotorModel.MotorClassificationKey;
-            saved[(int)ConnectingMotorValues.MotorSJNo] = selection.SelectedMotorModel.SjNo;
-            saved[(int)ConnectingMotorValues.MotorEncoder] = selection.SelectedEncoderType.Type.ToString();
-            saved[(int)ConnectingMotorValues.EncoderResolution] = selection.SelectedEncoderResolution.EncoderResolution.ToString();
-            saved[(int)ConnectingMotorValues.EncoderInputDirection] = selection.SelectedEncoderInputDirection.Direction.ToString();
-            saved[(int)ConnectingMotorValues.PoleSensor] = selection.SelectedPoleSensor.Type.ToString();
-            DeviceSelection restored = Service.SelectDevice(saved.ToList(), false);
+            List<string> saved = SavedSelection(selection.SelectedDriverMainPower, selection.SelectedMotorModel, selection.SelectedEncoderType,
+                selection.SelectedEncoderResolution.EncoderResolution, selection.SelectedEncoderInputDirection.Direction.ToString(), selection.SelectedPoleSensor.Type.ToString());
+            DeviceSelection restored = Service.SelectDevice(saved, false);
             Assert.Equal(SelectDeviceResult.Success, restored.Result);
             Assert.Equal("VPH-HA0075", restored.SelectedDriver.DriverKey);
             Assert.Equal("LINER-01", restored.SelectedMotorModel.MotorKey);
@@ -188,23 +175,32 @@ namespace ZalroRo.Tests.ServiceFactory
             IDriverMainPower power = Service.SelectDevice(Service.ReadDeviceMotorSetting(0), false).SelectedDriverMainPower;
             IMotorModel motor = power.EnumMotorProductClassification().SelectMany(c => c.EnumMotorSeries()).SelectMany(s => s.EnumMotorModel()).Single(m => m.MotorKey == "DISC-01");
             IEncoderType encoder = motor.EnumEncoderType().Single();
-            var settings = new string[(int)ConnectingMotorValues.ValuesMaxCount];
-            settings[(int)ConnectingMotorValues.DriverSeries] = power.DriverSeriesKey;
-            settings[(int)ConnectingMotorValues.DriverSubSeries] = power.DriverSubSeriesKey;
-            settings[(int)ConnectingMotorValues.DriverFunction] = power.DriverFunctionKey;
-            settings[(int)ConnectingMotorValues.DriverOutputCapacity] = power.OutputCapacityCaption;
-            settings[(int)ConnectingMotorValues.DriverPowerInputVoltage] = power.InputPowerCaption;
-            settings[(int)ConnectingMotorValues.MainPowerType] = power.MainPowerKey;
-            settings[(int)ConnectingMotorValues.MotorNo] = motor.MotorNo.ToString();
-            settings[(int)ConnectingMotorValues.MotorClassification] = motor.MotorClassificationKey;
-            settings[(int)ConnectingMotorValues.MotorSJNo] = motor.SjNo;
-            settings[(int)ConnectingMotorValues.MotorEncoder] = encoder.Type.ToString();
-            settings[(int)ConnectingMotorValues.EncoderResolution] = motor.EnumEncoderResolution(encoder, out _).First().EncoderResolution.ToString();
-            settings[(int)ConnectingMotorValues.PoleSensor] = string.Empty;
+            List<string> settings = SavedSelection(power, motor, encoder, motor.EnumEncoderResolution(encoder, out _).First().EncoderResolution, null, string.Empty);
 
-            DeviceSelection selection = Service.SelectDevice(settings.ToList(), false);
+            DeviceSelection selection = Service.SelectDevice(settings, false);
             Assert.Equal(SelectDeviceResult.Success, selection.Result);
             Assert.Equal(0, selection.SelectedPoleSensor.Type);
+        }
+
+        // The selection as SaveUserConfig stores it, at the ConnectingMotorValues indexes where LoadUserConfig puts it.
+        private static List<string> SavedSelection(IDriverMainPower power, IMotorModel motor, IEncoderType encoder, int resolution, string direction, string poleSensor)
+        {
+            var saved = new string[(int)ConnectingMotorValues.ValuesMaxCount];
+            saved[(int)ConnectingMotorValues.DriverSeries] = power.DriverSeriesKey;
+            saved[(int)ConnectingMotorValues.DriverSubSeries] = power.DriverSubSeriesKey;
+            saved[(int)ConnectingMotorValues.DriverFunction] = power.DriverFunctionKey;
+            saved[(int)ConnectingMotorValues.EncoderType] = string.Empty;
+            saved[(int)ConnectingMotorValues.DriverOutputCapacity] = power.OutputCapacityCaption;
+            saved[(int)ConnectingMotorValues.DriverPowerInputVoltage] = power.InputPowerCaption;
+            saved[(int)ConnectingMotorValues.MainPowerType] = power.MainPowerKey;
+            saved[(int)ConnectingMotorValues.MotorNo] = motor.MotorNo.ToString();
+            saved[(int)ConnectingMotorValues.MotorClassification] = motor.MotorClassificationKey;
+            saved[(int)ConnectingMotorValues.MotorSJNo] = motor.SjNo;
+            saved[(int)ConnectingMotorValues.MotorEncoder] = encoder.Type.ToString();
+            saved[(int)ConnectingMotorValues.EncoderResolution] = resolution.ToString();
+            saved[(int)ConnectingMotorValues.EncoderInputDirection] = direction;
+            saved[(int)ConnectingMotorValues.PoleSensor] = poleSensor;
+            return saved.ToList();
         }
 
         [Fact]
